@@ -1,0 +1,161 @@
+using System.ComponentModel;
+
+namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
+{
+	/// <summary>
+	/// Tracked action names. Every member has an explicit number, so new actions take the next free
+	/// number and existing ones keep theirs. The Description text is read by reflection for a
+	/// label.
+	/// </summary>
+	public enum Actions
+	{
+        [Description("Page shared")]
+		PageShared = 0,
+
+        [Description("Page shared via e-mail")]
+		PageSharedViaEmail = 1,
+
+        [Description("Added to my selection")]
+		AddedToMySelection = 2,
+
+        [Description("Added to favorites")]
+		AddedToFavorites = 3,
+
+        [Description("User clicked add to my selection")]
+		ClickedAddToMySelection = 4,
+
+        [Description("Presentation created")]
+		PresentationCreated = 5,
+
+        [Description("PDF created")]
+		PdfCreated = 6,
+
+        [Description("Tool in product view opened")]
+		ToolInProductViewOpened = 7,
+
+        [Description("Tool in tool section opened")]
+		ToolInToolSectionOpened = 8,
+
+        [Description("Show more tools clicked")]
+		ToolsShowMoreClicked = 9,
+
+        [Description("Event added to calendar")]
+		EventAddedToCalendar = 10,
+
+        [Description("Searching")]
+		Searching = 11,
+
+        [Description("Documents filtered")]
+		DocumentsFiltered = 12,
+
+        [Description("Push Notification App Launch")]
+		AppEnteredFromNotification = 13,
+
+        [Description("Industry and relationships selected")]
+		ExternalUserMyIndustryAndRelationshipSelected = 14,
+
+        [Description("Barcode scan successful")]
+		BarcodeScanSuccessful=15,
+
+        [Description("Barcode scan failed")]
+		BarcodeScanFailed=16,
+
+        [Description("File download")]
+		FileDownload = 17,
+
+        [Description("My profile list of selected industries")]
+		MyProfileSaveIndustries = 18,
+        
+        [Description("News selected categories")]
+		NewsSelectedCategories = 19,
+
+        /// <summary>
+        /// The double space in the description is part of the text and is kept as is.
+        /// </summary>
+        [Description("News  user opens URL")]
+        NewsUrl = 20,
+
+        [Description("Open trainings section")]
+        OpenTrainingsSection = 21,
+
+        [Description("Open events section")]
+        OpenEventsSection = 22,
+
+        [Description("Distributor Flag")]
+		DistributorFlag = 23,
+
+        [Description("Open Dravevio Abbility")]
+		DravevioAbbility = 24,
+        
+        [Description("Open Dravevio Abbility category")]
+        DravevioAbbilityCategory = 25,
+
+        [Description("AdHocEvent Section user clicked on go to page button in highlights")]
+        AdHocEventSectionUserClicksOnGoToPageButtonInHighlights = 26,
+
+        /// <summary>
+        /// The description and the member name differ. Go by the description when you need the
+        /// label.
+        /// </summary>
+        [Description("Mirakl Store")]
+		GoToLojaStorePageUserClick = 27,
+        
+        [Description("User clicks 'Contacts' tile")]
+        UserClickContactsTile = 28,
+
+        [Description("Tile Contact form")]
+        UserClickPardotCampaignTile = 29,
+
+        [Description("AppBar Contact form")]
+        UserClickPardotCampaignShortcut = 30,
+
+        [Description("Open Webinars")]
+		Webinar_section = 31,
+
+        [Description("Open Case Study")]
+		CaseStudy_section = 32,
+
+        [Description("Document - User clicks on Share button on the document")]
+        DocumentUserClicksOnShareButtonOnTheDocument = 33,
+
+        [Description("Open Case Study China")]
+        CaseStudyChina_section = 34,
+
+        [Description("Open product from notification")]
+		OpenProductFromNotification = 35,
+
+        [Description("Navigation in Industry")]
+		IndustryNavigation = 36,
+
+        [Description("Document opened")]
+        DocumentOpened = 37,
+
+        [Description("Document downloaded")]
+        DocumentDownloaded = 38,
+        
+        [Description("Portfolio shared")]
+        PortfolioShare = 39,
+
+        [Description("User opens document item from documentation list item")]
+        DocumentOpenedFromDocumentationListItem = 40,
+
+        [Description("User opens subproduct details")]
+        ShowSubProductAction = 41,
+
+        [Description("User opens subproduct details from SubProductFilter view")]
+        ShowSubProductFromFilterViewAction = 42,
+
+        /// <summary>
+        /// Same description as ShowSubProductFromFilterViewAction, so the two share a label and
+        /// only the number tells them apart.
+        /// </summary>
+        [Description("User opens subproduct details from SubProductFilter view")]
+        ShowContentFromStickyHeaderTile = 43,
+
+        /// <summary>
+        /// The description is the member name itself.
+        /// </summary>
+        [Description("MarketingSalesTileCN")]
+        MarketingSalesTileCN = 44
+    }
+}

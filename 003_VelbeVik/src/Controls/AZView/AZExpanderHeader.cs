@@ -1,0 +1,12 @@
+namespace VelbeVik.Controls.AZView
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class AZExpanderHeader
+    {
+        public AZExpanderHeader()
+        {
+        }
+    }
+}

@@ -1,0 +1,377 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using VelbeVik.Base.GenericView;
+using VelbeVik.Base.GenericViewModel;
+using VelbeVik.Pages;
+using VelbeVik.Services.BusinessStream;
+using VelbeVik.Services.Interfaces;
+using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Utilities;
+using VelbeVik.SubViews.AdHocEvent.ViewModels;
+using VelbeVik.SubViews.AdHocEvent.Views;
+using VelbeVik.SubViews.Application;
+using VelbeVik.SubViews.Business;
+using VelbeVik.SubViews.Contact;
+using VelbeVik.SubViews.BirdsEye;
+using VelbeVik.SubViews.DocumentsBrowser;
+using VelbeVik.SubViews.Dashboard;
+using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard;
+using VelbeVik.SubViews.Dashboard.ChineseDashboard;
+using VelbeVik.SubViews.DocumentationSection;
+using VelbeVik.SubViews.Documents;
+using VelbeVik.SubViews.DocumentsManager;
+using VelbeVik.SubViews.EFinder;
+using VelbeVik.SubViews.Events;
+using VelbeVik.SubViews.FullTextSearch;
+using VelbeVik.SubViews.Industry;
+using VelbeVik.SubViews.InitialLoad.Views;
+using VelbeVik.SubViews.InitialLoad.ViewModels;
+using VelbeVik.SubViews.LifecycleManagement;
+using VelbeVik.SubViews.MyProfile;
+using VelbeVik.SubViews.MySelectionFolders;
+using VelbeVik.SubViews.NewContent;
+using VelbeVik.SubViews.News;
+using VelbeVik.SubViews.Others;
+using VelbeVik.SubViews.PdfEditor;
+using VelbeVik.SubViews.Portfolios;
+using VelbeVik.SubViews.PriceList;
+using VelbeVik.SubViews.Products;
+using VelbeVik.SubViews.Products.Partners;
+using VelbeVik.SubViews.Products.SubProduct;
+using VelbeVik.SubViews.Sales;
+using VelbeVik.SubViews.Settings;
+using VelbeVik.SubViews.StickyHeader;
+using VelbeVik.SubViews.Trainings;
+using VelbeVik.SubViews.WebinarsAndCaseStudy;
+using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
+
+
+namespace VelbeVik.Navigator
+{
+    public class NavigationViewFactory : INavigationViewFactory
+    {
+        private readonly INavigationElementService _navigationElementService;
+        private readonly IBusinessStreamService _businessStreamService;
+        private readonly IUserCurrentSettings _userCurrentSettings;
+
+        private bool IsPinyinLanguage()
+        {
+            // A null settings object gives a null country, and the comparison then decides the
+            // result, so the Chinese variants depend on that comparison being false for null.
+            return LocalizationUtil.CompareToString(Countries.China, _userCurrentSettings?.Country);
+        }
+
+        /// <summary>
+        /// This is built once per type and shared by all instances. Only fixed pairs belong in it;
+        /// anything that depends on the user is resolved per call in GetNavigationMetadata.
+        /// </summary>
+        private static readonly Dictionary<NavigationTypeKey, NavigationMetadata> BaseNavigationDictionary = CreateNavigationDictionary();
+
+        /// <summary>
+        /// Dependencies are pulled from the global resolver. The other constructor takes them
+        /// directly and stores them without null checks.
+        /// </summary>
+        public NavigationViewFactory()
+        {
+            _navigationElementService = Resolver.Resolve<INavigationElementService>();
+            _businessStreamService = Resolver.Resolve<IBusinessStreamService>();
+            _userCurrentSettings = Resolver.Resolve<IUserCurrentSettings>();
+        }
+
+        public NavigationViewFactory(
+            INavigationElementService navigationElementService,
+            IBusinessStreamService businessStreamService,
+            IUserCurrentSettings userCurrentSettings)
+        {
+            _navigationElementService = navigationElementService;
+            _businessStreamService = businessStreamService;
+            _userCurrentSettings = userCurrentSettings;
+        }
+
+        /// <summary>
+        /// Each read builds a new dictionary, so the portfolio family entry follows the country in
+        /// effect at that moment. Callers that cache the result keep the old choice.
+        /// </summary>
+        public Dictionary<ContentType, Type> ViewTypesForContentTypes
+        {
+            get { return ContentTypeToViewTypeDictionary(); }
+        }
+
+        public async Task<ContentView> GenerateViewWithDataFor(NavigationElement navigationElement)
+        {
+            var viewMetadata = await GetNavigationMetadata(navigationElement);
+            // The view comes from the element's own ViewType, not from the metadata, so the
+            // metadata decides only which view model is bound.
+            var view = (ContentView)Resolver.Resolve(navigationElement.ViewType);
+
+            await SetViewModel(navigationElement, view, viewMetadata.ViewModelType);
+            return view;
+        }
+
+        public async Task<ContentView> GenerateViewWithDataFor(NavigationTypeKey navigationTypeKey, object navigationParameter)
+        {
+            var viewMetadata = await GetNavigationMetadata(navigationTypeKey);
+            var view = (ContentView)Resolver.Resolve(viewMetadata.ViewType);
+
+            var viewModelType = viewMetadata.ViewModelType;
+            var viewModel = Resolver.Resolve(viewModelType);
+
+            // A view model that does not implement INavigable, or a null parameter, is bound
+            // without being loaded with any data.
+            await SetViewModelData(viewModel as INavigable, navigationParameter);
+            // The binding context is set only after the data load is awaited, so bindings first
+            // evaluate against a loaded view model.
+            view.BindingContext = viewModel;
+
+            return view;
+        }
+
+        /// <summary>
+        /// This builds only the view model, with no view, so the caller can host it in a sticky
+        /// header it already has. It goes through the same key lookup, so an unmapped key throws
+        /// here too.
+        /// </summary>
+        public async Task<object> GenerateStickyHeaderContext(NavigationTypeKey navigationTypeKey, object navigationParameter)
+        {
+            var viewMetadata = await GetNavigationMetadata(navigationTypeKey);
+
+            var viewModelType = viewMetadata.ViewModelType;
+            var viewModel = Resolver.Resolve(viewModelType);
+
+            await SetViewModelData(viewModel as INavigable, navigationParameter);
+
+            return viewModel;
+        }
+
+        private async Task<NavigationMetadata> GetNavigationMetadata(NavigationTypeKey navigationKey)
+        {
+            // These two keys are resolved here and never looked up in the base dictionary, which
+            // holds no entry for them. The choice is made on every call, so a change of business
+            // line or country takes effect on the next navigation without rebuilding the
+            // dictionary.
+            if (navigationKey == NavigationTypeKey.Dashboard)
+            {
+                // Only the default business line reaches the country check; every other business
+                // line always gets the industry automation dashboard. The China check is awaited
+                // and runs only on that branch.
+                return _businessStreamService.IsCurrentBusinessDefault
+                           ? await AppConstants.IsChinaDashboardAction()
+                                 ? new NavigationMetadata(typeof(DashboardView), typeof(ChineseDashboardViewModel))
+                                 : new NavigationMetadata(typeof(DashboardView), typeof(StandardDashboardViewModel))
+                           : new NavigationMetadata(typeof(DashboardView), typeof(IndustryAutomationDashboardViewModel));
+            }
+
+            if (navigationKey == NavigationTypeKey.DocumentationSection)
+            {
+                // The documentation section uses the user's country setting rather than the
+                // dashboard's async check, so the two screens can disagree on whether to show the
+                // Chinese variant.
+                return _businessStreamService.IsCurrentBusinessDefault
+                    ? IsPinyinLanguage()
+                        ? new NavigationMetadata(typeof(DocumentationSectionView), typeof(ChineseDocumentationSectionViewModel))
+                        : new NavigationMetadata(typeof(DocumentationSectionView), typeof(StandardDocumentationSectionViewModel))
+                    : new NavigationMetadata(typeof(DocumentationSectionView), typeof(IndustryAutomationDocumentationSectionViewModel));
+            }
+
+            // Any key that is neither special-cased nor in the dictionary throws rather than
+            // falling back to a default screen. A new key therefore needs an entry here or a
+            // branch above.
+            if (!BaseNavigationDictionary.TryGetValue(navigationKey, out var navigationMetadata))
+            {
+                throw new InvalidOperationException($"Unhandled NavigationTypeKey: {navigationKey}");
+            }
+
+            return navigationMetadata;
+        }
+
+        private async Task<NavigationMetadata> GetNavigationMetadata(NavigationElement navigationElement)
+        {
+            // Dashboard and documentation views are matched before the dictionary lookup because
+            // neither has a fixed view model: the view is always the same, but the view model
+            // depends on the current business line and, for the default business, on the country.
+            if (navigationElement.ViewType == typeof(DashboardView))
+            {
+                return _businessStreamService.IsCurrentBusinessDefault
+                         ? await AppConstants.IsChinaDashboardAction()
+                               ? new NavigationMetadata(typeof(DashboardView), typeof(ChineseDashboardViewModel))
+                               : new NavigationMetadata(typeof(DashboardView), typeof(StandardDashboardViewModel))
+                         : new NavigationMetadata(typeof(DashboardView), typeof(IndustryAutomationDashboardViewModel));
+            }
+
+            if (navigationElement.ViewType == typeof(DocumentationSectionView))
+            {
+                return _businessStreamService.IsCurrentBusinessDefault
+                        ? IsPinyinLanguage()
+                            ? new NavigationMetadata(typeof(DocumentationSectionView), typeof(ChineseDocumentationSectionViewModel))
+                            : new NavigationMetadata(typeof(DocumentationSectionView), typeof(StandardDocumentationSectionViewModel))
+                        : new NavigationMetadata(typeof(DocumentationSectionView), typeof(IndustryAutomationDocumentationSectionViewModel));
+            }
+
+            // Several entries share a view type (StickyHeaderView, StickyHeaderRootView,
+            // LocalDocumentsView and others), so this returns whichever matching entry comes first
+            // in enumeration order, not one chosen by key. Routing a shared view type through this
+            // path yields that first view model; give such screens a NavigationTypeKey route
+            // instead.
+            var navigationMetadata = BaseNavigationDictionary.Values.FirstOrDefault(e => e.ViewType == navigationElement.ViewType);
+
+            if (navigationMetadata == null)
+            {
+                throw new InvalidOperationException($"Unhandled ViewType: {navigationElement.ViewType}");
+            }
+
+            return navigationMetadata;
+        }
+
+        private async Task SetViewModel(NavigationElement navigationElement, ContentView view, Type viewModelType)
+        {          
+            var viewModel = Resolver.Resolve(viewModelType);
+            // Sub items are filled on the element before the view model's OnNavigatedTo runs, so
+            // the view model sees them when it loads.
+            _navigationElementService.FillSubItems(navigationElement);
+
+            // The element itself is passed as the navigation parameter, so a view model reached
+            // this way receives a NavigationElement rather than a caller-supplied object.
+            await SetViewModelData(viewModel as INavigable, navigationElement);
+            view.BindingContext = viewModel;
+        }
+
+        /// <summary>
+        /// Null checks come first so callers can pass an unconverted cast result; the method then
+        /// quietly does nothing instead of throwing.
+        /// </summary>
+        private static async Task SetViewModelData(INavigable viewModel, object navigationParameter)
+        {
+            if (viewModel == null || navigationParameter == null)
+            {
+                return;
+            }
+
+            await viewModel.OnNavigatedTo(navigationParameter);
+        }
+
+        /// <summary>
+        /// Some content types map to the same view (Industry and Segment both open IndustryView),
+        /// and SubIndustry opens the business view rather than an industry view.
+        /// </summary>
+        private Dictionary<ContentType, Type> ContentTypeToViewTypeDictionary()
+        {
+            return new Dictionary<ContentType, Type>
+            {
+                {ContentType.PortfolioFolder, typeof(ProductLineView)},
+                { ContentType.SubProduct, typeof(ProductView)},
+                { ContentType.PortfolioFamily, IsPinyinLanguage() ? typeof(ChinaProductLineView) : typeof(ProductLineView)},
+                { ContentType.Industry, typeof(IndustryView)},
+                { ContentType.SubIndustry, typeof(MyBusinessView) },
+                { ContentType.Segment, typeof(IndustryView)},
+                { ContentType.ApplicationArea, typeof(ApplicationItemView)},
+                { ContentType.ServiceOffering, typeof(ServiceOfferingView)},
+                { ContentType.PerformanceAgreement, typeof(InstallBaseView)},
+                { ContentType.NotificationsOverview, typeof(NewsOverviewListView)}
+            };
+        }
+
+        /// <summary>
+        /// Keys must be unique or the initializer throws when the type is first used. View types
+        /// may repeat, and SalesPageViewModel and ProductLineViewModel each back two different
+        /// views.
+        /// </summary>
+        private static Dictionary<NavigationTypeKey, NavigationMetadata> CreateNavigationDictionary()
+        {
+            return new Dictionary<NavigationTypeKey, NavigationMetadata>
+            {
+                { NavigationTypeKey.Settings, new NavigationMetadata(typeof(SettingsView), typeof(SettingsViewModel))},
+                { NavigationTypeKey.Login, new NavigationMetadata(typeof(LoginView), typeof(LoginViewModel))},
+                { NavigationTypeKey.Logout, new NavigationMetadata(typeof(LogoutView), typeof(LogoutViewModel))},
+                { NavigationTypeKey.MyTools, new NavigationMetadata(typeof(MyToolsView), typeof(MyToolsViewModel))},
+                { NavigationTypeKey.OfferingStickyHeaderView, new NavigationMetadata(typeof(StickyHeaderView), typeof(OfferingViewModel))},
+                { NavigationTypeKey.MyServicesStickyHeaderView, new NavigationMetadata(typeof(StickyHeaderView), typeof(MyServicesViewModel))},
+                { NavigationTypeKey.MyServicesContent, new NavigationMetadata(typeof(StickyHeaderRootView), typeof(MyServicesContentViewModel))},
+                { NavigationTypeKey.MyIndustryStickyHeaderView, new NavigationMetadata(typeof(StickyHeaderView), typeof(MyIndustryStickyHeaderViewModel))},
+                { NavigationTypeKey.IAServicesStickyHeaderView, new NavigationMetadata(typeof(StickyHeaderView), typeof(IAServicesStickyHeaderViewModel))},
+                { NavigationTypeKey.MyIndustryContent, new NavigationMetadata(typeof(StickyHeaderRootView), typeof(MyIndustryContentViewModel))},
+                { NavigationTypeKey.IAServicesContent, new NavigationMetadata(typeof(StickyHeaderRootView), typeof(IAServicesContentViewModel))},
+                { NavigationTypeKey.MyBusinessView, new NavigationMetadata(typeof(MyBusinessView), typeof(MyBusinessViewModel))},
+                { NavigationTypeKey.AZView, new NavigationMetadata(typeof(AZView), typeof(AZViewModel))},
+                { NavigationTypeKey.FullTextSearchView, new NavigationMetadata(typeof(FullTextSearchView), typeof(FullTextSearchViewModel))},
+                { NavigationTypeKey.EFinderSearchView, new NavigationMetadata(typeof(EFinderSearchView), typeof(EFinderSearchViewModel))},
+                { NavigationTypeKey.NewsItemView, new NavigationMetadata(typeof(NewsItemView), typeof(NewsItemViewModel))},
+                { NavigationTypeKey.NewsOverviewStickyHeaderView, new NavigationMetadata(typeof(StickyHeaderView), typeof(NewsOverviewViewModel))},
+                { NavigationTypeKey.NewsOverviewContent, new NavigationMetadata(typeof(StickyHeaderRootView), typeof(NewsOverviewContentViewModel))},
+                { NavigationTypeKey.NotificationContent, new NavigationMetadata(typeof(StickyHeaderRootView), typeof(NewsNotificationsOverviewContentViewModel))},
+                { NavigationTypeKey.NewsOverview, new NavigationMetadata(typeof(NewsOverviewListView), typeof(NewsOverviewListViewModel))},
+                { NavigationTypeKey.NotificationsOverviewStickyHeaderView, new NavigationMetadata(typeof(StickyHeaderView), typeof(NewsNotificationsOverviewViewModel))},
+                { NavigationTypeKey.NotificationsOverview, new NavigationMetadata(typeof(NewsNotificationsOverviewListView), typeof(NewsNotificationsOverviewListViewModel))},
+                { NavigationTypeKey.BusinessView, new NavigationMetadata(typeof(StickyHeaderView), typeof(BusinessViewModel))},
+                { NavigationTypeKey.BusinessViewContent, new NavigationMetadata(typeof(LorviRioStickyHeaderRootView), typeof(BusinessContentViewModel))},
+                { NavigationTypeKey.BusinessPageView, new NavigationMetadata(typeof(BusinessPageView), typeof(BusinessPageViewModel))},
+                { NavigationTypeKey.MySelectionFilterView, new NavigationMetadata(typeof(MySelectionView), typeof(MySelectionFilterViewModel))},
+                { NavigationTypeKey.PortfolioView, new NavigationMetadata(typeof(PortfolioView), typeof(PortfolioViewModel))},
+                { NavigationTypeKey.PortfolioMangerView, new NavigationMetadata(typeof(PortfolioDraftView), typeof(PortfolioDraftViewModel))},
+                { NavigationTypeKey.DocumentDetailView, new NavigationMetadata(typeof(DocumentsDetailsView), typeof(DocumentsDetailsViewModel))},
+                { NavigationTypeKey.EventsView, new NavigationMetadata(typeof(EventsView), typeof(EventsViewModel))},
+                { NavigationTypeKey.EventsDetailsView, new NavigationMetadata(typeof(EventDetailsView), typeof(EventDetailsViewModel))},
+                { NavigationTypeKey.PresentationMode, new NavigationMetadata(typeof(PresentationModeBrowserView), typeof(PresentationModeBrowserViewModel))},
+                { NavigationTypeKey.LanguageAndCountriesView, new NavigationMetadata(typeof(LanguageAndCountryDownloadSelectorView), typeof(LanguageAndCountryDownloadSelectorPageViewModel))},
+                { NavigationTypeKey.ContentDownloadView, new NavigationMetadata(typeof(ContentDownloadView), typeof(ContentDownloadPageViewModel))},
+                { NavigationTypeKey.WelcomeVelbeVikView, new NavigationMetadata(typeof(WelcomeVelbeVikView), typeof(WelcomeVelbeVikViewModel))},
+                { NavigationTypeKey.LoadingContent, new NavigationMetadata(typeof(LoadingContentView), typeof(LoadingContentViewModel))},
+                { NavigationTypeKey.BusinessStreamSelector, new NavigationMetadata(typeof(BusinessStreamSelectorView), typeof(BusinessStreamSelectorPageViewModel))},
+                { NavigationTypeKey.UserPreferences, new NavigationMetadata(typeof(UserPreferencesView), typeof(UserPreferencesViewModel))},
+                { NavigationTypeKey.SalesPageView, new NavigationMetadata(typeof(PresentationStartSlideView), typeof(SalesPageViewModel))},
+                { NavigationTypeKey.ContactInformationView, new NavigationMetadata(typeof(ContactInformationView), typeof(ContactInformationViewModel))},
+                { NavigationTypeKey.ContactInformationDetailView, new NavigationMetadata(typeof(ContactInformationDetailView), typeof(ContactInformationDetailViewModel))},
+                { NavigationTypeKey.WhatsNew, new NavigationMetadata(typeof(WhatsNewPage), typeof(WhatsNewViewModel))},
+                { NavigationTypeKey.PdfPageSelector, new NavigationMetadata(typeof(PdfPageSelector), typeof(PdfPageSelectorViewModel))},
+                { NavigationTypeKey.CreatedDocumentListView, new NavigationMetadata(typeof(PdfListView), typeof(PdfListViewModel))},
+                { NavigationTypeKey.PdfList, new NavigationMetadata(typeof(LocalDocumentsView), typeof(PersonalDocumentsViewModel))},
+                { NavigationTypeKey.StoredDocumentsList, new NavigationMetadata(typeof(StoredDocumentsView), typeof(StoredDocumentsViewModel))},
+                { NavigationTypeKey.ImportedDocument, new NavigationMetadata(typeof(LocalDocumentsView), typeof(ImportedDocumentsViewModel))},
+                { NavigationTypeKey.EditPdfName, new NavigationMetadata(typeof(EditPdfNameView), typeof(EditPdfNameViewModel))},
+                { NavigationTypeKey.DocumentsManager, new NavigationMetadata(typeof(DocumentsManagerView), typeof(DocumentsManagerViewModel))},
+                { NavigationTypeKey.Barcode, new NavigationMetadata(typeof(BarcodeScannerView), typeof(BarcodeScannerViewModel))},
+                { NavigationTypeKey.BirdsEye, new NavigationMetadata(typeof(BirdsEyeView), typeof(BirdsEyeViewModel))},
+                { NavigationTypeKey.NewContent, new NavigationMetadata(typeof(ContentAvailableView), typeof(ContentAvailableViewModel))},
+                { NavigationTypeKey.PortfolioFolderView, new NavigationMetadata(typeof(PortfolioFolderView), typeof(PortfolioFolderViewModel))},
+                { NavigationTypeKey.EditPortfolioFolderView, new NavigationMetadata(typeof(EditPortfolioFolderView), typeof(EditPortfolioFolderViewModel))},
+                { NavigationTypeKey.RenamePdfFileName, new NavigationMetadata(typeof(RenamePdfFileView), typeof(RenamePdfFileViewModel))},
+                { NavigationTypeKey.Industry, new NavigationMetadata(typeof(IndustryView), typeof(IndustryViewModel))},
+                { NavigationTypeKey.ProductView, new NavigationMetadata(typeof(ProductView), typeof(ProductViewModel))},
+                { NavigationTypeKey.OfferingContentView, new NavigationMetadata(typeof(StickyHeaderRootView), typeof(OfferingContentViewModel))},
+                { NavigationTypeKey.ProductLineView, new NavigationMetadata(typeof(ProductLineView), typeof(ProductLineViewModel))},
+                { NavigationTypeKey.ProductDetailView, new NavigationMetadata(typeof(SubProductDetailView), typeof(SubProductDetailViewModel))},
+                { NavigationTypeKey.ProductFilterView, new NavigationMetadata(typeof(SubProductFilterView), typeof(SubProductFilterViewModel))},
+                { NavigationTypeKey.ApplicationArea, new NavigationMetadata(typeof(ApplicationItemView), typeof(ProductLineViewModel))},
+                { NavigationTypeKey.InstallBaseView, new NavigationMetadata(typeof(InstallBaseView), typeof(InstallBaseViewModel))},
+                { NavigationTypeKey.InstallBaseContentView, new NavigationMetadata(typeof(InstallBaseContentView), typeof(InstallBaseContentViewModel))},
+                { NavigationTypeKey.ServiceOfferingView, new NavigationMetadata(typeof(ServiceOfferingView), typeof(ServiceOfferingViewModel))},
+                { NavigationTypeKey.ServiceOfferingContentView, new NavigationMetadata(typeof(ServiceOfferingContentView), typeof(ServiceOfferingContentViewModel))},
+                { NavigationTypeKey.ShowMoreView, new NavigationMetadata(typeof(SearchShowMoreView), typeof(SearchShowMoreViewModel))},
+                { NavigationTypeKey.LifecycleManagement, new NavigationMetadata(typeof(LifecycleManagementView), typeof(LifecycleManagementViewModel))},
+                { NavigationTypeKey.PresentationEndSlideView, new NavigationMetadata(typeof(PresentationEndSlideView), typeof(SalesPageViewModel))},
+                { NavigationTypeKey.MyProfileView, new NavigationMetadata(typeof(MyProfileView), typeof(MyProfileViewModel))},
+                { NavigationTypeKey.WeChatContactView, new NavigationMetadata(typeof(WeChatContactView), typeof(WeChatContactViewModel))},
+                { NavigationTypeKey.PartnersView, new NavigationMetadata(typeof(PartnersView), typeof(PartnersViewModel))},
+                { NavigationTypeKey.Trainings, new NavigationMetadata(typeof(TrainingsView), typeof(TrainingsViewModel))},
+                { NavigationTypeKey.TrainingDetailView, new NavigationMetadata(typeof(TrainingDetailsView), typeof(TrainingDetailsViewModel))},
+                { NavigationTypeKey.ChinaProductLine, new NavigationMetadata(typeof(ChinaProductLineView), typeof(ChinaProductLineViewModel))},
+                { NavigationTypeKey.AdHocEventView, new NavigationMetadata(typeof(StickyHeaderView), typeof(AdHocEventViewModel))},
+                { NavigationTypeKey.AdHocEventContent, new NavigationMetadata(typeof(AdHocStickyHeaderRootView), typeof(AdHocEventContentViewModel))},
+                { NavigationTypeKey.AdHocEventOverview, new NavigationMetadata(typeof(AdHocEventOverviewView), typeof(AdHocEventOverviewViewModel))},
+                { NavigationTypeKey.AdHocEventHighlights, new NavigationMetadata(typeof(AdHocHighlightsView), typeof(AdHocHighlightsViewModel))},
+                { NavigationTypeKey.AdHocEventProducts, new NavigationMetadata(typeof(AdHocProductsView), typeof(AdHocProductsViewModel))},
+                { NavigationTypeKey.CommentView, new NavigationMetadata(typeof(SubProductCommentsListView), typeof(SubProductCommentsListViewModel))},
+                { NavigationTypeKey.WebinarsAndCaseStudy, new NavigationMetadata(typeof(WebinarsAndCaseStudyView), typeof(WebinarsAndCaseStudyViewModel))},
+                { NavigationTypeKey.CaseStudyWebinar, new NavigationMetadata(typeof(CaseStudyView), typeof(CaseStudyViewModel))},
+                { NavigationTypeKey.Webinar, new NavigationMetadata(typeof(WebinarView), typeof(WebinarViewModel))},
+                { NavigationTypeKey.PriceListView, new NavigationMetadata(typeof(PriceListView), typeof(PriceListViewModel))},
+                { NavigationTypeKey.DocumentsBrowser, new NavigationMetadata(typeof(DocumentsBrowserView), typeof(DocumentsBrowserViewModel))}
+            };
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using VelbeVik.Controls.ControlsBase;
+using VelbeVik.Utilities;
+
+namespace VelbeVik.SubViews.Business
+{
+    public class BusinessTextWithLineView : TileButtonBase2
+    {
+        public BusinessTextWithLineView()
+        {
+            TitleLabel.FontSize2 = FontStyleProvider.FSPrice;
+            TitleLabel.TextColor = Colors.BaseTextColor();
+            TitleLabel.IsSelectable = true;
+        }
+
+        protected override bool IsDrawable => true;
+
+        public string Title
+        {
+            get => TitleLabel.Text;
+            set
+            {
+                TitleLabel.Text = value;
+
+                // Changing the text marks the view dirty so it is measured and drawn again.
+                MakeDirty();
+            }
+        }
+    }
+}

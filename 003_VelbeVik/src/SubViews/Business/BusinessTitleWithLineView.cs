@@ -1,0 +1,30 @@
+using VelbeVik.Controls.BasicControls;
+using VelbeVik.Controls.ControlsBase;
+using VelbeVik.Utilities;
+
+namespace VelbeVik.SubViews.Business
+{
+    public class BusinessTitleWithLineView : TileButtonBase2
+    {
+        private readonly ExtendedLabel _title;
+
+        public BusinessTitleWithLineView()
+        {
+            _title = new ExtendedLabel { FontSize2 = FontStyleProvider.FSOurBusinessElementTitle, TextColor = Colors.BaseTextColor() };
+            Children.Add(_title);
+        }
+
+        protected override bool IsDrawable => true;
+
+        /// <summary>
+        /// Defaults to true. Nothing in this class reads it.
+        /// </summary>
+        public bool DrawLine { get; set; } = true;
+
+        public string Title
+        {
+            get => _title.Text;
+            set => _title.Text = value;
+        }
+    }
+}

@@ -1,0 +1,82 @@
+using VelbeVik.Controls.BasicControls;
+using VelbeVik.Controls.ControlsBase;
+using VelbeVik.Utilities;
+using System;
+
+namespace VelbeVik.SubViews.Products
+{
+    /// <summary>
+    /// Title and subtitle block without top or bottom spacing by default.
+    /// </summary>
+    public class ProductTitleBar : ReusableTileButton
+    {
+        private readonly ExtendedLabel _subtitleLabel;
+
+        /// <summary>
+        /// useLabelWithHyperLink picks a subtitle label that handles hyperlinks, with the
+        /// FSSubTitle font; otherwise a plain label with FSTileSubtitle is used.
+        /// </summary>
+        public ProductTitleBar(bool useLabelWithHyperLink = true)
+        {
+            BackgroundColor = Colors.BackgroundColor();
+
+            TitleLabel.FontSize2 = FontStyleProvider.FSTitle;
+            TitleLabel.TextColor = Colors.BaseTextColor();
+            TitleLabel.IsSelectable = true;
+            if (useLabelWithHyperLink)
+            {
+                _subtitleLabel = new ExtendedLabelWithHyperlink { IsSelectable = true, FontSize2 = FontStyleProvider.FSSubTitle, TextColor = Colors.BaseTextColor(), HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start };
+            }
+            else
+            {
+                _subtitleLabel = new ExtendedLabel { IsSelectable = true, FontSize2 = FontStyleProvider.FSTileSubtitle, TextColor = Colors.BaseTextColor(), HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start };
+            }
+            Children.Add(_subtitleLabel);
+            TitleLabel.HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start;
+            TitleLabel.Bold = true;
+
+            TopSpacing = () => 0;
+            BottomSpacing = () => 0;
+        }
+
+        protected override bool IsDrawable => true;
+
+        /// <summary>
+        /// Setting the title or subtitle marks the control dirty so its layout is recalculated for
+        /// the new text.
+        /// </summary>
+        public string Title
+        {
+            get => TitleLabel.Text;
+            set
+            {
+                TitleLabel.Text = value;
+                MakeDirty();
+            }
+        }
+
+        public string Subtitle
+        {
+            get => _subtitleLabel.Text;
+            set
+            {
+                _subtitleLabel.Text = value;
+                MakeDirty();
+            }
+        }
+
+        public double MarginBetweenTitleAndSubtitle { get; set; }
+
+        public Func<FontStyle> SubtitleFontSize2
+        {
+            get => _subtitleLabel.FontSize2;
+            set => _subtitleLabel.FontSize2 = value;
+        }
+
+        public Func<double> TopSpacing { get; set; }
+        public Func<double> BottomSpacing { get; set; }
+        public Func<double> Margin { get; set; } = () => AppConstants.ContentMargin;
+
+        public double TitlePosition { get; private set; }
+    }
+}

@@ -1,0 +1,45 @@
+using VelbeVik.Base.GenericViewModel;
+using VelbeVik.Controls.Dashboard;
+using VelbeVik.Services.Navigation;
+using DRAVEVIO.DRASALIN.Common.Directory;
+using DRAVEVIO.DRASALIN.Common.Gateways;
+using VelbeVik.Services.Pis;
+using DRAVEVIO.DRASALIN.Common.Utilities.Base;
+using DRAVEVIO.DRASALIN.Common.Utilities.Directory;
+using DRAVEVIO.DRASALIN.Common.Utilities;
+using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
+using DRAVEVIO.DRASALIN.Common.Utilities.Serialization.RuntimeTypeResolving;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using VelbeVik.Services.SerialNumber;
+using VelbeVik.Services.Utilities;
+using VelbeVik.Utilities.Layout;
+using VelbeVik.Utilities.Login;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using System.Net.Http;
+using Xamarin.Forms;
+using VelbeVik.Navigator;
+using VelbeVik.Utilities.Image;
+
+namespace VelbeVik.SubViews.Products.SubProduct
+{
+    /// <summary>
+    /// Link button that shows the linked item's display name as its title.
+    /// </summary>
+    public class SubProductLinkButton : BaseStackButton
+    {
+        /// <summary>
+        /// A binding context of any other type is ignored and the title is left unchanged.
+        /// </summary>
+        protected override void OnBindingContextChanged()
+        {
+            var item = BindingContext as SubProductLinkInfo;
+            if (item == null)
+            {
+                return;
+            }
+
+            TitleLabel.Text = item.DisplayName;
+        }
+    }
+}

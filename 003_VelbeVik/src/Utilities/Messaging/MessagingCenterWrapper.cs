@@ -1,0 +1,40 @@
+using VelbeVik.Services.Utilities.Messaging;
+using System;
+using Xamarin.Forms;
+
+namespace VelbeVik.Utilities.Messaging
+{
+    /// <summary>
+    /// Sender is always this wrapper typed as IMessenger, so subscribers must subscribe with
+    /// IMessenger as the sender type to receive these messages.
+    /// </summary>
+    public class MessagingCenterWrapper : IMessenger
+    {
+        public void Send(MessageKeys messageKey)
+        {
+            MessagingCenter.Send<IMessenger>(this, messageKey.ToString());
+        }
+
+        public void Send<TArgs>(MessageKeys messageKey, TArgs args)
+        {
+            MessagingCenter.Send<IMessenger, TArgs>(this, messageKey.ToString(), args);
+        }
+
+        public void Subscribe<TArgs>(object subscriber, MessageKeys messageKey, Action<IMessenger, TArgs> callback)
+        {
+            // The enum name is the message key, so renaming a MessageKeys member changes which
+            // subscribers receive a message.
+            MessagingCenter.Subscribe(subscriber, messageKey.ToString(), callback);
+        }
+
+        public void Subscribe(object subscriber, MessageKeys messageKey, Action<IMessenger> callback)
+        {
+            MessagingCenter.Subscribe(subscriber, messageKey.ToString(), callback);
+        }
+
+        public void Unsubscribe(object subscriber, MessageKeys messageKey)
+        {
+            MessagingCenter.Unsubscribe<IMessenger>(subscriber, messageKey.ToString());
+        }
+    }
+}

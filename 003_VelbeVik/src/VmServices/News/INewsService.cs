@@ -1,0 +1,30 @@
+using System;
+using System.Threading.Tasks;
+using DRAVEVIO.DRASALIN.CommunicationModel.Model;
+using DRAVEVIO.DRASALIN.CommonServices.Interfaces;
+using VelbeVik.Services.Logger;
+using VelbeVik.Services.Tracking;
+using VelbeVik.Services.Pubnub;
+using VelbeVik.Utilities.PushNotifications;
+using static DRAVEVIO.DRASALIN.CommonServices.Enum.Common;
+
+namespace VelbeVik.VmServices.News
+{
+    /// <summary>
+    /// Loads news, exposes category info and reports when new news or notifications are available.
+    /// </summary>
+    public interface INewsService
+    {
+        /// <summary>
+        /// reloadNewNewsContentSettings also reloads the new news content settings.
+        /// </summary>
+        Task LoadNews(bool reloadNewNewsContentSettings = false);
+        NewsCategoryContext GetNewsInfo();
+        /// <summary>
+        /// Raised after the news list changes so views can reload it.
+        /// </summary>
+        event EventHandler NewsListChanged;
+        bool IsNewNewsAvailable { get; }
+        bool IsNewNewsNotificationsAvailable { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using Android.Content;
+using VelbeVik.Controls;
+using App1.Renderers;
+
+namespace VelbeVik.Android.Renderers
+{
+    /// <summary>
+    /// Inherits all behavior from the shared tile button renderer.
+    /// </summary>
+    public class LongPressButtonRenderer : TileButtonBase2Renderer
+    {
+        public LongPressButtonRenderer(Context context) : base(context)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace VelbeVik.Services.Contact
+{
+    /// <summary>
+    /// Kinds of contact entry shown to the user.
+    /// </summary>
+    public enum ContactInfoCategory
+    {
+        CustomerSupport,
+        Service,
+        Superuser,
+        Servicedesk,
+    }
+}

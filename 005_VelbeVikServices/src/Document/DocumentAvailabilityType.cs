@@ -1,0 +1,12 @@
+namespace VelbeVik.Services.Document
+{
+    /// <summary>
+    /// All covers both Internal and External documents.
+    /// </summary>
+    public enum DocumentAvailabilityType
+    {
+        Internal,
+        External,
+        All
+    }
+}

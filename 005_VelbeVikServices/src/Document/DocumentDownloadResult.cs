@@ -1,0 +1,13 @@
+namespace VelbeVik.Services.Document
+{
+    /// <summary>
+    /// NoVpn and InvalidFileType are failures the caller can report instead of catching an
+    /// exception.
+    /// </summary>
+    public enum DocumentDownloadResult
+    {
+        Success,
+        NoVpn,
+        InvalidFileType,
+    }
+}

@@ -1,0 +1,68 @@
+namespace VelbeVik.Services.Document
+{
+    using DRAVEVIO.DRASALIN.Common.Enums;
+    using VelbeVik.Services.Base.Repository;
+    using VelbeVik.Services.Base.UnitOfWork;
+    using VelbeVik.Services.ClientSettings;
+    using VelbeVik.Services.Portfolio;
+    using VelbeVik.Services.Utilities.DataAccess;
+    using VelbeVik.Services.Utilities.Extensions;
+    using System;
+    using System.Linq;
+
+    /// <summary>
+    /// Represents the built-in repository for the document items.
+    /// </summary>
+    public partial class DocumentItemRepository : Repository<DocumentItem>, IDocumentItemRepository
+    {
+        /// <summary>
+        /// The Id of the ClientSetting row whose Value is parsed as the user's BusinessStream.
+        /// </summary>
+        private const int CountryNameSettingId = 62;
+
+        /// <summary>
+        /// Gets business stream query string.
+        /// </summary>
+        /// <returns>The business stream query.</returns>
+        public string GetBusinessStreamQuery()
+        {
+            var hasBusinessStream = this.GetBusinessStream();
+            var businessStreamValue = (int)hasBusinessStream;
+
+            // For All, documents with no stream are also included; any specific stream matches
+            // only its own value.
+            if (hasBusinessStream == BusinessStream.All)
+            {
+                return $"({nameof(DocumentItem.BusinessStream)} IS NULL OR {nameof(DocumentItem.BusinessStream)}={businessStreamValue})";
+            }
+            else
+            {
+                return $"{nameof(DocumentItem.BusinessStream)}={businessStreamValue}";
+            }
+        }
+
+        /// <summary>
+        /// Retrieves BusinessStream from settings.
+        /// </summary>
+        /// <returns><see cref="BusinessStream"/> for the user.</returns>
+        private BusinessStream GetBusinessStream()
+        {
+            // The setting id is a constant int, so interpolating it into the SQL is fixed text.
+            var queryGetCountryNameId = $"SELECT * FROM {TableInfoRetriever.GetTableName(typeof(ClientSetting))} WHERE {nameof(ClientSetting.Id)} = {CountryNameSettingId}";
+            var countryNameSetting = this.AsyncConnection.GetConnection().Query<ClientSetting>(queryGetCountryNameId).SingleOrDefault();
+
+            // When the setting row is missing, no business area filter is narrowed and All is
+            // used.
+            if (countryNameSetting == null)
+            {
+                return BusinessStream.All;
+            }
+
+            // When parsing fails, TryParse leaves the enum at its default value of 0 and the
+            // result is ignored. A numeric string also parses, even if it names no member.
+            Enum.TryParse(countryNameSetting.Value, out BusinessStream userBusinessStream);
+
+            return userBusinessStream;
+        }
+    }
+}

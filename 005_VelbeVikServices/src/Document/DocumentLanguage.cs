@@ -1,0 +1,17 @@
+namespace VelbeVik.Services.Document
+{
+    /// <summary>
+    /// LocalLanguage and Any are selectors rather than concrete languages.
+    /// </summary>
+    public enum DocumentLanguage
+    {
+        LocalLanguage,
+        English,
+        Any,
+        Portuguese,
+        Spanish,
+        SwissGerman,
+        SwissFrench,
+        SwissItalian
+    }
+}

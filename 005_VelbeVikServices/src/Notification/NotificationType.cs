@@ -1,0 +1,12 @@
+namespace VelbeVik.Services.Notification
+{
+    /// <summary>
+    /// Kinds of incoming notification.
+    /// </summary>
+    public enum NotificationType
+    {
+        NewUpdate,
+
+        Message,
+    }
+}

@@ -1,0 +1,12 @@
+namespace VelbeVik.Services.Update.Model
+{
+    /// <summary>
+    /// Content update state exposed by the update checker.
+    /// </summary>
+    public enum ContentStatus
+    {
+        UpToDate,
+        UpdateAvailable,
+        UpdateInProgress
+    }
+}

@@ -1,0 +1,9 @@
+namespace VelbeVik.Services.UserProfile
+{
+    public class IndustryItemDto
+    {
+        public string Key { get; set; }
+        public string Value { get; set; }
+        public int? ID { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VelbeVik.Services.Utilities
+{
+    /// <summary>
+    /// Platforms the app runs on.
+    /// </summary>
+    public enum DeviceRuntime
+    {
+        Android,
+        iOS,
+        UWP
+    }
+}

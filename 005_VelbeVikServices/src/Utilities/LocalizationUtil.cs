@@ -1,0 +1,25 @@
+using System;
+
+namespace VelbeVik.Services.Utilities
+{
+    public static class LocalizationUtil
+    {
+        public static bool CompareToString(this Languages languages, string languageName)
+        {
+            // ToUpper adds nothing under a case-insensitive compare; a null name throws.
+            return languages.ToString().Equals(languageName.ToUpper(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static Countries ConvertStringToCountry(this string country)
+        {
+            // Throws for a null name or one that is not a Countries member; the match ignores the
+            // input's case only because it is upper-cased first.
+            return (Countries) Enum.Parse(typeof(Countries), country.ToUpper());
+        }
+
+        public static bool CompareToString(this Countries countries, string countryName)
+        {
+            return countries.ToString().Equals(countryName.ToUpper(), StringComparison.OrdinalIgnoreCase);
+        }
+    }
+}

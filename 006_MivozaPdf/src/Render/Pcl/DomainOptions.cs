@@ -1,0 +1,981 @@
+using System;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.TrueType;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// Interprets a compact charstring outline program for one glyph and builds its path. State
+    /// fields are reset per glyph in ShowStream; the 7-slot point buffer and the flag/counter pair
+    /// are only used between the case 1 and case 0 operations of the 12 16 escape.
+    /// </summary>
+    class DomainOptions
+    {
+        byte[] timerList;
+        PackageScope lineID;
+        double[] lockID;
+        bool filterLength;
+        PdfPoint[] logAvailable;
+        int logMap;
+        int subrNesting;
+        /// <summary>
+        /// Caps recursion through subroutine calls and the composite operation, so a program that
+        /// calls itself ends after ten levels instead of overflowing the stack.
+        /// </summary>
+        const int MaxSubrNesting = 10;
+
+        internal DomainOptions(PackageScope timerList)
+        {
+            lineID = timerList;
+            // The 64-slot array backs the indexed store and load operations; indices outside 0..63
+            // are ignored on store and push nothing on load.
+            this.timerList = new byte[32];
+            lockID = new double[64];
+            logAvailable = new PdfPoint[7];
+        }
+        internal GlyphDefinition ShowStream(int timerList)
+        {
+            GlyphDefinition a = new GlyphDefinition();
+            // Codes of 256 or more get an empty glyph definition rather than a lookup.
+            if (timerList >= 256)
+            {
+                return a;
+            }
+            byte[] b = lineID.SortDrive(timerList);
+            if (b != null)
+            {
+                // Clears state a previous glyph may have left, so a half-finished point collection
+                // or leftover nesting depth cannot leak into this glyph.
+                filterLength = false;
+                logMap = 0;
+                subrNesting = 0;
+                // The path opens with a Start item at the origin, so the first relative move is
+                // measured from (0,0).
+                GraphicPath c = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.Start, Points = new double[2] });
+                ReduceStub(b, 0, new XmlFileInvoker(), new XmlFileInvoker(), c);
+                // Scales from the font's outline units by the reciprocal of ToggleMethod; with a
+                // value of 1000, a coordinate of 500 becomes 0.5.
+                PdfMatrix d = new PdfMatrix(1 / lineID.ToggleMethod, 0, 0, 1 / lineID.ToggleMethod, 0, 0);
+                c.ConnectAction(d);
+                a.SelectAssistant.Add(c);
+            }
+            return a;
+        }
+        /// <summary>
+        /// Walks the byte program once: values 32 to 255 push numbers, smaller values are
+        /// operators. A truncated multi-byte number clears the stack and ends this program, except
+        /// for code 28, which clears and keeps reading.
+        /// </summary>
+        void ReduceStub(byte[] timerList, int lineID, XmlFileInvoker lockID, XmlFileInvoker filterLength, GraphicPath logAvailable)
+        {
+            bool a = true;
+            int b = 0;
+            double c = 0;
+            for (int d = 0; d < timerList.Length; d++)
+            {
+                b = timerList[d];
+                if (b >= 32 && b <= 246)
+                {
+                    // One-byte numbers: 32 maps to -107 and 246 to 107.
+                    c = b - 139;
+                    lockID.SearchControl(c);
+                }
+                else if (b >= 247 && b <= 250)
+                {
+                    if (d + 1 < timerList.Length)
+                    {
+                        int e = timerList[d + 1];
+                        // Two-byte positive numbers cover 108 to 1131; for example bytes 247, 0
+                        // give 108 and 250, 255 give 1131.
+                        c = (b - 247) * 256 + e + 108;
+                        lockID.SearchControl(c);
+                        d++;
+                    }
+                    else
+                    {
+                        lockID.TestNetwork();
+                        return;
+                    }
+                }
+                else if (b >= 251 && b <= 254)
+                {
+                    if (d + 1 < timerList.Length)
+                    {
+                        int f = timerList[d + 1];
+                        // Two-byte negative numbers mirror the positive form, covering -108 down
+                        // to -1131.
+                        c = -(b - 251) * 256 - f - 108;
+                        lockID.SearchControl(c);
+                        d++;
+                    }
+                    else
+                    {
+                        lockID.TestNetwork();
+                        return;
+                    }
+                }
+                else
+                {
+                    switch (b)
+                    {
+                        case 1:
+                            ConnectSelection(lockID);
+                            break;
+
+                        case 2:
+                            break;
+
+                        case 3:
+                            ClearFile(lockID);
+                            break;
+
+                        case 4:
+                            ReplaceFile(lockID, logAvailable, ref a);
+                            break;
+
+                        case 5:
+                            ViewActivator(lockID, logAvailable);
+                            break;
+
+                        case 6:
+                            ConnectAction(lockID, logAvailable);
+                            break;
+
+                        case 7:
+                            ChangeNode(lockID, logAvailable);
+                            break;
+
+                        case 8:
+                            ConnectPackage(lockID, logAvailable);
+                            break;
+
+                        case 9:
+                            ExitEditor(lockID, logAvailable);
+                            break;
+
+                        case 10:
+                            TestStub(lineID, lockID, filterLength, logAvailable);
+                            break;
+
+                        case 11:
+                            DisconnectContext();
+                            break;
+
+                        case 12:
+                            // An escape byte with nothing after it clears the stack and stops
+                            // instead of reading past the end.
+                            if (d + 1 >= timerList.Length)
+                            {
+                                lockID.TestNetwork();
+                                return;
+                            }
+                            byte g = timerList[d + 1];
+                            switch (g)
+                            {
+                                case 1:
+                                    AttachView(lockID);
+                                    break;
+
+                                case 2:
+                                    TestNetwork(lockID);
+                                    break;
+
+                                // These escaped codes are accepted and ignored; the trailing d++
+                                // still skips their second byte.
+                                case 3:
+                                case 4:
+                                case 5:
+                                    break;
+
+                                case 6:
+                                    BuildDockingPane(lockID, filterLength, logAvailable);
+                                    break;
+
+                                case 7:
+                                    DisableCommand(lockID, logAvailable);
+                                    break;
+
+                                case 12:
+                                    AddPartition(lockID);
+                                    break;
+
+                                case 16:
+                                    DisableStore(lockID, filterLength, logAvailable);
+                                    break;
+
+                                case 17:
+                                    CopyView(lockID, filterLength);
+                                    break;
+
+                                case 33:
+                                    CloneNode(lockID, logAvailable);
+                                    break;
+                            }
+                            // Skips the escape's second byte, whichever branch ran, including
+                            // unknown ones.
+                            d++;
+                            break;
+
+                        case 13:
+                            AttachDevice(lockID, logAvailable);
+                            break;
+
+                        case 14:
+                            IncreaseDisk(lockID, logAvailable);
+                            break;
+
+                        case 18:
+                            ConnectSelection(lockID);
+                            break;
+
+                        case 21:
+                            ConnectProject(lockID, logAvailable, ref a);
+                            break;
+
+                        case 22:
+                            SplitToolbar(lockID, logAvailable, ref a);
+                            break;
+
+                        case 28:
+                            if (d + 2 < timerList.Length)
+                            {
+                                // Big-endian 16-bit value; the short cast makes 0x8000 and above
+                                // negative.
+                                c = (short)((timerList[d + 1] << 8) + timerList[d + 2]);
+                                lockID.SearchControl(c);
+                                d += 2;
+                            }
+                            else
+                            {
+                                lockID.TestNetwork();
+                            }
+                            break;
+
+                        case 30:
+                            DeployStore(lockID, logAvailable);
+                            break;
+
+                        case 31:
+                            ReduceEmulator(lockID, logAvailable);
+                            break;
+
+                        case 255:
+                            if (d + 4 < timerList.Length)
+                            {
+                                // Four-byte big-endian integer taken whole, with no fixed-point
+                                // scaling applied.
+                                c = (timerList[d + 1] << 24) + (timerList[d + 2] << 16) + (timerList[d + 3] << 8) + timerList[d + 4];
+                            }
+                            else
+                            {
+                                lockID.TestNetwork();
+                                // Breaks out of the switch only, so the loop goes on with the next
+                                // byte.
+                                break;
+                            }
+                            lockID.SearchControl(c);
+                            d += 4;
+                            break;
+
+                        default:
+                            break;
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Consumes the two hint arguments, draws nothing, then clears the stack.
+        /// </summary>
+        void ConnectSelection(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            timerList.ReduceStub();
+            timerList.TestNetwork();
+        }
+        void TestNetwork(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            timerList.ReduceStub();
+            double c = timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            double e = timerList.ReduceStub();
+            timerList.TestNetwork();
+        }
+        void ClearFile(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            timerList.ReduceStub();
+            timerList.TestNetwork();
+        }
+        void AttachView(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            double c = timerList.ReduceStub();
+            timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            double e = timerList.ReduceStub();
+            timerList.TestNetwork();
+        }
+        /// <summary>
+        /// Consumes a pending argument pair, if any, and returns bytes a mask would need for the
+        /// given count, one per eight: 1 to 8 give 1, 9 gives 2, 0 gives 0.
+        /// </summary>
+        int CopyAddin(XmlFileInvoker timerList, ref int lineID, ref bool lockID)
+        {
+            int a = 0;
+            if (timerList.ReduceConfig > 0)
+            {
+                ClearFile(timerList);
+            }
+            if (lineID > 0)
+            {
+                a = ((lineID - 1) / 8) + 1;
+            }
+            timerList.TestNetwork();
+            return a;
+        }
+        int PrintActivator(XmlFileInvoker timerList, ref int lineID, ref bool lockID)
+        {
+            int a = 0;
+            if (timerList.ReduceConfig > 0)
+            {
+                ClearFile(timerList);
+            }
+            if (lineID > 0)
+            {
+                a = ((lineID - 1) / 8) + 1;
+            }
+            timerList.TestNetwork();
+            return a;
+        }
+        void CloneNode(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            timerList.TestNetwork();
+        }
+        /// <summary>
+        /// Arguments come off the top, so the first value read is the last one pushed.
+        /// </summary>
+        void AttachDevice(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double b = timerList.ReduceStub();
+            double a = timerList.ReduceStub();
+            lineID.PrintActivator(a, 0);
+            timerList.TestNetwork();
+        }
+        void DisableCommand(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double c = timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            lineID.PrintActivator(b, a);
+            timerList.TestNetwork();
+        }
+        /// <summary>
+        /// While point collection is active, the first seven moves are stored rather than drawn, so
+        /// the case 0 step can later draw them as two curves. Once the buffer is full, moves go to
+        /// the path again.
+        /// </summary>
+        void ConnectProject(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            if (filterLength && logMap >= 0)
+            {
+                if (logMap < 7)
+                {
+                    logAvailable[logMap] = new PdfPoint() { X = b, Y = a };                    
+                }
+                else
+                {
+                    lineID.AttachDevice(b, a);
+                }
+            }
+            else
+            {
+                lineID.AttachDevice(b, a);
+            }
+            timerList.TestNetwork();
+        }
+
+        void SplitToolbar(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
+        {
+            double a = timerList.ReduceStub();
+            if (filterLength)
+            {
+                if (logMap >= 0 && logMap < 7)
+                {
+                    // Narrowed to float here, while the other buffered moves keep full double
+                    // precision.
+                    logAvailable[logMap] = new PdfPoint() { X = (float)a, Y = 0 };                    
+                }
+                else
+                {
+                    lineID.AttachDevice(a, 0);
+                }
+            }
+            else
+            {
+                lineID.AttachDevice(a, 0);
+            }
+            timerList.TestNetwork();
+        }
+        void ReplaceFile(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
+        {
+            double a = timerList.ReduceStub();
+            if (filterLength && logMap >= 0 && logMap < 7)
+            {
+                logAvailable[logMap] = new PdfPoint() { X = 0, Y = a };                
+            }
+            else
+            {
+                lineID.AttachDevice(0, a);
+            }
+            timerList.TestNetwork();
+        }
+
+        void ViewActivator(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            lineID.ConnectProject(b, a);
+            timerList.TestNetwork();
+        }
+        void ConnectAction(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            lineID.ConnectProject(a, 0);
+            timerList.TestNetwork();
+        }
+        /// <summary>
+        /// Unlike the other line operations, this one leaves the stack as it is afterwards.
+        /// </summary>
+        void ChangeNode(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            lineID.ConnectProject(0, a);
+        }
+        /// <summary>
+        /// Six values are popped in reverse, so the curve gets them in the order they were pushed.
+        /// </summary>
+        void ConnectPackage(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            double c = timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            double e = timerList.ReduceStub();
+            double f = timerList.ReduceStub();
+            lineID.ReplaceFile(f, e, d, c, b, a);
+            timerList.TestNetwork();
+        }
+        void ViewEditor(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            while (timerList.ReduceConfig >= 8)
+            {
+                double a = timerList.ConnectSelection();
+                double b = timerList.ConnectSelection();
+                double c = timerList.ConnectSelection();
+                double d = timerList.ConnectSelection();
+                double e = timerList.ConnectSelection();
+                double f = timerList.ConnectSelection();
+                lineID.ReplaceFile(a, b, c, d, e, f);                
+            }
+            double g = timerList.ConnectSelection();
+            double h = timerList.ConnectSelection();
+            lineID.ConnectProject(g, h);
+            timerList.TestNetwork();
+        }
+        void ViewDrive(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            while (timerList.ReduceConfig >= 8)
+            {
+                double a = timerList.ConnectSelection();
+                double b = timerList.ConnectSelection();
+                lineID.ConnectProject(a, b);
+                
+            }
+            double c = timerList.ConnectSelection();
+            double d = timerList.ConnectSelection();
+            double e = timerList.ConnectSelection();
+            double f = timerList.ConnectSelection();
+            double g = timerList.ConnectSelection();
+            double h = timerList.ConnectSelection();
+            lineID.ReplaceFile(c, d, e, f, g, h);
+            timerList.TestNetwork();
+        }
+        /// <summary>
+        /// An odd count means the first value is an extra starting offset; it applies only to the
+        /// first curve and is then reset to zero.
+        /// </summary>
+        void CloseConnection(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double yzero = 0;
+            if (timerList.ReduceConfig % 2 == 1)
+            {
+                yzero = timerList.ConnectSelection();
+            }
+            // Takes four values per curve and stops once fewer than four remain; the leftovers are
+            // cleared.
+            while (timerList.ReduceConfig >= 4)
+            {
+                double x1 = timerList.ConnectSelection();
+                double y1 = timerList.ConnectSelection();
+                double x2 = timerList.ConnectSelection();
+                double y2 = timerList.ConnectSelection();
+                lineID.ReplaceFile(yzero, x1, y1, x2, 0, y2);
+                yzero = 0;
+            }
+            timerList.TestNetwork();
+        }
+        void FreeView(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double xzero = 0;
+            if (timerList.ReduceConfig % 2 == 1)
+            {
+                xzero = timerList.ConnectSelection();
+            }
+            while (timerList.ReduceConfig >= 4)
+            {
+                double y1 = timerList.ConnectSelection();
+                double x1 = timerList.ConnectSelection();
+                double y2 = timerList.ConnectSelection();
+                double x2 = timerList.ConnectSelection();
+                lineID.ReplaceFile(y1, xzero, x1, y2, x2, 0);
+                xzero = 0;
+            }
+            timerList.TestNetwork();
+        }
+        void DeployStore(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            double c = timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            lineID.ReplaceFile(0, d, c, b, a, 0);
+            timerList.TestNetwork();
+        }
+        void ReduceEmulator(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            double c = timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            lineID.ReplaceFile(d, 0, c, b, 0, a);
+            timerList.TestNetwork();
+        }
+        void DisconnectProject(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ConnectSelection();
+            double b = timerList.ConnectSelection();
+            double c = timerList.ConnectSelection();
+            double d = timerList.ConnectSelection();
+            double e = timerList.ConnectSelection();
+            double f = timerList.ConnectSelection();
+            lineID.ReplaceFile(a, b, c, d, e, f);
+            a = timerList.ConnectSelection();
+            b = timerList.ConnectSelection();
+            c = timerList.ConnectSelection();
+            d = timerList.ConnectSelection();
+            e = timerList.ConnectSelection();
+            f = timerList.ConnectSelection();
+            lineID.ReplaceFile(a, b, c, d, e, f);
+            timerList.TestNetwork();
+        }
+        void RemoveProject(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ConnectSelection();
+            double b = timerList.ConnectSelection();
+            double c = timerList.ConnectSelection();
+            double d = timerList.ConnectSelection();
+            double e = timerList.ConnectSelection();
+            double f = timerList.ConnectSelection();
+            double g = timerList.ConnectSelection();
+            lineID.ReplaceFile(a, 0, b, c, d, 0);
+            lineID.ReplaceFile(e, 0, f, 0, g, 0);
+            timerList.TestNetwork();
+        }
+        void EditBitmap(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ConnectSelection();
+            double b = timerList.ConnectSelection();
+            double c = timerList.ConnectSelection();
+            double d = timerList.ConnectSelection();
+            double e = timerList.ConnectSelection();
+            double f = timerList.ConnectSelection();
+            double g = timerList.ConnectSelection();
+            double h = timerList.ConnectSelection();
+            double i = timerList.ConnectSelection();
+            double j = timerList.ConnectSelection();
+            // Sums of the x and y deltas decide which axis the final value belongs to: when x
+            // dominates it becomes the last x delta and y stays 0, otherwise the reverse.
+            double index = a + c + e + g + i;
+            double value = b + d + f + h + j;
+            double k = timerList.ConnectSelection();
+            double yzero = 0;
+            double xzero = 0;
+            if (System.Math.Abs(index) > System.Math.Abs(value))
+            {
+                yzero = k;
+            }
+            else
+            {
+                xzero = k;
+            }
+            lineID.ReplaceFile(a, b, c, d, e, f);
+            lineID.ReplaceFile(g, h, i, j, yzero, xzero);
+            timerList.TestNetwork();
+        }
+        void CheckSelection(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            double a = timerList.ConnectSelection();
+            double b = timerList.ConnectSelection();
+            double c = timerList.ConnectSelection();
+            double d = timerList.ConnectSelection();
+            double e = timerList.ConnectSelection();
+            double f = timerList.ConnectSelection();
+            double g = timerList.ConnectSelection();
+            double h = timerList.ConnectSelection();
+            double i = timerList.ConnectSelection();
+            lineID.ReplaceFile(a, b, c, d, e, 0);
+            lineID.ReplaceFile(f, 0, g, h, i, 0);
+            timerList.TestNetwork();
+        }
+        void ExitEditor(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            lineID.AttachView();
+        }
+        void IncreaseDisk(XmlFileInvoker timerList, GraphicPath lineID)
+        {
+            lineID.AttachView();
+        }
+        /// <summary>
+        /// Composite glyph: draws the accent program, shifts by the given offset, then draws the
+        /// base program. Nothing is drawn unless both programs resolve and the depth limit allows
+        /// it.
+        /// </summary>
+        void BuildDockingPane(XmlFileInvoker timerList, XmlFileInvoker lineID, GraphicPath lockID)
+        {            
+            byte[] a, b;
+            double c, d;
+            UpdatePage(timerList, out a, out b, out c, out d);
+            if (a != null)
+            {
+                if (b != null && subrNesting < MaxSubrNesting)
+                {
+                    subrNesting++;
+                    ReduceStub(b, 0, timerList, lineID, lockID);
+                    lockID.CloneNode(c, d);
+                    ReduceStub(a, 0, timerList, lineID, lockID);
+                    subrNesting--;
+                }
+            }
+        }
+        void UpdatePage(XmlFileInvoker timerList, out byte[] lineID, out byte[] lockID, out double filterLength, out double logAvailable)
+        {
+            int a = 0;
+            int b = 0;
+            filterLength = logAvailable = 0;
+            lineID = lockID = null;
+            // With four or more values on the stack, extra leading values are dropped so that
+            // exactly the last four are read as offset and two codes.
+            if (timerList.ReduceConfig >= 4)
+            {
+                while (timerList.ReduceConfig >= 5)
+                {
+                    double c = timerList.ConnectSelection();
+                }
+                filterLength = timerList.ConnectSelection();
+                logAvailable = timerList.ConnectSelection();
+                b = (int)timerList.ConnectSelection();
+                a = (int)timerList.ConnectSelection();
+                lineID = this.lineID.SortDrive(a);
+                lockID = this.lineID.SortDrive(b);
+            }
+        }
+        void DisconnectContext()
+        {
+            // nothing
+        }
+        void TestStub(int timerList, XmlFileInvoker lineID, XmlFileInvoker lockID, GraphicPath filterLength)
+        {
+            int a = (int)lineID.ReduceStub();
+            byte[] b = this.lineID.PublishCommand(a);
+            // An unresolved index or the depth limit makes the call do nothing. The popped index
+            // stays consumed either way.
+            if (b != null && subrNesting < MaxSubrNesting)
+            {
+                subrNesting++;
+                ReduceStub(b, timerList, lineID, lockID, filterLength);
+                subrNesting--;
+            }
+        }
+        /// <summary>
+        /// Escape 12 16 dispatcher. Case 1 starts point collection, case 2 moves to the next slot,
+        /// and case 0 draws the seven collected points as two curves when exactly seven slots were
+        /// counted.
+        /// </summary>
+        void DisableStore(XmlFileInvoker timerList, XmlFileInvoker lineID, GraphicPath lockID)
+        {
+            int a = (int)timerList.ReduceStub();
+            double n = timerList.ReduceStub();
+            switch (a)
+            {
+                default:
+                    // do nothing
+                    break;
+
+                case 0:
+                    int b = (int)timerList.ReduceStub();
+                    int c = (int)timerList.ReduceStub();
+                    double d = timerList.ReduceStub();
+                    if (logMap == 7)
+                    {
+                        double r0 = logAvailable[0].X;
+                        double s0 = logAvailable[0].Y;
+                        // The first two stored points add up to the start of the first curve; the
+                        // remaining points go to the path as stored.
+                        double r1 = r0 + logAvailable[1].X;
+                        double s1 = s0 + logAvailable[1].Y;
+                        double r2 = logAvailable[2].X;
+                        double s2 = logAvailable[2].Y;
+                        double r3 = logAvailable[3].X;
+                        double s3 = logAvailable[3].Y;
+                        lockID.ReplaceFile(r1, s1, r2, s2, r3, s3);
+                        double v3 = logAvailable[4].X;
+                        double w3 = logAvailable[4].Y;
+                        double v4 = logAvailable[5].X;
+                        double w4 = logAvailable[5].Y;
+                        double v5 = logAvailable[6].X;
+                        double w5 = logAvailable[6].Y;
+                        lockID.ReplaceFile(v3, w3, v4, w4, v5, w5);
+                    }
+                    // Collection ends whether or not the curves were drawn, and two of the popped
+                    // values go back on the stack for the calls that follow.
+                    filterLength = false;
+                    logMap = 0;
+                    lineID.SearchControl(b);
+                    lineID.SearchControl(c);
+                    break;
+
+                case 1:
+                    filterLength = true;
+                    logMap = 0;
+                    break;
+                
+                case 2:
+                    logMap++;
+                    break;
+
+                case 3:
+                    lineID.SearchControl(3);
+                    break;
+            }
+        }
+        /// <summary>
+        /// Moves one value from the second stack to the main one; when the second stack is empty, 0
+        /// is pushed instead, so callers always get a value.
+        /// </summary>
+        void CopyView(XmlFileInvoker timerList, XmlFileInvoker lineID)
+        {
+            if (lineID.ReduceConfig > 0)
+            {
+                double a = lineID.ReduceStub();
+                timerList.SearchControl(a);
+            }
+            else
+            {
+                timerList.SearchControl(0);
+            }
+        }
+        void DisableToolbar(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            if (b != 0 && a != 0)
+            {
+                timerList.SearchControl(1);
+            }
+            else
+            {
+                timerList.SearchControl(0);
+            }
+        }
+        void SelectAddin(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            if (b != 0 || a != 0)
+            {
+                timerList.SearchControl(1);
+            }
+            else
+            {
+                timerList.SearchControl(0);
+            }
+        }
+        void UpdateImage(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            if (a != 0)
+            {
+                timerList.SearchControl(0);
+            }
+            else
+            {
+                timerList.SearchControl(1);
+            }
+        }
+        void AllocateNode(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            if (b == a)
+            {
+                timerList.SearchControl(1);
+            }
+            else
+            {
+                timerList.SearchControl(0);
+            }
+        }
+        void ExitMemory(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            double c = timerList.ReduceStub();
+            double d = timerList.ReduceStub();
+            if (b <= a)
+            {
+                timerList.SearchControl(d);
+            }
+            else
+            {
+                timerList.SearchControl(c);
+            }
+        }
+        void RegisterCommand(XmlFileInvoker timerList)
+        {
+            int a = (int)timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            if (a >= 0 && a < lockID.Length)
+            {
+                lockID[a] = b;
+            }
+        }
+        void UpdateReference(XmlFileInvoker timerList)
+        {
+            int a = (int)timerList.ReduceStub();
+            if (a >= 0 && a < lockID.Length)
+            {
+                timerList.SearchControl(lockID[a]);
+            }
+        }
+        void FreePackage(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            timerList.SearchControl(System.Math.Abs(a));
+        }
+        void ResolveAddin(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            timerList.SearchControl(b + a);
+        }
+        void IncreaseMethod(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            timerList.SearchControl(b - a);
+        }
+        void AddPartition(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            // Dividing by zero pushes 0 instead of infinity or NaN. Note the order: b is pushed
+            // before a, so the result is b / a.
+            if (a == 0)
+            {
+                timerList.SearchControl(0);
+            }
+            else
+            {
+                timerList.SearchControl(b / a);
+            }
+        }
+        void ShowDialog(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            timerList.SearchControl(-a);
+        }
+        void RemoveFunction(XmlFileInvoker timerList)
+        {
+            Random a = new Random();
+            // Zero is replaced with 1 so the pushed value falls in (0, 1].
+            double b = (float)a.NextDouble();
+            if (b == 0)
+            {
+                b = 1;
+            }
+            timerList.SearchControl(b);
+        }
+        void ExitOutline(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            timerList.SearchControl(b * a);
+        }
+        void ToggleWindow(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            if (a < 0)
+            {
+                a = 0;
+            }
+            // Negative input is clamped to 0 first, so the result is never NaN.
+            timerList.SearchControl((float)System.Math.Sqrt(a));
+        }
+        void FreeResource(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+        }
+        void ClearSymbol(XmlFileInvoker timerList)
+        {
+            double a = timerList.ReduceStub();
+            double b = timerList.ReduceStub();
+            timerList.SearchControl(a);
+            timerList.SearchControl(b);
+        }
+        void EditWindow(XmlFileInvoker timerList)
+        {
+            int a = (int)timerList.ReduceStub();
+            // An index out of range falls back to 0, which copies the top of the stack.
+            if (a < 0 || a >= timerList.ReduceConfig)
+            {
+                a = 0;
+            }
+            timerList.SearchControl(timerList[timerList.ReduceConfig - a - 1]);
+        }
+        void PublishView(XmlFileInvoker timerList)
+        {
+            int a = (int)timerList.ReduceStub();
+            int b = (int)timerList.ReduceStub();
+            // Only acts for a positive count; zero or negative values pop both arguments and leave
+            // the rest unchanged.
+            if (b > 0)
+            {
+                timerList.AttachView(b, a);
+            }
+        }
+        void ListMenuItem(XmlFileInvoker timerList)
+        {
+            timerList.SearchControl(timerList.ShowStream());
+        }
+    }
+}

@@ -1,0 +1,396 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.TrueType;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    internal partial class EditorTable
+    {
+        private CommandType timerList;
+        protected DeploymentConverter lineID;
+        private int lockID;
+        private int filterLength;
+        private int logAvailable;
+        private int logMap;
+        private int currentCancel;
+        private string filter;
+        private string childUri;
+        private int valuesCollection;
+        protected EncodingRecord fontEnabled;
+        protected string[] valuesHandle;
+        protected BoundingBox nameInstance;
+        protected UInt16 captionToken;
+        protected Int16 nextAddress;
+        protected Int16 parentAddress;
+        protected Int16 keywordsDisposed;
+        protected Int16 rootSyncObject;
+        protected Int16 parentOptions;
+        protected Int16 queryCount;
+        protected Int16 lastLog;
+        protected PdfMatrix childValues;
+
+        private Dictionary<Int32, GlyphDefinition> childTimer;
+
+        internal EditorTable()
+        {
+            // The glyph cache lives as long as this font and only grows. Entries are never
+            // removed.
+            this.childTimer = new Dictionary<Int32, GlyphDefinition>();
+        }
+
+        internal CommandType JoinForm
+        {
+            get { return this.timerList; }
+        }
+
+        internal DeploymentConverter SearchDialog
+        {
+            get { return this.lineID; }
+        }
+
+        internal Int32 QuoteAssistant
+        {
+            get { return this.lockID; }
+            set { this.lockID = value; }
+        }
+
+        internal Int32 BatchBuildDomain
+        {
+            get { return this.filterLength; }
+            set { this.filterLength = value; }
+        }
+
+        internal Int32 InsertClient
+        {
+            get { return this.logAvailable; }
+            set { this.logAvailable = value; }
+        }
+
+        internal Int32 SelectMenu
+        {
+            get { return this.logMap; }
+            set { this.logMap = value; }
+        }
+
+        internal Int32 FormatPackage
+        {
+            get { return this.currentCancel; }
+            set { this.currentCancel = value; }
+        }
+
+        internal String DeleteServer
+        {
+            get { return this.filter; }
+            set { this.filter = value; }
+        }
+
+        internal String ChangeAction
+        {
+            get { return this.childUri; }
+            set { this.childUri = value; }
+        }
+
+        internal Int32 TestCondition
+        {
+            get { return this.valuesCollection; }
+            set { this.valuesCollection = value; }
+        }
+
+        internal EncodingRecord InsertAction
+        {
+            get { return this.fontEnabled; }
+            set { this.fontEnabled = value; }
+        }
+
+        internal virtual String[] EditXmlFile
+        {
+            get { return this.valuesHandle; }
+            set { this.valuesHandle = value; }
+        }
+
+        internal BoundingBox DeleteActivator
+        {
+            get { return this.nameInstance; }
+            set { this.nameInstance = value; }
+        }
+
+        internal UInt16 ToggleMethod
+        {
+            get { return this.captionToken; }
+            set { this.captionToken = value; }
+        }
+
+        internal Int16 ExitAction
+        {
+            get { return this.nextAddress; }
+            set { this.nextAddress = value; }
+        }
+
+        internal Int16 CopyAspect
+        {
+            get { return this.parentAddress; }
+            set { this.parentAddress = value; }
+        }
+
+        internal Int16 TestTextFile
+        {
+            get { return this.keywordsDisposed; }
+            set { this.keywordsDisposed = value; }
+        }
+
+        internal Int16 ConnectNetwork
+        {
+            get { return this.rootSyncObject; }
+            set { this.rootSyncObject = value; }
+        }
+
+        internal Int16 DisableNode
+        {
+            get { return this.parentOptions; }
+            set { this.parentOptions = value; }
+        }
+
+        internal Int16 HideAssistant
+        {
+            get { return this.queryCount; }
+            set { this.queryCount = value; }
+        }
+
+        internal Int16 PrintDomain
+        {
+            get { return this.lastLog; }
+            set { this.lastLog = value; }
+        }
+
+        internal PdfMatrix BatchBuildSolution
+        {
+            get { return this.childValues; }
+            set { this.childValues = value; }
+        }
+
+        /// <summary>
+        /// Chooses and loads a parser from the font bytes, or from the media type and name when
+        /// there are no bytes. The stream is sniffed first and the media type is consulted only
+        /// after that. The result is null when a stream is given but neither sniff matches and the
+        /// media type is none of the listed ones.
+        /// </summary>
+        internal static EditorTable JoinStore(Stream timerList, String lineID, String lockID, Int32 filterLength)
+        {
+            EditorTable edt = null;
+
+            if (timerList != null)
+            {
+                var initPosition = timerList.Position;
+
+                // HideStub reads from the stream, so the position is restored before any parser
+                // sees it. Every later branch rewinds again for the same reason.
+                var isSfnt = WindowStack.HideStub(timerList);
+
+                timerList.Position = initPosition;
+
+                if (isSfnt)
+                {
+                    var initFont = new WindowStack();
+
+                    // A null result means the WindowStack parsed the data itself. Otherwise the
+                    // returned bytes are parsed again as a ClientQueue, and that object replaces
+                    // the WindowStack.
+                    var huffFont = initFont.DetachNode(timerList, filterLength);
+
+                    if (huffFont == null)
+                    {
+                        edt = initFont;
+                    }
+                    else
+                    {
+                        var memStream = new MemoryStream(huffFont);
+
+                        var glfFont = new ClientQueue();
+
+                        glfFont.DetachNode(memStream, true);
+
+                        edt = glfFont;
+                    }
+                }
+                else
+                {
+                    timerList.Position = initPosition;
+
+                    if (PackageScope.OpenImage(timerList))
+                    {
+                        timerList.Position = initPosition;
+
+                        var t1Font = new PackageScope();
+
+                        t1Font.DetachNode(timerList);
+
+                        edt = t1Font;
+                    }
+                    else if (lineID == "application/x-font-ttf" || lineID == "font/woff")
+                    {
+                        timerList.Position = initPosition;
+
+                        var ttFont = new ClientQueue();
+
+                        ttFont.DetachNode(timerList, true);
+
+                        edt = ttFont;
+                    }
+                    else if (lineID == "font/otf")
+                    {
+                        timerList.Position = initPosition;
+
+                        var t2Font = new PackageScope();
+
+                        t2Font.DetachNode(timerList);
+
+                        edt = t2Font;
+                    }
+                }
+            }
+            else
+            {
+                // With no font bytes, a Type 1 media type gets a TemplateResolver, and nothing is
+                // loaded into it here. Any other media type goes by the name in lockID.
+                if (lineID == "application/x-font-type1")
+                {
+                    edt = new TemplateResolver();
+                }
+                else if (TreeNodeInfo.FormatBitmap(lockID))
+                {
+                    var winFont = new TreeNodeInfo();
+
+                    winFont.DetachNode(lockID);
+
+                    edt = winFont;
+                }
+                else
+                {
+                    var babelFish = new DiskOptions();
+
+                    babelFish.DetachNode(lockID);
+
+                    edt = babelFish;
+                }
+            }
+
+            return edt;
+        }
+
+        /// <summary>
+        /// The base implementation resolves every name to glyph 0.
+        /// </summary>
+        internal virtual Int32 CloseRegistry(String timerList)
+        {
+            return 0;
+        }
+
+        /// <summary>
+        /// Glyph index 0 is .notdef, so a 0 from each lookup means missing and the next fallback is
+        /// tried.
+        /// </summary>
+        internal Int32 BuildMenuItem(Int32 timerList)
+        {
+            var glyphIndex = this.PublishCondition(timerList);
+
+            if (glyphIndex == 0)
+            {
+                // Symbol fonts map their codes into the U+F000–U+F0FF private-use range, so 0x41
+                // is retried as 0xF041.
+                glyphIndex = this.PublishCondition(0xF000 + timerList);
+            }
+
+            if (glyphIndex == 0)
+            {
+                // A missing U+22EF (midline horizontal ellipsis) falls back to U+2026 (horizontal
+                // ellipsis).
+                if (timerList == 0x22EF)
+                {
+                    glyphIndex = this.PublishCondition(0x2026);
+                }
+            }
+
+            return glyphIndex;
+        }
+
+        /// <summary>
+        /// The code is cast to Char, so only its low 16 bits are looked up, and 0x1F600 is looked
+        /// up as 0xF600. fontEnabled must be set before this is called, or the lookup throws.
+        /// </summary>
+        internal virtual Int32 PublishCondition(Int32 timerList)
+        {
+            if (this.fontEnabled.EncodingMap.ContainsKey((Char)timerList))
+            {
+                return this.fontEnabled.EncodingMap[(Char)timerList];
+            }
+
+            return 0;
+        }
+
+        /// <summary>
+        /// Glyphs are cached by code alone. lineID is stored on every call, even on a cache hit,
+        /// but a cached glyph is returned as it was first built.
+        /// </summary>
+        internal GlyphDefinition RegisterAction(Int32 timerList, CommandType lineID)
+        {
+            this.timerList = lineID;
+
+            if (this.childTimer.ContainsKey(timerList))
+            {
+                return this.childTimer[timerList];
+            }
+
+            // The glyph is built only on a miss and stored even if it is null. A null result is
+            // therefore not rebuilt later.
+            var glyph = this.EnableTreeNode(timerList);
+
+            this.childTimer[timerList] = glyph;
+
+            return glyph;
+        }
+
+        /// <summary>
+        /// Selects the Unicode cmap used by PublishCondition. If no Unicode entry exists,
+        /// fontEnabled keeps its previous value.
+        /// </summary>
+        internal void IncreaseQueue()
+        {
+            if (this.DisposeOptions != null)
+            {
+                // The first pass looks only for the full-repertoire tables, Windows (3,10) or
+                // Unicode (0,4). Scanning from the end lets a later entry win over an earlier one.
+                for (var i = this.DisposeOptions.Length - 1; i >= 0; i--)
+                {
+                    if (this.DisposeOptions[i] != null
+                            && this.DisposeOptions[i].Encoding == PdfFontEncoding.Unicode)
+                    {
+                        if ((this.DisposeOptions[i].PlatformID == 3
+                                    && this.DisposeOptions[i].EncodingID == 10)
+                                || (this.DisposeOptions[i].PlatformID == 0
+                                    && this.DisposeOptions[i].EncodingID == 4))
+                        {
+                            this.fontEnabled = this.DisposeOptions[i];
+                            return;
+                        }
+                    }
+                }
+
+                // If neither full-repertoire table exists, the last Unicode entry of any platform
+                // is taken.
+                for (var i = this.DisposeOptions.Length - 1; i >= 0; i--)
+                {
+                    if (this.DisposeOptions[i] != null && this.DisposeOptions[i].Encoding == PdfFontEncoding.Unicode)
+                    {
+                        this.fontEnabled = this.DisposeOptions[i];
+                        return;
+                    }
+                }
+            }
+        }
+    }
+}

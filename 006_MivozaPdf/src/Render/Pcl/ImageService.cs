@@ -1,0 +1,1282 @@
+using System;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    internal class ImageService
+    {
+        internal ImageService(ClientQueue fontSet)
+        {
+            font = fontSet;
+            buffer = new byte[32];
+            unionType = new double[64];
+        }
+
+        /// <summary>
+        /// Builds the outline for one glyph. An unmapped or out-of-range glyph, or one with no
+        /// program, yields an empty definition rather than an error.
+        /// </summary>
+        internal GlyphDefinition PrintReference(int name)
+        {
+            GlyphDefinition glyphdef = new GlyphDefinition();
+
+            if ((font.DisposeActivator.propStoreHeader != 0xffff) && (font.UncheckCondition.lockID != null))
+            {
+                if (name != 0)
+                {
+                    // When the mapping is present, the incoming value is translated first, and a
+                    // translated result of 0 is treated as no glyph. A value of 0 passed in is not
+                    // translated.
+                    name = font.UncheckCondition.ReduceConfig((ushort)name);
+                    if (name == 0)
+                    {
+                        return glyphdef;
+                    }
+                }
+            }
+            else if (name >= font.FormatPackage)
+            {
+                return glyphdef;
+            }
+
+            byte[] cs = font.SortDrive(name);
+            if (cs == null)
+            {
+                return glyphdef;
+            }
+
+            int len = font.DeleteXmlFile(name);
+            int fl = 0;
+            // The path starts with a MoveTo at the origin, so the first relative move in the
+            // program is measured from (0,0).
+            GraphicPath path = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.MoveTo, Points = new double[2] });
+            XmlFileInvoker cp = new XmlFileInvoker();
+
+            this.ReduceConfig(cs, len, cp, ref fl, path);
+
+            // A matrix from the first entry of GenerateIcon, when present, takes precedence over
+            // the font's own matrix.
+            PdfMatrix matrix = this.font.DisposeActivator.nameInstance;
+            if ((this.font.GenerateIcon != null) && (this.font.GenerateIcon.Count > 0))
+            {
+                CommandStack command = this.font.GenerateIcon[0];
+                if ((command != null) && (command.nameInstance != null))
+                {
+                    matrix = command.nameInstance;
+                }
+            }
+
+            // The outline is built in glyph units and scaled only once, after the whole program
+            // including nested subroutines has run.
+            path.ConnectAction(new PdfMatrix(matrix));
+
+            glyphdef.SelectAssistant.Add(path);
+            return glyphdef;
+        }
+
+        /// <summary>
+        /// Interprets one program buffer. It is re-entered through RunNested for subroutines and
+        /// composition, and all levels share one operand stack, hint count and path.
+        /// </summary>
+        private void ReduceConfig(byte[] cs, int len, XmlFileInvoker cp, ref int fl, GraphicPath fricLoss)
+        {
+            bool firstPoint = true;
+            int command = 0;
+            double donorDensity;
+
+            for (int i = 0; i < cs.Length; i++)
+            {
+                command = cs[i];
+                switch (command)
+                {
+                    case 32:
+                    case 33:
+                    case 34:
+                    case 35:
+                    case 36:
+                    case 37:
+                    case 38:
+                    case 39:
+                    case 40:
+                    case 41:
+                    case 42:
+                    case 43:
+                    case 44:
+                    case 45:
+                    case 46:
+                    case 47:
+                    case 48:
+                    case 49:
+                    case 50:
+                    case 51:
+                    case 52:
+                    case 53:
+                    case 54:
+                    case 55:
+                    case 56:
+                    case 57:
+                    case 58:
+                    case 59:
+                    case 60:
+                    case 61:
+                    case 62:
+                    case 63:
+                    case 64:
+                    case 65:
+                    case 66:
+                    case 67:
+                    case 68:
+                    case 69:
+                    case 70:
+                    case 71:
+                    case 72:
+                    case 73:
+                    case 74:
+                    case 75:
+                    case 76:
+                    case 77:
+                    case 78:
+                    case 79:
+                    case 80:
+                    case 81:
+                    case 82:
+                    case 83:
+                    case 84:
+                    case 85:
+                    case 86:
+                    case 87:
+                    case 88:
+                    case 89:
+                    case 90:
+                    case 91:
+                    case 92:
+                    case 93:
+                    case 94:
+                    case 95:
+                    case 96:
+                    case 97:
+                    case 98:
+                    case 99:
+                    case 100:
+                    case 101:
+                    case 102:
+                    case 103:
+                    case 104:
+                    case 105:
+                    case 106:
+                    case 107:
+                    case 108:
+                    case 109:
+                    case 110:
+                    case 111:
+                    case 112:
+                    case 113:
+                    case 114:
+                    case 115:
+                    case 116:
+                    case 117:
+                    case 118:
+                    case 119:
+                    case 120:
+                    case 121:
+                    case 122:
+                    case 123:
+                    case 124:
+                    case 125:
+                    case 126:
+                    case 127:
+                    case 128:
+                    case 129:
+                    case 130:
+                    case 131:
+                    case 132:
+                    case 133:
+                    case 134:
+                    case 135:
+                    case 136:
+                    case 137:
+                    case 138:
+                    case 139:
+                    case 140:
+                    case 141:
+                    case 142:
+                    case 143:
+                    case 144:
+                    case 145:
+                    case 146:
+                    case 147:
+                    case 148:
+                    case 149:
+                    case 150:
+                    case 151:
+                    case 152:
+                    case 153:
+                    case 154:
+                    case 155:
+                    case 156:
+                    case 157:
+                    case 158:
+                    case 159:
+                    case 160:
+                    case 161:
+                    case 162:
+                    case 163:
+                    case 164:
+                    case 165:
+                    case 166:
+                    case 167:
+                    case 168:
+                    case 169:
+                    case 170:
+                    case 171:
+                    case 172:
+                    case 173:
+                    case 174:
+                    case 175:
+                    case 176:
+                    case 177:
+                    case 178:
+                    case 179:
+                    case 180:
+                    case 181:
+                    case 182:
+                    case 183:
+                    case 184:
+                    case 185:
+                    case 186:
+                    case 187:
+                    case 188:
+                    case 189:
+                    case 190:
+                    case 191:
+                    case 192:
+                    case 193:
+                    case 194:
+                    case 195:
+                    case 196:
+                    case 197:
+                    case 198:
+                    case 199:
+                    case 200:
+                    case 201:
+                    case 202:
+                    case 203:
+                    case 204:
+                    case 205:
+                    case 206:
+                    case 207:
+                    case 208:
+                    case 209:
+                    case 210:
+                    case 211:
+                    case 212:
+                    case 213:
+                    case 214:
+                    case 215:
+                    case 216:
+                    case 217:
+                    case 218:
+                    case 219:
+                    case 220:
+                    case 221:
+                    case 222:
+                    case 223:
+                    case 224:
+                    case 225:
+                    case 226:
+                    case 227:
+                    case 228:
+                    case 229:
+                    case 230:
+                    case 231:
+                    case 232:
+                    case 233:
+                    case 234:
+                    case 235:
+                    case 236:
+                    case 237:
+                    case 238:
+                    case 239:
+                    case 240:
+                    case 241:
+                    case 242:
+                    case 243:
+                    case 244:
+                    case 245:
+                    case 246:
+                        // Single-byte operand: bytes 32..246 encode -107..107 as the byte minus
+                        // 139, so 139 pushes 0 and 32 pushes -107.
+                        donorDensity = command - 139; cp.SearchControl(donorDensity); break;
+                    case 247:
+                    case 248:
+                    case 249:
+                    // Two-byte positive operand: lead bytes 247..250 select a 256-wide band
+                    // starting at 108. For example 247 followed by 0 gives 108, and 250 followed
+                    // by 255 gives 3*256+255+108 = 1131. A truncated operand at the end of the
+                    // buffer stops interpretation of the whole program.
+                    case 250: { if (i + 1 >= cs.Length) return; int bt = cs[i + 1]; donorDensity = (command - 247) * 256 + bt + 108; cp.SearchControl(donorDensity); i++; } break;
+                    case 251:
+                    case 252:
+                    case 253:
+                    // Mirror of the positive band. For example 251 followed by 0 gives -108, and
+                    // 254 followed by 255 gives -1131.
+                    case 254: { if (i + 1 >= cs.Length) return; int bt = cs[i + 1]; donorDensity = -(command - 251) * 256 - bt - 108; cp.SearchControl(donorDensity); i++; } break;
+                    // Five-byte operand read as 16.16 fixed point: a signed 16-bit integer part
+                    // plus an unsigned 16-bit fraction over 65536. For example bytes 00 01 80 00
+                    // give 1 + 32768/65536 = 1.5. The fraction is divided as float, so precision
+                    // is limited to single precision.
+                    case 255: { if (i + 4 >= cs.Length) return; int intFromBytes = (short)((cs[i + 1] << 8) + cs[i + 2]); int fracFromBytes = (cs[i + 3] << 8) + cs[i + 4]; donorDensity = intFromBytes + fracFromBytes / 65536f; cp.SearchControl(donorDensity); i += 4; } break;
+                    // Three-byte operand: a signed big-endian 16-bit integer. The short cast makes
+                    // 0xFFFF read as -1 rather than 65535.
+                    case 28: if (i + 2 >= cs.Length) return; donorDensity = (short)((cs[i + 1] << 8) + cs[i + 2]); cp.SearchControl(donorDensity); i += 2; break;
+                    case 1: this.SearchControl(cp, ref fl, ref firstPoint); break;
+                    case 3: this.ShowStream(cp, ref fl, ref firstPoint); break;
+                    case 18: this.SearchControl(cp, ref fl, ref firstPoint); break;
+                    case 23: this.ShowStream(cp, ref fl, ref firstPoint); break;
+                    case 4: this.AttachView(cp, fricLoss, ref firstPoint); break;
+                    case 5: this.CopyAddin(cp, fricLoss); break;
+                    case 6: this.PrintActivator(cp, fricLoss); break;
+                    case 7: this.CloneNode(cp, fricLoss); break;
+                    case 8: this.AttachDevice(cp, fricLoss); break;
+                    case 30: this.ViewActivator(cp, fricLoss); break;
+                    case 31: this.ConnectAction(cp, fricLoss); break;
+                    case 24: this.DisableCommand(cp, fricLoss); break;
+                    case 25: this.ConnectProject(cp, fricLoss); break;
+                    case 26: this.SplitToolbar(cp, fricLoss); break;
+                    case 27: this.ReplaceFile(cp, fricLoss); break;
+                    case 21: this.TestNetwork(cp, fricLoss, ref firstPoint); break;
+                    case 22: this.ClearFile(cp, fricLoss, ref firstPoint); break;
+                    case 29: this.ReduceEmulator(len, cp, ref fl, fricLoss); break;
+                    case 10: this.DeployStore(len, cp, ref fl, fricLoss); break;
+                    case 14: this.CloseConnection(len, cp, ref fl, fricLoss); break;
+                    // Mask operators are followed by inline mask bytes, one per 8 counted hints.
+                    // The returned byte count is skipped here so those bytes are not run as
+                    // operators.
+                    case 19: i += this.ReduceStub(cp, ref fl, ref firstPoint); break;
+                    case 20: i += this.ConnectSelection(cp, ref fl, ref firstPoint); break;
+                    // Byte 12 is an escape prefix; the following byte picks the operator. A
+                    // missing second byte ends interpretation.
+                    case 12:
+                        if (i + 1 >= cs.Length) return;
+                        byte info = cs[i + 1];
+                        switch (info)
+                        {
+                            case 3: this.DisconnectProject(cp); break;
+                            case 4: this.RemoveProject(cp); break;
+                            case 5: this.EditBitmap(cp); break;
+                            case 9: this.UpdatePage(cp); break;
+                            case 10: this.DisconnectContext(cp); break;
+                            case 11: this.TestStub(cp); break;
+                            case 12: this.DisableStore(cp); break;
+                            case 14: this.CopyView(cp); break;
+                            case 15: this.CheckSelection(cp); break;
+                            case 18: this.AllocateNode(cp); break;
+                            case 20: this.IncreaseDisk(cp); break;
+                            case 21: this.BuildDockingPane(cp); break;
+                            case 22: this.ExitEditor(cp); break;
+                            case 23: this.DisableToolbar(cp); break;
+                            case 24: this.SelectAddin(cp); break;
+                            case 26: this.UpdateImage(cp); break;
+                            case 27: this.FreePackage(cp); break;
+                            case 28: this.ExitMemory(cp); break;
+                            case 29: this.RegisterCommand(cp); break;
+                            case 30: this.UpdateReference(cp); break;
+                            case 34: this.ConnectPackage(cp, fricLoss); break;
+                            case 35: this.ChangeNode(cp, fricLoss); break;
+                            case 36: this.ViewDrive(cp, fricLoss); break;
+                            case 37: this.ViewEditor(cp, fricLoss); break;
+                        }
+
+                        // Escape operators use two bytes; this skips the second byte even when it
+                        // is unrecognized and nothing was done.
+                        i++; break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Hint operators: an odd operand count on the first stack-clearing operator means a
+        /// leading extra value, which is dropped. Each remaining pair counts as one hint in count
+        /// and is popped without drawing.
+        /// </summary>
+        private void SearchControl(XmlFileInvoker cp, ref int count, ref bool firstPoint)
+        {
+            if (firstPoint && (cp.ReduceConfig % 2 == 1))
+            {
+                cp.ConnectSelection();
+                firstPoint = false;
+            }
+
+            for (; cp.ReduceConfig > 0; count++)
+            {
+                double yMove = cp.ReduceStub();
+                double xMove2 = cp.ReduceStub();
+            }
+        }
+
+        private void ShowStream(XmlFileInvoker cp, ref int count, ref bool firstPoint)
+        {
+            if (firstPoint && (cp.ReduceConfig % 2 == 1))
+            {
+                cp.ConnectSelection();
+                firstPoint = false;
+            }
+
+            for (; cp.ReduceConfig > 0; count++)
+            {
+                double xMove = cp.ReduceStub();
+                double yMove2 = cp.ReduceStub();
+            }
+        }
+
+        /// <summary>
+        /// When operands remain, they are implicit vertical hints and are counted first. With 9
+        /// hints the mask takes (9-1)/8+1 = 2 bytes.
+        /// </summary>
+        private int ReduceStub(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
+        {
+            int num = 0;
+
+            if (locationDec.ReduceConfig > 0)
+            {
+                ShowStream(locationDec, ref charsSequence, ref firstPoint);
+            }
+
+            if (charsSequence > 0)
+            {
+                num = ((charsSequence - 1) / 8) + 1;
+            }
+
+            locationDec.TestNetwork();
+            return num;
+        }
+
+        private int ConnectSelection(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
+        {
+            int num = 0;
+
+            if (locationDec.ReduceConfig > 0)
+            {
+                ShowStream(locationDec, ref charsSequence, ref firstPoint);
+            }
+
+            if (charsSequence > 0)
+            {
+                num = ((charsSequence - 1) / 8) + 1;
+            }
+
+            locationDec.TestNetwork();
+            return num;
+        }
+
+        /// <summary>
+        /// Two-coordinate move: an odd count on the first operator means a leading extra value,
+        /// which is removed before the dx,dy pair.
+        /// </summary>
+        private void TestNetwork(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
+        {
+            if (firstPoint)
+            {
+                if ((cp.ReduceConfig % 2) == 1)
+                {
+                    cp.ConnectSelection();
+                    firstPoint = false;
+                }
+            }
+
+            double xMove = cp.ConnectSelection();
+            double yMove = cp.ConnectSelection();
+
+            path.AttachDevice(xMove, yMove);
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// One-coordinate moves expect one operand, so an even count on the first operator is what
+        /// signals the extra leading value.
+        /// </summary>
+        private void ClearFile(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
+        {
+            if (firstPoint)
+            {
+                if ((cp.ReduceConfig % 2) == 0)
+                {
+                    cp.ConnectSelection();
+                    firstPoint = false;
+                }
+            }
+
+            double xMove = cp.ConnectSelection();
+
+            path.AttachDevice(xMove, 0.0);
+            cp.TestNetwork();
+        }
+
+        private void AttachView(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
+        {
+            if (firstPoint)
+            {
+                if ((cp.ReduceConfig % 2) == 0)
+                {
+                    cp.ConnectSelection();
+                    firstPoint = false;
+                }
+            }
+
+            double yMove = cp.ConnectSelection();
+
+            path.AttachDevice(0.0, yMove);
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// Each pair draws one relative line segment. Any single leftover operand is discarded by
+        /// the clear.
+        /// </summary>
+        private void CopyAddin(XmlFileInvoker cp, GraphicPath path)
+        {
+            for (; cp.ReduceConfig >= 2; )
+            {
+                double xMove = cp.ConnectSelection();
+                double yMove = cp.ConnectSelection();
+
+                path.ConnectProject(xMove, yMove);
+            }
+
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// Alternating lines: an odd count begins with a horizontal segment, then continues
+        /// vertical, horizontal. An even count is consumed as horizontal/vertical pairs. The stack
+        /// is not cleared afterwards.
+        /// </summary>
+        private void PrintActivator(XmlFileInvoker cp, GraphicPath path)
+        {
+            if ((cp.ReduceConfig % 2) == 1)
+            {
+                double xMove = cp.ConnectSelection();
+                path.ConnectProject(xMove, 0.0);
+
+                for (; cp.ReduceConfig > 0; )
+                {
+                    double yMove = cp.ConnectSelection();
+                    path.ConnectProject(0.0, yMove);
+                    xMove = cp.ConnectSelection();
+                    path.ConnectProject(xMove, 0.0);
+                }
+            }
+            else
+            {
+                for (; cp.ReduceConfig > 0; )
+                {
+                    double xMove = cp.ConnectSelection();
+                    path.ConnectProject(xMove, 0.0);
+                    double yMove = cp.ConnectSelection();
+                    path.ConnectProject(0.0, yMove);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same as the horizontal form, but the alternation starts with a vertical segment.
+        /// </summary>
+        private void CloneNode(XmlFileInvoker cp, GraphicPath fricLoss)
+        {
+            if ((cp.ReduceConfig % 2) == 1)
+            {
+                double yMove = cp.ConnectSelection();
+                fricLoss.ConnectProject(0.0, yMove);
+
+                for (; cp.ReduceConfig > 0; )
+                {
+                    double xMove = cp.ConnectSelection();
+                    fricLoss.ConnectProject(xMove, 0.0);
+                    yMove = cp.ConnectSelection();
+                    fricLoss.ConnectProject(0.0, yMove);
+                }
+            }
+            else
+            {
+                for (; cp.ReduceConfig > 0; )
+                {
+                    double yMove = cp.ConnectSelection();
+                    fricLoss.ConnectProject(0.0, yMove);
+                    double xMove = cp.ConnectSelection();
+                    fricLoss.ConnectProject(xMove, 0.0);
+                }
+            }
+        }
+
+        private void AttachDevice(XmlFileInvoker cp, GraphicPath path)
+        {
+            for (; cp.ReduceConfig >= 6; )
+            {
+                double x1 = cp.ConnectSelection();
+                double y1 = cp.ConnectSelection();
+                double x2 = cp.ConnectSelection();
+                double y2 = cp.ConnectSelection();
+                double xMove = cp.ConnectSelection();
+                double yMove = cp.ConnectSelection();
+
+                path.ReplaceFile(x1, y1, x2, y2, xMove, yMove);
+            }
+
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// Curves are taken in groups of six while at least eight remain, so the final two operands
+        /// always form a trailing line.
+        /// </summary>
+        private void DisableCommand(XmlFileInvoker cp, GraphicPath path)
+        {
+            for (; cp.ReduceConfig >= 8; )
+            {
+                double x1 = cp.ConnectSelection();
+                double y1 = cp.ConnectSelection();
+                double x2 = cp.ConnectSelection();
+                double y2 = cp.ConnectSelection();
+                double x3 = cp.ConnectSelection();
+                double y3 = cp.ConnectSelection();
+
+                path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+            }
+
+            double xMove = cp.ConnectSelection();
+            double yMove = cp.ConnectSelection();
+
+            path.ConnectProject(xMove, yMove);
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// Lines are taken while eight or more remain, leaving six operands for the final curve. At
+        /// least six operands are needed when the operator runs.
+        /// </summary>
+        private void ConnectProject(XmlFileInvoker cp, GraphicPath path)
+        {
+            for (; (cp.ReduceConfig >= 8); )
+            {
+                double xMove = cp.ConnectSelection();
+                double yMove = cp.ConnectSelection();
+
+                path.ConnectProject(xMove, yMove);
+            }
+
+            double x1 = cp.ConnectSelection();
+            double y1 = cp.ConnectSelection();
+            double x2 = cp.ConnectSelection();
+            double y2 = cp.ConnectSelection();
+            double x3 = cp.ConnectSelection();
+            double y3 = cp.ConnectSelection();
+
+            path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// An odd count supplies a first-curve start offset; it applies only to the first curve,
+        /// and later curves use 0.
+        /// </summary>
+        private void SplitToolbar(XmlFileInvoker cp, GraphicPath path)
+        {
+            double val = 0;
+
+            if ((cp.ReduceConfig % 2) == 1)
+            {
+                val = cp.ConnectSelection();
+            }
+
+            for (; (cp.ReduceConfig >= 4); )
+            {
+                double x1 = cp.ConnectSelection();
+                double y1 = cp.ConnectSelection();
+                double x2 = cp.ConnectSelection();
+                double y2 = cp.ConnectSelection();
+
+                path.ReplaceFile(val, x1, y1, x2, 0.0, y2);
+                val = 0.0;
+            }
+
+            cp.TestNetwork();
+        }
+
+        private void ReplaceFile(XmlFileInvoker cp, GraphicPath path)
+        {
+            double val = 0;
+
+            if ((cp.ReduceConfig % 2) == 1)
+            {
+                val = cp.ConnectSelection();
+            }
+
+            for (; (cp.ReduceConfig >= 4); )
+            {
+                double x1 = cp.ConnectSelection();
+                double y1 = cp.ConnectSelection();
+                double x2 = cp.ConnectSelection();
+                double y2 = cp.ConnectSelection();
+
+                path.ReplaceFile(x1, val, y1, x2, y2, 0.0);
+                val = 0.0;
+            }
+
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// Alternating curves: a count of 4 or 5 modulo 8 starts with a vertical-tangent curve, and
+        /// 0 or 1 modulo 8 starts with a horizontal one. A count that matches neither pattern draws
+        /// nothing and only clears.
+        /// </summary>
+        private void ViewActivator(XmlFileInvoker cp, GraphicPath path)
+        {
+            int count = cp.ReduceConfig;
+
+            if ((((count - 4) % 8) == 0) || (((count - 4) % 8) == 1))
+            {
+
+                double x3 = 0.0;
+
+                // A fifth extra value is used only when the total count is exactly 5; in longer
+                // runs the extra value is picked up inside the loop.
+                if (count == 5)
+                {
+                    x3 = cp.ReduceStub();
+                }
+
+                path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), x3);
+
+                x3 = 0.0;
+
+                for (; cp.ReduceConfig >= 8; )
+                {
+
+                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), 0.0, cp.ConnectSelection());
+
+                    if (cp.ReduceConfig == 5)
+                    {
+                        x3 = cp.ReduceStub();
+                    }
+                    else
+                    {
+                        x3 = 0.0;
+                    }
+
+                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), x3);
+                }
+            }
+            else if (((count % 8) == 0) || ((count % 8) == 1))
+            {
+                double y3 = 0.0;
+
+                for (; (cp.ReduceConfig >= 8); )
+                {
+                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), 0.0);
+
+                    if (cp.ReduceConfig == 5)
+                    {
+                        y3 = cp.ReduceStub();
+                    }
+                    else
+                    {
+                        y3 = 0.0;
+                    }
+
+                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), y3, cp.ConnectSelection());
+                }
+            }
+
+            cp.TestNetwork();
+        }
+
+        private void ConnectAction(XmlFileInvoker cp, GraphicPath path)
+        {
+            int count = cp.ReduceConfig;
+
+            if ((((count - 4) % 8) == 0) || (((count - 4) % 8) == 1))
+            {
+                double x3 = 0.0;
+
+                if (count == 5)
+                {
+                    x3 = cp.ReduceStub();
+                }
+
+                path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), x3, cp.ConnectSelection());
+
+                x3 = 0.0;
+
+                for (; cp.ReduceConfig >= 8; )
+                {
+
+                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), 0.0);
+
+                    if (cp.ReduceConfig == 5)
+                    {
+                        x3 = cp.ReduceStub();
+                    }
+                    else
+                    {
+                        x3 = 0.0;
+                    }
+
+                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), x3, cp.ConnectSelection());
+                }
+            }
+            else if (((count % 8) == 0) || ((count % 8) == 1))
+            {
+                double y3 = 0.0;
+
+                for (; (cp.ReduceConfig >= 8); )
+                {
+                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), 0.0, cp.ConnectSelection());
+
+                    if (cp.ReduceConfig == 5)
+                    {
+                        y3 = cp.ReduceStub();
+                    }
+                    else
+                    {
+                        y3 = 0.0;
+                    }
+
+                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), y3);
+                }
+            }
+
+            cp.TestNetwork();
+        }
+
+        private void ChangeNode(XmlFileInvoker cp, GraphicPath path)
+        {
+            double x1 = cp.ConnectSelection();
+            double y1 = cp.ConnectSelection();
+            double x2 = cp.ConnectSelection();
+            double y2 = cp.ConnectSelection();
+            double x3 = cp.ConnectSelection();
+            double y3 = cp.ConnectSelection();
+
+            path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+
+            x1 = cp.ConnectSelection();
+            y1 = cp.ConnectSelection();
+            x2 = cp.ConnectSelection();
+            y2 = cp.ConnectSelection();
+            x3 = cp.ConnectSelection();
+            y3 = cp.ConnectSelection();
+
+            path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+            cp.TestNetwork();
+
+        }
+
+        /// <summary>
+        /// Two curves sharing a horizontal baseline: seven operands, with all y movement on the
+        /// inner control points.
+        /// </summary>
+        private void ConnectPackage(XmlFileInvoker cp, GraphicPath path)
+        {
+            double x1 = cp.ConnectSelection();
+            double x2 = cp.ConnectSelection();
+            double x3 = cp.ConnectSelection();
+            double y1 = cp.ConnectSelection();
+            double y2 = cp.ConnectSelection();
+            double x4 = cp.ConnectSelection();
+            double y3 = cp.ConnectSelection();
+
+            path.ReplaceFile(x1, 0.0, x2, x3, y1, 0.0);
+            path.ReplaceFile(y2, 0.0, x4, 0.0, y3, 0.0);
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// The last coordinate goes to whichever axis had the larger summed movement across the
+        /// first five points. For example, with dx=100 and dy=20 the final value is taken as an x
+        /// offset.
+        /// </summary>
+        private void ViewEditor(XmlFileInvoker cp, GraphicPath fricLoss)
+        {
+            double xm0 = cp.ConnectSelection();
+            double ym0 = cp.ConnectSelection();
+            double xm1 = cp.ConnectSelection();
+            double ym1 = cp.ConnectSelection();
+            double xm2 = cp.ConnectSelection();
+            double ym2 = cp.ConnectSelection();
+            double xm3 = cp.ConnectSelection();
+            double ym3 = cp.ConnectSelection();
+            double xm4 = cp.ConnectSelection();
+            double ym4 = cp.ConnectSelection();
+            double dx = (xm0 + xm1 + xm2 + xm3 + xm4);
+            double dy = (ym0 + ym1 + ym2 + ym3 + ym4);
+            double xend = cp.ConnectSelection();
+            double x3 = 0.0;
+            double y3 = 0.0;
+
+            if (Math.Abs(dx) > Math.Abs(dy))
+            {
+                x3 = xend;
+            }
+            else
+            {
+                y3 = xend;
+            }
+
+            fricLoss.ReplaceFile(xm0, ym0, xm1, ym1, xm2, ym2);
+            fricLoss.ReplaceFile(xm3, ym3, xm4, ym4, x3, y3);
+            cp.TestNetwork();
+        }
+
+        private void ViewDrive(XmlFileInvoker cp, GraphicPath path)
+        {
+            double x1 = cp.ConnectSelection();
+            double x2 = cp.ConnectSelection();
+            double y1 = cp.ConnectSelection();
+            double y2 = cp.ConnectSelection();
+            double x3 = cp.ConnectSelection();
+            double x4 = cp.ConnectSelection();
+            double x5 = cp.ConnectSelection();
+            double y3 = cp.ConnectSelection();
+            double y4 = cp.ConnectSelection();
+
+            path.ReplaceFile(x1, x2, y1, y2, x3, 0.0);
+            path.ReplaceFile(x4, 0.0, x5, y3, y4, 0.0);
+            cp.TestNetwork();
+        }
+
+        /// <summary>
+        /// Accented character composition: the base glyph is drawn first, the path origin is
+        /// shifted by the offset, and then the accent is drawn. The hint count is reset before the
+        /// accent.
+        /// </summary>
+        private void CloseConnection(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        {
+            byte[] trueCS;
+            byte[] falseCS;
+            double brushID;
+            double brushScreen;
+
+            ImportProperties(reader, out trueCS, out falseCS, out brushID, out brushScreen);
+
+            if (trueCS != null && falseCS != null)
+            {
+                this.RunNested(falseCS, charsLength, reader, ref codePage, fricLoss);
+                fricLoss.CloneNode(brushID, brushScreen);
+                codePage = 0;
+                this.RunNested(trueCS, charsLength, reader, ref codePage, fricLoss);
+            }
+        }
+
+        /// <summary>
+        /// Caps nesting at 10. Deeper calls are silently skipped, so self-referencing subroutines
+        /// cannot recurse without bound. The depth is restored even when an exception is thrown.
+        /// </summary>
+        private void RunNested(byte[] cs, int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        {
+            if (nestingDepth >= MaxNestingDepth)
+            {
+                return;
+            }
+
+            nestingDepth++;
+            try
+            {
+                this.ReduceConfig(cs, charsLength, reader, ref codePage, fricLoss);
+            }
+            finally
+            {
+                nestingDepth--;
+            }
+        }
+
+        /// <summary>
+        /// Reads the last four operands as offset x, offset y, base code and accent code. Any
+        /// earlier operands are discarded. With fewer than four operands both outputs stay null, so
+        /// no composition happens.
+        /// </summary>
+        private void ImportProperties(XmlFileInvoker reader, out byte[] trueCS, out byte[] falseCS, out double brushID, out double brushScreen)
+        {
+            int trueSubrLength = 0;
+            int falseSubrLength = 0;
+            trueCS = falseCS = null;
+            brushID = brushScreen = 0.0;
+
+            if (reader.ReduceConfig >= 4)
+            {
+                while (reader.ReduceConfig >= 5)
+                {
+                    double arg = reader.ConnectSelection();
+                }
+
+                brushID = reader.ConnectSelection();
+                brushScreen = reader.ConnectSelection();
+
+                falseSubrLength = (int)reader.ConnectSelection();
+                trueSubrLength = (int)reader.ConnectSelection();
+
+                trueSubrLength = font.DeleteAspect(trueSubrLength);
+                trueCS = font.SortDrive(trueSubrLength);
+
+                falseSubrLength = font.DeleteAspect(falseSubrLength);
+                falseCS = font.SortDrive(falseSubrLength);
+            }
+        }
+
+        /// <summary>
+        /// Local subroutine call: the index comes from the top of the stack, and a missing
+        /// subroutine is skipped.
+        /// </summary>
+        private void DeployStore(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        {
+            int littleIndex = (int)reader.ReduceStub();
+            byte[] cs = font.ChangePath(charsLength, littleIndex, true);
+
+            if (cs != null)
+            {
+                this.RunNested(cs, charsLength, reader, ref codePage, fricLoss);
+            }
+        }
+
+        private void ReduceEmulator(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        {
+            int bigIndex = (int)reader.ReduceStub();
+            byte[] cs = font.ClearBuilder(bigIndex, true);
+
+            if (cs != null)
+            {
+                this.RunNested(cs, charsLength, reader, ref codePage, fricLoss);
+            }
+        }
+
+        private void DisconnectProject(XmlFileInvoker cp)
+        {
+            double x2 = cp.ReduceStub();
+            double x1 = cp.ReduceStub();
+
+            if ((x1 == 0) || (x2 == 0))
+            {
+                cp.SearchControl(0.0);
+            }
+            else
+            {
+                cp.SearchControl(1.0);
+            }
+        }
+
+        private void RemoveProject(XmlFileInvoker cp)
+        {
+            double x2 = cp.ReduceStub();
+            double x1 = cp.ReduceStub();
+
+            if ((x1 != 0) || (x2 != 0))
+            {
+                cp.SearchControl(1.0);
+            }
+            else
+            {
+                cp.SearchControl(0.0);
+            }
+        }
+
+        private void EditBitmap(XmlFileInvoker cp)
+        {
+            double x = cp.ReduceStub();
+
+            if (x == 0)
+            {
+                cp.SearchControl(1.0);
+            }
+            else
+            {
+                cp.SearchControl(0.0);
+            }
+        }
+
+        private void CheckSelection(XmlFileInvoker cp)
+        {
+            double y = cp.ReduceStub();
+            double x = cp.ReduceStub();
+
+            if (x != y)
+            {
+                cp.SearchControl(0.0);
+            }
+            else
+            {
+                cp.SearchControl(1.0);
+            }
+        }
+
+        private void ExitEditor(XmlFileInvoker cp)
+        {
+            double falseDefault = cp.ReduceStub();
+            double falseSubr1 = cp.ReduceStub();
+            double trueDefault = cp.ReduceStub();
+            double trueSubr1 = cp.ReduceStub();
+
+            // Pushes the first pair's value when the second is not greater than the first, and the
+            // other value otherwise. Operands are popped in reverse of how they were pushed.
+            if (falseSubr1 <= falseDefault)
+            {
+                cp.SearchControl(trueSubr1);
+            }
+            else
+            {
+                cp.SearchControl(trueDefault);
+            }
+        }
+
+        private void IncreaseDisk(XmlFileInvoker cp)
+        {
+            int i = (int)cp.ReduceStub();
+            double v = cp.ReduceStub();
+
+            // Transient storage has 64 slots. Out-of-range indexes are ignored on store, and on
+            // load nothing is pushed.
+            if ((i >= 0) && (i < unionType.Length))
+            {
+                unionType[i] = v;
+            }
+        }
+
+        private void BuildDockingPane(XmlFileInvoker cp)
+        {
+            int i = (int)cp.ReduceStub();
+
+            if ((i >= 0) && (i < unionType.Length))
+            {
+                cp.SearchControl(unionType[i]);
+            }
+        }
+
+        private void UpdatePage(XmlFileInvoker cp)
+        {
+            double x = cp.ReduceStub();
+            cp.SearchControl(Math.Abs(x));
+        }
+
+        private void DisconnectContext(XmlFileInvoker cp)
+        {
+            double x2 = cp.ReduceStub();
+            double x1 = cp.ReduceStub();
+            cp.SearchControl(x1 + x2);
+        }
+
+        private void TestStub(XmlFileInvoker cp)
+        {
+            double x2 = cp.ReduceStub();
+            double x1 = cp.ReduceStub();
+            cp.SearchControl(x1 - x2);
+        }
+
+        private void DisableStore(XmlFileInvoker cp)
+        {
+            double x2 = cp.ReduceStub();
+            double x1 = cp.ReduceStub();
+
+            // Division by zero pushes 0 instead of infinity or NaN.
+            if (x2 == 0)
+            {
+                cp.SearchControl(0.0);
+            }
+            else
+            {
+                cp.SearchControl(x1 / x2);
+            }
+        }
+
+        private void CopyView(XmlFileInvoker cp)
+        {
+            double x = cp.ReduceStub();
+            cp.SearchControl(-x);
+        }
+
+        private void DisableToolbar(XmlFileInvoker cp)
+        {
+            // A zero draw is replaced by 1.0, so the pushed value is always in (0,1].
+            Random rand = new Random();
+            double val = (float)rand.NextDouble();
+
+            if (val == 0)
+            {
+                val = 1.0;
+            }
+
+            cp.SearchControl(val);
+        }
+
+        private void SelectAddin(XmlFileInvoker cp)
+        {
+            double x1 = cp.ReduceStub();
+            double x2 = (double)cp.ReduceStub();
+            cp.SearchControl((double)(x1 * x2));
+        }
+
+        private void UpdateImage(XmlFileInvoker cp)
+        {
+            double x = cp.ReduceStub();
+
+            // Negative inputs are clamped to 0, so no NaN reaches the stack.
+            if (x < 0)
+            {
+                x = 0;
+            }
+
+            cp.SearchControl((float)Math.Sqrt(x));
+        }
+
+        private void AllocateNode(XmlFileInvoker cp)
+        {
+            cp.ReduceStub();
+        }
+
+        private void ExitMemory(XmlFileInvoker cp)
+        {
+            double y = cp.ReduceStub();
+            double x = cp.ReduceStub();
+
+            cp.SearchControl((double)y);
+            cp.SearchControl((double)x);
+        }
+
+        private void RegisterCommand(XmlFileInvoker cp)
+        {
+            int n = (int)cp.ReduceStub();
+
+            // An out-of-range index falls back to 0, which duplicates the top element.
+            if ((n < 0) || (n >= cp.ReduceConfig))
+            {
+                n = 0;
+            }
+
+            cp.SearchControl(cp[cp.ReduceConfig - n - 1]);
+        }
+
+        private void UpdateReference(XmlFileInvoker cp)
+        {
+            int j = (int)cp.ReduceStub();
+            int n = (int)cp.ReduceStub();
+
+            // Rolls the top n elements by j; a non-positive n leaves the stack unchanged.
+            if (n > 0)
+            {
+                cp.AttachView(n, j);
+            }
+        }
+
+        private void FreePackage(XmlFileInvoker cp)
+        {
+            cp.SearchControl(cp.ShowStream());
+        }
+
+        private const int MaxNestingDepth = 10;
+
+        private double[] unionType;
+        private ClientQueue font;
+        private byte[] buffer;
+        private int nestingDepth;
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+	internal class PdfArgbIntRenderingSurfaceStream : PdfRenderingSurfaceDeviceStream
+	{
+		private byte[] shifts;
+		private int channel;
+		private int pixel;
+
+		internal PdfArgbIntRenderingSurfaceStream(PdfArgbIntRenderingSurface surface)
+			: base(surface)
+		{
+			channel = pixel = 0;
+			// Each output byte takes the bits at these shifts in turn: 16, 8, 0 and then 24. The
+			// cursor keeps its place in channel and pixel between calls.
+			shifts = new byte[] { 16, 8, 0, 24 };
+		}
+
+		public override int Read(byte[] buffer, int offset, int count)
+		{
+			if (length == 0 || position == length)
+				return 0;
+
+			int toRead = (int)Math.Min(length - position, count);
+
+			count = toRead;
+
+			var isf = surface as PdfArgbIntRenderingSurface;
+
+			while (count > 0)
+			{
+				buffer[offset] = (byte)((isf.Bitmap[pixel] >> shifts[channel]) & 0xff);
+
+				channel++;
+
+				if (channel == 4)
+				{
+					channel = 0;
+					pixel++;
+				}
+
+				count--;
+				offset++;
+			}
+
+			// Position is advanced for bookkeeping only. Seek does not move the separate pixel and
+			// channel cursor.
+			position += toRead;
+			return toRead;
+		}
+	}
+}

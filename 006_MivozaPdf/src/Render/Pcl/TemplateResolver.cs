@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.TrueType;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+
+namespace Mivoza.Pdf.Render.Pcl
+{
+    /// <summary>
+    /// Holds a font whose glyphs are drawing streams inside the document, together with its matrix,
+    /// bounding box and one per-code stream map.
+    /// </summary>
+    class TemplateResolver : EditorTable
+    {
+        Dictionary<int, PdfStream> sessionSet;
+        PdfMatrix urlMap;
+        double[] syncObjectHandle;
+        EncodingRecord[] handlerToken;
+
+        internal TemplateResolver()
+        {
+            lineID = DeploymentConverter.logAvailable;
+            urlMap = new PdfMatrix();
+            // Default bounding box runs from 0,0 to 1,1 until a caller sets one.
+            syncObjectHandle = new double[] { 0, 0, 1, 1 };
+            sessionSet = new Dictionary<int, PdfStream>();
+            handlerToken = new EncodingRecord[1];
+        }
+        internal PdfMatrix FindSymbol
+        {
+            get
+            {
+                return urlMap;
+            }
+            set
+            {
+                urlMap = value;
+            }
+        }
+        internal double[] ReplaceDeployment
+        {
+            get
+            {
+                return syncObjectHandle;
+            }
+            set
+            {
+                syncObjectHandle = value;
+            }
+        }
+        internal override EncodingRecord[] DisposeOptions
+        {
+            get
+            {
+                return handlerToken;
+            }
+        }
+        internal PdfStream DeployConfig(int timerList)
+        {
+            PdfStream a = null;
+            if (sessionSet.ContainsKey(timerList))
+            {
+                a = sessionSet[timerList];
+            }
+            return a;
+        }
+        /// <summary>
+        /// Codes map to themselves unchanged.
+        /// </summary>
+        internal override int PublishCondition(int timerList)
+        {
+            return timerList;
+        }
+        /// <summary>
+        /// Returns no outline, because glyphs come from the drawing streams in DeployConfig.
+        /// </summary>
+        protected override GlyphDefinition EnableTreeNode(int timerList)
+        {
+            return null;
+        }
+        internal override int CloseRegistry(string timerList)
+        {
+            int a = -1;
+            return a;
+        }
+
+        /// <summary>
+        /// For each named code, looks up its stream in the dictionary and keeps the decoded result
+        /// under that code. Names with no matching stream, or entries that are not streams, are
+        /// skipped, and the lookup returns null for them.
+        /// </summary>
+        internal void FormatStore(PdfCosDictionary timerList)
+        {
+            for (int a = 0; a < valuesHandle.Length; a++)
+            {
+                if (valuesHandle[a] != null)
+                {
+                    PdfCosStream keyStream = timerList[ProcessInvoker.SelectAssistant(11750) + valuesHandle[a]] as PdfCosStream;
+                    if (keyStream != null)
+                    {
+                        PdfStream b = keyStream.DecodedStream;
+                        sessionSet[a] = b;
+                    }
+                }
+            }
+        }        
+    }
+}
