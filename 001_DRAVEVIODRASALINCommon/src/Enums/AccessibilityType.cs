@@ -7,6 +7,7 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
     {
         Public = 0,
         Internal = 1,
-        All = 2
+        All = 2,
+        InternalOnly = Internal
     }
 }

@@ -45,6 +45,29 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
         ServerSourceList = 34,
         StaticAddresses = 35,
         //Things not to share with client side
-        JiraConfiguration = 36
+        JiraConfiguration = 36,
+        ProfileRelationship = RelationshipKeys,
+        EnhancedProfileMetadataRelationship = RelationshipKeys,
+        Relationship = RelationshipKeys,
+        ProfileIndustries = MyProfileIndustries,
+        ProfileSignInIndustries = MyProfileIndustries,
+        ProfileIndustriesEof = MyProfileIAIndustries,
+        ProfileSignInIndustriesIA = MyProfileIAIndustries,
+        ProfileProductGroups = ProductGroupKeys,
+        ProductGroupsProfileMetadataRelationship = ProductGroupKeys,
+        CdnSourceUrls = CdnSourceList,
+        GetCdnSourceItems = CdnSourceList,
+        ServerSourceUrls = ServerSourceList,
+        GetServerSourceItems = ServerSourceList,
+        StaticUrlMapping = StaticAddresses,
+        LifeCycleManagementDocument = LifeCycleManagementDocumentKey,
+        LIFE_CYCLE_MANAGEMENT_DOCUMENT_KEY = LifeCycleManagementDocumentKey,
+        ShowUserControl = ShowControlForClient,
+        AppsFlyerDevKey = AppsFlyerId,
+        ABPDIndustries = 37,
+        ACPDIndustries = 38,
+        LanguageLocalizationMapping = 39,
+        HMAAppVersion = 40,
+        ChinaProxyUrlForDocStore = ChinaDocumentsUrl
     }
 }

@@ -7,6 +7,18 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
     public enum BusinessStream
     {
         ElectrificationProducts=0,
-        IndustryAutomation=1
+        IndustryAutomation=1,
+        Undefined=2,
+        All=3,
+        Cpd=4,
+        Dravevio=5,
+        EOF=6,
+        WindSolar=7,
+        ElectrificationInfra=8,
+        Technology=9,
+        Utilities=10,
+        General=11,
+        NotSet=12,
+        Electrification=ElectrificationProducts
     }
 }

@@ -8,6 +8,10 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
     {
         Prod,
         Stage,
-        Test
+        Test,
+        Production = Prod,
+        Alpha = 3,
+        NotSet = 4,
+        None = NotSet
     }
 }

@@ -8,6 +8,7 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities
         NotReachable = 0,
         ReachableViaCarrierDataNetwork = 1,
         ReachableViaWiFiNetwork = 2,
-        ReachableViaUnknownNetwork = 3
+        ReachableViaUnknownNetwork = 3,
+        ReachableViaLAN = 4
     }
 }

@@ -6,6 +6,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
     public enum AuthClaim
     {
         Email = 0x1,
-        IsDravevioEmployee = 0x2
+        IsDravevioEmployee = 0x2,
+        IsInternalUser = IsDravevioEmployee
     }
 }

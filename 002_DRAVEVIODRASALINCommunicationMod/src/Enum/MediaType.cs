@@ -16,5 +16,18 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         Doc = 8,
         Txt = 9,
         Usdz = 10,
+        PDF = Pdf,
+        HTML = Html,
+        AVI = Avi,
+        PowerPoint = Ppt,
+        Excel = Xls,
+        Word = Doc,
+        TextFile = Txt,
+        ArFile = Usdz,
+        Ar = Usdz,
+        N = 11,
+        Rtf = 12,
+        Urz = 13,
+        Video = 14
     }
 }

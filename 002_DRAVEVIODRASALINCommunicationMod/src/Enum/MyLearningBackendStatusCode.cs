@@ -10,6 +10,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         UserNotFoundOnMyLearing = 2,
         UnableToRegister = 3,
         UnableToDeregister = 4,
-        MyLearingServerError = 5
+        MyLearingServerError = 5,
+        Success = Ok
     }
 }

@@ -14,5 +14,20 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         ImportedDocuments = 6,
         ExclusiveDocuments = 7,
         StoredDocuments = 8,
+        Exclusive = ExclusiveDocuments,
+        Favourite = Favorites,
+        KeyDocument = KeyDocuments,
+        None = 9,
+        CopiedPortfolio = 10,
+        CuratedFavoritesPortfolio = 11,
+        Presentation = 12,
+        PrivatePortfolio = 13,
+        PublicPublishedPortfolio = 14,
+        PublicUnpublishedPortfolio = 15,
+        Role = 16,
+        User = 17,
+        UserFavoriteFolder = 18,
+        UserFavourite = 19,
+        UserTopLevelFolder = 20
     }
 }

@@ -9,6 +9,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         ApplePushNotification = 1,
         FirebaseCloudMessaging = 2,
         WindowsPushNotification = 3,
-        PushyMe = 4
+        PushyMe = 4,
+        Firebase = FirebaseCloudMessaging
     }
 }

@@ -156,6 +156,150 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
         /// The description is the member name itself.
         /// </summary>
         [Description("MarketingSalesTileCN")]
-        MarketingSalesTileCN = 44
+        MarketingSalesTileCN = 44,
+
+        [Description("ADD_EVENT_TO_CALENDAR")]
+		ADD_EVENT_TO_CALENDAR = 45,
+
+        [Description("Add product to portfolio")]
+		AddProductToPortfolio = 46,
+
+        [Description("Case studies for china viewed")]
+		CaseStudiesForChinaViewed = 47,
+
+        [Description("Case studies viewed")]
+		CaseStudiesViewed = 48,
+
+        [Description("Click on document")]
+		ClickOnDocument = 49,
+
+        [Description("Click sub product from search list")]
+		ClickSubProductFromSearchList = 50,
+
+        [Description("Click sub product link")]
+		ClickSubProductLink = 51,
+
+        [Description("DOCUMENT_OPEN_PDF")]
+		DOCUMENT_OPEN_PDF = 52,
+
+        [Description("Dashboard campaign tile clicked")]
+		DashboardCampaignTileClicked = 53,
+
+        [Description("Dashboard contact tile clicked")]
+		DashboardContactTileClicked = 54,
+
+        [Description("Dashboard marketing sales tile clicked")]
+		DashboardMarketingSalesTileClicked = 55,
+
+        [Description("Display more tools")]
+		DisplayMoreTools = 56,
+
+        [Description("Displayed industry name")]
+		DisplayedIndustryName = 57,
+
+        [Description("Document user clicks on email button")]
+		DocumentUserClicksOnEmailButton = 58,
+
+        [Description("Document user clicks on share button")]
+		DocumentUserClicksOnShareButton = 59,
+
+        [Description("Download document")]
+		DownloadDocument = 60,
+
+        [Description("Download pdf lifecycle management")]
+		DownloadPdfLifecycleManagement = 61,
+
+        [Description("Download products from see more view")]
+		DownloadProductsFromSeeMoreView = 62,
+
+        [Description("Edit document")]
+		EditDocument = 63,
+
+        [Description("Favorites")]
+		Favorites = 64,
+
+        [Description("Filters on document and product section")]
+		FiltersOnDocumentAndProductSection = 65,
+
+        [Description("Hamburger menu item selected")]
+		HamburgerMenuItemSelected = 66,
+
+        [Description("My information")]
+		MyInformation = 67,
+
+        [Description("My portfolio portfolio created")]
+		MyPortfolioPortfolioCreated = 68,
+
+        [Description("My profile distributor mode changed")]
+		MyProfileDistributorModeChanged = 69,
+
+        [Description("My selection")]
+		MySelection = 70,
+
+        [Description("News item")]
+		NewsItem = 71,
+
+        [Description("On documents manager show details")]
+		OnDocumentsManagerShowDetails = 72,
+
+        [Description("Open a tool")]
+		OpenATool = 73,
+
+        [Description("Open business page in mobile app")]
+		OpenBusinessPageInMobileApp = 74,
+
+        [Description("Open document")]
+		OpenDocument = 75,
+
+        [Description("Open tool")]
+		OpenTool = 76,
+
+        [Description("PAGE_AhHighlights")]
+		PAGE_AhHighlights = 77,
+
+        [Description("Portfolio user clicks on share button")]
+		PortfolioUserClicksOnShareButton = 78,
+
+        [Description("Product information notification")]
+		ProductInformationNotification = 79,
+
+        [Description("Product price store website")]
+		ProductPriceStoreWebsite = 80,
+
+        [Description("Profile selected values")]
+		ProfileSelectedValues = 81,
+
+        [Description("Scan")]
+		Scan = 82,
+
+        [Description("Scan failed")]
+		ScanFailed = 83,
+
+        [Description("Search document")]
+		SearchDocument = 84,
+
+        [Description("Search documentation filter")]
+		SearchDocumentationFilter = 85,
+
+        [Description("Select from list")]
+		SelectFromList = 86,
+
+        [Description("Set industry")]
+		SetIndustry = 87,
+
+        [Description("Show docs taken")]
+		ShowDocsTaken = 88,
+
+        [Description("Text search")]
+		TextSearch = 89,
+
+        [Description("View events")]
+		ViewEvents = 90,
+
+        [Description("View lorvi rio")]
+		ViewLorviRio = 91,
+
+        [Description("Webinars viewed")]
+		WebinarsViewed = 92
     }
 }

@@ -8,5 +8,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Model.AhEvents
         NoEvent = 0,
         UpToDate = 1,
         NeedsUpdating = 2,
+        NoChange = UpToDate,
+        NoEventsAvailable = NoEvent
     }
 }
