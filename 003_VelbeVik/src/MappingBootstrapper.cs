@@ -6,8 +6,15 @@ using DRAVEVIO.DRASALIN.CommunicationModel;
 using DRAVEVIO.DRASALIN.Common.Helper;
 using AutoMapper;
 using System;
-using ContentType = DRAVEVIO.DRASALIN.CommunicationModel.ContentType;
-using PortfolioContentDto = DRAVEVIO.DRASALIN.CommunicationModel.PortfolioContentDto;
+using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
+using ContentType = DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType;
+using PortfolioContentDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent;
+using PortfolioMetaDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioMeta;
+using PortfolioUploadDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioUpload;
+using ContentItemDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.ContentItem;
+using GeoCoordinates = DRAVEVIO.DRASALIN.CommunicationModel.Model.GeoCoordinates;
+using PartnerDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Partners.Partner;
+using PartnerWithProductCidsDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Partners.PartnerWithProductCids;
 
 namespace VelbeVik
 {
@@ -19,6 +26,7 @@ namespace VelbeVik
             // mapping call.
             Mapper.Initialize(cfg =>
             {
+                cfg.UsePublicSourceExtensionMethodsOnly();
 
                 // The stored Gid is a string and the message Gid a Guid, so each direction needs
                 // its own conversion.
@@ -32,7 +40,7 @@ namespace VelbeVik
 
                 // Only PDF and LocalDocument count as documents; every other content type maps
                 // with IsDocument false.
-                cfg.CreateMap<PortfolioContentDto, PortfolioContentBO>().ForMember(x => x.IsDocument, opt => opt.MapFrom(pcd => pcd.ContentType == DRAVEVIO.DRASALIN.CommunicationModel.ContentType.PDF || pcd.ContentType == DRAVEVIO.DRASALIN.CommunicationModel.ContentType.LocalDocument))
+                cfg.CreateMap<PortfolioContentDto, PortfolioContentBO>().ForMember(x => x.IsDocument, opt => opt.MapFrom(pcd => pcd.ContentType == ContentType.PDF || pcd.ContentType == ContentType.LocalDocument))
                 .ForMember(x => x.Type, opt => opt.MapFrom(pcd => pcd.LinkedItemType))
                 .WithStringToGuid(x => x.PortfolioGid, y => y.PortfolioGid)
                 .ReverseMap().ForMember(x => x.LinkedItemType, opt => opt.MapFrom(pcb => pcb.Type))
@@ -45,11 +53,8 @@ namespace VelbeVik
 
                 cfg.CreateMap<PortfolioMetaDto, PortfolioUploadDto>().WithGuidToString(pud => pud.Gid, pmd => pmd.Gid);
 
-                cfg.CreateMap<PdfPage, PdfPageNO>().WithStringToGuid(pn => pn.Gid, p => p.Gid)
-                .WithStringToGuid(pn => pn.DocumentGid, p => p.DocumentGid)
-                .ReverseMap()
-                .WithGuidToString(p => p.Gid, pn => pn.Gid)
-                .WithGuidToString(p => p.DocumentGid, ppn => ppn.DocumentGid);
+                // PdfPage and PdfPageNO both hold their Gids as Guid, so they map as they are.
+                cfg.CreateMap<PdfPage, PdfPageNO>().ReverseMap();
 
                 cfg.CreateMap<LocalDocument, LocalDocumentBO>().WithStringToGuid(ld => ld.Gid, ldd => ldd.Gid)
                 .ReverseMap()
@@ -62,7 +67,7 @@ namespace VelbeVik
                 .ForMember(pcb => pcb.IsDocument, opt => opt.MapFrom(src => true));
 
                 cfg.CreateMap<PortfolioContentBO, PortfolioContentDto>()
-                .ForMember(pcd => pcd.UrlName, opt => opt.MapFrom(pcb => ((int) pcb.ContentType == (int) DRAVEVIO.DRASALIN.CommunicationModel.ContentType.Link) ? pcb.Name : string.Empty))
+                .ForMember(pcd => pcd.UrlName, opt => opt.MapFrom(pcb => ((int) pcb.ContentType == (int) ContentType.Link) ? pcb.Name : string.Empty))
                 .ForMember(pcd => pcd.LinkedItemType, opt => opt.MapFrom(pcb => pcb.Type))
                 .WithGuidToString(pcd => pcd.PortfolioGid, opt => opt.PortfolioGid);
 

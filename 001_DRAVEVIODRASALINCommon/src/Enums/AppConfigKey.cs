@@ -66,8 +66,9 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
         AppsFlyerDevKey = AppsFlyerId,
         ABPDIndustries = 37,
         ACPDIndustries = 38,
-        LanguageLocalizationMapping = 39,
+        LanguageLocalizationMapping = CountryLanguageMapping,
         HMAAppVersion = 40,
-        ChinaProxyUrlForDocStore = ChinaDocumentsUrl
+        ChinaProxyUrlForDocStore = ChinaDocumentsUrl,
+        NewsVideo = VideoInfo
     }
 }

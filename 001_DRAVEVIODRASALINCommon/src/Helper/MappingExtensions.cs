@@ -1,11 +1,23 @@
 using System;
+using System.Collections.Generic;
 using System.Linq.Expressions;
+using System.Reflection;
 using AutoMapper;
 
 namespace DRAVEVIO.DRASALIN.Common.Helper
 {
     public static class MappingExtensions
     {
+        /// <summary>
+        /// AutoMapper 8 offers every extension method of Enumerable as a source member, private ones included;
+        /// net10.0's private constrained ones (MaxFloat&lt;T&gt;, ...) make it throw, so only the public ones stay.
+        /// </summary>
+        public static void UsePublicSourceExtensionMethodsOnly(this IProfileExpression cfg)
+        {
+            var methods = (List<MethodInfo>)typeof(Profile).GetField("_sourceExtensionMethods", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cfg);
+            methods.RemoveAll(m => !m.IsPublic);
+        }
+
         public static object Map(this object @this, Type destinationType)
         {
             // Throws on a null source because GetType is called on it, unlike the generic overload

@@ -159,6 +159,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         WebLink = 524368,
         WhyJourneyConnect = 524369,
         PDF = Pdf,
-        CustomUrl = 524370
+        CustomUrl = 524370,
+        CoreStudio = 524371
     }
 }

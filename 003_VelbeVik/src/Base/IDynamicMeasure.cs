@@ -1,4 +1,3 @@
-using VelbeVik.Pages.GenericViews;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
 

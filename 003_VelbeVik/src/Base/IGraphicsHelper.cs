@@ -1,4 +1,3 @@
-using VelbeVik.Pages.GenericViews;
 using Xamarin.Forms;
 
 namespace VelbeVik.Base

@@ -1,7 +1,6 @@
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.SubViews.Base;
-using VelbeVik.ViewModels.SettingsConfigurationUpload;
 using VelbeVik.Utilities;
 using Xamarin.Forms;
 using AbsoluteLayout = VelbeVik.SubViews.Base.AbsoluteLayout;

@@ -9,5 +9,9 @@ namespace VelbeVik.Controls
     public class IconStyle
     {
         public ImageProxy Icon { get; set; }
+
+        public Color BackgroundColor { get; set; }
+
+        public Color BackgroundDisabledColor { get; set; }
     }
 }

@@ -51,7 +51,7 @@ namespace VelbeVik.Controls
         /// Children are only added to the view at the next layout; minimumWidth sizes a
         /// TileButtonBase2 to its content, at least the minimum button width.
         /// </summary>
-        public void AddChildWithSpacing(View child, bool shouldAddSpacing, bool minimumWidth = false)
+        public void AddChildWithSpacing(View child, bool shouldAddSpacing = true, bool minimumWidth = false)
         {
             _childrenWithSpacing.Add(Tuple.Create(child, shouldAddSpacing, minimumWidth));
         }

@@ -1,9 +1,9 @@
 using VelbeVik.Utilities;
-using VelbeVik.ViewModels.SettingsConfigurationUpload;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Base.GenericView;
 using Xamarin.Forms;
+using ContentView = Xamarin.Forms.ContentView;
 using System;
 using System.Threading.Tasks;
 

@@ -43,11 +43,13 @@ namespace VelbeVik.Navigator
         
         /// <summary>
         /// The flags control history and layout: addToNavStack false shows the view without
-        /// recording it for back navigation.
+        /// recording it for back navigation; clearStack and forceRestart show it as a new root,
+        /// dropping the history.
         /// </summary>
         Task<bool> ShowView(NavigationTypeKey navigationTypeKey, object navigationParameter = null, bool forward = true,
             bool addToNavStack = true, 
-            bool forceSingleView = false, bool navigationFromSearchHeader = false);
+            bool forceSingleView = false, bool navigationFromSearchHeader = false,
+            bool clearStack = false, bool forceRestart = false);
 
         Task<bool> ShowRootView(NavigationTypeKey navigationTypeKey, object navigationParameter = null);
         Task<bool> ShowModal(NavigationTypeKey navigationTypeKey, object navigationParameter = null);

@@ -46,6 +46,7 @@ using VelbeVik.SubViews.Sales;
 using VelbeVik.SubViews.Settings;
 using VelbeVik.SubViews.StickyHeader;
 using VelbeVik.SubViews.Trainings;
+using VelbeVik.SubViews.Tools;
 using VelbeVik.SubViews.WebinarsAndCaseStudy;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
@@ -116,6 +117,16 @@ namespace VelbeVik.Navigator
 
         public async Task<ContentView> GenerateViewWithDataFor(NavigationTypeKey navigationTypeKey, object navigationParameter)
         {
+            // Keys that only say "show this element" (sub-navigation, content, overview) have no
+            // route of their own: the element's content type picks the view, as it does when the
+            // navigator shows an element.
+            if (!HasRoute(navigationTypeKey) && navigationParameter is NavigationElement element
+                && element.ContentItem != null && ViewTypesForContentTypes.TryGetValue(element.ContentItem.Type, out var viewType))
+            {
+                element.ViewType = viewType;
+                return await GenerateViewWithDataFor(element);
+            }
+
             var viewMetadata = await GetNavigationMetadata(navigationTypeKey);
             var view = (ContentView)Resolver.Resolve(viewMetadata.ViewType);
 
@@ -149,8 +160,209 @@ namespace VelbeVik.Navigator
             return viewModel;
         }
 
+        /// <summary>
+        /// The menus, the dashboard tiles and the navigators name views by keys of their own; each
+        /// such key shows the view that this factory creates for the key it maps to here.
+        /// </summary>
+        private static readonly Dictionary<NavigationTypeKey, NavigationTypeKey> KeyAliases = new Dictionary<NavigationTypeKey, NavigationTypeKey>
+            {
+                // the enum's own names
+                { NavigationTypeKey.MyProducts, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.MyIndustry, NavigationTypeKey.MyIndustryStickyHeaderView },
+                { NavigationTypeKey.MyBusiness, NavigationTypeKey.MyBusinessView },
+                { NavigationTypeKey.Tools, NavigationTypeKey.MyTools },
+                { NavigationTypeKey.MyServices, NavigationTypeKey.MyServicesStickyHeaderView },
+                { NavigationTypeKey.Business, NavigationTypeKey.BusinessPageView },
+                { NavigationTypeKey.IAServices, NavigationTypeKey.IAServicesStickyHeaderView },
+                { NavigationTypeKey.AtoZ, NavigationTypeKey.AZView },
+                { NavigationTypeKey.AToZ, NavigationTypeKey.AZView },
+                { NavigationTypeKey.FullTextSearch, NavigationTypeKey.FullTextSearchView },
+                { NavigationTypeKey.News, NavigationTypeKey.NewsOverviewStickyHeaderView },
+                { NavigationTypeKey.MySelection, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.Portfolio, NavigationTypeKey.PortfolioView },
+                { NavigationTypeKey.PortfolioDraft, NavigationTypeKey.PortfolioMangerView },
+                { NavigationTypeKey.Events, NavigationTypeKey.EventsView },
+                { NavigationTypeKey.EventDetails, NavigationTypeKey.EventsDetailsView },
+                { NavigationTypeKey.PresentationModeDocument, NavigationTypeKey.PresentationMode },
+                { NavigationTypeKey.LanguageAndCountryDownloadSelectorPage, NavigationTypeKey.LanguageAndCountriesView },
+                { NavigationTypeKey.ContentDownloadPage, NavigationTypeKey.ContentDownloadView },
+                { NavigationTypeKey.SalesModeStartSlide, NavigationTypeKey.SalesPageView },
+                { NavigationTypeKey.ContactInformation, NavigationTypeKey.ContactInformationView },
+                { NavigationTypeKey.ContactInformationDetails, NavigationTypeKey.ContactInformationDetailView },
+                { NavigationTypeKey.BarcodeScanner, NavigationTypeKey.Barcode },
+                { NavigationTypeKey.PdfDocumentsList, NavigationTypeKey.CreatedDocumentListView },
+                { NavigationTypeKey.MySelectionPdfList, NavigationTypeKey.PdfList },
+                { NavigationTypeKey.MySelectionImportedDocumentsList, NavigationTypeKey.ImportedDocument },
+                { NavigationTypeKey.MySelectionStoredPdfList, NavigationTypeKey.StoredDocumentsList },
+                { NavigationTypeKey.ContentAvailable, NavigationTypeKey.NewContent },
+                { NavigationTypeKey.PortfolioFolder, NavigationTypeKey.PortfolioFolderView },
+                { NavigationTypeKey.EditPortfolioFolder, NavigationTypeKey.EditPortfolioFolderView },
+                { NavigationTypeKey.RenamePdfFile, NavigationTypeKey.RenamePdfFileName },
+                { NavigationTypeKey.Product, NavigationTypeKey.ProductView },
+                { NavigationTypeKey.OfferingContent, NavigationTypeKey.OfferingContentView },
+                { NavigationTypeKey.ProductLine, NavigationTypeKey.ProductLineView },
+                { NavigationTypeKey.SubProductDetail, NavigationTypeKey.ProductDetailView },
+                { NavigationTypeKey.SubProductFilter, NavigationTypeKey.ProductFilterView },
+                { NavigationTypeKey.Application, NavigationTypeKey.ApplicationArea },
+                { NavigationTypeKey.InstallBase, NavigationTypeKey.InstallBaseView },
+                { NavigationTypeKey.InstallBaseContent, NavigationTypeKey.InstallBaseContentView },
+                { NavigationTypeKey.ServiceOffering, NavigationTypeKey.ServiceOfferingView },
+                { NavigationTypeKey.ServiceOfferingContent, NavigationTypeKey.ServiceOfferingContentView },
+                { NavigationTypeKey.SalesModeEndSlide, NavigationTypeKey.PresentationEndSlideView },
+                { NavigationTypeKey.SearchShowMore, NavigationTypeKey.ShowMoreView },
+                { NavigationTypeKey.MyProfile, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.WechatContact, NavigationTypeKey.WeChatContactView },
+                { NavigationTypeKey.Partners, NavigationTypeKey.PartnersView },
+                { NavigationTypeKey.NewsOverviewList, NavigationTypeKey.NewsOverview },
+                { NavigationTypeKey.TrainingDetail, NavigationTypeKey.TrainingDetailView },
+                { NavigationTypeKey.Notifications, NavigationTypeKey.NotificationsOverviewStickyHeaderView },
+                { NavigationTypeKey.NewsNotificationsOverviewList, NavigationTypeKey.NotificationsOverview },
+                { NavigationTypeKey.NewsNotificationsOverviewContent, NavigationTypeKey.NotificationContent },
+                { NavigationTypeKey.BusinessContent, NavigationTypeKey.BusinessViewContent },
+                { NavigationTypeKey.OurBusinessPage, NavigationTypeKey.BusinessPageView },
+                { NavigationTypeKey.AdHocEvent, NavigationTypeKey.AdHocEventView },
+                { NavigationTypeKey.BusinessStreamSelectorView, NavigationTypeKey.BusinessStreamSelector },
+                { NavigationTypeKey.UserPreferencesView, NavigationTypeKey.UserPreferences },
+                { NavigationTypeKey.ProductComments, NavigationTypeKey.CommentView },
+                { NavigationTypeKey.CaseStudy, NavigationTypeKey.CaseStudyWebinar },
+                { NavigationTypeKey.LoadingContentView, NavigationTypeKey.LoadingContent },
+                { NavigationTypeKey.EFinderSearch, NavigationTypeKey.EFinderSearchView },
+                { NavigationTypeKey.PriceList, NavigationTypeKey.PriceListView },
+                // the hamburger menu's GoTo keys
+                { NavigationTypeKey.GoToUpdateContentAvailable, NavigationTypeKey.NewContent },
+                { NavigationTypeKey.GoToMyIndustry, NavigationTypeKey.MyIndustryStickyHeaderView },
+                { NavigationTypeKey.GoToServiceDashboard, NavigationTypeKey.IAServicesStickyHeaderView },
+                { NavigationTypeKey.GoToNews, NavigationTypeKey.EventsView },
+                { NavigationTypeKey.GoToMyTools, NavigationTypeKey.MyTools },
+                { NavigationTypeKey.GoToMySelection, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.GoToSettings, NavigationTypeKey.Settings },
+                { NavigationTypeKey.GoToDocumentDownloadManager, NavigationTypeKey.DocumentsManager },
+                { NavigationTypeKey.GoToDocumentCategories, NavigationTypeKey.DocumentationSection },
+                { NavigationTypeKey.GoToContactInfo, NavigationTypeKey.ContactInformationView },
+                { NavigationTypeKey.GoToLibrary, NavigationTypeKey.NotificationsOverviewStickyHeaderView },
+                { NavigationTypeKey.GoToMyPortfolio, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.GoToMyOffering, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.GoToMyBusinessTreeAsPrimary, NavigationTypeKey.MyBusinessView },
+                { NavigationTypeKey.GoToEbDownloadSelection, NavigationTypeKey.WebinarsAndCaseStudy },
+                { NavigationTypeKey.GoToBarcodeScan, NavigationTypeKey.Barcode },
+                { NavigationTypeKey.GoToSearchResult, NavigationTypeKey.FullTextSearchView },
+                { NavigationTypeKey.GoToMyProfile, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.GoToWhatsNew, NavigationTypeKey.WhatsNew },
+                { NavigationTypeKey.GoToAHEventBrowser, NavigationTypeKey.AdHocEventView },
+                { NavigationTypeKey.GoToService, NavigationTypeKey.MyServicesStickyHeaderView },
+                // the dashboard tiles
+                { NavigationTypeKey.Home, NavigationTypeKey.Dashboard },
+                { NavigationTypeKey.DashboardView, NavigationTypeKey.Dashboard },
+                { NavigationTypeKey.MyOfferingTabPage, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.OfferingPage, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.MyProductView, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.IndustriesPage, NavigationTypeKey.MyIndustryStickyHeaderView },
+                { NavigationTypeKey.MyIndustryView, NavigationTypeKey.MyIndustryStickyHeaderView },
+                { NavigationTypeKey.BusinessesPage, NavigationTypeKey.MyBusinessView },
+                { NavigationTypeKey.WebinarsPage, NavigationTypeKey.WebinarsAndCaseStudy },
+                { NavigationTypeKey.AdHocEventPage, NavigationTypeKey.AdHocEventView },
+                { NavigationTypeKey.EFinder, NavigationTypeKey.EFinderSearchView },
+                { NavigationTypeKey.EFinderPage, NavigationTypeKey.EFinderSearchView },
+                { NavigationTypeKey.ServicePage, NavigationTypeKey.MyServicesStickyHeaderView },
+                { NavigationTypeKey.ToolsPage, NavigationTypeKey.MyTools },
+                { NavigationTypeKey.MoreTools, NavigationTypeKey.MyTools },
+                { NavigationTypeKey.Scanner, NavigationTypeKey.Barcode },
+                { NavigationTypeKey.MySelectionList, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.MySelectionView, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.SharePointPage, NavigationTypeKey.DocumentsBrowser },
+                { NavigationTypeKey.DocumentsBrowserContext, NavigationTypeKey.DocumentsBrowser },
+                { NavigationTypeKey.Documentation, NavigationTypeKey.DocumentationSection },
+                { NavigationTypeKey.NewsList, NavigationTypeKey.NewsOverviewStickyHeaderView },
+                { NavigationTypeKey.NewsListView, NavigationTypeKey.NewsOverviewStickyHeaderView },
+                { NavigationTypeKey.NewsNotifications, NavigationTypeKey.NotificationsOverviewStickyHeaderView },
+                { NavigationTypeKey.EventBrowser, NavigationTypeKey.EventsView },
+                { NavigationTypeKey.EventDetailView, NavigationTypeKey.EventsDetailsView },
+                { NavigationTypeKey.TrainingListView, NavigationTypeKey.Trainings },
+                { NavigationTypeKey.LearningCenter, NavigationTypeKey.Trainings },
+                { NavigationTypeKey.TrainingDetails, NavigationTypeKey.TrainingDetailView },
+                { NavigationTypeKey.Settings_Contact, NavigationTypeKey.ContactInformationView },
+                { NavigationTypeKey.ProfileInfoView, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.GenericUserProfileView, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.ChinaPriceList, NavigationTypeKey.PriceListView },
+                { NavigationTypeKey.MyPortfolioFolder, NavigationTypeKey.PortfolioFolderView },
+                // the pages and views
+                { NavigationTypeKey.SplashScreen, NavigationTypeKey.LoadingContent },
+                { NavigationTypeKey.Instructions, NavigationTypeKey.WelcomeVelbeVikView },
+                { NavigationTypeKey.WelcomeView, NavigationTypeKey.WelcomeVelbeVikView },
+                { NavigationTypeKey.AppUpdateView, NavigationTypeKey.NewContent },
+                { NavigationTypeKey.Updates, NavigationTypeKey.NewContent },
+                { NavigationTypeKey.DocumentDetails, NavigationTypeKey.DocumentDetailView },
+                { NavigationTypeKey.DocumentManagerView, NavigationTypeKey.DocumentsManager },
+                { NavigationTypeKey.SubViewDocumentsManager, NavigationTypeKey.DocumentsManager },
+                { NavigationTypeKey.FullTextSearchShowMore, NavigationTypeKey.ShowMoreView },
+                { NavigationTypeKey.FullTextSearchMoreResultsView, NavigationTypeKey.ShowMoreView },
+                { NavigationTypeKey.ChangeDocumentNameView, NavigationTypeKey.RenamePdfFileName },
+                { NavigationTypeKey.CreateFolder, NavigationTypeKey.EditPortfolioFolderView },
+                { NavigationTypeKey.PortfolioRenameOrEdit, NavigationTypeKey.EditPortfolioFolderView },
+                { NavigationTypeKey.PortfolioHomePage, NavigationTypeKey.PortfolioView },
+                { NavigationTypeKey.PortfolioContent, NavigationTypeKey.PortfolioView },
+                { NavigationTypeKey.SubProduct, NavigationTypeKey.ProductDetailView },
+                { NavigationTypeKey.SubProductDetails, NavigationTypeKey.ProductDetailView },
+                { NavigationTypeKey.ProductFamily, NavigationTypeKey.ProductLineView },
+                { NavigationTypeKey.ProductCommentList, NavigationTypeKey.CommentView },
+                { NavigationTypeKey.ShowWeChatView, NavigationTypeKey.WeChatContactView },
+                { NavigationTypeKey.AllPartners, NavigationTypeKey.PartnersView },
+                { NavigationTypeKey.LoginModal, NavigationTypeKey.Login },
+                { NavigationTypeKey.PresentationEndSlide, NavigationTypeKey.PresentationEndSlideView },
+                { NavigationTypeKey.IAServicesContentView, NavigationTypeKey.IAServicesContent },
+                { NavigationTypeKey.OurBusinessesList, NavigationTypeKey.BusinessViewContent },
+                { NavigationTypeKey.OurBusinessViews, NavigationTypeKey.BusinessView },
+                { NavigationTypeKey.AdHocOverview, NavigationTypeKey.AdHocEventOverview },
+                { NavigationTypeKey.AdHocHighlights, NavigationTypeKey.AdHocEventHighlights },
+                { NavigationTypeKey.AdHocProducts, NavigationTypeKey.AdHocEventProducts },
+                { NavigationTypeKey.MyInstallBase, NavigationTypeKey.InstallBaseView },
+                { NavigationTypeKey.MyLifecycle, NavigationTypeKey.LifecycleManagement },
+                { NavigationTypeKey.NewsOverviewListView, NavigationTypeKey.NewsOverview },
+                { NavigationTypeKey.NewsOverviewSecondView, NavigationTypeKey.NewsOverviewContent },
+                { NavigationTypeKey.MyJump, NavigationTypeKey.NotificationContent },
+                { NavigationTypeKey.Content, NavigationTypeKey.MyIndustryContent },
+                { NavigationTypeKey.Overview, NavigationTypeKey.ProductView },
+                { NavigationTypeKey.ProductDetails, NavigationTypeKey.ProductView },
+                { NavigationTypeKey.PortfolioProductDetail, NavigationTypeKey.ProductView },
+                { NavigationTypeKey.ProductLineDetails, NavigationTypeKey.ProductLineView },
+                { NavigationTypeKey.PortfolioProductFamily, NavigationTypeKey.ProductLineView },
+                // the navigators' sticky-header roots and their content
+                { NavigationTypeKey.MyServiceRoot, NavigationTypeKey.MyServicesStickyHeaderView },
+                { NavigationTypeKey.MyServiceView, NavigationTypeKey.MyServicesContent },
+                { NavigationTypeKey.MyServicesRoot, NavigationTypeKey.MyServicesStickyHeaderView },
+                { NavigationTypeKey.BottomMyServices, NavigationTypeKey.MyServicesContent },
+                { NavigationTypeKey.OurBusinessRoot, NavigationTypeKey.BusinessView },
+                { NavigationTypeKey.BottomMyBusiness, NavigationTypeKey.BusinessViewContent },
+                { NavigationTypeKey.NewsRoot, NavigationTypeKey.NewsOverviewStickyHeaderView },
+                { NavigationTypeKey.NotificationsRoot, NavigationTypeKey.NotificationsOverviewStickyHeaderView },
+                { NavigationTypeKey.AdHocEventsRoot, NavigationTypeKey.AdHocEventView },
+                { NavigationTypeKey.AdHocEventList, NavigationTypeKey.AdHocEventContent },
+                { NavigationTypeKey.MyIndustryGridRoot, NavigationTypeKey.MyIndustryStickyHeaderView },
+                { NavigationTypeKey.MyIndustryListRoot, NavigationTypeKey.MyIndustryStickyHeaderView },
+                { NavigationTypeKey.MyIndustryGridView, NavigationTypeKey.MyIndustryContent },
+                { NavigationTypeKey.MyIndustryListView, NavigationTypeKey.MyIndustryContent },
+                { NavigationTypeKey.MyIndustryProductRoot, NavigationTypeKey.OfferingStickyHeaderView }
+            };
+
+        private static bool HasRoute(NavigationTypeKey navigationKey)
+        {
+            navigationKey = ToFactoryKey(navigationKey);
+            return navigationKey == NavigationTypeKey.Dashboard || navigationKey == NavigationTypeKey.DocumentationSection
+                   || BaseNavigationDictionary.ContainsKey(navigationKey);
+        }
+
+        /// <summary>
+        /// The key under which this factory creates the view for the given key.
+        /// </summary>
+        public static NavigationTypeKey ToFactoryKey(NavigationTypeKey navigationKey)
+        {
+            return KeyAliases.TryGetValue(navigationKey, out var factoryKey) ? factoryKey : navigationKey;
+        }
+
         private async Task<NavigationMetadata> GetNavigationMetadata(NavigationTypeKey navigationKey)
         {
+            navigationKey = ToFactoryKey(navigationKey);
+
             // These two keys are resolved here and never looked up in the base dictionary, which
             // holds no entry for them. The choice is made on every call, so a change of business
             // line or country takes effect on the next navigation without rebuilding the

@@ -38,6 +38,7 @@ using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.ProgressReporter;
 using VelbeVik.Services.Utilities;
 using ContentView = VelbeVik.Base.GenericView.ContentView;
+using PresentationMode = VelbeVik.Services.Portfolio.PresentationMode;
 
 namespace VelbeVik.Navigator
 {
@@ -620,7 +621,7 @@ namespace VelbeVik.Navigator
             {
                 // The element is reloaded by content key, so renamed titles and relations are
                 // picked up after a language change.
-                navigationHistoryElement.NavigationElement = _navigationElementService.GetForContentKey(navigationHistoryElement.NavigationElement.ContentItem.Key, reloadRelations: true, ignorePartial: false);
+                navigationHistoryElement.NavigationElement = _navigationElementService.GetForContentKey(navigationHistoryElement.NavigationElement.ContentItem.Key, true, false);
                 SetNavigationElementForProductLine(navigationHistoryElement.NavigationElement);
 
                 var viewLookUpDictionary = ContentTypeToViewTypeDictionary();
@@ -1230,8 +1231,13 @@ namespace VelbeVik.Navigator
             return viewType;
         }
 
-        public async Task<bool> ShowView(NavigationTypeKey navigationTypeKey, object navigationParameter = null, bool forward = true, bool addToNavStack = true, bool forceSingleView = false, bool navigationFromSearchHeader = false)
+        public async Task<bool> ShowView(NavigationTypeKey navigationTypeKey, object navigationParameter = null, bool forward = true, bool addToNavStack = true, bool forceSingleView = false, bool navigationFromSearchHeader = false, bool clearStack = false, bool forceRestart = false)
         {
+            if (clearStack || forceRestart)
+            {
+                return await ShowRootView(navigationTypeKey, navigationParameter);
+            }
+
             var allowed = await CheckIfNavigationAllowed();
             if (!allowed)
             {

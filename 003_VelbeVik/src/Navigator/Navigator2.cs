@@ -37,6 +37,7 @@ using VelbeVik.Base.GenericView;
 using VelbeVik.Base.GenericViewModel;
 using Autofac.Core;
 using ContentView = VelbeVik.Base.GenericView.ContentView;
+using PresentationMode = VelbeVik.Services.Portfolio.PresentationMode;
 
 
 namespace VelbeVik.Navigator
@@ -255,8 +256,13 @@ namespace VelbeVik.Navigator
             return true;
         }
 
-        public async Task<bool> ShowView(NavigationTypeKey navigationTypeKey, object navigationParameter = null, bool forward = true, bool addToNavStack = true, bool forceSingleView = false, bool navigationFromSearchHeader = false)
+        public async Task<bool> ShowView(NavigationTypeKey navigationTypeKey, object navigationParameter = null, bool forward = true, bool addToNavStack = true, bool forceSingleView = false, bool navigationFromSearchHeader = false, bool clearStack = false, bool forceRestart = false)
         {
+            if (clearStack || forceRestart)
+            {
+                return await ShowRootView(navigationTypeKey, navigationParameter);
+            }
+
             await _coreFactory.CreateCore(navigationTypeKey).ShowView(navigationTypeKey, navigationParameter, forward, addToNavStack, forceSingleView);
             return true;
         }
@@ -660,7 +666,7 @@ namespace VelbeVik.Navigator
                 if (mode == PresentationMode.OnlineLoadingRemote)
                 {
                     //wait for network manager to recover connection
-                    while (Resolver.Resolve<INetworkManager>().IsKnownOffline)
+                    while (!Resolver.Resolve<INetworkManager>().IsConnected)
                     {
                         Thread.Sleep(100); /* Rough value for RTT for now */
                     }
@@ -1492,11 +1498,11 @@ namespace VelbeVik.Navigator
             {
                 if (IsStickyHeaderMode && StickyHeaderContainer.CurrentView == CurrentNavigationHistoryElement.View)
                 {
-                    await CurrentNavigablePage.SwitchView((ContentView)StickyHeaderContainer, forward: false, onViewChange: OnViewChangedBack);
+                    await CurrentNavigablePage.SwitchView((ContentView)StickyHeaderContainer, forward: false, beforeViewAction: OnViewChangedBack);
                 }
                 else
                 {
-                    await CurrentNavigablePage.SwitchView(CurrentNavigationHistoryElement.View, forward: false, onViewChange: OnViewChangedBack);
+                    await CurrentNavigablePage.SwitchView(CurrentNavigationHistoryElement.View, forward: false, beforeViewAction: OnViewChangedBack);
                 }
             }
 
@@ -2322,7 +2328,7 @@ namespace VelbeVik.Navigator
                     return;
                 }
 
-                await StickyHeaderContainer.SetContentView(CurrentNavigationHistoryElement.View, forward: true);
+                await StickyHeaderContainer.SetContentView(CurrentNavigationHistoryElement.View, true);
                 await OnViewChangedBack();
             }
 

@@ -2,9 +2,11 @@ using VelbeVik.Base.GenericView;
 using VelbeVik.Pages.Base;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
+using VelbeVik.Utilities;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
 
 namespace VelbeVik.Pages
 {

@@ -1,5 +1,4 @@
 using VelbeVik.Base.GenericViewModel;
-using VelbeVik.Base.StaticHelper;
 using VelbeVik.Navigator;
 using VelbeVik.Resources;
 using VelbeVik.Services.Language;
@@ -11,9 +10,8 @@ using DRAVEVIO.DRASALIN.Common.Helper.Migrations;
 using System;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Helper;
-using DRAVEVIO.DRASALIN.Common.Logging.LoggingStrategy;
-using DRAVEVIO.DRASALIN.Common.Utilities.Logging;
 using Xamarin.Forms;
+using PresentationMode = VelbeVik.Services.Portfolio.PresentationMode;
 
 namespace VelbeVik.Pages
 {

@@ -11,6 +11,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
+using TopBarDynamicItem = VelbeVik.Controls.TopBar.TopBarDynamicItem;
 
 namespace VelbeVik.Pages
 {

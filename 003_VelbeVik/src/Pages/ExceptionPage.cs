@@ -4,6 +4,7 @@ using VelbeVik.Pages.Base;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
 
 namespace VelbeVik.Pages
 {

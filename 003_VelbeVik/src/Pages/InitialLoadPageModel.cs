@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using ICurrentNavigablePageHolder = VelbeVik.Navigator.ICurrentNavigablePageHolder;
 using IFileSystem = VelbeVik.Services.FileSystem.IFileSystem;
 using IPathManager = VelbeVik.Services.FileSystem.IPathManager;
+using VelbeVik.Services.Navigation;
 
 namespace VelbeVik.Pages
 {

@@ -5,6 +5,7 @@ using VelbeVik.Controls.TopBar;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
+using TopBarDynamicItem = VelbeVik.Controls.TopBar.TopBarDynamicItem;
 
 namespace VelbeVik.Pages
 {

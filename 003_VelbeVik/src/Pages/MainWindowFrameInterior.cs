@@ -13,12 +13,9 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Messaging;
-using VelbeVik.Sharp.DRAVEVIO.Forms;
 using VelbeVik.SubViews;
 using VelbeVik.SubViews.Base;
 using VelbeVik.SubViews.Settings;
-using VelbeVik.SubViews.SharedPresentation;
-using VelbeVik.SubViews.Test;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
@@ -144,9 +141,9 @@ namespace VelbeVik.Pages
             _resumeSalesModeCommand = new DelegateCommand(ResumeSalesMode);
 
             _messenger = Resolver.Resolve<IMessenger>();
-            _messenger.Subscribe<IMessenger>(this, MessageKeys.NavigationChanged, NavigationChangedActionAsync);
-            _messenger.Subscribe<IMessenger>(this, MessageKeys.NavigationChanging, OnNavigationChanging);
-            _messenger.Subscribe<IMessenger>(this, MessageKeys.NavigationBack, OnNavigationBack);
+            _messenger.Subscribe(this, MessageKeys.NavigationChanged, NavigationChangedActionAsync);
+            _messenger.Subscribe(this, MessageKeys.NavigationChanging, OnNavigationChanging);
+            _messenger.Subscribe(this, MessageKeys.NavigationBack, OnNavigationBack);
 
             SetTitleBarColors(false);
             _topBarItems = new List<TopBarItem>();

@@ -12,7 +12,7 @@ namespace VelbeVik.Utilities
         /// Converts a pixel offset to a row index, assuming equal row heights; with rows 40 high,
         /// offset 130 gives 3. An empty layout gives 0 instead of dividing by zero.
         /// </summary>
-        public static int OffsetToIterator(BasicDynamicLayout layout, int offset)
+        public static int OffsetToIterator(this BasicDynamicLayout layout, int offset)
         {
             var rowHeight = GetRowHeight(layout);
             if (rowHeight <= 0)
@@ -23,7 +23,7 @@ namespace VelbeVik.Utilities
             return offset / rowHeight;
         }
 
-        public static int IteratorToOffset(BasicDynamicLayout layout, int iterator)
+        public static int IteratorToOffset(this BasicDynamicLayout layout, int iterator)
         {
             return iterator * GetRowHeight(layout);
         }

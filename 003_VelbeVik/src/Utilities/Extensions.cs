@@ -12,9 +12,18 @@ namespace VelbeVik.Utilities
     public static class Extensions
     {
         /// <summary>
+        /// Binds the label's text to the given path of its binding context.
+        /// </summary>
+        public static Label Bind(this Label label, string path)
+        {
+            label.SetBinding(Label.TextProperty, path);
+            return label;
+        }
+
+        /// <summary>
         /// Uses the layout helper only on the first load; later passes call Layout directly.
         /// </summary>
-        public static void GoodLayout(this VisualElement element, Rectangle rect, bool initialLoad)
+        public static void GoodLayout(this VisualElement element, Rectangle rect, bool initialLoad = false)
         {
             if (initialLoad)
             {

@@ -28,5 +28,7 @@ namespace VelbeVik.Utilities
             Top = top;
             Bottom = bottom;
         }
+
+        public bool Compare(SafeArea other) => AppConstants.Compare(this, other);
     }
 }

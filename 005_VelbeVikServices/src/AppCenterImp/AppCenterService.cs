@@ -1,4 +1,3 @@
-using VelbeVik.Services.Utilities.Constants;
 using DRAVEVIO.DRASALIN.Common.Gateways;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;

@@ -202,7 +202,7 @@ namespace VelbeVik.Services.Authentication
                 return true;
             }
 
-            return _authToken.GetClaim(AuthClaim.IsInternalUser);
+            return _authToken.GetClaim(AuthClaim.IsInternalUser, false);
         }
 
         private AuthToken GetAuthToken()

@@ -11,5 +11,11 @@ namespace VelbeVik.Services.ClientSettings
         Disabled,
         OnlyContent,
         ContentAndDocuments,
+        ApplicationOnly,
+        Off = Disabled,
+        None = Disabled,
+        Manual = Disabled,
+        ContentOnly = OnlyContent,
+        AppAndContent = ContentAndDocuments
     }
 }

@@ -12,7 +12,9 @@ namespace VelbeVik.Services.ClientSettings
         public enum CdnSourceEnums
         {
             Direct,
-            Auto
+            Auto,
+            Global,
+            Chinese
         }
 
         /// <summary>

@@ -9,5 +9,8 @@ namespace VelbeVik.Services.Contact
         Service,
         Superuser,
         Servicedesk,
+        Region,
+        TechnicalService,
+        ServiceDesk = Servicedesk
     }
 }

@@ -1,5 +1,6 @@
 namespace VelbeVik.Services.ContentItem
 {
+    using Navigation = VelbeVik.Services.Navigation.NavigationItem;
     using System;
     using System.Collections.Generic;
     using System.Linq;

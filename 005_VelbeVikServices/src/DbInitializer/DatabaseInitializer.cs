@@ -7,7 +7,6 @@ using VelbeVik.Services.Events;
 using VelbeVik.Services.Feature;
 using VelbeVik.Services.FileSystem;
 using VelbeVik.Services.Image;
-using VelbeVik.Services.Image.Repositories;
 using VelbeVik.Services.Label;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
@@ -26,14 +25,12 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.Services.Webinars;
 using VelbeVik.SubViews.DashboardDynamicTiles;
-using DRAVEVIO.DRASALIN.Common.ComponentModel.Extensions;
 using DRAVEVIO.DRASALIN.Common.Helper.Migrations;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using SQLite;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VelbeVik.Services.StartupAndConfig.ApplicationSettings;
 using VelbeVik.Services.ContentItem;
 
 namespace VelbeVik.Services.DbInitializer

@@ -7,6 +7,10 @@ namespace VelbeVik.Services.Document
     {
         Internal,
         External,
-        All
+        All,
+        Both = All,
+        General = External,
+        PublicOnly = External,
+        InternalTypeOnly = Internal
     }
 }

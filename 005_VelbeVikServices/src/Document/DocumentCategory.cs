@@ -36,6 +36,18 @@ namespace VelbeVik.Services.Document
         Report = 26,
         Article = 27,
         Guideline = 28,
-        TenderSpecification = 29
+        TenderSpecification = 29,
+        None = 30,
+        Unknown = 31,
+        Application = 32,
+        Legal = 33,
+        ProductConfigurationTool = 34,
+        RuleSet = 35,
+        Clips = 36,
+        Catalog = 37,
+        Datasheet = 38,
+        Certification = 39,
+        Video = 40,
+        Other = 41
     }
 }

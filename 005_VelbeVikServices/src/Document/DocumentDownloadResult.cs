@@ -9,5 +9,7 @@ namespace VelbeVik.Services.Document
         Success,
         NoVpn,
         InvalidFileType,
+        Downloaded = Success,
+        DocumentDownloadedSuccessfully = Success
     }
 }

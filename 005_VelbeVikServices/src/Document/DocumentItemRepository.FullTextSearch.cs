@@ -1,5 +1,6 @@
 namespace VelbeVik.Services.Document
 {
+    using DataAccess = VelbeVik.Services.Utilities.DataAccess;
     using System.Collections.Generic;
     using System.Linq;
     using VelbeVik.Services.Base.Fts;

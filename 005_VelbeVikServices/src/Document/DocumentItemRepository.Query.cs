@@ -1,5 +1,6 @@
 namespace VelbeVik.Services.Document
 {
+    using DataAccess = VelbeVik.Services.Utilities.DataAccess;
     using System.Collections.Generic;
     using System.Linq;
     using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
@@ -9,7 +10,6 @@ namespace VelbeVik.Services.Document
     using VelbeVik.Services.Navigation;
     using VelbeVik.Services.Portfolio;
     using VelbeVik.Services.Utilities.DataAccess;
-    using VelbeVik.Services.Utilities.Extensions;
 
     /// <summary>
     /// Represents the built-in repository for the document items.

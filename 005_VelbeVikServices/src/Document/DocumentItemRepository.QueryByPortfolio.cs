@@ -1,5 +1,6 @@
 namespace VelbeVik.Services.Document
 {
+    using DataAccess = VelbeVik.Services.Utilities.DataAccess;
     using System.Collections.Generic;
     using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
     using VelbeVik.Services.Base.Repository;
@@ -7,7 +8,6 @@ namespace VelbeVik.Services.Document
     using VelbeVik.Services.ClientSettings;
     using VelbeVik.Services.Portfolio;
     using VelbeVik.Services.Utilities.DataAccess;
-    using VelbeVik.Services.Utilities.Extensions;
 
     /// <summary>
     /// Represents the built-in repository for the document items.
@@ -65,7 +65,7 @@ namespace VelbeVik.Services.Document
                         " = " + DataAccess.TableInfoRetriever.GetTableName(typeof(PortfolioContent)) + "." + nameof(PortfolioContent.ContentKey) +
                         " JOIN " + DataAccess.TableInfoRetriever.GetTableName(typeof(Portfolio)) + " ON " + DataAccess.TableInfoRetriever.GetTableName(typeof(Portfolio)) + "." + nameof(Portfolio.Gid) +
                         " = " + DataAccess.TableInfoRetriever.GetTableName(typeof(PortfolioContent)) + "." + nameof(PortfolioContent.PortfolioGid) + " " +
-                        $"WHERE {nameof(Portfolio.ParentGid)} = ?";
+                        $"WHERE {nameof(PortfolioContent.ParentGid)} = ?";
 
             query += DocAvailabilityTypeQuery(query, availabilityType);
             query += " AND " + this.GetBusinessStreamQuery();

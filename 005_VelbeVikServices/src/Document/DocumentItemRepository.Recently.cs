@@ -1,11 +1,11 @@
 namespace VelbeVik.Services.Document
 {
+    using DataAccess = VelbeVik.Services.Utilities.DataAccess;
     using System.Collections.Generic;
     using VelbeVik.Services.Base.Repository;
     using VelbeVik.Services.Base.UnitOfWork;
     using VelbeVik.Services.ClientSettings;
     using VelbeVik.Services.Utilities.DataAccess;
-    using VelbeVik.Services.Utilities.Extensions;
 
     /// <summary>
     /// Represents the built-in repository for the document items.

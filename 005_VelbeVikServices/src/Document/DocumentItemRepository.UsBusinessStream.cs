@@ -6,7 +6,6 @@ namespace VelbeVik.Services.Document
     using VelbeVik.Services.ClientSettings;
     using VelbeVik.Services.Portfolio;
     using VelbeVik.Services.Utilities.DataAccess;
-    using VelbeVik.Services.Utilities.Extensions;
     using System;
     using System.Linq;
 

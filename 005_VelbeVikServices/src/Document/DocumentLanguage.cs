@@ -12,6 +12,15 @@ namespace VelbeVik.Services.Document
         Spanish,
         SwissGerman,
         SwissFrench,
-        SwissItalian
+        SwissItalian,
+        BackendLanguage,
+        Chinese,
+        ImperialUnites,
+        PreferredOnly,
+        All = Any,
+        Default = LocalLanguage,
+        Local = LocalLanguage,
+        SelectedLanguage = LocalLanguage,
+        UserLanguage = LocalLanguage
     }
 }

@@ -1,3 +1,4 @@
+using PortfolioContent = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -6,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Base.UnitOfWork;
-using VelbeVik.Services.Document.Interface;
 using VelbeVik.Services.Download;
 using VelbeVik.Services.FileSystem;
 using VelbeVik.Services.Interfaces;
@@ -473,9 +473,9 @@ namespace VelbeVik.Services.Document
                 try
                 {
                     // A false result is retried exactly once. The second result is ignored.
-                    if (!await _downloadService.PostAsync<bool>(url, absoluteUrl:false))
+                    if (!await _downloadService.PostAsync<bool>(url, urlType: UrlType.Relative))
                     {
-                        await _downloadService.PostAsync<bool>(url, absoluteUrl: false);
+                        await _downloadService.PostAsync<bool>(url, urlType: UrlType.Relative);
                     }
                 }
                 catch (Exception exc)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using VelbeVik.Services.Document.Interface;
 
 namespace VelbeVik.Services.Document
 {

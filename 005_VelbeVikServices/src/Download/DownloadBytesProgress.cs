@@ -1,4 +1,4 @@
-using static VelbeVik.Services.Download.AsyncManager;
+using VelbeVik.Services.Download.AsyncManager;
 
 namespace VelbeVik.Services.Download
 {

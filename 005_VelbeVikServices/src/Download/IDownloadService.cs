@@ -55,6 +55,11 @@ namespace VelbeVik.Services.Download
         /// <summary>
         /// Returns the combined size for all given URLs.
         /// </summary>
+        /// <summary>
+        /// The body of a GET as bytes; progress gets the bytes read so far.
+        /// </summary>
+        Task<byte[]> GetAsByteArrayAsync(string url, UrlType urlType, CancellationToken cancellationToken, System.IProgress<DownloadBytesProgress> progress = null);
+
         Task<int> GetDownloadContentSizeAsync(string[] urls, CancellationToken cancellationToken = default(CancellationToken));
 
         Task<string> GetHeaderValueAsync(string headerName, string url, CancellationToken cancellationToken = default(CancellationToken));
@@ -76,6 +81,7 @@ namespace VelbeVik.Services.Download
     public enum UrlType
     {
         Relative,
-        Absolute
+        Absolute,
+        NoProxy
     }
 }

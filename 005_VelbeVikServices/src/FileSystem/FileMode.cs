@@ -46,5 +46,6 @@ namespace VelbeVik.Services.FileSystem
         /// or creates a new file. This corresponds to FileMode.CreateNew.
         /// </summary>
         Append = 6,
+        OpenExisting = Open
     }
 }

@@ -3,7 +3,7 @@ namespace VelbeVik.Services.FileSystem
     /// <summary>
     /// Root folders for each kind of stored file.
     /// </summary>
-    public interface IPathManager
+    public interface IPathManager : DRAVEVIO.DRASALIN.Common.Gateways.Interfaces.IPathGatewayService
     {
         string GetOfflineDocumentsPath();
         string GetApplicationPath();

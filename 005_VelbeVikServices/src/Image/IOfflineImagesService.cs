@@ -2,6 +2,7 @@ namespace VelbeVik.Services.Image
 {
     using DRAVEVIO.DRASALIN.CommunicationModel;
     using DRAVEVIO.DRASALIN.CommunicationModel.Model.News;
+    using VideoPresentationDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Videos.VideoInfo;
     using System.Collections.Generic;
     using Tools;
 

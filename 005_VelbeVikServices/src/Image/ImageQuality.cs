@@ -8,6 +8,7 @@ namespace VelbeVik.Services.Image
     {
         Auto_Quality = 0,
         Low_Quality = 4,
-        High_Quality = 1
+        High_Quality = 1,
+        Auto = Auto_Quality
     }
 }

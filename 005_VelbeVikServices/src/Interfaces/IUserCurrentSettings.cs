@@ -6,6 +6,8 @@ using Xamarin.Forms;
 
 namespace VelbeVik.Services.Interfaces
 {
+    using BusinessStream = DRAVEVIO.DRASALIN.Common.Enums.BusinessStream;
+
     /// <summary>
     /// Contract for the current user's settings: language, country, server source, image quality,
     /// feature visibility and theme.

@@ -47,7 +47,7 @@ namespace VelbeVik.Services.Mail
             }
 
             // A false result from the mail manager is reported as a mail app problem.
-            if (!await _mailManager.ComposeMail(to: null, cc: null, subject: CreateSubject(list), body: bodyBuilder.ToString(), attachments: null))
+            if (!await _mailManager.ComposeMail(recipients: null, cc: null, subject: CreateSubject(list), messageBody: bodyBuilder.ToString()))
             {
                 await _popupManager.DisplayErrorAlert("MailComposer_CheckYourMailApp");
             }

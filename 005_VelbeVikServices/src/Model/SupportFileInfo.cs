@@ -7,6 +7,7 @@ namespace VelbeVik.Services.Model
     {
         Supported = 0,
         NoSupported = 1,
-        NoInfo = 2
+        NoInfo = 2,
+        No = NoSupported
     }
 }

@@ -9,7 +9,7 @@ namespace VelbeVik.Services.Navigation
         void FillSubItems(NavigationElement navigationElement);
 
         // get navigation element for given key
-        NavigationElement GetForContentKey(string contentKey, bool includeChildren, bool includeRootPath);
+        NavigationElement GetForContentKey(string contentKey, bool includeChildren = true, bool includeRootPath = false);
 
         /// <summary>
         /// Lookups by content key or by navigation type key.

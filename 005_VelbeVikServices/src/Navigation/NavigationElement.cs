@@ -13,6 +13,11 @@ namespace VelbeVik.Services.Navigation
     public class NavigationElement : ISelectable<string>
     {
         public string Title { get; set; }
+
+        /// <summary>
+        /// The element's title; sticky-header sections are matched by it.
+        /// </summary>
+        public string Name => Title;
         public string SubTitle { get; set; }
         public string Description { get; set; }
         public string ContentKey { get; set; }
@@ -44,7 +49,7 @@ namespace VelbeVik.Services.Navigation
         /// Throws NullReferenceException if content is null, since content.Key is read
         /// unconditionally.
         /// </summary>
-        public NavigationElement(ContentItem.ContentItem content, IEnumerable<NavigationElement> subItems, string imageLocalPath, string logoPath, NavigationElement parent = null)
+        public NavigationElement(ContentItem.ContentItem content, IEnumerable<NavigationElement> subItems = null, string imageLocalPath = null, string logoPath = null, NavigationElement parent = null)
         {
             ContentItem = content;
             ImageLocalPath = imageLocalPath;

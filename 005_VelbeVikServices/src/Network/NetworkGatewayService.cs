@@ -68,6 +68,11 @@ namespace VelbeVik.Services.Network
             return _networkManager.GetApplicationId();
         }
 
+        public string GetDevice()
+        {
+            return _networkManager.DeviceManufacturer + " " + _networkManager.DeviceModel;
+        }
+
         public string GetCountryCode()
         {
             // Comes from the user's chosen settings, not from the device locale.

@@ -8,5 +8,7 @@ namespace VelbeVik.Services.Notification
         NewUpdate,
 
         Message,
+        Background,
+        MassNotification
     }
 }

@@ -5,6 +5,10 @@ using VelbeVik.Services.Utilities.Http;
 
 namespace VelbeVik.Services.Pis
 {
+    using SubProductAttributeInfo = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.AttributeInfo;
+    using SubProductLinkInfo = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.LinkInfo;
+    using SubProductPrice = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.PriceValue;
+    using SubProductSearchResult = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.SearchResult;
     /// <summary>
     /// Online product data: sub-products, filters, attributes, links, prices and barcode lookup.
     /// </summary>

@@ -1,3 +1,4 @@
+using PortfolioContentType = DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,8 @@
+using PortfolioContentDTO = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
-using DRAVEVIO.DRASALIN.CommunicationModel.Model.LorviRio;
-using DRAVEVIO.DRASALIN.CommunicationModel.Model.ContentItems;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.Base.UnitOfWork;
@@ -38,9 +37,9 @@ namespace VelbeVik.Services.Portfolio
             };
         }
 
-        public List<PortfolioContent> CreateContentFromPredefinedContent(IList<PredefinedPortfolioContent> predefinedPortfolioContent, Guid portfolioId, bool isPortfolioPredefined)
+        public List<PortfolioContentDTO> CreateContentFromPredefinedContent(IList<PredefinedPortfolioContent> predefinedPortfolioContent, Guid portfolioId, bool isPortfolioPredefined)
         {
-            List<PortfolioContent> portfolioContent = new List<PortfolioContent>();
+            List<PortfolioContentDTO> portfolioContent = new List<PortfolioContentDTO>();
 
             // A separate unit of work from the factory is opened only to look up content items,
             // and it is disposed before returning.
@@ -63,7 +62,7 @@ namespace VelbeVik.Services.Portfolio
                     //Contents with ContentTypeId >= 256 are modules, contents with ContentTypeId < 256 are documents
                     if (content.ContentTypeId < 256)
                     {
-                        indexItem indexItem = contentItemRepository.GetBy(content.Cid);
+                        ContentItem.ContentItem indexItem = contentItemRepository.GetBy(content.Cid);
 
                         //if indexItem for a content is not found, then the document has either been deleted or has not been downloaded. So this content is skipped, not added to the portfolio
                         if (indexItem == null)
@@ -84,7 +83,7 @@ namespace VelbeVik.Services.Portfolio
 
 
                     string strPortfolioGid = portfolioId.ToString("N");
-                    portfolioContent.Add(new PortfolioContent
+                    portfolioContent.Add(new PortfolioContentDTO
                     {
                         LinkedItemType = GetItemTypeForContent(content.ContentTypeId),
                         ContentType = (DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType)content.ContentTypeId,

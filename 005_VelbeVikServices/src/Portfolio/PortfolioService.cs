@@ -1,3 +1,4 @@
+using PortfolioContentDTO = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent;
 using DRAVEVIO.DRASALIN.CommunicationModel;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
@@ -76,7 +77,7 @@ namespace VelbeVik.Services.Portfolio
                     {
                         // Only folder rows are kept. Document rows never appear in the container
                         // list.
-                        List<PortfolioContent> allIndependentFolders = portfolioContentRepository
+                        List<PortfolioContentDTO> allIndependentFolders = portfolioContentRepository
                             .GetPortfolioContentsByPortfolioGid(portfolio.Gid)
                             .Where(x => x.ContentType == ContentType.Folder)
                             .ToList();
@@ -104,7 +105,7 @@ namespace VelbeVik.Services.Portfolio
             {
                 var repo = new PortfolioContentIsolatedRepository(uow);
 
-                var portfolioContent = content.Map<PortfolioContent>();
+                var portfolioContent = content.Map<PortfolioContentDTO>();
                 portfolioContent.ParentGid = folderGid;
                 // Gids are stored as 32 hex digits with no hyphens ("N" format). Every string gid
                 // written by this service uses the same format, so string comparisons stay
@@ -151,7 +152,7 @@ namespace VelbeVik.Services.Portfolio
         /// Returns contents only when a user is logged in and a downloaded portfolio exists.
         /// Otherwise it returns an empty list, never null.
         /// </summary>
-        public async Task<IEnumerable<PortfolioContent>> GetHiddenPortfolioDownloaded()
+        public async Task<IEnumerable<PortfolioContentDTO>> GetHiddenPortfolioDownloaded()
         {
             using (var uow = _unitOfWorkFactory.Create())
             {
@@ -167,7 +168,7 @@ namespace VelbeVik.Services.Portfolio
                     }
                 }
             }
-            return new List<PortfolioContent>();
+            return new List<PortfolioContentDTO>();
         }
 
         public async Task<PortfolioMeta> GetFavoritesDocumentationSection(bool useBackUp = false)
@@ -330,7 +331,7 @@ namespace VelbeVik.Services.Portfolio
                 content.PortfolioGid = portfolioId;
                 content.CreateDate = DateTime.Now;
 
-                var portfolioContent = content.Map<PortfolioContent>();
+                var portfolioContent = content.Map<PortfolioContentDTO>();
                 // ContentType is overridden after mapping, so the mapped value is replaced for
                 // user-created content.
                 if (content.IsUserCreated)
@@ -674,7 +675,7 @@ namespace VelbeVik.Services.Portfolio
                 // AddContentsRecursive looks for.
                 var parentGid = parentFolderGid == Guid.Empty ? null : parentFolderGid.ToString("N");
 
-                var folder = new PortfolioContent
+                var folder = new PortfolioContentDTO
                 {
                     CreateDate = DateTime.Now,
                     FolderName = folderName,
@@ -786,7 +787,7 @@ namespace VelbeVik.Services.Portfolio
         /// matching its ParentGid against the folder's ContentKey. Example: root folder A with
         /// child B and grandchild C yields A at depth 1, B at 2, C at 3.
         /// </summary>
-        private void AddContentsRecursive(int depth, string parentGid, Guid portfolioGuid, bool predefined, ICollection<PortfolioContainer> list, IEnumerable<PortfolioContent> contents)
+        private void AddContentsRecursive(int depth, string parentGid, Guid portfolioGuid, bool predefined, ICollection<PortfolioContainer> list, IEnumerable<PortfolioContentDTO> contents)
         {
             // The candidate list is snapshotted before the recursive calls iterate the same source
             // again.
@@ -819,7 +820,7 @@ namespace VelbeVik.Services.Portfolio
             };
         }
 
-        private PortfolioContainer CreatePortfolioContainer(PortfolioContent portfolioContent, int depth, bool predefined, Guid portfolioGuid)
+        private PortfolioContainer CreatePortfolioContainer(PortfolioContentDTO portfolioContent, int depth, bool predefined, Guid portfolioGuid)
         {
             return new PortfolioContainer
             {

@@ -11,6 +11,8 @@ using System.Linq;
 
 namespace VelbeVik.Services.Search
 {
+    using BusinessStream = DRAVEVIO.DRASALIN.Common.Enums.BusinessStream;
+
     /// <summary>
     /// Class FullTextSearchFacade.
     /// </summary>

@@ -3,6 +3,8 @@ using VelbeVik.Services.Training;
 
 namespace VelbeVik.Services.Search
 {
+    using BusinessStream = DRAVEVIO.DRASALIN.Common.Enums.BusinessStream;
+
     /// <summary>
     /// Runs the local full text search across content, with trainings searched only when asked.
     /// </summary>

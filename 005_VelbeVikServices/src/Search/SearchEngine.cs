@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 
 namespace VelbeVik.Services.Search
 {
+    using SubProductInfo = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.Info;
     /// <summary>
     /// Runs the offline search on a thread-pool thread so the database work does not block the
     /// caller.

@@ -8,7 +8,9 @@ namespace VelbeVik.Services.Share
     public enum ActionType
     {
         Open,
-        Share
+        Share,
+        Send = Share,
+        ACTIONSEND = Share
     }
 
     /// <summary>
@@ -16,7 +18,7 @@ namespace VelbeVik.Services.Share
     /// </summary>
     public interface IExternalAppOpener
     {
-        Task OpenFile(string filePath, string contentType, ActionType actionType);
+        Task OpenFile(string filePath, string contentType = null, ActionType actionType = ActionType.Open);
 
         Task OpenUri(string uri);
 

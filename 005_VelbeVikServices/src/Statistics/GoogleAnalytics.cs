@@ -1,3 +1,4 @@
+using FileMode = VelbeVik.Services.FileSystem.FileMode;
 using System;
 using System.Collections.Generic;
 using System.IO;

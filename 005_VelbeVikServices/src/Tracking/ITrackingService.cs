@@ -222,6 +222,198 @@ namespace VelbeVik.Services.Tracking
 
         [System.ComponentModel.Description("MarketingSalesTileCN")]
         MarketingSalesTileCN,
+
+        [System.ComponentModel.Description("AHHighlights_Click")]
+        AHHighlights_Click,
+
+        [System.ComponentModel.Description("AHOverview_Highlights")]
+        AHOverview_Highlights,
+
+        [System.ComponentModel.Description("AHOverview_Overview")]
+        AHOverview_Overview,
+
+        [System.ComponentModel.Description("AHOverview_Products")]
+        AHOverview_Products,
+
+        [System.ComponentModel.Description("Ability services clicked")]
+        AbilityServicesClicked,
+
+        [System.ComponentModel.Description("Ad hoc event landing")]
+        AdHocEventLanding,
+
+        [System.ComponentModel.Description("Add product to portfolio")]
+        AddProductToPortfolio,
+
+        [System.ComponentModel.Description("Barcode scanner failed")]
+        BarcodeScannerFailed,
+
+        [System.ComponentModel.Description("Barcode scanner success")]
+        BarcodeScannerSuccess,
+
+        [System.ComponentModel.Description("Building and packing clicked")]
+        BuildingAndPackingClicked,
+
+        [System.ComponentModel.Description("Campaign clicked")]
+        CampaignClicked,
+
+        [System.ComponentModel.Description("Case studies for china viewed")]
+        CaseStudiesForChinaViewed,
+
+        [System.ComponentModel.Description("Case studies viewed")]
+        CaseStudiesViewed,
+
+        [System.ComponentModel.Description("Change to channel distributor mode")]
+        ChangeToChannelDistributorMode,
+
+        [System.ComponentModel.Description("Change to default mode")]
+        ChangeToDefaultMode,
+
+        [System.ComponentModel.Description("Clicked on amount of tools")]
+        ClickedOnAmountOfTools,
+
+        [System.ComponentModel.Description("Configure product")]
+        ConfigureProduct,
+
+        [System.ComponentModel.Description("Contact")]
+        Contact,
+
+        [System.ComponentModel.Description("Contact clicked")]
+        ContactClicked,
+
+        [System.ComponentModel.Description("Dashboard marketing sales clicked")]
+        DashboardMarketingSalesClicked,
+
+        [System.ComponentModel.Description("Displayed industry page")]
+        DisplayedIndustryPage,
+
+        [System.ComponentModel.Description("Distributor selected")]
+        DistributorSelected,
+
+        [System.ComponentModel.Description("Documentation section copy URL")]
+        DocumentationSectionCopyURL,
+
+        [System.ComponentModel.Description("Documentation section open PDF")]
+        DocumentationSectionOpenPDF,
+
+        [System.ComponentModel.Description("Event detail view")]
+        EventDetailView,
+
+        [System.ComponentModel.Description("Event filter region")]
+        EventFilterRegion,
+
+        [System.ComponentModel.Description("Events page view")]
+        EventsPageView,
+
+        [System.ComponentModel.Description("Facebook open")]
+        FacebookOpen,
+
+        [System.ComponentModel.Description("Hma open store popup close")]
+        HmaOpenStorePopupClose,
+
+        [System.ComponentModel.Description("Hma open store popup open")]
+        HmaOpenStorePopupOpen,
+
+        [System.ComponentModel.Description("Linked in open")]
+        LinkedInOpen,
+
+        [System.ComponentModel.Description("My lifecycle")]
+        MyLifecycle,
+
+        [System.ComponentModel.Description("My profile change industry")]
+        MyProfileChangeIndustry,
+
+        [System.ComponentModel.Description("My profile change product group")]
+        MyProfileChangeProductGroup,
+
+        [System.ComponentModel.Description("My profile change relation ship")]
+        MyProfileChangeRelationShip,
+
+        [System.ComponentModel.Description("My services")]
+        MyServices,
+
+        [System.ComponentModel.Description("My services install base")]
+        MyServicesInstallBase,
+
+        [System.ComponentModel.Description("My services offerings")]
+        MyServicesOfferings,
+
+        [System.ComponentModel.Description("News click")]
+        NewsClick,
+
+        [System.ComponentModel.Description("News details view")]
+        NewsDetailsView,
+
+        [System.ComponentModel.Description("Notification opened from tray")]
+        NotificationOpenedFromTray,
+
+        [System.ComponentModel.Description("Open a tool")]
+        OpenATool,
+
+        [System.ComponentModel.Description("Open a upcoming event")]
+        OpenAUpcomingEvent,
+
+        [System.ComponentModel.Description("Open in news feed")]
+        OpenInNewsFeed,
+
+        [System.ComponentModel.Description("Our business section viewed")]
+        OurBusinessSectionViewed,
+
+        [System.ComponentModel.Description("PAGE_AHOverview")]
+        PAGE_AHOverview,
+
+        [System.ComponentModel.Description("Pardot menu entry clicked")]
+        PardotMenuEntryClicked,
+
+        [System.ComponentModel.Description("Product from recently viewed section")]
+        ProductFromRecentlyViewedSection,
+
+        [System.ComponentModel.Description("Profile product group")]
+        ProfileProductGroup,
+
+        [System.ComponentModel.Description("Profile select industry")]
+        ProfileSelectIndustry,
+
+        [System.ComponentModel.Description("Profile select relationship")]
+        ProfileSelectRelationship,
+
+        [System.ComponentModel.Description("Sales mode activated")]
+        SalesModeActivated,
+
+        [System.ComponentModel.Description("Share app via email")]
+        ShareAppViaEmail,
+
+        [System.ComponentModel.Description("Subproduct detail mirakle store url given")]
+        SubproductDetailMirakleStoreUrlGiven,
+
+        [System.ComponentModel.Description("Subproduct detail web link given")]
+        SubproductDetailWebLinkGiven,
+
+        [System.ComponentModel.Description("Tool open")]
+        ToolOpen,
+
+        [System.ComponentModel.Description("Training website visited")]
+        TrainingWebsiteVisited,
+
+        [System.ComponentModel.Description("Trainings banner clicked")]
+        TrainingsBannerClicked,
+
+        [System.ComponentModel.Description("Twitter open")]
+        TwitterOpen,
+
+        [System.ComponentModel.Description("Webinars viewed")]
+        WebinarsViewed,
+
+        [System.ComponentModel.Description("Youtube open")]
+        YoutubeOpen,
+
+        [System.ComponentModel.Description("All favorites screen")]
+        AllFavoritesScreen,
+
+        [System.ComponentModel.Description("Key documents screen")]
+        KeyDocumentsScreen,
+
+        [System.ComponentModel.Description("All favorites new")]
+        AllFavoritesNew,
     }
 
     /// <summary>

@@ -8,7 +8,8 @@ namespace VelbeVik.Services.Update
     using System.Threading.Tasks;
     using DRAVEVIO.DRASALIN.CommunicationModel.Model;
     using Download;
-    using Interfaces;
+    using VelbeVik.Services.Update.Interfaces;
+    using VelbeVik.Services.Interfaces;
     using Network;
     using Newtonsoft.Json;
     using Utilities.Url;

@@ -1,6 +1,7 @@
 namespace VelbeVik.Services.Update
 {
     using System.Linq;
+    using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
     using ContentItem;
     using Product;
     using Utilities.DataAccess;

@@ -4,7 +4,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using DRAVEVIO.DRASALIN.Common.Extensions;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.BackgroundTaskManager;
 using VelbeVik.Services.ClientSettings;
@@ -155,7 +154,7 @@ namespace VelbeVik.Services.Update
                         // ContentAndDocuments.
                         if (updateSettings != AutomaticUpdateType.Manual)
                         {
-                            var updatePackageSize = contentAvailableData.ContentUpdateSize;
+                            long updatePackageSize = contentAvailableData.ContentUpdateSize;
                             var config = new PartialUpdateConfig
                             {
                                 UpdateContent = true
@@ -206,12 +205,21 @@ namespace VelbeVik.Services.Update
             }
         }
 
+        /// <summary>
+        /// Runs the automatic update in the background, reporting progress against the given size.
+        /// </summary>
+        private async Task PerformPartialUpdateAsync(long updatePackageSize, PartialUpdateConfig config)
+        {
+            var progress = _progressReporterService.StartReporting(updatePackageSize);
+            await _updateService.UpdateAsync(UpdateType.PartialUpdate, progress.Item1, progress.Item2, System.Threading.CancellationToken.None, config, true);
+        }
+
         private async Task ShowNoConnectionPopupAsync()
         {
             await _popupManager.DisplayAlert(
                 title: LanguageExtensions.Localize("MessageBox_NotOnlineTitle"),
-                message: LanguageExtensions.Localize("MessageBox_NotOnlineContent"),
-                accept: LanguageExtensions.Localize("MessageBox_NotOnlineOkButton"));
+                body: LanguageExtensions.Localize("MessageBox_NotOnlineContent"),
+                okButtonText: LanguageExtensions.Localize("MessageBox_NotOnlineOkButton"));
         }
 
         private void CancelUpdate()

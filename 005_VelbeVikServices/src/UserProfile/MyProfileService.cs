@@ -11,15 +11,14 @@ using VelbeVik.Services.Network;
 using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.Services.Utilities.Http;
-using VelbeVik.Services.Utilities.Http.WebRequests;
-using VelbeVik.Services.Utilities.JsonSerializer;
-using VelbeVik.Services.Utilities.LogAndTrack;
 using VelbeVik.Services.Utilities.Url;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 
 namespace VelbeVik.Services.UserProfile
 {
+    using BusinessStream = DRAVEVIO.DRASALIN.Common.Enums.BusinessStream;
+
     public class MyProfileService : IMyProfileService
     {
         private readonly IUserCurrentSettings _userCurrentSettings;

@@ -70,6 +70,19 @@ namespace VelbeVik.Services.Utilities
         UR,
         US,
         VN,
-        ZA
+        ZA,
+        NU,
+        KZ,
+        China10,
+        China = CN,
+        India = IN,
+        Indonesia = ID,
+        Russia = RU,
+        UnitedStates = US,
+        Finland = FI,
+        mx = MX,
+        Nl = NL,
+        In = IN,
+        De = DE
     }
 }

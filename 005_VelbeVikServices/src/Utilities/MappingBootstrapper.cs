@@ -16,6 +16,7 @@ using static VelbeVik.Services.Partner.PartnerData;
 
 namespace VelbeVik.Services.Utilities
 {
+    using ContentItem = DRAVEVIO.DRASALIN.CommunicationModel.Model.ContentItem;
     /// <summary>
     /// Holds the single AutoMapper configuration for the services layer. InitializeMappings must
     /// run before anything reads Mapper, including MappingExtensions.
@@ -33,6 +34,7 @@ namespace VelbeVik.Services.Utilities
         {
             Configuration = new MapperConfiguration(cfg =>
             {
+                DRAVEVIO.DRASALIN.Common.Helper.MappingExtensions.UsePublicSourceExtensionMethodsOnly(cfg);
                 // Kind is derived from the portfolio name, not copied. Gid is stored locally as
                 // text and sent to the server as a Guid.
                 cfg.CreateMap<Portfolio.Portfolio, PortfolioMeta>()

@@ -3,13 +3,13 @@ using System.Globalization;
 
 namespace VelbeVik.Services.Utilities
 {
-    public class SizeUtils
+    public static class SizeUtils
     {
         /// <summary>
         /// Picks the unit by byte thresholds and formats with the current UI culture's grouping and
         /// decimal mark. For example, 5,242,880 bytes gives "5.0 MB", and 20,971,520 gives "20 MB".
         /// </summary>
-        public static string ConvertSize(long sizeInBytes)
+        public static string ConvertSize(this long sizeInBytes)
         {
             if (sizeInBytes < 1024L)
             {

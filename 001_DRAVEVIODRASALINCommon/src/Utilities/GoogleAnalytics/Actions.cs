@@ -300,6 +300,15 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
 		ViewLorviRio = 91,
 
         [Description("Webinars viewed")]
-		WebinarsViewed = 92
+		WebinarsViewed = 92,
+
+        [Description("News selected")]
+		NewsSelected = 93,
+
+        [Description("View")]
+		View = 94,
+
+        [Description("Select and download content distributor")]
+		SelectAndDownloadContentDistributor = 95
     }
 }

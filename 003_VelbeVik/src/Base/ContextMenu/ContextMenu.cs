@@ -3,7 +3,6 @@ using System.Linq;
 using VelbeVik.Controls.AZView;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.ExpandableView;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities.Image;

@@ -16,6 +16,7 @@ namespace VelbeVik.Base.ContextMenu
         Copy,
         OpenProductBrowser,
         OpenProductPage,
-        CopyDocumentUrl
+        CopyDocumentUrl,
+        OpenExternal = OpenInExternalApp
     }
 }

@@ -1,5 +1,6 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Utilities;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Base.ContextMenu
 {

@@ -3,6 +3,7 @@ using VelbeVik.Controls.ControlsBase;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using VelbeVik.Utilities.Image;
 
 namespace VelbeVik.Base.ContextMenu
 {

@@ -4,6 +4,7 @@ namespace VelbeVik.Base.GenericCell
         : ViewCellBase
     {
         private bool _highlighted;
+        private Xamarin.Forms.Color _defaultColor;
 
         protected DragAndDropViewCell()
         {
@@ -12,6 +13,8 @@ namespace VelbeVik.Base.GenericCell
         }
 
         public bool CanDrag { get; set; }
+
+        public Xamarin.Forms.Color HighlightColor { get; set; }
 
         /// <summary>
         /// Idempotent: a second call returns early, so the colour saved for Drop stays the original

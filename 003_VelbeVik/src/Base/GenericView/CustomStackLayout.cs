@@ -22,7 +22,7 @@ namespace VelbeVik.Base.GenericView
                 if (!item.IsVisible) continue;
 
                 // Used when a dynamic measure reports infinite height.
-                var itemHeight = AppConstants.ButtonSize;
+                double itemHeight = AppConstants.ButtonSize;
                 if (item is IDynamicMeasure dynamic)
                 {
                     var size = dynamic.GoodMeasure(width, Double.PositiveInfinity, MeasureConstraint.Width);

@@ -1,4 +1,3 @@
-using VelbeVik.Services.Metadata;
 using VelbeVik.Services.Navigation;
 
 namespace VelbeVik.Base.GenericView

@@ -11,6 +11,7 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 
 using Xamarin.Forms;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 
 namespace VelbeVik.Base.HierarchyFilter
 {

@@ -11,7 +11,6 @@ namespace VelbeVik.Base.StickyHeaderBase
     using VelbeVik.Utilities.Layout;
     using VelbeVik.Utilities;
     using System.Collections.Generic;
-    using VelbeVik.Themes;
     using Xamarin.Forms;
 
     public abstract partial class StickyHeaderBase<T> : BindableContextBaseCustom<T>, IStickyHeaderContainer where T : StickyHeaderViewModelBase

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ExtendedAnimations = VelbeVik.Utilities.Animations.ExtendedAnimations;
 using LayoutHelper = VelbeVik.Utilities.Layout.LayoutHelper;
 using VelbeVik.Utilities;
 using VelbeVik.Base.GenericView;

@@ -4,11 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls.StickyHeader;
-using VelbeVik.Services.Localizer.Interface;
-using VelbeVik.Services.Logger;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubViews.BasketView;
 using VelbeVik.SubViews.Products;
 using VelbeVik.SubViews.StickyHeader;
 using VelbeVik.Utilities;
@@ -21,6 +18,11 @@ namespace VelbeVik.Base.StickyHeaderBase
 {
     public abstract partial class StickyHeaderBase<T> : BindableContextBaseCustom<T>, IStickyHeaderContainer where T : StickyHeaderViewModelBase
     {
+        /// <summary>
+        /// The container's jump without animations is this jump to the element's level.
+        /// </summary>
+        public Task NavigateWithoutAnimations(NavigationElement navigationElement, NavigationLevel level) => SetNavigationLevel(navigationElement, level);
+
         /// <summary>
         /// Jumps the header and content straight to the catalogue level of navigationElement.
         /// Second level only reselects sections; deeper levels rebuild the selected section, its
@@ -126,11 +128,11 @@ namespace VelbeVik.Base.StickyHeaderBase
                         var subSection = contextSubSection.ToControl();
                         Header.Children.Add(subSection);
 
-                        // The returned task is not awaited, so exceptions from AnimateNewSection
-                        // raised after its first await are not observed here.
+                        // Handled as every other subsection click. The returned task is not
+                        // awaited, so exceptions raised after its first await are not observed here.
                         subSection.ClickEvent += (sender, e) =>
                         {
-                            AnimateNewSection((SectionStickyHeaderControl)sender);
+                            SubSectionClicked(sender, true);
                         };
 
                         Header.SelectedSubSections.Add(subSection);
@@ -256,10 +258,10 @@ namespace VelbeVik.Base.StickyHeaderBase
                             var tempWidth = width;
                             for (var i = 0; i < Header.SelectedSubSections.Count - 1; ++i)
                             {
-                                var subSection = Header.SelectedSubSections[i];
+                                var selectedSubSection = Header.SelectedSubSections[i];
                                 var sizeOfSubSection =
-                                    subSection.Measure(Width - tempWidth, Header.ControlOneRowMaxHeight).Request;
-                                subSection.Layout(GetBounds(tempWidth, 0, sizeOfSubSection.Width,
+                                    selectedSubSection.Measure(Width - tempWidth, Header.ControlOneRowMaxHeight).Request;
+                                selectedSubSection.Layout(GetBounds(tempWidth, 0, sizeOfSubSection.Width,
                                     Header.ControlOneRowMaxHeight));
                                 // The width is truncated to an int, so fractional measured widths
                                 // can leave a gap of up to one unit between controls.

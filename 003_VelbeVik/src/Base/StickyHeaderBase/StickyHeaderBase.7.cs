@@ -2,16 +2,11 @@ using System;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
-using VelbeVik.Controls.AppHeader;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.MediaHelper;
-using VelbeVik.Utilities.Services;
-using VelbeVik.Utilities.ServiceLocation;
 using VelbeVik.Base.GenericView;
 using System.Collections.Generic;
 using VelbeVik.Controls.StickyHeader;
 using System.Linq;
-using VelbeVik.Resx;
 using VelbeVik.SubViews.StickyHeader;
 
 namespace VelbeVik.Base.StickyHeaderBase

@@ -1,7 +1,6 @@
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls.StickyHeader;
 using VelbeVik.SubViews.StickyHeader;
-using VelbeVik.SubViews.StickyHeaderSubSections;
 using VelbeVik.Utilities.Layout;
 using System;
 using System.Collections.Generic;

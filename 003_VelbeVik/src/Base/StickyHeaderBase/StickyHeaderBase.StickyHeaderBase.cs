@@ -549,7 +549,7 @@ namespace VelbeVik.Base.StickyHeaderBase
         /// Navigation runs only when requested. _selectedProduct is overwritten on every call,
         /// which clears it when no product is given.
         /// </summary>
-        private void ContextShowSecondLevel(bool navigate,
+        private void ContextShowSecondLevel(bool navigate = false,
             NavigationElement selectedProduct = null)
         {
             if (navigate)

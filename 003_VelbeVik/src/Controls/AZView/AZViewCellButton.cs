@@ -79,8 +79,8 @@ namespace VelbeVik.Controls.AZView
                 ? (float)Width - Icon.ImageSize.Width - 2 * AppConstants.StandardSpace
                 : AppConstants.StandardSpace * 2 + IconLeftMargin;
 
-            Icon?.DrawIcon(canvas, IconEnabled, new SKPoint(iconOriginX, AppConstants.StandardSpace * 2), isSelected: false, isOfflineContentAvailable: IsAvailableOffline,
-                isContentUpdated: IsUpdated);
+            Icon?.DrawIcon(canvas, IconEnabled, new SKPoint(iconOriginX, AppConstants.StandardSpace * 2), false, IsAvailableOffline,
+                IsUpdated);
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace VelbeVik.Controls.AZView
 
             if (ShowBottomLine)
             {
-                var linePaint = SkiaSharpHelper.ToPaint(Colors.BorderColor(), style: SKPaintStyle.Stroke, width: 1);
+                var linePaint = SkiaSharpHelper.ToPaint(Colors.BorderColor().ToSKColor(), style: SKPaintStyle.Stroke, strokeWidth: 1);
 
                 e.Surface.Canvas.DrawLine(new SKPoint(
                         ScaleDimension(SeparatorMargin),

@@ -47,7 +47,7 @@ namespace VelbeVik.Controls.AZView
         {
             base.Draw(sender, e);
 
-            var separatorPaint = SkiaSharpHelper.ToPaint(Colors.BorderColor());
+            var separatorPaint = SkiaSharpHelper.ToPaint(Colors.BorderColor().ToSKColor());
             e.Surface.Canvas.DrawLine(new SKPoint(
                     ScaleDimension(AppConstants.StandardSpace * 2),
                     e.Info.Height - ScaleDimension(separatorPaint.StrokeWidth)),

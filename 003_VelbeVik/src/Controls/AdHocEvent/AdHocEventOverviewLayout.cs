@@ -6,7 +6,6 @@ using VelbeVik.Services.Language;
 using VelbeVik.SubViews.AdHocEvent.ViewModels;
 using VelbeVik.Base;
 using VelbeVik.SubViews.Base;
-using VelbeVik.SubViews.Detail;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;

@@ -3,7 +3,6 @@ using VelbeVik.Base.GenericCell;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.Base;
-using VelbeVik.SubViews.Base.ViewModels;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;

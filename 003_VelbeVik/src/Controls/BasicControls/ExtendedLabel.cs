@@ -4,7 +4,6 @@ using VelbeVik.Models;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Language;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.FontStyles;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
 using System;
@@ -162,7 +161,7 @@ namespace VelbeVik.Controls.BasicControls
         /// Empty or whitespace text measures as zero. Otherwise FontSize2 is required and the font
         /// size is refreshed from it before measuring.
         /// </summary>
-        internal Size MeasureText(double width, double height)
+        internal Size MeasureText(double width, double height = double.PositiveInfinity)
         {
             if (string.IsNullOrWhiteSpace(Text))
             {

@@ -30,6 +30,8 @@ namespace VelbeVik.Controls.BasicControls
             } 
 		}
 
+		public Color BackgroundDisabledColor { get; set; }
+
         public new bool IsVisible
         {
             get { return base.IsVisible; }

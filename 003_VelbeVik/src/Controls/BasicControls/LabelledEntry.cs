@@ -1,8 +1,9 @@
 using System;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
-using NGraphics;
-using NGraphics.Interfaces;
+using VelbeVik.Utilities.Layout;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using Size = Xamarin.Forms.Size;
 
@@ -78,9 +79,13 @@ namespace VelbeVik.Controls.BasicControls
             }
         }
 
-        public override void Draw(ICanvas canvas, Rect rect)
+        protected override bool IsDrawable => true;
+
+        public override void Draw(object sender, SKPaintSurfaceEventArgs e)
         {
-            base.Draw(canvas, rect);
+            var canvas = e.Surface.Canvas;
+            canvas.Clear();
+            base.Draw(sender, e);
             if (!IsRequired)
                 return;
             // The dot is a square of StarSize units scaled to the canvas, anchored at the top edge
@@ -89,8 +94,8 @@ namespace VelbeVik.Controls.BasicControls
             // The dot starts half a standard space past the title's right edge, in layout units
             // converted by ScaleDimension.
             var startX = ScaleDimension(TitleLabel.X + TitleLabel.Width + AppConstants.StandardSpace / 2);
-            var bounds = new Rect(startX, 0, w, w);
-            canvas.FillEllipse(bounds, AppConstants.ColorDravevioRed.ToNgColor());
+            var bounds = new SKRect(startX, 0, startX + w, w);
+            canvas.DrawOval(bounds, AppConstants.ColorDravevioRed.ToSKColor().ToPaint());
         }
 
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout,

@@ -1,11 +1,9 @@
 using System;
 using System.Windows.Input;
-using VelbeVik.Controls.CustomGestures;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.Settings;
 using VelbeVik.Controls.ControlsBase;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -18,6 +16,7 @@ namespace VelbeVik.Controls.BasicControls
     {
         DelegateCommand _command;
         object _commandParameter;
+        Color _disabledTextColor = Color.Default;
         protected ICommand TapCommand;
         protected double TextHorizontalMargin;
         protected override bool IsDrawable => true;
@@ -32,6 +31,8 @@ namespace VelbeVik.Controls.BasicControls
                 UpdateE();
             }
         }
+
+        public Color BackgroundFillColor { get; set; }
 
         protected bool IsEnabled2 { get; private set; }
 

@@ -8,6 +8,7 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.Base;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
+using static VelbeVik.Controls.BasicControls.TileButton2;
 
 namespace VelbeVik.Controls.BasicControls
 {
@@ -24,6 +25,7 @@ namespace VelbeVik.Controls.BasicControls
 		private int _defaultSelectionIndex;
 
 		private bool _isEnabled;
+		private Color _markerColor;
 
 		protected override bool IsDrawable => false;
 
@@ -36,6 +38,12 @@ namespace VelbeVik.Controls.BasicControls
 				_selectionMarker.BackgroundColor = _markerColor;
 			}
 		}
+
+		public Color ButtonColor { get; set; }
+
+		public Color ButtonColor2 { get; set; }
+
+		public Color ButtonTextColor { get; set; }
 
 		public int SelectedOptionIndex { get; private set; }
 

@@ -1,12 +1,10 @@
 using System;
 using System.Windows.Input;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.Legacy;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.VisualElements;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
@@ -23,13 +21,16 @@ namespace VelbeVik.Controls.BasicControls
             Engage,
             ReturnToSalesMode,
             SimpleHover,
-            NoHoverBackground
+            NoHoverBackground,
+            Secondary,
+            Tertiary
         }
 
         private DelegateCommand _command;
         private object _commandParameter;
         private ImageProxy _icon;
         private TileButtonStyle _kind;
+        private Color _disabledTextColor;
         protected ICommand TapCommand;
         protected double TextHorizontalMargin;
 
@@ -43,7 +44,7 @@ namespace VelbeVik.Controls.BasicControls
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             Kind = TileButtonStyle.None;
 
-            TapCommand = new DelegateCommand(delegate
+            TapCommand = new DelegateCommand(delegate ()
             {
                 Clicked?.Invoke(this, EventArgs.Empty);
                 // Clicked fires on every tap, even when disabled. Execute runs only with a
@@ -115,6 +116,8 @@ namespace VelbeVik.Controls.BasicControls
                 Invalidate();
             }
         }
+
+        public Color HoverColor { get; set; }
 
         public EllipsisMode Ellipsis
         {

@@ -3,6 +3,7 @@ using VelbeVik.Controls.AZView;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
+using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

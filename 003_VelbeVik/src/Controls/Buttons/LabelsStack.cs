@@ -16,6 +16,8 @@ namespace VelbeVik.Controls.Buttons
     {
         private readonly IEnumerable<ExtendedLabel> _labels;
 
+        protected override bool IsDrawable => false;
+
         private LabelsStack()
         {
             Children.Clear();

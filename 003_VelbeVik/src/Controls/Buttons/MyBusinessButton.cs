@@ -41,7 +41,7 @@ namespace VelbeVik.Controls.Buttons
 
     protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
     {
-      var minMarginHeight = AppConstants.StandardSpace * 2;
+      double minMarginHeight = AppConstants.StandardSpace * 2;
       var marginHeight = minMarginHeight;
       var marginWidth = marginHeight;
 

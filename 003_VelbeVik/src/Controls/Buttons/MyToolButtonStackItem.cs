@@ -1,7 +1,6 @@
 using VelbeVik.Services.Tools;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Controls.Dashboard;
-using VelbeVik.Utilities.Analytics;
 using Xamarin.Forms;
 
 namespace VelbeVik.Controls.Buttons

@@ -2,6 +2,8 @@ using System;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
+using VelbeVik.Utilities;
+using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

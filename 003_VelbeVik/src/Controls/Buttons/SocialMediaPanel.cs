@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using static VelbeVik.Controls.BasicControls.TileButton2;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.SubViews.Dashboard;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
-using DRAVEVIO.DRASALIN.CommunicationModel.Common;
 
 namespace VelbeVik.Controls.Buttons
 {
@@ -149,7 +149,7 @@ namespace VelbeVik.Controls.Buttons
 			if (!IsVisible)
 				return Size.Zero;
 
-			var space = AppConstants.StandardSpace * 2f / 3f;
+			double space = AppConstants.StandardSpace * 2f / 3f;
 			var offX = space;
 			var offY = space;
 

@@ -60,7 +60,7 @@ namespace VelbeVik.Controls.Buttons
             // covers calls made before the constructor has created the label.
             if (_subtitleLabel != null)
             {
-                _subtitleLabel.Ellipsis = AppConstants.IsSmallScreen ? EllipsisMode.Tail : EllipsisMode.None;
+                _subtitleLabel.Ellipsis = AppConstants.IsSmallScreen ? EllipsisMode.SingleLineEllipsis : EllipsisMode.None;
             }
 
             base.OnSizeAllocated(width, height);
@@ -90,7 +90,7 @@ namespace VelbeVik.Controls.Buttons
             // room for the image.
             var showImage = !string.IsNullOrEmpty(_image.ImagePath);
 
-            var standardSpace = AppConstants.StandardSpace;
+            double standardSpace = AppConstants.StandardSpace;
 
             var space = standardSpace * 2;
 

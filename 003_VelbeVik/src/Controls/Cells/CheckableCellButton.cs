@@ -3,7 +3,6 @@ using VelbeVik.Controls.AZView;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubViews.Communication;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;
@@ -11,12 +10,10 @@ using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
 using DRAVEVIO.DRASALIN.Common.Utilities;
 using SkiaSharp.Views.Forms;
-using DRAVEVIO.DRASALIN.CommunicationModel.Sync.SyncPointsCommunicationObjects;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.Base;
 using Xamarin.Forms;
-using VelbeVik.ContentManager;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 
 namespace VelbeVik.Controls.Cells

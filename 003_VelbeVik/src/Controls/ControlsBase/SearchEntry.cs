@@ -97,8 +97,7 @@ namespace VelbeVik.Controls.ControlsBase
                     iconX = AppConstants.StandardSpace;
                 }
 
-                _icon.DrawIcon(e.Surface.Canvas, isNormalLinear: true, position: new SKPoint(iconX, (float) (Height - iconSize.Height) / 2), useRescaleCanvas: false, shouldCoverSpace: false,
-                    isViewInLoadMode: false);
+                _icon.DrawIcon(e.Surface.Canvas, true, new SKPoint(iconX, (float) (Height - iconSize.Height) / 2));
             }
         }
 

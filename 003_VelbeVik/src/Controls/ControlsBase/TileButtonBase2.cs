@@ -1,7 +1,7 @@
 using System;
+using System.Runtime.CompilerServices;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.Tables.TablePages;
 using VelbeVik.Services.Language;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;
@@ -10,6 +10,9 @@ using Xamarin.Forms;
 using SkiaSharp.Views.Forms;
 using VelbeVik.SubViews.Base;
 using Xamarin.Forms;
+
+// The Android head's renderer (004) reports touches through TriggerTouch and TriggerRelease.
+[assembly: InternalsVisibleTo("VelbeVik.Android")]
 
 namespace VelbeVik.Controls.ControlsBase
 {
@@ -26,6 +29,18 @@ namespace VelbeVik.Controls.ControlsBase
         private string _translationKey;
         private bool _wasHoovered;
         private bool _wrapText;
+        private Color _textColor;
+
+        /// <summary>
+        /// Every tile has a title label; drawable tiles also get their canvas beneath it.
+        /// </summary>
+        protected TileButtonBase2()
+        {
+            TitleLabel = new ExtendedLabel();
+            Children.Add(TitleLabel);
+            AddDrawableLayer();
+            ChildRemoved += OnChildRemoved;
+        }
 
         protected abstract bool IsDrawable { get; }
 

@@ -1,7 +1,6 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.SubViews.Dashboard;
-using VelbeVik.Utilities.Theme;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

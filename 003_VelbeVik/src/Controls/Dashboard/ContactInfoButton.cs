@@ -12,6 +12,7 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.Dashboard
 {

@@ -1,6 +1,7 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.Other;
 using VelbeVik.SubViews.Application;
+using VelbeVik.SubViews.Dashboard;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;

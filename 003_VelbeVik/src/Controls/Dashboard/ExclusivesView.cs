@@ -2,6 +2,7 @@ using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.Application;
+using VelbeVik.SubViews.Dashboard;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;

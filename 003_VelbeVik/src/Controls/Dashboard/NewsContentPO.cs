@@ -53,7 +53,7 @@ namespace VelbeVik.Controls.Dashboard
                     {
                         // Articles open the in-app details view first and are marked read only
                         // after the navigation call completes.
-                        await _navigator.ShowView(VelbeVik.Services.Navigation.NavigationTypeKey.NewsDetailsWhatsHappening, selectedItem, navigateFromHome: true, openingOriginTab: true, clearStack: false, showAnimation: false);
+                        await _navigator.ShowView(VelbeVik.Services.Navigation.NavigationTypeKey.NewsDetailsWhatsHappening, selectedItem);
                         await MarkAsRead();
                     });
                 }

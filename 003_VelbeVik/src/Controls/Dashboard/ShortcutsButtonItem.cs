@@ -1,4 +1,3 @@
-using VelbeVik.Base.ListView;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Services.Navigation;
 using System;

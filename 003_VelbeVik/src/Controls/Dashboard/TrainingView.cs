@@ -1,6 +1,5 @@
 using System;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.Products;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.Trainings;
 using VelbeVik.Utilities;

@@ -15,6 +15,7 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using Xamarin.Forms;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 

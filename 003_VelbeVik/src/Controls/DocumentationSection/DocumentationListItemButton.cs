@@ -440,7 +440,7 @@ namespace VelbeVik.Controls.DocumentationSection
             {
                 // This is centred on the expand icon's vertical middle. The expand icon is laid
                 // out further down, so this uses its position from the previous pass.
-                CheckButton?.Layout(GetBounds(AppConstants.ContentMargin / 2d + (isCompact ? SafeArea.Left : 0), _expandIcon.Y + _expandIcon.Height / 2 - Icon.ImageSize.Height / 2f, Icon.ImageSize.Width, Icon.ImageSize.Height));
+                MultiSelectButton?.Layout(GetBounds(AppConstants.ContentMargin / 2d + (isCompact ? SafeArea.Left : 0), _expandIcon.Y + _expandIcon.Height / 2 - Icon.ImageSize.Height / 2f, Icon.ImageSize.Width, Icon.ImageSize.Height));
 
                 if (!isCompact)
                 {

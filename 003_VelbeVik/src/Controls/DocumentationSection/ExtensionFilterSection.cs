@@ -4,7 +4,6 @@ using System.Linq;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.Theme;
 using Xamarin.Forms;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.Other;
@@ -222,7 +221,7 @@ namespace VelbeVik.Controls.DocumentationSection
             if (sender is SimplePicker picker && _context != null)
             {
                 _context.ExtensionFilterSelectedIndex = picker.SelectedIndex;
-                (_context.ExecuteSearch as DelegateCommand)?.Execute();
+                (_context.ExecuteSearch as DelegateCommand)?.Execute(null);
             }
         }
 
@@ -232,7 +231,7 @@ namespace VelbeVik.Controls.DocumentationSection
             if (sender is SimplePicker picker && _context != null)
             {
                 _context.CategoryFilterSelectedIndex = picker.SelectedIndex;
-                (_context.ExecuteSearch as DelegateCommand)?.Execute();
+                (_context.ExecuteSearch as DelegateCommand)?.Execute(null);
             }
         }
 
@@ -244,7 +243,7 @@ namespace VelbeVik.Controls.DocumentationSection
             if (sender is SimplePicker picker && _context != null && _context.LanguageFilterSelectedIndex != picker.SelectedIndex)
             {
                 _context.LanguageFilterSelectedIndex = picker.SelectedIndex;
-                (_context.ExecuteSearch as DelegateCommand)?.Execute();
+                (_context.ExecuteSearch as DelegateCommand)?.Execute(null);
             }
         }
 
@@ -254,7 +253,7 @@ namespace VelbeVik.Controls.DocumentationSection
             if (sender is SimplePicker picker && _context != null)
             {
                 _context.InternalFilterSelectedIndex = picker.SelectedIndex;
-                (_context.ExecuteSearch as DelegateCommand)?.Execute();
+                (_context.ExecuteSearch as DelegateCommand)?.Execute(null);
             }
         }
 

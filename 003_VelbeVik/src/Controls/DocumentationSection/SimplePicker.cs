@@ -1,6 +1,5 @@
 using System;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.Theme;
 using Xamarin.Forms;
 
 namespace VelbeVik.Controls.DocumentationSection

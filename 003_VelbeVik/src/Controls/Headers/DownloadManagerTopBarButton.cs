@@ -36,7 +36,7 @@ namespace VelbeVik.Controls.Headers
             // Draws the icon when visible or when it has a non-zero size.
             if (IsVisible || Height > 0 && Width > 0)
             {
-                Icon?.DrawIcon(canvas);
+                Icon?.DrawIcon(canvas, true);
                 if (IsRedDotVisible.Invoke())
                 {
                     // A round-capped stroke of width 10 makes the point a filled 10-unit dot.

@@ -150,8 +150,9 @@ namespace VelbeVik.Controls.Headers
                 await Task.WhenAll
                 (
                     _documentationSearchButton.ScaleTo(1.0, 60, Easing.CubicInOut),
-                    _selectionMarker.LayoutTo
+                    LayoutHelper.LayoutTo
                     (
+                        _selectionMarker,
                         new Rectangle(_documentationSearchButton.X + (2 * AppConstants.StandardSpace), _selectionMarker.Y, _documentationSearchButton.Width - (4 * AppConstants.StandardSpace), _selectionMarker.Height),
                         250
                     )
@@ -183,8 +184,9 @@ namespace VelbeVik.Controls.Headers
                 await Task.WhenAll
                 (
                     _generalSearchButton.ScaleTo(1.0, 60, Easing.CubicInOut),
-                    _selectionMarker.LayoutTo
+                    LayoutHelper.LayoutTo
                     (
+                        _selectionMarker,
                         new Rectangle(_generalSearchButton.X + (2 * AppConstants.StandardSpace), _selectionMarker.Y, _generalSearchButton.Width - (4 * AppConstants.StandardSpace), _selectionMarker.Height),
                         250
                     )
@@ -219,8 +221,9 @@ namespace VelbeVik.Controls.Headers
                 await Task.WhenAll
                 (
                     _trainingSearchButton.ScaleTo(1.0, 60, Easing.CubicInOut),
-                    _selectionMarker.LayoutTo
+                    LayoutHelper.LayoutTo
                     (
+                    _selectionMarker,
                     new Rectangle(_trainingSearchButton.X + (2 * AppConstants.StandardSpace), _selectionMarker.Y, _trainingSearchButton.Width - (4 * AppConstants.StandardSpace), _selectionMarker.Height),
                         250
                     )
@@ -254,8 +257,9 @@ namespace VelbeVik.Controls.Headers
                 await Task.WhenAll
                 (
                     _eFinderSearchButton.ScaleTo(1.0, 60, Easing.CubicInOut),
-                    _selectionMarker.LayoutTo
+                    LayoutHelper.LayoutTo
                     (
+                        _selectionMarker,
                         new Rectangle(_eFinderSearchButton.X + (2 * AppConstants.StandardSpace), _selectionMarker.Y, _eFinderSearchButton.Width - (4 * AppConstants.StandardSpace), _selectionMarker.Height),
                         250
                     )

@@ -3,7 +3,6 @@ using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.Scale;
 using Xamarin.Forms;
 
 namespace VelbeVik.Controls.Headers

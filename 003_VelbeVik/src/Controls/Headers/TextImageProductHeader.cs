@@ -4,7 +4,6 @@ using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.Scale;
 using Xamarin.Forms;
 
 namespace VelbeVik.Controls.Headers

@@ -20,7 +20,7 @@ namespace VelbeVik.Controls.PdfEditor
 
 		protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
 		{
-			var positionY = AppConstants.StandardSpace;
+			double positionY = AppConstants.StandardSpace;
 
 			// The title is measured with two standard spaces of inset on each side.
 			var titleSize = TitleLabel.MeasureText(width - AppConstants.StandardSpace * 4, System.Double.PositiveInfinity);

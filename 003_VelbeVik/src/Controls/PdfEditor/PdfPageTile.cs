@@ -20,6 +20,8 @@ namespace VelbeVik.Controls.PdfEditor
 	/// </summary>
 	public class PdfPageTile : DragDropButton
 	{
+		private readonly Color _defaultFrameColor;
+
 		private readonly object _imagePathLock;
 
 		private readonly Size _numberPatSize;

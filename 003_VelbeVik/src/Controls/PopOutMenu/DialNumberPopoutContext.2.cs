@@ -1,4 +1,5 @@
 using VelbeVik.Utilities;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using VelbeVik.Utilities;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

@@ -5,7 +5,6 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Messaging;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.MassNotifications;
 using DRAVEVIO.DRASALIN.Common.Gateways;
-using DRAVEVIO.DRASALIN.Common.Properties;
 using DRAVEVIO.DRASALIN.Common.Utilities;
 using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
 using VelbeVik.Services.Navigation;

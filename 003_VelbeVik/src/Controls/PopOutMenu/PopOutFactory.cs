@@ -6,7 +6,6 @@ using VelbeVik.Controls.PopoutMenu;
 using VelbeVik.Controls.PopoutMenu.Views;
 using VelbeVik.Services.Utilities.Messaging;
 using VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts;
-using VelbeVik.SubViews.Notifications.Bo;
 using VelbeVik.Utilities;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using VelbeVik.Services.Language;
-using VelbeVik.SubViews.Notifications.Bo;
 
 namespace VelbeVik.Controls.PopOutMenu
 {

@@ -1,5 +1,6 @@
 using VelbeVik.SubViews.Settings;
 using VelbeVik.Utilities;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using VelbeVik.Controls.PopoutMenu;
 using VelbeVik.Navigator;
-using VelbeVik.Services.Footprint.AppUpdate;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Messaging;

@@ -1,9 +1,8 @@
 using System;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.TileMenu;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.Extensions;
+using static VelbeVik.Utilities.Extensions;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

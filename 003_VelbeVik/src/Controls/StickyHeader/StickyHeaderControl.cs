@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using VelbeVik.AppSettings;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities;
+using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

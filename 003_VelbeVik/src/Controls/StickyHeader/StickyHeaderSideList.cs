@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using VelbeVik.Controls.Buttons;
-using VelbeVik.Controls.Cell;
 using VelbeVik.SubViews.StickyHeader;
 using Xamarin.Forms;
 

@@ -3,8 +3,8 @@ using VelbeVik.Controls.BasicControls;
 using VelbeVik.SubViews.Base;
 using VelbeVik.Utilities;
 using Xamarin.Forms;
-using VelbeVik.Services.Services;
 using CommonServiceLocator;
+using VelbeVik.Services.Utilities;
 using AbsoluteLayout = VelbeVik.SubViews.Base.AbsoluteLayout;
 
 namespace VelbeVik.Controls.SubSections

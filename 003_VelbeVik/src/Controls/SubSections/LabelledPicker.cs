@@ -5,7 +5,6 @@ using VelbeVik.Utilities;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using VelbeVik.Services.Services;
 using CommonServiceLocator;
 using AbsoluteLayout = VelbeVik.SubViews.Base.AbsoluteLayout;
 

@@ -27,6 +27,8 @@ namespace VelbeVik.Controls.SubSections
 
         public Thickness LabelMargin { get; set; }
 
+        protected override bool IsDrawable => false;
+
         /// <summary>
         /// These setters write straight into the value labels. Column widths are measured from this
         /// text, so new text only resizes the block on the next layout pass.

@@ -1,4 +1,3 @@
-using VelbeVik.Services.Controllers.TabbedList;
 
 namespace VelbeVik.Controls.TabbedList
 {

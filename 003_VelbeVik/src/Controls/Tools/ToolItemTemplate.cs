@@ -57,7 +57,7 @@ namespace VelbeVik.Controls.Tools
             {
                 // Small screens let the subtitle wrap across lines; other screens keep it on one
                 // line.
-                _subtitleLabel.Ellipsis = AppConstants.IsSmallScreen ? EllipsisMode.MultiLine : EllipsisMode.SingleLine;
+                _subtitleLabel.Ellipsis = AppConstants.IsSmallScreen ? EllipsisMode.MultiLineEllipsis : EllipsisMode.SingleLineEllipsis;
             }
 
             base.OnSizeAllocated(width, height);

@@ -6,6 +6,7 @@ using VelbeVik.Utilities.Layout;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.TopBar
 {

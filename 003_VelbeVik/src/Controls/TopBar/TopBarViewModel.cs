@@ -269,7 +269,7 @@ namespace VelbeVik.Controls.TopBar
         {
             switch (itemType)
             {
-                case TopBarItemType.Dashboard:
+                case TopBarItemType.Home:
                     return GoToDashboardCommand;
 
                 default:
@@ -329,6 +329,14 @@ namespace VelbeVik.Controls.TopBar
                 GoBackCommand.ChangeCanExecute();
             });
             UpdateContent();
+        }
+
+        /// <summary>
+        /// Going back changes the current view too, so the bar is refreshed the same way.
+        /// </summary>
+        private void OnNavigationBack(IMessenger messenger)
+        {
+            OnNavigationChanged(messenger);
         }
 
         private void OnBeforeNavigationChanged(IMessenger messenger1)

@@ -4,15 +4,15 @@ using System.Linq;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.DocumentationSection;
-using VelbeVik.Controls.SearchPageSection;
 using VelbeVik.Models;
 using VelbeVik.Services.Language;
-using VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
+using static VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
 using VelbeVik.SubViews.Products;
 using VelbeVik.SubViews.Trainings;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 using Xamarin.Forms.Internals;
 
 namespace VelbeVik.Controls.Trainings

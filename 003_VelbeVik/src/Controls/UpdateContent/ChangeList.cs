@@ -5,6 +5,7 @@ using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
+using SkiaSharp.Views.Forms;
 
 namespace VelbeVik.Controls.UpdateContent
 {

@@ -6,6 +6,7 @@ using SkiaSharp.Views.Forms;
 using System;
 using System.Linq;
 using Xamarin.Forms;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 
 namespace VelbeVik.Controls.UpdateContent
 {

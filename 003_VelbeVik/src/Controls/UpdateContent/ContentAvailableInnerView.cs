@@ -11,6 +11,7 @@ using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 using Size = Xamarin.Forms.Size;
 using TextAlignment = Xamarin.Forms.TextAlignment;
 

@@ -2,6 +2,7 @@ using VelbeVik.Base.GenericView;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
 
 namespace VelbeVik.Pages.Base
 {

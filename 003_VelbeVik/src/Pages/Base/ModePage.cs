@@ -9,6 +9,7 @@ using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Xamarin.Forms;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
 
 namespace VelbeVik.Pages.Base
 {
@@ -151,8 +152,8 @@ namespace VelbeVik.Pages.Base
             newView.Layout(inRect);
             oldOuterView.Layout(centerRect);
             
-            var animateOutTask = oldOuterView.LayoutTo(newBounds: outRect, time: 250, easing: Easing.CubicInOut);
-            var finalizeRect = newView.LayoutTo(newBounds: centerRect, time: 250, easing: Easing.CubicInOut);
+            var animateOutTask = oldOuterView.LayoutTo(outRect, 250, Easing.CubicInOut);
+            var finalizeRect = newView.LayoutTo(centerRect, 250, Easing.CubicInOut);
             // The action is only queued on the main thread and is not awaited, so the switch can
             // finish before the action does, and its exceptions do not reach this method.
             var beforeViewActionTask = Task.Run(async () =>

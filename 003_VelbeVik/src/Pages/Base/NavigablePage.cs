@@ -9,6 +9,7 @@ using VelbeVik.Navigator;
 using VelbeVik.Services.Utilities.Messaging;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Xamarin.Forms;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
 
 namespace VelbeVik.Pages.Base;
 

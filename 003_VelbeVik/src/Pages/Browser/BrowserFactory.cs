@@ -1,5 +1,4 @@
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
-using VelbeVik.MvvmMessenger;
 using VelbeVik.Services.Browser;
 using VelbeVik.Services.Browser.Model;
 using System;

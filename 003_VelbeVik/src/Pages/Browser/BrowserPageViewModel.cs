@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using VelbeVik.Base.GenericViewModel;
-using VelbeVik.Controls.Views.MediaViews;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Download;
 using VelbeVik.Services.Language;

@@ -7,6 +7,7 @@ using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using System;
 using Xamarin.Forms;
+using WebView = Xamarin.Forms.WebView;
 
 namespace VelbeVik.Pages.Browser
 {

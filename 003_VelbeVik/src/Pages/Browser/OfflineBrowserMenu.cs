@@ -2,18 +2,11 @@ using System;
 using System.Linq;
 using VelbeVik.Base.ContextMenu;
 using VelbeVik.Controls.BasicControls;
-using VelbeVik.Controls.Flyout;
-using VelbeVik.Controls.Flyout.Enum;
 using VelbeVik.Controls.Other;
-using VelbeVik.CustomPage;
-using VelbeVik.Services.Smb.Controller.Events;
-using VelbeVik.Services.Smb.Model;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.Utilities.Events;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.ModernUi;
 using Xamarin.Forms;
 
 namespace VelbeVik.Pages.Browser

@@ -1,7 +1,6 @@
 using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.ModernComponents;
 using Plugin.Settings;
 using Xamarin.Forms;
 

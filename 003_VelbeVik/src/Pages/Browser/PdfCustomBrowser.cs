@@ -2,7 +2,6 @@ using System.IO;
 using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.ModernComponents;
 using Plugin.Settings;
 using Xamarin.Forms;
 

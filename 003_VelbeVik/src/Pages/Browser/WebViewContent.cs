@@ -5,24 +5,16 @@ using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.Buttons;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.Flyout;
-using VelbeVik.Controls.Flyout.Enum;
 using VelbeVik.Controls.Other;
-using VelbeVik.CustomPage;
-using VelbeVik.CustomPage.CustomPageThemes.Base;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.Utilities.Extensions;
 using VelbeVik.Services.Utilities.Messaging;
-using VelbeVik.Services.Utilities.ObjectStore;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.ModernUi;
-using VelbeVik.Utilities.ObjectStore;
-using VelbeVik.ViewModels.SearchBar;
 using Autofac;
 using CommonServiceLocator;
 using Xamarin.Forms;
+using WebView = Xamarin.Forms.WebView;
 #pragma warning disable 618
 
 namespace VelbeVik.Pages.Browser

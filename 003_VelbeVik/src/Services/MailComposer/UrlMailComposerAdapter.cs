@@ -1,4 +1,3 @@
-using VelbeVik.Services.Extensions;
 using VelbeVik.Services.Mail;
 using VelbeVik.Services.Portfolio;
 using System;

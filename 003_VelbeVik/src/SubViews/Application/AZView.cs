@@ -4,7 +4,6 @@ using VelbeVik.Controls.AZView;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
-using IoC;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Application

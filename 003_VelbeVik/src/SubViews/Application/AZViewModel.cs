@@ -160,7 +160,7 @@ namespace VelbeVik.SubViews.Application
         {
             // Each item becomes a custom selection entry identified only by its content key; no
             // content id, URL or document flag is carried over.
-            var portfolioContentBoList = items.Select(contentItem => new PortfolioContentBO(contentItemId: null, title: contentItem.Title, contentKey: contentItem.Key, type: LinkedItemType.ContentItem, isDocument: false, isExclusive: false, kind: PortfolioKind.Custom, contentType: ContentType.None, isFolder: false, url: null)).ToList();
+            var portfolioContentBoList = items.Select(contentItem => new PortfolioContentBO(null, contentItem.Title, contentItem.Key, LinkedItemType.ContentItem, false, false, PortfolioKind.Custom, ContentType.None)).ToList();
 
             // Added items are handed to the selection view instead of being saved here.
             await this._navigator.ShowView(NavigationTypeKey.MySelectionView, new SubViews.Portfolios.MySelectionViewParameter(portfolioContentBoList, false));

@@ -3,13 +3,9 @@ using VelbeVik.Base.GenericView;
 using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.Utilities;
-using VelbeVik.Data.SettingsManager;
-using VelbeVik.Modals;
 using VelbeVik.SubViews.Application;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
-using IoC;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Base

@@ -1,10 +1,7 @@
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Models.Models;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
-using IoC;
 using Xamarin.Forms;
-using Mivoza.Pdf.Graphics;
 
 namespace VelbeVik.SubViews.Base
 {

@@ -2,7 +2,6 @@ using System.Linq;
 using VelbeVik.Base;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities.Layout;
-using IoC;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Base

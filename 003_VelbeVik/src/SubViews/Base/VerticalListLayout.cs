@@ -27,6 +27,8 @@ namespace VelbeVik.SubViews.Base
             }
         }
 
+        protected override bool IsDrawable => false;
+
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             double currentY = 0;

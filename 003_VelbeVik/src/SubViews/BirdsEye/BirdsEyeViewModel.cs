@@ -6,7 +6,6 @@ using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Navigation;
-using VelbeVik.Services.Translation;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Base.GenericViewModel;
 

@@ -24,6 +24,8 @@ namespace VelbeVik.SubViews.Business
             TitleLabel.Text = "• " + (BindingContext as string);
         }
 
+        protected override bool IsDrawable => false;
+
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, Utilities.Layout.MeasureConstraint measureConstraint)
         {
             var required = TitleLabel.MeasureText(width, height);

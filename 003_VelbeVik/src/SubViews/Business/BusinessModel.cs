@@ -23,7 +23,7 @@ namespace VelbeVik.SubViews.Business
 
         public ImageAlignment ImageAlignment { get; set; }
         public ImageOverlayAlignment ImageOverlayAlignment { get; set; }
-        public BusinessSection[] Sections { get; set; }
+        public IList<BusinessSection> Sections { get; set; }
     }
 
     public class BusinessSection

@@ -4,7 +4,6 @@ using System.Linq;
 
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.Business;
-using VelbeVik.Controls.Byobw;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.SubViews.Business.DataPreparation.Strategies;
 using VelbeVik.SubViews.Products;

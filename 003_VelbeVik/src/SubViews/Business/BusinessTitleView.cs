@@ -25,6 +25,9 @@ namespace VelbeVik.SubViews.Business
 
         protected override bool IsDrawable => true;
 
+        protected override Xamarin.Forms.Size OnGoodLayout(double width, double height, bool shouldLayout, VelbeVik.Utilities.Layout.MeasureConstraint measureConstraint) =>
+            VelbeVik.SubViews.Base.ChildrenStack.Layout(Children, width, shouldLayout);
+
         public string Title
         {
             get => TitleLabel.Text;

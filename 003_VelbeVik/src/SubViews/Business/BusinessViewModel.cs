@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 
 using VelbeVik.Services.ContentItem;
+using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.Business.DataPreparation.Factories;
 using VelbeVik.SubViews.StickyHeader;

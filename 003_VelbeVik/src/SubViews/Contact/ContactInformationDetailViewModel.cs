@@ -1,4 +1,3 @@
-using VelbeVik.Base.CommandModel;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.SubViews.Settings;
 

@@ -1,7 +1,6 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.ExtendedView;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;

@@ -5,8 +5,6 @@ using VelbeVik.Controls;
 using Xamarin.Forms;
 using DRAVEVIO.DRASALIN.Common.Gateways;
 using DRAVEVIO.DRASALIN.Common.Resources;
-using VelbeVik.DependencyServices;
-using VelbeVik.DependencyServices.RotatingGallery;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Dashboard.Abstract;
 using VelbeVik.SubViews.Dashboard.ChineseDashboard;
@@ -32,7 +30,7 @@ namespace VelbeVik.SubViews.Dashboard
             AutomationId = "DashboardView";
             _scroller = new PositionScrollView
             {
-                BackgroundColor = VelbeVik.Resources.Colors.DashboardBackgroundColor()
+                BackgroundColor = VelbeVik.Colors.DashboardBackgroundColor()
             };
 
             _scroller.ScrollPositionChanged += ScrollPositionChanged;

@@ -175,7 +175,7 @@ namespace VelbeVik.SubViews.DocumentationSection
                     }
                 };
 
-                var subItems = serviceOfferings.Select(item =>
+                var serviceSubItems = serviceOfferings.Select(item =>
                 {
                     var newSubItem = new CategoryListItemContext
                     {
@@ -187,17 +187,17 @@ namespace VelbeVik.SubViews.DocumentationSection
                     return newSubItem;
                 }).ToList();
 
-                if (subItems.Any())
+                if (serviceSubItems.Any())
                 {
                     rootElement = new CategoryListItemContext
                     {
                         Title = "DocumentationSection_RootCategoryName_serviceOfferings".Localize().Replace("\n", string.Empty),
-                        Elements = subItems,
+                        Elements = serviceSubItems,
                         ContentKey = new CategoryListContentKey("serviceOfferings", true),
                         ExcuteSearch = ExecuteSearch
                     };
 
-                    foreach (var subItem in subItems)
+                    foreach (var subItem in serviceSubItems)
                     {
                         subItem.Parent = rootElement;
                     }
@@ -480,12 +480,12 @@ namespace VelbeVik.SubViews.DocumentationSection
                                 if (contentKey.SearchRecursive)
                                 {
                                     documents.AddRange(documentItemRepository
-                                        .GetAllRecursive(contentKey.ContentKey, isInternalByFilterAndUserStatus));
+                                        .GetAllRecursive(contentKey.ContentKey, isInternalByFilterAndUserStatus, string.Empty));
                                 }
                                 else
                                 {
                                     documents.AddRange(documentItemRepository
-                                        .GetAllForContentKey(contentKey.ContentKey, isInternalByFilterAndUserStatus));
+                                        .GetAllForContentKey(contentKey.ContentKey, isInternalByFilterAndUserStatus, string.Empty));
                                 }
 
                                 LastDocumentsTextAndKeysList = documents;

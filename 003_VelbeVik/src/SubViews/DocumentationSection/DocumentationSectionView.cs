@@ -4,7 +4,7 @@ using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.DocumentationSection;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Language;
-using VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
+using static VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
 using System;
 using System.Collections.Generic;
 using System.Linq;

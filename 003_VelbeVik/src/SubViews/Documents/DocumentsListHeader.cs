@@ -2,7 +2,6 @@ using System;
 using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Services.ServiceLocator;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using VelbeVik.Utilities.Image;

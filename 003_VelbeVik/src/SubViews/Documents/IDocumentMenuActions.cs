@@ -1,5 +1,6 @@
 using System;
 using VelbeVik.Utilities;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.SubViews.Documents
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities.Image;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Documents

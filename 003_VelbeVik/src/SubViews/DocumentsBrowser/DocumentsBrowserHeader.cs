@@ -1,17 +1,11 @@
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Services.Extensions;
 using VelbeVik.Services.Language;
-using VelbeVik.Services.Language.Provider;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubCells.FullKnowledgeSearch;
 using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.SubViews.Products;
-using VelbeVik.SubViews.Sections;
-using VelbeVik.SubViews.Webcast;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.Converters;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Authentication;
 using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.SubViews.Products;
-using VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
+using static VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using System.Linq;
@@ -18,7 +18,6 @@ using VelbeVik.Controls.DocumentationSection;
 using Autofac;
 using IDeviceService = Plugin.Settings.Abstractions.ISettings;
 using Xamarin.Forms;
-using VelbeVik.Processors.Processors;
 
 namespace VelbeVik.SubViews.DocumentsBrowser
 {

@@ -25,7 +25,6 @@ using VelbeVik.Base.ContextMenu;
 using VelbeVik.Controls.PopOutMenu.InflationStrategies;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.ContentItem;
-using VelbeVik.Services.Utilities.GridMenu;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using System.Text;
 using System.Threading;
@@ -936,8 +935,8 @@ namespace VelbeVik.SubViews.DocumentsBrowser
                         break;
                     default:
                         _documentsList.AddRange(contentKey.SearchRecursive
-                        ? _documentRepository.GetAllRecursive(contentKey.ContentKey, _documentAvailabilityType)
-                        : _documentRepository.GetAllForContentKey(contentKey.ContentKey, _documentAvailabilityType));
+                        ? _documentRepository.GetAllRecursive(contentKey.ContentKey, _documentAvailabilityType, string.Empty)
+                        : _documentRepository.GetAllForContentKey(contentKey.ContentKey, _documentAvailabilityType, string.Empty));
                         break;
                 }
 

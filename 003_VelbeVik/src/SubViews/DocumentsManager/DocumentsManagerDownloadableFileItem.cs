@@ -6,7 +6,6 @@ using VelbeVik.Services.Download;
 using VelbeVik.Services.Document;
 using VelbeVik.Services.Download.AsyncManager;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.Subscription;
 
 namespace VelbeVik.SubViews.DocumentsManager
 {

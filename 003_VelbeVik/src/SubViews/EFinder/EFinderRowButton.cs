@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using VelbeVik.Base.Extensions;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Services.EFinder;
 using VelbeVik.Services.Language;

@@ -4,7 +4,6 @@ using VelbeVik.Controls.Headers;
 using VelbeVik.Services.Language;
 using VelbeVik.Utilities;
 using DRAVEVIO.DRASALIN.Common.Resources;
-using DRAVEVIO.DRASALIN.CommunicationModel.RestResponses;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Events

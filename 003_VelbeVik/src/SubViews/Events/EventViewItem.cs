@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VelbeVik.Services.BindableCollections;
 using VelbeVik.Services.Events;
 using VelbeVik.Services.Utilities;
 
@@ -16,6 +15,8 @@ namespace VelbeVik.SubViews.Events
         public DateTime EndDate => Item?.EndDate ?? DateTime.MinValue;
 
         public EventItem Item { get; set; }
+
+        public Xamarin.Forms.Color Background { get; set; }
 
         public string CountryName { get; set; }
         public DelegateCommand ShowEventCommand { get; set; }

@@ -29,7 +29,7 @@ namespace VelbeVik.SubViews.FullTextSearch
                 // comparison treats null to null as unchanged.
                 if (oldCount != base.Count)
                 {
-                    _eventManager.InvokeHandlers(nameof(CountChanged), this, null);
+                    _eventManager.InvokeHandlers(nameof(CountChanged), this);
                 }
             }
         }
@@ -53,7 +53,7 @@ namespace VelbeVik.SubViews.FullTextSearch
         public void OnDownloaded(int downloadedItemsCount)
         {
             Count = downloadedItemsCount;
-            _eventManager.InvokeHandlers(nameof(DownloadDone), this, null);
+            _eventManager.InvokeHandlers(nameof(DownloadDone), this);
         }
     }
 }

@@ -6,14 +6,11 @@ using Xamarin.Forms;
 using VelbeVik.Base.ContextMenu;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.ControlsBase.Interfaces;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Search;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.ZipPackage;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.AssetProvider;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VelbeVik.Base.Binding;
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
@@ -9,9 +8,6 @@ using VelbeVik.Controls.Headers;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.ZipPackage;
-using VelbeVik.SubViews.Advanced;
-using VelbeVik.SubViews.Search;
 using VelbeVik.Utilities;
 using VelbeVik.VmServices.Search;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;

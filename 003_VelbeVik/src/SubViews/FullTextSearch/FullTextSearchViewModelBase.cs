@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Base.ContextMenu;
-using VelbeVik.Mocks;
 using VelbeVik.Navigator;
 using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Document;
@@ -13,7 +12,6 @@ using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.Search;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.Utilities.Connectivity;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Portfolios;
 using VelbeVik.Utilities.Icons;
@@ -223,7 +221,7 @@ namespace VelbeVik.SubViews.FullTextSearch
                 }
                 else if (item is PisSearchItem subproduct)
                 {
-                    adapter = new SubProductMaiAdapter(new Services.Pis.SubProduct {DisplayName = subproduct.Title, Id = subproduct.PisId});
+                    adapter = new SubProductMaiAdapter(new Services.Pis.SubProduct {ProductName = subproduct.Title, Id = subproduct.PisId});
                 }
                 else
                 {

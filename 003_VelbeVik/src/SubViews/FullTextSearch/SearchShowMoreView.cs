@@ -157,8 +157,8 @@ namespace VelbeVik.SubViews.FullTextSearch
             // If progress bar is showing
             if (_isProgressBarVisible)
             {
-                _title.Layout(GetBounds());
-                _list.Layout(GetBounds());
+                _title.Layout(GetBounds(0, 0, 0, 0));
+                _list.Layout(GetBounds(0, 0, 0, 0));
                 _progressBar.Layout(GetBounds(AppConstants.StandardSpace, ((height - _progressBar.HeightRequest) / 2), (width - (2 * AppConstants.StandardSpace)), _progressBar.HeightRequest));
             }
             else

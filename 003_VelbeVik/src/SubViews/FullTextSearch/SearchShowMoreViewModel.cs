@@ -9,7 +9,6 @@ using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Document;
 using VelbeVik.Services.Language;
-using VelbeVik.Services.Login;
 using VelbeVik.Services.Mail;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Pis;

@@ -75,7 +75,7 @@ namespace VelbeVik.SubViews.Hamburger
 
             // Read through a delegate so each check sees the current profile setting instead of
             // the value at construction time.
-            _isAutomaticUpdateEnabled = () => userProfileService.GetAutomaticUpdateType() != Services.Update.AutomaticUpdateType.Disabled;
+            _isAutomaticUpdateEnabled = () => userProfileService.GetAutomaticUpdateType() != Services.ClientSettings.AutomaticUpdateType.Disabled;
             UpdateContentCommand = new DelegateCommand(ShowContentAvailableView, CanOpenContentAvailableView);
             // RefreshAccessKey and WhatsNewRead rebuild synchronously on the sender's thread,
             // while the PDF message is posted to the main thread first.
@@ -124,7 +124,7 @@ namespace VelbeVik.SubViews.Hamburger
         private void Refresh()
         {
             Task.Run(CreateMenuItems).Wait();
-            WeakEventManager.InvokeHandlers(nameof(SectionsChanged), this, null);
+            WeakEventManager.InvokeHandlers(nameof(SectionsChanged), this);
         }
 
         private async Task CreateMenuItems()

@@ -6,6 +6,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
     using VelbeVik.SubViews.Products;
     using VelbeVik.Utilities;
     using VelbeVik.Utilities.Image;
+    using VelbeVik.Utilities.Layout;
     using Xamarin.Forms;
 
     /// <summary>
@@ -99,6 +100,47 @@ namespace VelbeVik.SubViews.LifecycleManagement
                     Invalidate();
                 }
             };
+        }
+
+        /// <summary>
+        /// Title, then the filters when shown, then a row with the toggle on the left and the PDF
+        /// button on the right; the busy indicator is centred over that row.
+        /// </summary>
+        protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
+        {
+            var margin = ComputeMargin();
+            var innerWidth = width - margin.Left - margin.Right;
+            var y = margin.Top;
+
+            var titleSize = TitleLabel.MeasureText(innerWidth);
+            if (shouldLayout)
+            {
+                TitleLabel.Layout(GetBounds(margin.Left, y, titleSize.Width, titleSize.Height));
+            }
+            y += titleSize.Height + AppConstants.StandardSpace;
+
+            if (_filtersVisible)
+            {
+                var filtersSize = _filtersSection.GoodMeasure(innerWidth, double.PositiveInfinity);
+                if (shouldLayout)
+                {
+                    _filtersSection.Layout(GetBounds(margin.Left, y, innerWidth, filtersSize.Height));
+                }
+                y += filtersSize.Height + AppConstants.StandardSpace;
+            }
+
+            var toggleSize = _showFiltersButton.GoodMeasure(innerWidth / 2, double.PositiveInfinity);
+            var pdfSize = _downloadPdfButton.GoodMeasure(innerWidth / 2, double.PositiveInfinity);
+            var rowHeight = System.Math.Max(toggleSize.Height, pdfSize.Height);
+            var indicatorSize = AppConstants.ButtonSize;
+            if (shouldLayout)
+            {
+                _showFiltersButton.Layout(GetBounds(margin.Left, y, toggleSize.Width, toggleSize.Height));
+                _downloadPdfButton.Layout(GetBounds(width - margin.Right - pdfSize.Width, y, pdfSize.Width, pdfSize.Height));
+                _activityIndicator.Layout(GetBounds(ComputeStart(width, indicatorSize), y + ComputeStart(rowHeight, indicatorSize), indicatorSize, indicatorSize));
+            }
+
+            return new Size(width, y + rowHeight + AppConstants.StandardSpace);
         }
 
         private static double ComputeStart(double availableSpace, double controlSize)

@@ -5,7 +5,6 @@ namespace VelbeVik.SubViews.LifecycleManagement
     using VelbeVik.Controls.ControlsBase;
     using VelbeVik.Services.Language;
     using VelbeVik.SubViews.Base;
-    using VelbeVik.SubViews.SideMenu;
     using VelbeVik.SubViews.StickyHeader;
     using VelbeVik.Utilities;
     using System;

@@ -1,6 +1,5 @@
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.TabbedList;
-using VelbeVik.SubViews.CPQManagementViews;
 
 namespace VelbeVik.SubViews.LifecycleManagement
 {

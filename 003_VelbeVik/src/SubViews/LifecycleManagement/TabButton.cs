@@ -15,6 +15,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
         public bool IsLeftBorderVisible { get; set; }
 
         private bool _selected;
+        private Color _borderColor;
         /// <summary>
         /// Setting Selected or BorderColor invalidates the button so it is redrawn with the new
         /// state.

@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
+using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
 using static System.Math;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.SubViews.LifecycleManagement
 {
@@ -149,6 +151,8 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
             return button;
         }
+
+        protected override bool IsDrawable => false;
 
         protected override Size OnGoodLayout(double width,
             double height,

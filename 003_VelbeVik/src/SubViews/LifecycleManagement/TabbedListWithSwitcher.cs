@@ -1,7 +1,6 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.TabbedList;
-using VelbeVik.ServiceLocator;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities.Layout;

@@ -1,4 +1,3 @@
-using DRAVEVIO.DRASALIN.Common.FileProviderModels;
 using DRAVEVIO.DRASALIN.Common.Gateways;
 using DRAVEVIO.DRASALIN.Common.Helper;
 using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
@@ -6,7 +5,6 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.User;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Navigator;
-using VelbeVik.Providers;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Notification;
 using VelbeVik.Services.Tracking;

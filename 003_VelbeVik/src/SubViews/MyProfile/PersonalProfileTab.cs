@@ -69,6 +69,8 @@ namespace VelbeVik.SubViews.MyProfile
             };
         }
 
+        protected override bool IsDrawable => false;
+
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout,
             MeasureConstraint measureConstraint)
         {
@@ -230,6 +232,8 @@ namespace VelbeVik.SubViews.MyProfile
                 propertyData.SetValue(viewModel, newValue);
             }
         }
+
+        protected override bool IsDrawable => false;
 
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {

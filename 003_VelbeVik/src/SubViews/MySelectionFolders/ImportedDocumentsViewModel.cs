@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VelbeVik.Base.Biometrics;
 using VelbeVik.Base.ContextMenu;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Clipboard;

@@ -60,7 +60,7 @@ namespace VelbeVik.SubViews.MySelectionFolders
                         // items before any downloaded entries are added.
                         var localDocuments = LocalDocumentService.Documents().Where(document => !document.ImportedDocument)
                             .Select(CreateViewItem)
-                            .ToList().OrderBy(cm => cm, SortOrder)
+                            .ToList().OrderBy(SortOrder)
                             .ToList();
 
                         foreach (var localDocument in localDocuments)
@@ -117,7 +117,7 @@ namespace VelbeVik.SubViews.MySelectionFolders
             {
                 var localDocuments = LocalDocumentService.Documents().Where(document => !document.ImportedDocument)
                     .Select(CreateViewItem)
-                    .ToList().OrderBy(cm => cm, SortOrder)
+                    .ToList().OrderBy(SortOrder)
                     .ToList();
                 using (var uow = UnitOfWorkFactory.Create())
                 {

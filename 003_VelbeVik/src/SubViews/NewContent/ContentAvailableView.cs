@@ -1,6 +1,5 @@
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls;
-using VelbeVik.Controls.EventHandlers;
 using VelbeVik.Controls.UpdateContent;
 using VelbeVik.Services.ClientSettings;
 using VelbeVik.Services.Language;

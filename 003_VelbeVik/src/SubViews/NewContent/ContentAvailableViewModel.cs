@@ -180,7 +180,7 @@ namespace VelbeVik.SubViews.NewContent
                 {
                     Name = "DownloadableData_Content".Localize(),
                     Description = string.Format(CultureInfo.DefaultThreadCurrentUICulture, "{0} {1} {2}",
-                        localizedUpdateText, ((long)available.ContentUpdateSize).ConvertSize(), NewVersionDate),
+                        localizedUpdateText, SizeUtils.ConvertSize((long)available.ContentUpdateSize), NewVersionDate),
                     Size = available.ContentUpdateSize,
                     Selected = true
                 });
@@ -195,7 +195,7 @@ namespace VelbeVik.SubViews.NewContent
                     Name = document.Title,
                     DocumentForUpdate = document,
                     Description = GetFormattedDocumentDescription(document.DravevioDocumentId, localizedUpdateText,
-                        documentBo.Size.ConvertSize()),
+                        SizeUtils.ConvertSize(documentBo.Size)),
                     Size = documentBo.Size,
                     Date = documentBo.UpdatedDocument.ChangedDate,
                     Selected = documentBo.Preselected
@@ -305,6 +305,26 @@ namespace VelbeVik.SubViews.NewContent
         {
             return string.Format(CultureInfo.DefaultThreadCurrentUICulture, "{0}\n{1} {2}",
                 description, localizedUpdateText, updateSizeWithUnit);
+        }
+
+        /// <summary>
+        /// Runs the update of the selected sections: the content, the documents, or both.
+        /// </summary>
+        private async Task PerformPartialUpdateAsync()
+        {
+            var selectedContent = new List<DownloadableContent>();
+            if (SelectedNewContents && AvailableContent != null)
+            {
+                selectedContent.AddRange(AvailableContent);
+            }
+
+            if (SelectedNewDocuments && AvailableDocuments != null)
+            {
+                selectedContent.AddRange(AvailableDocuments);
+            }
+
+            _cts = new CancellationTokenSource();
+            await _updateService.UpdateAsync(UpdateType.PartialUpdate, null, null, _cts.Token, CreateUpdateConfig(selectedContent));
         }
 
         private void CancelUpdate()

@@ -17,7 +17,6 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
 using VelbeVik.Navigator;
-using VelbeVik.Views.Device;
 using VelbeVik.Utilities.Layout;
 
 namespace VelbeVik.SubViews.News

@@ -8,7 +8,6 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.Base;
 using VelbeVik.Utilities.Layout;
 using VelbeVik.VmServices.News;
-using VelbeVik.VmServices.News.Models;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.News
@@ -125,7 +124,7 @@ namespace VelbeVik.SubViews.News
             });
         }
 
-        public override IEnumerable<string> Path => new[] { BindingContext.Title };
+        public override IEnumerable<string> Path => new[] { ((NewsNotificationsOverviewListViewModel)BindingContext).Title };
 
         public ScrollView Scroller { get; }
 

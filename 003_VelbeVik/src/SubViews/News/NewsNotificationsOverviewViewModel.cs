@@ -10,7 +10,6 @@ using VelbeVik.Services.ClientSettings;
 using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Language;
-using VelbeVik.Services.Internal;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Messaging;

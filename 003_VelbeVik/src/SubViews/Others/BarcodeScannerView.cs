@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using VelbeVik.Base.GenericView;
-using VelbeVik.Pages.CameraHolder;
 using VelbeVik.Services.Language;
 using Autofac;
 using Plugin.Settings;

@@ -4,15 +4,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
-using DRAVEVIO.DRASALIN.CommunicationModel.Extensions;
 using DRAVEVIO.DRASALIN.CommunicationModel.Interfaces;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
 using DRAVEVIO.DRASALIN.Common.Gateways;
 using DRAVEVIO.DRASALIN.Common.Helper;
 using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
 using VelbeVik.Base.ContextMenu;
-using VelbeVik.Base.ContextMenu.ActionData;
-using VelbeVik.Base.GenericSubViewModel;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Base.HierarchyFilter;
 using VelbeVik.Navigator;
@@ -28,7 +25,6 @@ using VelbeVik.Services.TaskManager;
 using VelbeVik.Services.Tracking;
 using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.FullTextSearch;
-using VelbeVik.SubViews.SideMenu;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Icons;
 using VelbeVik.VmServices.Portfolio;
@@ -869,7 +865,7 @@ namespace VelbeVik.SubViews.Portfolios
                 }
                 else
                 {
-                    var navigationElement = _navigationElementService.GetForContentKey(portfolioContent.ContentKey, false);
+                    var navigationElement = _navigationElementService.GetForContentKey(portfolioContent.ContentKey, false, false);
                     if (navigationElement.ContentItem.Type == DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.NavigationNode)
                     {
                         await _navigator.ShowView(RootElementNames.ToNavigationTypeKey(navigationElement.ContentItem.Key));

@@ -2,7 +2,6 @@ using VelbeVik.Base.SideDrawer;
 using VelbeVik.Controls;
 using VelbeVik.Controls.AZView;
 using VelbeVik.Controls.BasicControls;
-using VelbeVik.Controls.Fonts;
 using VelbeVik.Controls.Headers;
 using VelbeVik.Controls.TopBar.TopBarDynamicItem;
 using VelbeVik.Services.Document;
@@ -20,7 +19,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Base.GenericCell;
 using System.Collections.Generic;
-using VelbeVik.Services.Layout;
 using VelbeVik.Utilities.Layout;
 
 namespace VelbeVik.SubViews.Portfolios

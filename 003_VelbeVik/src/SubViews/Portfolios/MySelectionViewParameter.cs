@@ -1,5 +1,4 @@
 using VelbeVik.Services.Portfolio;
-using VelbeVik.Services.View;
 using System.Collections.Generic;
 
 namespace VelbeVik.SubViews.Portfolios

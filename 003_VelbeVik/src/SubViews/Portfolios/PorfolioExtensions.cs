@@ -4,7 +4,6 @@ using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using DRAVEVIO.DRASALIN.CommunicationModel.Interfaces;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
 using VelbeVik.Base.ContextMenu;
-using VelbeVik.Extensions;
 using VelbeVik.Services.Document;
 using VelbeVik.Services.Portfolio;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using VelbeVik.Utilities;
 using VelbeVik.Base.ContextMenu;
 using VelbeVik.Controls.AZView;
-using VelbeVik.Utilities.OrderingHelpers;
 using DRAVEVIO.DRASALIN.CommunicationModel.Interfaces;
 
 namespace VelbeVik.SubViews.Portfolios

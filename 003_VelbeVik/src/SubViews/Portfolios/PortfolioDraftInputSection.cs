@@ -115,11 +115,11 @@ namespace VelbeVik.SubViews.Portfolios
             // without a parent) so the form fills the visible area.
             if (double.IsInfinity(height))
             {
-                var parentHeight = Parent?.Height ?? 0;
+                var parentHeight = (Parent as VisualElement)?.Height ?? 0;
                 return new Size(width, parentHeight);
             }
 
-            var middle = AppConstants.StandardSpace;
+            double middle = AppConstants.StandardSpace;
             var left = (width - 300) / 2;
 
             // Two 56-high entries, each with four standard spaces below, plus a 48-high button

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
 using DRAVEVIO.DRASALIN.Common.Gateways;
-using DRAVEVIO.DRASALIN.Common.Model.JavaContainer;
 using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
 using VelbeVik.Base.EntryValidation;
 using VelbeVik.Base.GenericViewModel;

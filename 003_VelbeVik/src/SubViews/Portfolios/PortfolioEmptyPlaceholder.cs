@@ -32,7 +32,7 @@ namespace VelbeVik.SubViews.Portfolios
             // Skips drawing on an empty surface or when hidden.
             if (e.Info.Rect != SkiaSharp.SKRectI.Empty && IsVisible)
             {
-                _placeholderImage.DrawIcon(e.Surface.Canvas);
+                _placeholderImage.DrawIcon(e.Surface.Canvas, true);
             }
         }
 

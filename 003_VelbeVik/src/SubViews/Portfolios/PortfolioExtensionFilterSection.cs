@@ -11,6 +11,7 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities;
 using Xamarin.Forms;
+using VelbeVik.Utilities.Image;
 
 namespace VelbeVik.SubViews.Portfolios
 {

@@ -7,9 +7,7 @@ using VelbeVik.Controls.DocumentationSection;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
-using VelbeVik.Services.Analytic;
 using VelbeVik.Services.Language;
-using VelbeVik.Services.Util;
 
 namespace VelbeVik.SubViews.Portfolios
 {

@@ -1,16 +1,13 @@
 using System.Threading.Tasks;
-using VelbeVik.Controls.AZView.tools;
 using VelbeVik.Controls.Headers;
 using VelbeVik.Services.Network;
-using VelbeVik.Services.Offline;
 using VelbeVik.Services.TaskManager;
-using VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
+using static VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using VelbeVik.Services.Language;
 using System.Collections.Generic;
 using System.Linq;
-using VelbeVik.Touch;
 
 namespace VelbeVik.SubViews.Portfolios
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Base.ContextMenu;
-using VelbeVik.Controls.Popup;
 using VelbeVik.Controls.TopBar.TopBarDynamicItem;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Clipboard;

@@ -4,6 +4,7 @@ using VelbeVik.Base.GenericView;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.TopBar.TopBarDynamicItem;
+using VelbeVik.Utilities.Image;
 
 namespace VelbeVik.SubViews.Portfolios
 {

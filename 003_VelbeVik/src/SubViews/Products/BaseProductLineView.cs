@@ -134,7 +134,7 @@ namespace VelbeVik.SubViews.Products
                 _header = new ProductHeader { BindingContext = null };
                 ScrollerStack.Children.Add(_header);
 
-                _features = new ProductBenefitsSection(headerEnabled: true) { Title = "ProductPage_FeaturesTitle".Localize()};
+                _features = new ProductBenefitsSection(true) { Title = "ProductPage_FeaturesTitle".Localize()};
                 _details = new ProductDetailsSection { Features = _features };
                 ScrollerStack.Children.Add(_details);
 

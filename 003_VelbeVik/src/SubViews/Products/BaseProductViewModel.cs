@@ -49,7 +49,6 @@ using VelbeVik.Utilities.Image;
 using VelbeVik.Services.Authentication;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Partners;
 using CancellationToken = System.Threading.CancellationToken;
-using VelbeVik.Services.Base.Repositories;
 using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Location;
@@ -674,8 +673,8 @@ namespace VelbeVik.SubViews.Products
                     highlights.Add(new SingleLineItem
                     {
                         Title = document.Title,
-                        Subtitle = "Content_UpdateSize".Localize() + " " + document.Size.ConvertSize() + "  |  " +
-                                   document.DocumentKind.FixCategoryName().Localize(),
+                        Subtitle = "Content_UpdateSize".Localize() + " " + SizeUtils.ConvertSize(document.Size) + "  |  " +
+                                   DocumentCategoryNameFixer.FixCategoryName(document.DocumentKind).Localize(),
                         OpenCommand = ShowDocumentCommand,
                         CommandParameter = document,
                         Icon = SvgImageProvider.DocumentBlackIconSource
@@ -699,8 +698,8 @@ namespace VelbeVik.SubViews.Products
             Highlights = documentsSummary.HighlightedDocuments.Select(document => new SingleLineItem
             {
                 Title = document.Title,
-                Subtitle = "Content_UpdateSize".Localize() + " " + document.Size.ConvertSize() + "  |  " +
-                           document.DocumentKind.FixCategoryName().Localize(),
+                Subtitle = "Content_UpdateSize".Localize() + " " + SizeUtils.ConvertSize(document.Size) + "  |  " +
+                           DocumentCategoryNameFixer.FixCategoryName(document.DocumentKind).Localize(),
                 OpenCommand = ShowDocumentCommand,
                 CommandParameter = document,
                 Icon = document.Category == DocumentCategory.Clips ? SvgImageProvider.DocumentVideoAvailableOffline : SvgImageProvider.DocumentBlackIconSource

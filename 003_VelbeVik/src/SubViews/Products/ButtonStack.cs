@@ -10,7 +10,6 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
-using VelbeVik.Utilities.TextSize;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;

@@ -15,8 +15,7 @@ namespace VelbeVik.SubViews.Products
 
         public ChinaProductLineViewCell()
         {
-            viewButton = new ProductElementViewCellButton();
-            viewButton.OnBeforeCommand = SetScrollElement;
+            viewButton = new ProductElementViewCellButton { OnBeforeCommand = SetScrollElement };
             View = viewButton;
         }
 

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using VelbeVik.Base.GenericViewModel;
-using VelbeVik.Services.Logging;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.ContentItem;

@@ -1,6 +1,5 @@
 using System.Linq;
 using VelbeVik.Services.Language;
-using VelbeVik.Utilities.Ad;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;

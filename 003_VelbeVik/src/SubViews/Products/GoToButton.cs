@@ -14,6 +14,10 @@ namespace VelbeVik.SubViews.Products
         private Size _textSize;
         private double _controlHeight;
 
+        public GoToButton()
+        {
+        }
+
         public GoToButton(Controls.Other.EllipsisMode titleEllipsisMode, LineBreakMode titleLineBreakMode) : this()
         {
             TitleLabel.Ellipsis = titleEllipsisMode;

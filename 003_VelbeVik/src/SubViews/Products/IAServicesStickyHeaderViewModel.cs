@@ -14,7 +14,7 @@ namespace VelbeVik.SubViews.Products
 {
     public class IAServicesStickyHeaderViewModel : StickyHeaderViewModelBase
     {
-        public IAServicesStickyHeaderViewModel() : base(showAllProducts: true, showFavoriteIcon: true)
+        public IAServicesStickyHeaderViewModel() : base(true, true)
         {
         }
 

@@ -105,7 +105,7 @@ namespace VelbeVik.SubViews.Products
                 LifeCycleDocumentItem = new DocumentItemRepository(unitOfWork)
                     .Get(string.IsNullOrEmpty(lifeCycleDocumentName)
                         ? AppConstants.DefaultLifeCycleManagementDocumentKey
-                        : lifeCycleDocumentName);
+                        : lifeCycleDocumentName, null);
                 // If there is no document, Highlights is not set here.
                 if (LifeCycleDocumentItem == null)
                 {

@@ -3,11 +3,10 @@ using System.Linq;
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls.Buttons;
 using VelbeVik.Navigator;
+using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubViews.Product;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.Styles;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Products

@@ -7,7 +7,6 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Navigation;
 using System.Collections.Generic;
-using DRAVEVIO.DRASALIN.Common.DataTransferObjects;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.UserProfile;

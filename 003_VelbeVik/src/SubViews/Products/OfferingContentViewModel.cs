@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Helper;
-using DRAVEVIO.DRASALIN.CommunicationModel.Model.Tracking;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Image;
 using VelbeVik.Services.Language;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Controls.Events;
 using VelbeVik.Controls.SubSections;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;

@@ -1,7 +1,9 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Utilities;
+using VelbeVik.Utilities.Layout;
 using System;
+using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Products
 {
@@ -78,5 +80,37 @@ namespace VelbeVik.SubViews.Products
         public Func<double> Margin { get; set; } = () => AppConstants.ContentMargin;
 
         public double TitlePosition { get; private set; }
+
+        /// <summary>
+        /// Title above subtitle, both inset by Margin, between TopSpacing and BottomSpacing.
+        /// TitlePosition is where the title line starts.
+        /// </summary>
+        protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
+        {
+            var margin = Margin();
+            var textWidth = width - 2 * margin;
+            var y = TopSpacing();
+            TitlePosition = y;
+
+            var titleSize = TitleLabel.MeasureText(textWidth);
+            if (shouldLayout)
+            {
+                TitleLabel.Layout(GetBounds(margin, y, titleSize.Width, titleSize.Height));
+            }
+            y += titleSize.Height;
+
+            if (!string.IsNullOrEmpty(Subtitle))
+            {
+                y += MarginBetweenTitleAndSubtitle;
+                var subtitleSize = _subtitleLabel.MeasureText(textWidth);
+                if (shouldLayout)
+                {
+                    _subtitleLabel.Layout(GetBounds(margin, y, subtitleSize.Width, subtitleSize.Height));
+                }
+                y += subtitleSize.Height;
+            }
+
+            return new Size(width, Math.Ceiling(y + BottomSpacing()));
+        }
     }
 }

@@ -199,7 +199,7 @@ namespace VelbeVik.SubViews.Sales
             switch (mode)
             {
                 case ImageResolver.LoadingMode.ImagePath:
-                    _startSlide.ImagePath = Path.Combine("Assets", "start_bg.jpg");
+                    _startSlide.ImagePath = System.IO.Path.Combine("Assets", "start_bg.jpg");
                     break;
 
                 case ImageResolver.LoadingMode.ImageResource:

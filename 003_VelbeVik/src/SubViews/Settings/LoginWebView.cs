@@ -29,7 +29,7 @@ namespace VelbeVik.SubViews.Settings
             {
                 SetProgressBar(false);
 
-                var newUrl = _webView.Source.Url;
+                var newUrl = (_webView.Source as UrlWebViewSource)?.Url;
                 NavigationHistory.Add(newUrl);
 
                 bool isLoginSucceeded = new List<string>()

@@ -27,7 +27,7 @@ namespace VelbeVik.SubViews.Settings
             {
                 SetProgressBar(false);
 
-                var newUrl = _webView.Source.Url;
+                var newUrl = (_webView.Source as UrlWebViewSource)?.Url;
                 NavigationHistory.Add(newUrl);
 
                 if (!(BindingContext is LogoutViewModel context))

@@ -10,6 +10,8 @@ using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using Xamarin.Forms;
+using Resolver = DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 
 namespace VelbeVik.SubViews.Settings {
     /// <summary>

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Enums;
 using DRAVEVIO.DRASALIN.Common.Gateways.Interfaces;
 using DRAVEVIO.DRASALIN.Common.Helper;
-using DRAVEVIO.DRASALIN.Common.Utilities.Localization;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.User;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Navigator;
@@ -46,7 +45,6 @@ using Newtonsoft.Json;
 using DelegateCommand = VelbeVik.Services.Utilities.DelegateCommand;
 using Device = Xamarin.Forms.Device;
 using IBrowserService = VelbeVik.Services.Browser.IBrowserService;
-using IServiceProvider = VelbeVik.Services.Interfaces.IServiceProvider;
 using OSAppTheme = Xamarin.Forms.OSAppTheme;
 
 namespace VelbeVik.SubViews.Settings
@@ -598,7 +596,7 @@ namespace VelbeVik.SubViews.Settings
             var parameter = new ContentDownloadPageNavigationParameter(
                 false,
                 default,
-                showHintTextOnCappLoadingPage: true);
+                isUpdateFromSettings: true);
             await _navigator.ShowView(NavigationTypeKey.ContentDownloadView, parameter, true, true);
         }
 

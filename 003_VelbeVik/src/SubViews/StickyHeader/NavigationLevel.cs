@@ -10,6 +10,10 @@ namespace VelbeVik.SubViews.StickyHeader
         Third,
         Fourth,
         Product,
-        SubProduct
+        SubProduct,
+        SubSubProduct,
+        // Older names of the first level: no section selected.
+        Root = First,
+        FirstLvl = First
     }
 }

@@ -7,7 +7,6 @@ using VelbeVik.Services.Language;
 using VelbeVik.SubViews.Base;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
-using DRAVEVIO.DRASALIN.Common.Utilities.Protocol;
 using System;
 using System.Linq;
 using Xamarin.Forms;

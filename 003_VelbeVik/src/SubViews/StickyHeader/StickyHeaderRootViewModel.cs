@@ -1,7 +1,6 @@
 using VelbeVik.Base.GenericView;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Services.Utilities;
-using DRAVEVIO.DRASALIN.Common.Utilities.Protocol;
 using System;
 using System.Threading.Tasks;
 

@@ -8,7 +8,6 @@ namespace VelbeVik.SubViews.Trainings
     using VelbeVik.Utilities;
     using VelbeVik.Services.Utilities;
     using DRAVEVIO.DRASALIN.Common.Helper;
-    using DRAVEVIO.DRASALIN.CommunicationModel.Controls.UserTable.Trainings;
     using Xamarin.Forms;
 
     /// <summary>
@@ -85,7 +84,7 @@ namespace VelbeVik.SubViews.Trainings
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout,
             Utilities.Layout.MeasureConstraint measureConstraint)
         {
-            var margin = AppConstants.StandardSpace * 3;
+            double margin = AppConstants.StandardSpace * 3;
             // Once laid out, the current Width is preferred over the offered width for measuring
             // text.
             var curWidth = Width > 0 ? Width : width;

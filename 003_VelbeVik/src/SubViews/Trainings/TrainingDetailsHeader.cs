@@ -2,6 +2,7 @@ using System.ComponentModel;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.Language;
 using Xamarin.Forms;
+using VelbeVik.Utilities.Image;
 
 namespace VelbeVik.SubViews.Trainings
 {

@@ -1,4 +1,5 @@
 using DRAVEVIO.DRASALIN.Common.Exceptions;
+using TrainingResult = DRAVEVIO.DRASALIN.CommunicationModel.Enum.MyLearningBackendStatusCode;
 using DRAVEVIO.DRASALIN.Common.Helper;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model;
 using VelbeVik.Services.Language;

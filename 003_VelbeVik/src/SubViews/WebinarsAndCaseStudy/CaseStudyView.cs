@@ -1,6 +1,5 @@
 using System;
 using VelbeVik.Base.GenericView;
-using VelbeVik.Controls.Views;
 using VelbeVik.Controls.WebinarsAndCaseStudy;
 using VelbeVik.Utilities;
 using Xamarin.Forms;

@@ -2,7 +2,6 @@ using System.Linq;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.Other;
-using VelbeVik.Controls.Views;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;

@@ -38,7 +38,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
             private set
             {
                 _webinarViewItems = value;
-                RaisePropertyChanged();
+                RaisePropertyChanged(nameof(WebinarViewItems));
             }
         }
 

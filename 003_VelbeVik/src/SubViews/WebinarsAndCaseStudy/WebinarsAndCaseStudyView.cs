@@ -1,3 +1,4 @@
+using VelbeVik.Services.Utilities;
 namespace VelbeVik.SubViews.WebinarsAndCaseStudy
 {
     using System.Linq;

@@ -529,12 +529,13 @@ namespace VelbeVik.VmServices.ClientSettings
         private bool GetTestTrackingModeValue()
         {
             bool status;
+            bool value;
 
             using (var uow = _unitOfWorkFactory.Create())
             {
                 ClientSettingsRepository repo = new ClientSettingsRepository(uow);
                 ClientSetting two = repo.Get(ClientSettingType.TesterTrackingModeEnabled);
-                status = bool.TryParse(two?.Value, out bool value);
+                status = bool.TryParse(two?.Value, out value);
             }
 
             // True only when a value is stored and parses as true.

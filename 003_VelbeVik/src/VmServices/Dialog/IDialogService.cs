@@ -1,9 +1,7 @@
 using System.Threading.Tasks;
-using VelbeVik.Services.Logger;
 using VelbeVik.Services.Search;
 using VelbeVik.Services.Tracking;
 using VelbeVik.Services.Utilities;
-using DRAVEVIO.DRASALIN.CommunicationModel.FullTextSearch.Indexable;
 
 namespace VelbeVik.VmServices.Dialog
 {

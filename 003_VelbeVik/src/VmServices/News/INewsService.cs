@@ -1,12 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model;
-using DRAVEVIO.DRASALIN.CommonServices.Interfaces;
-using VelbeVik.Services.Logger;
 using VelbeVik.Services.Tracking;
-using VelbeVik.Services.Pubnub;
-using VelbeVik.Utilities.PushNotifications;
-using static DRAVEVIO.DRASALIN.CommonServices.Enum.Common;
 
 namespace VelbeVik.VmServices.News
 {

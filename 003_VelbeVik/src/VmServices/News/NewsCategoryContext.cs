@@ -1,3 +1,4 @@
+using VideoPresentationDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Videos.VideoInfo;
 namespace VelbeVik.VmServices.News
 {
     using System.Collections.Generic;

@@ -1,3 +1,5 @@
+using VideoPresentationDto = DRAVEVIO.DRASALIN.CommunicationModel.Model.Videos.VideoInfo;
+using AppConfigurationKey = DRAVEVIO.DRASALIN.Common.Enums.AppConfigKey;
 namespace VelbeVik.VmServices.News
 {
     using System;

@@ -18,7 +18,6 @@ using DRAVEVIO.DRASALIN.Common.Helper;
 using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model;
-using DRAVEVIO.DRASALIN.CommunicationModel.Model.Document;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.User;
 using Newtonsoft.Json;
 

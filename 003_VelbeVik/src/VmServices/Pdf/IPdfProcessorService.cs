@@ -1,5 +1,4 @@
 using VelbeVik.Services.Document;
-using DRAVEVIO.DRASALIN.CommunicationModel.FullTextSearch.Indexable.Document;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Rendering;
 
@@ -9,7 +8,6 @@ using VelbeVik.Utilities;
 
 using System.Threading;
 using System.Threading.Tasks;
-using VelbeVik.Services.Document.PickedDocument;
 
 namespace VelbeVik.VmServices.Pdf
 {

@@ -180,7 +180,7 @@ namespace VelbeVik.VmServices.Portfolio
 
             // In right-to-left layouts the transition direction is mirrored while the index still
             // moves the same way.
-            if (AppConstants.IsRightToLeft)
+            if (VelbeVik.AppConstants.IsRightToLeft)
             {
                 forward = !forward;
             }

@@ -1,5 +1,5 @@
 using System;
-using VelbeVik.Droid.Helpers;
+using VelbeVik.Android.Helpers;
 using VelbeVik.Services.Utilities;
 
 namespace App1.IoCImplementations
@@ -11,10 +11,25 @@ namespace App1.IoCImplementations
         /// </summary>
         public override string GetBranchName()
         {
+            return GetSetting("Branch");
+        }
+
+        public override string GetCommitId()
+        {
+            return GetSetting("CommitId");
+        }
+
+        public override string GetBuildNumber()
+        {
+            return GetSetting("BuildNumber");
+        }
+
+        private static string GetSetting(string key)
+        {
             var coded = new SettingsHelper();
             try
             {
-                return coded.GetByKey("Branch");
+                return coded.GetByKey(key);
             }
             catch (Exception)
             {

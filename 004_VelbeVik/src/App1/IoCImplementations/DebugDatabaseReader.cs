@@ -2,6 +2,8 @@ using System.IO;
 using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.Utilities.DebugDatabase;
 
+[assembly: Xamarin.Forms.Dependency(typeof(App1.IoCImplementations.DebugDatabaseReader))]
+
 namespace App1.IoCImplementations
 {
 	public class DebugDatabaseReader : IDebugDatabaseReader

@@ -8,7 +8,7 @@ using Android.Content.PM;
 using Android.Webkit;
 using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Utilities.Url;
-using XLabs.Platform.Services;
+using VelbeVik.Android.IoCImplementations.Helpers;
 using VelbeVik.Services.Network;
 using Java.Util;
 using DRAVEVIO.DRASALIN.Common.Utilities;
@@ -82,6 +82,12 @@ namespace App1.IoCImplementations
 		public string DeviceCountryCode => Locale.Default.Country?.ToUpper();
 
 		public string DeviceLanguageCode => Locale.Default.Language?.ToLower();
+
+		public string DeviceModel => global::Android.OS.Build.Model;
+
+		public string DeviceManufacturer => global::Android.OS.Build.Manufacturer;
+
+		public string OsVersion => global::Android.OS.Build.VERSION.Release;
 
 		internal static string GetVersionS()
 		{

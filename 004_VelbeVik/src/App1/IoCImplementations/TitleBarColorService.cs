@@ -4,6 +4,7 @@ using Plugin.CurrentActivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using VelbeVik;
+using VelbeVik.Android;
 
 namespace App1.IoCImplementations
 {

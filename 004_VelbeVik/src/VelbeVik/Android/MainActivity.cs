@@ -7,6 +7,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Android.IoCImplementations;
 using VelbeVik.Android.IoCImplementations.DownloadManager;
+using VelbeVik.IoCImplementations;
+using App1;
+using App1.IoCImplementations;
 using VelbeVik.Base;
 using VelbeVik.Base.Drawable;
 using VelbeVik.Navigator;
@@ -35,6 +38,7 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.Services.Utilities.Messaging;
 using VelbeVik.Utilities;
+using VelbeVik.Utilities.Messaging;
 using VelbeVik.Utilities.Messaging.Templates;
 using VelbeVik.VmServices.Rate;
 using DRAVEVIO.DRASALIN.Common.Gateways;
@@ -59,7 +63,8 @@ using Xamarin.Forms;
 using Application = Xamarin.Forms.Application;
 using ContextCompat = AndroidX.Core.Content.ContextCompat;
 using Environment = System.Environment;
-using FileSystem = VelbeVik.Android.IoCImplementations.FileSystem;
+using FileMode = System.IO.FileMode;
+using FileSystem = App1.IoCImplementations.FileSystem;
 using Log = Android.Util.Log;
 using NotificationType = VelbeVik.Services.Notification.NotificationType;
 using Stream = System.IO.Stream;
@@ -256,7 +261,7 @@ namespace VelbeVik.Android
 						// updating.
 						if (data.ContentUpdateAvailable || data.DocumentUpdates.Any())
 						{
-							await Resolver.Resolve<INavigator>().ShowView(NavigationTypeKey.PushDataUpdatePopup, data: data);
+							await Resolver.Resolve<INavigator>().ShowView(NavigationTypeKey.PushDataUpdatePopup, navigationParameter: data);
 						}
 						else
 						{
@@ -346,7 +351,7 @@ namespace VelbeVik.Android
 				INavigator navigator = Resolver.Resolve<INavigator>();
 				if (isUserLoggingFromSettingsPage)
 				{
-					await navigator.ShowView(NavigationTypeKey.LoginDone, data: true);
+					await navigator.ShowView(NavigationTypeKey.LoginDone, navigationParameter: true);
 				}
 				navigator.RefreshAllViews();
 			}

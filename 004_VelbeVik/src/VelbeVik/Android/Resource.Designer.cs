@@ -11,6 +11,19 @@ namespace VelbeVik.Android {
             }
         }
         
+        public partial class Mipmap {
+
+            // aapt resource value: 0x7f0d0000
+            public const int icon = 2131492864;
+
+            static Mipmap() {
+                global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+            }
+
+            private Mipmap() {
+            }
+        }
+
         public partial class Xml {
 
             // aapt resource value: 0x7f110000

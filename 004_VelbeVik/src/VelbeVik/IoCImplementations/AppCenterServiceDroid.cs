@@ -1,6 +1,6 @@
 using System;
 using VelbeVik.Services.AppCenterImp;
-using VelbeVik.Droid.Helpers;
+using VelbeVik.Android.Helpers;
 
 namespace VelbeVik.IoCImplementations
 {

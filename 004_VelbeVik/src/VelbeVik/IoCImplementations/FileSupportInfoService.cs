@@ -1,6 +1,6 @@
 using VelbeVik.Services.Browser;
-using VelbeVik.Services.Model;
-using DRAVEVIO.DRASALIN.CommunicationModel;
+using VelbeVik.Services.Browser.Model;
+using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 
 namespace VelbeVik.IoCImplementations
 {
@@ -9,7 +9,7 @@ namespace VelbeVik.IoCImplementations
         public SupportFileInfo CheckSupportForFile(MediaType mediaType)
         {
             // Every media type is reported as unsupported on Android.
-            return SupportFileInfo.No;
+            return SupportFileInfo.NoSupported;
         }
     }
 }

@@ -1,7 +1,8 @@
 using VelbeVik.Base;
-using App1;
+using VelbeVik.Android;
 using NGraphics.Android;
 using NGraphics.Interfaces;
+using Xamarin.Forms;
 
 namespace VelbeVik.IoCImplementations
 {
@@ -31,5 +32,30 @@ namespace VelbeVik.IoCImplementations
         /// Reads the density that MainActivity stores.
         /// </summary>
         public float Density => MainActivity.Density;
+
+        /// <summary>
+        /// The element's position on the page: its offsets within each parent added up, less
+        /// the scrolled amount of any scroll view it sits in.
+        /// </summary>
+        public Point GetScreenCoordinates(VisualElement visualElement)
+        {
+            double x = 0, y = 0;
+            for (Element element = visualElement; element != null; element = element.Parent)
+            {
+                if (element is VisualElement visual)
+                {
+                    x += visual.X + visual.TranslationX;
+                    y += visual.Y + visual.TranslationY;
+                }
+                if (element != visualElement && element is ScrollView scrollView)
+                {
+                    x -= scrollView.ScrollX;
+                    y -= scrollView.ScrollY;
+                }
+            }
+            return new Point(x, y);
+        }
+
+        public OSAppTheme GetSystemTheme => Application.Current?.RequestedTheme ?? OSAppTheme.Unspecified;
     }
 }

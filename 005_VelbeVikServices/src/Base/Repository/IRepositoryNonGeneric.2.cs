@@ -6,12 +6,8 @@ namespace VelbeVik.Services.Base.Repository
     /// <summary>
     /// Lets code that knows the entity type only at run time clear, check and fill a table.
     /// </summary>
-    public interface IRepositoryNonGeneric
+    public partial interface IRepositoryNonGeneric
     {
-        void ClearTable();
-
         bool Exists(object primeryKeyValue);
-
-        void InsertAll(IEnumerable items);
     }
 }

@@ -6,7 +6,7 @@ namespace VelbeVik.Services.Base.Repository
     /// <summary>
     /// Repository operations that don't need the entity type.
     /// </summary>
-    public interface IRepositoryNonGeneric
+    public partial interface IRepositoryNonGeneric
     {
         int Count();
 

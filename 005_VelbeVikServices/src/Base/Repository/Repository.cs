@@ -13,7 +13,7 @@ namespace VelbeVik.Services.Base.Repository
     /// Each write claims the unit's write lock and then commits. Reads use the same connection
     /// without taking the lock.
     /// </summary>
-    public class Repository<T>:IRepository<T>,IRepositoryNonGeneric where T:class,new ()
+    public partial class Repository<T>:IRepository<T>,IRepositoryNonGeneric where T:class,new ()
     {
         public Repository()
         {

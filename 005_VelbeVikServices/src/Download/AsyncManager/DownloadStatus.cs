@@ -10,6 +10,13 @@ namespace VelbeVik.Services.Download.AsyncManager
         Canceled,
         Completed,
         Paused,
-        Error
+        Error,
+        Waiting,
+        Saved,
+        Pending = NotStarted,
+        WaitingToDownload = Waiting,
+        Downloading = InProgress,
+        Cancelled = Canceled,
+        Complete = Completed
     }
 }

@@ -17,6 +17,15 @@ namespace VelbeVik.Services.Download.DownloadManager
 
         CANCELED,
 
-        FAILED
+        FAILED,
+        Initialized = INITIALIZED,
+        Running = RUNNING,
+        Paused = PAUSED,
+        Completed = COMPLETED,
+        Downloaded = COMPLETED,
+        Cancelled = CANCELED,
+        Failed = FAILED,
+        Error = FAILED,
+        Resumed = RUNNING
     }
 }

@@ -1,3 +1,4 @@
+using FileMode = VelbeVik.Services.FileSystem.FileMode;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.Download;
 using VelbeVik.Services.Download.AsyncManager;

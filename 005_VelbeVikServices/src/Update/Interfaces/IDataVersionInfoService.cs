@@ -14,7 +14,7 @@ namespace VelbeVik.Services.Update.Interfaces
         /// <summary>
         /// The current client version is nullable, so a client without data yet can still ask.
         /// </summary>
-        Task<VersionItem> GetVersionInformationFromServer(int? currentClientVersionId, CancellationToken token);
+        Task<VersionItem> GetVersionInformationFromServer(int? currentClientVersionId, CancellationToken token = default);
 
         /// <summary>
         /// Clear the cache when version information is fetched again, so old sizes are not reused.

@@ -9,9 +9,7 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.Search;
 using VelbeVik.Services.StartupAndConfig;
-using VelbeVik.Services.Update.Entities;
 using VelbeVik.Services.Update.Helpers;
-using VelbeVik.Services.Update.ServiceProviders;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Base.UnitOfWork;
 using System.IO;
@@ -102,7 +100,7 @@ namespace VelbeVik.Services.Update.JobsSpecific
                     // StripXmlTags, StripBreaks and TokenizeContent run even when Content is null,
                     // so those helpers receive null for items without content.
                     item.Content = StringGuidStreamAndJsonHelper.TokenizeContent(StringGuidStreamAndJsonHelper.StripBreaks(
-                        StringGuidStreamAndJsonHelper.StripXmlTags(item.Content)));
+                        StringGuidStreamAndJsonHelper.StripXmlTags(item.Content)), " ", "aa");
                 }
 
                 var contentsFts = allContentItems.Select(x => new ContentFts(x.Key, x.Content));

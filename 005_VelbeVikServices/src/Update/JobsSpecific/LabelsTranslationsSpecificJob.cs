@@ -1,7 +1,6 @@
 using VelbeVik.Services.Base.Repository;
 using VelbeVik.Services.ClientSettings;
 using VelbeVik.Services.Label;
-using VelbeVik.Services.Update.Base;
 using System;
 using System.Collections;
 using System.Linq;

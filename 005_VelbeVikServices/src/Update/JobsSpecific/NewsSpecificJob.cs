@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Download;
-using VelbeVik.Services.ImagesOffline;
 using VelbeVik.Services.News;
 using VelbeVik.Services.Update.Helpers;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.News;

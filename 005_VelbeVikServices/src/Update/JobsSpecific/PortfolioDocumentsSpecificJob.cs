@@ -1,3 +1,4 @@
+using DocumentsDownloadStatus = VelbeVik.Services.Document.DocumentDownloadResult;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using VelbeVik.Services.Base.Repository;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.ClientSettings;
 using VelbeVik.Services.Update.Helpers;
-using VelbeVik.Services.Versions;
 using System;
 using System.Threading.Tasks;
 

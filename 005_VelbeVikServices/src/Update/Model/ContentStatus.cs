@@ -7,6 +7,8 @@ namespace VelbeVik.Services.Update.Model
     {
         UpToDate,
         UpdateAvailable,
-        UpdateInProgress
+        UpdateInProgress,
+        UpdateRunning = UpdateInProgress,
+        NewContentAvailable = UpdateAvailable
     }
 }

@@ -7,6 +7,10 @@ namespace VelbeVik.Services.Update.Model
     {
         PortfolioUpdate,
         PartialUpdate,
-        ForceUpdate
+        ForceUpdate,
+        FirstUpdate,
+        UploadPersonalPortfolios,
+        AdHoc,
+        Initial = FirstUpdate
     }
 }

@@ -1,4 +1,3 @@
-using VelbeVik.Services.Initializer;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using SQLite;
 

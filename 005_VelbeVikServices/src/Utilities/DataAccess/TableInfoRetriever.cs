@@ -33,6 +33,14 @@ namespace VelbeVik.Services.Utilities.DataAccess
         }
 
         /// <summary>
+        /// The table name of the entity's type, as GetTableName(Type).
+        /// </summary>
+        public static string GetTableName(this object entity)
+        {
+            return GetTableName(entity.GetType());
+        }
+
+        /// <summary>
         /// Returns the name of the property, not a table name. Only declared properties are
         /// searched, and First throws if no declared property has [PrimaryKey].
         /// </summary>

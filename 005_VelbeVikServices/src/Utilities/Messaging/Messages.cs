@@ -1,4 +1,3 @@
-using VelbeVik.Services.Utilities.Infrastructure;
 
 namespace VelbeVik.Services.Utilities.Messaging
 {

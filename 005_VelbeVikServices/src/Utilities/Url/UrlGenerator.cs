@@ -1,3 +1,4 @@
+using AppConfigurationKeys = DRAVEVIO.DRASALIN.Common.Enums.AppConfigKey;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -1,10 +1,8 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Navigator;
-using VelbeVik.Services.CallUri;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubViews.ContactInformation;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;

@@ -2,7 +2,6 @@ using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubViews.Notifications.Bo;
 using VelbeVik.SubViews.Products;
 using VelbeVik.SubViews.Settings;
 using VelbeVik.Utilities;

@@ -3,6 +3,7 @@ using VelbeVik.Controls.PopOutMenu.Views;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
 
 namespace VelbeVik.Controls.PopoutMenu.Views
 {

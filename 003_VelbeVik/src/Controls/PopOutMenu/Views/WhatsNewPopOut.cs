@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.Buttons;
+using VelbeVik.Controls.Other;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.Base;
 using VelbeVik.Utilities;

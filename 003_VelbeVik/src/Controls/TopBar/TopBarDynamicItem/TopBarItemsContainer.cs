@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Pages.MainWindowFrameInterior;
+using static VelbeVik.Pages.MainWindowFrameInterior;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;

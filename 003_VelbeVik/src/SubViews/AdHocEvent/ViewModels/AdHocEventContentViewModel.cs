@@ -83,7 +83,7 @@ namespace VelbeVik.SubViews.AdHocEvent.ViewModels
                 DocumentItems = _documentItems.Select(document => new SingleLineItem
                 {
                     Title = document.Title,
-                    Subtitle = "Content_UpdateSize".Localize() + " " + SizeUtils.ConvertSize(document.Size) + "  |  " + document.DocumentKind.FixCategoryName().Localize(),
+                    Subtitle = "Content_UpdateSize".Localize() + " " + SizeUtils.ConvertSize(document.Size) + "  |  " + DocumentCategoryNameFixer.FixCategoryName(document.DocumentKind).Localize(),
                     OpenCommand = ShowDocumentCommand,
                     CommandParameter = document,
                     Icon = SvgImageProvider.DocumentBlackIconSource,
@@ -110,7 +110,7 @@ namespace VelbeVik.SubViews.AdHocEvent.ViewModels
         private async void ShowMoreDocumentsAction()
         {
             // Passes the full DocumentItem list, not the display items.
-            await _navigator.ShowView(NavigationTypeKey.ShowDocuments, _documentItems, noMasterNavPage: true);
+            await _navigator.ShowView(NavigationTypeKey.ShowDocuments, _documentItems);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace VelbeVik.SubViews.AdHocEvent.ViewModels
         {
             // EventStartDateTime.Value throws when the overview has no start date; the end date
             // may be null.
-            await _calendarManager.AddToCalendar(new CalendarParameters(this.Title, this.Description, EventStartDateTime.Value, EventEndDateTime));
+            await _calendarManager.AddToCalendar(new CalendarParameters(this.Title, this.Description, EventStartDateTime.Value, EventEndDateTime, null, null, null));
         });
 
         public async Task OnNavigatedTo(object parameter)

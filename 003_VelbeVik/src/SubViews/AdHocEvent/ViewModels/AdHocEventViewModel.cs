@@ -6,7 +6,6 @@ using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 using VelbeVik.Services.AhEvents;
 using VelbeVik.Services.ContentItem;
-using VelbeVik.Services.LevelManager;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Tracking;
 using VelbeVik.SubViews.StickyHeader;
@@ -14,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VelbeVik.Base.GenericViewModel;
-using VelbeVik.Base.StaticHelper;
 using Action = System.Action;
 
 namespace VelbeVik.SubViews.AdHocEvent.ViewModels
@@ -31,7 +29,7 @@ namespace VelbeVik.SubViews.AdHocEvent.ViewModels
 
         public AdHocEventViewModel(IAhEventService ahEventService,
             INavigationElementService navigationElementService,
-            ITrackingService trackingService) : base(useNavigation: false, useContentView: true)
+            ITrackingService trackingService) : base(false, true)
         {
             _ahEventService = ahEventService;
             _navigationElementService = navigationElementService;

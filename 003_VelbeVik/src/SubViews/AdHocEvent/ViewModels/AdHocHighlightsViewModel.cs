@@ -1,6 +1,5 @@
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Navigator;
-using VelbeVik.Navigator.NavigationMessages;
 using VelbeVik.Resources;
 using VelbeVik.Services.AhEvents;
 using VelbeVik.Services.Base.UnitOfWork;

@@ -7,8 +7,6 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.AdHocEvent.ViewModels;
 using VelbeVik.SubViews.Base;
-using VelbeVik.SubViews.Dashboard.ViewModels;
-using VelbeVik.SubViews.SearchView;
 using VelbeVik.SubViews.StickyHeader;
 using Xamarin.Forms;
 

@@ -1,7 +1,5 @@
-using VelbeVik.ViewModels.DataPreparation;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Services.Services;
 using VelbeVik.Utilities;
 using Autofac;
 using CommonServiceLocator;
@@ -21,6 +19,8 @@ namespace VelbeVik.SubViews.Business.DataPreparation
             // Base children are cleared so nothing inside can render or affect measurement.
             Children.Clear();
         }
+
+        protected override bool IsDrawable => false;
 
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, Utilities.Layout.MeasureConstraint measureConstraint)
         {

@@ -7,6 +7,8 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using Xamarin.Forms;
 using VelbeVik.SubViews.Dashboard;
+using VelbeVik.Services.Utilities;
+using VelbeVik.Utilities.Image;
 
 namespace VelbeVik.SubViews.Dashboard.ChineseDashboard
 {

@@ -573,7 +573,7 @@ namespace VelbeVik.SubViews.Dashboard.StandardDashboard
                         selectedRelationshipKeysInProfile.AddRange(selectedIndustryKeysInProfile);
                     }
                     // Roots are entries with no parent, excluding CoreStudio content.
-                    var portfolioContentBos = items.Where(i => i.ContentType != ContentTypeEnum.CoreStudio && i.ParentGuid == Guid.Empty).ToList();
+                    var portfolioContentBos = items.Where(i => i.ContentType != DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.CoreStudio && i.ParentGuid == Guid.Empty).ToList();
                     foreach (var selectedKey in selectedRelationshipKeysInProfile)
                     {
                         var userProfileFolder = items.FirstOrDefault(i => i.IsFolder && i.Name == selectedKey);

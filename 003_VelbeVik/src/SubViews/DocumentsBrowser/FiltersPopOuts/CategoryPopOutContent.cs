@@ -1,6 +1,7 @@
 using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.Controls.ControlsBase;
+using VelbeVik.Controls.DocumentationSection;
 
 namespace VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts {
     public class CategoryPopOutContent: BaseDocumentsBrowserPopOutContent {

@@ -1,7 +1,6 @@
 using System;
 using DRAVEVIO.DRASALIN.Common.Enums;
 using DRAVEVIO.DRASALIN.Common.Gateways.Interfaces;
-using DRAVEVIO.DRASALIN.Common.Gateways.ResponseContainers;
 using DRAVEVIO.DRASALIN.Common.Helper;
 using VelbeVik.Navigator;
 using VelbeVik.Services.BusinessStream;
@@ -15,17 +14,13 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Http;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.Services.WhatsNew;
-using VelbeVik.UserSettings.Services.UserConfiguration;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Services;
 using VelbeVik.Services.Interfaces;
-using static VelbeVik.Services.Network.ProxyCredentialsManager;
 using Xamarin.Essentials;
 using VelbeVik.Services.Base.UnitOfWork;
-using VelbeVik.Services.Misc;
-using VelbeVik.Services.Filters.Managers;
 
 namespace VelbeVik.SubViews.InitialLoad.ViewModels
 {

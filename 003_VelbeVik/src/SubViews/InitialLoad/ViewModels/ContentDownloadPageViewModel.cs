@@ -7,7 +7,6 @@ using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Navigator;
 using VelbeVik.Services.AhEvents;
-using VelbeVik.Services.Base.Extensions;
 using VelbeVik.Services.Base.Repository;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.BackgroundTaskManager;
@@ -17,16 +16,13 @@ using VelbeVik.Services.Download;
 using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Network;
-using VelbeVik.Services.Settings;
 using VelbeVik.Services.StartupAndConfig;
-using VelbeVik.Services.Synchronization;
 using VelbeVik.Services.Tracking;
 using VelbeVik.Services.Update;
 using VelbeVik.Services.Update.Helpers;
 using VelbeVik.Services.Update.Model;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Messaging;
-using VelbeVik.Services.Utilities.Shutdown;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.InitialLoad.CarouselItems;
 using VelbeVik.Utilities;
@@ -322,7 +318,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
             // from the server before progress can be shown as a fraction.
             if (_totalUpdateSize == null || _totalUpdateSize == 0)
             {
-                _totalUpdateSize = await _updateService.GetUpdateSizeAsync(true);                
+                _totalUpdateSize = await _updateService.GetUpdateSizeAsync(true, CancellationToken.None);                
             }
 
             var t = new Progress<DownloadBytesProgress>();
@@ -415,7 +411,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
                     var backgroundTaskManager = Resolver.Resolve<IBackgroundTaskManager>();
                     backgroundTaskManager.Add(
                         () => 
-                            new UpdateBackgroundTask(_updateService, UpdateType.Initial, progressHandler, CreateUpdateJobProgressReporter(), ct, hasTetheringPermission:false, ahEventUpdater: _ahEventUpdater));
+                            new UpdateBackgroundTask(_updateService, UpdateType.Initial, progressHandler, CreateUpdateJobProgressReporter(), ct, ahEventUpdater: _ahEventUpdater));
                     return;
                 }
                 else
@@ -669,7 +665,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
 
         public bool IsUpdateFromSettings { get; }
 
-        public ContentDownloadPageNavigationParameter(bool trackDistributor, int? totalUpdateSize, bool isUpdateFromSettings = false)
+        public ContentDownloadPageNavigationParameter(bool trackDistributor, int? totalUpdateSize = null, bool isUpdateFromSettings = false)
         {
             TrackDistributor = trackDistributor;
             TotalUpdateSize = totalUpdateSize;

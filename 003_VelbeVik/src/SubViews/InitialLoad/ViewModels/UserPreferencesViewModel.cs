@@ -16,7 +16,6 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.Services.WhatsNew;
 using VelbeVik.Services.Navigation;
-using VelbeVik.Services.Extensions;
 using Actions = DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics.Actions;
 using System;
 

@@ -1,8 +1,6 @@
-using VelbeVik.Constants;
 using VelbeVik.Controls;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Resx;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Utilities;
 using VelbeVik.SubViews.Settings.Sections;
@@ -209,6 +207,9 @@ namespace VelbeVik.SubViews.InitialLoad.Views
         }
 
         protected override bool IsDrawable => false;
+
+        protected override Xamarin.Forms.Size OnGoodLayout(double width, double height, bool shouldLayout, VelbeVik.Utilities.Layout.MeasureConstraint measureConstraint) =>
+            VelbeVik.SubViews.Base.ChildrenStack.Layout(Children, width, shouldLayout);
 
         private int _forceNonProdEnvironmentClicks = 0;
         private const int NumberOfClicksToShowHiddenInfo = 5;

@@ -28,9 +28,8 @@ namespace VelbeVik.SubViews.InitialLoad.Views
         {
             base.OnBindingContextChanged();
 
-            // The context is passed to the layout only for this view model type; the layout itself
-            // binds only BusinessStreamSelectorPageViewModel.
-            if (BindingContext is ViewModels.WelcomeVelbeVikViewModel viewModel)
+            // The context is passed to the layout only for the view model that the layout binds.
+            if (BindingContext is ViewModels.BusinessStreamSelectorPageViewModel viewModel)
             {
                 _layout.BindingContext = viewModel;
             }

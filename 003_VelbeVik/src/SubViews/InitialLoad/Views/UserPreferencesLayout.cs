@@ -145,6 +145,9 @@ namespace VelbeVik.SubViews.InitialLoad.Views
 
         protected override bool IsDrawable => true;
 
+        protected override Xamarin.Forms.Size OnGoodLayout(double width, double height, bool shouldLayout, VelbeVik.Utilities.Layout.MeasureConstraint measureConstraint) =>
+            VelbeVik.SubViews.Base.ChildrenStack.Layout(Children, width, shouldLayout);
+
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();

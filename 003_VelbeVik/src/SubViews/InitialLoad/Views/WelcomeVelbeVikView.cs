@@ -8,6 +8,9 @@ using VelbeVik.Services.Language;
 using VelbeVik.SubViews.InitialLoad.ViewModels;
 using VelbeVik.Utilities;
 using Xamarin.Forms;
+using VelbeVik.Services.Utilities;
+using CheckBox = VelbeVik.Controls.BasicControls.CheckBox;
+using ContentView = VelbeVik.Base.GenericView.ContentView;
 
 namespace VelbeVik.SubViews.InitialLoad.Views
 {
@@ -90,6 +93,9 @@ namespace VelbeVik.SubViews.InitialLoad.Views
         }
 
         protected override bool IsDrawable => true;
+
+        protected override Xamarin.Forms.Size OnGoodLayout(double width, double height, bool shouldLayout, VelbeVik.Utilities.Layout.MeasureConstraint measureConstraint) =>
+            VelbeVik.SubViews.Base.ChildrenStack.Layout(Children, width, shouldLayout);
 
         /// <summary>
         /// The layout gets its BindingContext from the enclosing view. Without a

@@ -233,8 +233,8 @@ namespace VelbeVik.SubViews.Products.Partners
             // The placeholder is centred inside the image's bounds.
             if (_showPlaceholderIcon)
             {
-                _placeholderIcon?.DrawIcon(e.Surface.Canvas,
-                    point: new SKPoint(((float) _image.Width - _placeholderIcon.ImageSize.Width) / 2,
+                _placeholderIcon?.DrawIcon(e.Surface.Canvas, true,
+                    translationPoint: new SKPoint(((float) _image.Width - _placeholderIcon.ImageSize.Width) / 2,
                         ((float) _image.Y + ((float) _image.Height - _placeholderIcon.ImageSize.Height) / 2)));
             }
 

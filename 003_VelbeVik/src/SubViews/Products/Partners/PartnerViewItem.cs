@@ -4,7 +4,6 @@ using VelbeVik.Navigator;
 using VelbeVik.Services.Utilities;
 using Xamarin.Forms;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Partners;
-using VelbeVik.Pages.Webpage;
 
 namespace VelbeVik.SubViews.Products.Partners
 {

@@ -222,7 +222,7 @@ namespace VelbeVik.SubViews.Products.Partners
             return new Size(width, currentY + AppConstants.StandardSpace);
         }
 
-        private string DistanceUnitName => DistanceUnit == PartnersViewModel.DistanceUnit.Kilometer ? "km" : "mi";
+        private string DistanceUnitName => DistanceUnit == PartnersViewModel.DistanceUnit.Km ? "km" : "mi";
 
         private string SearchLocationButtonText => $"{VelbeVik.Services.Language.LanguageExtensions.Localize("Partners_SearchByDistance")} ({DistanceUnitName})";
 

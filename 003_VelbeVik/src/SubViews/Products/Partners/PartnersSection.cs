@@ -253,12 +253,12 @@ namespace VelbeVik.SubViews.Products.Partners
         {
           if (_searchMore != null)
           {
-            await _searchMore.LayoutTo(GetBounds(LeftMargin, totalHeight + AppConstants.StandardSpace, showMoreSize.Width, showMoreSize.Height), _animationLength);
+            await LayoutHelper.LayoutTo(_searchMore, GetBounds(LeftMargin, totalHeight + AppConstants.StandardSpace, showMoreSize.Width, showMoreSize.Height), _animationLength);
           }
         }
       };
 
-      _eventManager.InvokeHandlers(this, resizeArgs);
+      _eventManager.InvokeHandlers(nameof(OnResize), this, resizeArgs);
     }
   }
 }

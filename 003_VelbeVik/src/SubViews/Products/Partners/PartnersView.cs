@@ -6,6 +6,7 @@ using VelbeVik.SubViews.Base;
 using VelbeVik.SubViews.Portfolios;
 using VelbeVik.Utilities;
 using Xamarin.Forms;
+using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.SubViews.Products.Partners
 {

@@ -250,7 +250,7 @@ namespace VelbeVik.SubViews.Products.Partners
 
     private void CallAction(string phone)
     {
-      string sanString = phone.SanitizeNumber();
+      string sanString = PhoneHelper.SanitizeNumber(phone);
       _phoneService.DialNumber(sanString);
     }
 

@@ -1,8 +1,5 @@
-using DRAVEVIO.DRASALIN.CommonServices.Interfaces;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
-using VelbeVik.Services.Products;
 using VelbeVik.Services.Utilities;
-using VelbeVik.SubViews.StickyHeader.Breadcrumbs;
 
 namespace VelbeVik.SubViews.Products.SubProduct
 {

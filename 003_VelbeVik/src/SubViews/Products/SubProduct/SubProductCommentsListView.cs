@@ -2,7 +2,6 @@ using VelbeVik.Base.GenericView;
 using VelbeVik.Controls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Services.Language;
-using VelbeVik.Utilities.Settings;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Products.SubProduct
@@ -42,7 +41,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _layout.Children.Add(_list);
 
-            _title = new ProductTitleBar(isProductComment: true)
+            _title = new ProductTitleBar()
             {
                 Margin = () => AppConstants.ContentMargin,
                 TopSpacing = () => AppConstants.ContentMargin,

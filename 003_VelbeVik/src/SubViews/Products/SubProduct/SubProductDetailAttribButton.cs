@@ -1,5 +1,5 @@
 using VelbeVik.Controls.BasicControls;
-using VelbeVik.Utilities.Extensions;
+using static VelbeVik.Utilities.Extensions;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;

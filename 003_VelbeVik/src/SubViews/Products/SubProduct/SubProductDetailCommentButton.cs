@@ -1,9 +1,8 @@
 using System.Globalization;
 using static DRAVEVIO.DRASALIN.Common.Helper.DateTimeExtensions;
-using VelbeVik.Base.GenericButton;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.ProductComments;
-using VelbeVik.Utilities.Extensions;
+using static VelbeVik.Utilities.Extensions;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;

@@ -1,6 +1,5 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.ProductComments;
-using VelbeVik.Services.Settings;
 using VelbeVik.Utilities.Layout;
 using System;
 using Xamarin.Forms;

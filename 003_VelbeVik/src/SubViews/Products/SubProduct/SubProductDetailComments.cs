@@ -1,9 +1,8 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.ProductComments;
-using VelbeVik.Services.Settings;
 using VelbeVik.Utilities;
-using VelbeVik.Utilities.Extensions;
+using static VelbeVik.Utilities.Extensions;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;
 using SkiaSharp;

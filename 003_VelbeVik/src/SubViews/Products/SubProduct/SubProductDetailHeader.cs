@@ -1,7 +1,5 @@
 using VelbeVik.Controls.BasicControls;
-using VelbeVik.Controls.Svg;
 using VelbeVik.Services.Utilities;
-using VelbeVik.Services.Api.LocalData.ProductHeaderButtonIcon;
 using VelbeVik.Services.Language;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;

@@ -1,24 +1,19 @@
 using System;
 using VelbeVik.Controls.BasicControls;
-using VelbeVik.Controls.Svg;
 using VelbeVik.Controls.Other;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.InitialLoad.Views;
 using VelbeVik.Utilities.Layout;
 using Xamarin.Forms;
 using VelbeVik.Controls.Buttons;
-using VelbeVik.Services.SearchByImage.Services.Settings;
-using VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
+using static VelbeVik.SubViews.InitialLoad.Views.LoadingContentView;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
-using VelbeVik.Utilities.Input;
 using System.Collections.Generic;
-using VelbeVik.Services.Api.Web.GetProductImages;
 using Xamarin.Essentials;
 using System.ComponentModel;
 using Autofac;
-using VelbeVik.Utilities.Extensions;
-using VelbeVik.Utilities.UIExtensions;
+using static VelbeVik.Utilities.Extensions;
 using VelbeVik.Pages;
 using Device = Xamarin.Forms.Device;
 

@@ -3,7 +3,7 @@ using VelbeVik.SubViews.Base;
 using System.Collections.Generic;
 using Autofac;
 using VelbeVik.Base;
-using VelbeVik.Utilities.Extensions;
+using static VelbeVik.Utilities.Extensions;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.Products.SubProduct

@@ -332,7 +332,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             // SingleOrDefault throws if more than one attribute has the LongDescription code.
             // Multiple values are joined one per line.
-            ICollection<string> longDescAttribValues = this.SubProduct.GeneralInfoAttributes
+            IEnumerable<string> longDescAttribValues = this.SubProduct.GeneralInfoAttributes
                 .SingleOrDefault(x => x.Code == LongDescriptionGroupCode)?.Values;
 
             if (longDescAttribValues == null)
@@ -733,7 +733,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 // value.
                 if (subProductPrice.Price != null)
                 {
-                    this.Price = PriceHelper.GetFormattedPrice(subProductPrice.Price.Value, subProductPrice.Currency);
+                    this.Price = PriceHelper.GetFormattedPrice((double)subProductPrice.Price.Value, subProductPrice.Currency);
                 }
 
                 WeakEventManager.InvokeHandlers(nameof(GettingPriceEnded), this);

@@ -10,7 +10,6 @@ using VelbeVik.Services.Pis;
 using VelbeVik.Services.TaskManager;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Http;
-using VelbeVik.Utilities.Navigation;
 using DRAVEVIO.DRASALIN.Common.Gateways;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using DRAVEVIO.DRASALIN.Common.Utilities;

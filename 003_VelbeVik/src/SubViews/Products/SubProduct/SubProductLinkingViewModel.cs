@@ -25,7 +25,6 @@ using VelbeVik.Services.Training;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.Utilities.Messaging.Templates;
-using VelbeVik.Utilities.WeakEventManager;
 using VelbeVik.VmServices.Pis;
 
 namespace VelbeVik.SubViews.Products.SubProduct
@@ -243,7 +242,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _hasOpenActionStarted = true;
 
-            await Navigator.ShowView(NavigationTypeKey.ProductFamily, ProductCid, treatAsRootChild: true, storeKeyAndParameter: true, isNoTransition: false);
+            await Navigator.ShowView(NavigationTypeKey.ProductFamily, ProductCid);
 
             _hasOpenActionStarted = false;
         }
@@ -279,7 +278,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 {
                     GoogleAnalyticsGateway.TrackAction(Actions.ClickSubProductLink, subProduct.Id);
 
-                    await Navigator.ShowView(NavigationTypeKey.SubProductDetails, subProduct, treatAsRootChild: true, storeKeyAndParameter: true, isNoTransition: false);
+                    await Navigator.ShowView(NavigationTypeKey.SubProductDetails, subProduct);
                 }
             }
             catch (Exception)

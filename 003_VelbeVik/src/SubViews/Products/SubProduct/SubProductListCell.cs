@@ -1,5 +1,4 @@
 using VelbeVik.Base.GenericCell;
-using VelbeVik.BindingContexts;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;

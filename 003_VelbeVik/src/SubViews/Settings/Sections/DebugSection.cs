@@ -8,6 +8,7 @@ using VelbeVik.Utilities;
 using VelbeVik.Utilities.Layout;
 using DRAVEVIO.DRASALIN.Common.Utilities;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using GoogleAnalytics = DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
 using Autofac.Core;
 using Xamarin.Forms;
 using System.Collections.Generic;

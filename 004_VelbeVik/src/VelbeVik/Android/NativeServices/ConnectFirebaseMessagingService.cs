@@ -17,6 +17,7 @@ using Firebase.Messaging;
 using Newtonsoft.Json;
 using VelbeVik.Services.Utilities.Messaging;
 using Application = Android.App.Application;
+using NotificationType = VelbeVik.Services.Notification.NotificationType;
 
 namespace VelbeVik.Android.NativeServices
 {

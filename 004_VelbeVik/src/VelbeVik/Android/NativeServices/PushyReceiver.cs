@@ -16,6 +16,7 @@ using ME.Pushy.Sdk;
 using Newtonsoft.Json;
 using VelbeVik.Services.Utilities.Messaging;
 using Application = Android.App.Application;
+using NotificationType = VelbeVik.Services.Notification.NotificationType;
 
 namespace VelbeVik.Android.NativeServices
 {

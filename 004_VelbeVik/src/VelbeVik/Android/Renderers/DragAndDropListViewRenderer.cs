@@ -11,6 +11,7 @@ using VelbeVik.Base.GenericCell;
 using VelbeVik.Android.Renderers;
 using Application = Xamarin.Forms.Application;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.DragAndDropListView), typeof(VelbeVik.Android.Renderers.DragAndDropListViewRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel;
 using Android.Content;
-using Android.Animation;
 using Android.Graphics;
 using Android.Text;
 using Android.OS;
@@ -17,6 +16,7 @@ using static Xamarin.Forms.Platform.Android.Platform;
 using FontStyle = VelbeVik.Utilities.FontStyle;
 using VelbeVik.Controls.Other;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.BasicControls.ExtendedLabel), typeof(VelbeVik.Android.Renderers.ExtendedLabelRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     /// <summary>
@@ -76,7 +76,7 @@ namespace VelbeVik.Android.Renderers
                         // Any other weight leaves the current typeface unchanged.
                         switch (fontStyle.Weight)
                         {
-                            case FontStyle.FontWeight.Normal:
+                            case FontStyle.FontWeight.Regular:
                                 Control.Typeface = _label.IsChinese ? FaceCn : Face;
                                 break;
                             case FontStyle.FontWeight.Bold:
@@ -99,7 +99,7 @@ namespace VelbeVik.Android.Renderers
 
                     switch (_label.Ellipsis)
                     {
-                        case EllipsisMode.NoEllipsis:
+                        case EllipsisMode.None:
                             // Setting LineBreakMode raises a property change that re-enters
                             // FixText. The second pass writes the same value, so it stops there.
                             _label.LineBreakMode = Xamarin.Forms.LineBreakMode.WordWrap;
@@ -110,13 +110,13 @@ namespace VelbeVik.Android.Renderers
                             if (Control.MaxLines > 0) Control.SetMaxLines(int.MaxValue);
                             Control.Ellipsize = null;
                             break;
-                        case EllipsisMode.WordEllipsis:
+                        case EllipsisMode.SingleLineClip:
                             _label.LineBreakMode = Xamarin.Forms.LineBreakMode.CharacterWrap;
                             Control.SetSingleLine(true);
                             SetHypentation(false);
                             Control.Ellipsize = null;
                             break;
-                        case EllipsisMode.VisualEllipsis:
+                        case EllipsisMode.SingleLineEllipsis:
                             _label.LineBreakMode = Xamarin.Forms.LineBreakMode.TailTruncation;
                             Control.SetSingleLine(true);
                             SetHypentation(false);
@@ -125,7 +125,7 @@ namespace VelbeVik.Android.Renderers
                             break;
                         // Multi-line with a trailing ellipsis. The line limit comes from the
                         // height in OnLayout.
-                        case EllipsisMode.TrueEllipsis:
+                        case EllipsisMode.MultiLineEllipsis:
                             _label.LineBreakMode = Xamarin.Forms.LineBreakMode.TailTruncation;
                             Control.SetSingleLine(false);
                             SetHypentation(true);
@@ -205,7 +205,7 @@ namespace VelbeVik.Android.Renderers
         {
             if (Control != null && _label != null)
             {
-                if (_label.Ellipsis == EllipsisMode.TrueEllipsis)
+                if (_label.Ellipsis == EllipsisMode.MultiLineEllipsis)
                 {
                     double height = b - t;
                     float lineHeight = Control.TextSize * Control.LineSpacingMultiplier + Control.LineSpacingExtra;

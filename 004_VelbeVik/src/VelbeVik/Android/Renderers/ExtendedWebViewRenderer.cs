@@ -7,8 +7,8 @@ using Xamarin.Forms;
 using System.Threading.Tasks;
 using VelbeVik.Android.Renderers;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using VelbeVik.Droid.Renderers;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.WebView.ExtendedWebView), typeof(VelbeVik.Android.Renderers.ExtendedWebViewRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     public class ExtendedWebViewRenderer : WebViewRenderer

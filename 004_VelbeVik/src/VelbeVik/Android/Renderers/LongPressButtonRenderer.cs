@@ -2,6 +2,7 @@ using Android.Content;
 using VelbeVik.Controls;
 using App1.Renderers;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.LongPressButton), typeof(VelbeVik.Android.Renderers.LongPressButtonRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     /// <summary>

@@ -11,6 +11,7 @@ using ScrollView = Android.Widget.ScrollView;
 using View = Xamarin.Forms.View;
 using Platform = Xamarin.Essentials.Platform;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.PdfEditor.PdfPageTile), typeof(VelbeVik.Android.Renderers.PdfPageTileRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     /// <summary>
@@ -92,7 +93,7 @@ namespace VelbeVik.Android.Renderers
 
         private PositionScrollView GetPositionScrollView()
         {
-            for (var parent = Element; parent?.Parent != null; parent = parent.Parent as VisualElement)
+            for (VisualElement parent = Element; parent?.Parent != null; parent = parent.Parent as VisualElement)
             {
                 if (parent.Parent is PositionScrollView positionScrollView)
                 {

@@ -15,7 +15,7 @@ using Xamarin.Forms.Platform.Android;
 using Color = Xamarin.Forms.Color;
 using View = Android.Views.View;
 
-[assembly: ExportRenderer(typeof(Xamarin.Forms.Picker), typeof(PickerRenderer))]
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Picker), typeof(VelbeVik.Android.Renderers.PickerRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     public class PickerRenderer : Xamarin.Forms.Platform.Android.PickerRenderer, IPickerRenderer

@@ -7,6 +7,7 @@ using Android.Views;
 using Xamarin.Forms.Platform.Android;
 using VelbeVik.Controls;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.PositionScrollView), typeof(VelbeVik.Android.Renderers.PositionScrollViewRenderer))]
 namespace VelbeVik.Android.Renderers
 {
     public class PositionScrollViewRenderer : ScrollViewRenderer

@@ -1,5 +1,4 @@
 using System.Text;
-using VelbeVik.Services.Constants;
 using VelbeVik.Services.Image;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 

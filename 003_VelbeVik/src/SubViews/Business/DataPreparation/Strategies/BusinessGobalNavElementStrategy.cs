@@ -2,6 +2,7 @@ using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using System.Collections.Generic;
+using ContentItemKeys = VelbeVik.Services.Navigation.RootElementNames;
 
 namespace VelbeVik.SubViews.Business.DataPreparation.Strategies
 {

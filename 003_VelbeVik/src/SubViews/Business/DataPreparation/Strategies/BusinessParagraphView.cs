@@ -1,6 +1,5 @@
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
-using VelbeVik.Services.Constants;
 using VelbeVik.Utilities;
 using VelbeVik.Utilities.Image;
 using VelbeVik.Utilities.Layout;

@@ -2,6 +2,7 @@ using VelbeVik.Services.ContentItem;
 using VelbeVik.Services.Language;
 using System.Collections.Generic;
 using VelbeVik.Services.Navigation;
+using ContentItemKeys = VelbeVik.Services.Navigation.RootElementNames;
 
 namespace VelbeVik.SubViews.Business.DataPreparation.Strategies
 {

@@ -5,12 +5,12 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using VelbeVik.Controls.DocumentationSection;
-using VelbeVik.Droid.Renderers;
 using VelbeVik.Utilities;
 using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.DocumentationSection.SimplePicker), typeof(VelbeVik.Android.Renderers.DocumentationSection.SimplePickerRenderer))]
 namespace VelbeVik.Android.Renderers.DocumentationSection
 {
     public class SimplePickerRenderer : PickerRenderer
@@ -56,7 +56,7 @@ namespace VelbeVik.Android.Renderers.DocumentationSection
                     // spacing are still applied.
                     switch (s.Weight)
                     {
-                        case FontStyle.FontWeight.Normal:
+                        case FontStyle.FontWeight.Regular:
                             Control.Typeface = Face;
                             break;
 

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using View = Android.Views.View;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(VelbeVik.Controls.StickyHeader.ScrollableTileButtonBase2), typeof(VelbeVik.Android.Renderers.StickyHeader.ScrollableTileButtonBase2Renderer))]
 namespace VelbeVik.Android.Renderers.StickyHeader
 {
     /// <summary>

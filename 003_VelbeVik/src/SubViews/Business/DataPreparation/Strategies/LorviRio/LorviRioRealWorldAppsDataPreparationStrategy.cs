@@ -1,7 +1,6 @@
 using VelbeVik.Base.GenericView;
 using VelbeVik.Controls;
 using VelbeVik.Services.Language;
-using VelbeVik.SubViews.Content.Helpers;
 using System.Collections.Generic;
 
 namespace VelbeVik.SubViews.Business.DataPreparation.Strategies.LorviRio

@@ -1,7 +1,7 @@
-using VelbeVik.Services.Constants;
 using VelbeVik.Services.Language;
 using VelbeVik.Utilities.Image;
 using System.Collections.Generic;
+using ContentItemKeys = VelbeVik.Services.Navigation.RootElementNames;
 
 namespace VelbeVik.SubViews.Business.DataPreparation.Strategies.US
 {

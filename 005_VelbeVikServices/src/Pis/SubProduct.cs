@@ -1,5 +1,8 @@
 namespace VelbeVik.Services.Pis
 {
+    using SubProductAttribute = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.AttributeValue;
+    using SubProductAttributeGroup = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.AttributeGroup;
+    using SubProductRelated = DRAVEVIO.DRASALIN.CommunicationModel.Model.PisProducts.SubProduct.LinkInfo;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -54,6 +57,13 @@ namespace VelbeVik.Services.Pis
         public bool HasImage { get; set; }
 
         /// <summary>
+        /// Id of the image stored on the device for this sub product; null until it is stored.
+        /// </summary>
+        public string LocalImageId { get; set; }
+
+        public bool HasLocalImage => !String.IsNullOrEmpty(this.LocalImageId);
+
+        /// <summary>
         /// Documents attached to this sub product. The view model does not read this list.
         /// </summary>
         public IEnumerable<SubProductDownload> Downloads { get; set; }
@@ -83,5 +93,26 @@ namespace VelbeVik.Services.Pis
         public IList<SubProductAttribute> Attributes => this.AttributeGroups.SelectMany(g => g.Attributes)
             .Concat(this.GeneralInfoAttributes ?? Enumerable.Empty<SubProductAttribute>())
             .ToList();
+    }
+
+    /// <summary>
+    /// A document attached to a sub product.
+    /// </summary>
+    public class SubProductDownload
+    {
+        public string Title { get; set; }
+
+        public string Url { get; set; }
+    }
+
+    public static class SubProductExtensions
+    {
+        /// <summary>
+        /// The public web page of the sub product, as UrlGenerator.GetSubProductShareLink builds it.
+        /// </summary>
+        public static string GetSubProductShareUrl(this SubProduct subProduct)
+        {
+            return DRAVEVIO.DRASALIN.Common.Utilities.Resolver.Resolver.Resolve<Utilities.Url.IUrlGenerator>().GetSubProductShareLink(subProduct?.Id);
+        }
     }
 }

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Reflection;
 using DRAVEVIO.DRASALIN.Common.Utilities;
 
-namespace VelbeVik.Utilities
+namespace VelbeVik.Services.Utilities
 {
     /// <summary>
     /// A command that runs a delegate and can optionally be gated by a predicate, which is checked
@@ -77,6 +77,8 @@ namespace VelbeVik.Utilities
         public void ChangeCanExecute() => _eventManager.InvokeHandlers(nameof(CanExecuteChanged), this);
     }
 
+#if DUPLICATE_OF_GENERICIZED
+    // This typed variant repeats DelegateCommand<T> in DelegateCommand.Genericized.cs, which is the one built.
     /// <summary>
     /// Typed variant. A parameter of the wrong type is ignored instead of throwing an invalid cast.
     /// </summary>
@@ -125,4 +127,5 @@ namespace VelbeVik.Utilities
             return !type.GetTypeInfo().IsValueType;
         }
     }
+#endif
 }

@@ -1,0 +1,228 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using Autofac.Features.ResolveAnything;
+using VelbeVik.Base.GenericViewModel;
+using VelbeVik.Controls.TopBar;
+using VelbeVik.Navigator;
+using VelbeVik.Services.Authentication;
+using VelbeVik.Services.Base.UnitOfWork;
+using VelbeVik.Services.BackgroundTaskManager;
+using VelbeVik.Services.DbInitializer;
+using VelbeVik.Services.FileSystem;
+using VelbeVik.Services.Navigation;
+using VelbeVik.Services.News;
+using VelbeVik.Services.Notification;
+using VelbeVik.Services.Portfolio;
+using VelbeVik.Services.StartupAndConfig;
+using VelbeVik.Services.Statistics;
+using VelbeVik.Services.Update;
+using VelbeVik.Services.Utilities;
+using VelbeVik.Services.Utilities.AutofacResolver;
+using VelbeVik.Services.Utilities.GoogleAnalyticsUtm;
+using VelbeVik.Services.Utilities.Messaging;
+using VelbeVik.Services.Utilities.Url;
+using VelbeVik.SubViews.Business.DataPreparation.Factories;
+using VelbeVik.SubViews.Hamburger;
+using VelbeVik.Utilities.Messaging;
+using VelbeVik.VmServices.Rate;
+using VelbeVik.VmServices.Search;
+using VelbeVik.VmServices.UpdateApp;
+using DRAVEVIO.DRASALIN.Common.Gateways;
+using DRAVEVIO.DRASALIN.Common.Gateways.Interfaces;
+using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using Xamarin.Forms;
+using PresentationMode = VelbeVik.Services.Portfolio.PresentationMode;
+
+namespace VelbeVik
+{
+    /// <summary>
+    /// The shared start of the program. The platform head registers its own services on the builder
+    /// before it hands it in; everything shared is registered here, the container is built once per
+    /// process and the static gateways are set up before the first page is shown.
+    /// </summary>
+    public class App : Application
+    {
+        private static IContainer _container;
+
+        /// <summary>
+        /// True once the first start has run in this process. The platform head reads it after the
+        /// constructor to do its own one-time set-up, so it is set in OnStart, not here.
+        /// </summary>
+        public static bool IsAppSet { get; private set; }
+
+        /// <summary>
+        /// The notification tapped to open the app, or null.
+        /// </summary>
+        public static ConnectNotification Notification { get; private set; }
+
+        /// <summary>
+        /// The crash report left by the last run; while it is set the start shows the exception page.
+        /// </summary>
+        public static string ExInfo { get; set; }
+
+        public App(string exceptionJson, ContainerBuilder builder, ConnectNotification notification)
+        {
+            if (!string.IsNullOrEmpty(exceptionJson))
+            {
+                ExInfo = exceptionJson;
+            }
+            Notification = notification;
+
+            // An activity created again in the same process keeps the container, the resolver and
+            // the gateways of the first one.
+            if (_container == null)
+            {
+                RegisterServices(builder);
+                _container = builder.Build();
+                Resolver.SetResolver(new AutofacResolver(_container));
+                InitializeGateways();
+            }
+        }
+
+        /// <summary>
+        /// Ends the program (the exit button of the exception page).
+        /// </summary>
+        public static void Terminate()
+        {
+            Current?.Quit();
+        }
+
+        protected override async void OnStart()
+        {
+            IsAppSet = true;
+            Colors.Initialize();
+            await StartAsync();
+        }
+
+        protected override void OnSleep()
+        {
+            Colors.IsInTheBackground = true;
+            Resolver.Resolve<IRateRequestService>().OnSleep();
+            Resolver.Resolve<IUpdateAppRequestService>().OnSleep();
+        }
+
+        protected override void OnResume()
+        {
+            Resolver.Resolve<IRateRequestService>().OnResume();
+            Resolver.Resolve<IUpdateAppRequestService>().OnResume();
+        }
+
+        /// <summary>
+        /// Database, labels, then the first page: the exception page after a crash, else what the
+        /// start mode says; a tapped notification turns the dashboard into its notification mode.
+        /// </summary>
+        private static async Task StartAsync()
+        {
+            string branchName = Resolver.Resolve<BranchService>().GetBranchName();
+            await Resolver.Resolve<IDatabaseInitializer>().Initialize(branchName);
+
+            IStartupService startupService = Resolver.Resolve<IStartupService>();
+            await startupService.LoadLabelsIfNecessary();
+            PresentationMode mode = await startupService.GetInitialMode(branchName);
+
+            if (!string.IsNullOrEmpty(ExInfo))
+            {
+                mode = PresentationMode.Exception;
+            }
+            else if (mode == PresentationMode.Dashboard && Notification?.NotificationType == NotificationType.MassNotification)
+            {
+                mode = PresentationMode.MessageNotification;
+            }
+            else if (mode == PresentationMode.Dashboard && Notification?.NotificationType == NotificationType.Background)
+            {
+                mode = PresentationMode.ContentAvailable;
+            }
+
+            // What's New is a view over the dashboard, not a page of its own.
+            INavigator navigator = Resolver.Resolve<INavigator>();
+            await navigator.SetUpInitialMode(mode == PresentationMode.WhatsNew ? PresentationMode.Dashboard : mode);
+            if (mode == PresentationMode.WhatsNew)
+            {
+                await navigator.ShowView(NavigationTypeKey.WhatsNew);
+            }
+
+            // Only UWP queues work on the background task manager; the dashboard starts the update checker.
+            if (Device.RuntimePlatform == Device.UWP)
+            {
+                _ = Resolver.Resolve<IBackgroundTaskManager>().Start();
+            }
+
+            Resolver.Resolve<IMessenger>().Send(MessageKeys.ApplicationInitialized);
+        }
+
+        #region Container
+
+        /// <summary>
+        /// Services are registered by name: a class Foo of the program's assemblies serves IFoo, once
+        /// per process. Registrations of the platform head stay. Pages, views and view models are
+        /// made on demand, a new one each time.
+        /// </summary>
+        private static void RegisterServices(ContainerBuilder builder)
+        {
+            Assembly[] assemblies =
+            {
+                typeof(App).Assembly,
+                typeof(IUpdateService).Assembly,
+                typeof(Resolver).Assembly
+            };
+
+            builder.RegisterAssemblyTypes(assemblies)
+                .Where(type => HasOwnInterface(type) && IsService(type))
+                .As(type => type.GetInterfaces().Where(i => i.Name == "I" + type.Name))
+                .SingleInstance()
+                .PreserveExistingDefaults();
+
+            // One navigator for both of its interfaces.
+            builder.RegisterType<Navigator2>().As<INavigator, IStickyHeaderNavigator>().SingleInstance();
+            builder.RegisterType<MessagingCenterWrapper>().As<IMessenger>().SingleInstance();
+            builder.RegisterType<DatabaseDataImporter>().As<IImporter>().SingleInstance();
+            builder.Register(c => new DatabaseInitializer(Device.RuntimePlatform)).As<IDatabaseInitializer>().SingleInstance();
+            builder.RegisterType<NotificationsServiceProxy>().As<INotificationServiceProxy>().SingleInstance();
+            builder.RegisterType<Md5NewsVideoProvider>().As<DRAVEVIO.DRASALIN.CommunicationModel.Interfaces.INewsVideoHashProvider>().SingleInstance();
+            builder.RegisterType<BusinessNavElementStrategyFactory>().As<SubViews.Business.DataPreparation.Factories.IBusinessNavElementsStrategyFactory>().SingleInstance();
+            builder.RegisterDecorator<UrlGeneratorWithUtm, IUrlGenerator>();
+
+            builder.RegisterType<TopBarViewModel>().AsSelf().SingleInstance();
+            builder.RegisterType<HamburgerViewContext>().AsSelf().As<IHamburgerContext>().SingleInstance();
+            builder.RegisterType<FullTextSearchEventsHolder>().AsSelf().SingleInstance();
+            builder.RegisterType<GoogleAnalyticsReliableClient>().AsSelf().SingleInstance();
+
+            builder.RegisterSource(new AnyConcreteTypeNotAlreadyRegisteredSource(type => assemblies.Contains(type.Assembly)));
+        }
+
+        private static bool HasOwnInterface(Type type) => type.GetInterfaces().Any(i => i.Name == "I" + type.Name);
+
+        /// <summary>
+        /// Screens, units of work and the repositories made for one unit of work are not services.
+        /// </summary>
+        private static bool IsService(Type type) =>
+            !typeof(BindableObject).IsAssignableFrom(type) &&
+            !typeof(IDisposable).IsAssignableFrom(type) &&
+            !type.GetConstructors().Any(c => c.GetParameters().Any(p => p.ParameterType == typeof(IUnitOfWork) || p.ParameterType == typeof(IAsyncUnitOfWork)));
+
+        /// <summary>
+        /// The static gateways of the common part and the mappings, which nothing else sets up.
+        /// </summary>
+        private static void InitializeGateways()
+        {
+            MappingBootstrapper.InitializeMappings();
+            Services.Utilities.MappingBootstrapper.InitializeMappings();
+
+            NetworkManagerGateway._initialize(Resolver.Resolve<INetworkGatewayService>());
+            AuthenticationManagerGateway.Initialize(Resolver.Resolve<IAuthGatewayService>());
+            DownloadStatGateway._initialize(Resolver.Resolve<PortableDownStatsServiceFactory>());
+            PathManagerGateway._initialize(Resolver.Resolve<IPathManager>());
+
+            // The senders share one semaphore, so only one of them posts at a time.
+            SemaphoreSlim senderSemaphore = new SemaphoreSlim(1, 1);
+            GaSenderGateway.Initialize(new DefaultGaReliableSenderFactory(senderSemaphore, NetworkManagerGateway.IsConnected));
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
+using PortfolioContent = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent;
+using Newtonsoft.Json;
+using VelbeVik.Services.Download;
+using VelbeVik.Services.Portfolio;
+using VelbeVik.Services.StartupAndConfig;
+using VelbeVik.Services.Update.Helpers;
+using VelbeVik.Services.Utilities;
+using VelbeVik.Services.Utilities.DataAccess;
+
+namespace VelbeVik.Services.Update.JobsSpecific
+{
+    /// <summary>
+    /// The personal portfolios in an update: which tables they need, whether local changes wait
+    /// for upload, and the upload itself.
+    /// </summary>
+    public class PortfolioSpecificJob : SpecificJobBase
+    {
+        /// <summary>
+        /// The stored table settings of the portfolio table.
+        /// </summary>
+        public static Task<List<TableSettings>> GetTablesForPortfolioUpdateAsync()
+        {
+            using (var uow = _unitOfWorkFactory.Create())
+            {
+                var settings = new TableSettingsRepository(uow).Get(TableInfoRetriever.GetTableName(typeof(Portfolio.Portfolio)));
+                return Task.FromResult(settings == null ? new List<TableSettings>() : new List<TableSettings> { settings });
+            }
+        }
+
+        /// <summary>
+        /// True for a logged-in user with changed or not yet uploaded portfolios.
+        /// </summary>
+        public static Task<bool> IsPortfolioSyncNeeded()
+        {
+            return Task.FromResult(_authenticationManager.IsUserLoggedIn && GetPortfoliosToUpload().Any());
+        }
+
+        /// <summary>
+        /// Bytes that the upload sends.
+        /// </summary>
+        public static int GetUserPortfoliosSize()
+        {
+            return JsonConvert.SerializeObject(GetPortfoliosToUpload()).Length;
+        }
+
+        /// <summary>
+        /// Uploads the changed portfolios and keeps them, now unchanged, in the update copy. False
+        /// when no user is logged in or the upload fails; the caller then keeps the local ones.
+        /// </summary>
+        public static async Task<bool> SynchronizePersonalPortfoliosAsync(CancellationToken token)
+        {
+            if (!_authenticationManager.IsUserLoggedIn)
+            {
+                return false;
+            }
+
+            try
+            {
+                var portfolios = GetPortfoliosToUpload();
+                var uploads = portfolios.Select(p =>
+                {
+                    var upload = p.Item1.Map<PortfolioUpload>();
+                    upload.PortfolioItem = p.Item2.Select(c => new DRAVEVIO.DRASALIN.CommunicationModel.Model.ContentItem
+                    {
+                        CID = c.ContentKey,
+                        ContentTypeId = (int)c.ContentType,
+                        SortOrder = c.SortOrder,
+                        ParentGid = c.ParentGid,
+                        Title = c.FolderName,
+                        Url = c.Url,
+                        CreateDate = c.CreateDate,
+                        ModifyDate = c.ModifyDate,
+                        DravevioDocumentPartId = c.DravevioDocumentPartId
+                    }).ToList();
+                    return upload;
+                }).ToList();
+
+                await _downloadService.PostAsync(_urlGenerator.GetPortfoliosUploadUrl(), JsonConvert.SerializeObject(uploads), UrlType.Absolute, token);
+
+                using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
+                {
+                    var portfolioRepository = new PortfolioIsolatedRepository(uow);
+                    var contentRepository = new PortfolioContentIsolatedRepository(uow);
+                    foreach (var portfolio in portfolios)
+                    {
+                        portfolio.Item1.DirtyFlag = 0;
+                        await portfolioRepository.InsertOrReplace(portfolio.Item1);
+                        await contentRepository.InsertOrReplaceAll(portfolio.Item2);
+                    }
+                }
+
+                return true;
+            }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
+            catch (Exception e)
+            {
+                LogHelper.UpdateSimpleLog("SynchronizePersonalPortfoliosAsync failed: " + e);
+                return false;
+            }
+        }
+
+        private static List<Tuple<PortfolioMeta, IList<PortfolioContent>>> GetPortfoliosToUpload()
+        {
+            using (var uow = _unitOfWorkFactory.Create())
+            {
+                var contentRepository = new PortfolioContentIsolatedRepository(uow);
+                return new PortfolioIsolatedRepository(uow).GetPortfoliosForUpdate()
+                    .Select(p => Tuple.Create(p, contentRepository.GetPortfolioContentsForUploadByPortfolioGid(p.Gid)))
+                    .ToList();
+            }
+        }
+    }
+}
