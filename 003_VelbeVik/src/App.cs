@@ -33,7 +33,10 @@ using VelbeVik.VmServices.Search;
 using VelbeVik.VmServices.UpdateApp;
 using DRAVEVIO.DRASALIN.Common.Gateways;
 using DRAVEVIO.DRASALIN.Common.Gateways.Interfaces;
+using DRAVEVIO.DRASALIN.Common.Utilities.DownloadStatistics;
+using DRAVEVIO.DRASALIN.Common.Utilities.ErrorTracing;
 using DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics;
+using DRAVEVIO.DRASALIN.Common.Utilities.ReliableSender;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Xamarin.Forms;
 using PresentationMode = VelbeVik.Services.Portfolio.PresentationMode;
@@ -42,12 +45,13 @@ namespace VelbeVik
 {
     /// <summary>
     /// The shared start of the program. The platform head registers its own services on the builder
-    /// before it hands it in; everything shared is registered here, the container is built once per
-    /// process and the static gateways are set up before the first page is shown.
+    /// before it hands it in; everything shared is registered here. Each activity hands in a new
+    /// builder with its own platform services, so each App builds its container; the senders and the
+    /// mappings are set up once per process.
     /// </summary>
     public class App : Application
     {
-        private static IContainer _container;
+        private static bool _isProcessSetUp;
 
         /// <summary>
         /// True once the first start has run in this process. The platform head reads it after the
@@ -73,15 +77,19 @@ namespace VelbeVik
             }
             Notification = notification;
 
-            // An activity created again in the same process keeps the container, the resolver and
-            // the gateways of the first one.
-            if (_container == null)
+            RegisterServices(builder);
+            Resolver.SetResolver(new AutofacResolver(builder.Build()));
+            if (!_isProcessSetUp)
             {
-                RegisterServices(builder);
-                _container = builder.Build();
-                Resolver.SetResolver(new AutofacResolver(_container));
+                _isProcessSetUp = true;
                 InitializeGateways();
             }
+
+            // The platform head resolves the navigator and other services right after this
+            // constructor, and they read the user's settings, so the database is made first.
+            string branchName = Resolver.Resolve<BranchService>().GetBranchName();
+            Task.Run(() => Resolver.Resolve<IDatabaseInitializer>().Initialize(branchName)).GetAwaiter().GetResult();
+            InitializeServiceGateways();
         }
 
         /// <summary>
@@ -113,14 +121,12 @@ namespace VelbeVik
         }
 
         /// <summary>
-        /// Database, labels, then the first page: the exception page after a crash, else what the
+        /// Labels, then the first page: the exception page after a crash, else what the
         /// start mode says; a tapped notification turns the dashboard into its notification mode.
         /// </summary>
         private static async Task StartAsync()
         {
             string branchName = Resolver.Resolve<BranchService>().GetBranchName();
-            await Resolver.Resolve<IDatabaseInitializer>().Initialize(branchName);
-
             IStartupService startupService = Resolver.Resolve<IStartupService>();
             await startupService.LoadLabelsIfNecessary();
             PresentationMode mode = await startupService.GetInitialMode(branchName);
@@ -177,6 +183,7 @@ namespace VelbeVik
                 .SingleInstance()
                 .PreserveExistingDefaults();
 
+            builder.RegisterType<AutofacResolver>().As<IResolver>().SingleInstance();
             // One navigator for both of its interfaces.
             builder.RegisterType<Navigator2>().As<INavigator, IStickyHeaderNavigator>().SingleInstance();
             builder.RegisterType<MessagingCenterWrapper>().As<IMessenger>().SingleInstance();
@@ -206,21 +213,36 @@ namespace VelbeVik
             !type.GetConstructors().Any(c => c.GetParameters().Any(p => p.ParameterType == typeof(IUnitOfWork) || p.ParameterType == typeof(IAsyncUnitOfWork)));
 
         /// <summary>
-        /// The static gateways of the common part and the mappings, which nothing else sets up.
+        /// The static gateways of the common part and the mappings, which nothing else sets up. The
+        /// senders are ready before the platform head starts their workers; what they post goes out
+        /// once the network gateway is set up after the database.
         /// </summary>
         private static void InitializeGateways()
         {
-            MappingBootstrapper.InitializeMappings();
+            // The services' mapper first: their mapping extensions keep the mapper that they find
+            // on first use.
             Services.Utilities.MappingBootstrapper.InitializeMappings();
+            MappingBootstrapper.InitializeMappings();
 
-            NetworkManagerGateway._initialize(Resolver.Resolve<INetworkGatewayService>());
-            AuthenticationManagerGateway.Initialize(Resolver.Resolve<IAuthGatewayService>());
-            DownloadStatGateway._initialize(Resolver.Resolve<PortableDownStatsServiceFactory>());
             PathManagerGateway._initialize(Resolver.Resolve<IPathManager>());
+            FileSystemGateway._initialize(new FileSystemGatewayService());
 
             // The senders share one semaphore, so only one of them posts at a time.
             SemaphoreSlim senderSemaphore = new SemaphoreSlim(1, 1);
             GaSenderGateway.Initialize(new DefaultGaReliableSenderFactory(senderSemaphore, NetworkManagerGateway.IsConnected));
+            ErrorSenderGateway._initialize(new DefaultJsonReliableSenderFactory<ErrorTrackData>(() => Resolver.Resolve<IUrlGenerator>().GetErrorTracingUrl(), "errortrace", senderSemaphore, NetworkManagerGateway.IsConnected));
+            DownStatSenderGateway._initialize(new DefaultJsonReliableSenderFactory<DownStatDto>(() => Resolver.Resolve<IUrlGenerator>().GetDownloadStatUrl(), "downstat", senderSemaphore, NetworkManagerGateway.IsConnected));
+        }
+
+        /// <summary>
+        /// The gateways over this container's services that read the user's settings, so they need
+        /// the database.
+        /// </summary>
+        private static void InitializeServiceGateways()
+        {
+            NetworkManagerGateway._initialize(Resolver.Resolve<INetworkGatewayService>());
+            AuthenticationManagerGateway.Initialize(Resolver.Resolve<IAuthGatewayService>());
+            DownloadStatGateway._initialize(Resolver.Resolve<PortableDownStatsServiceFactory>());
         }
 
         #endregion

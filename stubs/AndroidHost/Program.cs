@@ -14,7 +14,6 @@ using Android.Content;
 using Android.OS;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Stubs.Android;
-using VelbeVik;
 using VelbeVik.Android;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Navigation;
@@ -26,6 +25,8 @@ namespace Stubs.AndroidHost
 {
     public sealed class AndroidHost
     {
+        private static AndroidHost _current;
+
         private NavigationTypeKey? _view;
 
         /// <summary>
@@ -34,6 +35,14 @@ namespace Stubs.AndroidHost
         public AndroidHost(string dataDir, Action<string> output)
         {
             Output = output;
+            Looper.PrepareMainLooper();
+            // A start after another one in the same process (tests): the system stops the running
+            // activity and lets its pending work finish first.
+            if (AndroidSystem.CurrentActivity != null)
+            {
+                AndroidSystem.Stop();
+                Looper.MainLooper.RunUntilIdle(TimeSpan.FromMilliseconds(500), TimeSpan.FromSeconds(20));
+            }
             if (dataDir != null)
             {
                 Directory.CreateDirectory(dataDir);
@@ -44,7 +53,13 @@ namespace Stubs.AndroidHost
                 }
                 AndroidSystem.DataDir = Path.GetFullPath(dataDir);
             }
-            Looper.PrepareMainLooper();
+            // Android gives an installed app its folders; .NET names them only once they exist.
+            string home = Environment.GetEnvironmentVariable("HOME");
+            foreach (string folder in new[] { "Documents", ".config", Path.Combine(".local", "share") })
+            {
+                Directory.CreateDirectory(Path.Combine(home, folder));
+            }
+            _current = this;
             FormsAppCompatActivity.ApplicationLoaded += OnApplicationLoaded;
         }
 
@@ -100,9 +115,13 @@ namespace Stubs.AndroidHost
 
         private void OnApplicationLoaded(Application application)
         {
+            if (_current != this)
+            {
+                return;
+            }
             application.PropertyChanged += (sender, e) =>
             {
-                if (e.PropertyName == nameof(Application.MainPage))
+                if (_current == this && e.PropertyName == nameof(Application.MainPage))
                 {
                     MainPage = application.MainPage is NavigationPage navigationPage ? navigationPage.RootPage : application.MainPage;
                     Output("page: " + MainPage?.GetType().Name);
@@ -112,7 +131,8 @@ namespace Stubs.AndroidHost
 
         private void WatchNavigator()
         {
-            if (!App.IsAppSet)
+            // The navigator is asked only once it has set a page, as the platform would only see it then.
+            if (MainPage == null)
             {
                 return;
             }

@@ -105,7 +105,9 @@ namespace Backend
                 ("{v}/productPrices/{cl}", "productPrices"), ("{v}/dashboardUrlTile/{cl}/{bs}", "dashboardUrlTile"), ("{v}/svgIcon", "svgIcon")
             })
             {
-                Get(app, pattern, (HttpContext ctx) => Bytes(ctx, S.TableBytes(table), "application/json"));
+                // The app's server and CDN lists (config3 ServerSourceList, CdnSourceList) name this server as it is reached.
+                Get(app, pattern, (HttpContext ctx) => Bytes(ctx, table != "config3" ? S.TableBytes(table)
+                    : Wire.Utf8(Encoding.UTF8.GetString(S.TableBytes(table)).Replace("{server}", $"{ctx.Request.Scheme}://{ctx.Request.Host}/")), "application/json"));
             }
             foreach (var (pattern, table) in new[]
             {

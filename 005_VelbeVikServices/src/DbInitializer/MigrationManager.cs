@@ -183,7 +183,7 @@ namespace VelbeVik.Services.DbInitializer
                 // The table name is passed as a parameter, and the query checks for existence
                 // only.
                 var query = "SELECT name FROM sqlite_master WHERE type='table' AND name=?";
-                return Enumerable.Any(connection.Query<object>(query, tableName));
+                return connection.ExecuteScalar<string>(query, tableName) != null;
             }
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -5,6 +6,7 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Download;
 using VelbeVik.Services.Interfaces;
+using VelbeVik.Services.Update.Helpers;
 using VelbeVik.Services.Utilities.Url;
 
 namespace VelbeVik.Services.Label
@@ -39,8 +41,25 @@ namespace VelbeVik.Services.Label
                 return false;
             }
 
-            var url = Resolver.Resolve<IUrlGenerator>().GetUrl(typeof(LocalizedLabel));
-            var labels = await Resolver.Resolve<IDownloadService>().GetAsync<List<LocalizedLabel>>(url, UrlType.Absolute);
+            // Before the first content download there is no labels address; offline the download
+            // fails. Either way the start goes on without labels.
+            List<LocalizedLabel> labels;
+            try
+            {
+                var url = Resolver.Resolve<IUrlGenerator>().GetUrl(typeof(LocalizedLabel));
+                if (!Uri.IsWellFormedUriString(url, UriKind.Absolute))
+                {
+                    return false;
+                }
+
+                labels = await Resolver.Resolve<IDownloadService>().GetAsync<List<LocalizedLabel>>(url, UrlType.Absolute);
+            }
+            catch (Exception e) when (!(e is OperationCanceledException))
+            {
+                LogHelper.UpdateSimpleLog("LabelTranslationsLoader: labels not loaded: " + e.Message);
+                return false;
+            }
+
             var forLanguage = (labels ?? new List<LocalizedLabel>()).Where(l => l.Language == language).ToList();
             if (!forLanguage.Any())
             {

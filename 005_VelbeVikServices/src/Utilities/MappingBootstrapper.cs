@@ -103,6 +103,9 @@ namespace VelbeVik.Services.Utilities
             // The mapper is created from the configuration only after every map above has been
             // registered.
             Mapper = Configuration.CreateMapper();
+            // The map configuration above already ran MappingExtensions' static constructor, which
+            // copied the mapper while it was still null.
+            MappingExtensions.Mapper = Mapper;
 
             return Configuration;
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Stubs.AndroidHost;
+using VelbeVik;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.InitialLoad.ViewModels;
@@ -21,12 +22,15 @@ namespace VelbeVik.Tests.SubViews
             string data = Path.Combine(Path.GetTempPath(), "velbevik-welcome-" + Guid.NewGuid().ToString("N"));
             var host = new AndroidHost(data, _ => { });
             host.Start(AndroidHost.LaunchIntent());
-            Assert.True(host.RunUntil(() => host.MainPage != null, TimeSpan.FromSeconds(60)), "no page was shown");
+            var navigator = (INavigator)null;
+            // The first start ends on the welcome step (the Instructions key opens WelcomeVelbeVikView).
+            Assert.True(host.RunUntil(() => global::VelbeVik.App.IsAppSet && (navigator = Resolver.Resolve<INavigator>()).CurrentView == NavigationTypeKey.Instructions,
+                TimeSpan.FromSeconds(60)), "the welcome step was not shown");
 
             Resolver.Resolve<WelcomeVelbeVikViewModel>().SkipLoginCommand.Execute(null);
 
-            Assert.True(host.RunUntil(() => Resolver.Resolve<INavigator>().CurrentView == NavigationTypeKey.LanguageAndCountriesView,
-                TimeSpan.FromSeconds(30)), "the country and language choice was not shown");
+            Assert.True(host.RunUntil(() => navigator.CurrentView == NavigationTypeKey.LanguageAndCountriesView, TimeSpan.FromSeconds(30)),
+                "the country and language choice was not shown");
         }
     }
 }

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using VelbeVik.Base.GenericViewModel;
+using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Training;
 using VelbeVik.Services.UserProfile;
+using VelbeVik.Services.Utilities.Messaging;
 
 namespace VelbeVik.SubViews.Trainings
 {
@@ -21,7 +23,8 @@ namespace VelbeVik.SubViews.Trainings
         private string _targetLanguage;
         private bool _showDistributorTrainingsOnly;
 
-        public TrainingsViewModel(ITrainingViewItemFactory trainingViewItemFactory, IUserCurrentSettings userCurrentSettings, IUserProfileService userProfileService)
+        public TrainingsViewModel(ITrainingViewItemFactory trainingViewItemFactory, IUserCurrentSettings userCurrentSettings, IUserProfileService userProfileService,
+            IUnitOfWorkFactory unitOfWorkFactory, IPopupManager popupManager) : base(unitOfWorkFactory, popupManager)
         {
             _trainingViewItemFactory = trainingViewItemFactory;
             UserLanguage = userCurrentSettings.Language;

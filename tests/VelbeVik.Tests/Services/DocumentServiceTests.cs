@@ -1,0 +1,36 @@
+using System.Linq;
+using VelbeVik.Services.Authentication;
+using VelbeVik.Services.Document;
+using Xunit;
+
+namespace VelbeVik.Tests.Services
+{
+    public class DocumentServiceTests
+    {
+        // The documents of a content item in the user's language, as the industry and product
+        // screens list them: an internal document only for an internal user.
+        [Fact]
+        public void GetDocuments_FindsTheStoredDocumentsOfTheContent_InternalOnesOnlyForInternalUsers()
+        {
+            using (var db = TestDatabase.Create(typeof(DocumentItem), typeof(ContentDocumentsMap)))
+            {
+                db.InsertAll(new object[]
+                {
+                    new DocumentItem { DocumentId = 1, DravevioDocumentId = "D1", Title = "Public", Language = "en" },
+                    new DocumentItem { DocumentId = 2, DravevioDocumentId = "D2", Title = "Internal", Language = "en", IsInternal = true },
+                    new DocumentItem { DocumentId = 3, DravevioDocumentId = "D3", Title = "German", Language = "de" },
+                    new ContentDocumentsMap { ContentKey = "P1", DocumentId = 1 },
+                    new ContentDocumentsMap { ContentKey = "P1", DocumentId = 2 },
+                    new ContentDocumentsMap { ContentKey = "P1", DocumentId = 3 }
+                });
+                bool internalUser = false;
+                var authentication = Fake<IAuthenticationManager>.Of((name, args) => internalUser);
+                var service = new DocumentService(TestDatabase.Factory(db), null, null, authentication, null, null);
+
+                Assert.Equal(new[] { "Public" }, service.GetDocuments("P1", "en").Select(d => d.Title));
+                internalUser = true;
+                Assert.Equal(new[] { "Internal", "Public" }, service.GetDocuments("P1", "en").Select(d => d.Title).OrderBy(t => t));
+            }
+        }
+    }
+}
