@@ -9,6 +9,7 @@ using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Controls.TopBar;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Authentication;
+using VelbeVik.Services.Base.Repository;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.BackgroundTaskManager;
 using VelbeVik.Services.DbInitializer;
@@ -164,8 +165,8 @@ namespace VelbeVik
         #region Container
 
         /// <summary>
-        /// Services are registered by name: a class Foo of the program's assemblies serves IFoo, once
-        /// per process. Registrations of the platform head stay. Pages, views and view models are
+        /// Services are registered by name: a class Foo of the program's assemblies serves IFoo, one
+        /// per container. Registrations of the platform head stay. Pages, views and view models are
         /// made on demand, a new one each time.
         /// </summary>
         private static void RegisterServices(ContainerBuilder builder)
@@ -182,6 +183,15 @@ namespace VelbeVik
                 .As(type => type.GetInterfaces().Where(i => i.Name == "I" + type.Name))
                 .SingleInstance()
                 .PreserveExistingDefaults();
+
+            // Repositories that open their own unit of work: a new one for each use, which the
+            // caller disposes.
+            builder.RegisterAssemblyTypes(assemblies)
+                .Where(type => HasOwnInterface(type) && IsRepository(type))
+                .As(type => type.GetInterfaces().Where(i => i.Name == "I" + type.Name))
+                .ExternallyOwned()
+                .PreserveExistingDefaults();
+            builder.RegisterGeneric(typeof(DisposableRepository<>)).As(typeof(IDisposableRepository<>)).ExternallyOwned();
 
             builder.RegisterType<AutofacResolver>().As<IResolver>().SingleInstance();
             // One navigator for both of its interfaces.
@@ -201,6 +211,10 @@ namespace VelbeVik
 
             builder.RegisterSource(new AnyConcreteTypeNotAlreadyRegisteredSource(type => assemblies.Contains(type.Assembly)));
         }
+
+        private static bool IsRepository(Type type) =>
+            typeof(IDisposable).IsAssignableFrom(type) &&
+            type.GetConstructors().Any(c => c.GetParameters().Any(p => p.ParameterType == typeof(IUnitOfWorkFactory)));
 
         private static bool HasOwnInterface(Type type) => type.GetInterfaces().Any(i => i.Name == "I" + type.Name);
 

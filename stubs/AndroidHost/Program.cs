@@ -17,17 +17,19 @@ using Stubs.Android;
 using VelbeVik.Android;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Utilities.DataAccess;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Application = Xamarin.Forms.Application;
 
 namespace Stubs.AndroidHost
 {
-    public sealed class AndroidHost
+    public sealed class AndroidHost : IDisposable
     {
         private static AndroidHost _current;
 
         private NavigationTypeKey? _view;
+        private bool _disposed;
 
         /// <summary>
         /// The app keeps its files, database and settings under dataDir (its HOME); null keeps the user's HOME.
@@ -38,11 +40,7 @@ namespace Stubs.AndroidHost
             Looper.PrepareMainLooper();
             // A start after another one in the same process (tests): the system stops the running
             // activity and lets its pending work finish first.
-            if (AndroidSystem.CurrentActivity != null)
-            {
-                AndroidSystem.Stop();
-                Looper.MainLooper.RunUntilIdle(TimeSpan.FromMilliseconds(500), TimeSpan.FromSeconds(20));
-            }
+            _current?.Dispose();
             if (dataDir != null)
             {
                 Directory.CreateDirectory(dataDir);
@@ -64,6 +62,26 @@ namespace Stubs.AndroidHost
         }
 
         public Action<string> Output { get; }
+
+        /// <summary>
+        /// The system stops the running activity and lets its pending work finish, as the end of its process would:
+        /// a later start, or other code on the database, finds the database free.
+        /// </summary>
+        public void Dispose()
+        {
+            if (_disposed)
+            {
+                return;
+            }
+            _disposed = true;
+            AndroidSystem.Stop();
+            Looper.MainLooper.RunUntilIdle(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(30));
+            var access = new DatabaseAccessProviderFactory().ClaimAccess();
+            if (Looper.MainLooper.RunUntil(() => access.IsCompleted, TimeSpan.FromSeconds(60)))
+            {
+                access.Result.Release();
+            }
+        }
 
         /// <summary>The page that is the main page now (the root of its navigation page).</summary>
         public Page MainPage { get; private set; }
@@ -135,6 +153,13 @@ namespace Stubs.AndroidHost
             if (MainPage == null)
             {
                 return;
+            }
+            // A mode change may swap the root of the navigation page instead of the main page.
+            Page page = Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage;
+            if (page != null && page != MainPage)
+            {
+                MainPage = page;
+                Output("page: " + page.GetType().Name);
             }
             NavigationTypeKey view = Resolver.Resolve<INavigator>().CurrentView;
             if (view != _view)

@@ -193,6 +193,8 @@ namespace VelbeVik.Navigator
                 { NavigationTypeKey.PdfDocumentsList, NavigationTypeKey.CreatedDocumentListView },
                 { NavigationTypeKey.MySelectionPdfList, NavigationTypeKey.PdfList },
                 { NavigationTypeKey.MySelectionImportedDocumentsList, NavigationTypeKey.ImportedDocument },
+                // after a file import (MainActivity) the imported documents are listed
+                { NavigationTypeKey.DocumentSearch, NavigationTypeKey.ImportedDocument },
                 { NavigationTypeKey.MySelectionStoredPdfList, NavigationTypeKey.StoredDocumentsList },
                 { NavigationTypeKey.ContentAvailable, NavigationTypeKey.NewContent },
                 { NavigationTypeKey.PortfolioFolder, NavigationTypeKey.PortfolioFolderView },

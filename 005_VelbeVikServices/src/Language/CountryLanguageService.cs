@@ -54,14 +54,14 @@ namespace VelbeVik.Services.Language
         }
 
         /// <summary>
-        /// Gets the default country code.
+        /// Gets the default country code. (nameof: ToString of a member that has aliases may give an alias.)
         /// </summary>
-        public string DefaultCountryCode => Countries.GB.ToString();
+        public string DefaultCountryCode => nameof(Countries.GB);
 
         /// <summary>
         /// Gets the default language code.
         /// </summary>
-        public string DefaultLanguageCode => Languages.en.ToString();
+        public string DefaultLanguageCode => nameof(Languages.en);
 
         /// <summary>
         /// Gets the global country code for the all languages tab.

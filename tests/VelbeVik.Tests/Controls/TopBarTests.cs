@@ -19,7 +19,7 @@ namespace VelbeVik.Tests.Controls
         public void TopBarItemsLeadBackToTheDashboard()
         {
             string data = Path.Combine(Path.GetTempPath(), "velbevik-topbar-" + Guid.NewGuid().ToString("N"));
-            var host = new AndroidHost(data, _ => { });
+            using var host = new AndroidHost(data, _ => { });
             host.Start(AndroidHost.LaunchIntent());
             Assert.True(host.RunUntil(() => host.MainPage != null, TimeSpan.FromSeconds(60)), "no page was shown");
 

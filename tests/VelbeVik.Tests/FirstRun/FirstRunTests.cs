@@ -34,7 +34,7 @@ namespace VelbeVik.Tests.FirstRun
             string data = Path.Combine(Path.GetTempPath(), "velbevik-firstrun-" + Guid.NewGuid().ToString("N"));
             using (var backend = new BackendServer())
             {
-                var host = new AndroidHost(data, _ => { });
+                using var host = new AndroidHost(data, _ => { });
                 host.Start(AndroidHost.LaunchIntent());
                 Assert.True(host.RunUntil(() => host.MainPage is InitialLoadPage, TimeSpan.FromSeconds(60)), "no first-run page");
 
@@ -61,15 +61,12 @@ namespace VelbeVik.Tests.FirstRun
 
                 Assert.True(host.RunUntil(() => boundModel() is StandardDashboardViewModel, TimeSpan.FromSeconds(60)), "no dashboard");
                 Assert.Equal("Catalogue", ((StandardDashboardViewModel)boundModel()).DashboardDynamicTiles.Single().Label);
-                AndroidSystem.Stop();
-                host.RunUntil(() => false, TimeSpan.FromMilliseconds(200));
+                host.Dispose();
 
-                var again = new AndroidHost(data, _ => { });
+                using var again = new AndroidHost(data, _ => { });
                 again.Start(AndroidHost.LaunchIntent());
                 Assert.True(again.RunUntil(() => again.MainPage != null, TimeSpan.FromSeconds(60)), "no page at the second start");
                 Assert.IsType<DashboardPage>(again.MainPage);
-                AndroidSystem.Stop();
-                again.RunUntil(() => false, TimeSpan.FromMilliseconds(200));
             }
         }
     }

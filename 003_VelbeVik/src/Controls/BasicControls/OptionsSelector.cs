@@ -27,6 +27,16 @@ namespace VelbeVik.Controls.BasicControls
 		private bool _isEnabled;
 		private Color _markerColor;
 
+		public OptionsSelector()
+		{
+			_options = new List<TileButton2>();
+			_optionTypes = new List<TOpt>();
+			// The marker is the last child; AddOption inserts each button before it.
+			_selectionMarker = new VelbeVik.SubViews.Base.AbsoluteLayout();
+			Children.Add(_selectionMarker);
+			SelectedOptionIndex = -1;
+		}
+
 		protected override bool IsDrawable => false;
 
 		public Color MarkerColor
