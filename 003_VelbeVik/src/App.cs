@@ -28,6 +28,7 @@ using VelbeVik.Services.Utilities.Messaging;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Business.DataPreparation.Factories;
 using VelbeVik.SubViews.Hamburger;
+using VelbeVik.Utilities;
 using VelbeVik.Utilities.Messaging;
 using VelbeVik.VmServices.Rate;
 using VelbeVik.VmServices.Search;
@@ -203,6 +204,7 @@ namespace VelbeVik
             builder.RegisterType<Md5NewsVideoProvider>().As<DRAVEVIO.DRASALIN.CommunicationModel.Interfaces.INewsVideoHashProvider>().SingleInstance();
             builder.RegisterType<BusinessNavElementStrategyFactory>().As<SubViews.Business.DataPreparation.Factories.IBusinessNavElementsStrategyFactory>().SingleInstance();
             builder.RegisterDecorator<UrlGeneratorWithUtm, IUrlGenerator>();
+            builder.Register(c => new WindowSoftInputModeChanger(Current)).As<IWindowSoftInputModeChanger>();
 
             builder.RegisterType<TopBarViewModel>().AsSelf().SingleInstance();
             builder.RegisterType<HamburgerViewContext>().AsSelf().As<IHamburgerContext>().SingleInstance();
