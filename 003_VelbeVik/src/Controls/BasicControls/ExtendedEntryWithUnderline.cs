@@ -20,6 +20,18 @@ namespace VelbeVik.Controls.BasicControls
         readonly ExtendedLabel _errorLabel;
         bool _hasError;
 
+        public ExtendedEntryWithUnderline()
+        {
+            _entry = new ExtendedEntry();
+            _entry.TextChanged += OnTextChanged;
+            _entry.Focused += OnFocused;
+            Children.Add(_entry);
+            _errorLabel = new ExtendedLabel { TextColor = Colors.Red, IsVisible = false };
+            Children.Add(_errorLabel);
+            ValidationRules = new List<IValidationRule>();
+            EnableValidation = true;
+        }
+
         public string Placeholder { get => _entry.Placeholder; set => _entry.Placeholder = value; }
         public double FontSize { get => _entry.FontSize; set => _entry.FontSize = value; }
         public bool HasBorder { get => _entry.HasBorder; set => _entry.HasBorder = value; }
