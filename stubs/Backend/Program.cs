@@ -163,10 +163,9 @@ namespace Backend
 
             // Images: the list (ImageUpdateData), one image, or all of them in one zip whose entries are named by ConnectImageId.
             byte[] Image(JsonNode i) => File.ReadAllBytes(S.FilePath((string)i["File"]));
-            IResult ImageList(HttpContext ctx, string v) => Json(ctx, new JsonArray(S.Images.Select(i => (JsonNode)new JsonObject
+            IResult ImageList(HttpContext ctx, string v) => Json(ctx, new JsonArray(S.Images.Select(i => (Id: (string)i["ConnectImageId"], Data: Image(i))).Select(i => (JsonNode)new JsonObject
             {
-                ["ConnectImageId"] = (string)i["ConnectImageId"], ["ETag"] = Wire.Hash(Image(i)), ["SubVersionId"] = int.TryParse(v, out var sv) ? sv : 0,
-                ["ImageSize"] = Image(i).Length
+                ["ConnectImageId"] = i.Id, ["ETag"] = Wire.Hash(i.Data), ["SubVersionId"] = int.TryParse(v, out var sv) ? sv : 0, ["ImageSize"] = i.Data.Length
             }).ToArray()));
             Get(app, "rest/list/{v}/image/{lc}", ImageList);
             Get(app, "rest/list/{v}/image/{lc}/{q}", ImageList);
@@ -527,12 +526,11 @@ namespace Backend
                 Json(ctx, new JsonArray(Partners(cc, cid).Select(p => (string)p["City"]).Distinct().Select(c => (JsonNode)c).ToArray())));
             Get(app, "partner/{cc}/{cid}/{city}", (HttpContext ctx, string cc, string cid, string city) =>
                 Json(ctx, List(Partners(cc, cid).Where(p => string.Equals((string)p["City"], city, StringComparison.OrdinalIgnoreCase)))));
-            Get(app, "partner/{cc}/{cid}/{lat:double}/{lon:double}", (HttpContext ctx, string cc, string cid, double lat, double lon) =>
-                Json(ctx, List(Partners(cc, cid).OrderBy(p => Km(p, lat, lon)))));
+            IResult Nearest(HttpContext ctx, string cc, string cid, double lat, double lon) => Json(ctx, List(Partners(cc, cid).OrderBy(p => Km(p, lat, lon))));
+            Get(app, "partner/{cc}/{cid}/{lat:double}/{lon:double}", Nearest);
             Get(app, "partner/{cc}/{cid}/{lat:double}/{lon:double}/{km:double}", (HttpContext ctx, string cc, string cid, double lat, double lon, double km) =>
                 Json(ctx, List(Partners(cc, cid).Where(p => Km(p, lat, lon) <= km).OrderBy(p => Km(p, lat, lon)))));
-            Get(app, "partner/all/{cc}/{cid}/{lat:double}/{lon:double}", (HttpContext ctx, string cc, string cid, double lat, double lon) =>
-                Json(ctx, List(Partners(cc, cid).OrderBy(p => Km(p, lat, lon)))));
+            Get(app, "partner/all/{cc}/{cid}/{lat:double}/{lon:double}", Nearest);
 
             // The event of the country: none, up to date (the client's timestamp), or the event to take.
             IResult AhEvent(HttpContext ctx, string cl, long? ts)

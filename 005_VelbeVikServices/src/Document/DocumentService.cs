@@ -41,9 +41,11 @@ namespace VelbeVik.Services.Document
 
         private DocumentAvailabilityType Availability => _authenticationManager.IsInternalUserLoggedIn ? DocumentAvailabilityType.All : DocumentAvailabilityType.External;
 
+        private IUnitOfWork Open(bool useBackupDb) => useBackupDb ? _unitOfWorkFactory.CreateForUpdateCopy() : _unitOfWorkFactory.Create();
+
         private T Query<T>(Func<DocumentItemRepository, T> query, bool useBackupDb = false)
         {
-            using (var uow = useBackupDb ? _unitOfWorkFactory.CreateForUpdateCopy() : _unitOfWorkFactory.Create())
+            using (var uow = Open(useBackupDb))
             {
                 return query(new DocumentItemRepository(uow));
             }
@@ -109,7 +111,7 @@ namespace VelbeVik.Services.Document
         public async Task UpdateIsUpdatedStatusAsync(bool useBackupDb = false)
         {
             var ids = _localDocumentService.DocumentUpdates(useBackupDb).Select(d => d.DravevioDocumentId).ToList();
-            using (var uow = useBackupDb ? _unitOfWorkFactory.CreateForUpdateCopy() : _unitOfWorkFactory.Create())
+            using (var uow = Open(useBackupDb))
             {
                 await new DocumentItemRepository(uow).UpdateIsUpdatedStatus(ids);
             }
@@ -117,7 +119,7 @@ namespace VelbeVik.Services.Document
 
         public async Task SetUpdateIsUpdatedStatusToFalseAsync(string dravevioDocumentId, string dravevioDocumentPartId, bool useBackupDb = false)
         {
-            using (var uow = useBackupDb ? _unitOfWorkFactory.CreateForUpdateCopy() : _unitOfWorkFactory.Create())
+            using (var uow = Open(useBackupDb))
             {
                 await new DocumentItemRepository(uow).SetIsUpdateStatusToFalse(dravevioDocumentId, dravevioDocumentPartId);
             }
@@ -160,6 +162,7 @@ namespace VelbeVik.Services.Document
             var path = Path.Combine(folder, gid.ToString("N") + Path.GetExtension(filePath));
             File.Copy(filePath, path);
 
+            // Reading the local documents loads their cache, which CreateDocument adds to.
             _localDocumentService.LocalDocuments();
             await _localDocumentService.CreateDocument(new LocalDocumentBO
             {
