@@ -18,8 +18,8 @@ namespace VelbeVik.Services.ClientSettings
         }
 
         /// <summary>
-        /// Returns the stored CDN sources preceded by one entry per CdnSourceEnums member; the enum
-        /// entries carry an empty value.
+        /// Returns the stored CDN sources preceded by an entry for Direct and Auto, each with an empty
+        /// value; Global and Chinese name stored items.
         /// </summary>
         public static IEnumerable<KeyValuePair<string, string>> GetCdnSourceItems(IUnitOfWorkFactory unitOfWorkFactory)
         {
@@ -28,7 +28,7 @@ namespace VelbeVik.Services.ClientSettings
                 var listFromDb = GetAppConfigKeyValuePairs(uow, AppConfigKey.GetCdnSourceItems);
                 // Each member is inserted at index 0, so they end up in reverse declaration order
                 // ahead of the stored items: Auto, Direct, then the stored items.
-                foreach(var item in Enum.GetValues(typeof(CdnSourceEnums)))
+                foreach(var item in new[] { CdnSourceEnums.Direct, CdnSourceEnums.Auto })
                 {
                     listFromDb.Insert(0,new KeyValuePair<string, string>(item.ToString(), string.Empty));
                 }

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using DRAVEVIO.DRASALIN.Common.Enums;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using Stubs.AndroidHost;
+using VelbeVik.Navigator;
+using VelbeVik.Pages;
+using VelbeVik.Pages.Base;
+using VelbeVik.Services.Base.UnitOfWork;
+using VelbeVik.Services.Navigation;
+using VelbeVik.Services.StartupAndConfig;
+using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.InitialLoad.ViewModels;
+using VelbeVik.Tests.Services;
+using Xunit;
+
+namespace VelbeVik.Tests.FirstRun
+{
+    /// <summary>
+    /// What the job tests share: one backend stand-in for the test process, and the store of one first run against it.
+    /// Start() gives a test the app started on a new copy of that store, at the dashboard.
+    /// </summary>
+    public static class AppSession
+    {
+        private static readonly Lazy<BackendServer> _backend = new Lazy<BackendServer>(() =>
+        {
+            var backend = new BackendServer();
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => backend.Dispose();
+            return backend;
+        });
+
+        private static string _store;
+
+        public static BackendServer Backend => _backend.Value;
+
+        /// <summary>The binding context of the view that the navigator shows now.</summary>
+        public static object BoundModel => ((ModePage)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage)?.CurrentView?.BindingContext;
+
+        /// <summary>
+        /// The first run on the empty store in dataDir, as a user goes through it: the welcome step (skip the login), the
+        /// country and language step (start), the download from the backend, the dashboard. The app reaches the backend
+        /// through its own server and CDN lists (AppConfig ServerSourceList and CdnSourceList, "Global"), set on the new
+        /// store; the downloaded configuration keeps them. Returns the host, at the dashboard.
+        /// </summary>
+        public static AndroidHost FirstRun(string dataDir, Action<string> output = null)
+        {
+            var host = new AndroidHost(dataDir, output ?? (_ => { }));
+            host.Start(AndroidHost.LaunchIntent());
+            Assert.True(host.RunUntil(() => host.MainPage is InitialLoadPage, TimeSpan.FromSeconds(60)), "no first-run page");
+
+            string sources = "[{\"Key\":\"Global\",\"Value\":\"" + Backend.BaseUrl + "\"}]";
+            host.Wait(Task.Run(async () =>
+            {
+                using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())
+                {
+                    await new AppConfigRepository(uow).InsertOrReplace(new AppConfiguration { Id = AppConfigKey.ServerSourceList, Value = sources });
+                    await new AppConfigRepository(uow).InsertOrReplace(new AppConfiguration { Id = AppConfigKey.CdnSourceList, Value = sources });
+                }
+            }));
+
+            var navigator = Resolver.Resolve<INavigator>();
+            Assert.True(host.RunUntil(() => navigator.CurrentView == NavigationTypeKey.Instructions && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no welcome step");
+            ((WelcomeVelbeVikViewModel)BoundModel).SkipLoginCommand.Execute(null);
+            Assert.True(host.RunUntil(() => BoundModel is LanguageAndCountryDownloadSelectorPageViewModel, TimeSpan.FromSeconds(30)), "no country and language step");
+            var selector = (LanguageAndCountryDownloadSelectorPageViewModel)BoundModel;
+            Assert.True(host.RunUntil(() => selector.StartUpdateCommand.CanExecute(null), TimeSpan.FromSeconds(30)), "no download size");
+            selector.StartUpdateCommand.Execute(null);
+            Assert.True(host.RunUntil(() => BoundModel is StandardDashboardViewModel, TimeSpan.FromSeconds(60)), "no dashboard");
+            return host;
+        }
+
+        /// <summary>
+        /// The app started on a new copy of the first run's store (the first run is made once, by the first test that
+        /// asks), run until the dashboard shows. The test disposes the host.
+        /// </summary>
+        public static AndroidHost Start(Action<string> output = null)
+        {
+            if (_store == null)
+            {
+                string store = NewDataDir("store");
+                FirstRun(store).Dispose();
+                _store = store;
+            }
+            string data = NewDataDir("job");
+            Copy(_store, data);
+            var host = new AndroidHost(data, output ?? (_ => { }));
+            host.Start(AndroidHost.LaunchIntent());
+            Assert.True(host.RunUntil(() => host.MainPage is DashboardPage && BoundModel is StandardDashboardViewModel
+                && !Resolver.Resolve<INavigator>().IsBusy, TimeSpan.FromSeconds(60)), "no dashboard on the stored content");
+            return host;
+        }
+
+        /// <summary>Runs the main loop until the task ends (the app's main-thread work goes on meanwhile); its result.</summary>
+        public static T Wait<T>(this AndroidHost host, Task<T> task, int seconds = 60)
+        {
+            host.Wait((Task)task, seconds);
+            return task.Result;
+        }
+
+        public static void Wait(this AndroidHost host, Task task, int seconds = 60)
+        {
+            Assert.True(host.RunUntil(() => task.IsCompleted, TimeSpan.FromSeconds(seconds)), "the task did not end in time");
+            task.GetAwaiter().GetResult();
+        }
+
+        public static string NewDataDir(string name) => Path.Combine(Path.GetTempPath(), "velbevik-" + name + "-" + Guid.NewGuid().ToString("N"));
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string dir in Directory.GetDirectories(from, "*", SearchOption.AllDirectories))
+            {
+                Directory.CreateDirectory(Path.Combine(to, Path.GetRelativePath(from, dir)));
+            }
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetRelativePath(from, file)));
+            }
+        }
+    }
+}
