@@ -109,7 +109,7 @@ namespace VelbeVik.Services.Portfolio
 
         /// <summary>
         /// Any content type not listed here, including all document types, is treated as a
-        /// Document.
+        /// content item, which the content item converter shows as a catalogue entry or a document.
         /// </summary>
         private static LinkedItemType GetItemTypeForContent(int contentTypeId)
         {
@@ -124,7 +124,7 @@ namespace VelbeVik.Services.Portfolio
                 case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.IServiceChecklist:
                     return LinkedItemType.IServiceChecklist;
                 default:
-                    return LinkedItemType.Document;
+                    return LinkedItemType.ContentItem;
             }
         }
     }

@@ -909,6 +909,7 @@ namespace VelbeVik.SubViews.Portfolios
                 case PortfolioContainerType.ImportedDocuments:
                     await ShowImportedDocumentsAsync();
                     break;
+                case PortfolioContainerType.Portfolio:
                 case PortfolioContainerType.User:
                 case PortfolioContainerType.UserFavourite:
                     await ShowPortfolioAsync(item.Gid);

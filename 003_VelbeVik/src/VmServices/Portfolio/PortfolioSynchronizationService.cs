@@ -131,7 +131,7 @@ namespace VelbeVik.VmServices.Portfolio
 
             try
             {
-                await _updateService.UpdateAsync(UpdateType.AdHoc, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
+                await _updateService.UpdateAsync(UpdateType.UploadPersonalPortfolios, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
             }
             catch (OperationCanceledException)
             {
@@ -226,7 +226,7 @@ namespace VelbeVik.VmServices.Portfolio
             {
                 if (_networkManager.IsConnected)
                 {
-                    await _updateService.UpdateAsync(UpdateType.AdHoc, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
+                    await _updateService.UpdateAsync(UpdateType.UploadPersonalPortfolios, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
                 }
                 else
                 {

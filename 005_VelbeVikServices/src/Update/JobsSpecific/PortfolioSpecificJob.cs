@@ -50,14 +50,34 @@ namespace VelbeVik.Services.Update.JobsSpecific
         }
 
         /// <summary>
-        /// Uploads the changed portfolios and keeps them, now unchanged, in the update copy. False
-        /// when no user is logged in or the upload fails; the caller then keeps the local ones.
+        /// Uploads the changed portfolios and keeps them, now unchanged, in the update copy, with
+        /// the user's other portfolios as the server holds them; then stores the predefined
+        /// portfolios (key documents among them) and, when the store has none yet, the favourites.
+        /// False when no user is logged in or the upload fails; the caller then keeps the local ones.
         /// </summary>
         public static async Task<bool> SynchronizePersonalPortfoliosAsync(CancellationToken token)
         {
+            var upload = await UploadPersonalPortfoliosAsync(token);
+            var portfolios = upload.Item2;
+            portfolios.AddRange(await _downloadService.GetAsync<List<PredefinedPortfolio>>(_urlGenerator.GetPortfoliosDownloadUrl(), UrlType.Relative, token)
+                                ?? new List<PredefinedPortfolio>());
+            using (var uow = _unitOfWorkFactory.Create())
+            {
+                if (new PortfolioIsolatedRepository(uow).GetFavorites() == null)
+                {
+                    _predefinedPortfolioService.EnsureFavoritesArePresent(portfolios);
+                }
+            }
+
+            await _predefinedPortfolioService.InsertPredefinedPortfoliosToDb(portfolios);
+            return upload.Item1;
+        }
+
+        private static async Task<Tuple<bool, List<PredefinedPortfolio>>> UploadPersonalPortfoliosAsync(CancellationToken token)
+        {
             if (!_authenticationManager.IsUserLoggedIn)
             {
-                return false;
+                return Tuple.Create(false, new List<PredefinedPortfolio>());
             }
 
             try
@@ -95,7 +115,9 @@ namespace VelbeVik.Services.Update.JobsSpecific
                     }
                 }
 
-                return true;
+                var userPortfolios = await _downloadService.GetAsync<List<PredefinedPortfolio>>(_urlGenerator.GetPortfoliosGetUrl(), UrlType.Absolute, token)
+                                     ?? new List<PredefinedPortfolio>();
+                return Tuple.Create(true, userPortfolios.Where(u => portfolios.All(p => !Guid.TryParse(u.Gid, out var gid) || p.Item1.Gid != gid)).ToList());
             }
             catch (OperationCanceledException)
             {
@@ -104,7 +126,7 @@ namespace VelbeVik.Services.Update.JobsSpecific
             catch (Exception e)
             {
                 LogHelper.UpdateSimpleLog("SynchronizePersonalPortfoliosAsync failed: " + e);
-                return false;
+                return Tuple.Create(false, new List<PredefinedPortfolio>());
             }
         }
 
@@ -114,6 +136,7 @@ namespace VelbeVik.Services.Update.JobsSpecific
             {
                 var contentRepository = new PortfolioContentIsolatedRepository(uow);
                 return new PortfolioIsolatedRepository(uow).GetPortfoliosForUpdate()
+                    .Where(p => !p.IsPredefined)
                     .Select(p => Tuple.Create(p, contentRepository.GetPortfolioContentsForUploadByPortfolioGid(p.Gid)))
                     .ToList();
             }
