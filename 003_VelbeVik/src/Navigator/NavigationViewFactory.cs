@@ -286,7 +286,7 @@ namespace VelbeVik.Navigator
                 { NavigationTypeKey.ProfileInfoView, NavigationTypeKey.MyProfileView },
                 { NavigationTypeKey.GenericUserProfileView, NavigationTypeKey.MyProfileView },
                 { NavigationTypeKey.ChinaPriceList, NavigationTypeKey.PriceListView },
-                { NavigationTypeKey.MyPortfolioFolder, NavigationTypeKey.PortfolioFolderView },
+                { NavigationTypeKey.MyPortfolioFolder, NavigationTypeKey.PortfolioView },
                 // the pages and views
                 { NavigationTypeKey.SplashScreen, NavigationTypeKey.LoadingContent },
                 { NavigationTypeKey.Instructions, NavigationTypeKey.WelcomeVelbeVikView },
@@ -300,12 +300,12 @@ namespace VelbeVik.Navigator
                 { NavigationTypeKey.FullTextSearchMoreResultsView, NavigationTypeKey.ShowMoreView },
                 { NavigationTypeKey.ChangeDocumentNameView, NavigationTypeKey.RenamePdfFileName },
                 { NavigationTypeKey.CreateFolder, NavigationTypeKey.EditPortfolioFolderView },
-                { NavigationTypeKey.PortfolioRenameOrEdit, NavigationTypeKey.EditPortfolioFolderView },
-                { NavigationTypeKey.PortfolioHomePage, NavigationTypeKey.PortfolioView },
+                { NavigationTypeKey.PortfolioRenameOrEdit, NavigationTypeKey.PortfolioMangerView },
+                { NavigationTypeKey.PortfolioHomePage, NavigationTypeKey.SalesPageView },
                 { NavigationTypeKey.PortfolioContent, NavigationTypeKey.PortfolioView },
                 { NavigationTypeKey.SubProduct, NavigationTypeKey.ProductDetailView },
                 { NavigationTypeKey.SubProductDetails, NavigationTypeKey.ProductDetailView },
-                { NavigationTypeKey.ProductFamily, NavigationTypeKey.ProductLineView },
+                { NavigationTypeKey.ProductFamily, NavigationTypeKey.ProductFilterView },
                 { NavigationTypeKey.ProductCommentList, NavigationTypeKey.CommentView },
                 { NavigationTypeKey.ShowWeChatView, NavigationTypeKey.WeChatContactView },
                 { NavigationTypeKey.AllPartners, NavigationTypeKey.PartnersView },
@@ -343,10 +343,60 @@ namespace VelbeVik.Navigator
                 { NavigationTypeKey.MyIndustryListRoot, NavigationTypeKey.MyIndustryStickyHeaderView },
                 { NavigationTypeKey.MyIndustryGridView, NavigationTypeKey.MyIndustryContent },
                 { NavigationTypeKey.MyIndustryListView, NavigationTypeKey.MyIndustryContent },
-                { NavigationTypeKey.MyIndustryProductRoot, NavigationTypeKey.OfferingStickyHeaderView }
+                { NavigationTypeKey.MyIndustryProductRoot, NavigationTypeKey.OfferingStickyHeaderView },
+                // the keys that the screens, the top bar's selector and the Android head show
+                { NavigationTypeKey.DocumentationSearch, NavigationTypeKey.FullTextSearchView },
+                { NavigationTypeKey.FullSearch, NavigationTypeKey.FullTextSearchView },
+                { NavigationTypeKey.DocumentationFinder, NavigationTypeKey.DocumentationSection },
+                { NavigationTypeKey.DocumentationSectionSearchResult, NavigationTypeKey.DocumentationSection },
+                { NavigationTypeKey.SparePart, NavigationTypeKey.ProductDetailView },
+                { NavigationTypeKey.MySelectionAdd, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.PortfolioAddToMySelection, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.MySelectionSelectTargetFolder, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.AddDocToPortfolios, NavigationTypeKey.MySelectionFilterView },
+                { NavigationTypeKey.StoredPdfDetail, NavigationTypeKey.StoredDocumentsList },
+                { NavigationTypeKey.LocalPdfDetail, NavigationTypeKey.PdfList },
+                { NavigationTypeKey.ImportedDocumentDetail, NavigationTypeKey.ImportedDocument },
+                { NavigationTypeKey.PdfPageSelectorToPdfArrangeView, NavigationTypeKey.CreatedDocumentListView },
+                { NavigationTypeKey.PdfEditEditor, NavigationTypeKey.EditPdfName },
+                // "edit" on a stored document opens the PDF editor on it
+                { NavigationTypeKey.Editor, NavigationTypeKey.PdfPageSelector },
+                { NavigationTypeKey.EditDocumentEmail, NavigationTypeKey.PdfPageSelector },
+                { NavigationTypeKey.EditNote, NavigationTypeKey.PdfPageSelector },
+                { NavigationTypeKey.NewPortfolioItemShowDetail, NavigationTypeKey.PdfPageSelector },
+                { NavigationTypeKey.ShowDocumentPage, NavigationTypeKey.PdfPageSelector },
+                { NavigationTypeKey.NewsDetailsWhatsHappening, NavigationTypeKey.NewsItemView },
+                { NavigationTypeKey.OfferingTab, NavigationTypeKey.OfferingStickyHeaderView },
+                { NavigationTypeKey.QuickAccessTab, NavigationTypeKey.BirdsEye },
+                { NavigationTypeKey.AToZTab, NavigationTypeKey.AZView },
+                { NavigationTypeKey.DownloadedDocuments, NavigationTypeKey.DocumentsManager },
+                { NavigationTypeKey.DocumentsDownload, NavigationTypeKey.DocumentsManager },
+                { NavigationTypeKey.DocumentsRoot, NavigationTypeKey.DocumentDetailView },
+                { NavigationTypeKey.DocumentsView, NavigationTypeKey.DocumentDetailView },
+                { NavigationTypeKey.ProductDocuments, NavigationTypeKey.DocumentDetailView },
+                { NavigationTypeKey.SingleProductDocuments, NavigationTypeKey.DocumentDetailView },
+                { NavigationTypeKey.ShowDocuments, NavigationTypeKey.DocumentDetailView },
+                { NavigationTypeKey.DocumentManagerOurBusinessItems, NavigationTypeKey.PortfolioFolderView },
+                { NavigationTypeKey.LorviRioDocuments, NavigationTypeKey.PortfolioView },
+                { NavigationTypeKey.WebView, NavigationTypeKey.PortfolioView },
+                { NavigationTypeKey.DocumentSinglePage, NavigationTypeKey.PresentationMode },
+                { NavigationTypeKey.IndustryProfile, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.UserProfile, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.LoginDone, NavigationTypeKey.MyProfileView },
+                { NavigationTypeKey.Partner_Login, NavigationTypeKey.Login },
+                { NavigationTypeKey.InitialLoadView, NavigationTypeKey.LoadingContent },
+                { NavigationTypeKey.PushDataUpdatePopup, NavigationTypeKey.NewContent },
+                { NavigationTypeKey.LicenseDetails, NavigationTypeKey.ContactInformationDetailView },
+                { NavigationTypeKey.RangeInfo, NavigationTypeKey.EFinderSearchView },
+                { NavigationTypeKey.TrainingApp, NavigationTypeKey.TrainingDetailView },
+                { NavigationTypeKey.TrainingMap, NavigationTypeKey.TrainingDetailView },
+                { NavigationTypeKey.SingleProducts, NavigationTypeKey.AdHocEventContent }
             };
 
-        private static bool HasRoute(NavigationTypeKey navigationKey)
+        /// <summary>
+        /// Whether this factory creates a view for the key, under its own name or the key it maps to.
+        /// </summary>
+        public static bool HasRoute(NavigationTypeKey navigationKey)
         {
             navigationKey = ToFactoryKey(navigationKey);
             return navigationKey == NavigationTypeKey.Dashboard || navigationKey == NavigationTypeKey.DocumentationSection
@@ -486,7 +536,11 @@ namespace VelbeVik.Navigator
                 { ContentType.ApplicationArea, typeof(ApplicationItemView)},
                 { ContentType.ServiceOffering, typeof(ServiceOfferingView)},
                 { ContentType.PerformanceAgreement, typeof(InstallBaseView)},
-                { ContentType.NotificationsOverview, typeof(NewsOverviewListView)}
+                { ContentType.NotificationsOverview, typeof(NewsOverviewListView)},
+                // the types that the content tables carry
+                { ContentType.ProductFamily, typeof(IndustryView)},
+                { ContentType.Product, typeof(ProductView)},
+                { ContentType.Application, typeof(ApplicationItemView)}
             };
         }
 

@@ -515,26 +515,26 @@ namespace VelbeVik.Navigator
             }
 
             /// <summary>
-            /// These root keys get cores that put the sticky header in place for their content. All
-            /// other keys fall back to choosing by the current mode.
+            /// The keys of these sticky-header screens (their roots, menu entries and tiles) get
+            /// cores that put the sticky header in place for their content. All other keys fall
+            /// back to choosing by the current mode.
             /// </summary>
             public NavigatorCore CreateCore(NavigationTypeKey navigationTypeKey)
             {
-                switch (navigationTypeKey)
+                switch (VelbeVik.Navigator.NavigationViewFactory.ToFactoryKey(navigationTypeKey))
                 {
-                    case NavigationTypeKey.MyServiceRoot:
+                    case NavigationTypeKey.MyServicesStickyHeaderView:
                         return new MyServicesCore(_navigator);
 
-                    case NavigationTypeKey.NewsRoot:
+                    case NavigationTypeKey.NewsOverviewStickyHeaderView:
                         return new NewsOverviewCore(_navigator);
 
-                    case NavigationTypeKey.NotificationsRoot:
+                    case NavigationTypeKey.NotificationsOverviewStickyHeaderView:
                         return new NotificationsOverviewCore(_navigator);
-                    case NavigationTypeKey.AdHocEventsRoot:
+                    case NavigationTypeKey.AdHocEventView:
                         return new AdHocEventCore(_navigator);
-                    case NavigationTypeKey.MyIndustryGridRoot:
-                    case NavigationTypeKey.MyIndustryListRoot:
-                    case NavigationTypeKey.MyIndustryProductRoot:
+                    case NavigationTypeKey.MyIndustryStickyHeaderView:
+                    case NavigationTypeKey.OfferingStickyHeaderView:
                         return new MyIndustryMyProductCore(_navigator);
                     default:
                         return CreateCore();
@@ -1065,11 +1065,12 @@ namespace VelbeVik.Navigator
 
                 var stickyHeaderView = (IStickyHeaderContainer)CurrentNavigationHistoryElement.View;
                 var navElement = CurrentNavigationHistoryElement.NavigationElement;
+                var stickyHeaderViewModel = stickyHeaderView.CurrentView.BindingContext as StickyHeaderViewModelBase;
 
                 var stickyHeaderContentViewKey = GetStickyHeaderContentViewKey(navigationTypeKey);
-                // When no parameter is given, the content view is generated with true as its
-                // parameter.
-                var content = await NavigationViewFactory.GenerateViewWithDataFor(stickyHeaderContentViewKey, navigationParameter ?? true);
+                // The root's navigation element is passed on to the content, or true when it has
+                // none.
+                var content = await NavigationViewFactory.GenerateViewWithDataFor(stickyHeaderContentViewKey, (object)stickyHeaderViewModel?.GetNavigationElement() ?? true);
                 await stickyHeaderView.SetContentView(content, false);
 
                 StickyHeaderContainer = stickyHeaderView;
@@ -1082,6 +1083,10 @@ namespace VelbeVik.Navigator
                     return NavigationTypeKey.MyIndustryGridView;
                 else if (navigationTypeKey == NavigationTypeKey.MyIndustryListRoot)
                     return NavigationTypeKey.MyIndustryListView;
+                else if (VelbeVik.Navigator.NavigationViewFactory.ToFactoryKey(navigationTypeKey) == NavigationTypeKey.MyIndustryStickyHeaderView)
+                    return NavigationTypeKey.MyIndustryContent;
+                else if (VelbeVik.Navigator.NavigationViewFactory.ToFactoryKey(navigationTypeKey) == NavigationTypeKey.OfferingStickyHeaderView)
+                    return NavigationTypeKey.OfferingContent;
                 else
                     throw new InvalidOperationException($"Unsupported NavigationTypeKey {navigationTypeKey}");
             }
@@ -1980,7 +1985,7 @@ namespace VelbeVik.Navigator
 
                 // ShowModal runs only while no modal is open. Nested modals are not supported
                 // here.
-                if (!CanNavigate(() => BackstackManager.IsModalStackEmpty))
+                if (!CanNavigate(() => !BackstackManager.IsModalStackEmpty))
                     return;
 
                 ContentView modalView;

@@ -380,10 +380,13 @@ namespace VelbeVik.Pages
 
         private async void NavigationChangedActionAsync(IMessenger obj)
         {
-            _topBar.SearchMode = _navigator.CurrentView == NavigationTypeKey.ProductSearchResult
-                || _navigator.CurrentView == NavigationTypeKey.AccessoriesSearchResult
-                || _navigator.CurrentView == NavigationTypeKey.TestCaseSearchResult
-                || _navigator.CurrentView == NavigationTypeKey.SettingsSearchResult;
+            // The search box shows over the search and E-Finder screens, however they were reached,
+            // and over the documentation and trainings results that its tabs open.
+            var screen = NavigationViewFactory.ToFactoryKey(_navigator.CurrentView);
+            _topBar.SearchMode = screen == NavigationTypeKey.FullTextSearchView
+                || screen == NavigationTypeKey.EFinderSearchView
+                || _navigator.CurrentView == NavigationTypeKey.DocumentationSectionSearchResult
+                || _navigator.CurrentView == NavigationTypeKey.Trainings;
 
             // Uses the top bar's current width; the container below overlaps it by ShadowSize, as
             // in AnimateTitleAsync.
