@@ -51,7 +51,8 @@ namespace VelbeVik.Tests.App
         [Fact]
         public void EveryKeyTheCodeNavigatesToRoutes()
         {
-            Assert.Empty(NavigatedKeys().Where(k => !NavigationViewFactory.HasRoute(k)));
+            var unrouted = NavigatedKeys().Where(k => !NavigationViewFactory.HasRoute(k)).ToList();
+            Assert.Empty(unrouted);
         }
 
         /// <summary>
