@@ -64,7 +64,7 @@ namespace VelbeVik.Tests.FirstRun
             ((WelcomeVelbeVikViewModel)BoundModel).SkipLoginCommand.Execute(null);
             Assert.True(host.RunUntil(() => BoundModel is LanguageAndCountryDownloadSelectorPageViewModel, TimeSpan.FromSeconds(30)), "no country and language step");
             var selector = (LanguageAndCountryDownloadSelectorPageViewModel)BoundModel;
-            Assert.True(host.RunUntil(() => selector.StartUpdateCommand.CanExecute(null), TimeSpan.FromSeconds(30)), "no download size");
+            Assert.True(host.RunUntil(() => selector.StartUpdateCommand.CanExecute(null) && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no download size");
             selector.StartUpdateCommand.Execute(null);
             Assert.True(host.RunUntil(() => BoundModel is StandardDashboardViewModel, TimeSpan.FromSeconds(60)), "no dashboard");
             return host;

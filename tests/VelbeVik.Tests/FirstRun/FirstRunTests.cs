@@ -20,7 +20,7 @@ namespace VelbeVik.Tests.FirstRun
         /// The first run on an empty store (AppSession.FirstRun: welcome, country and language, download) ends on the
         /// dashboard with the backend's tile; a second start on the same data goes straight to the dashboard, still
         /// talking to the backend that the first run reached, and there every screen that the navigation factory
-        /// routes to gets its view model from the container.
+        /// routes to gets its view model from the container, and every key that the code navigates to is routed.
         /// </summary>
         [Fact]
         public void FirstRunDownloadsTheContentAndOpensTheDashboard()
@@ -39,6 +39,7 @@ namespace VelbeVik.Tests.FirstRun
 
             // The stored profile stands for the one a signed-in user has; the preferences step reads it.
             var factory = Resolver.Resolve<INavigationViewFactory>();
+            var navigated = App.NavigationKeyTests.NavigatedKeys().ToList();
             List<string> failures = again.Wait(Task.Run(async () =>
             {
                 await Resolver.Resolve<IUserProfileService>().SaveProfile(new UserProfile());
@@ -46,7 +47,7 @@ namespace VelbeVik.Tests.FirstRun
                 foreach (NavigationTypeKey key in Enum.GetValues(typeof(NavigationTypeKey)))
                 {
                     try { await factory.GenerateStickyHeaderContext(key, null); }
-                    catch (InvalidOperationException e) when (e.Message.StartsWith("Unhandled NavigationTypeKey")) { }
+                    catch (InvalidOperationException e) when (e.Message.StartsWith("Unhandled NavigationTypeKey") && !navigated.Contains(key)) { }
                     catch (Exception e) { failed.Add(key + ": " + e.Message); }
                 }
                 return failed;
