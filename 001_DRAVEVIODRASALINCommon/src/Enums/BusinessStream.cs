@@ -18,7 +18,7 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
         Technology=9,
         Utilities=10,
         General=11,
-        NotSet=12,
+        NotSet=ElectrificationProducts,
         Electrification=ElectrificationProducts
     }
 }

@@ -11,6 +11,6 @@ namespace VelbeVik.Services.Update.Model
         FirstUpdate,
         UploadPersonalPortfolios,
         AdHoc,
-        Initial = FirstUpdate
+        Initial
     }
 }
