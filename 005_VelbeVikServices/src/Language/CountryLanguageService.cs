@@ -92,9 +92,9 @@ namespace VelbeVik.Services.Language
             {
                 defaultLanguageReturn = DefaultLanguagesDictionary[LocalizationUtil.ConvertStringToCountry(countryCode)].ToString();
             }
-            else if (availableLanguagesList.Any(language => language.Equals(Languages.en.ToString(), StringComparison.CurrentCultureIgnoreCase)))
+            else if (availableLanguagesList.Any(language => language.Equals(nameof(Languages.en), StringComparison.CurrentCultureIgnoreCase)))
             {
-                defaultLanguageReturn = Languages.en.ToString();
+                defaultLanguageReturn = nameof(Languages.en);
             }
             else
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 
 namespace VelbeVik.Services.Utilities
 {
@@ -6,8 +8,10 @@ namespace VelbeVik.Services.Utilities
     {
         public static bool CompareToString(this Languages languages, string languageName)
         {
-            // ToUpper adds nothing under a case-insensitive compare; a null name throws.
-            return languages.ToString().Equals(languageName.ToUpper(), StringComparison.OrdinalIgnoreCase);
+            // ToUpper adds nothing under a case-insensitive compare; a null name throws. The code is
+            // the first name declared for the value: ToString may give an alias (English for en).
+            var code = typeof(Languages).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => languages.Equals(f.GetValue(null))).Name;
+            return code.Equals(languageName.ToUpper(), StringComparison.OrdinalIgnoreCase);
         }
 
         public static Countries ConvertStringToCountry(this string country)

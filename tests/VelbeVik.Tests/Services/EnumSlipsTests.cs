@@ -5,7 +5,10 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.Base.Repository;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Document;
+using VelbeVik.Services.Language;
 using VelbeVik.Services.Search;
+using VelbeVik.Services.Utilities;
+using VelbeVik.Services.Utilities.Messaging;
 using VelbeVik.Tests.FirstRun;
 using Xunit;
 
@@ -38,5 +41,14 @@ namespace VelbeVik.Tests.Services
             }
         }
 
+        // A language is matched by its code ("en"), whichever of its names (en, En, EN, English) the code holds, and a
+        // country that has no default language of its own gets English where it is offered.
+        [Fact]
+        public void LanguageCodes_AreTheValuesCode_NotTheNameThatToStringPicksAmongItsAliases()
+        {
+            Assert.True(Languages.English.CompareToString("en"));
+            var service = new CountryLanguageService(null, Fake<IMessenger>.Of((name, args) => null));
+            Assert.Equal("en", service.GetDefaultLanguageForCountry("FR", new[] { "fr", "en" }));
+        }
     }
 }

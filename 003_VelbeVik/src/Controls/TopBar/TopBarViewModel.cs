@@ -368,11 +368,11 @@ namespace VelbeVik.Controls.TopBar
                 : _availableLanguagesDictionary.Last().Key;
 
             //English option has to be added to the input in any case (to test it against document-DEs even if the language is not English)
-            var englishLanguage = ("Language_Name_" + Languages.En).Localize();
+            var englishLanguage = ("Language_Name_" + nameof(Languages.en)).Localize();
             // English is skipped when the current language already contains it, or when its
             // localized name matches an existing key, which would otherwise throw a duplicate key
             // error.
-            if (!_userCurrentSettings.Language.Contains(Languages.En.ToString()) &&
+            if (!_userCurrentSettings.Language.Contains(nameof(Languages.en)) &&
                 !_availableLanguagesDictionary.Keys.Contains(englishLanguage))
             {
                 _availableLanguagesDictionary.Add(englishLanguage, DocumentLanguage.English);

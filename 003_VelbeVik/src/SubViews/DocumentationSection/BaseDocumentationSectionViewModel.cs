@@ -78,7 +78,7 @@ namespace VelbeVik.SubViews.DocumentationSection
             };
             if (!Languages.En.CompareToString(userCurrentSettings.Language ?? string.Empty))
             {
-                _filterLanguages.Add(Tuple.Create(("Language_Name_" + Languages.En).Localize(), DocumentLanguage.English));
+                _filterLanguages.Add(Tuple.Create(("Language_Name_" + nameof(Languages.en)).Localize(), DocumentLanguage.English));
             }
             LanguageFilterSelectedIndex = GetDefaultLanguageIndex();
 

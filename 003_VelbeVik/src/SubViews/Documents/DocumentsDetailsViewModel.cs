@@ -43,7 +43,7 @@ namespace VelbeVik.SubViews.Documents
         /// <summary>
         /// Users whose language is in this list get no language filter options.
         /// </summary>
-        private static IEnumerable<string> NoFilterLanguages => new[] { Languages.EN.ToString(), Languages.KO.ToString(), Languages.KR.ToString(), Languages.CN.ToString() };
+        private static IEnumerable<string> NoFilterLanguages => new[] { nameof(Languages.en), Languages.KO.ToString(), Languages.KR.ToString(), Languages.CN.ToString() };
 
         private readonly IDocumentService _documentService;
         private readonly IIconProvider _iconProvider;

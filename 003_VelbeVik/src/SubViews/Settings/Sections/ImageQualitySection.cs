@@ -153,8 +153,8 @@ namespace VelbeVik.SubViews.Settings.Sections
         {
             _imageQualityPicker.Items.Clear();
             // Items follow enum declaration order; localized names change only the display text,
-            // not the index mapping.
-            foreach (var qualityName in Enum.GetNames(typeof(ImageQuality)))
+            // not the index mapping. Auto names the same value as Auto_Quality.
+            foreach (var qualityName in Enum.GetNames(typeof(ImageQuality)).Where(n => n != nameof(ImageQuality.Auto)))
             {
                 _imageQualityPicker.Items.Add(qualityName.Localize());
             }
