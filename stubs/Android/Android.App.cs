@@ -1,8 +1,11 @@
 // Stand-in for Android.App of Mono.Android: Activity and its lifecycle, Application, Service, AlertDialog,
-// notifications and pending intents, the manifest attributes; only the members that 004 calls. The lifecycle
-// methods run when AndroidSystem starts an activity (see AndroidSystem.cs).
+// notifications and pending intents, the manifest attributes; only the members that 004 and the Xamarin.Forms platform
+// stand-in call. The lifecycle methods run when AndroidSystem starts, brings back or finishes an activity (see
+// AndroidSystem.cs). A dialog that is shown waits for the one who plays the user: AndroidSystem.Dialogs lists it, and
+// AlertDialog.Answer taps one of its buttons.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -83,10 +86,24 @@ namespace Android.App
 
 		public void SetContentView(View view) => ContentView = view;
 
-		public void Finish() => IsFinishing = true;
+		/// <summary>The system takes the activity out of its task once the running callback returns (see AndroidSystem).</summary>
+		public void Finish()
+		{
+			if (!IsFinishing)
+			{
+				IsFinishing = true;
+				AndroidSystem.Finished(this);
+			}
+		}
 
-		/// <summary>Finishes this activity and those below it in the task: the stand-in keeps one activity at a time.</summary>
-		public void FinishAffinity() => Finish();
+		/// <summary>Finishes this activity and those below it in the task.</summary>
+		public void FinishAffinity() => AndroidSystem.FinishAffinity(this);
+
+		/// <summary>Between OnStart and OnStop.</summary>
+		internal bool IsStarted { get; private set; }
+
+		/// <summary>Between OnResume and the start of another activity over it (Android pauses it then) or OnStop.</summary>
+		internal bool IsResumed { get; set; }
 
 		public ActionMode StartActionMode(ActionMode.ICallback callback)
 		{
@@ -116,6 +133,10 @@ namespace Android.App
 		{
 		}
 
+		protected virtual void OnDestroy()
+		{
+		}
+
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
 		{
 		}
@@ -124,13 +145,28 @@ namespace Android.App
 
 		internal void PerformCreate(Bundle bundle) => OnCreate(bundle);
 
-		internal void PerformStart() => OnStart();
+		internal void PerformStart()
+		{
+			IsStarted = true;
+			OnStart();
+		}
 
-		internal void PerformResume() => OnResume();
+		internal void PerformResume()
+		{
+			IsResumed = true;
+			OnResume();
+		}
 
-		internal void PerformStop() => OnStop();
+		internal void PerformStop()
+		{
+			IsStarted = false;
+			IsResumed = false;
+			OnStop();
+		}
 
 		internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+
+		internal void PerformDestroy() => OnDestroy();
 
 		private sealed class WindowManagerImpl : Java.Lang.Object, IWindowManager
 		{
@@ -138,40 +174,126 @@ namespace Android.App
 		}
 	}
 
+	/// <summary>
+	/// A dialog with a title, a message or a list of items, and up to two buttons. Show puts it on the screen
+	/// (AndroidSystem.Dialogs, AndroidSystem.DialogShown); the one who plays the user reads Title, Message and Buttons
+	/// and taps one with Answer, which runs its click handler on the main thread and dismisses the dialog.
+	/// </summary>
 	public class AlertDialog : Java.Lang.Object
 	{
-		private readonly Builder _builder;
+		/// <summary>DialogInterface.BUTTON_POSITIVE and BUTTON_NEGATIVE: the Which of a button's click.</summary>
+		private const int ButtonPositive = -1;
+		private const int ButtonNegative = -2;
+
+		private readonly string[] _items;
+		private readonly EventHandler<DialogClickEventArgs> _itemClick;
+		private readonly SortedDictionary<int, KeyValuePair<string, EventHandler<DialogClickEventArgs>>> _buttons =
+			new SortedDictionary<int, KeyValuePair<string, EventHandler<DialogClickEventArgs>>>();
 
 		private AlertDialog(Builder builder)
 		{
-			_builder = builder;
+			Title = builder.Title;
+			Message = builder.Message;
+			_items = builder.Items ?? new string[0];
+			_itemClick = builder.ItemClick;
+			if (builder.Positive.Key != null)
+			{
+				_buttons[ButtonPositive] = builder.Positive;
+			}
+			if (builder.Negative.Key != null)
+			{
+				_buttons[ButtonNegative] = builder.Negative;
+			}
 		}
+
+		public string Title { get; }
+
+		public string Message { get; }
 
 		public bool IsShowing { get; private set; }
 
+		/// <summary>What the user can tap, as the screen shows it: the list items, then the buttons (negative, positive); a button without text is not shown.</summary>
+		public IReadOnlyList<string> Buttons => _items.Concat(_buttons.Values.Select(b => b.Key).Where(text => text.Length > 0)).ToList();
+
 		public event EventHandler DismissEvent;
 
-		public void Show() => IsShowing = true;
+		public void Show()
+		{
+			if (!IsShowing)
+			{
+				IsShowing = true;
+				AndroidSystem.ShowDialog(this);
+			}
+		}
 
 		public void Dismiss()
 		{
 			if (IsShowing)
 			{
 				IsShowing = false;
+				AndroidSystem.DismissDialog(this);
 				DismissEvent?.Invoke(this, EventArgs.Empty);
 			}
 		}
 
+		/// <summary>
+		/// The user taps the list item or button with this text: its click handler runs on the main thread (now, when
+		/// called there, else as the loop's next message), then the dialog is dismissed.
+		/// </summary>
+		public void Answer(string button)
+		{
+			if (!IsShowing)
+			{
+				throw new InvalidOperationException("The dialog is not showing: " + this);
+			}
+			int which = Array.IndexOf(_items, button);
+			EventHandler<DialogClickEventArgs> click = _itemClick;
+			if (which < 0)
+			{
+				KeyValuePair<int, KeyValuePair<string, EventHandler<DialogClickEventArgs>>> tapped = _buttons.FirstOrDefault(b => b.Value.Key.Length > 0 && b.Value.Key == button);
+				if (tapped.Value.Key == null)
+				{
+					throw new ArgumentException("No button \"" + button + "\" in the dialog " + this, nameof(button));
+				}
+				which = tapped.Key;
+				click = tapped.Value.Value;
+			}
+
+			void Tap()
+			{
+				if (IsShowing)
+				{
+					click?.Invoke(this, new DialogClickEventArgs { Which = which });
+					Dismiss();
+				}
+			}
+			if (Looper.MainLooper.IsCurrentThread)
+			{
+				Tap();
+			}
+			else
+			{
+				Looper.MainLooper.Post(Tap);
+			}
+		}
+
+		/// <summary>"title | message | [button] [button]".</summary>
+		public override string ToString() => Title + " | " + Message + " |" + string.Concat(Buttons.Select(b => " [" + b + "]"));
+
 		public class Builder : Java.Lang.Object
 		{
-			internal EventHandler<DialogClickEventArgs> Positive;
-			internal EventHandler<DialogClickEventArgs> Negative;
+			internal KeyValuePair<string, EventHandler<DialogClickEventArgs>> Positive;
+			internal KeyValuePair<string, EventHandler<DialogClickEventArgs>> Negative;
+			internal string[] Items;
+			internal EventHandler<DialogClickEventArgs> ItemClick;
 
 			public Builder(Context context)
 			{
 			}
 
 			public string Title { get; private set; }
+
+			internal string Message { get; private set; }
 
 			public View View { get; private set; }
 
@@ -181,11 +303,22 @@ namespace Android.App
 
 			public Builder SetTitle(Java.Lang.ICharSequence title) { Title = title?.ToString(); return this; }
 
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) { Negative = handler; return this; }
+			public Builder SetMessage(string message) { Message = message; return this; }
 
-			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) { Positive = handler; return this; }
+			public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) { Items = items; ItemClick = handler; return this; }
+
+			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(Text(textId), handler);
+
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { Negative = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text ?? "", handler); return this; }
+
+			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(Text(textId), handler);
+
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { Positive = new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text ?? "", handler); return this; }
 
 			public AlertDialog Create() => new AlertDialog(this);
+
+			/// <summary>The system strings that 004's dialogs name.</summary>
+			private static string Text(int textId) => textId == global::Android.Resource.String.Ok ? "OK" : textId == global::Android.Resource.String.Cancel ? "Cancel" : textId.ToString();
 		}
 	}
 

@@ -3,9 +3,14 @@
 // ColorExtensions; only the members that 004 calls. Forms.Init gives Xamarin.Forms its platform services (the main
 // looper as the main thread, timers, assemblies, named sizes), the device info and the system resources that
 // `new Application` needs, and joins the ExportRenderer and Dependency attributes through Xamarin.Forms' registrar.
+// The activity's platform shows the application's pages (it enables them, as their renderers do), so Xamarin.Forms sends
+// a page's alerts and action sheets, and its PopupManager shows each as an Android AlertDialog whose tapped button is
+// the answer.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -200,6 +205,7 @@ namespace Xamarin.Forms.Platform.Android
 	public class FormsAppCompatActivity : global::Android.App.Activity
 	{
 		private Xamarin.Forms.Application _application;
+		private Platform _platform;
 		private bool _started;
 		private bool _stopped;
 
@@ -212,7 +218,18 @@ namespace Xamarin.Forms.Platform.Android
 		{
 			_application = application ?? throw new ArgumentNullException(nameof(application));
 			Xamarin.Forms.Application.Current = application;
+			_platform?.Dispose();
+			_platform = new Platform(this, application);
+			PopupManager.Subscribe(this);
 			ApplicationLoaded?.Invoke(application);
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			PopupManager.Unsubscribe(this);
+			_platform?.Dispose();
+			_platform = null;
 		}
 
 		/// <summary>Sends the first start to the application, or its resume after a stop.</summary>
@@ -278,9 +295,186 @@ namespace Xamarin.Forms.Platform.Android
 		void OnClick();
 	}
 
-	/// <summary>For `using static`; the members that 004 reads come from ColorExtensions.</summary>
-	public static class Platform
+	/// <summary>
+	/// The pages that an activity shows, as its platform renders them: the application's main page and its modal pages,
+	/// with the pages they hold (a navigation page's stack). A shown page is platform-enabled, as a page is once it has
+	/// a renderer; Xamarin.Forms holds a page's alerts and action sheets until then. (004 names the type for `using
+	/// static`; the members that it reads come from ColorExtensions.)
+	/// </summary>
+	public sealed class Platform : IDisposable
 	{
+		/// <summary>The activity that shows the page.</summary>
+		internal static readonly BindableProperty PageContextProperty = BindableProperty.CreateAttached("PageContext", typeof(Context), typeof(Platform), null);
+
+		private readonly Context _context;
+		private readonly Xamarin.Forms.Application _application;
+		private HashSet<Page> _shown = new HashSet<Page>();
+
+		internal Platform(Context context, Xamarin.Forms.Application application)
+		{
+			_context = context;
+			_application = application;
+			_application.PropertyChanged += OnApplicationPropertyChanged;
+			_application.DescendantAdded += OnDescendantChanged;
+			_application.DescendantRemoved += OnDescendantChanged;
+			_application.ModalPushed += OnModalChanged;
+			_application.ModalPopped += OnModalChanged;
+			Update();
+		}
+
+		public void Dispose()
+		{
+			_application.PropertyChanged -= OnApplicationPropertyChanged;
+			_application.DescendantAdded -= OnDescendantChanged;
+			_application.DescendantRemoved -= OnDescendantChanged;
+			_application.ModalPushed -= OnModalChanged;
+			_application.ModalPopped -= OnModalChanged;
+			Show(new HashSet<Page>());
+		}
+
+		private void OnApplicationPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage))
+			{
+				Update();
+			}
+		}
+
+		private void OnDescendantChanged(object sender, ElementEventArgs e)
+		{
+			if (e.Element is Page)
+			{
+				Update();
+			}
+		}
+
+		private void OnModalChanged(object sender, EventArgs e) => Update();
+
+		private void Update()
+		{
+			var pages = new HashSet<Page>();
+			Page main = _application.MainPage;
+			if (main != null)
+			{
+				Collect(main, pages);
+				foreach (Page modal in main.Navigation.ModalStack)
+				{
+					Collect(modal, pages);
+				}
+			}
+			Show(pages);
+		}
+
+		private static void Collect(Page page, HashSet<Page> pages)
+		{
+			if (pages.Add(page))
+			{
+				foreach (Page child in ((IElementController)page).LogicalChildren.OfType<Page>())
+				{
+					Collect(child, pages);
+				}
+			}
+		}
+
+		private void Show(HashSet<Page> pages)
+		{
+			HashSet<Page> shown = _shown;
+			_shown = pages;
+			foreach (Page page in shown.Where(page => !pages.Contains(page)))
+			{
+				page.IsPlatformEnabled = false;
+				page.ClearValue(PageContextProperty);
+			}
+			foreach (Page page in pages.Where(page => !shown.Contains(page)))
+			{
+				page.SetValue(PageContextProperty, _context);
+				page.IsPlatformEnabled = true;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Shows the alerts and action sheets that the pages of an activity ask for (Xamarin.Forms sends them through its
+	/// messaging center) as AlertDialogs: an alert's accept button is the positive one and its cancel button the
+	/// negative one; an action sheet lists its buttons as items, its cancel button is the positive one and its
+	/// destruction button the negative one. The tapped button sets the page's answer.
+	/// </summary>
+	internal sealed class PopupManager
+	{
+		private static readonly List<PopupManager> Subscriptions = new List<PopupManager>();
+
+		private readonly global::Android.App.Activity _activity;
+
+		private PopupManager(global::Android.App.Activity activity)
+		{
+			_activity = activity;
+			MessagingCenter.Subscribe<Page, AlertArguments>(activity, Page.AlertSignalName, OnAlertRequested);
+			MessagingCenter.Subscribe<Page, ActionSheetArguments>(activity, Page.ActionSheetSignalName, OnActionSheetRequested);
+		}
+
+		internal static void Subscribe(global::Android.App.Activity activity)
+		{
+			lock (Subscriptions)
+			{
+				if (Subscriptions.All(s => s._activity != activity))
+				{
+					Subscriptions.Add(new PopupManager(activity));
+				}
+			}
+		}
+
+		internal static void Unsubscribe(global::Android.App.Activity activity)
+		{
+			lock (Subscriptions)
+			{
+				foreach (PopupManager subscription in Subscriptions.Where(s => s._activity == activity).ToList())
+				{
+					MessagingCenter.Unsubscribe<Page, AlertArguments>(activity, Page.AlertSignalName);
+					MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(activity, Page.ActionSheetSignalName);
+					Subscriptions.Remove(subscription);
+				}
+			}
+		}
+
+		private void OnAlertRequested(Page sender, AlertArguments arguments)
+		{
+			if (!PageIsInThisContext(sender))
+			{
+				return;
+			}
+			var builder = new global::Android.App.AlertDialog.Builder(_activity);
+			builder.SetTitle(arguments.Title);
+			builder.SetMessage(arguments.Message);
+			if (arguments.Accept != null)
+			{
+				builder.SetPositiveButton(arguments.Accept, (o, e) => arguments.SetResult(true));
+			}
+			builder.SetNegativeButton(arguments.Cancel, (o, e) => arguments.SetResult(false));
+			builder.Create().Show();
+		}
+
+		private void OnActionSheetRequested(Page sender, ActionSheetArguments arguments)
+		{
+			if (!PageIsInThisContext(sender))
+			{
+				return;
+			}
+			var builder = new global::Android.App.AlertDialog.Builder(_activity);
+			builder.SetTitle(arguments.Title);
+			string[] items = arguments.Buttons.ToArray();
+			builder.SetItems(items, (o, e) => arguments.Result.TrySetResult(items[e.Which]));
+			if (arguments.Cancel != null)
+			{
+				builder.SetPositiveButton(arguments.Cancel, (o, e) => arguments.Result.TrySetResult(arguments.Cancel));
+			}
+			if (arguments.Destruction != null)
+			{
+				builder.SetNegativeButton(arguments.Destruction, (o, e) => arguments.Result.TrySetResult(arguments.Destruction));
+			}
+			builder.Create().Show();
+		}
+
+		private bool PageIsInThisContext(Page page) => page.IsPlatformEnabled && page.GetValue(Platform.PageContextProperty) == _activity;
 	}
 
 	public static class ColorExtensions

@@ -4,12 +4,18 @@
 // stubs/Android looper, delivers the intent given on the command line as Android would (a data URI or a file to open
 // through the splash screen's intent filters, extras such as a tapped notification to MainActivity: with the launch, or
 // later through OnNewIntent), and prints each page that becomes the main page and each view that the navigator shows.
+// It prints each dialog that comes on the screen ("dialog: title | message | [button] ..."); the user answers the one on
+// top with a line on stdin, a button's text or its number (1 the first). A test answers through AndroidSystem.Dialogs and
+// AlertDialog.Answer.
 //
 //   dotnet run --project stubs/AndroidHost -- [--data DIR] [--uri URI] [--file PATH] [--extra KEY=VALUE ...]
 //                                             [--after SECONDS] [--seconds SECONDS]
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using Android.Content;
 using Android.OS;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
@@ -20,6 +26,7 @@ using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Utilities.DataAccess;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using AlertDialog = Android.App.AlertDialog;
 using Application = Xamarin.Forms.Application;
 
 namespace Stubs.AndroidHost
@@ -59,13 +66,15 @@ namespace Stubs.AndroidHost
             }
             _current = this;
             FormsAppCompatActivity.ApplicationLoaded += OnApplicationLoaded;
+            AndroidSystem.DialogShown += OnDialogShown;
         }
 
         public Action<string> Output { get; }
 
         /// <summary>
         /// The system stops the running activity and lets its pending work finish, as the end of its process would:
-        /// a later start, or other code on the database, finds the database free.
+        /// a later start, or other code on the database, finds the database free; then the process ends (its activities
+        /// and dialogs are gone, and a later start creates them anew).
         /// </summary>
         public void Dispose()
         {
@@ -81,6 +90,8 @@ namespace Stubs.AndroidHost
             {
                 access.Result.Release();
             }
+            AndroidSystem.DialogShown -= OnDialogShown;
+            AndroidSystem.EndProcess();
         }
 
         /// <summary>The page that is the main page now (the root of its navigation page).</summary>
@@ -130,6 +141,8 @@ namespace Stubs.AndroidHost
 
         /// <summary>Runs the main-thread loop until stop() is true or the timeout passes, printing what is shown.</summary>
         public bool RunUntil(Func<bool> stop, TimeSpan timeout) => Looper.MainLooper.RunUntil(() => { WatchNavigator(); return stop(); }, timeout);
+
+        private void OnDialogShown(AlertDialog dialog) => Output("dialog: " + dialog);
 
         private void OnApplicationLoaded(Application application)
         {
@@ -205,20 +218,50 @@ namespace Stubs.AndroidHost
             Intent intent = AndroidHost.IntentFor(uri, file, extras);
             bool quit = false;
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; quit = true; };
+            var answers = new ConcurrentQueue<string>();
+            new Thread(() =>
+            {
+                for (string line; (line = Console.ReadLine()) != null;)
+                {
+                    if (line.Trim().Length > 0)
+                    {
+                        answers.Enqueue(line.Trim());
+                    }
+                }
+            }) { IsBackground = true }.Start();
 
             // Without --after the intent is the launch; with it, the app is launched and the intent comes later.
             host.Start(after < 0 && intent != null ? intent : AndroidHost.LaunchIntent());
             DateTime end = seconds < 0 ? DateTime.MaxValue : DateTime.UtcNow.AddSeconds(seconds);
             if (after >= 0 && intent != null)
             {
-                host.RunUntil(() => quit, TimeSpan.FromSeconds(after));
+                host.RunUntil(() => { Answer(answers); return quit; }, TimeSpan.FromSeconds(after));
                 Console.WriteLine("intent: " + intent);
                 host.Start(intent);
             }
-            host.RunUntil(() => quit || DateTime.UtcNow >= end || AndroidSystem.CurrentActivity is MainActivity main && main.IsFinishing, TimeSpan.FromDays(365));
+            host.RunUntil(() => { Answer(answers); return quit || DateTime.UtcNow >= end || AndroidSystem.CurrentActivity is MainActivity main && main.IsFinishing; }, TimeSpan.FromDays(365));
             AndroidSystem.Stop();
             host.RunUntil(() => false, TimeSpan.FromMilliseconds(200));
             return 0;
+        }
+
+        /// <summary>The user taps a button of the dialog on top with the next line of stdin (the text or the number of the button).</summary>
+        private static void Answer(ConcurrentQueue<string> answers)
+        {
+            AlertDialog dialog = AndroidSystem.Dialogs.LastOrDefault();
+            if (dialog == null || !answers.TryDequeue(out string line))
+            {
+                return;
+            }
+            IReadOnlyList<string> buttons = dialog.Buttons;
+            string button = int.TryParse(line, out int number) && number >= 1 && number <= buttons.Count ? buttons[number - 1] : line;
+            if (!buttons.Contains(button))
+            {
+                Console.WriteLine("no button \"" + line + "\" in the dialog " + dialog);
+                return;
+            }
+            Console.WriteLine("answer: " + button);
+            dialog.Answer(button);
         }
 
         private static int Usage()

@@ -18,6 +18,8 @@ namespace VelbeVik.Tests.Controls
         {
             string data = Path.Combine(Path.GetTempPath(), "velbevik-entry-" + Guid.NewGuid().ToString("N"));
             using var host = new AndroidHost(data, _ => { });
+            host.Start(AndroidHost.LaunchIntent());
+            Assert.True(host.RunUntil(() => host.MainPage != null, TimeSpan.FromSeconds(60)), "no page was shown");
 
             var entry = new ExtendedEntryWithUnderline();
             entry.ValidationRules.Add(new StringValidationRule("Name required", text => new ValidationResult { IsValid = !string.IsNullOrEmpty(text) }));
