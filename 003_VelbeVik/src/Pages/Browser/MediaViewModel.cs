@@ -165,7 +165,7 @@ namespace VelbeVik.Pages.Browser
             }
 
             var fileName = _localDocumentService.GetFilename(localDocument);
-            DocumentSource = _documentSourceHelper.OpenInWebView(fileName);
+            DocumentSource = _documentSourceHelper.OpenInWebView(localDocument.LocalPath, localDocument.IsCreatedByUser);
             FilePath = (DocumentSource as UrlWebViewSource)?.Url;
             DocumentMedia = ToMediaType(fileExtension ?? Path.GetExtension(fileName));
             DownloadInformation = new DownloadInformation(0, localDocument.Size, localDocument.Size, TimeSpan.Zero);

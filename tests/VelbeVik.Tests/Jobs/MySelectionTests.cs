@@ -1,0 +1,299 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
+using Newtonsoft.Json.Linq;
+using Stubs.Android;
+using Stubs.AndroidHost;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Writer;
+using VelbeVik.Base.ContextMenu;
+using VelbeVik.Navigator;
+using VelbeVik.Pages;
+using VelbeVik.Pages.Base;
+using VelbeVik.Pages.Browser;
+using VelbeVik.Services.Authentication;
+using VelbeVik.Services.Document;
+using VelbeVik.Services.Language;
+using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Pis;
+using VelbeVik.Services.Portfolio;
+using VelbeVik.Services.Update.JobsSpecific;
+using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.Hamburger;
+using VelbeVik.SubViews.MySelectionFolders;
+using VelbeVik.SubViews.PdfEditor;
+using VelbeVik.SubViews.Portfolios;
+using VelbeVik.SubViews.Products.SubProduct;
+using VelbeVik.Tests.FirstRun;
+using VelbeVik.VmServices.Portfolio;
+using Xunit;
+
+namespace VelbeVik.Tests.Jobs
+{
+    /// <summary>My Selection (J25-J29): portfolios, the local document lists, import, the PDF editor and sales mode.</summary>
+    public class MySelectionTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
+
+        /// <summary>
+        /// The dashboard tile opens My Selection with what the update stored from the backend: key documents, the
+        /// favourites and the predefined portfolios, whose items open. "+" creates a portfolio (an empty title is
+        /// refused); a document from the viewer goes into it, and the portfolio lists it; a folder is created in it.
+        /// </summary>
+        [Fact]
+        public void PortfoliosAreServedCreatedFilledAndOpened()
+        {
+            using var host = AppSession.Start();
+            var navigator = Resolver.Resolve<INavigator>();
+            ((StandardDashboardViewModel)AppSession.BoundModel).OpenRootWithNavigationTypeKey(NavigationTypeKey.MySelectionList);
+            var mySelection = WaitFor<MySelectionFilterViewModel>(host);
+            Assert.Equal(new[] { "Starter kit", "Trade fair" }, mySelection.Groups.Single(g => g.Name == "MySelection_Section_Predefined_Portfolios_Title").Select(i => i.Text));
+            Assert.Contains(mySelection.KeyDocumentsTitle, mySelection.Items.Select(i => i.Text));
+            Assert.Contains(mySelection.FavoritesTitle, mySelection.Items.Select(i => i.Text));
+
+            Tap(mySelection, "Starter kit");
+            Assert.Equal(new[] { "Wall switch", "Product brochure" }, Rows(host, WaitFor<PortfolioViewModel>(host), 2));
+            host.Wait(navigator.NavigateBack());
+
+            mySelection = WaitFor<MySelectionFilterViewModel>(host);
+            mySelection.AddItemCommand.Execute(null);
+            var draft = WaitFor<PortfolioDraftViewModel>(host);
+            Assert.False(draft.TitleValidationRule.Validate("").IsValid);
+            draft.SavePortfolioCommand.Execute(new PortfolioDraftItem { Name = "Trip", Headline = "Spring" });
+            mySelection = WaitFor<MySelectionFilterViewModel>(host);
+            host.Wait(mySelection.OnBackAsync());
+            Assert.Contains("Trip", mySelection.Groups.Single(g => g.Name == "MySelection_Section_Portfolios_Title").Select(i => i.Text));
+
+            // the viewer's "add": My Selection for adding, where a tap on the portfolio takes the document
+            host.Wait(navigator.ShowDocument(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")));
+            var viewer = (MediaViewModel)((Xamarin.Forms.Page)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage).Navigation.ModalStack.Last().BindingContext;
+            viewer.AddCommand.Execute(null);
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel m && m != mySelection && !navigator.IsBusy, Wait), "no My Selection to add to");
+            Tap((MySelectionFilterViewModel)AppSession.BoundModel, "Trip");
+            Assert.True(host.RunUntil(() => AppSession.BoundModel == mySelection && !navigator.IsBusy, Wait), "not back in My Selection");
+
+            Tap(mySelection, "Trip");
+            var trip = WaitFor<PortfolioViewModel>(host);
+            Assert.Equal(new[] { "Product brochure" }, Rows(host, trip, 1));
+            trip.CreateFolderCommand.Execute(null);
+            WaitFor<EditPortfolioFolderViewModel>(host).SaveChangesCommand.Execute("Offers");
+            Assert.True(host.RunUntil(() => AppSession.BoundModel == trip && !navigator.IsBusy, Wait), "not back in the portfolio");
+            Assert.Contains("Offers", Rows(host, trip, 2));
+
+            // the portfolio is removed after the user confirms
+            host.Wait(navigator.NavigateBack());
+            mySelection = WaitFor<MySelectionFilterViewModel>(host);
+            mySelection.AddToSelectedCommand.Execute(mySelection.Items.First(i => i.Text == "Trip"));
+            mySelection.RemoveCommand.Execute(null);
+            Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), Wait), "no confirmation");
+            AndroidSystem.Dialogs.Single().Answer("Settings_ConfirmDeleteOfData_Ok".Localize());
+            Assert.True(host.RunUntil(() => mySelection.Items.All(i => i.Text != "Trip"), Wait), "the portfolio is still listed");
+        }
+
+        /// <summary>
+        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its document (and none of
+        /// the predefined ones), and a later sync, which takes the unchanged portfolio back from the backend, keeps it.
+        /// </summary>
+        [Fact]
+        public void ASignedInUsersPortfolioGoesToTheBackendAndComesBack()
+        {
+            using var host = AppSession.Start();
+            UseThisStartsServices();
+            var backend = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
+            var login = JObject.Parse(backend.PostAsync("login", new StringContent("{\"username\":\"ben\",\"password\":\"ben\"}", Encoding.UTF8, "application/json"))
+                .Result.Content.ReadAsStringAsync().Result);
+            host.Wait(Resolver.Resolve<IAuthenticationManager>().SaveLoginData(new LoginResult
+            {
+                ClientAuthenticationToken = (string)login["ClientAuthenticationToken"], UserId = (int)login["UserId"], FullUsername = (string)login["FullUsername"], Username = "ben@partner.example"
+            }));
+            var portfolios = Resolver.Resolve<IPortfolioService>();
+            var trip = host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
+            host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")), trip));
+
+            var sync = Resolver.Resolve<IPortfolioSynchronizationService>();
+            host.Wait(sync.SynchronizePortfoliosAsync());
+            backend.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "basic " + (string)login["ClientAuthenticationToken"]);
+            var kept = JArray.Parse(backend.GetStringAsync("manage/synchronizeportfolio/GB-en/get/12").Result);
+            Assert.Equal(new[] { "DOC-101" }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
+            Assert.DoesNotContain(kept, p => (string)p["Name"] == "Starter kit");
+
+            host.Wait(portfolios.CreatePortfolioAsync("Fair", "Autumn"));
+            host.Wait(sync.SynchronizePortfoliosAsync());
+            Assert.Equal(new[] { "Product brochure" }, portfolios.GetPortfolioItems(trip, false).Select(i => i.Name));
+            Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
+        }
+
+        /// <summary>
+        /// A document opened in the viewer is stored: the menu's My Selection lists it, by its title, under the
+        /// stored documents, and it opens from there with the backend's bytes.
+        /// </summary>
+        [Fact]
+        public void AStoredDocumentIsListedAndOpens()
+        {
+            using var host = AppSession.Start();
+            var navigator = Resolver.Resolve<INavigator>();
+            host.Wait(navigator.ShowDocument(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")));
+            Viewer().CloseCommand.Execute(null);
+            var menu = Resolver.Resolve<HamburgerViewContext>().Sections.SelectMany(s => s.MenuItems).First(i => Equals(i.CommandParameter, NavigationTypeKey.GoToMySelection));
+            menu.Command.Execute(menu.CommandParameter);
+            var mySelection = WaitFor<MySelectionFilterViewModel>(host);
+            Tap(mySelection, mySelection.StoredDocumentsTitle);
+            var stored = WaitFor<StoredDocumentsViewModel>(host);
+            Assert.Equal(new[] { "Product brochure" }, stored.Items.Select(i => i.Text));
+            stored.ShowItemCommand.Execute(stored.Items.Single());
+            Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(Root(), "stubs", "Backend", "data", "files", "doc-101.pdf")), File.ReadAllBytes(Viewer().FilePath));
+        }
+
+        /// <summary>
+        /// A file that another app hands over is imported: the app shows the imported documents, which list it, and
+        /// it opens in the viewer.
+        /// </summary>
+        [Fact]
+        public void AFileGivenToTheAppIsImportedListedAndOpens()
+        {
+            using var host = AppSession.Start();
+            string file = WritePdf("Offer.pdf", 2);
+            host.Start(AndroidHost.IntentFor(null, file, new Dictionary<string, string>()));
+            var imported = WaitFor<ImportedDocumentsViewModel>(host);
+            Assert.Equal(new[] { "Offer" }, imported.Items.Select(i => i.Text));
+            imported.ShowItemCommand.Execute(imported.Items.Single());
+            Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
+            Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Viewer().FilePath));
+        }
+
+        /// <summary>
+        /// The PDF editor: an imported document's viewer "edit" lists its pages; the chosen ones go through the
+        /// arrange and name steps into a new personal document that holds just those pages.
+        /// </summary>
+        [Fact]
+        public void ChosenPagesBecomeANewPersonalDocument()
+        {
+            using var host = AppSession.Start();
+            var navigator = Resolver.Resolve<INavigator>();
+            host.Start(AndroidHost.IntentFor(null, WritePdf("Catalogue.pdf", 3), new Dictionary<string, string>()));
+            var imported = WaitFor<ImportedDocumentsViewModel>(host);
+            imported.ShowItemCommand.Execute(imported.Items.Single());
+            Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
+            Viewer().EditCommand.Execute(null);
+
+            var selector = WaitFor<PdfPageSelectorViewModel>(host);
+            Assert.Equal(3, selector.Pages.Count);
+            selector.Pages[0].Selected = selector.Pages[2].Selected = true;
+            selector.SaveCommand.Execute(null);
+            WaitFor<PdfListViewModel>(host).AddNewPdfCommand.Execute(null);
+            var name = WaitFor<EditPdfNameViewModel>(host);
+            name.DocumentName = "Short catalogue";
+            name.SaveCommand.Execute(null);
+
+            Assert.True(host.RunUntil(() => Viewer()?.Title == "Short catalogue" && !navigator.IsBusy, Wait), "the new document is not shown");
+            var created = Resolver.Resolve<ILocalDocumentService>().LocalDocuments().Single(d => d.Name == "Short catalogue");
+            Assert.True(host.RunUntil(() => File.Exists(created.LocalPath), Wait), "no file written");
+            using var written = UglyToad.PdfPig.PdfDocument.Open(created.LocalPath);
+            Assert.Equal(2, written.NumberOfPages);
+        }
+
+        /// <summary>
+        /// Sales mode from a portfolio of two sub-products: the start slide with the portfolio's name, a slide per
+        /// sub-product, the end slide; Stop returns to the dashboard.
+        /// </summary>
+        [Fact]
+        public void SalesModePresentsThePortfolioItems()
+        {
+            using var host = AppSession.Start();
+            var navigator = Resolver.Resolve<INavigator>();
+            var portfolios = Resolver.Resolve<IPortfolioService>();
+            var visit = host.Wait(portfolios.CreatePortfolioAsync("Visit", "Customer"));
+            foreach (string id in new[] { "1SDA000001", "1SDA000002" })
+            {
+                // what a sub-product's "add to My Selection" stores and adds
+                var subProduct = host.Wait(Resolver.Resolve<IPisService>().GetSubProductAsync(id));
+                host.Wait(Resolver.Resolve<ISubProductService>().Store(subProduct));
+                host.Wait(portfolios.AddContentToPortfolioAsync(new PortfolioContentBO(null, subProduct.DisplayName, id, LinkedItemType.SubProduct, false, false,
+                    PortfolioKind.NotSet, ContentType.ObjectData, false), visit));
+            }
+            host.Wait(navigator.ShowView(NavigationTypeKey.MySelectionList));
+            Tap(WaitFor<MySelectionFilterViewModel>(host), "Visit");
+            WaitFor<PortfolioViewModel>(host).RunSalesModeCommand.Execute(null);
+
+            Assert.True(host.RunUntil(() => host.MainPage is SalesPage && AppSession.BoundModel is SalesPageViewModel && !navigator.IsBusy, Wait), "no start slide");
+            var sales = (SalesPageViewModel)host.MainPage.BindingContext;
+            Assert.Equal("Visit", sales.PortfolioName);
+            var slides = new List<string>();
+            while (sales.GoRightCommand.CanExecute(null))
+            {
+                var shown = AppSession.BoundModel;
+                sales.GoRightCommand.Execute(null);
+                Assert.True(host.RunUntil(() => AppSession.BoundModel != shown && !navigator.IsBusy, Wait), "no next slide");
+                slides.Add((AppSession.BoundModel as SubProductDetailViewModel)?.SubProductId ?? navigator.CurrentView.ToString());
+            }
+            Assert.Equal(new[] { "1SDA000001", "1SDA000002", nameof(NavigationTypeKey.PresentationEndSlide) }, slides);
+
+            sales.StopSalesModeCommand.Execute(null);
+            Assert.True(host.RunUntil(() => host.MainPage is DashboardPage && !navigator.IsBusy, Wait), "not back on the dashboard");
+        }
+
+        private static T WaitFor<T>(AndroidHost host) where T : class
+        {
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is T && !Resolver.Resolve<INavigator>().IsBusy, Wait), "no " + typeof(T).Name + ", but " + AppSession.BoundModel);
+            return (T)AppSession.BoundModel;
+        }
+
+        private static void Tap<T>(MenuActionViewModel<T> list, string text) where T : class
+        {
+            list.ShowItemCommand.Execute(list.Items.First(i => i.Text == text));
+        }
+
+        /// <summary>The portfolio's rows once it shows as many as expected.</summary>
+        private static IList<string> Rows(AndroidHost host, PortfolioViewModel portfolio, int count)
+        {
+            Assert.True(host.RunUntil(() => portfolio.Items.Count() == count, Wait), "the portfolio shows " + portfolio.Items.Count() + " rows");
+            return portfolio.Items.Select(i => i.Text).ToList();
+        }
+
+        private static MediaViewModel Viewer() =>
+            ((Xamarin.Forms.Page)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage).Navigation.ModalStack.LastOrDefault()?.BindingContext as MediaViewModel;
+
+        private static string Root()
+        {
+            string root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "VelbeVik.sln")))
+            {
+                root = Path.GetDirectoryName(root);
+            }
+            return root;
+        }
+
+        private static string WritePdf(string name, int pages)
+        {
+            string file = Path.Combine(Directory.CreateDirectory(AppSession.NewDataDir("files")).FullName, name);
+            using (var builder = new PdfDocumentBuilder())
+            {
+                for (int i = 0; i < pages; i++)
+                {
+                    builder.AddPage(PageSize.A4);
+                }
+                File.WriteAllBytes(file, builder.Build());
+            }
+            return file;
+        }
+
+        /// <summary>
+        /// The update jobs keep the services of the first container of the process in static fields (SpecificJobBase);
+        /// a phone runs one start per process, the tests several. Points them at this start's services.
+        /// </summary>
+        private static void UseThisStartsServices()
+        {
+            foreach (var field in typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            {
+                field.SetValue(null, Resolver.Resolve(field.FieldType));
+            }
+        }
+    }
+}
