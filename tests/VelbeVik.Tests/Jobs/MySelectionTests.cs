@@ -44,7 +44,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// The dashboard tile opens My Selection with what the update stored from the backend: key documents, the
         /// favourites and the predefined portfolios, whose items open. "+" creates a portfolio (an empty title is
-        /// refused); a document from the viewer goes into it, and the portfolio lists it; a folder is created in it.
+        /// refused); a document from the viewer goes into it, and the portfolio lists and opens it; a folder is created
+        /// in it; the portfolio is removed.
         /// </summary>
         [Fact]
         public void PortfoliosAreServedCreatedFilledAndOpened()
@@ -81,6 +82,10 @@ namespace VelbeVik.Tests.Jobs
             Tap(mySelection, "Trip");
             var trip = WaitFor<PortfolioViewModel>(host);
             Assert.Equal(new[] { "Product brochure" }, Rows(host, trip, 1));
+            Tap(trip, "Product brochure");
+            Assert.True(host.RunUntil(() => Viewer()?.Title == "Product brochure", Wait), "the document does not open");
+            Viewer().CloseCommand.Execute(null);
+            Assert.True(host.RunUntil(() => Viewer() == null && AppSession.BoundModel == trip && !navigator.IsBusy, Wait), "the viewer does not close");
             trip.CreateFolderCommand.Execute(null);
             WaitFor<EditPortfolioFolderViewModel>(host).SaveChangesCommand.Execute("Offers");
             Assert.True(host.RunUntil(() => AppSession.BoundModel == trip && !navigator.IsBusy, Wait), "not back in the portfolio");
@@ -149,6 +154,7 @@ namespace VelbeVik.Tests.Jobs
             stored.ShowItemCommand.Execute(stored.Items.Single());
             Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
             Assert.Equal(File.ReadAllBytes(Path.Combine(Root(), "stubs", "Backend", "data", "files", "doc-101.pdf")), File.ReadAllBytes(Viewer().FilePath));
+            Viewer().CloseCommand.Execute(null);
         }
 
         /// <summary>
@@ -166,6 +172,7 @@ namespace VelbeVik.Tests.Jobs
             imported.ShowItemCommand.Execute(imported.Items.Single());
             Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Viewer().FilePath));
+            Viewer().CloseCommand.Execute(null);
         }
 
         /// <summary>
@@ -197,6 +204,7 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => File.Exists(created.LocalPath), Wait), "no file written");
             using var written = UglyToad.PdfPig.PdfDocument.Open(created.LocalPath);
             Assert.Equal(2, written.NumberOfPages);
+            Viewer().CloseCommand.Execute(null);
         }
 
         /// <summary>

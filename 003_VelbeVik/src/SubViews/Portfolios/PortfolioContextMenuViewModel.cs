@@ -322,7 +322,7 @@ namespace VelbeVik.SubViews.Portfolios
             {
                 switch (portfolioContent.Type)
                 {
-                    case LinkedItemType.Content:
+                    case LinkedItemType.ContentItem:
                         var doc = _documentService.GetContentItemCorrespondingDocument(portfolioContent.ContentKey,
                             portfolioContent.DravevioDocumentPartId, false);
 
