@@ -21,6 +21,7 @@ using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.Services.Statistics;
 using VelbeVik.Services.Update;
+using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.AutofacResolver;
 using VelbeVik.Services.Utilities.GoogleAnalyticsUtm;
@@ -198,7 +199,16 @@ namespace VelbeVik
             // One navigator for both of its interfaces.
             builder.RegisterType<Navigator2>().As<INavigator, IStickyHeaderNavigator>().SingleInstance();
             builder.RegisterType<MessagingCenterWrapper>().As<IMessenger>().SingleInstance();
-            builder.RegisterType<DatabaseDataImporter>().As<IImporter>().SingleInstance();
+            // An update carries the user's own portfolios and the product statistics over from the
+            // database that its copy replaces.
+            builder.Register(c =>
+            {
+                var importer = new DatabaseDataImporter(c.Resolve<IFileSystem>(), c.Resolve<ISQLiteConnectionFactory>());
+                importer.RegisterSourceDatabase(c.Resolve<ISQLiteConnectionProvider>().GetDatabaseFilePath());
+                importer.RegisterImportPart(new PortfoliosWithContentsImporter());
+                importer.RegisterImportPart(new ProductStatisticsImporter());
+                return importer;
+            }).As<IImporter>().SingleInstance();
             builder.Register(c => new DatabaseInitializer(Device.RuntimePlatform)).As<IDatabaseInitializer>().SingleInstance();
             builder.RegisterType<NotificationsServiceProxy>().As<INotificationServiceProxy>().SingleInstance();
             builder.RegisterType<Md5NewsVideoProvider>().As<DRAVEVIO.DRASALIN.CommunicationModel.Interfaces.INewsVideoHashProvider>().SingleInstance();

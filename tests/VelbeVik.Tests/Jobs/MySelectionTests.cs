@@ -113,10 +113,7 @@ namespace VelbeVik.Tests.Jobs
             var backend = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
             var login = JObject.Parse(backend.PostAsync("login", new StringContent("{\"username\":\"ben\",\"password\":\"ben\"}", Encoding.UTF8, "application/json"))
                 .Result.Content.ReadAsStringAsync().Result);
-            host.Wait(Resolver.Resolve<IAuthenticationManager>().SaveLoginData(new LoginResult
-            {
-                ClientAuthenticationToken = (string)login["ClientAuthenticationToken"], UserId = (int)login["UserId"], FullUsername = (string)login["FullUsername"], Username = "ben@partner.example"
-            }));
+            SignIn(host, (string)login["ClientAuthenticationToken"]);
             var portfolios = Resolver.Resolve<IPortfolioService>();
             var trip = host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
             host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")), trip));
@@ -132,6 +129,27 @@ namespace VelbeVik.Tests.Jobs
             host.Wait(sync.SynchronizePortfoliosAsync());
             Assert.Equal(new[] { "Product brochure" }, portfolios.GetPortfolioItems(trip, false).Select(i => i.Name));
             Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
+        }
+
+        /// <summary>
+        /// When the upload fails (the backend refuses the user's token), the update keeps the portfolios of the store
+        /// it replaces: the user's own portfolio and the favourites.
+        /// </summary>
+        [Fact]
+        public void AFailedUploadKeepsTheLocalPortfolios()
+        {
+            using var host = AppSession.Start();
+            UseThisStartsServices();
+            var claims = "{\"InsertDate\":\"" + DateTime.UtcNow.ToString("o") + "\",\"ExpireDate\":\"" + DateTime.UtcNow.AddHours(1).ToString("o")
+                + "\",\"UserId\":1002,\"Claims\":{\"1\":\"ben@partner.example\",\"2\":\"False\"}}";
+            SignIn(host, Convert.ToBase64String(Encoding.UTF8.GetBytes(claims + ":not-the-backend's-signature")));
+            var portfolios = Resolver.Resolve<IPortfolioService>();
+            host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
+            var favorites = portfolios.GetFavorites().Gid;
+
+            host.Wait(Resolver.Resolve<IPortfolioSynchronizationService>().SynchronizePortfoliosAsync());
+            Assert.Contains("Trip", portfolios.GetPortfolioContainers(false).Select(c => c.Name));
+            Assert.Equal(favorites, portfolios.GetFavorites()?.Gid);
         }
 
         /// <summary>
@@ -290,6 +308,15 @@ namespace VelbeVik.Tests.Jobs
                 File.WriteAllBytes(file, builder.Build());
             }
             return file;
+        }
+
+        /// <summary>What the app keeps of a sign-in (HandleLogin): the token and the user.</summary>
+        private static void SignIn(AndroidHost host, string token)
+        {
+            host.Wait(Resolver.Resolve<IAuthenticationManager>().SaveLoginData(new LoginResult
+            {
+                ClientAuthenticationToken = token, UserId = 1002, FullUsername = "Ben Partner", Username = "ben@partner.example"
+            }));
         }
 
         /// <summary>
