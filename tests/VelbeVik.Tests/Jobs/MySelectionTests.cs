@@ -109,11 +109,12 @@ namespace VelbeVik.Tests.Jobs
         public void ASignedInUsersPortfolioGoesToTheBackendAndComesBack()
         {
             using var host = AppSession.Start();
-            UseThisStartsServices();
+            using var services = new ServicesOfThisStart();
             var backend = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
-            var login = JObject.Parse(backend.PostAsync("login", new StringContent("{\"username\":\"ben\",\"password\":\"ben\"}", Encoding.UTF8, "application/json"))
+            // a new user of the backend, whose portfolios no other test touches
+            var login = JObject.Parse(backend.PostAsync("login", new StringContent("{\"username\":\"" + Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json"))
                 .Result.Content.ReadAsStringAsync().Result);
-            SignIn(host, (string)login["ClientAuthenticationToken"]);
+            SignIn(host, (string)login["ClientAuthenticationToken"], (int)login["UserId"]);
             var portfolios = Resolver.Resolve<IPortfolioService>();
             var trip = host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
             host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")), trip));
@@ -139,10 +140,10 @@ namespace VelbeVik.Tests.Jobs
         public void AFailedUploadKeepsTheLocalPortfolios()
         {
             using var host = AppSession.Start();
-            UseThisStartsServices();
+            using var services = new ServicesOfThisStart();
             var claims = "{\"InsertDate\":\"" + DateTime.UtcNow.ToString("o") + "\",\"ExpireDate\":\"" + DateTime.UtcNow.AddHours(1).ToString("o")
                 + "\",\"UserId\":1002,\"Claims\":{\"1\":\"ben@partner.example\",\"2\":\"False\"}}";
-            SignIn(host, Convert.ToBase64String(Encoding.UTF8.GetBytes(claims + ":not-the-backend's-signature")));
+            SignIn(host, Convert.ToBase64String(Encoding.UTF8.GetBytes(claims + ":not-the-backend's-signature")), 1002);
             var portfolios = Resolver.Resolve<IPortfolioService>();
             host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
             var favorites = portfolios.GetFavorites().Gid;
@@ -311,23 +312,39 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>What the app keeps of a sign-in (HandleLogin): the token and the user.</summary>
-        private static void SignIn(AndroidHost host, string token)
+        private static void SignIn(AndroidHost host, string token, int userId)
         {
             host.Wait(Resolver.Resolve<IAuthenticationManager>().SaveLoginData(new LoginResult
             {
-                ClientAuthenticationToken = token, UserId = 1002, FullUsername = "Ben Partner", Username = "ben@partner.example"
+                ClientAuthenticationToken = token, UserId = userId, FullUsername = "Ben Partner", Username = "ben@partner.example"
             }));
         }
 
         /// <summary>
         /// The update jobs keep the services of the first container of the process in static fields (SpecificJobBase);
-        /// a phone runs one start per process, the tests several. Points them at this start's services.
+        /// a phone runs one start per process, the tests several. Points them at this start's services for the test,
+        /// and back at the ones they had when it ends.
         /// </summary>
-        private static void UseThisStartsServices()
+        private sealed class ServicesOfThisStart : IDisposable
         {
-            foreach (var field in typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+            private readonly FieldInfo[] _fields = typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static);
+            private readonly object[] _kept;
+
+            public ServicesOfThisStart()
             {
-                field.SetValue(null, Resolver.Resolve(field.FieldType));
+                _kept = _fields.Select(f => f.GetValue(null)).ToArray();
+                foreach (var field in _fields)
+                {
+                    field.SetValue(null, Resolver.Resolve(field.FieldType));
+                }
+            }
+
+            public void Dispose()
+            {
+                for (int i = 0; i < _fields.Length; i++)
+                {
+                    _fields[i].SetValue(null, _kept[i]);
+                }
             }
         }
     }
