@@ -113,7 +113,8 @@ namespace VelbeVik.VmServices.Portfolio
                 // fresh start resets the full minute.
                 CancelToken();
                 _cancellationTokenSource = new CancellationTokenSource();
-                _synchronizationTask = Task.Run(async () => await RunSynchronization());
+                var token = _cancellationTokenSource.Token;
+                _synchronizationTask = Task.Run(async () => await RunSynchronization(token));
             }
         }
 
@@ -161,7 +162,7 @@ namespace VelbeVik.VmServices.Portfolio
             }
         }
 
-        private async Task RunSynchronization()
+        private async Task RunSynchronization(CancellationToken token)
         {
             // The scheduled flag is persisted before the wait and cleared only after a round with
             // no retry pending, so it stays true across retries.
@@ -170,8 +171,9 @@ namespace VelbeVik.VmServices.Portfolio
             try
             {
                 // Cancellation here ends the task quietly through the TaskCanceledException catch
-                // below.
-                await Task.Delay(SynchronizationDelay, _cancellationTokenSource.Token);
+                // below. The wait takes the token of its own start: a sync begun meanwhile has
+                // replaced the field with its own.
+                await Task.Delay(SynchronizationDelay, token);
 
                 // Updating under an open portfolio screen would change its data, so the attempt is
                 // pushed back by another full delay.
