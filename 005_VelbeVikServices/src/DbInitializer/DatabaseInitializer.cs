@@ -67,6 +67,7 @@ namespace VelbeVik.Services.DbInitializer
         /// </summary>
         public async Task Initialize(string branchName)
         {
+            bool isNewDatabase;
             // Every statement in this block runs on one connection and commits, before the default
             // data is written through separate units of work.
             using (var uow = _unitOfWorkFactory.Create()) // isolate the uow
@@ -87,7 +88,7 @@ namespace VelbeVik.Services.DbInitializer
 
                 // Runs before any table is created, so that an empty database can be recognised as
                 // new.
-                await SetMigrationHistory(connection);
+                isNewDatabase = await SetMigrationHistory(connection);
 
                 await connection.CreateTableAsync<AppConfiguration>();
 
@@ -199,6 +200,13 @@ namespace VelbeVik.Services.DbInitializer
             await InsertDefaultClientSettings(branchName);
 
             await InsertPredefinedProductsStatistics();
+
+            // The first run's country step reads the countries and languages that migration 1 stores, which a new
+            // store does not replay.
+            if (isNewDatabase)
+            {
+                await _migrationDbUpdater.InitializeCountriesAndLanguages();
+            }
         }
 
         /// <summary>
@@ -380,16 +388,17 @@ namespace VelbeVik.Services.DbInitializer
 
         /// <summary>
         /// Migration history is recorded only for a brand-new database, so none of the migrations
-        /// are replayed.
+        /// are replayed. True for a brand-new database.
         /// </summary>
-        async Task SetMigrationHistory(SQLiteAsyncConnection connection)
+        async Task<bool> SetMigrationHistory(SQLiteAsyncConnection connection)
         {
             if (HasDbAnyTables(connection))
             {
-                return;
+                return false;
             }
 
             await _migrationDbUpdater.SetMigrationHistory(); ;
+            return true;
         }
 
 

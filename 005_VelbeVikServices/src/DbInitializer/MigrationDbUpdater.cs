@@ -82,6 +82,55 @@ namespace VelbeVik.Services.DbInitializer
             _currentPlatform = currentPlatform;
         }
 
+        /// <summary>
+        /// Migration 1: the countries, languages and their mapping that the app ships. A new store records every
+        /// migration as done without running it, so the database initializer runs this one for it: the first run's
+        /// country step offers what it stores.
+        /// </summary>
+        public async Task InitializeCountriesAndLanguages()
+        {
+            IUnitOfWork uow;
+            using (var t = _unitOfWorkFactory.Create())
+            {
+                uow = t;
+                var countryRepo = new Repository<CountryItem>(uow);
+                using (var resourceStream = _fileSystem.GetResourceStream(_countriesResourceFileName))
+                {
+                    using (var reader = new StreamReader(resourceStream))
+                    {
+                        var countries = JsonConvert.DeserializeObject<List<CountryItem>>(reader.ReadToEnd());
+                        foreach (var item in countries)
+                            await countryRepo.InsertOrReplace(item);
+                    }
+                }
+
+                var languageRepo = new Repository<LanguageItem>(uow);
+                using (var resourceStream = _fileSystem.GetResourceStream(_languagesResourceFileName))
+                {
+                    using (var reader = new StreamReader(resourceStream))
+                    {
+                        var languages = JsonConvert.DeserializeObject<List<LanguageItem>>(reader.ReadToEnd());
+                        foreach (var item in languages)
+                            await languageRepo.InsertOrReplace(item);
+                    }
+                }
+                
+                var mappingRepo =  new AppConfigRepository(uow);
+                using (var resourceStream = _fileSystem.GetResourceStream(_countryLanguageMappingResourceFileName))
+                {
+                    using (var reader = new StreamReader(resourceStream))
+                    {
+                        var mapping = reader.ReadToEnd();
+                        // The mapping XML is stored unparsed as one config value under a fixed
+                        // Id.
+                        var appConfig =
+                            new AppConfiguration {Id = AppConfigKey.CountryLanguageMapping, Key = "CountryLanguageMapping", Value = mapping};
+                        await mappingRepo.InsertOrReplace(appConfig);
+                    }
+                }
+            }
+        }
+
         private void AddMigrations()
         {
             _migrationManager.AddRange(MigrationsToApply);
@@ -93,48 +142,7 @@ namespace VelbeVik.Services.DbInitializer
         /// is keyed by DbVersion.
         /// </summary>
         private IEnumerable<Migration> MigrationsToApply => new[] {
-            new Migration(1, "Initialize countries, languages and country language mapping.", new Task(async () => {
-                IUnitOfWork uow;
-                using (var t = _unitOfWorkFactory.Create())
-                {
-                    uow = t;
-                    var countryRepo = new Repository<CountryItem>(uow);
-                    using (var resourceStream = _fileSystem.GetResourceStream(_countriesResourceFileName))
-                    {
-                        using (var reader = new StreamReader(resourceStream))
-                        {
-                            var countries = JsonConvert.DeserializeObject<List<CountryItem>>(reader.ReadToEnd());
-                            foreach (var item in countries)
-                                await countryRepo.InsertOrReplace(item);
-                        }
-                    }
-
-                    var languageRepo = new Repository<LanguageItem>(uow);
-                    using (var resourceStream = _fileSystem.GetResourceStream(_languagesResourceFileName))
-                    {
-                        using (var reader = new StreamReader(resourceStream))
-                        {
-                            var languages = JsonConvert.DeserializeObject<List<LanguageItem>>(reader.ReadToEnd());
-                            foreach (var item in languages)
-                                await languageRepo.InsertOrReplace(item);
-                        }
-                    }
-                    
-                    var mappingRepo =  new AppConfigRepository(uow);
-                    using (var resourceStream = _fileSystem.GetResourceStream(_countryLanguageMappingResourceFileName))
-                    {
-                        using (var reader = new StreamReader(resourceStream))
-                        {
-                            var mapping = reader.ReadToEnd();
-                            // The mapping XML is stored unparsed as one config value under a fixed
-                            // Id.
-                            var appConfig =
-                                new AppConfiguration {Id = AppConfigKey.CountryLanguageMapping, Key = "CountryLanguageMapping", Value = mapping};
-                            await mappingRepo.InsertOrReplace(appConfig);
-                        }
-                    }
-                }
-            })),
+            new Migration(1, "Initialize countries, languages and country language mapping.", new Task(async () => await InitializeCountriesAndLanguages())),
             new Migration(2, "Update content endpoint url to ver5", new Task(async () =>
             {
                 using (var t = _unitOfWorkFactory.Create())

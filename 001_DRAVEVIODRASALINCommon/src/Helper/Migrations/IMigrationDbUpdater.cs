@@ -16,6 +16,11 @@ namespace DRAVEVIO.DRASALIN.Common.Helper.Migrations
         Task<bool> CheckIfMigrationNeeded();
 
         /// <summary>
+        /// Migration 1 alone (the countries, languages and their mapping that the app ships), for a new store.
+        /// </summary>
+        Task InitializeCountriesAndLanguages();
+
+        /// <summary>
         /// Synchronous, unlike the migration calls.
         /// </summary>
         void Init(string currentPlatform);
