@@ -26,7 +26,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
 {
     /// <summary>
     /// Business area picker for staff users. It limits the countries and languages offered by
-    /// business area, saves the choice, and restarts the app at the welcome screen.
+    /// business area, saves the choice, and starts the content download.
     /// </summary>
     public class BusinessStreamSelectorPageViewModel : LanguageAndCountryDownloadSelectorPageViewModel
     {
@@ -150,8 +150,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
 
         /// <summary>
         /// The order matters here: settings are saved before the server URL is updated and the
-        /// translations are reloaded from them. A forced restart then rebuilds the views in the new
-        /// language.
+        /// translations are reloaded from them. The download then starts as the start command's.
         /// </summary>
         private async Task ProceedAction()
         {
@@ -162,7 +161,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
             await UserCurrentSettings.SaveAsync();
             UrlGenerator.UpdateBaseServerFromSettings();
             await LanguageTranslationsService.ReloadCache();
-            await Navigator.ShowView(NavigationTypeKey.WelcomeView, null, true, forceRestart: true);
+            await StartUpdateAction();
         }
 
         public event EventHandler<BusinessStream> CurrentBusinessStreamChanged

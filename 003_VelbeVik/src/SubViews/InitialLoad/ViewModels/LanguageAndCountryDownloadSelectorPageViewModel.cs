@@ -417,7 +417,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
         /// The normal start command reuses the stored server and does not record it again; any
         /// unknown value falls back to production.
         /// </summary>
-        private Task StartUpdateAction()
+        protected Task StartUpdateAction()
         {
             return UserCurrentSettings.CurrentServer switch
             {
