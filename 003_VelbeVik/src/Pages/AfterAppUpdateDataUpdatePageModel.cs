@@ -52,7 +52,8 @@ namespace VelbeVik.Pages
 
                 var defaultUseMode = await _applicationModeResolver.ResolveInitialMode(_branchService.GetBranchName());
                 
-                ChangeAppMode(defaultUseMode);
+                // What's New is the dashboard's first view, not a mode of the navigator.
+                ChangeAppMode(defaultUseMode == PresentationMode.WhatsNew ? PresentationMode.Dashboard : defaultUseMode);
             }
             catch (Exception ex)
             {

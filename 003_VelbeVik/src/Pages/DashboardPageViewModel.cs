@@ -14,6 +14,8 @@ using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.Messaging;
 using VelbeVik.VmServices.News;
 using VelbeVik.VmServices.Portfolio;
+using VelbeVik.Services.WhatsNew;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -123,7 +125,8 @@ namespace VelbeVik.Pages
                 CleanupTemporaryFiles = false;
             }
 
-            await _navigator.ShowRootView(NavigationTypeKey.Home);
+            // What's New is the dashboard's first view while it is unseen (the start mode after an update).
+            await _navigator.ShowRootView(Resolver.Resolve<IWhatsNewService>().IsSeen() ? NavigationTypeKey.Home : NavigationTypeKey.WhatsNew);
         }
 
         public bool CleanupTemporaryFiles { get; set; }
