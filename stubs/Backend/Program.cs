@@ -486,11 +486,14 @@ namespace Backend
                 var p = S.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
                 return Json(ctx, new JsonObject { ["Price"] = p?["Price"]?.DeepClone(), ["Currency"] = p?["Currency"]?.DeepClone() });
             });
-            // Attributes and links: the sub-products of the data carry none.
+            // Attributes: the sub-products of the data carry none.
             Get(app, "subproduct/{cl}/attributes/{parentCid}", (HttpContext ctx) => Json(ctx, new JsonArray()));
             Get(app, "subproduct/{cl}/attribvalues/{parentCid}/{code}", (HttpContext ctx) => Json(ctx, new JsonArray()));
-            Get(app, "subproduct/{cl}/links/{parentCid}", (HttpContext ctx) => Json(ctx, new JsonArray()));
-            Get(app, "subproduct/{cl}/links/{parentCid}/{pi}/{ps}", (HttpContext ctx) => Json(ctx, new JsonArray()));
+            // Links (LinkInfo): the sub-products of a product, or a page of them.
+            IResult Links(HttpContext ctx, string parentCid, int? pi, int? ps) => Json(ctx, new JsonArray(Page(S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid), pi, ps)
+                .Select(p => (JsonNode)new JsonObject { ["Id"] = p["Id"]?.DeepClone(), ["DisplayName"] = p["DisplayName"]?.DeepClone(), ["ImageUrl"] = p["ImageUrl"]?.DeepClone() }).ToArray()));
+            Get(app, "subproduct/{cl}/links/{parentCid}", (HttpContext ctx, string parentCid) => Links(ctx, parentCid, null, null));
+            Get(app, "subproduct/{cl}/links/{parentCid}/{pi:int}/{ps:int}", (HttpContext ctx, string parentCid, int pi, int ps) => Links(ctx, parentCid, pi, ps));
             Get(app, "searcher/{cl}/pis", (HttpContext ctx, string keyword, int? pageIndex, int? pageSize) =>
             {
                 var found = S.SubProducts.Where(p => ((string)p["Id"] + " " + (string)p["DisplayName"]).Contains(keyword ?? "", StringComparison.OrdinalIgnoreCase)).ToList();

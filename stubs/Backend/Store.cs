@@ -42,6 +42,11 @@ namespace Backend
             {
                 Tables[Path.GetFileNameWithoutExtension(file)] = JsonNode.Parse(File.ReadAllText(file)).AsArray();
             }
+            // The product screens' branches of the navigation tree (navigation-products.json) join the navigation table.
+            foreach (var row in Read("navigation-products.json").AsArray())
+            {
+                Tables["navigation2"].Add(row.DeepClone());
+            }
             Documents = Read("documents.json").AsArray();
             foreach (var doc in Documents)
             {
