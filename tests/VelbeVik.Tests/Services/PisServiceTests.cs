@@ -23,7 +23,7 @@ namespace VelbeVik.Tests.Services
                 var download = new DownloadService(new HttpClientFactory(), new Lazy<IUrlGenerator>(urls), new Lazy<IAuthenticationManager>(authentication), null, null);
                 var service = new PisService(download, urls);
 
-                Assert.Equal("1SDA000001", (await service.GetSubProductByBarcode("4000000000017", "DE", "de", CancellationToken.None)).Id);
+                Assert.Equal("1SDA000001", (await service.GetSubProductByBarcode("4000000000013", "DE", "de", CancellationToken.None)).Id);
                 Assert.Null(await service.GetSubProductByBarcode("4000000000000", "DE", "de", CancellationToken.None));
             }
         }

@@ -45,6 +45,10 @@ namespace VelbeVik.SubViews.Tools
             BrowseCommand = new DelegateCommand<string>(address => { navigator.ShowBrowser(address); });
 
             RunToolCommand = new DelegateCommand<ToolItem>(async tool => { await RunToolAction(tool); });
+
+            // Loads in the constructor, as the price list does: the tile and the menu item navigate
+            // without a parameter, and OnNavigatedTo is not called then.
+            LoadData();
         }
 
         public DelegateCommand RunToolCommand { get; }
