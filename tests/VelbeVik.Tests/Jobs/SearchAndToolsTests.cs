@@ -9,6 +9,7 @@ using Stubs.Android;
 using Stubs.AndroidHost;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.Dashboard;
+using VelbeVik.Controls.TopBar;
 using VelbeVik.Navigator;
 using VelbeVik.Pages.Browser;
 using VelbeVik.Services.Navigation;
@@ -45,6 +46,9 @@ namespace VelbeVik.Tests.Jobs
             return (T)AppSession.BoundModel;
         }
 
+        /// <summary>Types the text into the top bar's search box.</summary>
+        private static void Type(AndroidHost host, string text) => Tree(host.MainPage).OfType<DashboardTopBar>().Single().SearchHeader.SetText(text);
+
         /// <summary>
         /// The menu's search: a term lists the stored products, content and documents that hold it; online, the
         /// sub-products group counts the backend's hits and opens them; a term that nothing holds shows the "no results"
@@ -60,23 +64,26 @@ namespace VelbeVik.Tests.Jobs
             var search = (FullTextSearchViewModel)AppSession.BoundModel;
             List<string> Hits() => search.ViewItems.OfType<SearchViewItem>().Select(i => i.Text).OrderBy(t => t).ToList();
 
-            search.TextToSearch = "switch";
-            Assert.True(host.RunUntil(() => Hits().Count > 0, TimeSpan.FromSeconds(30)), "no local hits");
-            Assert.Equal(new[] { "Product brochure", "Switches", "Wall switch", "Water treatment" }, Hits());
-
-            // The view shows its "no results" placeholder when the online search ends without hits and nothing local was found.
+            // The online search follows the local one; the view shows its "no results" placeholder when it ends without
+            // hits and nothing local was found.
             bool? online = null;
             EventHandler<bool> onlineEnded = (sender, hits) => online = hits;
             search.RemoteUpdateEnded += onlineEnded;
-            search.TextToSearch = "zzzz";
-            Assert.True(host.RunUntil(() => online != null, TimeSpan.FromSeconds(30)), "no online search");
+
+            Type(host, "switch");
+            Assert.True(host.RunUntil(() => online != null, TimeSpan.FromSeconds(30)), "no search");
+            Assert.Equal(new[] { "Product brochure", "Switches", "Wall switch", "Water treatment" }, Hits());
+
+            online = null;
+            Type(host, "zzzz");
+            Assert.True(host.RunUntil(() => online != null, TimeSpan.FromSeconds(30)), "no search");
             Assert.False(online);
             Assert.False(search.HasLocalItems);
 
-            search.TextToSearch = "";
+            Type(host, "");
             Assert.True(host.RunUntil(() => search.ViewItems.Count == 0, TimeSpan.FromSeconds(30)), "an empty term lists");
 
-            search.TextToSearch = "breaker";
+            Type(host, "breaker");
             Assert.True(host.RunUntil(() => search.ViewItems.OfType<DownloadableSearchGroupViewItem>().SingleOrDefault()?.Count == 2, TimeSpan.FromSeconds(30)), "no online count");
             search.ViewItems.OfType<DownloadableSearchGroupViewItem>().Single().ItemClickCommand.Execute(null);
             Assert.True(host.RunUntil(() => AppSession.BoundModel is SearchShowMoreViewModel more && more.ViewItems.Count == 2, TimeSpan.FromSeconds(30)), "no online hits");
@@ -96,11 +103,16 @@ namespace VelbeVik.Tests.Jobs
             using var host = AppSession.Start();
             var efinder = TapTile<EFinderSearchViewModel>(host, NavigationTypeKey.EFinder);
 
-            host.Wait(efinder.LoadData("1SDA000001"));
+            // Each search hands the list a new collection.
+            var shown = efinder.EFinders;
+            Type(host, "1SDA000001");
+            Assert.True(host.RunUntil(() => efinder.EFinders != shown, TimeSpan.FromSeconds(30)), "no search");
             Assert.Equal(new[] { "Northern Electrical", "Thames Wholesale" }, efinder.EFinders.Select(e => e.Distributor));
             Assert.Equal("https://shop.thames-wholesale.example/cart?part=1SDA000001", efinder.EFinders[1].CartURL);
 
-            host.Wait(efinder.LoadData("9ZZZ999999"));
+            shown = efinder.EFinders;
+            Type(host, "9ZZZ999999");
+            Assert.True(host.RunUntil(() => efinder.EFinders != shown, TimeSpan.FromSeconds(30)), "no search");
             Assert.Empty(efinder.EFinders);
         }
 
