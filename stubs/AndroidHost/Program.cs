@@ -84,7 +84,7 @@ namespace Stubs.AndroidHost
             }
             _disposed = true;
             AndroidSystem.Stop();
-            Looper.MainLooper.RunUntilIdle(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(30));
+            Looper.MainLooper.RunUntilIdle(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(5));
             var access = new DatabaseAccessProviderFactory().ClaimAccess();
             if (Looper.MainLooper.RunUntil(() => access.IsCompleted, TimeSpan.FromSeconds(60)))
             {
