@@ -71,7 +71,7 @@ namespace VelbeVik.Tests.Jobs
             industry.SelectedSection = industry.Sections[0];
             industry.ShowThirdLevelCommand.Execute(industry.Sections[0].SubSections[0].Element);
             var segment = Pane<ProductLineViewModel>(host);
-            Assert.Equal("Switches and sockets for homes", segment.Element.Description);
+            Assert.Equal("Wiring devices and sockets for homes", segment.Element.Description);
             Assert.Equal(new[] { "Wall switch", "Weatherproof socket" }, segment.Element.SubItems.Select(p => p.Title));
         }
 
@@ -97,7 +97,7 @@ namespace VelbeVik.Tests.Jobs
             using var host = AppSession.Start();
             var services = Menu<MyServicesViewModel>(host, NavigationTypeKey.GoToService);
             Assert.Equal(3, services.Sections.Count);
-            Assert.Equal(new[] { "Switchgear retrofit", "Breaker modernisation" }, services.Sections[0].SubSections.Select(s => s.Title));
+            Assert.Equal(new[] { "Panel retrofit", "Breaker modernisation" }, services.Sections[0].SubSections.Select(s => s.Title));
 
             var installBase = Section<InstallBaseViewModel>(host, services, 0);
             Assert.Equal(new[] { "Retrofit", "Condition monitoring" }, installBase.ServiceSolutions);
