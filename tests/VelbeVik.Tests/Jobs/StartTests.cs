@@ -1,11 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Android.Content;
 using Android.OS;
 using DRAVEVIO.DRASALIN.Common.Enums;
+using DRAVEVIO.DRASALIN.Common.Utilities;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using SQLite;
 using Stubs.Android;
@@ -14,19 +20,23 @@ using VelbeVik.Navigator;
 using VelbeVik.Pages;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Interfaces;
+using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Rate;
 using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.Services.UserProfile;
+using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.InitialLoad.ViewModels;
 using VelbeVik.Tests.FirstRun;
+using VelbeVik.VmServices.Rate;
 using Xunit;
 
 namespace VelbeVik.Tests.Jobs
 {
     /// <summary>
-    /// The start and onboarding (issue 19): the country step of a new install, the migrations after an app update,
-    /// what's new and the crash report.
+    /// The start and onboarding (issue 19): the country and business-stream steps of a new install, the rate prompt,
+    /// the migrations after an app update, what's new and the crash report.
     /// </summary>
     public class StartTests
     {
@@ -40,9 +50,9 @@ namespace VelbeVik.Tests.Jobs
         public void ANewInstallOffersTheBackendsCountriesAndDownloadsThePickedPair()
         {
             string data = AppSession.NewDataDir("country");
-            using var host = new AndroidHost(data, _ => { });
-            host.Start(AndroidHost.LaunchIntent());
-            var selector = ReachCountryStep(host);
+            using var host = StartAtTheWelcomeStep(data);
+            ((WelcomeVelbeVikViewModel)AppSession.BoundModel).SkipLoginCommand.Execute(null);
+            var selector = Shown<LanguageAndCountryDownloadSelectorPageViewModel>(host);
 
             Assert.Equal(new[] { "DE", "FR", "GB" }, selector.AvailableCountries.Select(c => c.CountryCode).OrderBy(c => c));
             // What the country picker does: the country, then its default language.
@@ -59,23 +69,90 @@ namespace VelbeVik.Tests.Jobs
             using var db = Store(data);
             Assert.Equal("Deutschland", db.ExecuteScalar<string>("SELECT Value FROM Localizations WHERE Key = ? AND Language = ?", "Country_Name_DE", "de"));
 
-            // J5: what the first run stores is the backend's content: its tables, news, documents and images.
-            string root = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "VelbeVik.sln")))
+            // J5: what the first run stores is what the backend serves for the pair: its tables, news, documents and images.
+            using var client = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
+            JsonNode Served(string path)
             {
-                root = Path.GetDirectoryName(root);
+                byte[] body = client.GetByteArrayAsync(path).GetAwaiter().GetResult();
+                if (body[0] != 'P')
+                {
+                    return JsonNode.Parse(body);
+                }
+                using var zip = new ZipArchive(new MemoryStream(body));
+                using var entry = zip.Entries[0].Open();
+                return JsonNode.Parse(entry);
             }
-            int Items(string file) => JsonNode.Parse(File.ReadAllText(Path.Combine(root, "stubs", "Backend", "data", file))).AsArray().Count;
-            foreach (var (table, file) in new[]
+            foreach (var (table, path) in new[]
             {
-                ("Countries", "tables/countries.json"), ("Language", "tables/languages.json"), ("Contents", "tables/content5.json"),
-                ("Navigation", "tables/navigation2.json"), ("Trainings", "tables/trainings.json"), ("News", "news.json"),
-                ("Documents", "documents.json"), ("OfflineImageSizes", "images.json")
+                ("Countries", "0/countries"), ("Language", "0/languages"), ("Contents", "0/content5/DE-de"), ("Navigation", "0/navigation2/DE-de"),
+                ("Trainings", "0/trainings/DE-de"), ("News", "0/de-DE/news2"), ("OfflineImageSizes", "rest/list/0/image/de-DE")
             })
             {
-                Assert.True(Items(file) == db.ExecuteScalar<int>("SELECT count(*) FROM " + table), table);
+                Assert.True(Served(path).AsArray().Count == db.ExecuteScalar<int>("SELECT count(*) FROM " + table), table);
             }
-            Assert.Equal(Items("images.json"), Directory.GetFiles(Path.Combine(data, ".config", "Images")).Length);
+            // The documents come as rows under a row of their field names.
+            Assert.Equal(JsonNode.Parse((string)Served("documents3/0/DE-de")["Data"]).AsArray().Count - 1, db.ExecuteScalar<int>("SELECT count(*) FROM Documents"));
+            Assert.Equal(Served("rest/list/0/image/de-DE").AsArray().Count, Directory.GetFiles(Path.Combine(data, ".config", "Images")).Length);
+        }
+
+        /// <summary>
+        /// J3: an internal user who signs in on the welcome step (in the browser, whose callback reaches the app) picks
+        /// the business stream, and Proceed starts the download.
+        /// </summary>
+        [Fact]
+        public void AnInternalUserWhoSignsInPicksTheBusinessStreamAndTheDownloadStarts()
+        {
+            string browsed = null;
+            Action<Intent> browser = intent => browsed = intent.DataString;
+            AndroidSystem.ExternalIntent += browser;
+            try
+            {
+                using var host = StartAtTheWelcomeStep(AppSession.NewDataDir("stream"));
+                ((WelcomeVelbeVikViewModel)AppSession.BoundModel).LoginCommand.Execute(null);
+                Assert.True(host.RunUntil(() => browsed != null, Minute), "no sign-in page");
+                host.Start(AndroidHost.IntentFor(host.Wait(SignInInBrowser(browsed, "anna")), null, new Dictionary<string, string>()));
+
+                var selector = Shown<BusinessStreamSelectorPageViewModel>(host);
+                Assert.True(host.RunUntil(() => selector.ProceedCommand.CanExecute(null), Minute), "no download size");
+                selector.ProceedCommand.Execute(null);
+                // The dashboard of the user's stream, on the downloaded content.
+                Assert.True(host.RunUntil(() => host.MainPage is DashboardPage && Resolver.Resolve<INavigator>().CurrentView == NavigationTypeKey.Home, Minute),
+                    "no download");
+            }
+            finally
+            {
+                AndroidSystem.ExternalIntent -= browser;
+            }
+        }
+
+        /// <summary>
+        /// J46: once this version has been used long enough and this launch for three minutes (its timer's clock), the
+        /// rate prompt asks; Rate opens the app's page in the store.
+        /// </summary>
+        [Fact]
+        public void AfterEnoughUseTheRatePromptAsksAndRateOpensTheStore()
+        {
+            string opened = null;
+            Action<Intent> store = intent => opened = intent.DataString;
+            AndroidSystem.ExternalIntent += store;
+            try
+            {
+                AppRuntimeInfo.AppRuntimeWithVersion = new AppVersionRuntimeModel { RuntimeInSeconds = 480, AppVersion = AndroidSystem.VersionName };
+                using var host = AppSession.Start();
+                var timer = (ITimer)typeof(RateRequestService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Resolver.Resolve<IRateRequestService>());
+                timer.TotalTimeInSeconds = 200;
+                timer.Tick();
+
+                Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), Minute), "no rate prompt");
+                AndroidSystem.Dialogs.Single().Answer("RatingApp_Rate".Localize());
+                Assert.True(host.RunUntil(() => opened != null, Minute), "the store was not opened");
+                Assert.Equal("market://details?id=" + AndroidSystem.PackageName, opened);
+            }
+            finally
+            {
+                AndroidSystem.ExternalIntent -= store;
+            }
         }
 
         /// <summary>
@@ -170,11 +247,13 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// The welcome step of a new store (the app reaches the backend through its server and CDN lists, as in
-        /// AppSession.FirstRun), skipped, leads to the country step.
+        /// A new store at the welcome step (the app reaches the backend through its server and CDN lists, as in
+        /// AppSession.FirstRun).
         /// </summary>
-        private static LanguageAndCountryDownloadSelectorPageViewModel ReachCountryStep(AndroidHost host)
+        private static AndroidHost StartAtTheWelcomeStep(string data)
         {
+            var host = new AndroidHost(data, _ => { });
+            host.Start(AndroidHost.LaunchIntent());
             Assert.True(host.RunUntil(() => host.MainPage is InitialLoadPage, Minute), "no first-run page");
             string sources = "[{\"Key\":\"Global\",\"Value\":\"" + AppSession.Backend.BaseUrl + "\"}]";
             host.Wait(Task.Run(async () =>
@@ -185,12 +264,18 @@ namespace VelbeVik.Tests.Jobs
                     await new AppConfigRepository(uow).InsertOrReplace(new AppConfiguration { Id = AppConfigKey.CdnSourceList, Value = sources });
                 }
             }));
-            var navigator = Resolver.Resolve<INavigator>();
-            Assert.True(host.RunUntil(() => navigator.CurrentView == NavigationTypeKey.Instructions && !navigator.IsBusy, Minute), "no welcome step");
-            ((WelcomeVelbeVikViewModel)AppSession.BoundModel).SkipLoginCommand.Execute(null);
-            Assert.True(host.RunUntil(() => AppSession.BoundModel is LanguageAndCountryDownloadSelectorPageViewModel && !navigator.IsBusy, Minute),
-                "no country step");
-            return (LanguageAndCountryDownloadSelectorPageViewModel)AppSession.BoundModel;
+            // The app read its server list at the start, before the lists were set; it reads it again when they change.
+            Resolver.Resolve<IUrlGenerator>().UpdateBaseServerFromSettings();
+            Assert.True(host.RunUntil(() => Resolver.Resolve<INavigator>() is var navigator && navigator.CurrentView == NavigationTypeKey.Instructions
+                && !navigator.IsBusy, Minute), "no welcome step");
+            return host;
+        }
+
+        /// <summary>Runs until the navigator shows a view bound to a T and is idle; the view model.</summary>
+        private static T Shown<T>(AndroidHost host) where T : class
+        {
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is T && !Resolver.Resolve<INavigator>().IsBusy, Minute), "no " + typeof(T).Name);
+            return (T)AppSession.BoundModel;
         }
 
         /// <summary>
@@ -210,6 +295,19 @@ namespace VelbeVik.Tests.Jobs
                 change(db);
             }
             return data;
+        }
+
+        /// <summary>The browser's sign-in page, filled in by the user and sent; the address that it sends the browser to.</summary>
+        private static async Task<string> SignInInBrowser(string page, string user)
+        {
+            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            string form = await http.GetStringAsync(page);
+            var fields = new Dictionary<string, string>
+            {
+                ["redirect"] = Regex.Match(form, "name=\"redirect\" value=\"([^\"]*)\"").Groups[1].Value, ["username"] = user, ["password"] = user
+            };
+            var response = await http.PostAsync(new Uri(new Uri(page), Regex.Match(form, "action=\"([^\"]*)\"").Groups[1].Value), new FormUrlEncodedContent(fields));
+            return response.Headers.Location.OriginalString;
         }
 
         /// <summary>The database of a stopped app.</summary>
