@@ -536,6 +536,7 @@ namespace VelbeVik.Navigator
                 { ContentType.ApplicationArea, typeof(ApplicationItemView)},
                 { ContentType.ServiceOffering, typeof(ServiceOfferingView)},
                 { ContentType.PerformanceAgreement, typeof(InstallBaseView)},
+                { ContentType.InstallBase, typeof(InstallBaseView)},
                 { ContentType.NotificationsOverview, typeof(NewsOverviewListView)},
                 // the types that the content tables carry
                 { ContentType.ProductFamily, typeof(IndustryView)},

@@ -363,7 +363,7 @@ namespace VelbeVik.Navigator
 
         public Task<object> CreateProductModel(NavigationElement product)
         {
-            return Task.FromResult(_coreFactory.CreateStickyHeaderCore().CreateProductModel(product));
+            return _coreFactory.CreateStickyHeaderCore().CreateProductModel(product);
         }
 
         public async Task ShowModalInStickyHeader(NavigationTypeKey navigationTypeKey, object navigationParameter = null)
@@ -1339,6 +1339,11 @@ namespace VelbeVik.Navigator
 
             protected virtual NavigationElement CreateNavigationElement(NavigationTypeKey navigationTypeKey)
             {
+                // The My Business tile and menu keys show the myBusiness root, as the screen's own key does.
+                if (VelbeVik.Navigator.NavigationViewFactory.ToFactoryKey(navigationTypeKey) == NavigationTypeKey.MyBusinessView)
+                {
+                    navigationTypeKey = NavigationTypeKey.MyBusiness;
+                }
                 return NavigationElementService.Get(navigationTypeKey);
             }
 
@@ -2305,11 +2310,11 @@ namespace VelbeVik.Navigator
                 await Navigator.TraceNavigationToAnalyticsAsync(navigationTypeKey, navigationParameter);
             }
 
-            public object CreateProductModel(NavigationElement element)
+            public Task<object> CreateProductModel(NavigationElement element)
             {
-                // A missing element or content type is treated as a product detail.
+                // A missing element or content type is treated as a product detail, as is a product of the content tables.
                 var familyKey = element?.ContentItem?.Type ?? DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ProductDetail;
-                var isFamilyKey = familyKey != DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ProductDetail;
+                var isFamilyKey = familyKey != DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ProductDetail && familyKey != DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Product;
                 return NavigationViewFactory.GenerateStickyHeaderContext(isFamilyKey ? NavigationTypeKey.PortfolioProductFamily : NavigationTypeKey.PortfolioProductDetail, element);
             }
 
