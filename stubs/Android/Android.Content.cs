@@ -143,6 +143,8 @@ namespace Android.Content
 
 		public string GetStringExtra(string name) => _extras.GetString(name);
 
+		public string[] GetStringArrayExtra(string name) => _extras.GetStringArray(name);
+
 		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 
 		public Intent SetType(string type) { Type = type; return this; }
@@ -309,8 +311,12 @@ namespace Android.Content.PM
 			return new ApplicationInfo { MetaData = metaData, DataDir = AndroidSystem.DataDir };
 		}
 
-		/// <summary>The stand-in device has no other apps: no activity answers an implicit intent.</summary>
-		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
+		/// <summary>
+		/// The stand-in device is a phone: its dialer answers a DIAL intent (it takes the number through
+		/// AndroidSystem.ExternalIntent); no other activity answers an implicit intent.
+		/// </summary>
+		public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) =>
+			intent.Action == Intent.ActionDial ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
 	}
 }
 

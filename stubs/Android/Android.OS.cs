@@ -29,6 +29,8 @@ namespace Android.OS
 
 		public string GetString(string key) => _values.TryGetValue(key, out object value) && value is string s ? s : null;
 
+		public string[] GetStringArray(string key) => _values.TryGetValue(key, out object value) ? value as string[] : null;
+
 		public int GetInt(string key) => _values.TryGetValue(key, out object value) && value is int i ? i : 0;
 
 		public Java.Lang.Object Get(string key)
