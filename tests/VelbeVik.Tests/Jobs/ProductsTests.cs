@@ -59,7 +59,7 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => Modal<BrowserPageViewModel>()?.Address == AppSession.Backend.BaseUrl + "services/configurator/GB-en/9AAC100109", Timeout), "no configurator");
         }
 
-        /// <summary>My Industry (menu): the industries without the IA service, their segments, a segment's products.</summary>
+        /// <summary>My Industry (menu): the industries without the IA service, their segments, a segment's products; one opens.</summary>
         [Fact]
         public void MyIndustryListsIndustriesSegmentsAndTheirProducts()
         {
@@ -73,6 +73,8 @@ namespace VelbeVik.Tests.Jobs
             var segment = Pane<ProductLineViewModel>(host);
             Assert.Equal("Wiring devices and sockets for homes", segment.Element.Description);
             Assert.Equal(new[] { "Wall switch", "Weatherproof socket" }, segment.Element.SubItems.Select(p => p.Title));
+            segment.ShowProductCommand.Execute(segment.Element.SubItems[1]);
+            Assert.True(host.RunUntil(() => (segment.ProductContext as ProductViewModel)?.ProductCid == "9AAC100111C", Timeout), "the product did not open");
         }
 
         /// <summary>My Business (tile): the businesses; one opens its page in the browser.</summary>
@@ -81,8 +83,6 @@ namespace VelbeVik.Tests.Jobs
         {
             using var host = AppSession.Start();
             var business = Tile<MyBusinessViewModel>(host, NavigationTypeKey.BusinessesPage);
-            // The tile's key names no root, so the navigator hands the screen no element: given here as the root's.
-            host.Wait(business.OnNavigatedTo(Resolver.Resolve<INavigationElementService>().Get(RootElementNames.MyBusinessKey)));
             Assert.Equal(new[] { "Distributors", "Panel builders" }, business.Element.SubItems.Select(b => b.Title));
 
             var item = business.Element.SubItems[1];
@@ -101,9 +101,8 @@ namespace VelbeVik.Tests.Jobs
 
             var installBase = Section<InstallBaseViewModel>(host, services, 0);
             Assert.Equal(new[] { "Retrofit", "Condition monitoring" }, installBase.ServiceSolutions);
-            // An item's tap (content type InstallBase) routes nowhere yet: its view model, as the factory gives it.
-            var item = (InstallBaseViewModel)host.Wait(Resolver.Resolve<INavigationViewFactory>().GenerateStickyHeaderContext(NavigationTypeKey.MyInstallBase, services.Sections[0].SubSections[0].Element));
-            Assert.Equal(new[] { "Retrofill", "Life extension" }, item.ServiceSolutions);
+            services.ShowThirdLevelCommand.Execute(services.Sections[0].SubSections[0].Element);
+            Assert.Equal(new[] { "Retrofill", "Life extension" }, Pane<InstallBaseViewModel>(host, i => i.Element.Title == "Panel retrofit").ServiceSolutions);
 
             var offerings = Section<ServiceOfferingViewModel>(host, services, 1);
             Assert.Equal(new[] { "Preventive maintenance", "Spare parts service" }, offerings.Element.SubItems.Select(s => s.Title));
@@ -160,10 +159,10 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// Partners of a product in GB, nearest first to the position that the GPS gives (Manchester); all partners
-        /// list the same; mailing a partner reaches the mail app.
+        /// list the same; mailing or calling a partner reaches the mail app or the dialer.
         /// </summary>
         [Fact]
-        public void PartnersOfAProductAreTheNearestOnesAndCanBeMailed()
+        public void PartnersOfAProductAreTheNearestOnesAndCanBeMailedAndCalled()
         {
             using var host = AppSession.Start();
             Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("Geolocator.Latitude", "53.48");
@@ -178,9 +177,11 @@ namespace VelbeVik.Tests.Jobs
             product.ShowMorePartnersCommand.Execute(null);
             var partners = Shown<PartnersViewModel>(host);
             Assert.Equal(nearest, partners.ViewItems.Select(p => p.Item.Name));
-            Assert.Equal("orders@pennine.example", partners.ViewItems.First().Item.Email);
             var mails = Intents(() => partners.ViewItems.First().SendEmailDelegateCommand.Execute(null), host);
+            Assert.Equal(new[] { "orders@pennine.example" }, mails.Single().GetStringArrayExtra(Intent.ExtraEmail));
             Assert.Equal("VelbeVik Request", mails.Single().GetStringExtra(Intent.ExtraSubject));
+            var calls = Intents(() => partners.ViewItems.First().CallDelegateCommand.Execute(null), host);
+            Assert.Equal("tel:+441610000000", calls.Single().DataString);
         }
 
         /// <summary>A-Z (My Products' selector): the products by initial; two of them are sent by mail, one opens.</summary>
@@ -253,11 +254,11 @@ namespace VelbeVik.Tests.Jobs
         private static T Find<T>(Xamarin.Forms.Element element) where T : class =>
             element as T ?? ((Xamarin.Forms.IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(c => c != null);
 
-        /// <summary>The binding context of the sticky header's content pane, once it is a T.</summary>
-        private static T Pane<T>(AndroidHost host) where T : class
+        /// <summary>The binding context of the sticky header's content pane, once it is a T (that matches).</summary>
+        private static T Pane<T>(AndroidHost host, Func<T, bool> matches = null) where T : class
         {
             T pane = null;
-            Assert.True(host.RunUntil(() => (pane = (Page.CurrentView as IStickyHeaderContainer)?.CurrentView?.BindingContext as T) != null && !Resolver.Resolve<INavigator>().IsBusy, Timeout), "no pane: " + typeof(T).Name);
+            Assert.True(host.RunUntil(() => (pane = (Page.CurrentView as IStickyHeaderContainer)?.CurrentView?.BindingContext as T) != null && (matches?.Invoke(pane) ?? true) && !Resolver.Resolve<INavigator>().IsBusy, Timeout), "no pane: " + typeof(T).Name);
             return pane;
         }
 
