@@ -8,7 +8,6 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
     {
         ElectrificationProducts=0,
         IndustryAutomation=1,
-        Undefined=2,
         All=3,
         Cpd=4,
         Dravevio=5,
@@ -19,6 +18,7 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
         Utilities=10,
         General=11,
         NotSet=ElectrificationProducts,
+        Undefined=ElectrificationProducts,
         Electrification=ElectrificationProducts
     }
 }
