@@ -146,10 +146,8 @@ namespace VelbeVik
                 mode = PresentationMode.ContentAvailable;
             }
 
-            // What's New is a view over the dashboard, not a page of its own: the dashboard shows it first while it
-            // is unseen.
             INavigator navigator = Resolver.Resolve<INavigator>();
-            await navigator.SetUpInitialMode(mode == PresentationMode.WhatsNew ? PresentationMode.Dashboard : mode);
+            await navigator.SetUpInitialMode(mode);
 
             // Only UWP queues work on the background task manager; the dashboard starts the update checker.
             if (Device.RuntimePlatform == Device.UWP)

@@ -202,6 +202,8 @@ namespace VelbeVik.Navigator
 
         public async Task<bool> ChangeApplicationMode(PresentationMode mode)
         {
+            // What's New is not a page of its own: the dashboard shows it first while it is unseen.
+            mode = mode == PresentationMode.WhatsNew ? PresentationMode.Dashboard : mode;
             // The result is always true. Cancellation or an exception inside the core does not
             // change it, and an exception still propagates.
             await _coreFactory.CreateAppModeCore(mode).ChangeApplicationMode(mode);
@@ -210,6 +212,7 @@ namespace VelbeVik.Navigator
 
         public Task SetUpInitialMode(PresentationMode mode)
         {
+            mode = mode == PresentationMode.WhatsNew ? PresentationMode.Dashboard : mode;
             // SetUpInitialMode is async void and is not awaited. The returned task completes
             // immediately and exceptions from that method are not observed here.
             _coreFactory.CreateAppModeCore(mode).SetUpInitialMode(mode);

@@ -52,8 +52,7 @@ namespace VelbeVik.Pages
 
                 var defaultUseMode = await _applicationModeResolver.ResolveInitialMode(_branchService.GetBranchName());
                 
-                // What's New is the dashboard's first view, not a mode of the navigator.
-                ChangeAppMode(defaultUseMode == PresentationMode.WhatsNew ? PresentationMode.Dashboard : defaultUseMode);
+                ChangeAppMode(defaultUseMode);
             }
             catch (Exception ex)
             {
