@@ -96,8 +96,9 @@ namespace VelbeVik.Tests.Jobs
             mySelection = WaitFor<MySelectionFilterViewModel>(host);
             mySelection.AddToSelectedCommand.Execute(mySelection.Items.First(i => i.Text == "Trip"));
             mySelection.RemoveCommand.Execute(null);
-            Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), Wait), "no confirmation");
-            AndroidSystem.Dialogs.Single().Answer("Settings_ConfirmDeleteOfData_Ok".Localize());
+            string confirm = "Settings_ConfirmDeleteOfData_Ok".Localize();
+            Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(d => d.Buttons.Contains(confirm)), Wait), "no confirmation");
+            AndroidSystem.Dialogs.Single(d => d.Buttons.Contains(confirm)).Answer(confirm);
             Assert.True(host.RunUntil(() => mySelection.Items.All(i => i.Text != "Trip"), Wait), "the portfolio is still listed");
         }
 
