@@ -16,8 +16,8 @@ using VelbeVik.Services.Utilities.DataAccess;
 namespace VelbeVik.Services.Update.JobsSpecific
 {
     /// <summary>
-    /// The personal portfolios in an update: which tables they need, whether local changes wait
-    /// for upload, and the upload itself.
+    /// The portfolios in an update: which tables they need, whether local changes wait for upload,
+    /// the upload itself, and the server's portfolios that the update stores.
     /// </summary>
     public class PortfolioSpecificJob : SpecificJobBase
     {
