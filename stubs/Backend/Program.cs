@@ -456,6 +456,15 @@ namespace Backend
             }
             app.MapPost("trainings/register/{id}", (HttpContext ctx, string id) => Training(ctx, id, true));
             app.MapPost("trainings/deregister/{id}", (HttpContext ctx, string id) => Training(ctx, id, false));
+            // The trainings that the caller (or anonymous) is registered to.
+            app.MapGet("trainings/registrations", (HttpContext ctx) =>
+            {
+                var key = Caller(ctx.Request)?.UserId.ToString() ?? "anonymous";
+                lock (S.Lock)
+                {
+                    return Json(ctx, new JsonArray((S.TrainingRegistrations.TryGetValue(key, out var set) ? set : new HashSet<string>()).Select(t => (JsonNode)t).ToArray()));
+                }
+            });
         }
 
         /// <summary>Online product data (sub-products, offers, partners, the event, e-finder), from data/.</summary>

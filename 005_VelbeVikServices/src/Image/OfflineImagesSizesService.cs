@@ -10,7 +10,8 @@ namespace VelbeVik.Services.Image
     /// <summary>
     /// Pixel sizes of the offline images, read by the platform's image service. The update jobs
     /// store them beside the images they save, in the update copy of the database that the update
-    /// then makes current.
+    /// then makes current; a screen that measures an image of the app's own resources (a stream)
+    /// stores it in the current database.
     /// </summary>
     public class OfflineImagesSizesService : IOfflineImagesSizesService
     {
@@ -33,17 +34,17 @@ namespace VelbeVik.Services.Image
 
         public async Task CalculateAndFillDatabaseWithSize(string offlineImageId, string offlineImagePath)
         {
-            await Store(offlineImageId, await _imageService.GetPixelSize(offlineImagePath));
+            await Store(offlineImageId, await _imageService.GetPixelSize(offlineImagePath), true);
         }
 
         public async Task CalculateAndFillDatabaseWithSize(string offlineImageId, Stream offlineImageStream)
         {
-            await Store(offlineImageId, await _imageService.GetPixelSize(offlineImageStream));
+            await Store(offlineImageId, await _imageService.GetPixelSize(offlineImageStream), false);
         }
 
-        private async Task Store(string offlineImageId, ImageSize size)
+        private async Task Store(string offlineImageId, ImageSize size, bool updateCopy)
         {
-            using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
+            using (var uow = updateCopy ? _unitOfWorkFactory.CreateForUpdateCopy() : _unitOfWorkFactory.Create())
             {
                 await new Repository<OfflineImageSize>(uow).InsertOrReplace(new OfflineImageSize { ImageId = offlineImageId, Width = size.Width, Height = size.Height });
             }

@@ -45,11 +45,11 @@ namespace VelbeVik.SubViews.News
         {
             if (MultiselectionEnabled && SelectedSections.Any())
             {
-                await ShowView(NavigationTypeKey.NewsOverviewContent, SelectedSections);
+                await ShowView(NavigationTypeKey.NewsNotificationsOverviewList, SelectedSections);
             }
             else if (MultiselectionEnabled == false && SelectedSection != null)
             {
-                await ShowView(NavigationTypeKey.NewsOverviewContent, new List<Section>
+                await ShowView(NavigationTypeKey.NewsNotificationsOverviewList, new List<Section>
                 {
                     SelectedSection
                 });
