@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Threading.Tasks;
 using Android.Content;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Newtonsoft.Json;
@@ -134,21 +133,10 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => AppSession.BoundModel is EventDetailsViewModel && !Resolver.Resolve<INavigator>().IsBusy, TimeSpan.FromSeconds(30)), "no event details");
             var details = (EventDetailsViewModel)AppSession.BoundModel;
             Assert.Equal("Fairground, hall 11, Messegelaende, Hannover, Lower Saxony, Germany", details.Location);
-            var intents = new List<Intent>();
-            Action<Intent> started = intents.Add;
-            AndroidSystem.ExternalIntent += started;
-            try
-            {
-                details.AddToCalendarCommand.Execute(null);
-                Assert.True(host.RunUntil(() => intents.Any(), TimeSpan.FromSeconds(10)), "no calendar intent");
-            }
-            finally
-            {
-                AndroidSystem.ExternalIntent -= started;
-            }
-            Assert.Equal(Intent.ActionInsert, intents[0].Action);
-            Assert.Equal("Trade fair", intents[0].GetStringExtra("title"));
-            Assert.Equal(new DateTimeOffset(2027, 3, 1, 9, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds().ToString(), intents[0].Extras.Get("beginTime").ToString());
+            var calendar = OtherApp(host, () => details.AddToCalendarCommand.Execute(null));
+            Assert.Equal(Intent.ActionInsert, calendar.Action);
+            Assert.Equal("Trade fair", calendar.GetStringExtra("title"));
+            Assert.Equal(new DateTimeOffset(2027, 3, 1, 9, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds().ToString(), calendar.Extras.Get("beginTime").ToString());
         }
 
         /// <summary>
@@ -179,8 +167,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J34: the dashboard's training banner lists the upcoming trainings; "more" opens the learning center with the
         /// trainings in the user's language. A training's details (a modal) show its prerequisites; Register reaches the
-        /// backend, which keeps the registration, and the user's profile holds it, so the learning center opened again
-        /// offers Unregister, which the backend takes back.
+        /// backend, which keeps the registration, the user's profile holds it and, once the user has read the alert, the
+        /// button offers Unregister, also when the learning center is opened again; Unregister takes it back at the backend.
         /// </summary>
         [Fact]
         public void TrainingsListAndRegisterAndDeregisterAtTheBackend()
@@ -189,7 +177,7 @@ namespace VelbeVik.Tests.Jobs
             var navigator = Resolver.Resolve<INavigator>();
             Assert.Equal(new[] { "T-1", "T-3", "T-2" }, ((StandardDashboardViewModel)AppSession.BoundModel).TrainingViewContext.Trainings.Select(t => t.ElementId));
 
-            TrainingDetailsViewModel Open()
+            TrainingViewItem Open()
             {
                 ((StandardDashboardViewModel)AppSession.BoundModel).TrainingViewContext.ShowTrainingsCommand.Execute(null);
                 Assert.True(host.RunUntil(() => AppSession.BoundModel is TrainingsViewModel { Trainings.Count: > 0 } && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no trainings");
@@ -197,21 +185,34 @@ namespace VelbeVik.Tests.Jobs
                 Assert.Equal(new[] { "T-1", "T-2" }, trainings.Trainings.Select(t => t.ElementId));
                 trainings.Trainings[1].ShowEventCommand.Execute(null);
                 Assert.True(host.RunUntil(() => navigator.IsInModal && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no training details");
-                return (TrainingDetailsViewModel)((ModePage)Page.Navigation.ModalStack.Last()).CurrentView.BindingContext;
+                var details = (TrainingDetailsViewModel)((ModePage)Page.Navigation.ModalStack.Last()).CurrentView.BindingContext;
+                Assert.Equal(new[] { "Switch basics", "Electrical installation licence" }, details.Prerequisites);
+                return details.TrainingViewItem;
             }
-            var details = Open();
-            Assert.Equal(new[] { "Switch basics", "Electrical installation licence" }, details.Prerequisites);
-            Assert.False(details.TrainingViewItem.IsUserRegistered);
-            _ = details.TrainingViewItem.TrainingButtonRegistrationAction();
-            Assert.True(host.RunUntil(() => Registrations().Contains("T-2") && Resolver.Resolve<ITrainingService>().GetUserTraining().Contains("T-2"), TimeSpan.FromSeconds(30)), "not registered");
+            void Press(TrainingViewItem training)
+            {
+                var tapped = training.TrainingButtonRegistrationAction();
+                Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), TimeSpan.FromSeconds(30)), "no alert");
+                AndroidSystem.Dialogs.Single().Answer("OK");
+                host.Wait(tapped);
+            }
+
+            var t2 = Open();
+            Assert.False(t2.IsUserRegistered);
+            Press(t2);
+            Assert.True(t2.IsUserRegistered);
+            Assert.Contains("T-2", Registrations());
+            Assert.Contains("T-2", Resolver.Resolve<ITrainingService>().GetUserTraining());
 
             host.Wait(navigator.CloseModal());
             host.Wait(navigator.GoBackToTheDashboard());
             Assert.True(host.RunUntil(() => AppSession.BoundModel is StandardDashboardViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no dashboard");
-            details = Open();
-            Assert.True(details.TrainingViewItem.IsUserRegistered);
-            _ = details.TrainingViewItem.TrainingButtonRegistrationAction();
-            Assert.True(host.RunUntil(() => !Registrations().Contains("T-2") && !Resolver.Resolve<ITrainingService>().GetUserTraining().Contains("T-2"), TimeSpan.FromSeconds(30)), "not deregistered");
+            t2 = Open();
+            Assert.True(t2.IsUserRegistered);
+            Press(t2);
+            Assert.False(t2.IsUserRegistered);
+            Assert.DoesNotContain("T-2", Registrations());
+            Assert.DoesNotContain("T-2", Resolver.Resolve<ITrainingService>().GetUserTraining());
         }
 
         /// <summary>
@@ -238,20 +239,9 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal(new[] { "Buildings", "Water" }, webinars.WebinarPresentation.Segments);
             webinars.FirstPickerSelectedIndex = 1;
             Assert.Equal(new[] { "Wasser und Antriebe" }, webinars.WebinarViewItems.Select(w => w.Item.Title));
-            var intents = new List<Intent>();
-            Action<Intent> started = intents.Add;
-            AndroidSystem.ExternalIntent += started;
-            try
-            {
-                webinars.WebinarViewItems.Single().ShowCommand.Execute(null);
-                Assert.True(host.RunUntil(() => intents.Any(), TimeSpan.FromSeconds(10)), "no browser intent");
-            }
-            finally
-            {
-                AndroidSystem.ExternalIntent -= started;
-            }
-            Assert.Equal(Intent.ActionView, intents[0].Action);
-            Assert.StartsWith("https://webinars.example/2?utm_source=", intents[0].DataString);
+            var browser = OtherApp(host, () => webinars.WebinarViewItems.Single().ShowCommand.Execute(null));
+            Assert.Equal(Intent.ActionView, browser.Action);
+            Assert.StartsWith("https://webinars.example/2?utm_source=", browser.DataString);
 
             host.Wait(navigator.NavigateBack());
             Assert.True(host.RunUntil(() => AppSession.BoundModel == menu && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no way back");
@@ -262,6 +252,24 @@ namespace VelbeVik.Tests.Jobs
             caseStudies.SecondPickerSelectedIndex = -1;
             caseStudies.FirstPickerSelectedIndex = caseStudies.CaseStudyPresentation.Industries.ToList().IndexOf("Water");
             Assert.Equal(new[] { "Plant retrofit" }, caseStudies.CaseStudyViewItems.Select(c => c.Item.Title));
+        }
+
+        /// <summary>The intent that the action hands to another app (calendar, browser).</summary>
+        private static Intent OtherApp(AndroidHost host, Action action)
+        {
+            var intents = new List<Intent>();
+            Action<Intent> started = intents.Add;
+            AndroidSystem.ExternalIntent += started;
+            try
+            {
+                action();
+                Assert.True(host.RunUntil(() => intents.Any(), TimeSpan.FromSeconds(10)), "no intent to another app");
+                return intents[0];
+            }
+            finally
+            {
+                AndroidSystem.ExternalIntent -= started;
+            }
         }
 
         /// <summary>The trainings that the backend keeps for the anonymous user.</summary>
