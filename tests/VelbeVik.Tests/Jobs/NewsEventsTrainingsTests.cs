@@ -186,7 +186,7 @@ namespace VelbeVik.Tests.Jobs
                 trainings.Trainings[1].ShowEventCommand.Execute(null);
                 Assert.True(host.RunUntil(() => navigator.IsInModal && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no training details");
                 var details = (TrainingDetailsViewModel)((ModePage)Page.Navigation.ModalStack.Last()).CurrentView.BindingContext;
-                Assert.Equal(new[] { "Switch basics", "Electrical installation licence" }, details.Prerequisites);
+                Assert.Equal(new[] { "Electrical installation licence", "Safety training" }, details.Prerequisites);
                 return details.TrainingViewItem;
             }
             void Press(TrainingViewItem training)
