@@ -13,6 +13,7 @@ using VelbeVik.Controls.PopOutMenu;
 using VelbeVik.Navigator;
 using VelbeVik.Pages.Base;
 using VelbeVik.Pages.Browser;
+using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Training;
 using VelbeVik.SubViews.AdHocEvent.ViewModels;
@@ -189,17 +190,18 @@ namespace VelbeVik.Tests.Jobs
                 Assert.Equal(new[] { "Electrical installation licence", "Safety training" }, details.Prerequisites);
                 return details.TrainingViewItem;
             }
-            void Press(TrainingViewItem training)
+            // the button, then OK on the alert that tells the outcome
+            void Press(TrainingViewItem training, string outcome)
             {
                 var tapped = training.TrainingButtonRegistrationAction();
-                Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), TimeSpan.FromSeconds(30)), "no alert");
-                AndroidSystem.Dialogs.Single().Answer("OK");
+                Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(d => d.Message == outcome.Localize()), TimeSpan.FromSeconds(30)), "no alert " + outcome);
+                AndroidSystem.Dialogs.Single(d => d.Message == outcome.Localize()).Answer("OK");
                 host.Wait(tapped);
             }
 
             var t2 = Open();
             Assert.False(t2.IsUserRegistered);
-            Press(t2);
+            Press(t2, "Trainings_RegisterSuccessAndEmailSent");
             Assert.True(t2.IsUserRegistered);
             Assert.Contains("T-2", Registrations());
             Assert.Contains("T-2", Resolver.Resolve<ITrainingService>().GetUserTraining());
@@ -209,7 +211,7 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => AppSession.BoundModel is StandardDashboardViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no dashboard");
             t2 = Open();
             Assert.True(t2.IsUserRegistered);
-            Press(t2);
+            Press(t2, "Trainings_UnregisterSuccess");
             Assert.False(t2.IsUserRegistered);
             Assert.DoesNotContain("T-2", Registrations());
             Assert.DoesNotContain("T-2", Resolver.Resolve<ITrainingService>().GetUserTraining());
