@@ -364,6 +364,23 @@ namespace Backend
                 app.MapGet(path, (HttpContext ctx) => Json(ctx, S.Kept(path)));
             }
 
+            // The issue tracker that content reports go to (config3 JiraConfiguration: its address, user and token, which
+            // the report's basic authorization carries): a created issue is kept and answered 201 with its key.
+            var jira = JsonNode.Parse((string)S.Tables["config3"].First(c => (string)c["Key"] == "JiraConfiguration")["Value"]);
+            string jiraPath = new Uri(((string)jira["JiraUrl"]).Replace("{server}", "http://localhost/")).AbsolutePath;
+            app.MapPost(jiraPath, async (HttpContext ctx) =>
+            {
+                var expected = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(jira["JiraUsername"] + ":" + jira["JiraEncodedToken"]));
+                if (ctx.Request.Headers.Authorization.ToString() != expected)
+                {
+                    return Results.Unauthorized();
+                }
+                S.Keep(jiraPath, await Body(ctx.Request));
+                var key = "REP-" + S.Kept(jiraPath).Count;
+                return Results.Json(new { id = key, key }, statusCode: 201);
+            });
+            app.MapGet(jiraPath, (HttpContext ctx) => Json(ctx, S.Kept(jiraPath)));
+
             // Portfolios of the signed-in user, stored in the shape that the app reads back (PredefinedPortfolio).
             app.MapPost("manage/synchronizeportfolio/{cl}/upsert4/{bs}", async (HttpContext ctx, string cl) =>
             {
