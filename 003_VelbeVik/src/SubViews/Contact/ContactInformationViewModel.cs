@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model;
 using DRAVEVIO.DRASALIN.Common.Helper;
@@ -121,6 +122,11 @@ namespace VelbeVik.SubViews.Contact
             foreach (var contactInfo in contactInfos)
             {
                 var contactActions = CreateContactActions(contactInfo);
+                // A service desk entry also offers the service desk form.
+                if (category == ContactInfoCategory.ServiceDesk)
+                {
+                    contactActions = contactActions.Concat(new[] { GetServiceDeskFormAction("SupportForm_Popup_Title".Localize()) });
+                }
                 var item = new ContactInformationItem
                 {
                     ContactInfo = new ContactInfo
@@ -331,6 +337,11 @@ namespace VelbeVik.SubViews.Contact
         private ContactAction GetFeedbackFormAction(string name)
         {
             return new ContactAction { Name = name, Command = ShowFeedbackFormCommand };
+        }
+
+        private ContactAction GetServiceDeskFormAction(string name)
+        {
+            return new ContactAction { Name = name, Command = ShowFormCommand };
         }
 
         private ContactAction GetBrowserAction(string link, string name)

@@ -75,12 +75,14 @@ namespace VelbeVik.Controls.PopOutMenu.Views
             _closeButton.Command = context.CloseCommand;
             _closeIcon.Command = context.CloseCommand;
             var sendCommand = context.FormFilledCommand;
-            // Form data is read when Send is tapped, so the current text is sent.
+            // Form data is read when Send is tapped, so the current text is sent; Send stays
+            // disabled until summary and details are filled in.
             _sendButton.Command = new DelegateCommand(() =>
             {
                 var data = GetFormData();
                 sendCommand.Execute(data);
-            });
+            },
+            () => GetFormData().Validate());
 
             // Handlers are added on every binding context change, so a second context adds them
             // again.
