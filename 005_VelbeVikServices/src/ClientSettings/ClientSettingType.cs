@@ -81,7 +81,7 @@ namespace VelbeVik.Services.ClientSettings
         EFinderEnabled = 68,
         NoDownloadedPopOutKey = 69,
         NotificationsProvider = 70,
-        UserId = 71,
+        UserId = PortfolioUserId,
         ContentUpdateSize = 72,
         ActiveBusinessStream = BusinessStream,
         BulkValidationSetting = 73,
