@@ -1,0 +1,102 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using DRAVEVIO.DRASALIN.Common.Enums;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using VelbeVik.Services.Base.UnitOfWork;
+using VelbeVik.Services.ClientSettings;
+using VelbeVik.Services.DashboardDynamicTiles;
+using VelbeVik.Services.Navigation;
+using VelbeVik.Services.StartupAndConfig;
+using VelbeVik.Services.Update;
+using VelbeVik.Services.Update.Model;
+using VelbeVik.Services.Utilities.Url;
+using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.Hamburger;
+using VelbeVik.SubViews.NewContent;
+using VelbeVik.SubViews.Settings;
+using VelbeVik.Tests.FirstRun;
+using Xunit;
+
+namespace VelbeVik.Tests.Jobs
+{
+    public class ContentUpdateTests
+    {
+        /// <summary>
+        /// J43: the backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
+        /// updates off, the automatic check finds it, the menu's Update screen lists the new content, and "Update now"
+        /// downloads it and returns to the dashboard, with the new tile stored.
+        /// </summary>
+        [Fact]
+        public void AfterTheBackendsVersionChanges_TheCheckFindsIt_AndUpdateNowDownloadsIt()
+        {
+            string data = AppSession.NewDataDir("backend");
+            CopyBackendData(data);
+            File.WriteAllText(Path.Combine(data, "version.json"), File.ReadAllText(Path.Combine(data, "version.json")).Replace("\"Id\": 7", "\"Id\": 8"));
+            var tiles = JsonNode.Parse(File.ReadAllText(Path.Combine(data, "tables", "dashboardUrlTile.json"))).AsArray();
+            tiles[0]["Label"] = "Catalogue 2027";
+            File.WriteAllText(Path.Combine(data, "tables", "dashboardUrlTile.json"), tiles.ToJsonString());
+            using var backend = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Backend", "bin", "Debug", "net10.0", "Backend.dll")}\" --Port 0 --DataDir \"{data}\"") { RedirectStandardOutput = true });
+            try
+            {
+                string line;
+                while ((line = backend.StandardOutput.ReadLine()) != null && !line.Contains("listening on "))
+                {
+                }
+                string later = line.Substring(line.IndexOf("http", StringComparison.Ordinal)).Split(',')[0].Trim() + "/";
+
+                using var host = UserSteps.Start();
+                var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
+                settings.AutomaticUpdateIsSelected = false;
+                // The app's server (the configuration's server and CDN lists) now answers with the new content.
+                string sources = "[{\"Key\":\"Global\",\"Value\":\"" + later + "\"}]";
+                host.Wait(Task.Run(async () =>
+                {
+                    using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())
+                    {
+                        await new AppConfigRepository(uow).InsertOrReplace(new AppConfiguration { Id = AppConfigKey.ServerSourceList, Value = sources });
+                        await new AppConfigRepository(uow).InsertOrReplace(new AppConfiguration { Id = AppConfigKey.CdnSourceList, Value = sources });
+                    }
+                }));
+                Resolver.Resolve<IUrlGenerator>().UpdateBaseServerFromSettings();
+
+                var checker = Resolver.Resolve<IUpdateCheckerService>();
+                host.Wait(checker.UpdateCheckerLoop());
+                Assert.Equal(ContentStatus.UpdateAvailable, checker.UpdateStatus);
+
+                var update = host.OpenFromMenu<ContentAvailableViewModel>("Main_UpdateButton_Title");
+                Assert.Single(update.AvailableContent);
+                update.SelectedNewContents = true;
+                update.UpdateCommand.Execute(null);
+                host.Shows<StandardDashboardViewModel>();
+                Assert.True(host.RunUntil(() => !Resolver.Resolve<IUpdateService>().IsDuringUpdate, TimeSpan.FromSeconds(60)), "the update did not end");
+                Assert.Equal("8", host.Wait(Task.Run(() =>
+                {
+                    using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())
+                    {
+                        return new ClientSettingsRepository(uow).GetString(ClientSettingType.CurrentVersionId);
+                    }
+                })));
+                Assert.Equal("Catalogue 2027", Resolver.Resolve<IDashboardUrlTileService>().GetDashboardUrlTiles().Single().Label);
+            }
+            finally
+            {
+                backend.Kill(true);
+            }
+        }
+
+        private static void CopyBackendData(string to)
+        {
+            string from = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "Backend", "bin", "Debug", "net10.0", "data");
+            foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(to, Path.GetRelativePath(from, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+    }
+}
