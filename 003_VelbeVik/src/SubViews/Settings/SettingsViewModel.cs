@@ -1183,11 +1183,9 @@ namespace VelbeVik.SubViews.Settings
         private bool IsDefaultBusinessStream => CurrentBusinessStream == _businessStreamService.DefaultBusinessStream;
         private bool IsIndustryAutomation => CurrentBusinessStream == BusinessStream.IndustryAutomation;
         /// <summary>
-        /// This is true when the business area in the picker differs from the current one, which
-        /// the picker starts from (a user who is not internal is always on the default one,
-        /// whatever is saved).
+        /// This is true when the business area in the picker differs from the saved one.
         /// </summary>
-        private bool IsBusinessStreamChanged => CurrentBusinessStream != _businessStreamService.CurrentBusinessStream;
+        private bool IsBusinessStreamChanged => CurrentBusinessStream != _userCurrentSettings.BusinessStream;
         private readonly IBusinessStreamService _businessStreamService;
         private readonly IAuthenticationManager _authenticationManager;
         private readonly IAhEventService _ahEventService;
