@@ -27,7 +27,7 @@ namespace VelbeVik.Tests.Jobs
         [Fact]
         public void APartnerSignsIn_SavesTheProfileToTheBackend_AndSignsOut()
         {
-            using var host = UserSteps.Start();
+            using var host = AppSession.Start();
             var profile = host.SignIn("ben", "ben");
             var authentication = Resolver.Resolve<IAuthenticationManager>();
             Assert.True(authentication.IsUserLoggedIn);

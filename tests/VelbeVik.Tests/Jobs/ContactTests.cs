@@ -9,6 +9,7 @@ using VelbeVik.Navigator;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.Contact;
+using VelbeVik.Tests.FirstRun;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace VelbeVik.Tests.Jobs
         [Fact]
         public void TheContactScreenListsTheBackendsContacts_MailsAndSendsFeedback()
         {
-            using var host = UserSteps.Start();
+            using var host = AppSession.Start();
             int tracked = Analytics.Events.Count(e => e.Key == "Contact");
 
             var contact = host.OpenFromMenu<ContactInformationViewModel>("Main_ContactInfoButton_Title");

@@ -48,7 +48,7 @@ namespace VelbeVik.Tests.Jobs
                 }
                 string later = line.Substring(line.IndexOf("http", StringComparison.Ordinal)).Split(',')[0].Trim() + "/";
 
-                using var host = UserSteps.Start();
+                using var host = AppSession.Start();
                 var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
                 settings.AutomaticUpdateIsSelected = false;
                 // The app's server (the configuration's server and CDN lists) now answers with the new content.

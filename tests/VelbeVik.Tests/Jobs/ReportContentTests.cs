@@ -24,7 +24,7 @@ namespace VelbeVik.Tests.Jobs
         [Fact]
         public void AnInternalUsersContentReportReachesTheIssueTracker()
         {
-            using var host = UserSteps.Start();
+            using var host = AppSession.Start();
             host.SignIn("anna", "anna");
             var product = host.Wait(Task.Run(() => Resolver.Resolve<INavigationElementService>().GetForContentKey("9AAC100109C", true, false)));
             host.Wait(Resolver.Resolve<INavigator>().ShowView(product, true));

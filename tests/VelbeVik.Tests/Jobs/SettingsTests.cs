@@ -33,7 +33,7 @@ namespace VelbeVik.Tests.Jobs
         [Fact]
         public void ChangingTheCountryDownloadsThePair_ThenAnInternalUserReachesTheServiceDesk()
         {
-            using var host = UserSteps.Start();
+            using var host = AppSession.Start();
             var navigator = Resolver.Resolve<INavigator>();
             var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
             Assert.True(host.RunUntil(() => settings.ChooseLocalizationCommand.CanExecute(null), TimeSpan.FromSeconds(30)), "no download size");

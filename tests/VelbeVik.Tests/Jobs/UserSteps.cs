@@ -36,13 +36,14 @@ namespace VelbeVik.Tests.Jobs
         private static IResolver _lastApp;
 
         /// <summary>
-        /// A test process starts App many times (a device once a process), and each start's automatic update check
-        /// (UpdateCheckerService.StartService, a loop with no end) lives on after its host is gone, updating the store
-        /// of whichever test runs then. When an App loads, the update service of the one before it is marked as
-        /// updating, which its check waits out, so that it checks no more.
+        /// A test process starts App many times (a device once a process). The update jobs keep the services they use in
+        /// statics that the first use in a process fills, and each start's automatic update check
+        /// (UpdateCheckerService.StartService, a loop with no end) lives on after its host is gone, updating the store of
+        /// whichever test runs then. So when an App loads, the jobs' statics are taken from its container, and the update
+        /// service of the App before it is marked as updating, which its check waits out.
         /// </summary>
         [ModuleInitializer]
-        internal static void QuietEarlierUpdateChecks()
+        internal static void OneAppAtATime()
         {
             FormsAppCompatActivity.ApplicationLoaded += application =>
             {
@@ -50,23 +51,13 @@ namespace VelbeVik.Tests.Jobs
                 if (_lastApp != null && _lastApp != app)
                 {
                     typeof(UpdateService).GetField("_isDuringUpdate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_lastApp.Resolve<IUpdateService>(), true);
+                    foreach (var field in typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                    {
+                        field.SetValue(null, Resolver.Resolve(field.FieldType));
+                    }
                 }
                 _lastApp = app;
             };
-        }
-
-        /// <summary>
-        /// AppSession.Start, with the update jobs' services taken from this start's container: the jobs keep them in
-        /// statics that the first start in a process fills (a device starts App once per process; a test process many times).
-        /// </summary>
-        public static AndroidHost Start()
-        {
-            var host = AppSession.Start();
-            foreach (var field in typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-            {
-                field.SetValue(null, Resolver.Resolve(field.FieldType));
-            }
-            return host;
         }
 
         /// <summary>Taps the menu item with the navigation key (or, for the items that carry none, the text) and waits for its screen.</summary>
