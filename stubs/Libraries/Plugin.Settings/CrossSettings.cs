@@ -21,30 +21,26 @@ namespace Plugin.Settings
 {
     public static class CrossSettings
     {
-        private static readonly Lazy<ISettings> Settings = new Lazy<ISettings>(() => new FileSettings(
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Settings.json")));
-
-        public static ISettings Current => Settings.Value;
+        /// <summary>The store in the data folder of the app that runs now, as its file holds it.</summary>
+        public static ISettings Current => new FileSettings(
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Settings.json"));
     }
 
     internal class FileSettings : ISettings
     {
+        private static readonly object FileLock = new object();
         private readonly string _path;
-        private readonly Dictionary<string, string> _values;
 
         public FileSettings(string path)
         {
             _path = path;
-            _values = File.Exists(path)
-                ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) ?? new Dictionary<string, string>()
-                : new Dictionary<string, string>();
         }
 
         public T GetValueOrDefault<T>(string key, T defaultValue)
         {
-            lock (_values)
+            lock (FileLock)
             {
-                if (!_values.TryGetValue(key, out var text))
+                if (!Load().TryGetValue(key, out var text))
                     return defaultValue;
                 return (T)Convert.ChangeType(text, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T), CultureInfo.InvariantCulture);
             }
@@ -52,17 +48,22 @@ namespace Plugin.Settings
 
         public bool AddOrUpdateValue<T>(string key, T value)
         {
-            lock (_values)
+            lock (FileLock)
             {
+                var values = Load();
                 var text = Convert.ToString(value, CultureInfo.InvariantCulture);
-                if (_values.TryGetValue(key, out var old) && old == text)
+                if (values.TryGetValue(key, out var old) && old == text)
                     return false;
-                _values[key] = text;
+                values[key] = text;
                 var temp = _path + ".tmp";
-                File.WriteAllText(temp, JsonSerializer.Serialize(_values));
+                File.WriteAllText(temp, JsonSerializer.Serialize(values));
                 File.Move(temp, _path, true);
                 return true;
             }
         }
+
+        private Dictionary<string, string> Load() => File.Exists(_path)
+            ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(_path)) ?? new Dictionary<string, string>()
+            : new Dictionary<string, string>();
     }
 }

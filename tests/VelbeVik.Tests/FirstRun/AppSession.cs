@@ -13,6 +13,14 @@ using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.InitialLoad.ViewModels;
 using VelbeVik.Tests.Services;
+using Android.OS;
+using SQLite;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using VelbeVik.Services.Update;
+using VelbeVik.Services.Update.JobsSpecific;
+using VelbeVik.Services.Utilities.DataAccess;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace VelbeVik.Tests.FirstRun
@@ -31,6 +39,8 @@ namespace VelbeVik.Tests.FirstRun
         });
 
         private static string _store;
+
+        private static IResolver _lastApp;
 
         public static BackendServer Backend => _backend.Value;
 
@@ -78,8 +88,11 @@ namespace VelbeVik.Tests.FirstRun
         {
             if (_store == null)
             {
+                // The copies come from a folder that no app runs on: the first run's app may still have work under way.
+                string firstRun = NewDataDir("firstrun");
+                FirstRun(firstRun).Dispose();
                 string store = NewDataDir("store");
-                FirstRun(store).Dispose();
+                WithStoreClosed(() => Copy(firstRun, store));
                 _store = store;
             }
             string data = NewDataDir("job");
@@ -105,6 +118,47 @@ namespace VelbeVik.Tests.FirstRun
         }
 
         public static string NewDataDir(string name) => Path.Combine(Path.GetTempPath(), "velbevik-" + name + "-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>Runs the action while no app works on the database, with the pooled connections closed.</summary>
+        private static void WithStoreClosed(Action action)
+        {
+            Task<IAccessLock> claim = new DatabaseAccessProviderFactory().ClaimAccess();
+            Assert.True(Looper.MainLooper.RunUntil(() => claim.IsCompleted, TimeSpan.FromSeconds(60)), "the database stayed busy");
+            try
+            {
+                SQLiteAsyncConnection.ResetPool();
+                action();
+            }
+            finally
+            {
+                claim.Result.Release();
+            }
+        }
+
+        /// <summary>
+        /// A test process starts App many times (a device once a process). The update jobs keep the services they use in
+        /// statics that the first use in a process fills, and each start's automatic update check
+        /// (UpdateCheckerService.StartService, a loop with no end) lives on after its host is gone, updating the store of
+        /// whichever test runs then. So when an App loads, the jobs' statics are taken from its container, and the update
+        /// service of the App before it is marked as updating, which its check waits out.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void OneAppAtATime()
+        {
+            FormsAppCompatActivity.ApplicationLoaded += application =>
+            {
+                var app = Resolver.Resolve<IResolver>();
+                if (_lastApp != null && _lastApp != app)
+                {
+                    typeof(UpdateService).GetField("_isDuringUpdate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_lastApp.Resolve<IUpdateService>(), true);
+                    foreach (var field in typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
+                    {
+                        field.SetValue(null, Resolver.Resolve(field.FieldType));
+                    }
+                }
+                _lastApp = app;
+            };
+        }
 
         private static void Copy(string from, string to)
         {

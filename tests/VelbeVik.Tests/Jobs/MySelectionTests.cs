@@ -110,7 +110,6 @@ namespace VelbeVik.Tests.Jobs
         public void ASignedInUsersPortfolioGoesToTheBackendAndComesBack()
         {
             using var host = AppSession.Start();
-            using var services = new ServicesOfThisStart();
             var backend = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
             // a new user of the backend, whose portfolios no other test touches
             var login = JObject.Parse(backend.PostAsync("login", new StringContent("{\"username\":\"" + Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json"))
@@ -141,7 +140,6 @@ namespace VelbeVik.Tests.Jobs
         public void AFailedUploadKeepsTheLocalPortfolios()
         {
             using var host = AppSession.Start();
-            using var services = new ServicesOfThisStart();
             var claims = "{\"InsertDate\":\"" + DateTime.UtcNow.ToString("o") + "\",\"ExpireDate\":\"" + DateTime.UtcNow.AddHours(1).ToString("o")
                 + "\",\"UserId\":1002,\"Claims\":{\"1\":\"ben@partner.example\",\"2\":\"False\"}}";
             SignIn(host, Convert.ToBase64String(Encoding.UTF8.GetBytes(claims + ":not-the-backend's-signature")), 1002);
@@ -319,34 +317,6 @@ namespace VelbeVik.Tests.Jobs
             {
                 ClientAuthenticationToken = token, UserId = userId, FullUsername = "Ben Partner", Username = "ben@partner.example"
             }));
-        }
-
-        /// <summary>
-        /// The update jobs keep the services of the first container of the process in static fields (SpecificJobBase);
-        /// a phone runs one start per process, the tests several. Points them at this start's services for the test,
-        /// and back at the ones they had when it ends.
-        /// </summary>
-        private sealed class ServicesOfThisStart : IDisposable
-        {
-            private readonly FieldInfo[] _fields = typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static);
-            private readonly object[] _kept;
-
-            public ServicesOfThisStart()
-            {
-                _kept = _fields.Select(f => f.GetValue(null)).ToArray();
-                foreach (var field in _fields)
-                {
-                    field.SetValue(null, Resolver.Resolve(field.FieldType));
-                }
-            }
-
-            public void Dispose()
-            {
-                for (int i = 0; i < _fields.Length; i++)
-                {
-                    _fields[i].SetValue(null, _kept[i]);
-                }
-            }
         }
     }
 }

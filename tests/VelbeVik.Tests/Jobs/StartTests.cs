@@ -137,8 +137,8 @@ namespace VelbeVik.Tests.Jobs
             AndroidSystem.ExternalIntent += store;
             try
             {
-                AppRuntimeInfo.AppRuntimeWithVersion = new AppVersionRuntimeModel { RuntimeInSeconds = 480, AppVersion = AndroidSystem.VersionName };
                 using var host = AppSession.Start();
+                AppRuntimeInfo.AppRuntimeWithVersion = new AppVersionRuntimeModel { RuntimeInSeconds = 480, AppVersion = AndroidSystem.VersionName };
                 var timer = (ITimer)typeof(RateRequestService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance)
                     .GetValue(Resolver.Resolve<IRateRequestService>());
                 timer.TotalTimeInSeconds = 200;

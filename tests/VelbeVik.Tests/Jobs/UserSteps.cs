@@ -33,33 +33,6 @@ namespace VelbeVik.Tests.Jobs
     /// <summary>What a user does in the job tests: the menu, the browser's sign-in page, taps, dialogs; and what the backend kept.</summary>
     public static class UserSteps
     {
-        private static IResolver _lastApp;
-
-        /// <summary>
-        /// A test process starts App many times (a device once a process). The update jobs keep the services they use in
-        /// statics that the first use in a process fills, and each start's automatic update check
-        /// (UpdateCheckerService.StartService, a loop with no end) lives on after its host is gone, updating the store of
-        /// whichever test runs then. So when an App loads, the jobs' statics are taken from its container, and the update
-        /// service of the App before it is marked as updating, which its check waits out.
-        /// </summary>
-        [ModuleInitializer]
-        internal static void OneAppAtATime()
-        {
-            FormsAppCompatActivity.ApplicationLoaded += application =>
-            {
-                var app = Resolver.Resolve<IResolver>();
-                if (_lastApp != null && _lastApp != app)
-                {
-                    typeof(UpdateService).GetField("_isDuringUpdate", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_lastApp.Resolve<IUpdateService>(), true);
-                    foreach (var field in typeof(SpecificJobBase).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-                    {
-                        field.SetValue(null, Resolver.Resolve(field.FieldType));
-                    }
-                }
-                _lastApp = app;
-            };
-        }
-
         /// <summary>Taps the menu item with the navigation key (or, for the items that carry none, the text) and waits for its screen.</summary>
         public static T OpenFromMenu<T>(this AndroidHost host, object keyOrText) where T : class
         {
