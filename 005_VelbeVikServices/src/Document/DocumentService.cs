@@ -3,14 +3,13 @@ namespace VelbeVik.Services.Document
     using Authentication;
     using Base.UnitOfWork;
     using Download;
+    using Download.AsyncManager;
     using FileSystem;
     using Interfaces;
     using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
-    using System.Net;
-    using System.Net.Http;
     using System.Threading;
     using System.Threading.Tasks;
 
@@ -27,9 +26,11 @@ namespace VelbeVik.Services.Document
         private readonly IAuthenticationManager _authenticationManager;
         private readonly IUserCurrentSettings _userCurrentSettings;
         private readonly IPathManager _pathManager;
+        private readonly IWaitableDocumentDownloadManager _documentDownloadManager;
 
         public DocumentService(IUnitOfWorkFactory unitOfWorkFactory, ILocalDocumentService localDocumentService, IDownloadService downloadService,
-            IAuthenticationManager authenticationManager, IUserCurrentSettings userCurrentSettings, IPathManager pathManager)
+            IAuthenticationManager authenticationManager, IUserCurrentSettings userCurrentSettings, IPathManager pathManager,
+            IWaitableDocumentDownloadManager documentDownloadManager)
         {
             _unitOfWorkFactory = unitOfWorkFactory;
             _localDocumentService = localDocumentService;
@@ -37,6 +38,8 @@ namespace VelbeVik.Services.Document
             _authenticationManager = authenticationManager;
             _userCurrentSettings = userCurrentSettings;
             _pathManager = pathManager;
+            _documentDownloadManager = documentDownloadManager;
+            _documentDownloadManager.DownloadCompeted += OnDownloadCompleted;
         }
 
         private DocumentAvailabilityType Availability => _authenticationManager.IsInternalUserLoggedIn ? DocumentAvailabilityType.All : DocumentAvailabilityType.External;
@@ -63,9 +66,10 @@ namespace VelbeVik.Services.Document
         }
 
         /// <summary>
-        /// Stores the file as "&lt;id&gt;.&lt;part id&gt;.&lt;changed date ticks&gt;" (the names that
-        /// DocumentStorageService reads) in place of an older copy, and registers it as a local
-        /// document. A document that the server refuses to this user is NoVpn.
+        /// Starts the download in place of an older copy: the document download manager queues it,
+        /// shows it while it runs (pause, resume, cancel) and stores the file as "&lt;id&gt;.&lt;part
+        /// id&gt;.&lt;changed date ticks&gt;" (the names that DocumentStorageService reads);
+        /// OnDownloadCompleted registers it as a local document. Success means started.
         /// </summary>
         public async Task<DocumentDownloadResult> StartDownloadDocumentOfflineAsync(DocumentItem documentItem, IProgress<DownloadBytesProgress> progressReporter, CancellationToken cts = default)
         {
@@ -75,24 +79,30 @@ namespace VelbeVik.Services.Document
                 await _localDocumentService.DeleteDocument(old);
             }
 
-            var fileName = _localDocumentService.EncodeDravevioDocumentName(documentItem.DravevioDocumentId) + "." +
-                           _localDocumentService.EncodeDravevioDocumentName(documentItem.DravevioDocumentPartId) + "." + documentItem.ChangedDate.Ticks;
-            try
+            _documentDownloadManager.StartDownload(documentItem, progressReporter);
+            return DocumentDownloadResult.Success;
+        }
+
+        /// <summary>
+        /// A completed download is the document's offline copy, named as the document is; a
+        /// cancelled or failed one (the server refuses an internal document to another user) leaves
+        /// none.
+        /// </summary>
+        private async void OnDownloadCompleted(object sender, DocumentDownloadInfo info)
+        {
+            if (info.Status != DownloadStatus.Completed)
             {
-                await _downloadService.CreateDownloadDocumentFileAsync(fileName, documentItem, progressReporter, cts);
-            }
-            catch (HttpRequestException e) when (e.StatusCode == HttpStatusCode.Forbidden || e.StatusCode == HttpStatusCode.Unauthorized)
-            {
-                return DocumentDownloadResult.NoVpn;
+                return;
             }
 
+            // Reading the local documents loads their cache, which CreateDocument adds to.
+            _localDocumentService.LocalDocuments();
             await _localDocumentService.CreateDocument(new LocalDocumentBO
             {
-                DravevioDocumentId = documentItem.DravevioDocumentId,
-                DravevioDocumentPartId = documentItem.DravevioDocumentPartId,
-                Name = documentItem.Title
+                DravevioDocumentId = info.DravevioDocumentId,
+                DravevioDocumentPartId = info.DravevioDocumentPartId,
+                Name = GetContentItemCorrespondingDocument(info.DravevioDocumentId, info.DravevioDocumentPartId)?.Title
             });
-            return DocumentDownloadResult.Success;
         }
 
         public bool IsDocumentDownloadedOffline(DocumentItem documentItem)

@@ -1,6 +1,7 @@
 using System.Linq;
 using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Document;
+using VelbeVik.Services.Download.AsyncManager;
 using Xunit;
 
 namespace VelbeVik.Tests.Services
@@ -25,7 +26,8 @@ namespace VelbeVik.Tests.Services
                 });
                 bool internalUser = false;
                 var authentication = Fake<IAuthenticationManager>.Of((name, args) => internalUser);
-                var service = new DocumentService(TestDatabase.Factory(db), null, null, authentication, null, null);
+                var service = new DocumentService(TestDatabase.Factory(db), null, null, authentication, null, null,
+                    Fake<IWaitableDocumentDownloadManager>.Of((name, args) => null));
 
                 Assert.Equal(new[] { "Public" }, service.GetDocuments("P1", "en").Select(d => d.Title));
                 internalUser = true;

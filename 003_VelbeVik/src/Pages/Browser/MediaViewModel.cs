@@ -8,6 +8,7 @@ using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Document;
 using VelbeVik.Services.Download;
+using VelbeVik.Services.Download.AsyncManager;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Share;
 using VelbeVik.Services.Utilities;
@@ -31,6 +32,7 @@ namespace VelbeVik.Pages.Browser
         private readonly IDocumentSourceHelper _documentSourceHelper;
         private readonly IExternalAppOpener _externalAppOpener;
         private readonly INavigator _navigator;
+        private readonly IWaitableDocumentDownloadManager _documentDownloadManager;
 
         private DocumentItem _document;
         private LocalDocumentBO _localDocument;
@@ -39,13 +41,14 @@ namespace VelbeVik.Pages.Browser
 
         public MediaViewModel(IDocumentService documentService, ILocalDocumentService localDocumentService,
             IDocumentSourceHelper documentSourceHelper, IExternalAppOpener externalAppOpener, INavigator navigator,
-            IPopupManager popupManager) : base(null, popupManager)
+            IPopupManager popupManager, IWaitableDocumentDownloadManager documentDownloadManager) : base(null, popupManager)
         {
             _documentService = documentService;
             _localDocumentService = localDocumentService;
             _documentSourceHelper = documentSourceHelper;
             _externalAppOpener = externalAppOpener;
             _navigator = navigator;
+            _documentDownloadManager = documentDownloadManager;
         }
 
         public event EventHandler DocumentSourceChanged;
@@ -112,7 +115,8 @@ namespace VelbeVik.Pages.Browser
         });
 
         /// <summary>
-        /// Shows a catalogue document; it is downloaded first unless it is on the device already.
+        /// Shows a catalogue document; it is downloaded first unless it is on the device already
+        /// (the download manager runs it and reports when it ends).
         /// </summary>
         public async Task ShowFile(DocumentItem item, bool isExternalDocument = false)
         {
@@ -123,8 +127,17 @@ namespace VelbeVik.Pages.Browser
             {
                 _downloadStart = DateTime.Now;
                 var progress = new Progress<DownloadBytesProgress>(OnDownloadProgress);
+                var ended = new TaskCompletionSource<DownloadStatus>();
+                EventHandler<DocumentDownloadInfo> onEnded = (sender, info) =>
+                {
+                    if (info.DocumentId == item.DocumentId)
+                        ended.TrySetResult(info.Status);
+                };
+                _documentDownloadManager.DownloadCompeted += onEnded;
                 var result = await _documentService.StartDownloadDocumentOfflineAsync(item, progress);
-                if (result != DocumentDownloadResult.Success)
+                var status = result == DocumentDownloadResult.Success ? await ended.Task : DownloadStatus.Error;
+                _documentDownloadManager.DownloadCompeted -= onEnded;
+                if (status != DownloadStatus.Completed)
                 {
                     await PopupManager.DisplayErrorAlert("MessageBox_CannotDownloadFile_Title".Localize());
                     await Close();

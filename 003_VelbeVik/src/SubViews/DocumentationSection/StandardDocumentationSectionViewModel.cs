@@ -303,7 +303,7 @@ namespace VelbeVik.SubViews.DocumentationSection
                         // below; an unselected format is passed as an empty string.
                         var category = isCategoryTypeSelected
                             ? CategoryFilterList.ElementAt(categoryFilterIndex).Item2
-                            : DocumentCategory.None;
+                            : DocumentCategory.MoreRest;
                         var extension = isExtensionTypeSelected
                             ? ExtensionFilterList.ElementAt(extensionFilterIndex)
                             : string.Empty;

@@ -128,7 +128,7 @@ namespace VelbeVik.SubViews.DocumentsManager
         #region Download Actions
 
         /// <summary>
-        /// Toggles the download: it resumes one in Waiting status, and otherwise pauses it. The
+        /// Toggles the download: it resumes one in Paused status, and otherwise pauses it. The
         /// entry is matched on the document and part ids.
         /// </summary>
         private void ResumeDownloadAction()
@@ -137,7 +137,7 @@ namespace VelbeVik.SubViews.DocumentsManager
             {
                 var download = _documentDownloadManager.Items.FirstOrDefault(doc => doc.DravevioDocumentId == Item.DravevioDocumentId && doc.DravevioDocumentPartId == Item.DravevioDocumentPartId);
                 
-                if (download != null && download.Status == DownloadStatus.Waiting)
+                if (download != null && download.Status == DownloadStatus.Paused)
                     _documentDownloadManager.ResumeDownload(Item.DocumentId);
                 else
                     _documentDownloadManager.PauseDownload(Item.DocumentId);

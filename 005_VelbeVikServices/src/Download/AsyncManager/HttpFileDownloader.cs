@@ -170,7 +170,7 @@ namespace VelbeVik.Services.Download.AsyncManager
 
 		private async Task PauseDelay( CancellationToken ct )
 		{
-			while ( _isPaused )
+			while ( _isPaused && !ct.IsCancellationRequested )
 			{
 				try
 				{

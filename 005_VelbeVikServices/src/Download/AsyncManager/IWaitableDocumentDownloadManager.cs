@@ -7,5 +7,6 @@ namespace VelbeVik.Services.Download.AsyncManager
     /// </summary>
     public interface IWaitableDocumentDownloadManager : IWaitableDownloadManager<DocumentItem, int, DocumentDownloadInfo>, IDocumentDownloadManager
     {
+        void StartDownload(DocumentItem item, System.IProgress<DownloadBytesProgress> progress = null);
     }
 }
