@@ -177,10 +177,9 @@ namespace VelbeVik.Pages.Browser
                 return;
             }
 
-            var fileName = _localDocumentService.GetFilename(localDocument);
-            DocumentSource = _documentSourceHelper.OpenInWebView(fileName);
+            DocumentSource = _documentSourceHelper.OpenInWebView(localDocument.LocalPath, true);
             FilePath = (DocumentSource as UrlWebViewSource)?.Url;
-            DocumentMedia = ToMediaType(fileExtension ?? Path.GetExtension(fileName));
+            DocumentMedia = ToMediaType(fileExtension ?? Path.GetExtension(localDocument.LocalPath));
             DownloadInformation = new DownloadInformation(0, localDocument.Size, localDocument.Size, TimeSpan.Zero);
 
             var actions = new List<MenuAction> { MenuAction.OpenInExternalApp, MenuAction.SendEmail };
