@@ -140,7 +140,8 @@ namespace VelbeVik.Pages.Browser
                 if (status != DownloadStatus.Completed)
                 {
                     await PopupManager.DisplayErrorAlert("MessageBox_CannotDownloadFile_Title".Localize());
-                    await Close();
+                    // The navigator is busy until ShowFile returns, so the viewer closes after that.
+                    Device.BeginInvokeOnMainThread(async () => await Close());
                     return;
                 }
             }

@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Content;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using Stubs.Android;
+using Stubs.AndroidHost;
+using VelbeVik.Base.ContextMenu;
+using VelbeVik.Navigator;
+using VelbeVik.Pages.Browser;
+using VelbeVik.Services.Base.UnitOfWork;
+using VelbeVik.Services.Document;
+using VelbeVik.Services.Download.AsyncManager;
+using VelbeVik.Services.Language;
+using VelbeVik.Services.Navigation;
+using VelbeVik.SubViews.DocumentationSection;
+using VelbeVik.SubViews.DocumentsBrowser;
+using VelbeVik.SubViews.Documents;
+using VelbeVik.SubViews.DocumentsManager;
+using VelbeVik.SubViews.Portfolios;
+using VelbeVik.SubViews.Products;
+using VelbeVik.Tests.FirstRun;
+using Xunit;
+
+namespace VelbeVik.Tests.Documents
+{
+    /// <summary>
+    /// The documents jobs (J20-J24) on the backend's documents: the public DOC-101 "Product brochure" (Brochure, under
+    /// the product 9AAC100109C) and DOC-103 "Installation manual" (Manual, under the product and the application
+    /// APP-1), and the internal DOC-102, which a user who is not signed in never sees.
+    /// </summary>
+    public class DocumentsTests
+    {
+        private const string Brochure = "Product brochure";
+        private const string Manual = "Installation manual";
+
+        [Fact]
+        public void DocumentationSectionListsThePublicDocumentsByCategoryKindFormatAndText()
+        {
+            using var host = AppSession.Start();
+            // The search header's documentation tab opens the section with the typed text.
+            var found = Show<BaseDocumentationSectionViewModel>(host, NavigationTypeKey.DocumentationSectionSearchResult, "manual");
+            Assert.True(host.RunUntil(() => found.Items.Any(), TimeSpan.FromSeconds(30)), "the text search found nothing");
+            Assert.Equal(new[] { Manual }, Titles(found));
+
+            var section = Show<BaseDocumentationSectionViewModel>(host, NavigationTypeKey.GoToDocumentCategories, string.Empty);
+            Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no recent documents");
+            Assert.Equal(new[] { Manual, Brochure }, Titles(section).OrderBy(t => t));
+
+            var industry = section.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2");
+            industry.Elements.Single().IsSelected = true;
+            Assert.Equal(new[] { Manual }, Search(host, section, null));
+            industry.IsSelected = false;
+            section.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myProducts").IsSelected = true;
+            Assert.Equal(new[] { Manual, Brochure }, Search(host, section, null));
+            Searched(host, section, () => section.ResetSelectedCategories.Execute(null));
+
+            int kind = section.CategoryFilterList.Select(c => c.Item2).ToList().IndexOf(DocumentCategory.Brochure);
+            Assert.Equal(new[] { Brochure }, Search(host, section, new ExecuteSearchArgs(SearchFilterType.Kind, kind)));
+            Search(host, section, new ExecuteSearchArgs(SearchFilterType.Kind, -1));
+            int format = section.ExtensionFilterList.ToList().IndexOf("pdf");
+            Assert.Equal(new[] { Manual, Brochure }, Search(host, section, new ExecuteSearchArgs(SearchFilterType.Format, format)));
+        }
+
+        [Fact]
+        public void DocumentsBrowserListsTheRecentDocumentsTheTreeSortsAndShowsTheDownloadedOnes()
+        {
+            using var host = AppSession.Start();
+            var browser = Show<DocumentsBrowserViewModel>(host, NavigationTypeKey.SharePointPage, string.Empty);
+            Assert.True(host.RunUntil(() => browser.Items.Any(), TimeSpan.FromSeconds(30)), "no recent documents");
+            Assert.Equal(new[] { Brochure, Manual }, Titles(browser));
+
+            var industry = browser.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2");
+            industry.IsSelected = true;
+            Assert.Equal(new[] { Manual }, Search(host, browser, null));
+            industry.IsSelected = false;
+            Search(host, browser, null);
+
+            browser.SortByNameCommand.Execute(true);
+            Assert.True(host.RunUntil(() => Titles(browser).SequenceEqual(new[] { Manual, Brochure }), TimeSpan.FromSeconds(30)), "not sorted by name");
+
+            Download(host, Document("DOC-103"));
+            browser.OpenFiltersCommand.Execute(SearchFilterType.DownloadStatus);
+            Assert.True(host.RunUntil(() => Titles(browser).SequenceEqual(new[] { Manual }), TimeSpan.FromSeconds(30)), "the downloaded-only filter");
+        }
+
+        [Fact]
+        public void ARowCopiesItsLinkMailsIsAFavouriteAndSharesOnceDownloaded()
+        {
+            using var host = AppSession.Start();
+            var intents = new List<Intent>();
+            Action<Intent> sent = intents.Add;
+            AndroidSystem.ExternalIntent += sent;
+            try
+            {
+                var section = Show<BaseDocumentationSectionViewModel>(host, NavigationTypeKey.GoToDocumentCategories, string.Empty);
+                Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no documents");
+                var row = section.Items.Single(item => item.Text == Brochure);
+
+                row.Item.ShareDocumentUrlCommand.Execute(null);
+                Assert.True(host.RunUntil(() => Xamarin.Essentials.Clipboard.Text?.Contains("DocumentID=DOC-101") == true, TimeSpan.FromSeconds(30)), "no link copied");
+
+                // The menu of a document that is not on the device offers no Share.
+                row.CheckCommand.Execute(null);
+                Assert.DoesNotContain(MenuAction.Share, section.SelectMenuActions());
+                section.SendEmailCommand.Execute(null);
+                Assert.True(host.RunUntil(() => intents.Any(), TimeSpan.FromSeconds(30)), "no mail");
+                Assert.Equal(Intent.ActionSend, intents[0].Action);
+                Assert.Equal(Brochure, intents[0].GetStringExtra(Intent.ExtraSubject));
+                Assert.Contains("DocumentID=DOC-101", intents[0].GetStringExtra(Intent.ExtraText));
+                // The row stays ticked after the mail; the user unticks it.
+                row.CheckCommand.Execute(null);
+
+                row.Item.ChangeFavoriteStatusCommand.Execute(null);
+                Assert.True(host.RunUntil(() => Document("DOC-101").Favorite, TimeSpan.FromSeconds(30)), "not a favourite");
+                Assert.Equal(new[] { Brochure }, Searched(host, section, () => section.FavoriteFilterCommand.Execute(null)));
+                Searched(host, section, () => section.FavoriteFilterCommand.Execute(null));
+
+                Download(host, Document("DOC-101"));
+                Searched(host, section, () => section.ExecuteSearch.Execute(null));
+                row = section.Items.Single(item => item.Text == Brochure);
+                row.CheckCommand.Execute(null);
+                Assert.Contains(MenuAction.Share, section.SelectMenuActions());
+                section.ShareCommand.Execute(null);
+                Assert.True(host.RunUntil(() => intents.Count == 2, TimeSpan.FromSeconds(30)), "no share");
+                var chooser = intents[1];
+                Assert.Equal(Intent.ActionChooser, chooser.Action);
+                var share = (Intent)chooser.Extras.Get(Intent.ExtraIntent);
+                Assert.Equal(Intent.ActionSend, share.Action);
+                Assert.Equal("application/pdf", share.Type);
+                var stream = (global::Android.Net.Uri)share.Extras.Get(Intent.ExtraStream);
+                Assert.Equal(Backend("doc-101.pdf"), ReadAll(new ContentResolver().OpenInputStream(stream)));
+
+                section.Items.Single(item => item.Text == Manual).CheckCommand.Execute(null);
+                section.AddCommand.Execute(null);
+                Assert.True(host.RunUntil(() => (AppSession.BoundModel as MySelectionFilterViewModel)?.CanSort == false, TimeSpan.FromSeconds(30)), "My Selection is not adding");
+
+                // The product page's documents: its "show all" opens them.
+                var navigator = Resolver.Resolve<INavigator>();
+                Assert.True(host.RunUntil(() => !navigator.IsBusy, TimeSpan.FromSeconds(30)), "the navigator stays busy");
+                host.Wait(navigator.GoBackToTheDashboard());
+                var product = host.Wait(Task.Run(() => Resolver.Resolve<INavigationElementService>().GetForContentKey("9AAC100109C", true, false)));
+                host.Wait(navigator.ShowView(product, true));
+                ((ProductViewModel)AppSession.BoundModel).ShowMoreDocumentsCommand.Execute(null);
+                Assert.True(host.RunUntil(() => (AppSession.BoundModel as DocumentsDetailsViewModel)?.DocumentsLoaded == true, TimeSpan.FromSeconds(30)), "no product documents");
+                // A row per kind of document, with its count.
+                Assert.Equal(new[] { "DocumentCategory_Brochures".Localize() + " (1)", "DocumentCategory_Manual".Localize() + " (1)" },
+                    ((DocumentsDetailsViewModel)AppSession.BoundModel).Items.Select(item => item.Text).OrderBy(t => t));
+            }
+            finally
+            {
+                AndroidSystem.ExternalIntent -= sent;
+            }
+        }
+
+        [Fact]
+        public void ATappedDocumentOpensInTheViewerWithTheBackendsFileAndAnInternalOneIsRefused()
+        {
+            using var host = AppSession.Start();
+            var section = Show<BaseDocumentationSectionViewModel>(host, NavigationTypeKey.GoToDocumentCategories, string.Empty);
+            Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no documents");
+
+            section.Items.Single(item => item.Text == Manual).ItemClickCommand.Execute(null);
+            Assert.True(host.RunUntil(() => Viewer()?.DocumentSource != null, TimeSpan.FromSeconds(30)), "nothing shown");
+            Assert.Equal(Manual, Viewer().Title);
+            Assert.Equal(DRAVEVIO.DRASALIN.CommunicationModel.Enum.MediaType.Pdf, Viewer().DocumentMedia);
+            Assert.Equal(Backend("doc-103.pdf"), File.ReadAllBytes(Viewer().FilePath));
+            Viewer().CloseCommand.Execute(null);
+            Assert.True(host.RunUntil(() => Viewer() == null, TimeSpan.FromSeconds(30)), "the viewer stays open");
+
+            // A user who is not signed in gets no internal document, wherever it is opened from.
+            var opening = Resolver.Resolve<INavigator>().ShowDocument(Document("DOC-102"));
+            Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), TimeSpan.FromSeconds(30)), "no message");
+            var refused = AndroidSystem.Dialogs.Single();
+            Assert.Equal("MessageBox_CannotDownloadFile_Title".Localize(), refused.Message);
+            refused.Answer(refused.Buttons.Single());
+            host.Wait(opening);
+            Assert.True(host.RunUntil(() => Viewer() == null, TimeSpan.FromSeconds(30)), "the viewer stays open");
+            Assert.False(Resolver.Resolve<IDocumentService>().IsDocumentDownloadedOffline(Document("DOC-102")));
+        }
+
+        [Fact]
+        public void DownloadFromTheContextMenuGoesToTheManagerWhichPausesResumesAndCancels()
+        {
+            using var host = AppSession.Start();
+            var downloads = Resolver.Resolve<IWaitableDocumentDownloadManager>();
+            // On a network this slow the user pauses each download as soon as it starts.
+            var files = Resolver.Resolve<IFileDownloadManager>();
+            var started = new HashSet<Guid>();
+            EventHandler<FileDownloadInfo> pauseAtStart = (sender, info) =>
+            {
+                if (info.Status == DownloadStatus.InProgress && started.Add(info.DownloadId))
+                    files.PauseDownload(info.DownloadId);
+            };
+            files.DownloadStatusChanged += pauseAtStart;
+            DocumentsManagerViewModel manager;
+            try
+            {
+                var section = Show<BaseDocumentationSectionViewModel>(host, NavigationTypeKey.GoToDocumentCategories, string.Empty);
+                Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no documents");
+                foreach (var row in section.Items)
+                {
+                    row.CheckCommand.Execute(null);
+                }
+                section.DownloadCommand.Execute(null);
+                Assert.True(host.RunUntil(() => AppSession.BoundModel is DocumentsManagerViewModel, TimeSpan.FromSeconds(30)), "no manager");
+                manager = (DocumentsManagerViewModel)AppSession.BoundModel;
+                Assert.True(host.RunUntil(() => Running(manager).Count == 2 && downloads.Items.Count(d => d.Status == DownloadStatus.Paused) == 2,
+                    TimeSpan.FromSeconds(30)), "the manager shows no paused downloads");
+            }
+            finally
+            {
+                files.DownloadStatusChanged -= pauseAtStart;
+            }
+
+            Running(manager).Single(row => row.Text == Brochure).ResumeDownloadCommand.Execute(null);
+            Running(manager).Single(row => row.Text == Manual).CancelDownloadCommand.Execute(null);
+            Assert.True(host.RunUntil(() => !downloads.Items.Any() && manager.Groups.Any(row => row.Item.Kind == DocumentsManagerFileItemGroupKind.PresentationDocuments),
+                TimeSpan.FromSeconds(30)), "the resumed download did not end among the downloaded documents");
+            Assert.Empty(Running(manager));
+            Assert.Equal(new[] { Brochure }, manager.Groups.Where(row => row.Item.Kind == DocumentsManagerFileItemGroupKind.PresentationDocuments).Select(row => row.Text));
+            var local = Resolver.Resolve<ILocalDocumentService>();
+            Assert.Equal(Backend("doc-101.pdf"), File.ReadAllBytes(local.GetDocument("DOC-101", "1").LocalPath));
+            Assert.Null(local.GetDocument("DOC-103", "1"));
+        }
+
+        #region helpers
+
+        private static T Show<T>(AndroidHost host, NavigationTypeKey key, object parameter)
+        {
+            host.Wait(Resolver.Resolve<INavigator>().ShowRootView(key, parameter));
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is T, TimeSpan.FromSeconds(30)), "no " + typeof(T).Name);
+            return (T)AppSession.BoundModel;
+        }
+
+        private static MediaViewModel Viewer() =>
+            Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext as MediaViewModel;
+
+        private static List<DocumentsManagerDownloadableFileItem> Running(DocumentsManagerViewModel manager) =>
+            manager.Groups.Select(row => row.Item).OfType<DocumentsManagerDownloadableFileItem>().ToList();
+
+        /// <summary>The bytes of a file as the backend serves it.</summary>
+        private static byte[] Backend(string file)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            return client.GetByteArrayAsync(AppSession.Backend.BaseUrl + "files/" + file).Result;
+        }
+
+        private static byte[] ReadAll(Stream stream)
+        {
+            using (stream)
+            using (var copy = new MemoryStream())
+            {
+                stream.CopyTo(copy);
+                return copy.ToArray();
+            }
+        }
+
+        private static List<string> Titles(BaseDocumentationSectionViewModel list) => list.Items.Select(item => item.Item.DocumentItem.Title).ToList();
+
+        /// <summary>Runs the list's search as a filter or tree change does; the titles it lists, by title.</summary>
+        private static List<string> Search(AndroidHost host, BaseDocumentationSectionViewModel list, object filter) =>
+            Searched(host, list, () => list.ExecuteSearch.Execute(filter));
+
+        private static List<string> Searched(AndroidHost host, BaseDocumentationSectionViewModel list, Action action)
+        {
+            bool done = false;
+            EventHandler<bool> changed = (sender, empty) => done = true;
+            list.SourceChanged += changed;
+            action();
+            Assert.True(host.RunUntil(() => done, TimeSpan.FromSeconds(30)), "the search did not end");
+            list.SourceChanged -= changed;
+            return Titles(list).OrderBy(t => t).ToList();
+        }
+
+        private static DocumentItem Document(string id)
+        {
+            using var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create();
+            return new DocumentItemRepository(uow).Get(id, "1");
+        }
+
+        /// <summary>A download that the documents service starts, to its end.</summary>
+        private static void Download(AndroidHost host, DocumentItem document)
+        {
+            host.Wait(Resolver.Resolve<IDocumentService>().StartDownloadDocumentOfflineAsync(document, null));
+            Assert.True(host.RunUntil(() => Resolver.Resolve<IDocumentService>().IsDocumentDownloadedOffline(document), TimeSpan.FromSeconds(30)), "not downloaded");
+        }
+
+        #endregion
+    }
+}
