@@ -226,6 +226,36 @@ namespace VelbeVik.Tests.Documents
             Assert.Null(local.GetDocument("DOC-103", "1"));
         }
 
+        [Fact]
+        public void TheManagerDownloadsAgainADocumentThatTheContentUpdateFoundChanged()
+        {
+            using var host = AppSession.Start();
+            Download(host, Document("DOC-101"));
+            var local = Resolver.Resolve<ILocalDocumentService>();
+            string first = local.GetDocument("DOC-101", "1").LocalPath;
+            // What a content update leaves when the backend's DOC-101 changed: a newer row, flagged updated.
+            var changed = new DateTime(2026, 11, 20, 0, 0, 0, DateTimeKind.Utc);
+            host.Wait(Task.Run(() =>
+            {
+                using var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create();
+                var document = new DocumentItemRepository(uow).Get("DOC-101", "1");
+                document.ChangedDate = changed;
+                document.IsUpdated = true;
+                ((SQLite.SQLiteConnection)uow.AsyncConnection.GetConnection()).Update(document);
+            }));
+
+            var manager = Show<DocumentsManagerViewModel>(host, NavigationTypeKey.GoToDocumentDownloadManager, null);
+            Assert.True(host.RunUntil(() => manager.Groups.Any(row => row.Text == Brochure && row.IsUpdated), TimeSpan.FromSeconds(30)), "no update offered");
+            manager.Groups.Single(row => row.Text == Brochure).CheckCommand.Execute(null);
+            Assert.Contains(MenuAction.Download, manager.SelectMenuActions());
+            manager.DownloadCommand.Execute(null);
+            Assert.True(host.RunUntil(() => local.GetDocument("DOC-101", "1")?.ChangedDate == changed.Ticks && !Resolver.Resolve<IWaitableDocumentDownloadManager>().Items.Any(),
+                TimeSpan.FromSeconds(30)), "not downloaded again");
+            Assert.Equal(Backend("doc-101.pdf"), File.ReadAllBytes(local.GetDocument("DOC-101", "1").LocalPath));
+            Assert.False(File.Exists(first));
+            Assert.Empty(local.DocumentUpdates());
+        }
+
         #region helpers
 
         private static T Show<T>(AndroidHost host, NavigationTypeKey key, object parameter)
