@@ -36,15 +36,13 @@ namespace VelbeVik.Services.Update.JobsSpecific
         }
 
         /// <summary>
-        /// Stores the snapshot version of the documents just written, in the update copy, and the
-        /// update id that the next update asks for the changes after.
+        /// Stores the snapshot version of the documents just written, in the update copy.
         /// </summary>
         public static async Task UpdateSnapshotVersionAsync(int snapshotVersion)
         {
             using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
             {
                 await new ClientSettingsRepository(uow).InsertOrReplace(new ClientSetting(ClientSettingType.DocumentSnapshotVersion, snapshotVersion.ToString()));
-                await new ClientSettingsRepository(uow).InsertOrReplace(new ClientSetting(ClientSettingType.DocumentUpdateId, snapshotVersion.ToString()));
             }
         }
     }
