@@ -49,10 +49,10 @@ namespace VelbeVik.Tests.Documents
             Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no recent documents");
             Assert.Equal(new[] { Manual, Brochure }, Titles(section).OrderBy(t => t));
 
-            var industry = section.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2");
-            industry.Elements.Single().IsSelected = true;
+            var application = section.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2").Elements.Single(e => e.ContentKey.ContentKey == "APP-1");
+            application.IsSelected = true;
             Assert.Equal(new[] { Manual }, Search(host, section, null));
-            industry.IsSelected = false;
+            application.IsSelected = false;
             section.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myProducts").IsSelected = true;
             Assert.Equal(new[] { Manual, Brochure }, Search(host, section, null));
             Searched(host, section, () => section.ResetSelectedCategories.Execute(null));
@@ -72,10 +72,10 @@ namespace VelbeVik.Tests.Documents
             Assert.True(host.RunUntil(() => browser.Items.Any(), TimeSpan.FromSeconds(30)), "no recent documents");
             Assert.Equal(new[] { Brochure, Manual }, Titles(browser));
 
-            var industry = browser.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2");
-            industry.IsSelected = true;
+            var application = browser.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2").Elements.Single(e => e.ContentKey.ContentKey == "APP-1");
+            application.IsSelected = true;
             Assert.Equal(new[] { Manual }, Search(host, browser, null));
-            industry.IsSelected = false;
+            application.IsSelected = false;
             Search(host, browser, null);
 
             browser.SortByNameCommand.Execute(true);
