@@ -172,9 +172,9 @@ namespace VelbeVik.Tests.Documents
 
             // A user who is not signed in gets no internal document, wherever it is opened from.
             var opening = Resolver.Resolve<INavigator>().ShowDocument(Document("DOC-102"));
-            Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), TimeSpan.FromSeconds(30)), "no message");
-            var refused = AndroidSystem.Dialogs.Single();
-            Assert.Equal("MessageBox_CannotDownloadFile_Title".Localize(), refused.Message);
+            string message = "MessageBox_CannotDownloadFile_Title".Localize();
+            Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(d => d.IsShowing && d.Message == message), TimeSpan.FromSeconds(30)), "no message");
+            var refused = AndroidSystem.Dialogs.Single(d => d.IsShowing && d.Message == message);
             refused.Answer(refused.Buttons.Single());
             host.Wait(opening);
             Assert.True(host.RunUntil(() => Viewer() == null, TimeSpan.FromSeconds(30)), "the viewer stays open");
