@@ -6,10 +6,8 @@ using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Navigation;
-using VelbeVik.Services.Base.Repository;
-using VelbeVik.Services.Base.UnitOfWork;
-using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.UserProfile;
+using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.MyProfile;
 using VelbeVik.SubViews.Settings;
 using VelbeVik.Tests.FirstRun;
@@ -22,7 +20,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J41 and J42: a partner signs in through the backend's sign-in page and lands on My Profile, whose lists are
         /// the backend's configuration; a chosen industry and product group are saved and reach the backend with the
-        /// user's registration. Signing out in Settings clears the user and opens the backend's sign-out page.
+        /// user's registration, and the menu offers My Profile. Signing out in Settings clears the user, opens the backend's
+        /// sign-out page and takes My Profile off the menu.
         /// </summary>
         [Fact]
         public void APartnerSignsIn_SavesTheProfileToTheBackend_AndSignsOut()
@@ -43,24 +42,17 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal("ProductGroupBreakers", (string)registered["SelectedProductGroupKeys"][0]);
             Assert.Equal(new[] { "IndustriesUtilities" }, Resolver.Resolve<IUserProfileService>().GetCurrentProfile().SelectedIndustryKeys);
 
-            // The sign-out asks whether the user has portfolios, Favourites among them. Favourites are to come with the
-            // predefined portfolios, which nothing stores yet (issue 23); until then the test stores the row.
-            host.Wait(Task.Run(async () =>
-            {
-                using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())
-                {
-                    if (new PortfolioIsolatedRepository(uow).GetFavorites() == null)
-                    {
-                        await new Repository<Portfolio>(uow).Insert(new Portfolio { Name = "Favorites", Gid = Guid.NewGuid().ToString("N"), IsPredefined = true, CreateDate = DateTime.UtcNow });
-                    }
-                }
-            }));
+            Assert.Contains(MenuKeys(), key => Equals(key, NavigationTypeKey.GoToMyProfile));
+
             var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
             Assert.True(host.RunUntil(() => settings.LogoutCommand.CanExecute(null), TimeSpan.FromSeconds(30)));
             string signOutPage = host.Browse(() => settings.LogoutCommand.Execute(null));
             Assert.StartsWith(AppSession.Backend.BaseUrl + "login_sts/logout/", signOutPage);
             Assert.False(authentication.IsUserLoggedIn);
+            Assert.DoesNotContain(MenuKeys(), key => Equals(key, NavigationTypeKey.GoToMyProfile));
         }
+
+        private static object[] MenuKeys() => Resolver.Resolve<HamburgerViewContext>().Sections.SelectMany(s => s.MenuItems).Select(i => i.CommandParameter).ToArray();
 
         /// <summary>What the backend keeps of the signed-in user's registration (notifications/getInfo).</summary>
         private static async Task<JsonNode> Registration(string token)

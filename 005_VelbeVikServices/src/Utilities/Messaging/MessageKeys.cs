@@ -67,7 +67,6 @@ namespace VelbeVik.Services.Utilities.Messaging
         OpenDocumentationFilters,
         PortfolioChanged,
         PortfolioDataChanged,
-        RefreshAccessKey,
         RefreshViews,
         ReloadDocuments,
         SetFiltersPaneMargin,
@@ -77,7 +76,6 @@ namespace VelbeVik.Services.Utilities.Messaging
         ShowSearchCancelButton,
         SysLocalized,
         TrainingsChanged,
-        UserLoggedOut,
         UserMessageChanged,
         WhatsNewRead,
         OnBackButtonPress,
@@ -92,6 +90,10 @@ namespace VelbeVik.Services.Utilities.Messaging
         CBNavigationBack = NavigationBack,
         BackClosePage = NavigationBack,
         UpdateFinished = UpdateCompleted,
-        OnSystemBackNavigation = SystemBackPressed
+        OnSystemBackNavigation = SystemBackPressed,
+
+        // The login service and settings send the login state under one name, the menu listens under another.
+        RefreshAccessKey = UserLoggedStateChanged,
+        UserLoggedOut = UserLoggedStateChanged
     }
 }
