@@ -34,7 +34,7 @@ namespace VelbeVik.Services.Document
                 null,
                 localDocument.Name,
                 localDocument.Gid.ToString("N"),
-                LinkedItemType.Document,
+                LinkedItemType.LocalDocument,
                 true,
                 false,
                 PortfolioKind.Standard,

@@ -136,10 +136,26 @@ namespace VelbeVik.Tests.Documents
                 section.Items.Single(item => item.Text == Manual).CheckCommand.Execute(null);
                 section.AddCommand.Execute(null);
                 Assert.True(host.RunUntil(() => (AppSession.BoundModel as MySelectionFilterViewModel)?.CanSort == false, TimeSpan.FromSeconds(30)), "My Selection is not adding");
-
-                // The product page's documents: its "show all" opens them.
+                // The user makes a portfolio for it with "+", then puts the brochure in with the row's own "add" button.
                 var navigator = Resolver.Resolve<INavigator>();
                 Assert.True(host.RunUntil(() => !navigator.IsBusy, TimeSpan.FromSeconds(30)), "the navigator stays busy");
+                ((MySelectionFilterViewModel)AppSession.BoundModel).AddItemCommand.Execute(null);
+                Assert.True(host.RunUntil(() => AppSession.BoundModel is PortfolioDraftViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no new portfolio");
+                ((PortfolioDraftViewModel)AppSession.BoundModel).SavePortfolioCommand.Execute(new PortfolioDraftItem { Name = "Visit" });
+                Assert.True(host.RunUntil(() => AppSession.BoundModel == section && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the section");
+                section.Items.Single(item => item.Text == Brochure).Item.AddItemCommand.Execute(null);
+                Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "My Selection is not adding");
+                var adding = (MySelectionFilterViewModel)AppSession.BoundModel;
+                adding.ShowItemCommand.Execute(adding.Items.Single(item => item.Text == "Visit"));
+                Assert.True(host.RunUntil(() => AppSession.BoundModel == section && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the section");
+                host.Wait(navigator.ShowView(NavigationTypeKey.MySelectionList));
+                Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no My Selection");
+                var mySelection = (MySelectionFilterViewModel)AppSession.BoundModel;
+                mySelection.ShowItemCommand.Execute(mySelection.Items.Single(item => item.Text == "Visit"));
+                Assert.True(host.RunUntil(() => (AppSession.BoundModel as PortfolioViewModel)?.Items.Count() == 2 && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "the portfolio does not list both documents");
+                Assert.Equal(new[] { Manual, Brochure }, ((PortfolioViewModel)AppSession.BoundModel).Items.Select(item => item.Text));
+
+                // The product page's documents: its "show all" opens them.
                 host.Wait(navigator.GoBackToTheDashboard());
                 var product = host.Wait(Task.Run(() => Resolver.Resolve<INavigationElementService>().GetForContentKey("9AAC100109C", true, false)));
                 host.Wait(navigator.ShowView(product, true));
