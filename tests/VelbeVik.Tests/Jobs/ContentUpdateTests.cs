@@ -27,8 +27,9 @@ namespace VelbeVik.Tests.Jobs
     {
         /// <summary>
         /// J43: the backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
-        /// updates off, the automatic check finds it, the menu's Update screen lists the new content, and "Update now"
-        /// downloads it and returns to the dashboard, with the new tile stored.
+        /// updates off, the automatic check finds nothing new on the first run's unchanged content, then finds the new
+        /// version; the menu's Update screen lists the new content, and "Update now" downloads it and returns to the
+        /// dashboard, with the new tile stored.
         /// </summary>
         [Fact]
         public void AfterTheBackendsVersionChanges_TheCheckFindsIt_AndUpdateNowDownloadsIt()
@@ -51,6 +52,9 @@ namespace VelbeVik.Tests.Jobs
                 using var host = AppSession.Start();
                 var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
                 settings.AutomaticUpdateIsSelected = false;
+                var checker = Resolver.Resolve<IUpdateCheckerService>();
+                host.Wait(checker.UpdateCheckerLoop());
+                Assert.Equal(ContentStatus.UpToDate, checker.UpdateStatus);
                 // The app's server (the configuration's server and CDN lists) now answers with the new content.
                 string sources = "[{\"Key\":\"Global\",\"Value\":\"" + later + "\"}]";
                 host.Wait(Task.Run(async () =>
@@ -63,7 +67,6 @@ namespace VelbeVik.Tests.Jobs
                 }));
                 Resolver.Resolve<IUrlGenerator>().UpdateBaseServerFromSettings();
 
-                var checker = Resolver.Resolve<IUpdateCheckerService>();
                 host.Wait(checker.UpdateCheckerLoop());
                 Assert.Equal(ContentStatus.UpdateAvailable, checker.UpdateStatus);
 

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio;
 using PortfolioContent = DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent;
 using Newtonsoft.Json;
+using VelbeVik.Services.ClientSettings;
 using VelbeVik.Services.Download;
 using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.StartupAndConfig;
@@ -52,7 +53,8 @@ namespace VelbeVik.Services.Update.JobsSpecific
         /// <summary>
         /// Uploads the changed portfolios and keeps them, now unchanged, in the update copy, with
         /// the user's other portfolios as the server holds them; then stores the predefined
-        /// portfolios (key documents among them) and, when the store has none yet, the favourites.
+        /// portfolios (key documents among them) and, when the store has none yet, the favourites,
+        /// with the server's tags of the portfolios stored.
         /// False when no user is logged in or the upload fails; the caller then keeps the local ones.
         /// </summary>
         public static async Task<bool> SynchronizePersonalPortfoliosAsync(CancellationToken token)
@@ -70,6 +72,13 @@ namespace VelbeVik.Services.Update.JobsSpecific
             }
 
             await _predefinedPortfolioService.InsertPredefinedPortfoliosToDb(portfolios);
+            // The version check compares these tags with the server's, so the portfolios stored
+            // here do not count as changed.
+            await EtagSpecificJob.UpdateETagAsync(null, ClientSettingType.PredefiniedPortfolioEtag, false, token);
+            if (upload.Item1)
+            {
+                await EtagSpecificJob.UpdateETagAsync(null, ClientSettingType.UserPortfolioEtag, false, token);
+            }
             return upload.Item1;
         }
 
