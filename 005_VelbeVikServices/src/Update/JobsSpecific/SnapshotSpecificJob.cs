@@ -37,10 +37,16 @@ namespace VelbeVik.Services.Update.JobsSpecific
 
         /// <summary>
         /// Stores the snapshot version of the documents just written, in the update copy, and the
-        /// same update id as the one that the next update asks the changes after.
+        /// same update id as the one that the next update asks the changes after. An update whose
+        /// documents had no changes brings no id (0) and leaves the stored ones.
         /// </summary>
         public static async Task UpdateSnapshotVersionAsync(int snapshotVersion)
         {
+            if (snapshotVersion == 0)
+            {
+                return;
+            }
+
             using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
             {
                 await new ClientSettingsRepository(uow).InsertOrReplace(new ClientSetting(ClientSettingType.DocumentSnapshotVersion, snapshotVersion.ToString()));
