@@ -95,6 +95,9 @@ namespace VelbeVik.Tests.FirstRun
                 WithStoreClosed(() => Copy(firstRun, store));
                 _store = store;
             }
+            // An update that the last test's app began (a sign-in sync) goes on after its host is gone, through the jobs'
+            // statics that the next app takes over: it ends first.
+            Looper.MainLooper.RunUntil(() => _lastApp?.Resolve<IUpdateService>().IsDuringUpdate != true, TimeSpan.FromSeconds(60));
             string data = NewDataDir("job");
             Copy(_store, data);
             var host = new AndroidHost(data, output ?? (_ => { }));
