@@ -20,7 +20,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         DOCUMENT = Document,
         None = 9,
         Content = 10,
-        ContentPackage = 11,
+        ContentPackage = SubProduct,
         DRAVEVIO_DOCUMENT = 12,
         DRAVEVIO_DOCUMENT_PART = 13,
         DRAVEVIO_DOCUMENT_PART_PAGE = 14,
@@ -35,7 +35,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         PredefinedFolder = Folder,
         PredefinedSubproduct = SubProduct,
         ProductComponent = 25,
-        User = 26,
+        User = ContentItem,
         UserDocument = 27
     }
 }

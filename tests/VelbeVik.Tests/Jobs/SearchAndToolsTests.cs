@@ -17,6 +17,7 @@ using VelbeVik.SubViews.EFinder;
 using VelbeVik.SubViews.FullTextSearch;
 using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.Others;
+using VelbeVik.SubViews.Portfolios;
 using VelbeVik.SubViews.PriceList;
 using VelbeVik.SubViews.Products;
 using VelbeVik.SubViews.Products.SubProduct;
@@ -73,6 +74,15 @@ namespace VelbeVik.Tests.Jobs
             Type(host, "switch");
             Assert.True(host.RunUntil(() => online != null, TimeSpan.FromSeconds(30)), "no search");
             Assert.Equal(new[] { "Product brochure", "Switches", "Wall switch", "Water treatment" }, Hits());
+            // The user adds a document and a product hit to My Selection, in a portfolio made there with "+".
+            var navigator = Resolver.Resolve<INavigator>();
+            search.ViewItems.OfType<SearchViewItem>().Where(i => i.Text == "Product brochure" || i.Text == "Wall switch").ToList().ForEach(i => i.CheckCommand.Execute(null));
+            search.AddCommand.Execute(null);
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "My Selection is not adding");
+            ((MySelectionFilterViewModel)AppSession.BoundModel).AddItemCommand.Execute(null);
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is PortfolioDraftViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no new portfolio");
+            ((PortfolioDraftViewModel)AppSession.BoundModel).SavePortfolioCommand.Execute(new PortfolioDraftItem { Name = "Found" });
+            Assert.True(host.RunUntil(() => AppSession.BoundModel == search && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the search");
 
             online = null;
             Type(host, "zzzz");
@@ -86,8 +96,22 @@ namespace VelbeVik.Tests.Jobs
             Type(host, "breaker");
             Assert.True(host.RunUntil(() => search.ViewItems.OfType<DownloadableSearchGroupViewItem>().SingleOrDefault()?.Count == 2, TimeSpan.FromSeconds(30)), "no online count");
             search.ViewItems.OfType<DownloadableSearchGroupViewItem>().Single().ItemClickCommand.Execute(null);
-            Assert.True(host.RunUntil(() => AppSession.BoundModel is SearchShowMoreViewModel more && more.ViewItems.Count == 2, TimeSpan.FromSeconds(30)), "no online hits");
-            Assert.Equal(new[] { "Circuit breaker 16A", "Circuit breaker 32A" }, ((SearchShowMoreViewModel)AppSession.BoundModel).ViewItems.Select(i => i.Text));
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is SearchShowMoreViewModel more && more.ViewItems.Count == 2 && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no online hits");
+            var more = (SearchShowMoreViewModel)AppSession.BoundModel;
+            Assert.Equal(new[] { "Circuit breaker 16A", "Circuit breaker 32A" }, more.ViewItems.Select(i => i.Text));
+            // An online sub-product goes into the same portfolio, picked in My Selection; the portfolio lists all three.
+            more.ViewItems.First().CheckCommand.Execute(null);
+            more.AddCommand.Execute(null);
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "My Selection is not adding");
+            var adding = (MySelectionFilterViewModel)AppSession.BoundModel;
+            adding.ShowItemCommand.Execute(adding.Items.Single(item => item.Text == "Found"));
+            Assert.True(host.RunUntil(() => AppSession.BoundModel == more && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the hits");
+            host.Wait(navigator.ShowView(NavigationTypeKey.MySelectionList));
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no My Selection");
+            var mySelection = (MySelectionFilterViewModel)AppSession.BoundModel;
+            mySelection.ShowItemCommand.Execute(mySelection.Items.Single(item => item.Text == "Found"));
+            Assert.True(host.RunUntil(() => (AppSession.BoundModel as PortfolioViewModel)?.Items.Count() == 3 && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "the portfolio does not list the hits");
+            Assert.Equal(new[] { "Circuit breaker 16A", "Product brochure", "Wall switch" }, ((PortfolioViewModel)AppSession.BoundModel).Items.Select(item => item.Text).OrderBy(t => t));
             GC.KeepAlive(onlineEnded);
             // The list's progress bar animates for as long as it lives, and the host waits for an idle main loop at its end.
             Tree(host.MainPage).OfType<ConnectProgressBar>().ToList().ForEach(p => p.CancelAnimation());
