@@ -42,9 +42,10 @@ namespace VelbeVik.Services.Document
 
             foreach (var portfolioContent in portfolioContents)
             {
-                // Only catalogue documents are synced; user documents and other content types are
-                // skipped.
-                if (portfolioContent.ContentType == DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Document)
+                // Only catalogue documents are synced (a documentation row marks its favourite
+                // AnyDocumentation); user documents and other content types are skipped.
+                if (portfolioContent.ContentType == DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Document
+                    || portfolioContent.ContentType == DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.AnyDocumentation)
                 {
                     // Content keys look like "personalCode^docId"; the part id is taken from the
                     // content itself, not the key.

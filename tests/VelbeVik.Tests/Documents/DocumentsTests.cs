@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Android.Content;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
@@ -10,11 +13,13 @@ using Stubs.AndroidHost;
 using VelbeVik.Base.ContextMenu;
 using VelbeVik.Navigator;
 using VelbeVik.Pages.Browser;
+using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Document;
 using VelbeVik.Services.Download.AsyncManager;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Portfolio;
 using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.SubViews.DocumentsBrowser;
 using VelbeVik.SubViews.Documents;
@@ -169,6 +174,29 @@ namespace VelbeVik.Tests.Documents
             {
                 AndroidSystem.ExternalIntent -= sent;
             }
+        }
+
+        /// <summary>
+        /// A signed-in user's favourite stays a favourite through the sync, which takes the favourites back from the
+        /// backend and flags their documents again.
+        /// </summary>
+        [Fact]
+        public void AFavouriteStaysAFavouriteThroughTheSignedInUsersSync()
+        {
+            using var host = AppSession.Start();
+            // a new user of the backend, whose portfolios no other test touches
+            using var backend = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
+            var login = JsonNode.Parse(host.Wait(backend.PostAsync("login", new StringContent("{\"username\":\"" + Guid.NewGuid().ToString("N") + "\"}", Encoding.UTF8, "application/json")))
+                .Content.ReadAsStringAsync().Result);
+            host.Wait(Resolver.Resolve<IAuthenticationManager>().SaveLoginData(new LoginResult { ClientAuthenticationToken = (string)login["ClientAuthenticationToken"], UserId = (int)login["UserId"] }));
+            var section = Show<BaseDocumentationSectionViewModel>(host, NavigationTypeKey.GoToDocumentCategories, string.Empty);
+            Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no documents");
+            section.Items.Single(item => item.Text == Brochure).Item.ChangeFavoriteStatusCommand.Execute(null);
+            var portfolios = Resolver.Resolve<IPortfolioService>();
+            Assert.True(host.RunUntil(() => portfolios.GetPortfolioItems(portfolios.GetFavoritesDocumentationSection().Result).Any(), TimeSpan.FromSeconds(30)), "not in the favourites");
+
+            host.Wait(Resolver.Resolve<IPortfolioSynchronizationService>().SynchronizePortfoliosAsync());
+            Assert.True(Document("DOC-101").Favorite, "the sync left the document unflagged");
         }
 
         [Fact]
