@@ -792,6 +792,7 @@ namespace VelbeVik.Services.Update
                     {
                         _importer.Import(_authenticationManager.IsUserLoggedIn);
                     }
+                    await PortfolioSpecificJob.StorePortfoliosAsync(_currentCancellationToken);
 
                     await _localDocumentService.CleanupDocumentsWithoutMetadata(true);
                     var progressReporter = new ProgressReporter(updateJobProgressReporter, UpdateJob.SubProductUpdate, totalJobsForProgressReporter, completedJobs);

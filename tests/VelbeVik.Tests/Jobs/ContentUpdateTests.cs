@@ -6,15 +6,19 @@ using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Enums;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using VelbeVik.Navigator;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.ClientSettings;
 using VelbeVik.Services.DashboardDynamicTiles;
+using VelbeVik.Services.Document;
 using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.Services.Update;
 using VelbeVik.Services.Update.Model;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.NewContent;
 using VelbeVik.SubViews.Settings;
@@ -29,7 +33,8 @@ namespace VelbeVik.Tests.Jobs
         /// J43: the backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
         /// updates off, the automatic check finds nothing new on the first run's unchanged content, then finds the new
         /// version; the menu's Update screen lists the new content, and "Update now" downloads it and returns to the
-        /// dashboard, with the new tile stored.
+        /// dashboard, with the new tile stored. A favourite that a user who is not signed in marked stays one, in one
+        /// favourites section.
         /// </summary>
         [Fact]
         public void AfterTheBackendsVersionChanges_TheCheckFindsIt_AndUpdateNowDownloadsIt()
@@ -50,6 +55,11 @@ namespace VelbeVik.Tests.Jobs
                 string later = line.Substring(line.IndexOf("http", StringComparison.Ordinal)).Split(',')[0].Trim() + "/";
 
                 using var host = AppSession.Start();
+                host.Wait(Resolver.Resolve<INavigator>().ShowRootView(NavigationTypeKey.GoToDocumentCategories, string.Empty));
+                var section = host.Shows<BaseDocumentationSectionViewModel>();
+                Assert.True(host.RunUntil(() => section.Items.Any(), TimeSpan.FromSeconds(30)), "no documents");
+                section.Items.Single(item => item.Item.DocumentItem.DravevioDocumentId == "DOC-101").Item.ChangeFavoriteStatusCommand.Execute(null);
+                Assert.True(host.RunUntil(() => Resolver.Resolve<IPortfolioService>().GetPortfolioItems(Resolver.Resolve<IPortfolioService>().GetFavoritesDocumentationSection().Result).Any(), TimeSpan.FromSeconds(30)), "not in the favourites");
                 var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
                 settings.AutomaticUpdateIsSelected = false;
                 var checker = Resolver.Resolve<IUpdateCheckerService>();
@@ -84,6 +94,11 @@ namespace VelbeVik.Tests.Jobs
                     }
                 })));
                 Assert.Equal("Catalogue 2027", Resolver.Resolve<IDashboardUrlTileService>().GetDashboardUrlTiles().Single().Label);
+                using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())
+                {
+                    Assert.True(new DocumentItemRepository(uow).Get("DOC-101", "1").Favorite, "the update cleared the favourite");
+                    Assert.Equal(1, uow.AsyncConnection.GetConnection().Table<VelbeVik.Services.Portfolio.Portfolio>().Count(p => p.Name == "FavoritesDocumentationSection"));
+                }
             }
             finally
             {

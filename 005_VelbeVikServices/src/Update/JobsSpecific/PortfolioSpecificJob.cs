@@ -50,17 +50,35 @@ namespace VelbeVik.Services.Update.JobsSpecific
             return JsonConvert.SerializeObject(GetPortfoliosToUpload()).Length;
         }
 
+        private static List<PredefinedPortfolio> _userPortfolios = new List<PredefinedPortfolio>();
+
         /// <summary>
         /// Uploads the changed portfolios and keeps them, now unchanged, in the update copy, with
-        /// the user's other portfolios as the server holds them; then stores the predefined
-        /// portfolios (key documents among them) and, when the store has none yet, the favourites,
-        /// with the server's tags of the portfolios stored.
+        /// the server's tag of the user's portfolios stored; the user's other portfolios as the
+        /// server holds them wait for StorePortfoliosAsync.
         /// False when no user is logged in or the upload fails; the caller then keeps the local ones.
         /// </summary>
         public static async Task<bool> SynchronizePersonalPortfoliosAsync(CancellationToken token)
         {
             var upload = await UploadPersonalPortfoliosAsync(token);
-            var portfolios = upload.Item2;
+            _userPortfolios = upload.Item2;
+            if (upload.Item1)
+            {
+                await EtagSpecificJob.UpdateETagAsync(null, ClientSettingType.UserPortfolioEtag, false, token);
+            }
+            return upload.Item1;
+        }
+
+        /// <summary>
+        /// Once the user's own portfolios are in the update copy (uploaded or imported), stores the
+        /// user's other portfolios from the sync, the predefined portfolios (key documents among
+        /// them) and, when the store has none yet, the favourites, with the server's tag of the
+        /// predefined portfolios stored; the favourite documents are then flagged from the
+        /// favourites section that the copy holds.
+        /// </summary>
+        public static async Task StorePortfoliosAsync(CancellationToken token)
+        {
+            var portfolios = _userPortfolios;
             portfolios.AddRange(await _downloadService.GetAsync<List<PredefinedPortfolio>>(_urlGenerator.GetPortfoliosDownloadUrl(), UrlType.Relative, token)
                                 ?? new List<PredefinedPortfolio>());
             using (var uow = _unitOfWorkFactory.Create())
@@ -72,14 +90,9 @@ namespace VelbeVik.Services.Update.JobsSpecific
             }
 
             await _predefinedPortfolioService.InsertPredefinedPortfoliosToDb(portfolios);
-            // The version check compares these tags with the server's, so the portfolios stored
+            // The version check compares this tag with the server's, so the portfolios stored
             // here do not count as changed.
             await EtagSpecificJob.UpdateETagAsync(null, ClientSettingType.PredefiniedPortfolioEtag, false, token);
-            if (upload.Item1)
-            {
-                await EtagSpecificJob.UpdateETagAsync(null, ClientSettingType.UserPortfolioEtag, false, token);
-            }
-            return upload.Item1;
         }
 
         private static async Task<Tuple<bool, List<PredefinedPortfolio>>> UploadPersonalPortfoliosAsync(CancellationToken token)
