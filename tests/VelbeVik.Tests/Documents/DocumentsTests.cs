@@ -27,6 +27,7 @@ using VelbeVik.SubViews.DocumentsManager;
 using VelbeVik.SubViews.Portfolios;
 using VelbeVik.SubViews.Products;
 using VelbeVik.Tests.FirstRun;
+using VelbeVik.Tests.Jobs;
 using Xunit;
 
 namespace VelbeVik.Tests.Documents
@@ -149,16 +150,8 @@ namespace VelbeVik.Tests.Documents
                 ((PortfolioDraftViewModel)AppSession.BoundModel).SavePortfolioCommand.Execute(new PortfolioDraftItem { Name = "Visit" });
                 Assert.True(host.RunUntil(() => AppSession.BoundModel == section && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the section");
                 section.Items.Single(item => item.Text == Brochure).Item.AddItemCommand.Execute(null);
-                Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "My Selection is not adding");
-                var adding = (MySelectionFilterViewModel)AppSession.BoundModel;
-                adding.ShowItemCommand.Execute(adding.Items.Single(item => item.Text == "Visit"));
-                Assert.True(host.RunUntil(() => AppSession.BoundModel == section && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the section");
-                host.Wait(navigator.ShowView(NavigationTypeKey.MySelectionList));
-                Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no My Selection");
-                var mySelection = (MySelectionFilterViewModel)AppSession.BoundModel;
-                mySelection.ShowItemCommand.Execute(mySelection.Items.Single(item => item.Text == "Visit"));
-                Assert.True(host.RunUntil(() => (AppSession.BoundModel as PortfolioViewModel)?.Items.Count() == 2 && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "the portfolio does not list both documents");
-                Assert.Equal(new[] { Manual, Brochure }, ((PortfolioViewModel)AppSession.BoundModel).Items.Select(item => item.Text));
+                host.AddToPortfolio("Visit", section);
+                Assert.Equal(new[] { Manual, Brochure }, host.PortfolioItems("Visit", 2));
 
                 // The product page's documents: its "show all" opens them.
                 host.Wait(navigator.GoBackToTheDashboard());

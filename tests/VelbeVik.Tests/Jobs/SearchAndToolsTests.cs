@@ -102,16 +102,8 @@ namespace VelbeVik.Tests.Jobs
             // An online sub-product goes into the same portfolio, picked in My Selection; the portfolio lists all three.
             more.ViewItems.First().CheckCommand.Execute(null);
             more.AddCommand.Execute(null);
-            Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "My Selection is not adding");
-            var adding = (MySelectionFilterViewModel)AppSession.BoundModel;
-            adding.ShowItemCommand.Execute(adding.Items.Single(item => item.Text == "Found"));
-            Assert.True(host.RunUntil(() => AppSession.BoundModel == more && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the hits");
-            host.Wait(navigator.ShowView(NavigationTypeKey.MySelectionList));
-            Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no My Selection");
-            var mySelection = (MySelectionFilterViewModel)AppSession.BoundModel;
-            mySelection.ShowItemCommand.Execute(mySelection.Items.Single(item => item.Text == "Found"));
-            Assert.True(host.RunUntil(() => (AppSession.BoundModel as PortfolioViewModel)?.Items.Count() == 3 && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "the portfolio does not list the hits");
-            Assert.Equal(new[] { "Circuit breaker 16A", "Product brochure", "Wall switch" }, ((PortfolioViewModel)AppSession.BoundModel).Items.Select(item => item.Text).OrderBy(t => t));
+            host.AddToPortfolio("Found", more);
+            Assert.Equal(new[] { "Circuit breaker 16A", "Product brochure", "Wall switch" }, host.PortfolioItems("Found", 3).OrderBy(t => t));
             GC.KeepAlive(onlineEnded);
             // The list's progress bar animates for as long as it lives, and the host waits for an idle main loop at its end.
             Tree(host.MainPage).OfType<ConnectProgressBar>().ToList().ForEach(p => p.CancelAnimation());

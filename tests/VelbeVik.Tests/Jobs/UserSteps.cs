@@ -20,6 +20,7 @@ using VelbeVik.Services.Update;
 using VelbeVik.Services.Update.JobsSpecific;
 using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.MyProfile;
+using VelbeVik.SubViews.Portfolios;
 using VelbeVik.SubViews.Settings;
 using VelbeVik.Tests.FirstRun;
 using Xamarin.Forms;
@@ -40,6 +41,24 @@ namespace VelbeVik.Tests.Jobs
                 .Single(i => Equals(i.CommandParameter, keyOrText) || Equals(i.Text, keyOrText));
             item.Command.Execute(item.CommandParameter);
             return host.Shows<T>();
+        }
+
+        /// <summary>In My Selection, opened to add the items ticked on the screen that the user came from, picks the portfolio they go into.</summary>
+        public static void AddToPortfolio(this AndroidHost host, string portfolio, object from)
+        {
+            var adding = host.Shows<MySelectionFilterViewModel>();
+            adding.ShowItemCommand.Execute(adding.Items.Single(item => item.Text == portfolio));
+            Assert.True(host.RunUntil(() => AppSession.BoundModel == from && !Resolver.Resolve<INavigator>().IsBusy, TimeSpan.FromSeconds(30)), "not back where the items were added");
+        }
+
+        /// <summary>Opens My Selection and in it the portfolio, once it lists count items; their titles.</summary>
+        public static IEnumerable<string> PortfolioItems(this AndroidHost host, string portfolio, int count)
+        {
+            host.Wait(Resolver.Resolve<INavigator>().ShowView(NavigationTypeKey.MySelectionList));
+            var mySelection = host.Shows<MySelectionFilterViewModel>();
+            mySelection.ShowItemCommand.Execute(mySelection.Items.Single(item => item.Text == portfolio));
+            Assert.True(host.RunUntil(() => (AppSession.BoundModel as PortfolioViewModel)?.Items.Count() == count && !Resolver.Resolve<INavigator>().IsBusy, TimeSpan.FromSeconds(30)), "the portfolio does not list its " + count + " items");
+            return ((PortfolioViewModel)AppSession.BoundModel).Items.Select(item => item.Text);
         }
 
         /// <summary>Runs until the navigator is idle on a view bound to T; that view model.</summary>
