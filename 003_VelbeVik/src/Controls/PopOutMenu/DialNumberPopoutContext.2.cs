@@ -1,5 +1,4 @@
 using VelbeVik.Utilities;
-using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

@@ -1,6 +1,5 @@
 using VelbeVik.SubViews.Settings;
 using VelbeVik.Utilities;
-using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

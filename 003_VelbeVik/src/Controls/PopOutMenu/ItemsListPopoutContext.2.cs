@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VelbeVik.Utilities;
-using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

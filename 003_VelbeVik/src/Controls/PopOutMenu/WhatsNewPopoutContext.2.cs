@@ -3,7 +3,6 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Navigator;
 using VelbeVik.Services.Language;
 using VelbeVik.Utilities;
-using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu
 {

@@ -6,7 +6,6 @@ using VelbeVik.Services.FileSystem;
 using VelbeVik.Services.Share;
 using VelbeVik.Utilities;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
-using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.SubViews.Contact
 {

@@ -7,7 +7,6 @@ using VelbeVik.Utilities.Layout;
 using NGraphics;
 using NGraphics.Interfaces;
 using Xamarin.Forms;
-using VelbeVik.Services.Utilities;
 using Rect = NGraphics.Rect;
 using Size = Xamarin.Forms.Size;
 

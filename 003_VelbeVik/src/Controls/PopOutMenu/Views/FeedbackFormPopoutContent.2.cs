@@ -7,7 +7,6 @@ using VelbeVik.Utilities.Layout;
 using VelbeVik.Services.Language;
 using NGraphics.Interfaces;
 using Xamarin.Forms;
-using VelbeVik.Services.Utilities;
 
 namespace VelbeVik.Controls.PopoutMenu.Views
 {

@@ -8,7 +8,6 @@ using VelbeVik.Utilities.Layout;
 using NGraphics;
 using NGraphics.Interfaces;
 using Xamarin.Forms;
-using VelbeVik.Services.Utilities;
 using ConnectUtils = VelbeVik.Utilities.ConnectUtils;
 using FontStyleProvider = VelbeVik.Utilities.FontStyleProvider;
 using Point = Xamarin.Forms.Point;
