@@ -19,10 +19,7 @@ namespace VelbeVik.Android.IoCImplementations
                 var repo = new AppConfigRepository(uow);
                 AppConfiguration conf = repo.GetByKey(AppConfigKey.AppsFlyerDevKey);
 
-                // When the configuration row or its value is missing, a placeholder literal is
-                // passed instead of a real key.
-                AppsFlyerLib.Instance.StartTracking(Xamarin.Essentials.Platform.CurrentActivity.Application,
-                    string.IsNullOrEmpty(conf?.Value) ? "YOUR_APPSFLYER_DEV_KEY" : conf.Value);
+                AppsFlyerLib.Instance.StartTracking(Xamarin.Essentials.Platform.CurrentActivity.Application, conf?.Value);
             }
         }
     }
