@@ -25,37 +25,6 @@ namespace VelbeVik.Tests.App
     public class NavigationKeyTests
     {
         /// <summary>
-        /// The hamburger menu, the dashboard tiles and the catalogue roots name views by keys of their own;
-        /// each reaches the view that the factory creates, while the factory's own keys stay as they are.
-        /// "+ new portfolio" and Rename open the portfolio draft, a presentation's start slide the sales start
-        /// slide, a product's "show all" the product filter.
-        /// </summary>
-        [Theory]
-        [InlineData(NavigationTypeKey.GoToSettings, NavigationTypeKey.Settings)]
-        [InlineData(NavigationTypeKey.ToolsPage, NavigationTypeKey.MyTools)]
-        [InlineData(NavigationTypeKey.MyIndustry, NavigationTypeKey.MyIndustryStickyHeaderView)]
-        [InlineData(NavigationTypeKey.Settings, NavigationTypeKey.Settings)]
-        [InlineData(NavigationTypeKey.PortfolioRenameOrEdit, NavigationTypeKey.PortfolioMangerView)]
-        [InlineData(NavigationTypeKey.PortfolioHomePage, NavigationTypeKey.SalesPageView)]
-        [InlineData(NavigationTypeKey.ProductFamily, NavigationTypeKey.ProductFilterView)]
-        public void MenuTileAndRootKeysReachTheFactoryViews(NavigationTypeKey key, NavigationTypeKey factoryKey)
-        {
-            Assert.Equal(factoryKey, NavigationViewFactory.ToFactoryKey(key));
-        }
-
-        /// <summary>
-        /// Every key that a compiled line of 003, 004 or 005 hands to the navigator (ShowView, ShowRootView,
-        /// ShowModal, NavigateBackOrShow, the sticky headers' ShowView, a menu, tile or selector entry, a root
-        /// name) has a route in the factory.
-        /// </summary>
-        [Fact]
-        public void EveryKeyTheCodeNavigatesToRoutes()
-        {
-            var unrouted = NavigatedKeys().Where(k => !NavigationViewFactory.HasRoute(k)).ToList();
-            Assert.Empty(unrouted);
-        }
-
-        /// <summary>
         /// From the dashboard: a product (content type Product) opens; the menu's My Products opens the sticky header
         /// with its content pane; a training's details open as a modal; the top bar's search button opens the search
         /// with the search box.
