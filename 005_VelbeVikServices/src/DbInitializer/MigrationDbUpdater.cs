@@ -171,7 +171,7 @@ namespace VelbeVik.Services.DbInitializer
                 using (var t = _unitOfWorkFactory.Create())
                 {
                     var appConfigRepo = new AppConfigRepository(t);
-                    // Return early if the key already exists. The insert below would otherwise
+                    // Return early if the key already exists. The raw INSERT below would otherwise
                     // collide on the Id when the step is forced to run again.
                     var md = appConfigRepo.GetByKey(AppConfigKey.EnhancedProfileMetadataRelationship);
                     //check if the setting is already present in the db
@@ -180,22 +180,28 @@ namespace VelbeVik.Services.DbInitializer
                         return;
                     }
                     
-                    // The stored value is a JSON array of Key/Value pairs.
-                    await appConfigRepo.Insert(new AppConfiguration { Id = AppConfigKey.EnhancedProfileMetadataRelationship, Value =
-                                          "[{ \"Key\": \"ChannelIntegrator\", " +
-                                          "\"Value\": \"Channel_Integrator\" }, " +
-                                          "{ \"Key\": \"ChannelDistributorAnixter\", " +
-                                          "\"Value\": \"Channel_Distributor_Anixter\" }, " +
-                                          "{ \"Key\": \"ChannelDistributor\", " +
-                                          "\"Value\": \"Channel_Distributor\" }, " +
-                                          "{ \"Key\": \"ChannelInstaller\", " +
-                                          "\"Value\": \"Channel_Installer\" }, " +
-                                          "{ \"Key\": \"ChannelOEM\", " +
-                                          "\"Value\": \"Channel_OEM\" }, " +
-                                          "{ \"Key\": \"ChannelConsultant\", " +
-                                          "\"Value\": \"Channel_Consultant\" }, " +
-                                          "{ \"Key\": \"ChannelPanelBuilder\", " +
-                                          "\"Value\": \"Channel_Panel_Builder\" }]" });
+                    var tableName = TableInfoRetriever.GetTableName(typeof(AppConfiguration));
+                    // A positional VALUES list, so it depends on the column order and count of the
+                    // config table. Inside the SQL double-quoted literal, "" stands for one quote
+                    // character. For example, ""Key"" is stored as "Key", so the stored value is a
+                    // JSON array of Key/Value pairs.
+                    var query = new Query($"insert into {tableName} values " +
+                                          $"({((int)AppConfigKey.EnhancedProfileMetadataRelationship)}, " +
+                                          "\"[{ \"\"Key\"\": \"\"ChannelIntegrator\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_Integrator\"\" }, " +
+                                          "{ \"\"Key\"\": \"\"ChannelDistributorAnixter\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_Distributor_Anixter\"\" }, " +
+                                          "{ \"\"Key\"\": \"\"ChannelDistributor\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_Distributor\"\" }, " +
+                                          "{ \"\"Key\"\": \"\"ChannelInstaller\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_Installer\"\" }, " +
+                                          "{ \"\"Key\"\": \"\"ChannelOEM\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_OEM\"\" }, " +
+                                          "{ \"\"Key\"\": \"\"ChannelConsultant\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_Consultant\"\" }, " +
+                                          "{ \"\"Key\"\": \"\"ChannelPanelBuilder\"\", " +
+                                          "\"\"Value\"\": \"\"Channel_Panel_Builder\"\" }]\")");
+                    await t.Execute(query);
                 }
             })),
             new Migration(5, "Add default MyProfile Industries data to Config table", new Task(async () =>
@@ -208,45 +214,48 @@ namespace VelbeVik.Services.DbInitializer
                     {
                         return;
                     }
+                    var tableName = TableInfoRetriever.GetTableName(typeof(AppConfiguration));
                     // IDs are stored as JSON strings. Other and None carry an empty ID. The
                     // separators are the characters written here; changing them changes the stored
                     // text that readers must parse.
-                    await appConfigRepo.Insert(new AppConfiguration { Id = appConfigId, Value =
-            "[{ \"Key\":\u00A0\"Buildings\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Buildings\",\u00A0" +
-                "\"ID\":\u00A0\"8\" }," +
-                "{\"Key\":\u00A0\"DataCenters\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_DataCenters\",\u00A0" +
-                "\"ID\":\u00A0\"7\"}," +
-                "{\"Key\":\u00A0\"OilAndGas\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_OilAndGas\",\u00A0" +
-                "\"ID\":\u00A0\"0\"}," +
-                "{\"Key\":\u00A0\"FoodAndBeverage\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_FoodAndBeverage\",\u00A0" +
-                "\"ID\":\u00A0\"5\"}," +
-                "{\"Key\":\u00A0\"Rail\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Rail\",\u00A0\"ID\":\u00A0\"3\"}," +
-                "{\"Key\":\u00A0\"SolarPower\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_SolarPower\",\u00A0" +
-                "\"ID\":\u00A0\"2\"}," +
-                "{\"Key\":\u00A0\"WindPower\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_WindPower\",\u00A0" +
-                "\"ID\":\u00A0\"1\"}," +
-                "{\"Key\":\u00A0\"EVCharging\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_EVCharging\",\u00A0" +
-                "\"ID\":\u00A0\"6\"}," +
-                "{\"Key\":\u00A0\"Marine\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Marine\",\u00A0" +
-                "\"ID\":\u00A0\"4\"}," +
-                "{\"Key\":\u00A0\"Mining\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Mining\",\u00A0" +
-                "\"ID\":\u00A0\"9\"}," +
-                "{\"Key\":\u00A0\"Pharma\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Pharma\",\u00A0" +
-                "\"ID\":\u00A0\"11\"}," +
-                "{\"Key\":\u00A0\"PowerGeneration\",\u00A0" +
-                "\"Value\":\u00A0\"MyProfile_Industries_PowerGeneration\",\u00A0\"ID\":\u00A0\"12\"}," +
-                "{\"Key\":\u00A0\"PulpAndPaper\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_PulpAndPaper\",\u00A0" +
-                "\"ID\":\u00A0\"13\"}," +
-                "{\"Key\":\u00A0\"Water\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Water\",\u00A0" +
-                "\"ID\":\u00A0\"14\"}," +
-                "{\"Key\":\u00A0\"Cement\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Cement\",\u00A0" +
-                "\"ID\":\u00A0\"10\"}," +
-                "{\"Key\":\u00A0\"IndustryInfra\",\u00A0\"Value\":\u00A0\"MyProfile_Industries_Infra\",\u00A0" +
-                "\"ID\":\u00A0\"26\"}," +
-                "{\"Key\":\u00A0\"Other\",\u00A0" +
-                "\"Value\":\u00A0\"MyProfile_Industries_Other\",\u00A0\"ID\":\u00A0\"\"}," +
-            "{\"Key\":\u00A0\"None\",\u00A0" +
-                "\"Value\":\u00A0\"MyProfile_Industries_NoneOrNA\",\u00A0\"ID\":\u00A0\"\"}]" });
+                    var query = new Query($"insert into {tableName} values " +
+                                          $"({(int)appConfigId}, " +
+            "\"[{ \"\"Key\"\":\u00A0\"\"Buildings\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Buildings\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"8\"\" }," +
+                "{\"\"Key\"\":\u00A0\"\"DataCenters\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_DataCenters\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"7\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"OilAndGas\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_OilAndGas\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"0\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"FoodAndBeverage\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_FoodAndBeverage\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"5\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Rail\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Rail\"\",\u00A0\"\"ID\"\":\u00A0\"\"3\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"SolarPower\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_SolarPower\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"2\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"WindPower\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_WindPower\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"1\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"EVCharging\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_EVCharging\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"6\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Marine\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Marine\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"4\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Mining\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Mining\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"9\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Pharma\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Pharma\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"11\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"PowerGeneration\"\",\u00A0" +
+                "\"\"Value\"\":\u00A0\"\"MyProfile_Industries_PowerGeneration\"\",\u00A0\"\"ID\"\":\u00A0\"\"12\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"PulpAndPaper\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_PulpAndPaper\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"13\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Water\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Water\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"14\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Cement\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Cement\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"10\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"IndustryInfra\"\",\u00A0\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Infra\"\",\u00A0" +
+                "\"\"ID\"\":\u00A0\"\"26\"\"}," +
+                "{\"\"Key\"\":\u00A0\"\"Other\"\",\u00A0" +
+                "\"\"Value\"\":\u00A0\"\"MyProfile_Industries_Other\"\",\u00A0\"\"ID\"\":\u00A0\"\"\"\"}," +
+            "{\"\"Key\"\":\u00A0\"\"None\"\",\u00A0" +
+                "\"\"Value\"\":\u00A0\"\"MyProfile_Industries_NoneOrNA\"\",\u00A0\"\"ID\"\":\u00A0\"\"\"\"}]\")");
+                    await t.Execute(query);
                 }
             })),
             new Migration(6, "Add default ContentName column configuration to Tools table", new Task(async () =>
@@ -309,8 +318,11 @@ namespace VelbeVik.Services.DbInitializer
                         return;
                     }
                     
-                    await appConfigRepo.Insert(new AppConfiguration { Id = AppConfigKey.ProductGroupsProfileMetadataRelationship, Value =
-                                          "[{ \"Key\": \"ProductGroupsLVProduct\", \"Value\": \"Product_Groups_LV_Product\" }, { \"Key\": \"ProductGroupsMVProduct\", \"Value\": \"Product_Groups_MV_Product\" }, { \"Key\": \"ProductGroupsHomeAndBuildingAutomation\", \"Value\": \"Product_Groups_Home_And_Building_Automation\" }, { \"Key\": \"ProductGroupsInstallationProduct\", \"Value\": \"Product_Groups_Installation_Product\" }, { \"Key\": \"ProductGroupsSolarAndEVCharging\", \"Value\": \"Product_Groups_Solar_And_EV_Charging\" }]" });
+                    var tableName = TableInfoRetriever.GetTableName(typeof(AppConfiguration));
+                    var query = new Query($"insert into {tableName} values " +
+                                          $"({((int)AppConfigKey.ProductGroupsProfileMetadataRelationship)}, " +
+                                          "\"[{ \"\"Key\"\": \"\"ProductGroupsLVProduct\"\", \"\"Value\"\": \"\"Product_Groups_LV_Product\"\" }, { \"\"Key\"\": \"\"ProductGroupsMVProduct\"\", \"\"Value\"\": \"\"Product_Groups_MV_Product\"\" }, { \"\"Key\"\": \"\"ProductGroupsHomeAndBuildingAutomation\"\", \"\"Value\"\": \"\"Product_Groups_Home_And_Building_Automation\"\" }, { \"\"Key\"\": \"\"ProductGroupsInstallationProduct\"\", \"\"Value\"\": \"\"Product_Groups_Installation_Product\"\" }, { \"\"Key\"\": \"\"ProductGroupsSolarAndEVCharging\"\", \"\"Value\"\": \"\"Product_Groups_Solar_And_EV_Charging\"\" }]\")");
+                    await t.Execute(query);
                 }
             })),
             new Migration(11, "Add default IndustryAutomation Industries data to Config table", new Task(async () => {
@@ -323,15 +335,18 @@ namespace VelbeVik.Services.DbInitializer
                     {
                         return;
                     }
-                    await appConfigRepo.Insert(new AppConfiguration { Id = appConfigId, Value =
-            "[{ \"Key\": \"IAWater\", \"Value\": \"IA_Water\", \"ID\": \"15\" }," +
-                "{ \"Key\": \"IAPowerGeneration\", \"Value\": \"IA_PowerGeneration\", \"ID\": \"17\" }," +
-                "{ \"Key\": \"IAPharmaceuticals\", \"Value\": \"IA_Pharmaceuticals\", " +
-                "\"ID\": \"18\" }," +
-                "{ \"Key\": \"IAOilAndGas\", \"Value\": \"IA_OilAndGas\", " +
-                "\"ID\": \"19\" }," +
-                "{ \"Key\": \"IAChemical\", \"Value\": \"IA_Chemical\", " +
-                "\"ID\": \"24\" }]" });
+                    var tableName = TableInfoRetriever.GetTableName(typeof(AppConfiguration));
+                    var query = new Query($"INSERT INTO {tableName} VALUES " +
+                                          $"({(int)appConfigId}, " +
+            "\"[{ \"\"Key\"\": \"\"IAWater\"\", \"\"Value\"\": \"\"IA_Water\"\", \"\"ID\"\": \"\"15\"\" }," +
+                "{ \"\"Key\"\": \"\"IAPowerGeneration\"\", \"\"Value\"\": \"\"IA_PowerGeneration\"\", \"\"ID\"\": \"\"17\"\" }," +
+                "{ \"\"Key\"\": \"\"IAPharmaceuticals\"\", \"\"Value\"\": \"\"IA_Pharmaceuticals\"\", " +
+                "\"\"ID\"\": \"\"18\"\" }," +
+                "{ \"\"Key\"\": \"\"IAOilAndGas\"\", \"\"Value\"\": \"\"IA_OilAndGas\"\", " +
+                "\"\"ID\"\": \"\"19\"\" }," +
+                "{ \"\"Key\"\": \"\"IAChemical\"\", \"\"Value\"\": \"\"IA_Chemical\"\", " +
+                "\"\"ID\"\": \"\"24\"\" }]\")");
+                    await t.Execute(query);
                 }
             })),
             new Migration(12, "Set BusinessStreamId, HideEConfigure, IsInternal after app update.", new Task(async () => {
@@ -383,9 +398,12 @@ namespace VelbeVik.Services.DbInitializer
                     {
                         return;
                     }
-                    await appConfigRepo.Insert(new AppConfiguration { Id = appConfigId, Value =
-                                          "[{ \"Key\": \"Global\", \"Value\": \"https://api.cdn.contentportal.example/3/\" }," +
-                                              "{ \"Key\": \"Chinese\", \"Value\": \"https://api.cn.cdn.contentportal.example/3/\" }]" });
+                    var query = new Query($"INSERT INTO {TableInfoRetriever.GetTableName(typeof(AppConfiguration))} " +
+                                          $"VALUES ({(int)appConfigId}, " +
+                                          "\"[{ \"\"Key\"\": \"\"Global\"\", \"\"Value\"\": \"\"https://api.cdn.contentportal.example/3/\"\" }," +
+                                              "{ \"\"Key\"\": \"\"Chinese\"\", \"\"Value\"\": \"\"https://api.cn.cdn.contentportal.example/3/\"\" }]\")");
+                    
+                    await t.Execute(query);
                 }
             })),
             new Migration(14, "Add server source urls to Config table", new Task(async () => {
@@ -399,9 +417,12 @@ namespace VelbeVik.Services.DbInitializer
                     {
                         return;
                     }
-                    await appConfigRepo.Insert(new AppConfiguration { Id = appConfigId, Value =
-                                          "[{ \"Key\": \"Global\", \"Value\": \"https://www.contentportal.example/3/\" }," +
-                                              "{ \"Key\": \"Chinese\", \"Value\": \"https://cn2.cdn.contentportal.example/3/\" }]" });
+                    var query = new Query($"INSERT INTO {TableInfoRetriever.GetTableName(typeof(AppConfiguration))} " +
+                                          $"VALUES ({(int)appConfigId}, " +
+                                          "\"[{ \"\"Key\"\": \"\"Global\"\", \"\"Value\"\": \"\"https://www.contentportal.example/3/\"\" }," +
+                                              "{ \"\"Key\"\": \"\"Chinese\"\", \"\"Value\"\": \"\"https://cn2.cdn.contentportal.example/3/\"\" }]\")");
+                    
+                    await t.Execute(query);
                 }
             })),
             new Migration(15, "Adds default values for Jira Configuration", new Task(async () =>

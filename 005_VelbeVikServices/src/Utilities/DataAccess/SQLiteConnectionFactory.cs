@@ -34,8 +34,8 @@ namespace VelbeVik.Services.Utilities.DataAccess
                     try
                     {
                         var connection =
-                            new SQLiteConnection(dbPath,
-                                SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+                            new SQLiteConnection(new SQLiteConnectionString(dbPath,
+                                SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true, postKeyAction: AcceptDoubleQuotedStrings));
 
                         connection.EnableWriteAheadLogging();
 
@@ -59,8 +59,8 @@ namespace VelbeVik.Services.Utilities.DataAccess
 
         public SQLiteAsyncConnection GetMainDatabaseAsyncConnection()
         {
-            var connection = new SQLiteAsyncConnection(_sqliteConnectionProvider.GetDatabaseFilePath(),
-                            SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+            var connection = new SQLiteAsyncConnection(new SQLiteConnectionString(_sqliteConnectionProvider.GetDatabaseFilePath(),
+                            SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true, postKeyAction: AcceptDoubleQuotedStrings));
 
             // This call is not awaited, so the connection is returned before write-ahead logging
             // has been switched on.
@@ -74,8 +74,18 @@ namespace VelbeVik.Services.Utilities.DataAccess
         /// </summary>
         public SQLiteAsyncConnection GetBackupDatabaseAsyncConnection()
         {
-            return new SQLiteAsyncConnection(_sqliteConnectionProvider.GetDatabaseBackupFilePath(),
-                SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+            return new SQLiteAsyncConnection(new SQLiteConnectionString(_sqliteConnectionProvider.GetDatabaseBackupFilePath(),
+                SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true, postKeyAction: AcceptDoubleQuotedStrings));
+        }
+
+        /// <summary>
+        /// Android's SQLite reads a double-quoted string as a string literal, as the migrations' SQL
+        /// writes its values; each connection opened here reads it so.
+        /// </summary>
+        private static void AcceptDoubleQuotedStrings(SQLiteConnection connection)
+        {
+            SQLitePCL.raw.sqlite3_db_config(connection.Handle, SQLitePCL.raw.SQLITE_DBCONFIG_DQS_DML, 1, out _);
+            SQLitePCL.raw.sqlite3_db_config(connection.Handle, SQLitePCL.raw.SQLITE_DBCONFIG_DQS_DDL, 1, out _);
         }
     }
 }
