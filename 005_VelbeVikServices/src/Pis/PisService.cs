@@ -34,8 +34,20 @@ namespace VelbeVik.Services.Pis
 
         public Task<SubProduct> GetSubProductAsync(string id) => GetSubProductAsync(id, CancellationToken.None);
 
-        public Task<SubProduct> GetSubProductAsync(string id, CancellationToken ct) =>
-            _downloadService.GetAsync<SubProduct>(_urlGenerator.GetSubProductSingleRelativeUrl(id), UrlType.Relative, ct);
+        /// <summary>
+        /// Null when no sub-product has the id (the server answers Not Found).
+        /// </summary>
+        public async Task<SubProduct> GetSubProductAsync(string id, CancellationToken ct)
+        {
+            try
+            {
+                return await _downloadService.GetAsync<SubProduct>(_urlGenerator.GetSubProductSingleRelativeUrl(id), UrlType.Relative, ct);
+            }
+            catch (HttpRequestException e) when (e.StatusCode == HttpStatusCode.NotFound)
+            {
+                return null;
+            }
+        }
 
         public Task<SubProductSearchResult> SearchSubProductsAsync(string productCid, SubProductFilter filter, DataPage? page) =>
             SearchSubProductsAsync(productCid, filter, page, CancellationToken.None);

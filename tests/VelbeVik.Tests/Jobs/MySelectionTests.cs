@@ -226,8 +226,8 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// Sales mode from a portfolio of two sub-products: the start slide with the portfolio's name, a slide per
-        /// sub-product, the end slide; Stop returns to the dashboard.
+        /// Sales mode from a portfolio of two sub-products, which it lists by their names: the start slide with the
+        /// portfolio's name, a slide per sub-product, the end slide; Stop returns to the dashboard.
         /// </summary>
         [Fact]
         public void SalesModePresentsThePortfolioItems()
@@ -246,7 +246,9 @@ namespace VelbeVik.Tests.Jobs
             }
             host.Wait(navigator.ShowView(NavigationTypeKey.MySelectionList));
             Tap(WaitFor<MySelectionFilterViewModel>(host), "Visit");
-            WaitFor<PortfolioViewModel>(host).RunSalesModeCommand.Execute(null);
+            var portfolio = WaitFor<PortfolioViewModel>(host);
+            Assert.Equal(new[] { "Circuit breaker 16A", "Circuit breaker 32A" }, Rows(host, portfolio, 2));
+            portfolio.RunSalesModeCommand.Execute(null);
 
             Assert.True(host.RunUntil(() => host.MainPage is SalesPage && AppSession.BoundModel is SalesPageViewModel && !navigator.IsBusy, Wait), "no start slide");
             var sales = (SalesPageViewModel)host.MainPage.BindingContext;

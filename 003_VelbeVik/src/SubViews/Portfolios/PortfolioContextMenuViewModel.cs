@@ -273,7 +273,7 @@ namespace VelbeVik.SubViews.Portfolios
                 viewItem.SubText = item.Subtext;
                 // When online and a subproduct with a non-empty display name exists for the key,
                 // that name becomes the main text and the item's own name moves to the subtext.
-                if (_networkManager.IsConnected && item.Type == LinkedItemType.SubProduct)
+                if (_networkManager.IsConnected)
                 {
                     var pisProduct = await _pisService.GetSubProductAsync(item.ContentKey);
                     if (pisProduct != null
