@@ -492,12 +492,23 @@ namespace Backend
                 ["Id"] = p["Id"]?.DeepClone(), ["Description"] = p["DisplayName"]?.DeepClone(), ["ProductFamilyName"] = p["ParentCid"]?.DeepClone(), ["EAN"] = p["EAN"]?.DeepClone()
             };
             IEnumerable<JsonNode> Page(IEnumerable<JsonNode> items, int? index, int? size) => size > 0 ? items.Skip(index.Value * size.Value).Take(size.Value) : items;
+            IEnumerable<JsonNode> Of(string parentCid) => S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid);
+            // A sub-product's attributes: those of its groups, then its general info ones (as the app's SubProduct.Attributes).
+            IEnumerable<JsonNode> Attribs(JsonNode p) => Each(p["AttributeGroups"]).SelectMany(g => Each(g["Attributes"])).Concat(Each(p["GeneralInfoAttributes"]));
+            // AttributeInfo: each attribute code of the sub-products, with how many of them carry it.
+            JsonArray AttribInfos(IEnumerable<JsonNode> items) => new JsonArray(items.SelectMany(p => Attribs(p).Select(a => (P: p, A: a))).GroupBy(x => (string)x.A["Code"])
+                .Select(g => (JsonNode)new JsonObject { ["Code"] = g.Key, ["Description"] = g.First().A["Description"]?.DeepClone(), ["SubProductItemsCount"] = g.Select(x => x.P).Distinct().Count() }).ToArray());
+            // The filter: keyword= (in the id or name, as the searcher) and attrib=code:value, where the values of one code
+            // add to each other and the codes narrow.
             IResult Search(HttpContext ctx, string parentCid, int? pi, int? ps)
             {
-                var found = S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid).ToList();
+                var keyword = ctx.Request.Query["keyword"].FirstOrDefault() ?? "";
+                var attribs = ctx.Request.Query["attrib"].Select(a => (Code: a.Substring(0, a.IndexOf(':')), Value: a.Substring(a.IndexOf(':') + 1))).GroupBy(a => a.Code).ToList();
+                var found = Of(parentCid).Where(p => ((string)p["Id"] + " " + (string)p["DisplayName"]).Contains(keyword, StringComparison.OrdinalIgnoreCase)
+                    && attribs.All(g => Attribs(p).Any(a => (string)a["Code"] == g.Key && Each(a["Values"]).Any(v => g.Any(f => f.Value == (string)v))))).ToList();
                 return Json(ctx, new JsonObject
                 {
-                    ["SubProducts"] = new JsonArray(Page(found, pi, ps).Select(Info).ToArray()), ["AvailableAttribs"] = new JsonArray(), ["SubProductItemsCount"] = found.Count
+                    ["SubProducts"] = new JsonArray(Page(found, pi, ps).Select(Info).ToArray()), ["AvailableAttribs"] = AttribInfos(found), ["SubProductItemsCount"] = found.Count
                 });
             }
             Get(app, "subproduct/{cl}/search/{parentCid}", (HttpContext ctx, string parentCid) => Search(ctx, parentCid, null, null));
@@ -512,9 +523,10 @@ namespace Backend
                 var p = S.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
                 return Json(ctx, new JsonObject { ["Price"] = p?["Price"]?.DeepClone(), ["Currency"] = p?["Currency"]?.DeepClone() });
             });
-            // Attributes: the sub-products of the data carry none.
-            Get(app, "subproduct/{cl}/attributes/{parentCid}", (HttpContext ctx) => Json(ctx, new JsonArray()));
-            Get(app, "subproduct/{cl}/attribvalues/{parentCid}/{code}", (HttpContext ctx) => Json(ctx, new JsonArray()));
+            // The attributes of a product's sub-products, and the values that they give one attribute.
+            Get(app, "subproduct/{cl}/attributes/{parentCid}", (HttpContext ctx, string parentCid) => Json(ctx, AttribInfos(Of(parentCid))));
+            Get(app, "subproduct/{cl}/attribvalues/{parentCid}/{code}", (HttpContext ctx, string parentCid, string code) => Json(ctx, new JsonArray(Of(parentCid)
+                .SelectMany(Attribs).Where(a => (string)a["Code"] == code).SelectMany(a => Each(a["Values"]).Select(v => (string)v)).Distinct().Select(v => (JsonNode)v).ToArray())));
             // Links (LinkInfo): the sub-products of a product, or a page of them.
             IResult Links(HttpContext ctx, string parentCid, int? pi, int? ps) => Json(ctx, new JsonArray(Page(S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid), pi, ps)
                 .Select(p => (JsonNode)new JsonObject { ["Id"] = p["Id"]?.DeepClone(), ["DisplayName"] = p["DisplayName"]?.DeepClone(), ["ImageUrl"] = p["ImageUrl"]?.DeepClone() }).ToArray()));

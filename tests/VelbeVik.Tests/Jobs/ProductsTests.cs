@@ -128,7 +128,7 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// Sub-products of a product: the links from the backend, a detail with its attributes, price and comments, the
-        /// comments list; the filter lists them all and opens another.
+        /// comments list; the filter lists them all, narrows them by keyword and by an attribute's value, and opens another.
         /// </summary>
         [Fact]
         public void SubProductsWalkFromLinksToDetailPriceAndCommentsAndThroughTheFilter()
@@ -153,7 +153,12 @@ namespace VelbeVik.Tests.Jobs
             product.ShowSubProductFilterCommand.Execute(null);
             var filter = Shown<SubProductFilterViewModel>(host);
             Assert.True(host.RunUntil(() => filter.SubProductItems?.Count == 2, Timeout), "the filter lists no sub-products");
-            filter.OpenSubProductDetailCommand.Execute(filter.SubProductItems[1].SubProductId);
+            Assert.Equal(new[] { "1SDA000001" }, Filtered(host, filter, () => { filter.KeyWord = "16A"; filter.SearchSubProductCommand.Execute(null); }));
+            Assert.Equal(2, Filtered(host, filter, () => { filter.KeyWord = ""; filter.SearchSubProductCommand.Execute(null); }).Count);
+            filter.SelectAttribCommand.Execute(filter.AttribItems.Single(a => a.Attribute.Code == "Curve").Attribute);
+            Assert.True(host.RunUntil(() => filter.AttribValueItems?.Count == 2, Timeout), "no values of the curve");
+            Assert.Equal(new[] { "1SDA000002" }, Filtered(host, filter, () => filter.SelectAttribValueCommand.Execute("C")));
+            filter.OpenSubProductDetailCommand.Execute(filter.SubProductItems[0].SubProductId);
             Assert.True(host.RunUntil(() => (AppSession.BoundModel as SubProductDetailViewModel)?.SubProductId == "1SDA000002", Timeout), "no second detail");
         }
 
@@ -219,6 +224,15 @@ namespace VelbeVik.Tests.Jobs
 
             birdsEye.ShowCategoryContentCommand.Execute(applications[1]);
             Assert.Equal("9AAC200202C", Pane<ProductViewModel>(host).ProductCid);
+        }
+
+        /// <summary>The sub-products that the filter lists once the step has changed its list.</summary>
+        private static List<string> Filtered(AndroidHost host, SubProductFilterViewModel filter, Action step)
+        {
+            var before = filter.SubProductItems;
+            step();
+            Assert.True(host.RunUntil(() => filter.SubProductItems != before, Timeout), "the filter's list did not change");
+            return filter.SubProductItems.Select(i => i.SubProductId).ToList();
         }
 
         private static T Shown<T>(AndroidHost host)
