@@ -220,7 +220,8 @@ namespace Backend
                 var q = HttpUtility.ParseQueryString(query ?? "");
                 return S.Documents.FirstOrDefault(d => (string)d["AId"] == q["DocumentID"] && (q["DocumentPartId"] == null || (string)d["AdpId"] == q["DocumentPartId"]));
             }
-            // Library address: LaunchDirect redirects to the file, Thumbnail gives a picture.
+            // Library address: LaunchDirect redirects to the file, Thumbnail gives the document's picture, the PNG of data/files
+            // named as its file (doc-101.pdf: doc-101.png); a document without one has none.
             Get(app, "library", (HttpContext ctx) =>
             {
                 var doc = Doc(ctx.Request.QueryString.Value);
@@ -228,9 +229,9 @@ namespace Backend
                 {
                     return Results.NotFound();
                 }
-                return ctx.Request.Query["Action"] == "Thumbnail"
-                    ? Bytes(ctx, File.ReadAllBytes(S.FilePath((string)S.Images[0]["File"])), "image/png")
-                    : ToFile(ctx, doc);
+                var picture = S.FilePath(Path.ChangeExtension((string)doc["Ur"], ".png"));
+                return ctx.Request.Query["Action"] != "Thumbnail" ? ToFile(ctx, doc)
+                    : File.Exists(picture) ? Bytes(ctx, File.ReadAllBytes(picture), "image/png") : Results.NotFound();
             });
             // Signing: the unsigned library address comes in a header; internal documents need an internal user.
             Get(app, "documents/getSignedUrl", (HttpContext ctx) =>
