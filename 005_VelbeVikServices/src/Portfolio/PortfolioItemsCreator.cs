@@ -74,11 +74,15 @@ namespace VelbeVik.Services.Portfolio
                     }
 
                     string folderName = string.Empty;
-                    // Only predefined folders carry a folder name, taken from the Content field;
-                    // all other types keep an empty string.
+                    // Predefined folders carry their name in the Content field, a user's folder in
+                    // UrlName (the title that the upload sends); all other types keep an empty string.
                     if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.PredefinedFolder)
                     {
                         folderName = content.Content;
+                    }
+                    else if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder)
+                    {
+                        folderName = content.UrlName;
                     }
 
 
@@ -123,6 +127,10 @@ namespace VelbeVik.Services.Portfolio
                     return LinkedItemType.IServiceArticle;
                 case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.IServiceChecklist:
                     return LinkedItemType.IServiceChecklist;
+                case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder:
+                    return LinkedItemType.Folder;
+                case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ObjectData:
+                    return LinkedItemType.SubProduct;
                 default:
                     return LinkedItemType.ContentItem;
             }

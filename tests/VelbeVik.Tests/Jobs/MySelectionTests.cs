@@ -103,8 +103,9 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its document (and none of
-        /// the predefined ones), and a later sync, which takes the unchanged portfolio back from the backend, keeps it.
+        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its documents, sub-product and
+        /// folder (and none of the predefined ones), and a later sync, which takes the unchanged portfolio back from the
+        /// backend, keeps all of them.
         /// </summary>
         [Fact]
         public void ASignedInUsersPortfolioGoesToTheBackendAndComesBack()
@@ -117,18 +118,26 @@ namespace VelbeVik.Tests.Jobs
             SignIn(host, (string)login["ClientAuthenticationToken"], (int)login["UserId"]);
             var portfolios = Resolver.Resolve<IPortfolioService>();
             var trip = host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
-            host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")), trip));
+            foreach (string document in new[] { "DOC-101", "DOC-103" })
+            {
+                host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument(document, "1")), trip));
+            }
+            var subProduct = host.Wait(Resolver.Resolve<IPisService>().GetSubProductAsync("1SDA000001"));
+            host.Wait(Resolver.Resolve<ISubProductService>().Store(subProduct));
+            host.Wait(portfolios.AddContentToPortfolioAsync(new PortfolioContentBO(null, subProduct.DisplayName, "1SDA000001", LinkedItemType.SubProduct, false, false,
+                PortfolioKind.NotSet, ContentType.ObjectData, false), trip));
+            var offers = host.Wait(portfolios.CreateFolderAsync("Offers", Guid.Empty, trip));
 
             var sync = Resolver.Resolve<IPortfolioSynchronizationService>();
             host.Wait(sync.SynchronizePortfoliosAsync());
             backend.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "basic " + (string)login["ClientAuthenticationToken"]);
             var kept = JArray.Parse(backend.GetStringAsync("manage/synchronizeportfolio/GB-en/get/12").Result);
-            Assert.Equal(new[] { "DOC-101" }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
+            Assert.Equal(new[] { "DOC-101", "DOC-103", "1SDA000001", offers.ToString("N") }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
             Assert.DoesNotContain(kept, p => (string)p["Name"] == "Starter kit");
 
             host.Wait(portfolios.CreatePortfolioAsync("Fair", "Autumn"));
             host.Wait(sync.SynchronizePortfoliosAsync());
-            Assert.Equal(new[] { "Product brochure" }, portfolios.GetPortfolioItems(trip, false).Select(i => i.Name));
+            Assert.Equal(new[] { "Product brochure", "Installation manual", subProduct.DisplayName, "Offers" }, host.PortfolioItems("Trip", 4));
             Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
         }
 
