@@ -163,7 +163,8 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// A document opened in the viewer is stored: the menu's My Selection lists it, by its title, under the
-        /// stored documents, and it opens from there with the backend's bytes.
+        /// stored documents, and it opens from there with the backend's bytes. Added from there to a portfolio, its menu
+        /// in the portfolio offers Share, as for a document on the device.
         /// </summary>
         [Fact]
         public void AStoredDocumentIsListedAndOpens()
@@ -182,6 +183,16 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
             Assert.Equal(File.ReadAllBytes(Path.Combine(Root(), "stubs", "Backend", "data", "files", "doc-101.pdf")), File.ReadAllBytes(Viewer().FilePath));
             Viewer().CloseCommand.Execute(null);
+
+            host.Wait(Resolver.Resolve<IPortfolioService>().CreatePortfolioAsync("Desk", "Stored"));
+            Assert.True(host.RunUntil(() => Viewer() == null && AppSession.BoundModel == stored && !Resolver.Resolve<INavigator>().IsBusy, Wait), "the viewer does not close");
+            stored.Items.Single().CheckCommand.Execute(null);
+            stored.AddCommand.Execute(null);
+            host.AddToPortfolio("Desk", stored);
+            Assert.Equal(new[] { "Product brochure" }, host.PortfolioItems("Desk", 1));
+            var desk = (PortfolioViewModel)AppSession.BoundModel;
+            desk.Items.Single().CheckCommand.Execute(null);
+            Assert.Contains(MenuAction.Share, desk.SelectMenuActions());
         }
 
         /// <summary>

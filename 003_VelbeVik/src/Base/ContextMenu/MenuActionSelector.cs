@@ -39,13 +39,11 @@ namespace VelbeVik.Base.ContextMenu
                 }
 
 
-                // LocalDocument items are looked up by document and part id. UserDocument items
-                // are looked up by the Guid in ContentKey, and an unparsable key is looked up as
-                // Guid.Empty. Any other type gets the not-offline set: AddToPortfolio, SendEmail
-                // and Download.
+                // LocalDocument and UserDocument items are looked up by the Guid in ContentKey, and
+                // an unparsable key is looked up as Guid.Empty. Any other type gets the not-offline
+                // set: AddToPortfolio, SendEmail and Download.
                 DocumentStatus status = item.Type == DRAVEVIO.DRASALIN.CommunicationModel.Enum.LinkedItemType.LocalDocument
-                    ? GetDocumentStatus(item.ContentKey, item.DravevioDocumentPartId)
-                    : item.Type == DRAVEVIO.DRASALIN.CommunicationModel.Enum.LinkedItemType.UserDocument ? GetDocumentStatus(Guid.TryParse(item.ContentKey, out var docGuid) ? docGuid : Guid.Empty) : DocumentStatus.Empty;
+                    || item.Type == DRAVEVIO.DRASALIN.CommunicationModel.Enum.LinkedItemType.UserDocument ? GetDocumentStatus(Guid.TryParse(item.ContentKey, out var docGuid) ? docGuid : Guid.Empty) : DocumentStatus.Empty;
                 // DocumentStatus is a struct, so this changes only the local copy. It replaces the
                 // IsInternal value read from the repository with the portfolio item's own flag.
                 status.IsInternal = item.IsInternal;
