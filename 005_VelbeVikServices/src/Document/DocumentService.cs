@@ -12,6 +12,7 @@ namespace VelbeVik.Services.Document
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
+    using Utilities.Messaging;
 
     /// <summary>
     /// Documents of the content (the DocumentItem rows, seen as the signed-in user may see them:
@@ -27,10 +28,11 @@ namespace VelbeVik.Services.Document
         private readonly IUserCurrentSettings _userCurrentSettings;
         private readonly IPathManager _pathManager;
         private readonly IWaitableDocumentDownloadManager _documentDownloadManager;
+        private readonly IMessenger _messenger;
 
         public DocumentService(IUnitOfWorkFactory unitOfWorkFactory, ILocalDocumentService localDocumentService, IDownloadService downloadService,
             IAuthenticationManager authenticationManager, IUserCurrentSettings userCurrentSettings, IPathManager pathManager,
-            IWaitableDocumentDownloadManager documentDownloadManager)
+            IWaitableDocumentDownloadManager documentDownloadManager, IMessenger messenger)
         {
             _unitOfWorkFactory = unitOfWorkFactory;
             _localDocumentService = localDocumentService;
@@ -39,6 +41,7 @@ namespace VelbeVik.Services.Document
             _userCurrentSettings = userCurrentSettings;
             _pathManager = pathManager;
             _documentDownloadManager = documentDownloadManager;
+            _messenger = messenger;
             _documentDownloadManager.DownloadCompeted += OnDownloadCompleted;
         }
 
@@ -184,6 +187,7 @@ namespace VelbeVik.Services.Document
                 Size = new FileInfo(path).Length,
                 ChangedDate = DateTime.UtcNow.Ticks
             });
+            _messenger.Send(MessageKeys.DocumentListChanged);
 
             if (navigateToTask != null)
             {

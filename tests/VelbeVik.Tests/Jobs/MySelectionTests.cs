@@ -197,7 +197,7 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// A file that another app hands over is imported: the app shows the imported documents, which list it, and
-        /// it opens in the viewer.
+        /// it opens in the viewer. Two more files handed over while the list is open show in it.
         /// </summary>
         [Fact]
         public void AFileGivenToTheAppIsImportedListedAndOpens()
@@ -211,6 +211,15 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Viewer().FilePath));
             Viewer().CloseCommand.Execute(null);
+
+            Assert.True(host.RunUntil(() => Viewer() == null && AppSession.BoundModel == imported && !Resolver.Resolve<INavigator>().IsBusy, Wait), "the viewer does not close");
+            foreach (string name in new[] { "Price list", "Terms" })
+            {
+                host.Start(AndroidHost.IntentFor(null, WritePdf(name + ".pdf", 1), new Dictionary<string, string>()));
+                Assert.True(host.RunUntil(() => imported.Items.Any(i => i.Text == name), Wait), name + " is not listed");
+            }
+            Assert.Equal(new[] { "Offer", "Price list", "Terms" }, imported.Items.Select(i => i.Text).OrderBy(t => t));
+            Assert.Same(imported, WaitFor<ImportedDocumentsViewModel>(host));
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace VelbeVik.Tests.Services
                 bool internalUser = false;
                 var authentication = Fake<IAuthenticationManager>.Of((name, args) => internalUser);
                 var service = new DocumentService(TestDatabase.Factory(db), null, null, authentication, null, null,
-                    Fake<IWaitableDocumentDownloadManager>.Of((name, args) => null));
+                    Fake<IWaitableDocumentDownloadManager>.Of((name, args) => null), null);
 
                 Assert.Equal(new[] { "Public" }, service.GetDocuments("P1", "en").Select(d => d.Title));
                 internalUser = true;
