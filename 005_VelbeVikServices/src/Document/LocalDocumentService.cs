@@ -616,12 +616,12 @@ namespace VelbeVik.Services.Document
 
                     if (dto == null)
                     {
+                        // fill default metadata for the document
+                        document.Name = document.IsCreatedByUser ? document.Gid.ToString("N") : document.DravevioDocumentId;
                         if (document.IsCreatedByUser == false)
                         {
                             TryRestoreDravevioDocumentMetadata(document, uow);
                         }
-                        // fill default metadata for the document
-                        document.Name = document.IsCreatedByUser ? document.Gid.ToString("N") : document.DravevioDocumentId;
                     }
                     else
                     {
