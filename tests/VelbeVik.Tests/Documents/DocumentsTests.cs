@@ -20,6 +20,7 @@ using VelbeVik.Services.Download.AsyncManager;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Portfolio;
+using VelbeVik.Services.Update.Helpers;
 using VelbeVik.SubViews.DocumentationSection;
 using VelbeVik.SubViews.DocumentsBrowser;
 using VelbeVik.SubViews.Documents;
@@ -207,7 +208,10 @@ namespace VelbeVik.Tests.Documents
             Viewer().CloseCommand.Execute(null);
             Assert.True(host.RunUntil(() => Viewer() == null, TimeSpan.FromSeconds(30)), "the viewer stays open");
 
-            // A user who is not signed in gets no internal document, wherever it is opened from.
+            // A user who is not signed in gets no internal document, wherever it is opened from: its download ends at the
+            // server's refusal, which the app logs.
+            string log = LogHelper.SimpleLogger.CurrentFileLogPath;
+            long logged = new FileInfo(log).Length;
             var opening = Resolver.Resolve<INavigator>().ShowDocument(Document("DOC-102"));
             string message = "MessageBox_CannotDownloadFile_Title".Localize();
             Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(d => d.IsShowing && d.Message == message), TimeSpan.FromSeconds(30)), "no message");
@@ -216,6 +220,11 @@ namespace VelbeVik.Tests.Documents
             host.Wait(opening);
             Assert.True(host.RunUntil(() => Viewer() == null, TimeSpan.FromSeconds(30)), "the viewer stays open");
             Assert.False(Resolver.Resolve<IDocumentService>().IsDocumentDownloadedOffline(Document("DOC-102")));
+            using var reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            reader.BaseStream.Position = logged;
+            string refusal = reader.ReadToEnd();
+            Assert.Contains("403 (Forbidden)", refusal);
+            Assert.DoesNotContain("NullReferenceException", refusal);
         }
 
         [Fact]

@@ -299,11 +299,11 @@ namespace VelbeVik.Services.Download.AsyncManager
 			}
 			var response = await HttpClient.SendAsync( request, HttpCompletionOption.ResponseContentRead, ct );
 
-			// Any other answer, or a redirect without a location, is returned as is and its
-			// headers decide the file extension.
+			// Any other successful answer is returned as is and its headers decide the file
+			// extension; a refusal (or a redirect without a location) ends the download here.
 			if ( response.StatusCode != HttpStatusCode.Found || string.IsNullOrEmpty( response.Headers.Location?.AbsoluteUri ) )
 			{
-				return response;
+				return response.EnsureSuccessStatusCode();
 			}
 
 			var locationRequest = new HttpRequestMessage( HttpMethod.Get, response.Headers.Location.AbsoluteUri );
