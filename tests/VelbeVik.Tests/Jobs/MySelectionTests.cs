@@ -103,8 +103,9 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its document (and none of
-        /// the predefined ones), and a later sync, which takes the unchanged portfolio back from the backend, keeps it.
+        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its documents, sub-product and
+        /// folder (and none of the predefined ones), and a later sync, which takes the unchanged portfolio back from the
+        /// backend, keeps all of them.
         /// </summary>
         [Fact]
         public void ASignedInUsersPortfolioGoesToTheBackendAndComesBack()
@@ -117,18 +118,26 @@ namespace VelbeVik.Tests.Jobs
             SignIn(host, (string)login["ClientAuthenticationToken"], (int)login["UserId"]);
             var portfolios = Resolver.Resolve<IPortfolioService>();
             var trip = host.Wait(portfolios.CreatePortfolioAsync("Trip", "Spring"));
-            host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")), trip));
+            foreach (string document in new[] { "DOC-101", "DOC-103" })
+            {
+                host.Wait(portfolios.AddContentToPortfolioAsync(DocumentsHelpers.CreatePortfolioItem(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument(document, "1")), trip));
+            }
+            var subProduct = host.Wait(Resolver.Resolve<IPisService>().GetSubProductAsync("1SDA000001"));
+            host.Wait(Resolver.Resolve<ISubProductService>().Store(subProduct));
+            host.Wait(portfolios.AddContentToPortfolioAsync(new PortfolioContentBO(null, subProduct.DisplayName, "1SDA000001", LinkedItemType.SubProduct, false, false,
+                PortfolioKind.NotSet, ContentType.ObjectData, false), trip));
+            var offers = host.Wait(portfolios.CreateFolderAsync("Offers", Guid.Empty, trip));
 
             var sync = Resolver.Resolve<IPortfolioSynchronizationService>();
             host.Wait(sync.SynchronizePortfoliosAsync());
             backend.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "basic " + (string)login["ClientAuthenticationToken"]);
             var kept = JArray.Parse(backend.GetStringAsync("manage/synchronizeportfolio/GB-en/get/12").Result);
-            Assert.Equal(new[] { "DOC-101" }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
+            Assert.Equal(new[] { "DOC-101", "DOC-103", "1SDA000001", offers.ToString("N") }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
             Assert.DoesNotContain(kept, p => (string)p["Name"] == "Starter kit");
 
             host.Wait(portfolios.CreatePortfolioAsync("Fair", "Autumn"));
             host.Wait(sync.SynchronizePortfoliosAsync());
-            Assert.Equal(new[] { "Product brochure" }, portfolios.GetPortfolioItems(trip, false).Select(i => i.Name));
+            Assert.Equal(new[] { "Product brochure", "Installation manual", subProduct.DisplayName, "Offers" }, host.PortfolioItems("Trip", 4));
             Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
         }
 
@@ -154,7 +163,8 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// A document opened in the viewer is stored: the menu's My Selection lists it, by its title, under the
-        /// stored documents, and it opens from there with the backend's bytes.
+        /// stored documents, and it opens from there with the backend's bytes. Added from there to a portfolio, its menu
+        /// in the portfolio offers Share, as for a document on the device.
         /// </summary>
         [Fact]
         public void AStoredDocumentIsListedAndOpens()
@@ -173,11 +183,21 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
             Assert.Equal(File.ReadAllBytes(Path.Combine(Root(), "stubs", "Backend", "data", "files", "doc-101.pdf")), File.ReadAllBytes(Viewer().FilePath));
             Viewer().CloseCommand.Execute(null);
+
+            host.Wait(Resolver.Resolve<IPortfolioService>().CreatePortfolioAsync("Desk", "Stored"));
+            Assert.True(host.RunUntil(() => Viewer() == null && AppSession.BoundModel == stored && !Resolver.Resolve<INavigator>().IsBusy, Wait), "the viewer does not close");
+            stored.Items.Single().CheckCommand.Execute(null);
+            stored.AddCommand.Execute(null);
+            host.AddToPortfolio("Desk", stored);
+            Assert.Equal(new[] { "Product brochure" }, host.PortfolioItems("Desk", 1));
+            var desk = (PortfolioViewModel)AppSession.BoundModel;
+            desk.Items.Single().CheckCommand.Execute(null);
+            Assert.Contains(MenuAction.Share, desk.SelectMenuActions());
         }
 
         /// <summary>
         /// A file that another app hands over is imported: the app shows the imported documents, which list it, and
-        /// it opens in the viewer.
+        /// it opens in the viewer. Two more files handed over while the list is open show in it.
         /// </summary>
         [Fact]
         public void AFileGivenToTheAppIsImportedListedAndOpens()
@@ -191,6 +211,15 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => Viewer()?.FilePath != null, Wait), "the viewer shows no file");
             Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Viewer().FilePath));
             Viewer().CloseCommand.Execute(null);
+
+            Assert.True(host.RunUntil(() => Viewer() == null && AppSession.BoundModel == imported && !Resolver.Resolve<INavigator>().IsBusy, Wait), "the viewer does not close");
+            foreach (string name in new[] { "Price list", "Terms" })
+            {
+                host.Start(AndroidHost.IntentFor(null, WritePdf(name + ".pdf", 1), new Dictionary<string, string>()));
+                Assert.True(host.RunUntil(() => imported.Items.Any(i => i.Text == name), Wait), name + " is not listed");
+            }
+            Assert.Equal(new[] { "Offer", "Price list", "Terms" }, imported.Items.Select(i => i.Text).OrderBy(t => t));
+            Assert.Same(imported, WaitFor<ImportedDocumentsViewModel>(host));
         }
 
         /// <summary>
