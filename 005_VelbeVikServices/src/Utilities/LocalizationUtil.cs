@@ -23,7 +23,10 @@ namespace VelbeVik.Services.Utilities
 
         public static bool CompareToString(this Countries countries, string countryName)
         {
-            return countries.ToString().Equals(countryName.ToUpper(), StringComparison.OrdinalIgnoreCase);
+            // The code is the first name declared for the value: ToString may give an alias
+            // (UnitedStates for US).
+            var code = typeof(Countries).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => countries.Equals(f.GetValue(null))).Name;
+            return code.Equals(countryName.ToUpper(), StringComparison.OrdinalIgnoreCase);
         }
     }
 }

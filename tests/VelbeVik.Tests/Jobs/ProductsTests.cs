@@ -108,7 +108,7 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal(new[] { "Preventive maintenance", "Spare parts service" }, offerings.Element.SubItems.Select(s => s.Title));
         }
 
-        /// <summary>Lifecycle (Services' third section): the product lines and their products' states.</summary>
+        /// <summary>Lifecycle (Services' third section): the product lines and their products' states; the download opens the configured document.</summary>
         [Fact]
         public void LifecycleListsProductLinesAndTheirProducts()
         {
@@ -124,6 +124,9 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal(new[] { "MCB 1P B16", "MCB 3P C32" }, lines[0].Select(i => i.MainType));
             Assert.Equal("Compact breakers", lines[0][0].Family);
             Assert.Equal(VelbeVik.Services.Lifecycle.LifecycleStatus.Classic, lines[0][0].Ranges.First().Status);
+
+            lifecycle.DownloadPdfCommand.Execute(null);
+            Assert.True(host.RunUntil(() => Modal<MediaViewModel>()?.Title == "Installation manual", Timeout), "the lifecycle document did not open");
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => settings.ChooseLocalizationCommand.CanExecute(null), TimeSpan.FromSeconds(30)), "no download size");
             Assert.Equal("1.0", settings.AppVersion);
             Assert.NotEmpty(settings.UpdateSize);
-            Assert.Equal(new[] { "DE", "GB", "FR" }, settings.AvailableCountries.Select(c => c.CountryCode));
+            Assert.Equal(new[] { "DE", "GB", "FR", "GP", "US", "MX" }, settings.AvailableCountries.Select(c => c.CountryCode));
             Assert.True(settings.AutomaticUpdateIsSelected);
             Assert.Contains("Global", settings.ServerSourcePickerSource);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -16,8 +17,14 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using SQLite;
 using Stubs.Android;
 using Stubs.AndroidHost;
+using VelbeVik.Controls.ControlsBase;
+using VelbeVik.Controls.Dashboard;
+using VelbeVik.Controls.PopOutMenu;
+using VelbeVik.Controls.PopOutMenu.Views;
 using VelbeVik.Navigator;
 using VelbeVik.Pages;
+using VelbeVik.Pages.Base;
+using VelbeVik.Pages.Browser;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Language;
@@ -26,10 +33,13 @@ using VelbeVik.Services.Rate;
 using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.Services.UserProfile;
 using VelbeVik.Services.Utilities.Url;
+using VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.InitialLoad.ViewModels;
+using VelbeVik.SubViews.Products;
 using VelbeVik.Tests.FirstRun;
 using VelbeVik.VmServices.Rate;
+using VelbeVik.VmServices.UpdateApp;
 using Xunit;
 
 namespace VelbeVik.Tests.Jobs
@@ -54,7 +64,7 @@ namespace VelbeVik.Tests.Jobs
             ((WelcomeVelbeVikViewModel)AppSession.BoundModel).SkipLoginCommand.Execute(null);
             var selector = Shown<LanguageAndCountryDownloadSelectorPageViewModel>(host);
 
-            Assert.Equal(new[] { "DE", "FR", "GB" }, selector.AvailableCountries.Select(c => c.CountryCode).OrderBy(c => c));
+            Assert.Equal(new[] { "DE", "FR", "GB", "GP", "MX", "US" }, selector.AvailableCountries.Select(c => c.CountryCode).OrderBy(c => c));
             // What the country picker does: the country, then its default language.
             selector.OnCountryChanged("DE");
             Assert.Equal(new[] { "de", "en" }, selector.AvailableLanguages.Select(l => l.LangCode).OrderBy(l => l));
@@ -96,8 +106,43 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
+        /// J1: a new install on a device in the United States asks for consent at the welcome step until it is accepted:
+        /// Reject closes the app, so the next start asks again; Accept closes the pop-up, and the country step offers the
+        /// detected United States.
+        /// </summary>
+        [Fact]
+        public void ANewInstallInTheUnitedStatesAsksForConsentUntilItIsAccepted()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                string data = AppSession.NewDataDir("consent");
+                ConsentPopupContext Consent(AndroidHost host) => (ConsentPopupContext)host.PopOut<ConsentPopup>().BindingContext;
+                using (var host = StartAtTheWelcomeStep(data))
+                {
+                    var activity = AndroidSystem.CurrentActivity;
+                    Consent(host).CloseCommand.Execute(null);
+                    Assert.True(host.RunUntil(() => activity.IsFinishing, Minute), "the app was not closed");
+                }
+
+                using var again = StartAtTheWelcomeStep(data);
+                Consent(again).AcceptCommand.Execute(null);
+                var page = (NavigablePage)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage;
+                Assert.True(again.RunUntil(() => ((PopOutLayout)page.Content).PopOutView == null, Minute), "the pop-up stayed");
+                ((WelcomeVelbeVikViewModel)AppSession.BoundModel).SkipLoginCommand.Execute(null);
+                Assert.Equal("US", Shown<LanguageAndCountryDownloadSelectorPageViewModel>(again).GetCurrentCountryCode());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>
         /// J3: an internal user who signs in on the welcome step (in the browser, whose callback reaches the app) picks
-        /// the business stream, and Proceed starts the download.
+        /// Industry Automation in the business-stream picker, which offers the global country and language, and Proceed
+        /// starts the download. J6: its dashboard's Loyalty and Calculators tiles open their configured addresses.
         /// </summary>
         [Fact]
         public void AnInternalUserWhoSignsInPicksTheBusinessStreamAndTheDownloadStarts()
@@ -113,11 +158,27 @@ namespace VelbeVik.Tests.Jobs
                 host.Start(AndroidHost.IntentFor(host.Wait(SignInInBrowser(browsed, "anna")), null, new Dictionary<string, string>()));
 
                 var selector = Shown<BusinessStreamSelectorPageViewModel>(host);
+                UserSteps.Find<VelbeVik.Controls.Picker>(host.MainPage, p => p.AutomationId == "BusinessStreamPicker").SelectedIndex = 1;
+                Assert.Equal(new[] { "GP" }, selector.AvailableCountries.Select(c => c.CountryCode));
                 Assert.True(host.RunUntil(() => selector.ProceedCommand.CanExecute(null), Minute), "no download size");
                 selector.ProceedCommand.Execute(null);
                 // The dashboard of the user's stream, on the downloaded content.
-                Assert.True(host.RunUntil(() => host.MainPage is DashboardPage && Resolver.Resolve<INavigator>().CurrentView == NavigationTypeKey.Home, Minute),
-                    "no download");
+                Assert.True(host.RunUntil(() => host.MainPage is DashboardPage && AppSession.BoundModel is IndustryAutomationDashboardViewModel
+                    && !Resolver.Resolve<INavigator>().IsBusy, Minute), "no download");
+                var settings = Resolver.Resolve<IUserCurrentSettings>();
+                Assert.Equal(("GP", "engp", BusinessStream.IndustryAutomation), (settings.Country, settings.Language, settings.BusinessStream));
+
+                var tiles = UserSteps.Find<ButtonStack<ShortcutsButton>>(host.MainPage, s => s.BindingContext is IEnumerable<BaseStackButtonItem> items
+                    && items.OfType<ShortcutsButtonItem>().Any(i => i.Title == "Dashboard_Loyalty_Title_IA"));
+                foreach (var (title, address) in new[]
+                {
+                    ("Dashboard_Loyalty_Title_IA", "https://company.example/ia/loyalty-offers"), ("Dashboard_Calculators_Title_IA", "https://company.example/ia/calculators")
+                })
+                {
+                    tiles.SelectedCommand.Execute(((IEnumerable<BaseStackButtonItem>)tiles.BindingContext).OfType<ShortcutsButtonItem>().Single(i => i.Title == title));
+                    Assert.True(host.RunUntil(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext is BrowserPageViewModel browser
+                        && browser.Address == address, Minute), "the " + title + " tile opened nothing");
+                }
             }
             finally
             {
@@ -126,18 +187,36 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J46: once this version has been used long enough and this launch for three minutes (its timer's clock), the
-        /// rate prompt asks; Rate opens the app's page in the store.
+        /// J46: a user in Mexico, once the first download has ended and the app has run for three minutes (the update
+        /// prompt's timer), is asked to get the newer version that the backend's configuration names; its button opens
+        /// the configured address. Once this version has been used long enough and this launch for three minutes (its
+        /// timer's clock), the rate prompt asks; Rate opens the app's page in the store.
         /// </summary>
         [Fact]
-        public void AfterEnoughUseTheRatePromptAsksAndRateOpensTheStore()
+        public void AfterEnoughUseTheUpdateAndRatePromptsAskAndOpenTheirPages()
         {
             string opened = null;
             Action<Intent> store = intent => opened = intent.DataString;
             AndroidSystem.ExternalIntent += store;
             try
             {
-                using var host = AppSession.Start();
+                using var host = StartAtTheWelcomeStep(AppSession.NewDataDir("mexico"));
+                ((WelcomeVelbeVikViewModel)AppSession.BoundModel).SkipLoginCommand.Execute(null);
+                var selector = Shown<LanguageAndCountryDownloadSelectorPageViewModel>(host);
+                selector.OnCountryLanguageChanged("MX", selector.GetDefaultLanguageForCountry("MX"));
+                Assert.True(host.RunUntil(() => selector.StartUpdateCommand.CanExecute(null), Minute), "no download size");
+                selector.StartUpdateCommand.Execute(null);
+                Assert.True(host.RunUntil(() => AppSession.BoundModel is StandardDashboardViewModel, Minute), "no dashboard");
+
+                var update = (ITimer)typeof(UpdateAppRequestService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(Resolver.Resolve<IUpdateAppRequestService>());
+                update.TotalTimeInSeconds = 200;
+                update.Tick();
+                host.Answer("ChinaPopup_Title", "ChinaPopup_GetTheApp");
+                Assert.True(host.RunUntil(() => opened != null, Minute), "the update's address was not opened");
+                Assert.Equal("https://company.example/app/download", opened);
+
+                opened = null;
                 AppRuntimeInfo.AppRuntimeWithVersion = new AppVersionRuntimeModel { RuntimeInSeconds = 480, AppVersion = AndroidSystem.VersionName };
                 var timer = (ITimer)typeof(RateRequestService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance)
                     .GetValue(Resolver.Resolve<IRateRequestService>());
