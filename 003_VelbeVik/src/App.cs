@@ -21,6 +21,7 @@ using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.StartupAndConfig;
 using VelbeVik.Services.Statistics;
 using VelbeVik.Services.Update;
+using VelbeVik.Services.Update.JobsSpecific;
 using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.Services.Utilities;
 using VelbeVik.Services.Utilities.AutofacResolver;
@@ -131,6 +132,8 @@ namespace VelbeVik
         {
             string branchName = Resolver.Resolve<BranchService>().GetBranchName();
             IStartupService startupService = Resolver.Resolve<IStartupService>();
+            // The addresses carry the stored data version, as after an update.
+            Resolver.Resolve<IUrlGenerator>().SetDataVersion(VersionSpecificJob.GetDataVersionIdForDownload(true));
             await startupService.LoadLabelsIfNecessary();
             PresentationMode mode = await startupService.GetInitialMode(branchName);
 

@@ -155,20 +155,21 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// The price list tile lists the backend's price rows; the keyword and the group picker filter them; the Excel
-        /// download opens the backend's price file address outside the app.
+        /// download opens the backend's price file address of the stored data version outside the app (a start with no
+        /// content update); a row opens the detail of its sub-product.
         /// </summary>
         [Fact]
         public void PriceListListsFiltersAndDownloadsTheBackendsPrices()
         {
             using var host = AppSession.Start();
             var prices = TapTile<PriceListViewModel>(host, NavigationTypeKey.PriceList);
-            Assert.Equal(new[] { "9AAC100109C", "9AAC100110D", "9AAC100111E" }, prices.PriceListItems.Select(p => p.Item.ProductId));
+            Assert.Equal(new[] { "2CKA000101", "2CKA000102", "2CKA000103" }, prices.PriceListItems.Select(p => p.Item.ProductId));
 
             prices.KeyWord = "Wall";
             prices.SearchCommand.Execute(null);
-            Assert.Equal(new[] { "9AAC100109C", "9AAC100110D" }, prices.PriceListItems.Select(p => p.Item.ProductId));
+            Assert.Equal(new[] { "2CKA000101", "2CKA000102" }, prices.PriceListItems.Select(p => p.Item.ProductId));
             prices.GroupPickerSelectedIndex = prices.GroupPickerItems.ToList().IndexOf("Switches");
-            Assert.Equal(new[] { "9AAC100109C" }, prices.PriceListItems.Select(p => p.Item.ProductId));
+            Assert.Equal(new[] { "2CKA000101" }, prices.PriceListItems.Select(p => p.Item.ProductId));
 
             var opened = new List<string>();
             Action<Intent> external = intent => opened.Add(intent.Data?.ToString());
@@ -181,9 +182,13 @@ namespace VelbeVik.Tests.Jobs
             {
                 AndroidSystem.ExternalIntent -= external;
             }
-            var address = Assert.Single(opened);
-            Assert.StartsWith(AppSession.Backend.BaseUrl, address);
-            Assert.EndsWith("/ProductPricesFile/GB-en", address);
+            Assert.Equal(AppSession.Backend.BaseUrl + "7/ProductPricesFile/GB-en", Assert.Single(opened));
+
+            // What the row's tap does: its product code goes to the command.
+            var row = prices.PriceListItems.Single();
+            row.ShowCommand.Execute(row.Item.ProductId);
+            Assert.True(host.RunUntil(() => AppSession.BoundModel is SubProductDetailViewModel detail && detail.SubProductId == "2CKA000101",
+                TimeSpan.FromSeconds(30)), "no detail of the row's sub-product");
         }
 
         /// <summary>The My Tools tile lists the backend's tools; a tool opens the in-app browser on its address.</summary>
