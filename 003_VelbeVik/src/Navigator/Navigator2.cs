@@ -846,6 +846,7 @@ namespace VelbeVik.Navigator
                     if (!restoreNavigationStack)
                     {
                         ClearBackStack();
+                        ClearCurrentNavigationHistoryElement();
                     }
                     else
                     {

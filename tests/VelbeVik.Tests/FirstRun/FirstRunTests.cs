@@ -4,12 +4,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using DRAVEVIO.DRASALIN.CommunicationModel.Model.User;
+using VelbeVik.Controls.TopBar;
 using VelbeVik.Navigator;
 using VelbeVik.Pages;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.UserProfile;
 using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.Settings;
+using VelbeVik.Tests.Jobs;
 using Xunit;
 
 namespace VelbeVik.Tests.FirstRun
@@ -18,9 +21,10 @@ namespace VelbeVik.Tests.FirstRun
     {
         /// <summary>
         /// The first run on an empty store (AppSession.FirstRun: welcome, country and language, download) ends on the
-        /// dashboard with the backend's tile; a second start on the same data goes straight to the dashboard, still
-        /// talking to the backend that the first run reached, and there every screen that the navigation factory
-        /// routes to gets its view model from the container, and every key that the code navigates to is routed.
+        /// dashboard with the backend's tile, where Back and Home lead (J5); a second start on the same data goes
+        /// straight to the dashboard, still talking to the backend that the first run reached, and there every screen
+        /// that the navigation factory routes to gets its view model from the container, and every key that the code
+        /// navigates to is routed.
         /// </summary>
         [Fact]
         public void FirstRunDownloadsTheContentAndOpensTheDashboard()
@@ -29,6 +33,12 @@ namespace VelbeVik.Tests.FirstRun
             using (var host = AppSession.FirstRun(data))
             {
                 Assert.Equal("Catalogue", ((StandardDashboardViewModel)AppSession.BoundModel).DashboardDynamicTiles.Single().Label);
+                // J5: in the first run's session, Back and Home lead from a screen to the dashboard, not to the welcome step.
+                host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
+                Resolver.Resolve<TopBarViewModel>().GoBackCommand.Execute(null);
+                host.Shows<StandardDashboardViewModel>();
+                host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
+                host.OpenFromMenu<StandardDashboardViewModel>("Main_HomeButton_Title");
             }
 
             using var again = new Stubs.AndroidHost.AndroidHost(data, _ => { });
