@@ -533,6 +533,7 @@ namespace VelbeVik.Navigator
                 { ContentType.Industry, typeof(IndustryView)},
                 { ContentType.SubIndustry, typeof(MyBusinessView) },
                 { ContentType.Segment, typeof(IndustryView)},
+                { ContentType.AllProducts, typeof(IndustryView)},
                 { ContentType.ApplicationArea, typeof(ApplicationItemView)},
                 { ContentType.ServiceOffering, typeof(ServiceOfferingView)},
                 { ContentType.PerformanceAgreement, typeof(InstallBaseView)},

@@ -15,6 +15,7 @@ using VelbeVik.SubViews.Application;
 using VelbeVik.SubViews.BirdsEye;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.Hamburger;
+using VelbeVik.SubViews.Industry;
 using VelbeVik.SubViews.LifecycleManagement;
 using VelbeVik.SubViews.Products;
 using VelbeVik.SubViews.Products.Partners;
@@ -59,7 +60,10 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => Modal<BrowserPageViewModel>()?.Address == AppSession.Backend.BaseUrl + "services/configurator/GB-en/9AAC100109", Timeout), "no configurator");
         }
 
-        /// <summary>My Industry (menu): the industries without the IA service, their segments, a segment's products; one opens.</summary>
+        /// <summary>
+        /// My Industry (menu): the industries without the IA service, their segments, a segment's products; one opens;
+        /// an industry's All products opens its products.
+        /// </summary>
         [Fact]
         public void MyIndustryListsIndustriesSegmentsAndTheirProducts()
         {
@@ -75,6 +79,11 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal(new[] { "Wall switch", "Weatherproof socket" }, segment.Element.SubItems.Select(p => p.Title));
             segment.ShowProductCommand.Execute(segment.Element.SubItems[1]);
             Assert.True(host.RunUntil(() => (segment.ProductContext as ProductViewModel)?.ProductCid == "9AAC100111C", Timeout), "the product did not open");
+
+            // J9: the industry's All products entry opens the industry's products page.
+            var allProducts = industry.Sections[0].SubSections.Last();
+            industry.ShowThirdLevelCommand.Execute(allProducts.Element);
+            Assert.Equal("Buildings", Pane<IndustryViewModel>(host, p => p.Element == allProducts.Element).Element.Parent.Title);
         }
 
         /// <summary>My Business (tile): the businesses; one opens its page in the browser.</summary>

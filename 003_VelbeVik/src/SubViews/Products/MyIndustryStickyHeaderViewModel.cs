@@ -119,11 +119,11 @@ namespace VelbeVik.SubViews.Products
             if (Sections == null)
                 return;
 
-            // Every section gets one extra subsection whose element has an empty content item; its
-            // children are computed lazily by AllElementsSection.
+            // Every section gets one extra subsection whose element has an all-products content
+            // item; its children are computed lazily by AllElementsSection.
             var title = "All_Products_Title".Localize();
 
-            var contentTem = new ContentItem();
+            var contentTem = new ContentItem { Type = ContentType.AllProducts };
 
             foreach (var section in Sections)
             {
