@@ -134,7 +134,7 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// The scanner tile starts the camera; a frame that shows a sub-product's EAN-13 opens that sub-product's detail,
-        /// as the backend's barcode lookup gives it.
+        /// as the backend's barcode lookup gives it; back on the scanner, the camera is on again.
         /// </summary>
         [Fact]
         public void ScannerOpensTheSubProductOfAScannedCode()
@@ -147,10 +147,16 @@ namespace VelbeVik.Tests.Jobs
                 .Write("4000000000013");
             using var frame = new SKBitmap(image.Width, image.Height, SKColorType.Bgra8888, SKAlphaType.Premul);
             Marshal.Copy(image.Pixels, 0, frame.GetPixels(), image.Pixels.Length);
-            Assert.Equal("4000000000013", camera.ProcessFrame(frame)?.Text);
-
-            Assert.True(host.RunUntil(() => AppSession.BoundModel is SubProductDetailViewModel detail && detail.SubProductId == "1SDA000001",
-                TimeSpan.FromSeconds(30)), "no detail of the scanned sub-product");
+            // J19: after Back from the detail the scanner reads frames again.
+            for (int scan = 0; scan < 2; scan++)
+            {
+                Assert.Equal("4000000000013", camera.ProcessFrame(frame)?.Text);
+                Assert.True(host.RunUntil(() => AppSession.BoundModel is SubProductDetailViewModel detail && detail.SubProductId == "1SDA000001",
+                    TimeSpan.FromSeconds(30)), "no detail of the scanned sub-product");
+                host.Shows<SubProductDetailViewModel>();
+                Resolver.Resolve<TopBarViewModel>().GoBackCommand.Execute(null);
+                host.Shows<BarcodeScannerViewModel>();
+            }
         }
 
         /// <summary>

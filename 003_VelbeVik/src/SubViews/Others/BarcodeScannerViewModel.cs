@@ -21,7 +21,7 @@ namespace VelbeVik.SubViews.Others
     /// Looks up scanned barcodes and opens the matching spare part. ShouldScan and IsParsingBarcode
     /// decide which scan results the view passes on.
     /// </summary>
-    public class BarcodeScannerViewModel : ViewModelBase
+    public class BarcodeScannerViewModel : ViewModelBase, IBackable
     {
         private const int FlashDurationInMs = 1500;
 
@@ -191,6 +191,15 @@ namespace VelbeVik.SubViews.Others
             base.OnViewAppearing();
             // Rate requests sleep while the scanner is visible and resume in OnViewDisappearing.
             _rateRequestService.OnSleep();
+        }
+
+        /// <summary>
+        /// Going back to the scanner does not reach OnViewAppearing, so the camera is turned on here.
+        /// </summary>
+        public Task OnBackAsync()
+        {
+            OnViewAppearing();
+            return Task.FromResult(true);
         }
 
         #endregion
