@@ -519,8 +519,8 @@ namespace VelbeVik.Navigator
 
             /// <summary>
             /// The keys of these sticky-header screens (their roots, menu entries and tiles) get
-            /// cores that put the sticky header in place for their content. All other keys fall
-            /// back to choosing by the current mode.
+            /// cores that put the sticky header in place for their content, and the Browser key
+            /// the browser's core. All other keys fall back to choosing by the current mode.
             /// </summary>
             public NavigatorCore CreateCore(NavigationTypeKey navigationTypeKey)
             {
@@ -539,6 +539,8 @@ namespace VelbeVik.Navigator
                     case NavigationTypeKey.MyIndustryStickyHeaderView:
                     case NavigationTypeKey.OfferingStickyHeaderView:
                         return new MyIndustryMyProductCore(_navigator);
+                    case NavigationTypeKey.Browser:
+                        return CreateBrowserCore();
                     default:
                         return CreateCore();
                 }
@@ -963,6 +965,15 @@ namespace VelbeVik.Navigator
             public BrowserCore(Navigator2 navigator) : base(navigator)
             {
                 _popupManager = Resolver.Resolve<IPopupManager>();
+            }
+
+            /// <summary>
+            /// The Browser key's root is the browser at the address given; a link tile gives none
+            /// and opens its URL through ShowBrowser itself.
+            /// </summary>
+            public override Task ShowRootView(NavigationTypeKey navigationTypeKey, object navigationParameter = null)
+            {
+                return ShowBrowser(navigationParameter as string);
             }
 
             public async Task ShowBrowser(string address, bool openInExternalBrowserAvailable = true)

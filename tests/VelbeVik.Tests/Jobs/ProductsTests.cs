@@ -2,17 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
+using DRAVEVIO.DRASALIN.Common.Enums;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Stubs.Android;
 using Stubs.AndroidHost;
 using VelbeVik.Controls.Buttons;
+using VelbeVik.Controls.Dashboard;
 using VelbeVik.Controls.TopBar;
 using VelbeVik.Navigator;
 using VelbeVik.Pages.Base;
 using VelbeVik.Pages.Browser;
+using VelbeVik.Services.BusinessStream;
 using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Portfolio;
 using VelbeVik.SubViews.Application;
 using VelbeVik.SubViews.BirdsEye;
+using VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.Industry;
@@ -228,6 +233,27 @@ namespace VelbeVik.Tests.Jobs
 
             birdsEye.ShowCategoryContentCommand.Execute(applications[1]);
             Assert.Equal("9AAC200202C", Pane<ProductViewModel>(host).ProductCid);
+        }
+
+        /// <summary>
+        /// J6 on the Industry Automation dashboard, which an internal user gets by picking that business area in Settings:
+        /// its link tile (the backend's Catalogue) opens its address in the in-app browser.
+        /// </summary>
+        [Fact]
+        public void TheIndustryAutomationDashboardsLinkTileOpensItsAddress()
+        {
+            using var host = AppSession.Start();
+            host.SignIn("anna", "anna");
+            // What Settings stores when the user picks Industry Automation, and the mode change that ends its download.
+            host.Wait(Resolver.Resolve<IBusinessStreamService>().ChangeBusinessStreamAsync(BusinessStream.IndustryAutomation));
+            host.Wait(Resolver.Resolve<INavigator>().ChangeApplicationMode(PresentationMode.Dashboard));
+            Shown<IndustryAutomationDashboardViewModel>(host);
+
+            IEnumerable<ShortcutsButtonItem> Items(ButtonStack<ShortcutsButton> stack) =>
+                ((IEnumerable<BaseStackButtonItem>)stack.BindingContext).OfType<ShortcutsButtonItem>();
+            var links = UserSteps.Find<ButtonStack<ShortcutsButton>>(Page, stack => Items(stack).Any(i => i.Title == "Catalogue"));
+            links.SelectedCommand.Execute(Items(links).Single(i => i.Title == "Catalogue"));
+            Assert.True(host.RunUntil(() => Modal<BrowserPageViewModel>()?.Address == "https://tiles.example/catalogue", Timeout), "no browser on the tile's address");
         }
 
         private static T Shown<T>(AndroidHost host)

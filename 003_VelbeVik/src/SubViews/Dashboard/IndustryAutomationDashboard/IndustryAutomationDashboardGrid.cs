@@ -419,9 +419,9 @@ namespace VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard
 
         private static void ExploreContainerSelectedAction(ShortcutsButtonItem item, BaseDashboardViewModel context)
         {
-            // A Browser item only opens its URL, as the other dashboards' link tiles do. An item
-            // with key None and no URL does nothing.
-            if (item.NavigationKey != NavigationTypeKey.None && item.NavigationKey != NavigationTypeKey.Browser)
+            // A Browser item carries both a navigation key and a URL, so it goes through both
+            // calls below. An item with key None and no URL does nothing.
+            if (item.NavigationKey != NavigationTypeKey.None)
             {
                 context.OpenRootWithNavigationTypeKey(item.NavigationKey, item.NavigationParameter);
             }
