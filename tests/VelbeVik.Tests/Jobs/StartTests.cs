@@ -142,7 +142,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J3: an internal user who signs in on the welcome step (in the browser, whose callback reaches the app) picks
         /// Industry Automation in the business-stream picker, which offers the global country and language, and Proceed
-        /// starts the download. J6: its dashboard's Loyalty and Calculators tiles open their configured addresses.
+        /// starts the download. J6: its dashboard's Loyalty and Calculators tiles open their configured addresses, and its link tile
+        /// (the backend's Catalogue) its address.
         /// </summary>
         [Fact]
         public void AnInternalUserWhoSignsInPicksTheBusinessStreamAndTheDownloadStarts()
@@ -168,13 +169,14 @@ namespace VelbeVik.Tests.Jobs
                 var settings = Resolver.Resolve<IUserCurrentSettings>();
                 Assert.Equal(("GP", "engp", BusinessStream.IndustryAutomation), (settings.Country, settings.Language, settings.BusinessStream));
 
-                var tiles = UserSteps.Find<ButtonStack<ShortcutsButton>>(host.MainPage, s => s.BindingContext is IEnumerable<BaseStackButtonItem> items
-                    && items.OfType<ShortcutsButtonItem>().Any(i => i.Title == "Dashboard_Loyalty_Title_IA"));
                 foreach (var (title, address) in new[]
                 {
-                    ("Dashboard_Loyalty_Title_IA", "https://company.example/ia/loyalty-offers"), ("Dashboard_Calculators_Title_IA", "https://company.example/ia/calculators")
+                    ("Dashboard_Loyalty_Title_IA", "https://company.example/ia/loyalty-offers"), ("Dashboard_Calculators_Title_IA", "https://company.example/ia/calculators"),
+                    ("Catalogue", "https://tiles.example/catalogue")
                 })
                 {
+                    var tiles = UserSteps.Find<ButtonStack<ShortcutsButton>>(host.MainPage, s => s.BindingContext is IEnumerable<BaseStackButtonItem> items
+                        && items.OfType<ShortcutsButtonItem>().Any(i => i.Title == title));
                     tiles.SelectedCommand.Execute(((IEnumerable<BaseStackButtonItem>)tiles.BindingContext).OfType<ShortcutsButtonItem>().Single(i => i.Title == title));
                     Assert.True(host.RunUntil(() => Xamarin.Forms.Application.Current.MainPage.Navigation.ModalStack.LastOrDefault()?.BindingContext is BrowserPageViewModel browser
                         && browser.Address == address, Minute), "the " + title + " tile opened nothing");
