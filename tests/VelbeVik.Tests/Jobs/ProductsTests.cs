@@ -62,7 +62,7 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// My Industry (menu): the industries without the IA service, their segments, a segment's products; one opens;
-        /// an industry's All products opens its products.
+        /// an industry's All products opens its products page and lists the parameter data configurations below its segments.
         /// </summary>
         [Fact]
         public void MyIndustryListsIndustriesSegmentsAndTheirProducts()
@@ -80,10 +80,11 @@ namespace VelbeVik.Tests.Jobs
             segment.ShowProductCommand.Execute(segment.Element.SubItems[1]);
             Assert.True(host.RunUntil(() => (segment.ProductContext as ProductViewModel)?.ProductCid == "9AAC100111C", Timeout), "the product did not open");
 
-            // J9: the industry's All products entry opens the industry's products page.
+            // J9: the industry's All products entry opens the industry's products page and lists its configurations.
             var allProducts = industry.Sections[0].SubSections.Last();
             industry.ShowThirdLevelCommand.Execute(allProducts.Element);
             Assert.Equal("Buildings", Pane<IndustryViewModel>(host, p => p.Element == allProducts.Element).Element.Parent.Title);
+            Assert.Equal(new[] { "Office floor board", "Tenant metering board" }, allProducts.SubSections.Select(s => s.Title));
         }
 
         /// <summary>My Business (tile): the businesses; one opens its page in the browser.</summary>
