@@ -83,7 +83,7 @@ namespace VelbeVik.Tests.App
 
         /// <summary>
         /// Keys that mark "no screen": the navigator's and sticky headers' placeholders, and the dashboard tiles that
-        /// only open their URL (the grids skip Navigation, None and Browser).
+        /// only open their URL (the grids skip Navigation and None; Browser goes to the navigator's browser core).
         /// </summary>
         private static readonly NavigationTypeKey[] NoScreen =
         {
