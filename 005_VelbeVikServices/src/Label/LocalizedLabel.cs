@@ -4,14 +4,12 @@ using VelbeVik.Services.Utilities.DataAccess;
 namespace VelbeVik.Services.Label
 {
     /// <summary>
-    /// A translated UI text: Value of Key in Language.
+    /// A translated UI text: Value of Key in Language. The table's primary key is (Key, Language), which
+    /// DatabaseInitializer creates; it has no other column.
     /// </summary>
     [Table(TableNames.LOCALIZATIONS)]
     public class LocalizedLabel
     {
-        [PrimaryKey, AutoIncrement]
-        public int Id { get; set; }
-
         [Indexed]
         public string Key { get; set; }
 

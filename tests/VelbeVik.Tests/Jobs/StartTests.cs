@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -44,7 +45,8 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// J2, J5: on a new install the country step offers the backend's countries, the download asks for the pair
-        /// that the user picks (DE-de: the German labels are stored) and stores the backend's content.
+        /// that the user picks (DE-de: the labels job stores the German labels it downloads, which are not downloaded a
+        /// second time) and stores the backend's content.
         /// </summary>
         [Fact]
         public void ANewInstallOffersTheBackendsCountriesAndDownloadsThePickedPair()
@@ -60,11 +62,27 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal(new[] { "de", "en" }, selector.AvailableLanguages.Select(l => l.LangCode).OrderBy(l => l));
             selector.OnCountryLanguageChanged("DE", selector.GetDefaultLanguageForCountry("DE"));
             Assert.True(host.RunUntil(() => selector.StartUpdateCommand.CanExecute(null), Minute), "no download size");
+            // Where the labels job stores none of the labels it downloaded, the app downloads them again.
+            int labelDownloads = 0;
+            using var requests = new ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.AllData,
+                ActivityStopped = request =>
+                {
+                    if (((string)request.GetTagItem("url.full"))?.Contains("/labels2/") == true)
+                    {
+                        System.Threading.Interlocked.Increment(ref labelDownloads);
+                    }
+                }
+            };
+            ActivitySource.AddActivityListener(requests);
             selector.StartUpdateCommand.Execute(null);
 
             Assert.True(host.RunUntil(() => AppSession.BoundModel is StandardDashboardViewModel, Minute), "no dashboard");
             var settings = Resolver.Resolve<IUserCurrentSettings>();
             Assert.Equal(("DE", "de"), (settings.Country, settings.Language));
+            Assert.Equal(1, labelDownloads);
             host.Dispose();
             using var db = Store(data);
             Assert.Equal("Deutschland", db.ExecuteScalar<string>("SELECT Value FROM Localizations WHERE Key = ? AND Language = ?", "Country_Name_DE", "de"));
