@@ -20,8 +20,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J38 and J48 for a user who is not signed in (GB): the menu's Contact lists the backend's entries for the
         /// country (the internal ones hidden) and reaches analytics; a mail button hands a mail to the mail app; the
-        /// feedback form refuses an empty text and posts a filled one to the backend; the legal section's licence
-        /// details open the contact details screen.
+        /// feedback form refuses an empty text and posts a filled one, with the content version, to the backend; the
+        /// legal section's licence details open the contact details screen.
         /// </summary>
         [Fact]
         public void TheContactScreenListsTheBackendsContacts_MailsAndSendsFeedback()
@@ -51,7 +51,8 @@ namespace VelbeVik.Tests.Jobs
             UserSteps.Find<Editor>(form).Text = text;
             send.Tap();
             host.Answer("FeedBackForm".Localize());
-            Assert.Equal("GB", (string)host.Kept("tickets/feedback").Single(t => (string)t["Details"] == text)["Country"]);
+            var feedback = host.Kept("tickets/feedback").Single(t => (string)t["Details"] == text);
+            Assert.Equal(("GB", "7"), ((string)feedback["Country"], (string)feedback["ContentVersion"]));
 
             contact.ShowLicenseDetailsCommand.Execute(null);
             host.Shows<ContactInformationDetailViewModel>();

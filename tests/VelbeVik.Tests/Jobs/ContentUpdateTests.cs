@@ -32,9 +32,9 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J43: the backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
         /// updates off, the automatic check finds nothing new on the first run's unchanged content, then finds the new
-        /// version; the menu's Update screen lists the new content, and "Update now" downloads it and returns to the
-        /// dashboard, with the new tile stored. A favourite that a user who is not signed in marked stays one, in one
-        /// favourites section.
+        /// version; the menu's Update screen lists the new content (version 7 -> 8), and "Update now" downloads it and
+        /// returns to the dashboard, with the new tile stored; Settings shows the new version and the update's size. A
+        /// favourite that a user who is not signed in marked stays one, in one favourites section.
         /// </summary>
         [Fact]
         public void AfterTheBackendsVersionChanges_TheCheckFindsIt_AndUpdateNowDownloadsIt()
@@ -81,7 +81,8 @@ namespace VelbeVik.Tests.Jobs
                 Assert.Equal(ContentStatus.UpdateAvailable, checker.UpdateStatus);
 
                 var update = host.OpenFromMenu<ContentAvailableViewModel>("Main_UpdateButton_Title");
-                Assert.Single(update.AvailableContent);
+                Assert.Equal(("7", "8"), (update.CurrentContentVersion, update.NewContentVersion));
+                long size = update.AvailableContent.Single().Size;
                 update.SelectedNewContents = true;
                 update.UpdateCommand.Execute(null);
                 host.Shows<StandardDashboardViewModel>();
@@ -94,6 +95,8 @@ namespace VelbeVik.Tests.Jobs
                     }
                 })));
                 Assert.Equal("Catalogue 2027", Resolver.Resolve<IDashboardUrlTileService>().GetDashboardUrlTiles().Single().Label);
+                settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
+                Assert.Equal(("8", size.ToString()), (settings.ContentVersionText, settings.LastUpdateSizeText));
                 using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())
                 {
                     Assert.True(new DocumentItemRepository(uow).Get("DOC-101", "1").Favorite, "the update cleared the favourite");

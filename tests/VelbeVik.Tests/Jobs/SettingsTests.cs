@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
@@ -24,11 +25,12 @@ namespace VelbeVik.Tests.Jobs
     public class SettingsTests
     {
         /// <summary>
-        /// J40, then J38's internal part: Settings shows the version, the download size, the backend's countries and the
-        /// automatic update; "Change" with the same country and language downloads nothing, with France and French it
-        /// downloads that pair and returns to the dashboard. Signed in there as an internal user, Contact shows the
-        /// backend's entries for every country (France has none of its own) with the service desk, whose form refuses
-        /// an empty summary and posts a filled one; Settings' "remove profile" empties the user's profile.
+        /// J40, then J38's internal part: Settings shows the app's version, the content's version and dates, the download
+        /// size, the backend's countries and the automatic update; "Change" with the same country and language downloads
+        /// nothing, with France and French it downloads that pair and returns to the dashboard. Signed in there as an
+        /// internal user, Contact shows the backend's entries for every country (France has none of its own) with the
+        /// service desk, whose form refuses an empty summary and posts a filled one; Settings' "remove profile" empties
+        /// the user's profile.
         /// </summary>
         [Fact]
         public void ChangingTheCountryDownloadsThePair_ThenAnInternalUserReachesTheServiceDesk()
@@ -38,6 +40,11 @@ namespace VelbeVik.Tests.Jobs
             var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
             Assert.True(host.RunUntil(() => settings.ChooseLocalizationCommand.CanExecute(null), TimeSpan.FromSeconds(30)), "no download size");
             Assert.Equal("1.0", settings.AppVersion);
+            // The downloaded content's version and date (the backend's version.json), and when it was downloaded.
+            Assert.Equal("7", settings.ContentVersionText);
+            Assert.Equal(DateTime.Parse("2026-12-01T00:00:00Z", CultureInfo.InvariantCulture).ToString("g", CultureInfo.DefaultThreadCurrentUICulture),
+                settings.ContentLastUpdatedText);
+            Assert.NotEqual("Settings_LastUpdate_Never".Localize(), settings.LastUpdateText);
             Assert.NotEmpty(settings.UpdateSize);
             Assert.Equal(new[] { "DE", "GB", "FR" }, settings.AvailableCountries.Select(c => c.CountryCode));
             Assert.True(settings.AutomaticUpdateIsSelected);
