@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using DRAVEVIO.DRASALIN.Common.Enums;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Stubs.AndroidHost;
+using VelbeVik.Android.NativeServices;
 using VelbeVik.Navigator;
 using VelbeVik.Pages;
 using VelbeVik.Pages.Base;
@@ -143,7 +144,11 @@ namespace VelbeVik.Tests.FirstRun
         /// statics that the first use in a process fills, and each start's automatic update check
         /// (UpdateCheckerService.StartService, a loop with no end) lives on after its host is gone, updating the store of
         /// whichever test runs then. So when an App loads, the jobs' statics are taken from its container, and the update
-        /// service of the App before it is marked as updating, which its check waits out.
+        /// service of the App before it is marked as updating, which its check waits out. Likewise the push token handler
+        /// keeps the notification service of the App that first stored a token (a dashboard registers one two minutes
+        /// after it opens, and an old App's dashboard still does): through that App's units of work, which no later App's
+        /// database swap holds back, a token went into the store during an update's swap ("no such table: Settings" in
+        /// the update). It is dropped, so the next token is stored through the App that runs then.
         /// </summary>
         [ModuleInitializer]
         internal static void OneAppAtATime()
@@ -158,6 +163,7 @@ namespace VelbeVik.Tests.FirstRun
                     {
                         field.SetValue(null, Resolver.Resolve(field.FieldType));
                     }
+                    typeof(PushNotificationTokenHandler).GetField("_notificationService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 }
                 _lastApp = app;
             };
