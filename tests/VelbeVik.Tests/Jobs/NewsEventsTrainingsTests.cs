@@ -16,6 +16,7 @@ using VelbeVik.Pages.Browser;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Training;
+using VelbeVik.Services.Utilities.DataAccess;
 using VelbeVik.SubViews.AdHocEvent.ViewModels;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.Events;
@@ -116,13 +117,17 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J32: the menu's Events lists the backend's events of the user's country (GB) by start date, offers every
         /// country of the events, and filters by another; an event's details add it to the device calendar (the calendar
-        /// app gets an insert intent with the event's name and times).
+        /// app gets an insert intent with the event's name and times). The screen opens while another write holds the
+        /// database (an update check's, a push token's): its own write waits for it, and leaves the database free after.
         /// </summary>
         [Fact]
         public void EventsListTheCountrysEventsAndAddOneToTheCalendar()
         {
             using var host = AppSession.Start();
+            IAccessLock otherWrite = host.Wait(new DatabaseAccessProviderFactory().ClaimAccess());
             Menu(host, NavigationTypeKey.GoToNews);
+            otherWrite.Release();
+            host.Wait(new DatabaseAccessProviderFactory().ClaimAccess()).Release();
             var events = (EventsViewModel)AppSession.BoundModel;
             Assert.Equal(new[] { "DE", "GB" }, events.AvailableCountries.Values.OrderBy(c => c));
             Assert.Equal("GB", events.AvailableCountries[events.UserCountry]);

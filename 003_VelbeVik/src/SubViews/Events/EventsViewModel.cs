@@ -62,9 +62,12 @@ namespace VelbeVik.SubViews.Events
 			    _trackingService.TrackEvent(EventsToTrack.EventDetailView.GetDescription());
 			});
 			
-			using (var uow = _unitOfWorkFactory.Create()) {
-				new ClientSettingsRepository(uow).InsertOrReplace(new ClientSetting(){Id = ClientSettingType.BulkValidationSetting, Value = bool.TrueString});
-			}
+			Task.Run(async () =>
+			{
+				using (var uow = _unitOfWorkFactory.Create()) {
+					await new ClientSettingsRepository(uow).InsertOrReplace(new ClientSetting(){Id = ClientSettingType.BulkValidationSetting, Value = bool.TrueString});
+				}
+			});
 
 			// Blocks the constructor until data is loaded, so Events, AvailableCountries and
 			// UserCountry are set before the view binds.
