@@ -37,17 +37,8 @@ namespace VelbeVik.Services.Pis
         /// <summary>
         /// Null when no sub-product has the id (the server answers Not Found).
         /// </summary>
-        public async Task<SubProduct> GetSubProductAsync(string id, CancellationToken ct)
-        {
-            try
-            {
-                return await _downloadService.GetAsync<SubProduct>(_urlGenerator.GetSubProductSingleRelativeUrl(id), UrlType.Relative, ct);
-            }
-            catch (HttpRequestException e) when (e.StatusCode == HttpStatusCode.NotFound)
-            {
-                return null;
-            }
-        }
+        public Task<SubProduct> GetSubProductAsync(string id, CancellationToken ct) =>
+            GetSubProductOrNullAsync(_urlGenerator.GetSubProductSingleRelativeUrl(id), UrlType.Relative, ct);
 
         public Task<SubProductSearchResult> SearchSubProductsAsync(string productCid, SubProductFilter filter, DataPage? page) =>
             SearchSubProductsAsync(productCid, filter, page, CancellationToken.None);
@@ -91,13 +82,21 @@ namespace VelbeVik.Services.Pis
         /// <summary>
         /// Null when no sub-product has the code (the server answers Not Found).
         /// </summary>
-        public async Task<SubProduct> GetSubProductByBarcode(string barcode, string countryCode, string languageCode, CancellationToken ct)
+        public Task<SubProduct> GetSubProductByBarcode(string barcode, string countryCode, string languageCode, CancellationToken ct)
         {
             var url = _urlGenerator.GetSubProductByBarcodeAbsoluteUrl() + "?barcode=" + Uri.EscapeDataString(barcode) +
                       "&countryCode=" + countryCode + "&languageCode=" + languageCode;
+            return GetSubProductOrNullAsync(url, UrlType.Absolute, ct);
+        }
+
+        /// <summary>
+        /// The sub-product at the address; null when the server answers Not Found.
+        /// </summary>
+        private async Task<SubProduct> GetSubProductOrNullAsync(string url, UrlType urlType, CancellationToken ct)
+        {
             try
             {
-                return await _downloadService.GetAsync<SubProduct>(url, UrlType.Absolute, ct);
+                return await _downloadService.GetAsync<SubProduct>(url, urlType, ct);
             }
             catch (HttpRequestException e) when (e.StatusCode == HttpStatusCode.NotFound)
             {

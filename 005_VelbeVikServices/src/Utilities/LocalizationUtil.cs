@@ -10,8 +10,7 @@ namespace VelbeVik.Services.Utilities
         {
             // ToUpper adds nothing under a case-insensitive compare; a null name throws. The code is
             // the first name declared for the value: ToString may give an alias (English for en).
-            var code = typeof(Languages).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => languages.Equals(f.GetValue(null))).Name;
-            return code.Equals(languageName.ToUpper(), StringComparison.OrdinalIgnoreCase);
+            return Code(languages).Equals(languageName.ToUpper(), StringComparison.OrdinalIgnoreCase);
         }
 
         public static Countries ConvertStringToCountry(this string country)
@@ -23,10 +22,14 @@ namespace VelbeVik.Services.Utilities
 
         public static bool CompareToString(this Countries countries, string countryName)
         {
-            // The code is the first name declared for the value: ToString may give an alias
-            // (UnitedStates for US).
-            var code = typeof(Countries).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => countries.Equals(f.GetValue(null))).Name;
-            return code.Equals(countryName.ToUpper(), StringComparison.OrdinalIgnoreCase);
+            // ToString may give an alias (UnitedStates for US).
+            return Code(countries).Equals(countryName.ToUpper(), StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// The first name declared for the value.
+        /// </summary>
+        private static string Code<T>(T value) where T : Enum =>
+            typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static).First(f => value.Equals(f.GetValue(null))).Name;
     }
 }
