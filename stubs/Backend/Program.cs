@@ -494,6 +494,8 @@ namespace Backend
             };
             IEnumerable<JsonNode> Page(IEnumerable<JsonNode> items, int? index, int? size) => size > 0 ? items.Skip(index.Value * size.Value).Take(size.Value) : items;
             IEnumerable<JsonNode> Of(string parentCid) => S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid);
+            // A keyword matches in a sub-product's id or name.
+            bool Named(JsonNode p, string keyword) => ((string)p["Id"] + " " + (string)p["DisplayName"]).Contains(keyword ?? "", StringComparison.OrdinalIgnoreCase);
             // A sub-product's attributes: those of its groups, then its general info ones (as the app's SubProduct.Attributes).
             IEnumerable<JsonNode> Attribs(JsonNode p) => Each(p["AttributeGroups"]).SelectMany(g => Each(g["Attributes"])).Concat(Each(p["GeneralInfoAttributes"]));
             // AttributeInfo: each attribute code of the sub-products, with how many of them carry it.
@@ -503,9 +505,9 @@ namespace Backend
             // add to each other and the codes narrow.
             IResult Search(HttpContext ctx, string parentCid, int? pi, int? ps)
             {
-                var keyword = ctx.Request.Query["keyword"].FirstOrDefault() ?? "";
+                var keyword = ctx.Request.Query["keyword"].FirstOrDefault();
                 var attribs = ctx.Request.Query["attrib"].Select(a => (Code: a.Substring(0, a.IndexOf(':')), Value: a.Substring(a.IndexOf(':') + 1))).GroupBy(a => a.Code).ToList();
-                var found = Of(parentCid).Where(p => ((string)p["Id"] + " " + (string)p["DisplayName"]).Contains(keyword, StringComparison.OrdinalIgnoreCase)
+                var found = Of(parentCid).Where(p => Named(p, keyword)
                     && attribs.All(g => Attribs(p).Any(a => (string)a["Code"] == g.Key && Each(a["Values"]).Any(v => g.Any(f => f.Value == (string)v))))).ToList();
                 return Json(ctx, new JsonObject
                 {
@@ -529,13 +531,13 @@ namespace Backend
             Get(app, "subproduct/{cl}/attribvalues/{parentCid}/{code}", (HttpContext ctx, string parentCid, string code) => Json(ctx, new JsonArray(Of(parentCid)
                 .SelectMany(Attribs).Where(a => (string)a["Code"] == code).SelectMany(a => Each(a["Values"]).Select(v => (string)v)).Distinct().Select(v => (JsonNode)v).ToArray())));
             // Links (LinkInfo): the sub-products of a product, or a page of them.
-            IResult Links(HttpContext ctx, string parentCid, int? pi, int? ps) => Json(ctx, new JsonArray(Page(S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid), pi, ps)
+            IResult Links(HttpContext ctx, string parentCid, int? pi, int? ps) => Json(ctx, new JsonArray(Page(Of(parentCid), pi, ps)
                 .Select(p => (JsonNode)new JsonObject { ["Id"] = p["Id"]?.DeepClone(), ["DisplayName"] = p["DisplayName"]?.DeepClone(), ["ImageUrl"] = p["ImageUrl"]?.DeepClone() }).ToArray()));
             Get(app, "subproduct/{cl}/links/{parentCid}", (HttpContext ctx, string parentCid) => Links(ctx, parentCid, null, null));
             Get(app, "subproduct/{cl}/links/{parentCid}/{pi:int}/{ps:int}", (HttpContext ctx, string parentCid, int pi, int ps) => Links(ctx, parentCid, pi, ps));
             Get(app, "searcher/{cl}/pis", (HttpContext ctx, string keyword, int? pageIndex, int? pageSize) =>
             {
-                var found = S.SubProducts.Where(p => ((string)p["Id"] + " " + (string)p["DisplayName"]).Contains(keyword ?? "", StringComparison.OrdinalIgnoreCase)).ToList();
+                var found = S.SubProducts.Where(p => Named(p, keyword)).ToList();
                 return Json(ctx, new JsonObject { ["Items"] = new JsonArray(Page(found, pageIndex, pageSize).Select(Info).ToArray()), ["Count"] = found.Count });
             });
             // Barcode lookup: by EAN or id, from the query (barcode=) or a posted object/form field "barcode".
