@@ -232,12 +232,16 @@ namespace VelbeVik.Tests.Documents
         {
             using var host = AppSession.Start();
             var downloads = Resolver.Resolve<IWaitableDocumentDownloadManager>();
-            // On a network this slow the user pauses each download as soon as it starts.
+            // On a network this slow the user pauses each download as soon as it starts. The downloads start on their own
+            // threads, so the set of started ones is shared under a lock.
             var files = Resolver.Resolve<IFileDownloadManager>();
             var started = new HashSet<Guid>();
             EventHandler<FileDownloadInfo> pauseAtStart = (sender, info) =>
             {
-                if (info.Status == DownloadStatus.InProgress && started.Add(info.DownloadId))
+                bool first;
+                lock (started)
+                    first = info.Status == DownloadStatus.InProgress && started.Add(info.DownloadId);
+                if (first)
                     files.PauseDownload(info.DownloadId);
             };
             files.DownloadStatusChanged += pauseAtStart;
@@ -253,8 +257,9 @@ namespace VelbeVik.Tests.Documents
                 section.DownloadCommand.Execute(null);
                 Assert.True(host.RunUntil(() => AppSession.BoundModel is DocumentsManagerViewModel, TimeSpan.FromSeconds(30)), "no manager");
                 manager = (DocumentsManagerViewModel)AppSession.BoundModel;
-                Assert.True(host.RunUntil(() => Running(manager).Count == 2 && downloads.Items.Count(d => d.Status == DownloadStatus.Paused) == 2,
-                    TimeSpan.FromSeconds(30)), "the manager shows no paused downloads");
+                Assert.True(host.RunUntil(() => downloads.Items.Count(d => d.Status == DownloadStatus.Paused) == 2, TimeSpan.FromSeconds(30)),
+                    "the downloads are not paused: " + string.Join(", ", downloads.Items.Select(d => d.Status)));
+                Assert.True(host.RunUntil(() => Running(manager).Count == 2, TimeSpan.FromSeconds(30)), "the manager shows no paused downloads");
             }
             finally
             {
