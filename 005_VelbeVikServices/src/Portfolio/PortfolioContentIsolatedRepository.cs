@@ -65,11 +65,10 @@ namespace VelbeVik.Services.Portfolio
 
         public IList<PortfolioContentDTO> GetPortfolioContentsForUploadByPortfolioGid(Guid portfolioId)
         {
-            // Only these linked item types are returned for upload (documents that the document
-            // screens add are content items); any other type, such as a local document, is left out.
+            // Only these linked item types are returned for upload; any other type, such as a
+            // local document, is left out.
             return GetPortfolioContentsByPortfolioGid(portfolioId).Where(pcd => pcd.LinkedItemType == LinkedItemType.DOCUMENT
                                                                                 || pcd.LinkedItemType == LinkedItemType.Folder
-                                                                                || pcd.LinkedItemType == LinkedItemType.ContentItem
                                                                                 || pcd.LinkedItemType == LinkedItemType.DRAVEVIO_DOCUMENT
                                                                                 || pcd.LinkedItemType == LinkedItemType.DRAVEVIO_DOCUMENT_PART
                                                                                 || pcd.LinkedItemType == LinkedItemType.SUBPRODUCT

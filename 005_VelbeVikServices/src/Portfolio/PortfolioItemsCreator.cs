@@ -74,13 +74,15 @@ namespace VelbeVik.Services.Portfolio
                     }
 
                     string folderName = string.Empty;
-                    // Predefined folders carry their name in the Content field, a user's folder in
-                    // UrlName (the title that the upload sends); all other types keep an empty string.
+                    // Predefined folders carry their name in the Content field, a user's folder and a
+                    // sub-product in UrlName (the title that the upload sends); all other types keep an
+                    // empty string.
                     if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.PredefinedFolder)
                     {
                         folderName = content.Content;
                     }
-                    else if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder)
+                    else if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder
+                             || content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ObjectData)
                     {
                         folderName = content.UrlName;
                     }
@@ -113,7 +115,7 @@ namespace VelbeVik.Services.Portfolio
 
         /// <summary>
         /// Any content type not listed here, including all document types, is treated as a
-        /// content item, which the content item converter shows as a catalogue entry or a document.
+        /// Document.
         /// </summary>
         private static LinkedItemType GetItemTypeForContent(int contentTypeId)
         {
@@ -132,7 +134,7 @@ namespace VelbeVik.Services.Portfolio
                 case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ObjectData:
                     return LinkedItemType.SubProduct;
                 default:
-                    return LinkedItemType.ContentItem;
+                    return LinkedItemType.Document;
             }
         }
     }

@@ -139,6 +139,8 @@ namespace VelbeVik.Tests.Jobs
             host.Wait(sync.SynchronizePortfoliosAsync());
             Assert.Equal(new[] { "Product brochure", "Installation manual", subProduct.DisplayName, "Offers" }, host.PortfolioItems("Trip", 4));
             Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
+            // the stored item, which the offline screens read, keeps the sub-product's name
+            Assert.Equal(subProduct.DisplayName, portfolios.GetPortfolioItems(portfolios.GetPortfolioByGid(trip)).Single(i => i.ContentKey == "1SDA000001").Name);
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace VelbeVik.Services.Portfolio.Strategies
     /// </summary>
     public class PortfolioSubProductTypeConverterStrategy : IPortfolioContentConverterStrategy
     {
-        public virtual LinkedItemType ItemType => LinkedItemType.SubProduct;
+        public virtual LinkedItemType ItemType => LinkedItemType.PredefinedSubproduct;
 
         public virtual PortfolioContentBO ConvertToBo(DRAVEVIO.DRASALIN.CommunicationModel.Model.Portfolio.PortfolioContent portfolioContentDto, bool isParentPredefined)
         {
