@@ -19,7 +19,7 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Enum
         Document = ContentItem,
         DOCUMENT = Document,
         None = 9,
-        Content = 10,
+        Content = ContentItem,
         ContentPackage = SubProduct,
         DRAVEVIO_DOCUMENT = 12,
         DRAVEVIO_DOCUMENT_PART = 13,

@@ -45,7 +45,7 @@ namespace VelbeVik.Tests.Jobs
         /// The dashboard tile opens My Selection with what the update stored from the backend: key documents, the
         /// favourites and the predefined portfolios, whose items open. "+" creates a portfolio (an empty title is
         /// refused); a document from the viewer goes into it, and the portfolio lists and opens it; a folder is created
-        /// in it; the portfolio is removed.
+        /// in it, opens and lists what is pasted into it; the portfolio is removed.
         /// </summary>
         [Fact]
         public void PortfoliosAreServedCreatedFilledAndOpened()
@@ -90,6 +90,17 @@ namespace VelbeVik.Tests.Jobs
             WaitFor<EditPortfolioFolderViewModel>(host).SaveChangesCommand.Execute("Offers");
             Assert.True(host.RunUntil(() => AppSession.BoundModel == trip && !navigator.IsBusy, Wait), "not back in the portfolio");
             Assert.Contains("Offers", Rows(host, trip, 2));
+
+            // the folder opens: the brochure copied from the portfolio is pasted into it and listed; Back shows the portfolio
+            trip.AddToSelectedCommand.Execute(trip.Items.First(i => i.Text == "Product brochure"));
+            trip.CopyCommand.Execute(null);
+            Tap(trip, "Offers");
+            var offers = WaitFor<PortfolioFolderViewModel>(host);
+            offers.PasteCommand.Execute(null);
+            Assert.True(host.RunUntil(() => offers.Items.Select(i => i.Text).SequenceEqual(new[] { "Product brochure" }), Wait), "the folder does not list its items");
+            host.Wait(navigator.NavigateBack());
+            Assert.True(host.RunUntil(() => AppSession.BoundModel == trip && !navigator.IsBusy, Wait), "not back in the portfolio");
+            Assert.Equal(new[] { "Product brochure", "Offers" }, Rows(host, trip, 2));
 
             // the portfolio is removed after the user confirms
             host.Wait(navigator.NavigateBack());

@@ -308,7 +308,7 @@ namespace VelbeVik.SubViews.Portfolios
 
         /// <summary>
         /// Dispatches on the item kind. The order matters: documents first, then galleries,
-        /// subproducts and URLs, and finally anything else is resolved as a navigation element.
+        /// subproducts, URLs and folders, and finally anything else is resolved as a navigation element.
         /// </summary>
         protected override async Task ShowItemAction(ContextMenuViewItem<PortfolioContentBO> viewItem)
         {
@@ -322,7 +322,7 @@ namespace VelbeVik.SubViews.Portfolios
             {
                 switch (portfolioContent.Type)
                 {
-                    case LinkedItemType.ContentItem:
+                    case LinkedItemType.Content:
                         var doc = _documentService.GetContentItemCorrespondingDocument(portfolioContent.ContentKey,
                             portfolioContent.DravevioDocumentPartId, false);
 
@@ -360,6 +360,10 @@ namespace VelbeVik.SubViews.Portfolios
             else if (portfolioContent.Type == LinkedItemType.Url)
             {
                 await OpenUrl(portfolioContent.Url);
+            }
+            else if (portfolioContent.IsFolder)
+            {
+                await Navigator.ShowView(NavigationTypeKey.PortfolioFolder, Guid.Parse(portfolioContent.ContentKey));
             }
             else
             {
