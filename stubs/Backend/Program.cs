@@ -526,8 +526,7 @@ namespace Backend
                 var p = S.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
                 return Json(ctx, new JsonObject { ["Price"] = p?["Price"]?.DeepClone(), ["Currency"] = p?["Currency"]?.DeepClone() });
             });
-            // The attributes of a product's sub-products, and the values that they give one attribute.
-            Get(app, "subproduct/{cl}/attributes/{parentCid}", (HttpContext ctx, string parentCid) => Json(ctx, AttribInfos(Of(parentCid))));
+            // The values that a product's sub-products give one attribute.
             Get(app, "subproduct/{cl}/attribvalues/{parentCid}/{code}", (HttpContext ctx, string parentCid, string code) => Json(ctx, new JsonArray(Of(parentCid)
                 .SelectMany(Attribs).Where(a => (string)a["Code"] == code).SelectMany(a => Each(a["Values"]).Select(v => (string)v)).Distinct().Select(v => (JsonNode)v).ToArray())));
             // Links (LinkInfo): the sub-products of a product, or a page of them.

@@ -15,7 +15,7 @@ namespace DRAVEVIO.DRASALIN.Common.Enums
         WindSolar=7,
         ElectrificationInfra=8,
         Technology=9,
-        Utilities=10,
+        Utilities=ElectrificationProducts,
         General=11,
         NotSet=ElectrificationProducts,
         Undefined=ElectrificationProducts,

@@ -7,7 +7,6 @@ namespace VelbeVik.Services.Model
     {
         Supported = 0,
         NoSupported = 1,
-        NoInfo = 2,
-        No = NoSupported
+        NoInfo = 2
     }
 }

@@ -633,7 +633,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
 
 
-            if (UserCurrentSettings.BusinessStream != BusinessStream.IndustryAutomation)
+            if (UserCurrentSettings.BusinessStream == BusinessStream.Utilities)
             {
                 if (AppConstants.IsChinaDashboard)
                 {

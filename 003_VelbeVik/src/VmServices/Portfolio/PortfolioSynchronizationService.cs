@@ -132,7 +132,7 @@ namespace VelbeVik.VmServices.Portfolio
 
             try
             {
-                await _updateService.UpdateAsync(UpdateType.UploadPersonalPortfolios, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
+                await _updateService.UpdateAsync(UpdateType.AdHoc, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
             }
             catch (OperationCanceledException)
             {
@@ -228,7 +228,7 @@ namespace VelbeVik.VmServices.Portfolio
             {
                 if (_networkManager.IsConnected)
                 {
-                    await _updateService.UpdateAsync(UpdateType.UploadPersonalPortfolios, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
+                    await _updateService.UpdateAsync(UpdateType.AdHoc, null, null, _cancellationTokenSource.Token, null, suppressErrorMessages: true);
                 }
                 else
                 {

@@ -1,5 +1,6 @@
 using VelbeVik.Services.Browser;
 using VelbeVik.Services.Browser.Model;
+using DRAVEVIO.DRASALIN.CommunicationModel;
 using DRAVEVIO.DRASALIN.CommunicationModel.Enum;
 
 namespace VelbeVik.IoCImplementations
@@ -9,7 +10,7 @@ namespace VelbeVik.IoCImplementations
         public SupportFileInfo CheckSupportForFile(MediaType mediaType)
         {
             // Every media type is reported as unsupported on Android.
-            return SupportFileInfo.NoSupported;
+            return SupportFileInfo.No;
         }
     }
 }

@@ -7,6 +7,7 @@ namespace VelbeVik.Services.Browser.Model
     {
         Supported,
         NoSupported,
-        NoInfo
+        NoInfo,
+        No = NoSupported
     }
 }

@@ -10,7 +10,7 @@ namespace VelbeVik.Services.Update.Model
         ForceUpdate,
         FirstUpdate,
         UploadPersonalPortfolios,
-        AdHoc,
+        AdHoc = UploadPersonalPortfolios,
         Initial
     }
 }
