@@ -33,7 +33,8 @@ namespace VelbeVik.Tests.Jobs
         /// J43: the backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
         /// updates off, the automatic check finds nothing new on the first run's unchanged content, then finds the new
         /// version; the menu's Update screen lists the new content (version 7 -> 8), and "Update now" downloads it and
-        /// returns to the dashboard, with the new tile stored; Settings shows the new version and the update's size. A
+        /// returns to the dashboard, with the new tile stored; the open dashboard shows the new tile and the Settings screen opened
+        /// before the update the new version; Settings shows the new version and the update's size. A
         /// favourite that a user who is not signed in marked stays one, in one favourites section.
         /// </summary>
         [Fact]
@@ -85,8 +86,11 @@ namespace VelbeVik.Tests.Jobs
                 long size = update.AvailableContent.Single().Size;
                 update.SelectedNewContents = true;
                 update.UpdateCommand.Execute(null);
-                host.Shows<StandardDashboardViewModel>();
+                var dashboard = host.Shows<StandardDashboardViewModel>();
                 Assert.True(host.RunUntil(() => !Resolver.Resolve<IUpdateService>().IsDuringUpdate, TimeSpan.FromSeconds(60)), "the update did not end");
+                // The open dashboard and the Settings screen opened before the update show the new content.
+                Assert.True(host.RunUntil(() => dashboard.DashboardDynamicTiles.Single().Label == "Catalogue 2027" && settings.ContentVersionText == "8", TimeSpan.FromSeconds(30)),
+                    $"the open screens show {dashboard.DashboardDynamicTiles.Single().Label} and version {settings.ContentVersionText}");
                 Assert.Equal("8", host.Wait(Task.Run(() =>
                 {
                     using (var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create())

@@ -45,7 +45,6 @@ namespace VelbeVik.Services.Utilities.Messaging
         ClearCacheCompleted,
         ConnectivityChanged,
         ContentDownloadPage_CancelUpdateInPage,
-        ContentIsUpdated,
         CurrentDetailChanged,
         CurrentUserChanged,
         DashboardReload,
@@ -71,7 +70,6 @@ namespace VelbeVik.Services.Utilities.Messaging
         ReloadDocuments,
         SetFiltersPaneMargin,
         SetSearchText,
-        SettingsChanged,
         ShowFilterFrame,
         ShowSearchCancelButton,
         SysLocalized,
@@ -91,6 +89,10 @@ namespace VelbeVik.Services.Utilities.Messaging
         BackClosePage = NavigationBack,
         UpdateFinished = UpdateCompleted,
         OnSystemBackNavigation = SystemBackPressed,
+
+        // The dashboard's reload and Settings listen for the end of a content update under other names than the update sends.
+        SettingsChanged = UpdateCompleted,
+        ContentIsUpdated = UpdateCompleted,
 
         // The login service and settings send the login state under one name, the menu listens under another.
         RefreshAccessKey = UserLoggedStateChanged,
