@@ -82,7 +82,8 @@ namespace VelbeVik.Services.Portfolio
                         folderName = content.Content;
                     }
                     else if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder
-                             || content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ObjectData)
+                             || content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ObjectData
+                             || content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.SubProduct)
                     {
                         folderName = content.UrlName;
                     }
@@ -132,6 +133,7 @@ namespace VelbeVik.Services.Portfolio
                 case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder:
                     return LinkedItemType.Folder;
                 case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.ObjectData:
+                case (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.SubProduct:
                     return LinkedItemType.SubProduct;
                 default:
                     return LinkedItemType.Document;

@@ -13,6 +13,8 @@ using Stubs.AndroidHost;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Writer;
 using VelbeVik.Base.ContextMenu;
+using VelbeVik.Controls.BasicControls;
+using VelbeVik.Controls.TopBar;
 using VelbeVik.Navigator;
 using VelbeVik.Pages;
 using VelbeVik.Pages.Base;
@@ -25,6 +27,7 @@ using VelbeVik.Services.Pis;
 using VelbeVik.Services.Portfolio;
 using VelbeVik.Services.Update.JobsSpecific;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
+using VelbeVik.SubViews.FullTextSearch;
 using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.MySelectionFolders;
 using VelbeVik.SubViews.PdfEditor;
@@ -114,9 +117,9 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its documents, sub-product and
-        /// folder (and none of the predefined ones), and a later sync, which takes the unchanged portfolio back from the
-        /// backend, keeps all of them.
+        /// A signed-in user's portfolio sync: the backend receives the user's portfolio with its documents, sub-products (one
+        /// from the product screen, one from the search's online list) and folder (and none of the predefined ones), and a
+        /// later sync, which takes the unchanged portfolio back from the backend, keeps all of them.
         /// </summary>
         [Fact]
         public void ASignedInUsersPortfolioGoesToTheBackendAndComesBack()
@@ -138,20 +141,34 @@ namespace VelbeVik.Tests.Jobs
             host.Wait(portfolios.AddContentToPortfolioAsync(new PortfolioContentBO(null, subProduct.DisplayName, "1SDA000001", LinkedItemType.SubProduct, false, false,
                 PortfolioKind.NotSet, ContentType.ObjectData, false), trip));
             var offers = host.Wait(portfolios.CreateFolderAsync("Offers", Guid.Empty, trip));
+            // a sub-product ticked in the search's online list goes into the portfolio too
+            var search = host.OpenFromMenu<FullTextSearchViewModel>("Main_SearchButton_Title");
+            UserSteps.Find<DashboardTopBar>(host.MainPage).SearchHeader.SetText("breaker");
+            Assert.True(host.RunUntil(() => search.ViewItems.OfType<DownloadableSearchGroupViewItem>().SingleOrDefault()?.Count == 2, Wait), "no online hits");
+            search.ViewItems.OfType<DownloadableSearchGroupViewItem>().Single().ItemClickCommand.Execute(null);
+            var more = host.Shows<SearchShowMoreViewModel>();
+            Assert.True(host.RunUntil(() => more.ViewItems.Count == 2, Wait), "the online list is empty");
+            // the list's progress bar animates for as long as it lives, and the host waits for an idle main loop at its end
+            UserSteps.Find<ConnectProgressBar>(host.MainPage).CancelAnimation();
+            more.ViewItems.Single(i => i.Text == "Circuit breaker 32A").CheckCommand.Execute(null);
+            more.AddCommand.Execute(null);
+            host.AddToPortfolio("Trip", more);
 
             var sync = Resolver.Resolve<IPortfolioSynchronizationService>();
             host.Wait(sync.SynchronizePortfoliosAsync());
             backend.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", "basic " + (string)login["ClientAuthenticationToken"]);
             var kept = JArray.Parse(backend.GetStringAsync("manage/synchronizeportfolio/GB-en/get/12").Result);
-            Assert.Equal(new[] { "DOC-101", "DOC-103", "1SDA000001", offers.ToString("N") }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
+            Assert.Equal(new[] { "DOC-101", "DOC-103", "1SDA000001", offers.ToString("N"), "1SDA000002" }, kept.Single(p => (string)p["Name"] == "Trip")["Items"].Select(i => (string)i["Cid"]));
             Assert.DoesNotContain(kept, p => (string)p["Name"] == "Starter kit");
 
             host.Wait(portfolios.CreatePortfolioAsync("Fair", "Autumn"));
             host.Wait(sync.SynchronizePortfoliosAsync());
-            Assert.Equal(new[] { "Product brochure", "Installation manual", subProduct.DisplayName, "Offers" }, host.PortfolioItems("Trip", 4));
+            Assert.Equal(new[] { "Product brochure", "Installation manual", subProduct.DisplayName, "Offers", "Circuit breaker 32A" }, host.PortfolioItems("Trip", 5));
             Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
             // the stored item, which the offline screens read, keeps the sub-product's name
             Assert.Equal(subProduct.DisplayName, portfolios.GetPortfolioItems(portfolios.GetPortfolioByGid(trip)).Single(i => i.ContentKey == "1SDA000001").Name);
+            var found = portfolios.GetPortfolioItems(portfolios.GetPortfolioByGid(trip)).Single(i => i.ContentKey == "1SDA000002");
+            Assert.Equal(("Circuit breaker 32A", LinkedItemType.SubProduct), (found.Name, found.Type));
         }
 
         /// <summary>
