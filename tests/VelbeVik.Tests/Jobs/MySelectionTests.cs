@@ -165,9 +165,10 @@ namespace VelbeVik.Tests.Jobs
             host.Wait(sync.SynchronizePortfoliosAsync());
             Assert.Equal(new[] { "Product brochure", "Installation manual", subProduct.DisplayName, "Offers", "Circuit breaker 32A" }, host.PortfolioItems("Trip", 5));
             Assert.Equal(new[] { "Starter kit", "Trade fair", "Fair", "Trip" }, portfolios.GetPortfolioContainers(false).Select(c => c.Name));
-            // the stored item, which the offline screens read, keeps the sub-product's name
-            Assert.Equal(subProduct.DisplayName, portfolios.GetPortfolioItems(portfolios.GetPortfolioByGid(trip)).Single(i => i.ContentKey == "1SDA000001").Name);
-            var found = portfolios.GetPortfolioItems(portfolios.GetPortfolioByGid(trip)).Single(i => i.ContentKey == "1SDA000002");
+            // the stored items, which the offline screens read, keep the sub-products' names
+            var stored = portfolios.GetPortfolioItems(portfolios.GetPortfolioByGid(trip));
+            Assert.Equal(subProduct.DisplayName, stored.Single(i => i.ContentKey == "1SDA000001").Name);
+            var found = stored.Single(i => i.ContentKey == "1SDA000002");
             Assert.Equal(("Circuit breaker 32A", LinkedItemType.SubProduct), (found.Name, found.Type));
         }
 
