@@ -72,6 +72,12 @@ namespace Stubs.AndroidHost
         public Action<string> Output { get; }
 
         /// <summary>
+        /// Raised as Dispose begins. The process of a test outlives the app's, and with it the app's threads: what would
+        /// end with the app's process can be ended here.
+        /// </summary>
+        public static event Action ProcessEnding;
+
+        /// <summary>
         /// The system stops the running activity and lets its pending work finish, as the end of its process would:
         /// a later start, or other code on the database, finds the database free; then the process ends (its activities
         /// and dialogs are gone, and a later start creates them anew).
@@ -83,6 +89,7 @@ namespace Stubs.AndroidHost
                 return;
             }
             _disposed = true;
+            ProcessEnding?.Invoke();
             AndroidSystem.Stop();
             Looper.MainLooper.RunUntilIdle(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(5));
             var access = new DatabaseAccessProviderFactory().ClaimAccess();

@@ -10,7 +10,9 @@ using VelbeVik.Pages;
 using VelbeVik.Pages.Base;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Navigation;
+using VelbeVik.Services.Notification;
 using VelbeVik.Services.StartupAndConfig;
+using VelbeVik.SubViews.Dashboard.Abstract;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.InitialLoad.ViewModels;
 using VelbeVik.Tests.Services;
@@ -148,7 +150,11 @@ namespace VelbeVik.Tests.FirstRun
         /// keeps the notification service of the App that first stored a token (a dashboard registers one two minutes
         /// after it opens, and an old App's dashboard still does): through that App's units of work, which no later App's
         /// database swap holds back, a token went into the store during an update's swap ("no such table: Settings" in
-        /// the update). It is dropped, so the next token is stored through the App that runs then.
+        /// the update). So each App that loads puts its own service there, and a token is stored through the App that runs
+        /// then. Left empty, the handler resolved it through the App being started: on a new store, before that App's
+        /// store had its default settings, so the App's settings read no country and its start failed in UrlGenerator.
+        /// The shown dashboard's connection check (a timer) went on as well, and its network manager resolved the
+        /// UrlGenerator in the same way: the end of a host's process ends the check, as the dashboard's leaving does.
         /// </summary>
         [ModuleInitializer]
         internal static void OneAppAtATime()
@@ -163,9 +169,16 @@ namespace VelbeVik.Tests.FirstRun
                     {
                         field.SetValue(null, Resolver.Resolve(field.FieldType));
                     }
-                    typeof(PushNotificationTokenHandler).GetField("_notificationService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 }
+                typeof(PushNotificationTokenHandler).GetField("_notificationService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, app.Resolve<INotificationServiceProxy>());
                 _lastApp = app;
+            };
+            AndroidHost.ProcessEnding += () =>
+            {
+                if ((_lastApp?.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage as ModePage)?.CurrentView?.BindingContext is BaseDashboardViewModel dashboard)
+                {
+                    dashboard.OnViewDisappearing();
+                }
             };
         }
 
