@@ -243,8 +243,7 @@ namespace VelbeVik.Tests.Jobs
                 timer.TotalTimeInSeconds = 200;
                 timer.Tick();
 
-                Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(), Minute), "no rate prompt");
-                AndroidSystem.Dialogs.Single().Answer("RatingApp_Rate".Localize());
+                host.Answer("RatingApp_Title".Localize(), "RatingApp_Rate".Localize());
                 Assert.True(host.RunUntil(() => opened != null, Minute), "the store was not opened");
                 Assert.Equal("market://details?id=" + AndroidSystem.PackageName, opened);
             }
