@@ -155,6 +155,9 @@ namespace VelbeVik.Tests.FirstRun
         /// store had its default settings, so the App's settings read no country and its start failed in UrlGenerator.
         /// The shown dashboard's connection check (a timer) went on as well, and its network manager resolved the
         /// UrlGenerator in the same way: the end of a host's process ends the check, as the dashboard's leaving does.
+        /// A task that failed unobserved is reported (MainActivity's popup) when the finalizer finds it, which was in the
+        /// middle of a later test (a first run leaves such a task, SQLiteConnectionFactory's write-ahead logging): the end
+        /// of a host's process finalizes what its App left, so that its popup comes up in that App, as in its own process.
         /// </summary>
         [ModuleInitializer]
         internal static void OneAppAtATime()
@@ -175,6 +178,8 @@ namespace VelbeVik.Tests.FirstRun
             };
             AndroidHost.ProcessEnding += () =>
             {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
                 if ((_lastApp?.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage as ModePage)?.CurrentView?.BindingContext is BaseDashboardViewModel dashboard)
                 {
                     dashboard.OnViewDisappearing();
