@@ -64,13 +64,13 @@ namespace DRAVEVIO.DRASALIN.Common.Gateways
 		}
 
 		/// <summary>
-		/// A hit is sent only when the server is not prod and test tracking mode is off. In every
+		/// A hit is sent only when the server is prod or test tracking mode is on. In every
 		/// other case the call does nothing, not even logging. The user id is read again for the
 		/// log and for the send.
 		/// </summary>
 		public static void TrackScreen(string screenName, string cid = "")
 		{
-			if (!GetCurrentUserSettingsService().IsOnProdServer() && !GetCurrentUserSettingsService().IsTestTrackingModeEnabled())
+			if (GetCurrentUserSettingsService().IsOnProdServer() || GetCurrentUserSettingsService().IsTestTrackingModeEnabled())
 			{
 				GetSimpleLogger()?.Debug($"[GoogleAnalytics] TrackScreen: {screenName} | {cid} | UserId: { GetCurrentUserSettingsService().GetUserId()}");
 				ClientInstance?.TrackScreen(GetCurrentUserSettingsService().GetUserId(), screenName, cid);
@@ -82,7 +82,7 @@ namespace DRAVEVIO.DRASALIN.Common.Gateways
 		/// </summary>
 		public static void TrackAction(Actions action, string additionalData = "")
 		{
-			if (!GetCurrentUserSettingsService().IsOnProdServer() && !GetCurrentUserSettingsService().IsTestTrackingModeEnabled())
+			if (GetCurrentUserSettingsService().IsOnProdServer() || GetCurrentUserSettingsService().IsTestTrackingModeEnabled())
 			{
 				GetSimpleLogger()?.Debug($"[GoogleAnalytics] TrackAction: {action} | {additionalData} | UserId: { GetCurrentUserSettingsService().GetUserId()}");
 				ClientInstance?.TrackAction(GetCurrentUserSettingsService().GetUserId(), action, additionalData);

@@ -22,9 +22,7 @@ namespace VelbeVik.Services.UserProfile
 
         public bool IsOnProdServer()
         {
-            // Returns the non-production flag, so the result is the opposite of what the method
-            // name suggests.
-            return _userCurrentSettings.IsOnNonProdServer;
+            return !_userCurrentSettings.IsOnNonProdServer;
         }
 
         public bool IsTestTrackingModeEnabled()
