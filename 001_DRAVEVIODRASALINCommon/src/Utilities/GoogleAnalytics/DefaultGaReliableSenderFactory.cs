@@ -38,7 +38,7 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
         }
 
         /// <summary>
-        /// Each file is deleted only after its POST completes. If a POST throws, it and the later
+        /// Each file is deleted only after its POST succeeds. If a POST throws, it and the later
         /// items in the batch stay on disk.
         /// </summary>
         private async Task SendMethod(IEnumerable<RestoredSenderData<GaTrackData>> aggregatedData)
@@ -46,8 +46,8 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
 
             foreach (var trackData in aggregatedData)
             {
-                await NetworkManagerGateway.PostData(GoogleAnalyticsGateway.PrepareUrl(trackData.RestoredData));
-                FileSystemGateway.DeleteFile(trackData.Filename);
+                if (await NetworkManagerGateway.PostData(GoogleAnalyticsGateway.PrepareUrl(trackData.RestoredData)))
+                    FileSystemGateway.DeleteFile(trackData.Filename);
             }
         }
 
