@@ -13,7 +13,10 @@ using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using DRAVEVIO.DRASALIN.Common.Enums;
+using DRAVEVIO.DRASALIN.Common.Gateways;
 using DRAVEVIO.DRASALIN.Common.Utilities;
+using DRAVEVIO.DRASALIN.Common.Utilities.ErrorTracing;
+using DRAVEVIO.DRASALIN.Common.Utilities.ReliableSender;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using SQLite;
 using Stubs.Android;
@@ -312,7 +315,8 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// J47: an exception on the main thread writes the crash report and ends the app; the next start shows the
-        /// exception page, its Proceed goes to the dashboard, and the report reaches the backend's error tracking.
+        /// exception page, its Proceed goes to the dashboard, and the report reaches the backend's error tracking, also
+        /// when a report that an earlier crash cut off lies beside it.
         /// </summary>
         [Fact]
         public void ACrashShowsTheExceptionPageAtTheNextStartAndIsReported()
@@ -324,6 +328,12 @@ namespace VelbeVik.Tests.Jobs
                 Looper.MainLooper.Post(() => throw new InvalidOperationException("J47 crash"));
                 Assert.Throws<InvalidOperationException>(() => host.RunUntil(() => false, TimeSpan.FromSeconds(10)));
             }
+            // Beside the pending report lies one that an earlier crash cut off while it was written (the sender's folder
+            // is the one of the process's first start).
+            object senders = typeof(ErrorSenderGateway).GetField("_factory", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            string pending = ((ReliableSenderConfiguration<ErrorTrackData>)senders.GetType().GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(senders)).StorageFolder;
+            File.WriteAllText(Path.Combine(pending, Guid.NewGuid().ToString("N") + ".json"), "{\"Version\":\"1.0\",\"AppId\":\"VelbeVik Android\",\"Message\":\"System.");
 
             using var again = new AndroidHost(data, _ => { });
             again.Start(AndroidHost.LaunchIntent());

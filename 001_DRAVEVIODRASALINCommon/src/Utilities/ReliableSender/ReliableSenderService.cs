@@ -147,14 +147,27 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.ReliableSender
 
         private async Task ProcessFilesAsync()
         {
-            // Every taken file is restored before SendMethod runs, so one unreadable file makes
-            // the whole cycle throw. A limit of zero sends an empty list.
+            // Files that cannot be restored are skipped and left on disk, so one unreadable file
+            // does not block the rest. A limit of zero sends an empty list.
             var aggregatedData = FileSystemGateway.ListFiles(_config.StorageFolder)
+                .Select(TryRestore)
+                .Where(restored => restored != null)
                 .Take(MaxSimultanousRequests)
-                .Select(Restore)
                 .ToList();
 
             await _config.SendMethod(aggregatedData);
+        }
+
+        private RestoredSenderData<T> TryRestore(string filePath)
+        {
+            try
+            {
+                return Restore(filePath);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
     }
 }
