@@ -105,7 +105,7 @@ namespace VelbeVik.Base.GenericViewModel
         public event PropertyChangedEventHandler PropertyChanged;
         public void RaisePropertyChanged(string propertyName)
         {
-            PropertyChanged?.Invoke(PropertyChanged, new PropertyChangedEventArgs(propertyName));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         public void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
