@@ -116,6 +116,7 @@ namespace VelbeVik.Base.SideDrawer
 				return;
 			DrawerOpeningStarted?.Invoke(this, EventArgs.Empty);
 			IsDrawerOpen = true;
+			InputTransparent = false;
 			DrawerContent.IsVisible = true;
 			_background.IsVisible = true;
 
@@ -141,6 +142,7 @@ namespace VelbeVik.Base.SideDrawer
 				return;
 			DrawerClosingStarted?.Invoke(this, EventArgs.Empty);
 			IsDrawerOpen = false;
+			InputTransparent = true;
 
 			// The closed position adds ShadowSize past the right edge so the drawer's shadow is
 			// not visible once it is hidden.
