@@ -157,7 +157,7 @@ namespace VelbeVik.Base.StickyHeaderBase
             }
 
             // Minimize SideList
-            else if (SideList.SubSection != null && SideList.SubSection.Count != 0)
+            else if (SideList?.SubSection != null && SideList.SubSection.Count != 0)
             {
                 // Narrow layout: the side list entries become header controls again.
                 var subSections = SideList.SubSection.Select(subSection => subSection.ToControl(true))
@@ -239,7 +239,7 @@ namespace VelbeVik.Base.StickyHeaderBase
             _busy = true;
             if (_modalView != null)
             {
-                Header.LastSubSectionsHeight = Header.SubSectionsHeight / Header.SubSectionsHeight;
+                Header.LastSubSectionsHeight = Header.SubSectionsHeight > 0 ? 1 : 0;
                 if (_modalView.Content is SubViews.Base.AbsoluteLayout absLayout && absLayout.Children.Any())
                 {
                     if (absLayout.Children.FirstOrDefault() is CustomBoxView customBoxView)
