@@ -285,7 +285,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                             new Rectangle(subSectionStickyHeaderControl.X + translationLenght, subSectionStickyHeaderControl.Y, subSectionStickyHeaderControl.Width, subSectionStickyHeaderControl.Height),
                             _rollAnimLength, Easing.CubicIn, _cancellationTokenSource.Token).ContinueWith(e => LayoutHelper.LayoutTo(subSectionStickyHeaderControl,
                             new Rectangle(subSectionStickyHeaderControl.X, _lastSelectedHeader.Y + _lastSelectedHeader.Height - subSectionStickyHeaderControl.Height, subSectionStickyHeaderControl.Width, subSectionStickyHeaderControl.Height),
-                            _rollAnimLength, Easing.CubicOut, _cancellationTokenSource.Token)));
+                            _rollAnimLength, Easing.CubicOut, _cancellationTokenSource.Token), TaskScheduler.FromCurrentSynchronizationContext()).Unwrap());
                     else
                         subSectionStickyHeaderControl.Layout(new Rectangle(subSectionStickyHeaderControl.X + translationLenght,
                             _lastSelectedHeader.Y + _lastSelectedHeader.Height - subSectionStickyHeaderControl.Height, subSectionStickyHeaderControl.Width,
@@ -300,7 +300,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                             new Rectangle(subSectionStickyHeaderControl.X + translationLenght, subSectionStickyHeaderControl.Y, subSectionStickyHeaderControl.Width, subSectionStickyHeaderControl.Height),
                             _rollAnimLength, Easing.CubicIn, _cancellationTokenSource.Token).ContinueWith(e => LayoutHelper.LayoutTo(subSectionStickyHeaderControl,
                             new Rectangle(subSectionStickyHeaderControl.X + (shadowX - translationLenght), subSectionStickyHeaderControl.Y, subSectionStickyHeaderControl.Width, subSectionStickyHeaderControl.Height),
-                            _rollAnimLength, Easing.CubicOut, _cancellationTokenSource.Token)));
+                            _rollAnimLength, Easing.CubicOut, _cancellationTokenSource.Token), TaskScheduler.FromCurrentSynchronizationContext()).Unwrap());
                     else
                         subSectionStickyHeaderControl.Layout(new Rectangle(subSectionStickyHeaderControl.X + translationLenght + (shadowX - translationLenght),
                             subSectionStickyHeaderControl.Y, subSectionStickyHeaderControl.Width,
