@@ -96,9 +96,9 @@ namespace VelbeVik.Base.StickyHeaderBase
                         if (section.Guid == contextSection.Guid)
                         {
                             section.Layout(GetBounds(0, section.Y, Width > MinimumTabletWidth ? SideListWidth : section.Width, section.Height));
-                            // This toggles rather than sets, so calling this twice for the same
-                            // section leaves it unselected.
-                            section.IsSelected = !section.IsSelected;
+                            // This sets rather than toggles, so calling this twice for the same
+                            // section leaves it selected.
+                            section.IsSelected = true;
                             Header.SelectedSection(section);
                             _lastSelectedHeader = section;
                         }
