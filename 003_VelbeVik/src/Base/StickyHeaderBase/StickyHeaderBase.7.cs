@@ -36,6 +36,8 @@ namespace VelbeVik.Base.StickyHeaderBase
             }
             _busy = true;
             _navigator.SetIsBusy(true);
+            try
+            {
 
             // Cleared before every tap so multiselection logic below can open more than one
             // section.
@@ -100,11 +102,15 @@ namespace VelbeVik.Base.StickyHeaderBase
                 RefreshScrollAfterRotation();
                 _refreshViewAfterRotation = false;
             }
+            }
+            finally
+            {
             // The local flag is cleared before the relayout, and the navigator is released only
             // after it.
             _busy = false;
             LayoutChildren(0, 0, Width, Height);
             _navigator.SetIsBusy(false);
+            }
         }
     }
 }
