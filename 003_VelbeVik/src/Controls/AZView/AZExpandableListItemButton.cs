@@ -76,9 +76,10 @@ namespace VelbeVik.Controls.AZView
                 var itemGroup = (BindingContext as AZItemGroup<ContextMenuViewItem<Services.ContentItem.ContentItem>>);
                 if (itemGroup != null)
                 {
-                    // The hidden layout is also added straight into Children here, on top of being
-                    // nested in _stackLayout since construction.
-                    Children.Add(_hiddenStackLayout);
+                    // The hidden layout is added straight into Children only when it has no parent;
+                    // it is normally nested in _stackLayout since construction.
+                    if (_hiddenStackLayout.Parent == null)
+                        Children.Add(_hiddenStackLayout);
                     // ToList takes a snapshot, so changes to the group during the loop do not
                     // affect this pass.
                     foreach (ContextMenuViewItem<Services.ContentItem.ContentItem> mExpandableLinkButtonModel in itemGroup.ToList())
