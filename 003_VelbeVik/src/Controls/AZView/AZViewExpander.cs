@@ -55,14 +55,11 @@ namespace VelbeVik.Controls.AZView
             };
             _stackLayout.Children.Add(_expandIcon);
 
-            Children.Add(_expandIcon);
-            Children.Add(_stackLayout);
-
         }
 
         /// <summary>
-        /// Each binding change creates another Expander and subscribes again, while earlier ones
-        /// stay in Children.
+        /// The Expander is created, added to Children and subscribed once, on the first binding
+        /// change.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
@@ -72,18 +69,20 @@ namespace VelbeVik.Controls.AZView
             if (viewModel == null)
                 return;
 
-            _expander = new Expander()
+            if (_expander == null)
             {
-                Header = _stackLayout
-            };
+                _expander = new Expander()
+                {
+                    Header = _stackLayout
+                };
+                Children.Add(_expander);
+                _expander.Tapped += ExpanderOnTapped;
+            }
 
             _expandIcon.Icon = _expander.IsExpanded ? HideIcon : ExpandIcon;
            
-            Children.Add(_expander);
-
             _titleLabel.Text = viewModel.FirstLetter;
             _chlidren = viewModel.Children;
-            _expander.Tapped += ExpanderOnTapped;
 
         }
 
