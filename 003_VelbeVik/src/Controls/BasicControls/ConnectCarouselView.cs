@@ -342,16 +342,14 @@ namespace VelbeVik.Controls.BasicControls
 
             try
             {
-                await Task.Run(async () =>
+                while (!token.IsCancellationRequested)
                 {
-                    while (!token.IsCancellationRequested)
-                    {
-                        await Task.Delay(_autoScrollDelay, token);
-                        // Advances one page every _autoScrollDelay and wraps from the last item
-                        // back to 0.
+                    await Task.Delay(_autoScrollDelay, token);
+                    // Advances one page every _autoScrollDelay and wraps from the last item
+                    // back to 0.
+                    if (_itemsView.Count > 0)
                         await SetPosition((_position + 1) % _itemsView.Count);
-                    }
-                }, token);
+                }
             }
             catch (OperationCanceledException)
             {
