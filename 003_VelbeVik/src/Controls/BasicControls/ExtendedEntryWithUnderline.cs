@@ -147,14 +147,12 @@ namespace VelbeVik.Controls.BasicControls
             if (shouldLayout)
             {
                 _entry.Layout(GetBounds(yOffSet, yOffSet, entryWidth, r.Request.Height + yOffSet));
-                // The error label is placed at the full available height, not directly under the
-                // entry.
-                _errorLabel.Layout(GetBounds(_entry.X, height, width, 16));
+                // The error label is placed directly under the entry.
+                _errorLabel.Layout(GetBounds(_entry.X, yOffSet + r.Request.Height + yOffSet, width, 16));
             }
 
-            // The returned height adds the error label's current height, so it grows only after
-            // the label has been laid out.
-            return new Size(width, _entry.Height + _errorLabel.Height + yOffSet);
+            // The returned height adds the error label's laid-out height to the measured entry.
+            return new Size(width, r.Request.Height + yOffSet + 16 + yOffSet);
         }
 
         void DisplayError(string validationRuleErrorMessage)
