@@ -28,6 +28,13 @@ namespace VelbeVik.Controls.BasicControls
             set
             {
                 _text = value;
+                for (int i = GestureRecognizers.Count - 1; i >= 0; i--)
+                {
+                    if (GestureRecognizers[i] is TapGestureRecognizer tap && tap.Command == _navigationCommand)
+                    {
+                        GestureRecognizers.RemoveAt(i);
+                    }
+                }
                 FormattedText = Convert(_text);
             }
         }
