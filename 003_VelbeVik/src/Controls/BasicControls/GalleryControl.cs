@@ -150,7 +150,7 @@ namespace VelbeVik.Controls.BasicControls
 
         void UpdateImage()
         {
-            _image.ImagePath = _galleryItems[_currentPosition].ImagePath;
+            _image.ImagePath = _galleryItems.ElementAtOrDefault(_currentPosition)?.ImagePath;
             UpdateCounterState();
             MakeDirty();
             ForceLayout();
