@@ -152,8 +152,8 @@ namespace VelbeVik.Controls.BasicControls
 
 			_options.Add(optionButton);
 			_optionTypes.Add(option);
-			// The button's CanExecute lets the option through when SelectionCommand is null, but
-			// OptionSelectedAction only moves the marker when a command exists and allows it.
+			// The button's CanExecute lets the option through when SelectionCommand is null, and
+			// OptionSelectedAction moves the marker when no command exists or the command allows it.
 			optionButton.Command = new DelegateCommand(async () => await OptionSelectedAction(optionButton, option),
 				() => SelectionCommand == null || SelectionCommand.CanExecute(option));
 						
@@ -168,7 +168,7 @@ namespace VelbeVik.Controls.BasicControls
 				return;
 			if (!optionButton.IsEnabled)
 				return;
-			if (SelectionCommand != null && SelectionCommand.CanExecute(option))
+			if (SelectionCommand == null || SelectionCommand.CanExecute(option))
 			{
 				// The marker animation finishes before the command runs.
 				await UpdateSelectionMarker(index, true);
