@@ -331,7 +331,7 @@ namespace VelbeVik.Controls.BasicControls
                     var yOffset = (calculatedHeight - lblDesiredSize.Height) / 2;
                     if (shouldLayout)
                         TitleLabel.Layout(GetBounds(TextHorizontalMargin, yOffset,
-                                                    width - 2 * TextHorizontalMargin + iconWidth, lblDesiredSize.Height));
+                                                    width - 2 * TextHorizontalMargin - iconWidth, lblDesiredSize.Height));
                 }
             }
             return result;
