@@ -108,6 +108,8 @@ namespace VelbeVik.Controls.Business
 			}
 			else if (_drawOverlay)
 			{
+				if (!_overlayView.IsVisible) _overlayView.IsVisible = true;
+
 				var showSubtitle = false;
 
 				// Only Entire shows the subtitle; the other alignments hide the title view.
