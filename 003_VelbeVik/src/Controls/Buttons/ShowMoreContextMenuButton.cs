@@ -102,7 +102,7 @@ namespace VelbeVik.Controls.Buttons
             MeasureConstraint measureConstraint)
         {
             // Calculate my height
-            var labelSize = TitleLabel.MeasureText(width, double.PositiveInfinity);
+            var labelSize = TitleLabel.MeasureText(width - 2.0 * _margin, double.PositiveInfinity);
             // With a short label, MenuItemHeight wins, and the label sits at (MenuItemHeight -
             // labelHeight) / 2 from the top.
             var desiredHeight = Math.Max(2.0 * _margin + labelSize.Height, AppConstants.MenuItemHeight);
