@@ -39,9 +39,9 @@ namespace VelbeVik.Controls.Cells
 
             Image.Layout(imageBound);
 
-            // Places the text so it ends at the bottom padding; it begins at the top padding when
+            // Centres the text vertically between the paddings; it begins at the top padding when
             // the text is taller than the image.
-            double yPosition = AppConstants.StandardSpace * 2 + (totalTileHeight - AppConstants.StandardSpace * 4 - totalHeaderHeight);
+            double yPosition = AppConstants.StandardSpace * 2 + (totalTileHeight - AppConstants.StandardSpace * 4 - totalHeaderHeight) / 2;
 
             var titleBound = GetBounds(imageSize + AppConstants.StandardSpace * 4, yPosition, titleMeasure.Width, titleMeasure.Height);
             TitleLabel.Layout(titleBound);
