@@ -145,7 +145,7 @@ namespace VelbeVik.Controls
                         // A child that would overflow the row ends it and the previous tile is
                         // stretched to the right edge; if nothing has been placed yet, the row is
                         // cut short.
-                        if (x + request.Width > width - margin.HorizontalThickness - SafeArea.HorizontalMargins)
+                        if (!ReferenceEquals(child, rowChildren.First()) && x + request.Width > width - margin.Right - SafeArea.Right)
                         {
                             if (layoutChildCount <= 0)
                             {
