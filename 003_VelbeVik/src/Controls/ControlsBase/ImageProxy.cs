@@ -250,7 +250,7 @@ namespace VelbeVik.Controls.ControlsBase
             try
             {         
                 _backImageDisabled = _isSourceFromStream ? LoadImage(_imageStream) : LoadImage(_imageName);
-                if (_rtlImageName != null)
+                if (_isSourceFromStream ? _rtlImageStream != null && _rtlImageStream != _imageStream : _rtlImageName != null)
                 {
                     _rtlImageDisabled = _isSourceFromStream ? LoadImage(_rtlImageStream) : LoadImage(_rtlImageName);
                 }
@@ -284,6 +284,7 @@ namespace VelbeVik.Controls.ControlsBase
             // Every build clears the enabled and disabled left-to-right slots; the caller stores
             // the result back into its own slot afterwards.
             _readerCacheEnabled = _readerCacheDisabled = null;
+            var isMainImage = sourceStream == null;
             if (sourceStream == null)
             {
                 sourceStream = GetSvg()();
@@ -366,7 +367,8 @@ namespace VelbeVik.Controls.ControlsBase
                     var height = size.Height / 16;
                     // ImageSize reflects the scale at the time of the last build; changing Scale
                     // later does not update it until the picture is rebuilt.
-                    _imageSize = new SKSize(size.Width * _scale, size.Height * _scale);
+                    if (isMainImage)
+                        _imageSize = new SKSize(size.Width * _scale, size.Height * _scale);
                     
                     var widthAttribute = doc.Root.Attribute("width");
                     var heightAttribute = doc.Root.Attribute("height");
@@ -422,8 +424,8 @@ namespace VelbeVik.Controls.ControlsBase
             try
             {
                 documentStream = GenerateStreamFromString(rawText);
-                // The same stream serves as the right-to-left source too, but because
-                // _rtlImageName is null, no right-to-left image is loaded from it.
+                // The same stream serves as the right-to-left source too, but because it is
+                // the base stream, no separate right-to-left image is loaded from it.
                 return new ImageProxy(documentStream, documentStream, kind);
             }
             catch (Exception e)
