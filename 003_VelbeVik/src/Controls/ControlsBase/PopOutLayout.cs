@@ -56,7 +56,8 @@ namespace VelbeVik.Controls.ControlsBase
             currentView = newView;
             // After a child is added, the pop-out is raised so that the new content never covers
             // it.
-            Children.Add(currentView);
+            if (currentView != null)
+                Children.Add(currentView);
             if (_popOutView != null)
                 RaiseChild(_popOutView);
         }
@@ -64,8 +65,7 @@ namespace VelbeVik.Controls.ControlsBase
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             _popOutView?.Layout(new Rectangle(0,0,width,height));
-            // Content must be set before the first layout, or this throws.
-            _content.Layout(new Rectangle(0,0,width,height));
+            _content?.Layout(new Rectangle(0,0,width,height));
             return new Size(width, height);
         }
 
