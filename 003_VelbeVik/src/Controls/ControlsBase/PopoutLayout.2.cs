@@ -26,7 +26,7 @@ namespace VelbeVik.Controls.ControlsBase
             set
             {
                 MakeDirty();
-                // Replaces the old child. A null value is still passed to Children.Add.
+                // Replaces the old child. A null value only removes the old child.
                 SetChild(ref _popoutView, value);
             }
         }
@@ -52,7 +52,10 @@ namespace VelbeVik.Controls.ControlsBase
             }
 
             currentView = newView;
-            Children.Add(currentView);
+            if (currentView != null)
+            {
+                Children.Add(currentView);
+            }
 
             // Content added after the popout would otherwise be drawn above it.
             if (_popoutView != null)
@@ -65,8 +68,7 @@ namespace VelbeVik.Controls.ControlsBase
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             _popoutView?.Layout(new Rectangle(0, 0, width, height));
-            // Throws if Content was never set.
-            _content.Layout(new Rectangle(0, 0, width, height));
+            _content?.Layout(new Rectangle(0, 0, width, height));
 
             return new Size(width, height);
         }
