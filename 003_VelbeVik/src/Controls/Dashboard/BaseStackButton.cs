@@ -88,6 +88,7 @@ namespace VelbeVik.Controls.Dashboard
 
         protected override void OnBindingContextChanged()
         {
+            base.OnBindingContextChanged();
             if (BindingContext is BaseStackButtonItem item)
             {
                 AutomationId = item.ContentKey;
