@@ -88,6 +88,14 @@ namespace VelbeVik.Controls.Dashboard
             _startDate.Text = bindingContext.StartDate == DateTime.MinValue ? string.Empty : bindingContext.StartDate.DateTimeToConnectCultureInfoString(_userCurrentSettings.CultureInfo);
 
             Command = new DelegateCommand(ElementSelectedAction);
+            if (_extraButton != null && !(this.BindingContext is TrainingViewItem trainingItem && trainingItem.ShouldShowAdditionalButton))
+            {
+                Children.Remove(_extraButton);
+                _extraButton = null;
+            }
+
+            _shouldLayoutIconInsteadOfDate = false;
+            _startDate.IsVisible = true;
             if (this.BindingContext is TrainingViewItem bindingContext1)
             {
                 if (bindingContext1.ShouldShowAdditionalButton)
@@ -108,8 +116,7 @@ namespace VelbeVik.Controls.Dashboard
                     _extraButton.TapCommand = new DelegateCommand(ElementSelectedAction);
                 }
 
-                // Only trainings switch to the icon; for other items the flag keeps its previous
-                // value.
+                // Only trainings switch to the icon; other items always show the date.
                 _shouldLayoutIconInsteadOfDate = bindingContext1.StartDate == DateTime.MinValue;
                 _startDate.IsVisible = !_shouldLayoutIconInsteadOfDate;
             }
@@ -210,7 +217,7 @@ namespace VelbeVik.Controls.Dashboard
 
             // The extra button is shown only if the widest text plus the button fits the width;
             // otherwise it is hidden and given zero bounds.
-            if (Math.Max(size2.Width, size3.Width) + xPosition + nullable.Value.Width < width)
+            if (Math.Max(size2.Width, size3.Width) + (!string.IsNullOrEmpty(_countryName.Text) ? xPosition - size2.Width : xPosition) + nullable.Value.Width < width)
             {
                 _extraButton.IsVisible = true;
                 _extraButton.Layout(GetBounds(width - nullable.Value.Width, (num2 - nullable.Value.Height) / 2,
