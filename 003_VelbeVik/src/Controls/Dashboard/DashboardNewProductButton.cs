@@ -44,6 +44,17 @@ namespace VelbeVik.Controls.Dashboard
             if (!(BindingContext is DashboardNewProductItem item))
                 return;
             TitleLabel.Text = item.Title;
+            if (_focalImageButton != null)
+            {
+                Children.Remove(_focalImageButton);
+                _focalImageButton = null;
+            }
+            if (_imageButton != null)
+            {
+                Children.Remove(_imageButton);
+                _imageButton = null;
+            }
+            Icon = null;
             if (!string.IsNullOrEmpty(item.ImagePath))
             {
                 _focalImageButton = new FocalImageButton()
@@ -76,21 +87,25 @@ namespace VelbeVik.Controls.Dashboard
         /// </summary>
         private async Task LoadImageFromUrl(string url)
         {
+            var image = _imageButton;
             try
             {
                 using (var client = _httpClientFactory.GetHttpClient())
                 {
                     byte[] imageBytes = await client.GetByteArrayAsync(url);
+                    if (image != _imageButton)
+                        return;
                     // The bytes are captured so every stream request gets a fresh MemoryStream
                     // over them.
-                    _imageButton.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(imageBytes));
+                    image.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(imageBytes));
                     return;
                 }
             }
             catch (Exception)
             {
                 // If the image fails to load, we set the icon to the default icon
-                Icon = SvgImageProvider.ProductIconSource32;
+                if (image == _imageButton)
+                    Icon = SvgImageProvider.ProductIconSource32;
             }
         }
 
