@@ -85,10 +85,10 @@ namespace VelbeVik.Controls.Dashboard
 
             TitleLabel.Text = item.PortfolioContent.Name;
 
-            // An image path wins over the icon, and only one of the two sources is assigned per
-            // binding.
+            // An image path wins over the icon, which is then cleared so the image gets the slot.
             if (!string.IsNullOrEmpty(item.ImagePath))
             {
+                _icon.Icon = null;
                 _image.Source = ImageSourceFactory.GetImageSource(item.ImagePath);
             }
             else
