@@ -50,6 +50,10 @@ namespace VelbeVik.Controls.Dashboard
             {
                 RemoveElementsIfExist();
                 CreateElements(items);
+                if (_buttons.Any())
+                {
+                    IsVisible = true;
+                }
             }
         }
 
@@ -73,17 +77,21 @@ namespace VelbeVik.Controls.Dashboard
                 i++;
             }
 
-            // The button text is only set when items overflow, and it is never cleared here.
+            // The button text is only set when items overflow, and it is cleared otherwise.
             // Example: 7 items with 3 shown gives "(4)".
             if (list.Count > DisplayElements)
             {
                 MoreElements.Text = $"{"Show_More".Localize().ToUpper()} ({list.Count - DisplayElements})";
             }
+            else
+            {
+                MoreElements.Text = string.Empty;
+            }
         }
 
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
-            // An empty stack hides itself; nothing in this class sets it visible again.
+            // An empty stack hides itself; binding items with buttons sets it visible again.
             if (!_buttons.Any())
             {
                 IsVisible = false;
@@ -109,9 +117,10 @@ namespace VelbeVik.Controls.Dashboard
             // The line sits right under the last button, before the "show more" spacing.
             _bottomLineY = top;
 
-            // An empty MoreElements text means no overflow, so the button is not laid out.
+            // An empty MoreElements text means no overflow, so the button gets zero bounds.
             if (string.IsNullOrEmpty(MoreElements.Text))
             {
+                MoreElements.Layout(GetBounds(0, 0, 0, 0));
                 // Truncating and adding 1 rounds the height up to a whole unit, e.g. 120.4 becomes
                 // 121.
                 return new Size(w, Math.Truncate(top + Margin.Bottom) + 1);
