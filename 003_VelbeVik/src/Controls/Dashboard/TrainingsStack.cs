@@ -10,10 +10,10 @@ namespace VelbeVik.Controls.Dashboard
     public class TrainingsStack : GenericEventStack
     {
         private DelegateCommand _clickCommand;
+        private TapGestureRecognizer _titleTap;
 
         /// <summary>
-        /// Each assignment adds another tap recognizer to the title, so setting it repeatedly
-        /// stacks commands.
+        /// The title uses a single tap recognizer whose command is replaced on each assignment.
         /// </summary>
         public DelegateCommand ClickCommand
         {
@@ -22,7 +22,12 @@ namespace VelbeVik.Controls.Dashboard
             {
                 _clickCommand = value;
                 MoreElements.Command = _clickCommand;
-                TitleLabel.GestureRecognizers.Add(new TapGestureRecognizer(){Command = _clickCommand});
+                if (_titleTap == null)
+                {
+                    _titleTap = new TapGestureRecognizer();
+                    TitleLabel.GestureRecognizers.Add(_titleTap);
+                }
+                _titleTap.Command = _clickCommand;
             }
         }
 
