@@ -16,10 +16,9 @@ namespace VelbeVik.Controls.DocumentationSection
     public class CustomConnectPicker : TileButtonBase2
     {
         /// <summary>
-        /// The declared type is List&lt;string&gt;, and the getter casts to List, so a bound value
-        /// should be a List.
+        /// The declared type is IEnumerable&lt;string&gt;, so a bound value may be any sequence of strings.
         /// </summary>
-        public static BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(List<string>), typeof(CustomConnectPicker), default(List<string>), BindingMode.OneWay, null, ItemsSourceChanged);
+        public static BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable<string>), typeof(CustomConnectPicker), default(IEnumerable<string>), BindingMode.OneWay, null, ItemsSourceChanged);
 
         private readonly ExtendedLabel _measureText;
         private readonly SimplePicker _picker;
@@ -86,6 +85,8 @@ namespace VelbeVik.Controls.DocumentationSection
             }
         }
 
+        private bool IsEnabledCore => base.IsEnabled;
+
         public bool IsBusy => _picker.IsBusy;
 
         public string HintText
@@ -120,9 +121,8 @@ namespace VelbeVik.Controls.DocumentationSection
 
         private void PickerOnSelectedIndexChanged(object sender, EventArgs eventArgs)
         {
-            // The clear button shows after any index change, including a change back to -1 set
-            // through SelectedIndex.
-            _removeSelectionButton.IsVisible = !DisableRemoveSelectionButton;
+            // The clear button shows after an index change only while an item is selected.
+            _removeSelectionButton.IsVisible = !DisableRemoveSelectionButton && _picker.SelectedIndex != -1;
             Invalidate();
             OnSelectedIndexChanged?.Invoke(sender, eventArgs);
         }
@@ -132,7 +132,7 @@ namespace VelbeVik.Controls.DocumentationSection
 
         public IEnumerable<string> ItemsSource
         {
-            get => (List<string>) GetValue(ItemsSourceProperty);
+            get => (IEnumerable<string>) GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
         }
         
@@ -148,11 +148,15 @@ namespace VelbeVik.Controls.DocumentationSection
                 {
                     list.RemoveAll(value => value == null);
                     customPicker._picker.ItemsSource = list;
-                    // An empty source disables the picker. A later non-empty source does not
-                    // re-enable it.
+                    // An empty source disables the picker. A later non-empty source restores the
+                    // control's own enabled state.
                     if (!list.Any())
                     {
                         customPicker._picker.IsEnabled = false;
+                    }
+                    else
+                    {
+                        customPicker._picker.IsEnabled = customPicker.IsEnabledCore;
                     }
                 }
             }
