@@ -9,13 +9,15 @@ namespace VelbeVik.Controls.DocumentationSection
 {
     public class DocumentationListCell : DocumentStatusContextMenuCell<DocumentationListItem>
     {
+        private DocumentationListItem _boundItem;
+
         public DocumentationListCell() : base(new DocumentationListItemButton())
         {
         }
 
         /// <summary>
-        /// Rebinds on appearing because OnDisappearing unsubscribes. Each appearance after a
-        /// binding change subscribes again, so handlers can be attached more than once.
+        /// Rebinds on appearing because OnDisappearing unsubscribes. Any earlier subscription is
+        /// removed before binding, so handlers are attached only once.
         /// </summary>
         protected override void OnAppearing()
         {
@@ -31,6 +33,8 @@ namespace VelbeVik.Controls.DocumentationSection
 
         private void BindToContext() 
         {
+            UnbindItem();
+
             if (!(BindingContext is ContextMenuViewItem<DocumentationListItem> context))
             {
                 return;
@@ -48,6 +52,23 @@ namespace VelbeVik.Controls.DocumentationSection
 
             context.Item.ImageLoaded += button.ContextOnImageLoaded;
             context.Item.StatusReloaded += ItemOnStatusReloaded;
+            _boundItem = context.Item;
+        }
+
+        private void UnbindItem()
+        {
+            if (_boundItem == null)
+            {
+                return;
+            }
+
+            if (CellButton is DocumentationListItemButton button)
+            {
+                _boundItem.ImageLoaded -= button.ContextOnImageLoaded;
+            }
+
+            _boundItem.StatusReloaded -= ItemOnStatusReloaded;
+            _boundItem = null;
         }
 
         private void ItemOnStatusReloaded(object sender, EventArgs e)
@@ -85,10 +106,8 @@ namespace VelbeVik.Controls.DocumentationSection
                 return;
             }
             
-            // This detaches from the current context only. Handlers attached to a previous
-            // BindingContext stay subscribed.
-            context.Item.ImageLoaded -= button.ContextOnImageLoaded;
-            context.Item.StatusReloaded -= ItemOnStatusReloaded;
+            // This detaches from the item that was last bound.
+            UnbindItem();
         }
 
         public bool IsSelectionModeEnabled => CheckButton.IsSelectionModeEnabled;
