@@ -701,7 +701,7 @@ namespace VelbeVik.Controls.DocumentationSection
                         x8 += iPreviewSize.Width + delta1;
                         _shareDocumentUrlButton?.Layout(GetBounds(x8, d, shareDocumentSize.Width, shareDocumentSize.Height));
 
-                        d += shareDocumentSize.Height + AppConstants.StandardSpace;
+                        d += Math.Max(Math.Max(downloadSize.Height, iPreviewSize.Height), shareDocumentSize.Height) + AppConstants.StandardSpace;
                         int size = AppConstants.ButtonSize + (Device.RuntimePlatform == Device.iOS ? 2 : 0);
                         // Favourite and flag go one icon height lower. `d` is then moved back so
                         // that the detail labels start right after the button row.
