@@ -458,10 +458,12 @@ namespace VelbeVik.Controls.DocumentationSection
             {
                 // Category is subscribed before its index is set, format after, so only category
                 // reports the bound index back to the view model and may start a search.
+                _categoryPicker.OnSelectedIndexChanged -= CategoryPickerOnOnSelectedIndexChanged;
                 _categoryPicker.OnSelectedIndexChanged += CategoryPickerOnOnSelectedIndexChanged;
                 _categoryPicker.SelectedIndex = _context.CategoryFilterSelectedIndex;
 
                 _formatPicker.SelectedIndex = _context.ExtensionFilterSelectedIndex;
+                _formatPicker.OnSelectedIndexChanged -= FormatPickerOnOnSelectedIndexChanged;
                 _formatPicker.OnSelectedIndexChanged += FormatPickerOnOnSelectedIndexChanged;
                 _isLanguageFilterVisible = _context.LanguageFilterVisibility;
                 _languagePicker.SelectedIndex = _context.LanguageFilterSelectedIndex;
@@ -475,8 +477,10 @@ namespace VelbeVik.Controls.DocumentationSection
                 _context.UncheckFlaggedButton += ContextOnUncheckFlaggedButton;
                 _deselectFlagButton.Command = _context.DeselectFlagsCommand;
 
-                // These two subscriptions are added on every bind without a matching removal.
+                // Removing before adding keeps these two handlers attached once as well.
+                _context.ExtensionFilterListChanged -= ContextOnExtensionFilterListChanged;
                 _context.ExtensionFilterListChanged += ContextOnExtensionFilterListChanged;
+                _context.CategoryFilterListChanged -= ContextOnCategoryFilterListChanged;
                 _context.CategoryFilterListChanged += ContextOnCategoryFilterListChanged;
                 
                 _isInternalUserLoggedIn = _context.IsInternalUserLoggedIn;
