@@ -27,6 +27,7 @@ namespace VelbeVik.Controls.DocumentsManager
 
         private bool _isDownloadingPaused;
         private double _percentDownload;
+        private DocumentsManagerDownloadableFileItem _subscribedModel;
 
         public DocumentsManagerDownloadableFileItemButton()
         {
@@ -159,6 +160,13 @@ namespace VelbeVik.Controls.DocumentsManager
         {
             base.OnBindingContextChanged();
 
+            if (_subscribedModel != null)
+            {
+                _subscribedModel.DownloadProgressChanged -= ContextOnDownloadProgressChanged;
+                _subscribedModel.UnsubscribeRequested -= ContextOnUnsubscribeRequested;
+                _subscribedModel = null;
+            }
+
             if (!(BindingContext is DocumentsManagerDownloadableFileItem dataModel))
             {
                 return;
@@ -173,6 +181,8 @@ namespace VelbeVik.Controls.DocumentsManager
                 : SvgImageProvider.DocumentsManagerPause;
 
             SetPercentDownloadValue(dataModel.PercentsReceived);
+            _cancelDownloadButton?.Command.ChangeCanExecute();
+            _resumeDownloadButton?.Command.ChangeCanExecute();
 
             if (_progressDownloadLabel != null)
             {
@@ -181,9 +191,10 @@ namespace VelbeVik.Controls.DocumentsManager
             }
 
 
-            // These handlers are removed only when the model raises UnsubscribeRequested.
+            // These handlers are removed when the model raises UnsubscribeRequested or the row is rebound.
             dataModel.DownloadProgressChanged += ContextOnDownloadProgressChanged;
             dataModel.UnsubscribeRequested += ContextOnUnsubscribeRequested;
+            _subscribedModel = dataModel;
         }
 
         private void ContextOnDownloadProgressChanged(object sender,
@@ -238,13 +249,17 @@ namespace VelbeVik.Controls.DocumentsManager
 
         private void ContextOnUnsubscribeRequested(object sender, EventArgs e)
         {
-            if (!(BindingContext is DocumentsManagerDownloadableFileItem dataModel))
+            if (!(sender is DocumentsManagerDownloadableFileItem dataModel))
             {
                 return;
             }
 
             dataModel.DownloadProgressChanged -= ContextOnDownloadProgressChanged;
             dataModel.UnsubscribeRequested -= ContextOnUnsubscribeRequested;
+            if (ReferenceEquals(_subscribedModel, dataModel))
+            {
+                _subscribedModel = null;
+            }
         }
     }
 }
