@@ -39,10 +39,15 @@ namespace VelbeVik.Controls.DocumentsManager
 
         public DelegateCommand CancelAllDownloadsCommand
         {
-            // A null command is ignored. Each non-null assignment adds another button and does not
-            // remove the earlier one.
+            // Each assignment removes the earlier button; a non-null command then adds a new one.
             set
             {
+                if (_cancelAllDownloadsButton != null)
+                {
+                    Children.Remove(_cancelAllDownloadsButton);
+                    _cancelAllDownloadsButton = null;
+                }
+
                 if (value == null)
                 {
                     return;
