@@ -38,12 +38,16 @@ namespace VelbeVik.Controls.DocumentsManager
             groupHeaderButton.Text = contextMenuViewItem.Text;
             groupHeaderButton.Command = contextMenuViewItem.ItemClickCommand;
 
-            // The cancel-all button is added only for groups that carry a command; the setter adds
-            // a new one on each bind.
+            // The cancel-all button is shown only for groups that carry a command; other groups
+            // clear it.
             if (contextMenuViewItem is DocumentsManagerFileItemGroup group 
                 && group.CancelAllDownloadsCommand != null)
             {
                 groupHeaderButton.CancelAllDownloadsCommand = group.CancelAllDownloadsCommand;
+            }
+            else
+            {
+                groupHeaderButton.CancelAllDownloadsCommand = null;
             }
        }
     }
