@@ -37,7 +37,7 @@ namespace VelbeVik.Controls
             {
                 ScrollToItemAtIndexInternal(collection, itemIndex);
             }
-            else
+            else if (ItemsSource != null)
             {
                 ScrollToItemAtIndexInternal(ItemsSource, itemIndex);
             }
