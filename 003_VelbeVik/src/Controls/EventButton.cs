@@ -118,12 +118,12 @@ namespace VelbeVik.Controls
             }
             localY += titleSizeRequest.Height;
 
-            // The industry height only counts toward the returned size during a layout pass.
+            // The industry height counts toward the returned size in both measure and layout passes.
             if (industrySizeRequest.HasValue && shouldLayout)
             {
                 IndustryLabel.Layout(GetBounds(standardSpace, localY, industrySizeRequest.Value.Width, industrySizeRequest.Value.Height));
-                localY += industrySizeRequest.Value.Height;
             }
+            localY += industrySizeRequest?.Height ?? 0;
 
             if (registerButtonSizeRequest.HasValue && shouldLayout)
             {
