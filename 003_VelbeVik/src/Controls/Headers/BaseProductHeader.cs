@@ -25,6 +25,7 @@ namespace VelbeVik.Controls.Headers
         private TileButton2 _goToEFinderButton;
         private Size _showMoreButtonSize;
         private double _previousWidth;
+        private BaseProductViewModel _eFinderContext;
 
         public BaseProductHeader()
         {
@@ -45,6 +46,12 @@ namespace VelbeVik.Controls.Headers
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+
+            if (_eFinderContext != null)
+            {
+                _eFinderContext.EFinderVisibilityChanged -= ContextOnEFinderVisibilityChanged;
+                _eFinderContext = null;
+            }
 
             if (!(BindingContext is BaseProductViewModel context))
             {
@@ -69,20 +76,25 @@ namespace VelbeVik.Controls.Headers
                 Children.Add(_showMoreButton);
             }
 
-            // Subscribes on every context change and never unsubscribes, so a reused header can
-            // get this event from several contexts.
+            // Subscribes to the current context only; the previous context is unsubscribed above.
             context.EFinderVisibilityChanged += ContextOnEFinderVisibilityChanged;
+            _eFinderContext = context;
         }
 
         private void ContextOnEFinderVisibilityChanged(object sender, bool e)
         {
+            if (_goToEFinderButton != null)
+            {
+                Children.Remove(_goToEFinderButton);
+                _goToEFinderButton = null;
+            }
+
             if (!e)
                 return;
 
             if (BindingContext is BaseProductViewModel context)
             {
-                // Each visible=true event adds another button, and a false event does not remove
-                // one.
+                // Each visible=true event replaces the button, and a false event removes it.
                 _goToEFinderButton = new ProductHeaderButton
                 {
                     AutomationId = "ProductHeader_GoToEfinderButton",
