@@ -27,11 +27,11 @@ namespace VelbeVik.Controls.Headers
         }
 
         /// <summary>
-        /// Adds children on every context change without clearing, so a second change repeats the
-        /// trail.
+        /// Rebuilds children on every context change, clearing the previous trail first.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
+            Children.Clear();
             var i = 0;
             var pathCount = _navigator.Path.Count();
             foreach (var breadcrumb in _navigator.Path)
