@@ -162,10 +162,11 @@ public class EventDetailsHeader : TileButton2
 
         _position += AppConstants.ContentMargin;
 
-        // The contact label's height is never added to _position; only a ContentMargin follows it,
-        // so the website title starts one margin below the contact label's top.
+        // The contact label's height is added to _position and a ContentMargin follows it,
+        // so the website title starts one margin below the contact label's bottom.
         size = ContactInformationLabel.MeasureText(inputWidth, double.PositiveInfinity);
         ContactInformationLabel.Layout(GetBounds(AppConstants.ContentMargin, _position, inputWidth, size.Height));
+        _position += size.Height;
 
         _position += AppConstants.ContentMargin;
 
@@ -260,6 +261,7 @@ public class EventDetailsHeader : TileButton2
 
         size = ContactInformationLabel.MeasureText(width / 2 - AppConstants.ContentMargin * 2, double.PositiveInfinity);
         ContactInformationLabel.Layout(GetBounds(AppConstants.ContentMargin, _position, width / 2 - AppConstants.ContentMargin * 2, size.Height));
+        _position += size.Height;
 
         _position += AppConstants.ContentMargin;
 
@@ -287,8 +289,9 @@ public class EventDetailsHeader : TileButton2
         LocationLabel.Text = ctx.Location;
         DescriptionLabel.Text = ctx.Item.Details;
         WebsiteLabel.Text = ctx.Item.OrganizerUrl;
-        // A new tap recognizer is added on every binding change and earlier ones are never
-        // removed, so repeated rebinding stacks commands.
+        // Earlier tap recognizers are removed before a new one is added on each binding change,
+        // so only the current command is attached.
+        WebsiteLabel.GestureRecognizers.Clear();
         WebsiteLabel.GestureRecognizers.Add(new TapGestureRecognizer
         {
             Command = ctx.BrowseCommand,
@@ -296,10 +299,10 @@ public class EventDetailsHeader : TileButton2
         });
 
 
-        // The dates are appended to the localized prefix set in the constructor, so a second
-        // binding appends a second date.
-        StartDateLabel.Text += ctx.StartDate;
-        EndDateLabel.Text += ctx.EndDate;
+        // The dates follow the same localized prefix set in the constructor; each binding
+        // replaces the whole text.
+        StartDateLabel.Text = "EventPage_StartDateLabel".Localize() + ": " + ctx.StartDate;
+        EndDateLabel.Text = "EventPage_EndDateLabel".Localize() + ": " + ctx.EndDate;
     }
 
     protected ExtendedLabel DescriptionLabel;
