@@ -101,15 +101,22 @@ public class ProductHeader : BaseProductHeader
 
         var element = ctx.Element;
 
+        _image.ImageSizeChanged -= ImageSourceChanged;
+        _image.ImageSizeChanged += ImageSourceChanged;
         ImageFileName = element.ImageLocalPath;
 
         _benefits.HasMargins = false;
         _benefits.Items = element.ContentItem.Benefits.ToList();
 
-        // An empty logo path keeps the earlier logo, so a rebound header can still show the last
-        // product's logo.
+        // An empty logo path clears the earlier logo, so a rebound header shows no logo.
         if (!string.IsNullOrEmpty(ctx.Element.LogoPath))
             LogoFileName = ctx.Element.LogoPath;
+        else
+        {
+            _logoFileName = null;
+            _logoImage.Source = null;
+            MakeDirty();
+        }
     }
 
     protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
