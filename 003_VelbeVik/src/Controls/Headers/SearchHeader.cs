@@ -617,7 +617,7 @@ namespace VelbeVik.Controls.Headers
             Device.BeginInvokeOnMainThread(() => { TextBox.Unfocus(); });
 
             // Tab visibility is refreshed before each navigation. The training tab here depends on
-            // internal-user login, while layout checks general login.
+            // internal-user login, while layout checks general login and this visibility.
             _eFinderSearchButton.IsVisible = _context.IsEFinderButtonVisible;
             _trainingSearchButton.IsVisible = _authenticationManager?.IsInternalUserLoggedIn ?? false;
         }
@@ -674,7 +674,7 @@ namespace VelbeVik.Controls.Headers
 
             if (!_hideGeneralSearch)
                 _shortcutsCount++;
-            if (_authenticationManager.IsUserLoggedIn)
+            if (_authenticationManager.IsUserLoggedIn && _trainingSearchButton.IsVisible)
                 _shortcutsCount++;
             if (_eFinderSearchButton.IsVisible)
                 _shortcutsCount++;
@@ -691,7 +691,7 @@ namespace VelbeVik.Controls.Headers
 
             shortcutsX += LayoutShortcutButton(_documentationSearchButton, true, shortcutsX, positionY);
 
-            shortcutsX += LayoutShortcutButton(_trainingSearchButton, _authenticationManager.IsUserLoggedIn, shortcutsX, positionY);
+            shortcutsX += LayoutShortcutButton(_trainingSearchButton, _authenticationManager.IsUserLoggedIn && _trainingSearchButton.IsVisible, shortcutsX, positionY);
 
             LayoutShortcutButton(_eFinderSearchButton, _eFinderSearchButton.IsVisible, shortcutsX, positionY);
 
