@@ -87,6 +87,12 @@ namespace VelbeVik.Controls.Headers
                 BreadCrumbs.IsVisible = false;
             }
 
+            var titleSize = TitleLabel.MeasureText(width - 2 * AppConstants.ContentMargin,
+                double.PositiveInfinity);
+            TitleLabel.Layout(GetBounds(x, y, width - 2 * x, titleSize.Height));
+
+            y += titleSize.Height;
+
             // A blank or whitespace-only subtitle is skipped and adds no height.
             if (!string.IsNullOrWhiteSpace(SubtitleLabel.Text))
             {
