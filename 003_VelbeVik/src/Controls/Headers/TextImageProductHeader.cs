@@ -70,6 +70,9 @@ namespace VelbeVik.Controls.Headers
 
                 var focalPoint = AppConstants.GetFocalPoint(value);
 
+                _image.ImageSizeChanged -= OnImageSizeChanged;
+                _image.ImageSizeChanged += OnImageSizeChanged;
+
                 _image.ImagePath = value;
 
                 _image.FocalPoint = focalPoint;
@@ -126,8 +129,8 @@ namespace VelbeVik.Controls.Headers
                         descriptionSize.Height));
                 }
 
-                // Height here leaves out the standard space placed between image and description.
-                bestHeight += descriptionSize.Height + imageSize + Margin.Bottom;
+                // Height here includes the standard space placed between image and description.
+                bestHeight += descriptionSize.Height + imageSize + AppConstants.StandardSpace + Margin.Bottom;
             }
             else
             {
