@@ -84,7 +84,7 @@ namespace VelbeVik.Controls
                     contentHeight += request.Height + (shouldAddSpacing ? SpaceBetweenChildren : 0);
                 }
 
-                startYFromVCenter = (availableHeight - contentHeight) / 2;
+                startYFromVCenter = _topMargin + (availableHeight - contentHeight) / 2;
             }
             else
             {
@@ -132,9 +132,9 @@ namespace VelbeVik.Controls
             var left = ScaleDimension(_leftMargin);
             var top = ScaleDimension(_topMargin);
 
-            // Right and bottom subtract twice the margin from the scaled size, giving the frame's
-            // far edges.
-            _innerBorderedRectangle = new SKRect(left, top, ScaleDimension(width) - 2 * left, ScaleDimension(height) - 2 * top);
+            // Width and height subtract twice the margin from the scaled size, leaving the same
+            // margin on the far edges.
+            _innerBorderedRectangle = SKRect.Create(left, top, ScaleDimension(width) - 2 * left, ScaleDimension(height) - 2 * top);
         }
 
         public override void Draw(object sender, SKPaintSurfaceEventArgs e)
