@@ -143,9 +143,9 @@ namespace VelbeVik.Controls.PdfEditor
 			var margin = AppConstants.StandardSpace / 4;
 
 			// The image is inset by 25 on compact screens and by 50 otherwise, with that inset
-			// taken off the size only once. For a 200-wide tile that is not compact, this gives a
-			// 150 x 150 box starting at (50, 50).
-			Rectangle imageControlFrame = (contentFrameMargin, contentFrameMargin).GetBounds(width - contentFrameMargin, height - contentFrameMargin);
+			// taken off the size on both sides. For a 200-wide tile that is not compact, this gives a
+			// 100 x 100 box starting at (50, 50).
+			Rectangle imageControlFrame = (contentFrameMargin, contentFrameMargin).GetBounds(width - contentFrameMargin * 2, height - contentFrameMargin * 2);
 
 			TitleLabel.Layout((imageControlFrame.Right - _numberPatSize.Width - margin, imageControlFrame.Bottom - _numberPatSize.Height - margin)
 				.GetBounds(_numberPatSize.Width, _numberPatSize.Height));
@@ -220,6 +220,11 @@ namespace VelbeVik.Controls.PdfEditor
 			{
 				TitleLabel.Text = PdfPage.PageNumberForDisplay.ToString();
 				PageGuid = PdfPage.Gid;
+				Selected = PdfPage.Selected;
+				if (Initialized)
+				{
+					UpdateTileAfterSelection();
+				}
 
 				// These handlers are added on every binding change and never removed, so rebinding
 				// to the same page adds duplicate handlers.
