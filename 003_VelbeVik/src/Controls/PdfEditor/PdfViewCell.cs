@@ -28,6 +28,8 @@ namespace VelbeVik.Controls.PdfEditor
 
 		private LocalDocumentBO _localDocument;
 
+		private DelegateCommand _selectCommand;
+
 		public PdfViewCell()
 		{
 			_iconProvider = Resolver.Resolve<IIconProvider>();
@@ -46,10 +48,11 @@ namespace VelbeVik.Controls.PdfEditor
 		{
 			// The command reads the document field when it runs, so it always selects the most
 			// recently bound document.
-			_button.Command = new DelegateCommand(() =>
+			_selectCommand = new DelegateCommand(() =>
 			{
 				viewModel.SelectPdfCommand.Execute(_localDocument);
 			});
+			_button.Command = _selectCommand;
 		}
 
 		protected override void OnBindingContextChanged()
@@ -74,7 +77,7 @@ namespace VelbeVik.Controls.PdfEditor
 		{
 			_button.Text = item.Title;
 			// This replaces the select command set in the view-model constructor, and a later
-			// document binding does not put it back.
+			// document binding puts it back.
 			_button.Command = item.AddNewDocumentCommand;
 			_button.Icon = SvgImageProvider.CreatePdfIconSource;
 		}
@@ -82,6 +85,7 @@ namespace VelbeVik.Controls.PdfEditor
 		private void ContextAsLocalDocument(LocalDocumentBO bo, Color color)
 		{
 			_localDocument = bo;
+			_button.Command = _selectCommand;
 			_button.Text = bo.Name;
 			_button.BackgroundColor = color;
 			_button.Icon = _iconProvider.GetIcon(bo);
