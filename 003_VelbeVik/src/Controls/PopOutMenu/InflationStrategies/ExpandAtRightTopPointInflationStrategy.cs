@@ -34,7 +34,7 @@ namespace VelbeVik.Controls.PopoutMenu.InflationStrategies
                 // A left-to-right menu that overflows the right edge is shifted so it ends at that
                 // edge.
                 if (maxX > maxXParent && !AppConstants.IsRightToLeft) minX = maxXParent - measure.Width;
-                else if (minX < minXParent && !AppConstants.IsRightToLeft) minX = minXParent + measure.Width;
+                else if (minX < minXParent && !AppConstants.IsRightToLeft) minX = minXParent;
                 else if (minX < minXParent && AppConstants.IsRightToLeft) minX = minXParent;
 
                 var maxYParent = parentViewRect.Y + parentViewRect.Height;
