@@ -82,19 +82,22 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			// The content is measured with unbounded height so the scroll view can scroll through
 			// its full length.
 			var size = _scrollView.Content.Measure(width - 2 * margin, double.PositiveInfinity).Request;
-			if (shouldLayout)
-			{
-				_scrollView.Content.Layout(GetBounds(0, 0, size.Width, size.Height));
-				// The scroll view stops above the button row. Its height leaves room for four
-				// margins and one button.
-				_scrollView.Layout(GetBounds(x, y, width - 2 * margin, height - 4*margin-AppConstants.ButtonSize));
-			}
-            // The button row starts at a fixed offset from the bottom, whatever the content
-            // height.
-            y += height - 3 * margin - AppConstants.ButtonSize;
 			// Each button gets half of the width left after three margins: left, middle and right.
 			var button1Size = _rejectButton.Measure((width - 3 * margin) / 2, AppConstants.ButtonSize).Request;
 			var button2Size = _acceptButton.Measure((width - 3 * margin) / 2, AppConstants.ButtonSize).Request;
+			var buttonArea = button1Size.Width + button2Size.Width + 3 * margin <= width
+				? AppConstants.ButtonSize
+				: button1Size.Height + margin / 2 + AppConstants.ButtonSize;
+			if (shouldLayout)
+			{
+				_scrollView.Content.Layout(GetBounds(0, 0, size.Width, size.Height));
+				// The scroll view stops above the buttons. Its height leaves room for four
+				// margins and the button rows.
+				_scrollView.Layout(GetBounds(x, y, width - 2 * margin, height - 4*margin-buttonArea));
+			}
+            // The button row starts at a fixed offset from the bottom, whatever the content
+            // height.
+            y += height - 3 * margin - buttonArea;
 			// When both buttons fit on one row, each is centred in its own half. Otherwise they
 			// stack vertically, Reject first.
 			if (button1Size.Width + button2Size.Width + 3*margin <= width)
