@@ -27,9 +27,13 @@ namespace VelbeVik.Controls.PopoutMenu.Views
 
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
-            // The popout takes the menu's measured size, and the scroll view is given that same
-            // size.
+            // The popout takes the menu's measured size, limited to the available height, and the
+            // scroll view is given that same size.
             var size = _stack.GoodMeasure(width, height, MeasureConstraint.Width);
+            if (size.Height > height)
+            {
+                size = new Size(size.Width, height);
+            }
             if (shouldLayout)
             {
                 _scrollView.Layout(new Rectangle(0, 0, size.Width, size.Height));
