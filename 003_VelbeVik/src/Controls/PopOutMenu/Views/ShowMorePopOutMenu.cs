@@ -25,8 +25,12 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             if (viewmodel == null)
                 return;
 
-            // Each binding change appends buttons without removing earlier ones, and a null
+            // Each binding change replaces the earlier buttons, and a null
             // MenuItems would throw here.
+            foreach (var old in _items)
+                Children.Remove(old);
+            _items.Clear();
+
             foreach (var item in viewmodel.MenuItems)
             {
                 var control = new ShowMoreContextMenuButton
