@@ -161,8 +161,12 @@ namespace VelbeVik.Controls.PopoutMenu.Views
                 var data = GetFormData();
                 sendCommand.Execute(data);
             }, () => GetFormData().Validate());
-            // Only the details editor is hooked to re-query can-execute here.
+            // Every field is hooked to re-query can-execute here.
             _detailsEditor.TextChanged += OnTextChanged;
+            _nameEntry.TextChanged += OnTextChanged;
+            _phoneEntry.TextChanged += OnTextChanged;
+            _emailEntry.TextChanged += OnTextChanged;
+            _summaryEntry.TextChanged += OnTextChanged;
         }
 
         private void OnTextChanged(object sender, TextChangedEventArgs args)
