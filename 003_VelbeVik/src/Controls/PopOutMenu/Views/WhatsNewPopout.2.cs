@@ -86,9 +86,11 @@ namespace VelbeVik.Controls.PopoutMenu.Views
                 _stack.Children.Add(featureButton);
             }
 
-            // Turns off the last item's separator. Last() throws if the context has no new
-            // features.
-            _features.Last().HasSeparator = false;
+            // Turns off the last item's separator, if the context has any new features.
+            if (_features.Count > 0)
+            {
+                _features.Last().HasSeparator = false;
+            }
         }
 
         /// <summary>
