@@ -349,9 +349,8 @@ namespace VelbeVik.Controls.PriceList
                     if (shouldLayout) _downloadExcelButton.Layout(GetBounds(xCoordinate + containerWidth - AppConstants.ContentMargin - downloadExcelButtonSize.Width,
                         yCoordinate,
                         downloadExcelButtonSize.Width, downloadExcelButtonSize.Height));
-                    // This uses the button's current Height, not the size just measured, so on the
-                    // first pass the offset may still be the previous layout's value.
-                    yCoordinate += _downloadExcelButton.Height + AppConstants.ContentMargin;
+                    // This uses the size just measured, so the offset matches the current pass.
+                    yCoordinate += downloadExcelButtonSize.Height + AppConstants.ContentMargin;
                 }
                 else if (shouldLayout)
                 {
@@ -378,9 +377,8 @@ namespace VelbeVik.Controls.PriceList
                     yCoordinate + AppConstants.ContentMargin,
                     labelSizeRequest.Width, labelSizeRequest.Height));
 
-            // The note goes below the list using the list's current Height, which may still hold
-            // the previous layout's value.
-            yCoordinate += _listView.Height;
+            // The note goes below the list using the height just computed for it.
+            yCoordinate += listviewHeight;
             if (shouldLayout)
                 _noteExtendedLabel.Layout(GetBounds(xCoordinate, yCoordinate, noteLabelSize.Width,
                     noteLabelSize.Height));
