@@ -79,6 +79,8 @@ namespace VelbeVik.Controls.SubSections
             {
                 view.picker.Items.Add(newText);
             }
+            if (view.SelectedItem != null)
+                view.picker.SelectedIndex = view.picker.Items.IndexOf(view.SelectedItem);
 
             // Unsubscribing first keeps exactly one handler no matter how often the source
             // changes.
@@ -114,7 +116,7 @@ namespace VelbeVik.Controls.SubSections
             if (!(bindable is LabelledPicker view)) return;
             if (!(newValue is string newText)) return;
             // A value missing from Items gives index -1, clearing the picker's selection. Setting
-            // this before the items arrive selects nothing.
+            // this before the items arrive is applied once they do.
             view.picker.SelectedIndex = view.picker.Items.IndexOf(newText);
         }
 
