@@ -157,25 +157,25 @@ namespace VelbeVik.Controls.SubSections
             {
 
                 // The value column starts at half the width, unless the captions are wider than
-                // that. At width 400 with captions 140, textX is 200; with captions 230, textX is
+                // that or the values need more room. At width 400 with captions 140, textX is 200; with captions 230, textX is
                 // 230. The left margin is added on top of textX.
-                var textX = Math.Max(descLabelsMaxWidthWithMargin, width / 2);
+                var textX = Math.Max(descLabelsMaxWidthWithMargin, Math.Min(width / 2, width - textLabelsMaxWidthWithMargin));
 
-                appVersionDescLabel.Layout(GetBounds(x, y, width / 2, appVersionDescSize.Height));
-                appVersionTextLabel.Layout(GetBounds(x + textX, y, width / 2 - LabelMargin.Right, appVersionTextSize.Height));
+                appVersionDescLabel.Layout(GetBounds(x, y, textX, appVersionDescSize.Height));
+                appVersionTextLabel.Layout(GetBounds(x + textX, y, width - textX - LabelMargin.HorizontalThickness, appVersionTextSize.Height));
                 // The bottom margin separates rows and is not added after the last row.
                 y += Math.Max(appVersionDescSize.Height, appVersionTextSize.Height) + LabelMargin.Bottom;
 
-                contentVersionDescLabel.Layout(GetBounds(x, y, width / 2, contentVersionDescSize.Height));
-                contentVersionTextLabel.Layout(GetBounds(x + textX, y, width / 2 - LabelMargin.Right, contentVersionTextSize.Height));
+                contentVersionDescLabel.Layout(GetBounds(x, y, textX, contentVersionDescSize.Height));
+                contentVersionTextLabel.Layout(GetBounds(x + textX, y, width - textX - LabelMargin.HorizontalThickness, contentVersionTextSize.Height));
                 y += Math.Max(contentVersionDescSize.Height, contentVersionTextSize.Height) + LabelMargin.Bottom;
 
-                contentLastUpdatedDescLabel.Layout(GetBounds(x, y, width / 2, contentLastUpdatedDescSize.Height));
-                contentLastUpdatedTextLabel.Layout(GetBounds(x + textX, y, width / 2 - LabelMargin.Right, contentLastUpdatedTextSize.Height));
+                contentLastUpdatedDescLabel.Layout(GetBounds(x, y, textX, contentLastUpdatedDescSize.Height));
+                contentLastUpdatedTextLabel.Layout(GetBounds(x + textX, y, width - textX - LabelMargin.HorizontalThickness, contentLastUpdatedTextSize.Height));
                 y += Math.Max(contentLastUpdatedDescSize.Height, contentLastUpdatedTextSize.Height) + LabelMargin.Bottom;
 
-                lastUpdateDescLabel.Layout(GetBounds(x, y, width / 2, lastUpdateDescSize.Height));
-                lastUpdateTextLabel.Layout(GetBounds(x + textX, y, width / 2 - LabelMargin.Right, lastUpdateTextSize.Height));
+                lastUpdateDescLabel.Layout(GetBounds(x, y, textX, lastUpdateDescSize.Height));
+                lastUpdateTextLabel.Layout(GetBounds(x + textX, y, width - textX - LabelMargin.HorizontalThickness, lastUpdateTextSize.Height));
                 y += Math.Max(lastUpdateDescSize.Height, lastUpdateTextSize.Height);
             }
             else
