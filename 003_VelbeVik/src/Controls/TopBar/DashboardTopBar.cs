@@ -508,6 +508,7 @@ namespace VelbeVik.Controls.TopBar
 				viewModel.ClearSearchText -= ContextOnClearSearchText;
 				viewModel.ContextMenuViewModelChanged -= OnContextMenuViewModelChanged;
 				viewModel.SetSearchText -= OnSetSearchText;
+				viewModel.OnRefreshSearchResults -= RefreshSearchResults;
 
 				if (viewModel.ContextMenuViewModel != null)
 				{
