@@ -68,7 +68,7 @@ namespace VelbeVik.Controls.TopBar.TopBarDynamicItem
 
             // Hidden items take no slot, so the returned width is the visible count times
             // ButtonSize, e.g. 3 visible of 4 at 44 gives 132.
-            foreach (TopBarItem item in _items.Where(x => x.IsVisible))
+            foreach (TopBarItem item in _items.Where(i => i.IsVisible))
             {
                 item.IconButton.Layout(GetBounds(x, 0, AppConstants.ButtonSize, AppConstants.ButtonSize));
                 x += AppConstants.ButtonSize;
