@@ -36,8 +36,9 @@ namespace VelbeVik.Controls.Trainings
                     _trainingButton.BindingContext = seminarViewItem;
                     _trainingButton.DisplayRightBorder = true;
                     _trainingButtonTwo.IsVisible = false;
-                    // A tap recognizer is added on every rebind without removing earlier ones, so
-                    // reused rows collect handlers.
+                    // Earlier tap recognizers are removed on every rebind, so reused rows keep
+                    // only the current handler.
+                    _trainingButton.GestureRecognizers.Clear();
                     _trainingButton.GestureRecognizers.Add(new TapGestureRecognizer
                     {
                         Command = seminarViewItem.ShowEventCommand
@@ -50,6 +51,7 @@ namespace VelbeVik.Controls.Trainings
                     // isn't drawn twice.
                     _trainingButton.DisplayRightBorder = false;
                     _trainingButton.BindingContext = seminars.Item1;
+                    _trainingButton.GestureRecognizers.Clear();
                     _trainingButton.GestureRecognizers.Add(new TapGestureRecognizer
                     {
                         Command = seminars.Item1.ShowEventCommand
@@ -59,6 +61,7 @@ namespace VelbeVik.Controls.Trainings
                         _trainingButtonTwo.IsVisible = true;
                         _trainingButtonTwo.DisplayRightBorder = true;
                         _trainingButtonTwo.BindingContext = seminars.Item2;
+                        _trainingButtonTwo.GestureRecognizers.Clear();
                         _trainingButtonTwo.GestureRecognizers.Add(new TapGestureRecognizer
                         {
                             Command = seminars.Item2.ShowEventCommand
