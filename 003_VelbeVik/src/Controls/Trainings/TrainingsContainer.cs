@@ -275,11 +275,11 @@ namespace VelbeVik.Controls.Trainings
                 
                 // Clears the flag on every item first so only the first row shows a top border
                 // after a switch between one and two columns.
-                context.Trainings.ForEach((TrainingViewItem training) => training.DisplayTopBorder = false);
+                context.Trainings?.ForEach((TrainingViewItem training) => training.DisplayTopBorder = false);
                 
                 if (AppConstants.IsSmallScreen)
                 {
-                    var item = context.Trainings.FirstOrDefault();
+                    var item = context.Trainings?.FirstOrDefault();
                     if (item != null)
                         item.DisplayTopBorder = true;
                     
