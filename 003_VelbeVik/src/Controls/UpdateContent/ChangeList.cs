@@ -43,8 +43,9 @@ namespace VelbeVik.Controls.UpdateContent
             if (item == null)
                 return;
 
-            // This empties only _list. Labels from earlier contexts stay in Children and are no
-            // longer laid out.
+            // Labels from earlier contexts are removed from Children before _list is emptied.
+            foreach (var oldLabel in _list)
+                Children.Remove(oldLabel);
             _list.Clear();
 
             foreach (var s in item)
