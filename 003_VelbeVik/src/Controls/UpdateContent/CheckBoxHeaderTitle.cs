@@ -116,7 +116,7 @@ namespace VelbeVik.Controls.UpdateContent
                 if (e.Info.Rect != SkiaSharp.SKRectI.Empty)
                 {
                     var imageY = (e.Info.Rect.Height - ScaleDimension(Icon.ImageSize.Height)) / 2;
-                    var position = new SkiaSharp.SKPoint((float)_checkBox.Size + ScaleDimension(AppConstants.StandardSpace), imageY);
+                    var position = new SkiaSharp.SKPoint(ScaleDimension((float)_checkBox.Size) + ScaleDimension(AppConstants.StandardSpace), imageY);
                     Icon.DrawIcon(e.Surface.Canvas, true, position);
                 }
         }
