@@ -102,6 +102,9 @@ namespace VelbeVik.Controls.UpdateContent
             if (viewModel.AvailableDocuments != null && viewModel.AvailableDocuments.Any())
             {
                 _documentsHeader.Enabled = true;
+                _documentsHeader.IsVisible = true;
+                _documentsChanges.IsVisible = true;
+                _goToOffline.IsVisible = true;
                 var count = viewModel.AvailableDocuments.Count();
                 // Sizes are summed before ConvertSize, so the subtitle shows one total; for
                 // example 3 documents of 2 MB each read as "3 <title> (6 MB)".
@@ -121,6 +124,7 @@ namespace VelbeVik.Controls.UpdateContent
             if (viewModel.AvailableContent != null && viewModel.AvailableContent.Any())
             {
                 _contentHeader.Enabled = true;
+                _contentHeader.IsVisible = true;
                 var contentSize = viewModel.AvailableContent.Sum(x => x.Size).ConvertSize();
                 _contentHeader.SubTitle = "New_Content".Localize() + " (" + contentSize + ")";
                 // New content starts selected, so the update button is usable without a tap;
@@ -133,8 +137,9 @@ namespace VelbeVik.Controls.UpdateContent
             }
 
             _updateSelectedButton.Command = viewModel.UpdateCommand;
-            // A new recognizer is added on every binding-context change, so a rebind leaves more
-            // than one tap handler on the label.
+            // Earlier recognizers are removed on every binding-context change, so a rebind leaves
+            // one tap handler on the label.
+            _goToOffline.GestureRecognizers.Clear();
             _goToOffline.GestureRecognizers.Add(new TapGestureRecognizer()
             {
                 Command = viewModel.ShowOfflineDocumentsCommand
