@@ -27,6 +27,7 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            if (_context != null) _context.PropertyChanged -= OnPropertyChanged;
             _context = BindingContext as CaseStudyViewModel;
 
             if (_context == null) return;
@@ -39,8 +40,7 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
             FourthPicker.ItemsSource = _context.CaseStudyPresentation.Years.ToList();
             ListView.ItemsSource = _context.CaseStudyViewItems;
 
-            // The handler is added on every context change and never removed from an earlier
-            // context, which then keeps this container alive.
+            // The handler is removed from an earlier context before being added to the new one.
             _context.PropertyChanged += OnPropertyChanged;
         }
 
