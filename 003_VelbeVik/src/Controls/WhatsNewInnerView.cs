@@ -93,8 +93,8 @@ namespace VelbeVik.Controls
         {
             base.OnBindingContextChanged();
 
-            // Features are appended on each binding context change with no clearing, and the view
-            // model handler is added each time as well.
+            // Features are rebuilt on each binding context change, and the view model handler is
+            // added each time as well.
             if (!(BindingContext is WhatsNewViewModel context)) return;
 
             context.UpdateScrollPosition += UpdateScrollPositionHandler;
@@ -103,6 +103,9 @@ namespace VelbeVik.Controls
             _readLaterButton.Command = context.ReadLaterCommand;
 
             var popOutMenu = new WhatsNewPopOutContext();
+
+            _scrollerStack.Children.Clear();
+            _features.Clear();
 
             foreach (var feature in popOutMenu.NewFeatures)
             {
