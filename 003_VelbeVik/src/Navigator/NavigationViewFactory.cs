@@ -538,7 +538,7 @@ namespace VelbeVik.Navigator
                 { ContentType.ServiceOffering, typeof(ServiceOfferingView)},
                 { ContentType.PerformanceAgreement, typeof(InstallBaseView)},
                 { ContentType.InstallBase, typeof(InstallBaseView)},
-                { ContentType.NotificationsOverview, typeof(NewsOverviewListView)},
+                { ContentType.NotificationsOverview, typeof(NewsNotificationsOverviewListView)},
                 // the types that the content tables carry
                 { ContentType.ProductFamily, typeof(IndustryView)},
                 { ContentType.Product, typeof(ProductView)},
