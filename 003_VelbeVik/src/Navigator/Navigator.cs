@@ -241,6 +241,7 @@ namespace VelbeVik.Navigator
             // Clears all messenger subscriptions, which also drops the subscriptions of the
             // previous page's view models.
             Utilities.Messaging.Messenger._unsubscribeAll();
+            _messenger.Subscribe(this, MessageKeys.LanguageChanged, messenger => RefreshAllViews());
             _isNavigationAllowed = true;
 
             _titleBarService.SwitchToDefaultColor();
@@ -453,6 +454,7 @@ namespace VelbeVik.Navigator
                 SetCurrentNavigablePageHolder(navigablePage);
 
                 Utilities.Messaging.Messenger._unsubscribeAll();
+                _messenger.Subscribe(this, MessageKeys.LanguageChanged, messenger => RefreshAllViews());
                 _isNavigationAllowed = true;
                 _currentPresentationMode = mode;
                 navigablePage.BindingContext = viewModel;
@@ -564,11 +566,11 @@ namespace VelbeVik.Navigator
             lock (_navigationLock)
             {
                 AppConstants.Refresh();
-                Device.BeginInvokeOnMainThread(() =>
+                Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (_currentNavigationHistoryElement != null)
                     {
-                        RefreshNavigationHistoryElement(_currentNavigationHistoryElement);
+                        await RefreshNavigationHistoryElementAsync(_currentNavigationHistoryElement);
 
                         if (_enteredStickyHeader && _currentNavigationHistoryElement.NavigationTypeKey != NavigationTypeKey.ContentEntry)
                         {
@@ -606,6 +608,11 @@ namespace VelbeVik.Navigator
         /// to them.
         /// </summary>
         private async void RefreshNavigationHistoryElement(NavigationHistoryElement navigationHistoryElement)
+        {
+            await RefreshNavigationHistoryElementAsync(navigationHistoryElement);
+        }
+
+        private async Task RefreshNavigationHistoryElementAsync(NavigationHistoryElement navigationHistoryElement)
         {
             if (navigationHistoryElement == null)
             {
@@ -704,13 +711,10 @@ namespace VelbeVik.Navigator
 
             await NavigationAction(async () =>
             {
-                CallOnViewDisappearing();
-                CallOnViewRemoved();
-
                 lock (_navigationLock)
                 {
-                    // Returns after the disappearing and removed callbacks have already run on the
-                    // current view model.
+                    // Returns before the disappearing and removed callbacks run on the current
+                    // view model.
                     if (IsBusy)
                     {
                         return false;
@@ -720,6 +724,9 @@ namespace VelbeVik.Navigator
                     {
                         IsBusy = true;
                     }
+
+                    CallOnViewDisappearing();
+                    CallOnViewRemoved();
 
                     // Clamped to the history size. The loop pops all but one entry;
                     // ChangeActualViewBack pops the last one, so viewCount 3 removes three
@@ -1071,11 +1078,8 @@ namespace VelbeVik.Navigator
             catch (Exception)
             {
                 //Go back to the previous state of the backstack
-                if (_backstackManager.Contains(_currentNavigationHistoryElement.NavigationTypeKey))
-                {
-                    _backstackManager.Pop();
-                    CallOnViewAppearing();
-                }
+                _currentNavigationHistoryElement = _backstackManager.Pop();
+                CallOnViewAppearing();
 
                 lock (_busyFlagLock)
                 {
@@ -1111,22 +1115,26 @@ namespace VelbeVik.Navigator
         {
             // The cache is a plain static dictionary written from Task.Run callers in
             // TraceNavigationToAnalyticsAsync.
-            if (!NavigationNames.TryGetValue(navigationType, out var currentScreenName))
+            string currentScreenName;
+            lock (NavigationNames)
             {
-                // Screen names come from the enum field's description attribute and are cached per
-                // key in a static dictionary.
-                var field = navigationType.GetType().GetRuntimeField(navigationType.ToString());
-                var attribute = field.GetCustomAttribute<EnumDescriptionAttribute>();
-                if (attribute != null)
+                if (!NavigationNames.TryGetValue(navigationType, out currentScreenName))
                 {
-                    currentScreenName = attribute.Name;
-                }
-                else
-                {
-                    currentScreenName = "Other View";
-                }
+                    // Screen names come from the enum field's description attribute and are cached per
+                    // key in a static dictionary.
+                    var field = navigationType.GetType().GetRuntimeField(navigationType.ToString());
+                    var attribute = field.GetCustomAttribute<EnumDescriptionAttribute>();
+                    if (attribute != null)
+                    {
+                        currentScreenName = attribute.Name;
+                    }
+                    else
+                    {
+                        currentScreenName = "Other View";
+                    }
 
-                NavigationNames.Add(navigationType, currentScreenName);
+                    NavigationNames.Add(navigationType, currentScreenName);
+                }
             }
 
             return currentScreenName;
@@ -1139,7 +1147,7 @@ namespace VelbeVik.Navigator
         private static string GetScreenNameForNavigationElement(NavigationElement navigationElement)
         {
             var currentScreenName = "Other View";
-            switch (navigationElement.ContentItem.Type)
+            switch (navigationElement.ContentItem?.Type)
             {
                 case ContentType.Product:
                     currentScreenName = "Product Detail View";
@@ -1763,6 +1771,11 @@ namespace VelbeVik.Navigator
                 // forceCleanUpBackstack drops any modal entries before the final pop.
                 await ChangeActualViewBack(switchView, false, true);
 
+                lock (_busyFlagLock)
+                {
+                    IsBusy = false;
+                }
+
                 return true;
             });
         }
@@ -2099,12 +2112,28 @@ namespace VelbeVik.Navigator
                 _isNavigationAllowed = false;
             }
 
-            // The flag is not reset if the action throws, so later navigation stays blocked until
-            // something sets it true again.
-            var result = await action();
-            lock (_navigationLock)
+            // The flag is reset even if the action throws, and busy is cleared in that case, so
+            // later navigation is not blocked.
+            T result;
+            try
             {
-                _isNavigationAllowed = true;
+                result = await action();
+            }
+            catch
+            {
+                lock (_busyFlagLock)
+                {
+                    IsBusy = false;
+                }
+
+                throw;
+            }
+            finally
+            {
+                lock (_navigationLock)
+                {
+                    _isNavigationAllowed = true;
+                }
             }
 
             // Sent after every completed action, including ones whose result is false.
