@@ -154,14 +154,27 @@ namespace VelbeVik.Pages.Base
             
             var animateOutTask = oldOuterView.LayoutTo(outRect, 250, Easing.CubicInOut);
             var finalizeRect = newView.LayoutTo(centerRect, 250, Easing.CubicInOut);
-            // The action is only queued on the main thread and is not awaited, so the switch can
-            // finish before the action does, and its exceptions do not reach this method.
+            // The action runs on the main thread alongside the animations; the switch waits for
+            // it, and any exception it raises reaches this method.
             var beforeViewActionTask = Task.Run(async () =>
             {
                 if (beforeViewAction != null)
                 {
                     await Task.Delay(1);
-                    Device.BeginInvokeOnMainThread(async () => { await beforeViewAction.Invoke(); });
+                    var tcs = new TaskCompletionSource<bool>();
+                    Device.BeginInvokeOnMainThread(async () =>
+                    {
+                        try
+                        {
+                            await beforeViewAction.Invoke();
+                            tcs.SetResult(true);
+                        }
+                        catch (Exception e)
+                        {
+                            tcs.SetException(e);
+                        }
+                    });
+                    await tcs.Task;
                 }
             });
             await Task.WhenAll(animateOutTask, finalizeRect, beforeViewActionTask);
