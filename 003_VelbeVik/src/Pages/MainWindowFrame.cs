@@ -111,7 +111,7 @@ namespace VelbeVik.Pages
                     // bar keeps its previous Progress value.
                     if (!double.IsPositiveInfinity(updateProgressEventsArgs.DownloadProgress))
                     {
-                        _updatingProgressBar.IsUnknown = true;
+                        _updatingProgressBar.IsUnknown = false;
 
                         //for backward compatibility
                         var safeDownloadProgress = updateProgressEventsArgs.DownloadProgress;
