@@ -366,7 +366,7 @@ namespace VelbeVik.Pages
                  list.AddRange(_topBar.AnimateSelector(newSelectorStatus, _navigator.CurrentView, token));
                  // The container is tucked under the top bar by ShadowSize so the bar's shadow
                  // overlaps the page.
-                 list.Add(_container.LayoutTo(new Rectangle(0, TopBarHeight - AppConstants.ShadowSize + _returnToSalesButtonHeight, Width, Height - (TopBarHeight - AppConstants.ShadowSize)), AnimLength, Easing.CubicInOut, token));
+                 list.Add(_container.LayoutTo(new Rectangle(0, TopBarHeight - AppConstants.ShadowSize + _returnToSalesButtonHeight, Width, Height - (TopBarHeight - AppConstants.ShadowSize + _returnToSalesButtonHeight)), AnimLength, Easing.CubicInOut, token));
              }
 
              await Task.WhenAll(list);
