@@ -245,6 +245,8 @@ namespace VelbeVik.Pages
             {
                 _busy = busy;
             }
+            PauseSalesModeCommand.ChangeCanExecute();
+            StopSalesModeCommand.ChangeCanExecute();
         }
     }
 
