@@ -139,7 +139,7 @@ namespace VelbeVik.SubViews.AdHocEvent.Views
 
                 _description.Layout(new Rectangle(new Point(AppConstants.ContentMargin + SafeArea.Left, y2), descriptionSize));
 
-                ScrollerStack.Layout(new Rectangle(0, 0, width, height));
+                ScrollerStack.Layout(new Rectangle(0, 0, width, Math.Max(height, headerHeight + imageHeight + titleSize.Height + descriptionSize.Height + AppConstants.ContentMargin)));
                 ScrollerBase.Layout(new Rectangle(0, 0, width, height));
             }
             else
