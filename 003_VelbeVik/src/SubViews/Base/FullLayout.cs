@@ -34,9 +34,10 @@ namespace VelbeVik.SubViews.Base
                 }
                 else
                 {
-                    // A HeightRequest of -1 yields a negative height and moves posY back.
-                    child.Layout(new Rectangle(0, posY, width, child.HeightRequest));
-                    posY += child.HeightRequest;
+                    // A HeightRequest of -1 falls back to the child's measured height.
+                    double childHeight = child.HeightRequest >= 0 ? child.HeightRequest : child.Measure(width, double.PositiveInfinity).Request.Height;
+                    child.Layout(new Rectangle(0, posY, width, childHeight));
+                    posY += childHeight;
                 }
             }
             Children[Children.Count - 1].Layout(new Rectangle(0, posY, width, height-posY));
