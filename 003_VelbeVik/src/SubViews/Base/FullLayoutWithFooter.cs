@@ -168,7 +168,7 @@ namespace VelbeVik.SubViews.Base
 
         protected virtual void LayoutStretchedChild(double yPosition, double width, double height)
         {
-            if (!Children.Any())
+            if (!Children.Any() || StretchedChild == null)
             {
                 return;
             }
