@@ -32,8 +32,12 @@ namespace VelbeVik.SubViews.Base
                 }
 
                 _overlayView = value;
-                // A null value is still added as a child.
-                Children.Add(_overlayView);
+                _pw = double.NaN;
+                // A null value clears the overlay and is not added as a child.
+                if (_overlayView != null)
+                {
+                    Children.Add(_overlayView);
+                }
             }
         }
 
@@ -48,6 +52,7 @@ namespace VelbeVik.SubViews.Base
                 }
 
                 _content = value;
+                _pw = double.NaN;
                 // Content goes to index 0, so it stays beneath the overlay.
                 Children.Insert(0, _content);
             }
@@ -66,8 +71,8 @@ namespace VelbeVik.SubViews.Base
         {
             int adjustByHeight = 0;
             int ajustByWidth = 0;
-            // Laid out only on a size change. Both views must be set first, or a null reference is
-            // thrown.
+            // Laid out on a size change or after a view is replaced. Content must be set first, or a
+            // null reference is thrown.
             if (width != _pw || height != _ph)
             {
                 _pw = width; _ph = height;
@@ -88,7 +93,7 @@ namespace VelbeVik.SubViews.Base
                 }
 
                 _content.Layout(new Rectangle(x - ajustByWidth, y - adjustByHeight, videoWidth, videoHeight));
-                _overlayView.Layout(new Rectangle(x, y, width, height));
+                _overlayView?.Layout(new Rectangle(x, y, width, height));
             }
         }
     }
