@@ -49,11 +49,16 @@ namespace VelbeVik.SubViews.Business
         }
 
         /// <summary>
-        /// Each binding adds new item views without removing the earlier ones, so binding again
-        /// stacks children, and only the first five stored views are laid out.
+        /// Each binding removes the item views of the previous binding before adding new ones,
+        /// and only the first five stored views are laid out.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
+            foreach (var oldView in _businessIconWithTitleSingleItemViews)
+            {
+                Children.Remove(oldView);
+            }
+            _businessIconWithTitleSingleItemViews.Clear();
             if (BindingContext is BusinessEllipseWithIconsItem businessEllipseWithIconsItem)
             {
                 _titleLabel.Text = businessEllipseWithIconsItem.Title;
