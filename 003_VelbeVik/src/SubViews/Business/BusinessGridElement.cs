@@ -23,12 +23,19 @@ namespace VelbeVik.SubViews.Business
         }
 
         /// <summary>
-        /// Each binding replaces the tracked list, but the earlier children stay in Children.
+        /// Each binding replaces the tracked list and removes the earlier children from Children.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             if (BindingContext is IEnumerable<BusinessGridElementModel> elements)
             {
+                if (_businessIconGridElements != null)
+                {
+                    foreach (var oldElement in _businessIconGridElements)
+                    {
+                        Children.Remove(oldElement);
+                    }
+                }
                 _businessIconGridElements = new List<BusinessIconGridElement>();
                 foreach (var element in elements)
                 {
@@ -62,6 +69,7 @@ namespace VelbeVik.SubViews.Business
                         {
                             widthLeft = 0;
                             lastBottom += rowHeight;
+                            rowHeight = 0;
                             totalHeight = lastBottom;
                         }
                         element.Layout(GetBounds(widthLeft, lastBottom, measure.Width, measure.Height));
@@ -72,7 +80,7 @@ namespace VelbeVik.SubViews.Business
                         // With duplicate references it finds the first match only.
                         if (_businessIconGridElements.IndexOf(element) == _businessIconGridElements.Count - 1)
                         {
-                            totalHeight += measure.Height;
+                            totalHeight = lastBottom + rowHeight;
                         }
                     }
                     else
