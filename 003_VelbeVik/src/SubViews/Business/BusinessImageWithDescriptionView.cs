@@ -36,6 +36,11 @@ namespace VelbeVik.SubViews.Business
             if (BindingContext is BusinessImageWithDescriptionItem businessItem)
             {
                 TitleLabel.Text = businessItem.Title;
+                foreach (var oldView in _businessImageWithDescriptionSingleItemViews)
+                {
+                    Children.Remove(oldView);
+                }
+                _businessImageWithDescriptionSingleItemViews.Clear();
                 foreach (var item in businessItem.Items)
                 {
                     // Items with neither a title nor a description are skipped and get no view.
@@ -46,8 +51,8 @@ namespace VelbeVik.SubViews.Business
                         Title = item.Title,
                         Description = item.Description
                     };
-                    // Views accumulate across bindings, and the single-item views' DrawVertically
-                    // is never set here, so they always lay out side by side.
+                    // The single-item views' DrawVertically is never set here, so they always lay
+                    // out side by side.
                     _businessImageWithDescriptionSingleItemViews.Add(singleItemView);
                     Children.Add(singleItemView);
                 }
