@@ -350,9 +350,9 @@ namespace VelbeVik.SubViews.Business
             _subtitleLabel.Layout(GetBounds(0, 0, 0, 0));
 
             var xView = _drawImageLeft ? width / 2 : 0;
-            // With the image on top, content begins below it. _imageWithOverlay.Height is the size
-            // from the previous layout pass, because the image is laid out last.
-            var yView = (_imageOnTop ? _imageWithOverlay.Height : 0) + AppConstants.ContentMargin * (_imageOnTop ? 0.5 : 1.5);
+            // With the image on top, content begins below it. The image on top is one third of the
+            // screen height, the same height it is given when laid out last.
+            var yView = (_imageOnTop ? AppConstants.ScreenHeight / 3 : 0) + AppConstants.ContentMargin * (_imageOnTop ? 0.5 : 1.5);
             var valuesPerRows = new Dictionary<int, double>();
 
             if (!_imageOnTop)
@@ -417,7 +417,7 @@ namespace VelbeVik.SubViews.Business
                                 if (kvp.Value.IndexOf(item) == kvp.Value.Count - 1)
                                 {
                                     tempYView = yView;
-                                    xView += (columnSpan + AppConstants.ContentMargin * 0.7);
+                                    xView += (kvp.Key.ColumnSpan * columnSpan + AppConstants.ContentMargin * 0.7);
                                 }
                             }
                         }
