@@ -66,7 +66,7 @@ namespace VelbeVik.SubViews.Business
             {
                 // The one-pixel line sits below the tallest title. Its position comes from the
                 // last layout pass.
-                e.Surface.Canvas.DrawRect(new SkiaSharp.SKRect(0, (float)_linePosition, e.Info.Width, 1), Colors.BaseTextColor().ToSKColor().ToPaint());
+                e.Surface.Canvas.DrawRect(new SkiaSharp.SKRect(0, (float)_linePosition, e.Info.Width, (float)_linePosition + 1), Colors.BaseTextColor().ToSKColor().ToPaint());
             }
         }
 
@@ -96,7 +96,7 @@ namespace VelbeVik.SubViews.Business
 
                 for (var i = 0; i < _views.Count; i++)
                 {
-                    var titleSize = _views[i].Title.MeasureText(width, height);
+                    var titleSize = _views[i].Title.MeasureText(width / _views.Count, height);
                     // Column i begins at width/count*i. Example: 3 items across 900 gives x of 0,
                     // 300 and 600.
                     _views[i].Title.Layout(GetBounds(width / _views.Count * i, 0, titleSize.Width, titleSize.Height));
@@ -107,14 +107,14 @@ namespace VelbeVik.SubViews.Business
 
                     columnLoc = titleSize.Height + AppConstants.StandardSpace * 2;
 
-                    var labelSize = _views[i].Labels.MeasureText(width, height);
+                    var labelSize = _views[i].Labels.MeasureText(width / _views.Count, height);
                     _views[i].Labels.Layout(GetBounds(width / _views.Count * i, columnLoc, labelSize.Width, labelSize.Height));
 
-                    maxHeight = Math.Max(labelSize.Height, maxHeight);
+                    maxHeight = Math.Max(columnLoc + labelSize.Height, maxHeight);
                 }
 
-                // The height uses the label offset of the last column plus the tallest label.
-                totalHeight += (columnLoc + maxHeight);
+                // The height is the lowest label bottom across all columns.
+                totalHeight += maxHeight;
             }
 
             return new Size(width, totalHeight);
