@@ -108,7 +108,7 @@ namespace VelbeVik.SubViews.Business.DataPreparation.Strategies.Global
                                             {
                                                 // This cell uses three labels, with the highlighted
                                                 // value in the middle, like the cost cell.
-                                                Text = "OurBusiness_MnsTimeSavingsUpTo".Localize()
+                                                Text = "OurBusiness_MnsTimeSavings".Localize()
                                             },
                                             new BusinessGridTextItem
                                             {
