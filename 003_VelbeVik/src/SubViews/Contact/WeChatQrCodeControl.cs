@@ -121,9 +121,9 @@ namespace VelbeVik.SubViews.Contact
                 var qrSpacing = (availableWidth - object1Width - object2Width - AppConstants.ContentMargin) / 3.0 ;
 
                 var object1X = x + qrSpacing;
-                // This offset is built from object2Width, not object1Width, so it equals the
-                // formula only when both columns have the same width.
-                var object2X = object1X + object2Width + AppConstants.ContentMargin + qrSpacing;
+                // This offset is built from object1Width, so the second column starts after the
+                // full width of the first column.
+                var object2X = object1X + object1Width + AppConstants.ContentMargin + qrSpacing;
 
                 // With shouldLayout false the method only measures, placing nothing and returning
                 // the height.
