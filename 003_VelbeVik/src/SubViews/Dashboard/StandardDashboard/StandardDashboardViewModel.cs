@@ -594,13 +594,13 @@ namespace VelbeVik.SubViews.Dashboard.StandardDashboard
                     portfolioContentBos.ForEach(c =>
                     {
                         var contentItem = productsContentItems.FirstOrDefault(p => p != null && p.Key.Equals(c.ContentKey));
-                        // Items are matched by ContentKey when it is set and by Id otherwise. The
-                        // result is null when the entry, such as a folder sub-item, is not among
-                        // the exclusive-document items.
+                        // Items are matched by ContentKey when it is set and by Id otherwise. An
+                        // entry that is not among the exclusive-document items, such as a folder
+                        // sub-item, is shown as itself.
                         var portfolioContent = items.FirstOrDefault(i => !string.IsNullOrEmpty(c.ContentKey) ? c.ContentKey == i.ContentKey : c.Id == i.Id);
                         var item = new DashboardExclusiveItemModel(_navigator, _documentService, _iconProvider)
                         {
-                            PortfolioContent = portfolioContent
+                            PortfolioContent = portfolioContent ?? c
                         };
                         if (contentItem != null)
                         {
