@@ -229,6 +229,11 @@ namespace VelbeVik.SubViews.DocumentationSection
                             }
                         }
                         LastDocumentsTextAndKeysList = documentList;
+                        LastDocumentsTextList = null;
+                        lock (SyncObject)
+                        {
+                            LastTextToSearch = text;
+                        }
                     }
                 }
                 else
@@ -287,6 +292,11 @@ namespace VelbeVik.SubViews.DocumentationSection
                         if (extensionFiltersEnabled)
                         {
                             documentList.AddRange(portfolioDocuments.Where(doc => doc.FileExtension == fileExtension));
+                        }
+
+                        if (!categoryFiltersEnabled && !extensionFiltersEnabled)
+                        {
+                            documentList.AddRange(portfolioDocuments);
                         }
                     }
                     else
