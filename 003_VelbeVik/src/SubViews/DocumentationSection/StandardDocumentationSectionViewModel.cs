@@ -225,6 +225,7 @@ namespace VelbeVik.SubViews.DocumentationSection
                     }
                     else
                     {
+                        LastDocumentsTextList = null;
                         foreach (var ci in ContentKeys)
                         {
                             if (ctx.IsCancellationRequested)
