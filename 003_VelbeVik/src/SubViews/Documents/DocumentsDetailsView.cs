@@ -142,7 +142,7 @@ namespace VelbeVik.SubViews.Documents
 
             // Each binding context change adds another handler; the handler also shows or hides
             // the empty notice only when filter options are visible.
-            model.OnDocumentsLoaded += (sender, args) =>
+            model.OnDocumentsLoaded += (sender, args) => Device.BeginInvokeOnMainThread(() =>
             {
                 this._listView.ItemsSource = model.Items;
 
@@ -153,7 +153,7 @@ namespace VelbeVik.SubViews.Documents
                     this._emptyInfo.IsVisible = !model.Items.Any();
                     this._emptyInfo.HeightRequest = this._emptyInfo.IsVisible ? 2 * AppConstants.ButtonSize : 0;
                 }
-            };
+            });
 
             this._optionsSelector.SelectionCommand = model.SelectLanguageCommand;
         }
