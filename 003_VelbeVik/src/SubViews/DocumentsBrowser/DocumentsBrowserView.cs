@@ -231,9 +231,9 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
         private void UpdateSource()
         {
-            // Only a non-empty result is pushed at startup. The true argument keeps the
+            // The result is pushed at startup, even when it is empty. The true argument keeps the
             // placeholder hidden.
-            if (_context.Items.Any())
+            if (_context.Items != null)
             {
                 ContextOnSourceChanged(this, true);
             }
