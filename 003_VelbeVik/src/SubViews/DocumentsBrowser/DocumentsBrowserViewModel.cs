@@ -519,6 +519,10 @@ namespace VelbeVik.SubViews.DocumentsBrowser
                                     LocalizationUtil.CompareToString(Languages.Cn, d.Language) ? d.TitlePinyin : d.Title) :
                             allDocuments.OrderByDescending(element => element.ChangedDate));
                     }
+                    else if (!_documentsList.Any() && ShowDownloadedDocuments)
+                    {
+                        _documentsList = allDocuments;
+                    }
                 }
             }
 
@@ -578,6 +582,13 @@ namespace VelbeVik.SubViews.DocumentsBrowser
             // Sorted by title again before conversion, so this view is always in title order
             // regardless of SortByName.
             var allItems = ToViewItems(_documentsList.OrderBy(document => document.Title).Where(doc => IsDocumentInProperLanguage(doc, selectedLanguage))).ToList();
+
+            if (ShowDownloadedDocuments)
+            {
+                if (ctx.IsCancellationRequested)
+                    return;
+                allItems = allItems.Where(context => context.Item.IsAvailableOffline).ToList();
+            }
 
             if (ShowFlaggedDocuments)
             {
@@ -903,7 +914,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
             // Reuses the previous result only when the same category keys are selected in the same
             // order and the availability type is unchanged. SequenceEqual is order-sensitive, so
             // the same keys in a different order query again.
-            if (ContentKeys.SequenceEqual(_lastSearchContentKeys) && LastDocumentAvailabilityTypeSelected == _documentAvailabilityType)
+            if (LastDocumentsTextAndKeysList != null && ContentKeys.SequenceEqual(_lastSearchContentKeys) && LastDocumentAvailabilityTypeSelected == _documentAvailabilityType)
             {
                 _documentsList = LastDocumentsTextAndKeysList;
                 return;
@@ -912,7 +923,10 @@ namespace VelbeVik.SubViews.DocumentsBrowser
             foreach (var contentKey in ContentKeys)
             {
                 if (ctx.IsCancellationRequested)
+                {
+                    LastDocumentsTextAndKeysList = null;
                     return;
+                }
 
                 // A portfolio key also falls through to the switch. An ordinary portfolio Gid
                 // matches no named case, so the default branch runs a content-key query for it
