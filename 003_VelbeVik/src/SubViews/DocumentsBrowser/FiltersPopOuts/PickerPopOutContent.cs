@@ -13,6 +13,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts {
 
         private ExtendedLabel _pickerTitleLabel;
         private CustomConnectPicker _picker;
+        private PickerFilterContext _context;
 
         protected override EmptyTileButton CreateContent() {
             var content = new CustomStackLayout();
@@ -25,6 +26,10 @@ namespace VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts {
             content.Children.Add(_pickerTitleLabel);
 
             _picker = new CustomConnectPicker();
+            _picker.OnSelectedIndexChanged += (sender, args) => {
+                var current = _context;
+                current?.ExecuteSearch?.Execute(new ExecuteSearchArgs(current.Type, _picker.SelectedIndex));
+            };
             content.Children.Add(_picker);
 
             return content;
@@ -34,18 +39,15 @@ namespace VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts {
         
         protected override void OnBindingContextChanged() {
             base.OnBindingContextChanged();
+            _context = BindingContext as PickerFilterContext;
             if (BindingContext is PickerFilterContext context) {
                 // Title and HintText are stored as keys and localized here, not in the context.
                 _pickerTitleLabel.Text = context.Title.Localize();
                 _picker.HintText = context.HintText.Localize();
                 _picker.AutomationId = context.AutomationId;
                 _picker.ItemsSource = context.Source;
-                // A new handler is added on each binding change and none is removed, so a rebound
-                // panel fires every earlier context's search as well.
-                _picker.OnSelectedIndexChanged += (sender, args) => {
-                    context.ExecuteSearch?.Execute(new ExecuteSearchArgs(context.Type, _picker.SelectedIndex));
-                };
-                // The index is set after the handler is attached, so applying the initial
+                // A single handler, attached once, runs the search of the current context only.
+                // The index is set after the current context is stored, so applying the initial
                 // selection may itself trigger a search.
                 _picker.SelectedIndex = context.SelectedIndex;
             }
