@@ -150,14 +150,18 @@ namespace VelbeVik.SubViews.DocumentsManager
         {
             // Reloads are serialized by polling this flag every 10 ms, so a sorting change, a
             // finished download and a removal never rebuild the same lists at the same time. The
-            // check and the set are separate steps, so two callers waking together can both pass.
-            while (_isReloadingDocuments)
+            // check and the set happen together under the lock, so only one caller can pass.
+            while (true)
             {
+                lock (_lockObject)
+                {
+                    if (!_isReloadingDocuments)
+                    {
+                        _isReloadingDocuments = true;
+                        break;
+                    }
+                }
                 await Task.Delay(10);
-            }
-            lock (_lockObject)
-            {
-                _isReloadingDocuments = true;
             }
             
             // Both local kinds map to the same reload, so passing both rebuilds the local lists
