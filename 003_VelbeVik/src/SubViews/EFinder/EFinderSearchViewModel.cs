@@ -67,6 +67,7 @@ namespace VelbeVik.SubViews.EFinder
         {
             // Leaving for the shop browser unsubscribes from text events, so returning
             // re-subscribes here.
+            this._fullTextSearchEvents.TextEvent -= this.FullTextSearchEventsOnTextEvent;
             this._fullTextSearchEvents.TextEvent += this.FullTextSearchEventsOnTextEvent;
 
             return Task.FromResult(true);
@@ -97,6 +98,7 @@ namespace VelbeVik.SubViews.EFinder
         public override void OnViewAppearing()
         {
             this._fullTextSearchEvents = Resolver.Resolve<FullTextSearchEventsHolder>();
+            this._fullTextSearchEvents.TextEvent -= this.FullTextSearchEventsOnTextEvent;
             this._fullTextSearchEvents.TextEvent += this.FullTextSearchEventsOnTextEvent;
             base.OnViewAppearing();
         }
@@ -226,21 +228,29 @@ namespace VelbeVik.SubViews.EFinder
 
                 lock (this._syncObject)
                 {
-                    // _searchRequested is cleared only when LoadData reported a source change;
-                    // LoadData returning early on a null result leaves it set.
+                    // SourceChanged is raised only when LoadData reported a source change;
+                    // _searchRequested is cleared either way.
                     if (this._isSourceChanged)
                     {
                         WeakEventManager.InvokeHandlers(nameof(this.SourceChanged), this, this.IsEmptySearch());
 
                         this._isSourceChanged = false;
-                        this._searchRequested = false;
                     }
 
+                    this._searchRequested = false;
                     this._freeSearching = true;
                 }
             }
             catch (OperationCanceledException)
             {
+            }
+            catch (Exception)
+            {
+                lock (this._syncObject)
+                {
+                    this._searchRequested = false;
+                    this._freeSearching = true;
+                }
             }
 
             // Requests that came in during the search start another round with the current token.
