@@ -116,7 +116,8 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// J32: the menu's Events lists the backend's events of the user's country (GB) by start date, offers every
-        /// country of the events, and filters by another; an event's details add it to the device calendar (the calendar
+        /// country of the events, and filters by another; the event with no country (the online launch) is in no
+        /// country's list, and the screen opens with it. An event's details add it to the device calendar (the calendar
         /// app gets an insert intent with the event's name and times). The screen opens while another write holds the
         /// database (an update check's, a push token's): its own write waits for it, and leaves the database free after.
         /// </summary>

@@ -133,7 +133,7 @@ namespace VelbeVik.SubViews.Events
 				// AvailableCountries maps display name to code, so TargetCountry must be a name
 				// from that dictionary or the lookup throws. Events whose country contains "00"
 				// match every country.
-				filteredItems = filteredItems?.Where(x => x.Item.Country.Contains(AvailableCountries[TargetCountry]) || x.Item.Country.Contains("00"));
+				filteredItems = filteredItems?.Where(x => x.Item.Country != null && (x.Item.Country.Contains(AvailableCountries[TargetCountry]) || x.Item.Country.Contains("00")));
 			}
 
 			if (TargetIndustry != null && TargetIndustry != _matchAllText)
