@@ -241,7 +241,7 @@ namespace VelbeVik.SubViews.FullTextSearch
                 // so it is done only for a fresh result.
                 if (!ReferenceEquals(searchResult, _sourceData))
                 {
-                    LocalizeGroupsNames(groups);
+                    LocalizeGroupsNames(searchResult.Groups.ToList());
                 }
 
                 var viewItems = new List<ContextMenuViewItem<FullTextSearchResultItem>>();
@@ -335,6 +335,7 @@ namespace VelbeVik.SubViews.FullTextSearch
             }
             catch (Exception)
             {
+                _eventManager.InvokeHandlers(nameof(LocalUpdateEnded), this, EventArgs.Empty);
             }
         }
 
@@ -480,14 +481,19 @@ namespace VelbeVik.SubViews.FullTextSearch
                 }
 
                 // The remote engine is expected to return exactly one group here. Single throws
-                // otherwise, and that exception is swallowed below.
+                // otherwise, and the catch below then ends the update with no results.
                 var group = result.Groups.Single();
 
                 placeholderGroup.OnDownloaded(group.TotalCount);
                 _eventManager.InvokeHandlers(nameof(RemoteUpdateEnded), this, true);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                // A search cancelled by a newer search leaves the end event to that search.
+                if (!(e is OperationCanceledException) || _remoteSearchTokenSource.IsCancellationRequested)
+                {
+                    _eventManager.InvokeHandlers(nameof(RemoteUpdateEnded), this, false);
+                }
             }
         }
 
