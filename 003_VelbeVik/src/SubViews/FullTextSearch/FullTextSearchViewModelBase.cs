@@ -353,7 +353,7 @@ namespace VelbeVik.SubViews.FullTextSearch
                 IsOpeningProduct = true;
             }
 
-            // Exceptions are swallowed here, so ShowItemAction's catch never sees navigation
+            // Exceptions are passed on to the caller, so ShowItemAction's catch sees navigation
             // failures from this method.
             try
             {
@@ -382,6 +382,7 @@ namespace VelbeVik.SubViews.FullTextSearch
             }
             catch (Exception e)
             {
+                throw;
             }
             finally
             {
