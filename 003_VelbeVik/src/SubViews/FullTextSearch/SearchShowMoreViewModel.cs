@@ -131,9 +131,12 @@ namespace VelbeVik.SubViews.FullTextSearch
                 {
                     var items = group.Items.Where(item => !OmitDocumentInImproperLanguage(item, Context.DocumentLanguage));
                     AddSearchItems(items);
-                    // Handlers receive the last item's Index, or 0 when nothing was added.
-                    _eventManager.InvokeHandlers("SearchItemsLoaded", this, ViewItems.LastOrDefault()?.Index ?? 0);
                 }
+
+                // Handlers receive the last item's Index, or 0 when nothing was added. Queued on
+                // the main thread after the item additions so ViewItems is complete.
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                    _eventManager.InvokeHandlers("SearchItemsLoaded", this, ViewItems.LastOrDefault()?.Index ?? 0));
             });
 
             return Task.FromResult(true);
