@@ -334,8 +334,8 @@ namespace VelbeVik.SubViews.Hamburger
                 {
                     Command = new DelegateCommand(param => RaiseCommandExecuted(GoToAsync((NavigationTypeKey)param))),
                     CommandParameter = _userCurrentSettings.IsOfferingTabVisible
-                        ? NavigationTypeKey.GoToMyPortfolio
-                        : NavigationTypeKey.GoToMyOffering,
+                        ? NavigationTypeKey.GoToMyOffering
+                        : NavigationTypeKey.GoToMyPortfolio,
                     Text = "Dashboard_MyProduct_Title",
                     Icon = SvgImageProvider.Offering24ButtonIconSource
                 },
