@@ -48,12 +48,18 @@ namespace VelbeVik.SubViews.Industry
                 return;
             }
 
-            // The documents section is removed for good and is never re-added on a later binding.
+            // The documents section is removed when hidden and re-added when a later binding shows it.
             if (!context.IsDocumentsSectionVisible &&
                 _documentsSection != null &&
                 ScrollerStack.Children.Contains(_documentsSection))
             {
                 ScrollerStack.Children.Remove(_documentsSection);
+            }
+            else if (context.IsDocumentsSectionVisible &&
+                _documentsSection != null &&
+                !ScrollerStack.Children.Contains(_documentsSection))
+            {
+                ScrollerStack.Children.Insert(ScrollerStack.Children.IndexOf(_description) + 1, _documentsSection);
             }
 
             _description.Text = string.IsNullOrWhiteSpace(context.Element.Description) ? "Placeholder text" : context.Element.Description;
