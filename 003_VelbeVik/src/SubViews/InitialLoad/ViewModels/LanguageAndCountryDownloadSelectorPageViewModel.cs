@@ -296,6 +296,9 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
 
                 UpdateSize = result;
             }
+            catch (OperationCanceledException) when (ct.IsCancellationRequested)
+            {
+            }
             catch
             {
                 Device.BeginInvokeOnMainThread(async () =>
