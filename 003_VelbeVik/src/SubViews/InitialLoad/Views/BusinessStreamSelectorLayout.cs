@@ -404,9 +404,8 @@ namespace VelbeVik.SubViews.InitialLoad.Views
 
         private void ChangeCountryAndLanguage()
         {
-            // No language selected means there is nothing to send; the country index is assumed to
-            // be valid here.
-            if (_languagePicker.SelectedIndex == -1)
+            // No language or country selected means there is nothing to send.
+            if (_languagePicker.SelectedIndex == -1 || _countryPicker.SelectedIndex == -1)
             {
                 return;
             }
