@@ -443,9 +443,9 @@ namespace VelbeVik.SubViews.InitialLoad.Views
                     // even.
                     currentButtonSize.Height = closeButtonSize.Height = Math.Max(currentButtonSize.Height,
                         closeButtonSize.Height);
-                    // The left edge comes from the full width minus three column gaps, not from
-                    // startX, so the pair is anchored near the right edge.
-                    var buttonLeft = width - ((columns * columnsSpace) + columnsSpace);
+                    // The left edge is chosen so the pair, with one column gap between, is centred
+                    // in the content column that starts at startX.
+                    var buttonLeft = startX + (actualWidth - ((columns * currentButtonSize.Width) + columnsSpace)) / 2;
                     _errorRetryButton.Layout(GetBounds(buttonLeft, y, currentButtonSize.Width, currentButtonSize.Height));
                     _errorCloseButton.Layout(GetBounds(buttonLeft + currentButtonSize.Width + columnsSpace, y,
                         closeButtonSize.Width,
