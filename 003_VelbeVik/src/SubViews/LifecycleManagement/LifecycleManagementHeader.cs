@@ -88,7 +88,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
             _downloadPdfButton.Command = viewModel.DownloadPdfCommand;
             // The handler is added on each binding-context change and is not removed here.
-            viewModel.IsBusyChanged += (_, _) =>
+            viewModel.IsBusyChanged += (_, _) => Device.BeginInvokeOnMainThread(() =>
             {
                 _activityIndicator.IsVisible = viewModel.IsBusy;
                 _activityIndicator.IsRunning = viewModel.IsBusy;
@@ -99,7 +99,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
                 {
                     Invalidate();
                 }
-            };
+            });
         }
 
         /// <summary>
