@@ -125,7 +125,7 @@ namespace VelbeVik.Tests.Jobs
             using var host = AppSession.Start();
             var services = Menu<MyServicesViewModel>(host, NavigationTypeKey.GoToService);
             var lifecycle = Section<LifecycleManagementViewModel>(host, services, 2);
-            Assert.Equal(4, lifecycle.ResultsCount);
+            Assert.True(host.RunUntil(() => lifecycle.ResultsCount == 4, Timeout), $"results: {lifecycle.ResultsCount}");
             lifecycle.GroupResults = true;
             Assert.True(host.RunUntil(() => lifecycle.Results is IReadOnlyList<VelbeVik.Services.Lifecycle.LifecycleItemGroup>, Timeout), "no groups");
 

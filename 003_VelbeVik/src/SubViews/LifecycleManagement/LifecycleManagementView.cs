@@ -60,13 +60,13 @@ namespace VelbeVik.SubViews.LifecycleManagement
             // this view alive.
             viewModel.IsBusyChanged += UpdateResults;
             viewModel.ViewRemoved += OnViewRemoved;
-            // Blocks the calling thread until the first search finishes; on the UI thread this
-            // freezes the screen for at least the 400 ms debounce plus the search.
+            // Starts the first search in the background without blocking the calling thread; the
+            // 400 ms debounce and the search run off the UI thread.
             Task.Run(
                 async () =>
                     {
                         await viewModel.SearchAsync();
-                    }).Wait();
+                    });
         }
 
         private void OnViewRemoved(object sender, EventArgs eventArgs)
