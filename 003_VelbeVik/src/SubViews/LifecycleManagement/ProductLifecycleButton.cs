@@ -298,7 +298,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
                 LifecycleStatus status = _activeStates.First().Status;
                 // The rectangle starts with zero width and is vertically centred; each range with
                 // the same status widens it by one segment.
-                var chartRect = new SKRect(ScaleDimension(leftStart), (bounds.Height - width) / 2, 0, width); ;
+                var chartRect = new SKRect(ScaleDimension(leftStart), (bounds.Height - width) / 2, ScaleDimension(leftStart), (bounds.Height + width) / 2); ;
                 foreach (var state in _activeStates)
                 {
                     // Consecutive ranges with the same status merge into one bar. A status change
