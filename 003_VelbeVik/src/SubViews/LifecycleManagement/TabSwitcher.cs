@@ -93,7 +93,9 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
             var items = tabs.ToList();
 
-            // The list is cleared, but the old buttons are not removed from Children.
+            // The list is cleared, and the old buttons are removed from Children.
+            foreach (var oldButton in _tabButtons)
+                Children.Remove(oldButton);
             _tabButtons.Clear();
             for (var i = 0; i < items.Count; i++)
             {
