@@ -66,7 +66,7 @@ namespace VelbeVik.SubViews.MyProfile
             // Keys stored on the profile that are no longer offered by the service are dropped, so
             // the section only sees selectable keys.
             IndustriesSectionViewModel = new MyProfileSectionViewModel(allIndustries,
-                _profile.SelectedIndustryKeys.Where(selected => allIndustries.FirstOrDefault(keys => keys.Item1 == selected) != null), SaveIndustries);
+                _profile.SelectedIndustryKeys?.Where(selected => allIndustries.FirstOrDefault(keys => keys.Item1 == selected) != null), SaveIndustries);
 
             var allRelationships = myProfileService.GetRelationships();
             var isDistributor = _userProfileService.GetDistributorKey();
