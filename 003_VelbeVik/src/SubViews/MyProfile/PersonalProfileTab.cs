@@ -126,8 +126,9 @@ namespace VelbeVik.SubViews.MyProfile
                 maxRowHeight = Math.Max(maxRowHeight, labelSize.Height);
             }
             
-            // The height of the last row is never added to currentY, so the returned height covers
-            // only the rows above the last one, plus the margin.
+            // The height of the last row is added to currentY, so the returned height covers
+            // every row, plus the margin.
+            currentY += maxRowHeight;
             currentY += AppConstants.ContentMargin;
 
             return new Size(width, currentY);
