@@ -158,8 +158,8 @@ namespace VelbeVik.SubViews.MySelectionFolders
         }
 
         /// <summary>
-        /// Every selected item is looked up by its id pair and its document id is passed on, so
-        /// each item needs a stored document record.
+        /// Every selected item is looked up by its id pair and the document id of each stored
+        /// document record found is passed on; items with no record are skipped.
         /// </summary>
         protected override async Task Download(IEnumerable<LocalDocumentBO> items)
         {
@@ -169,7 +169,9 @@ namespace VelbeVik.SubViews.MySelectionFolders
                 var documentItems = new List<DocumentItem>();
                 foreach (var localDocumentBo in items)
                 {
-                    documentItems.Add(documentItemRepository.Get(localDocumentBo.DravevioDocumentId, localDocumentBo.DravevioDocumentPartId));
+                    var documentItem = documentItemRepository.Get(localDocumentBo.DravevioDocumentId, localDocumentBo.DravevioDocumentPartId);
+                    if (documentItem != null)
+                        documentItems.Add(documentItem);
                 }
 
                 await Navigator.ShowView(NavigationTypeKey.SubViewDocumentsManager,
