@@ -7,6 +7,7 @@ using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using Newtonsoft.Json;
 using Stubs.Android;
 using Stubs.AndroidHost;
+using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.WebinarsAndCaseStudy;
 using VelbeVik.Controls.PopOutMenu;
@@ -26,6 +27,7 @@ using VelbeVik.SubViews.StickyHeader;
 using VelbeVik.SubViews.Trainings;
 using VelbeVik.SubViews.WebinarsAndCaseStudy;
 using VelbeVik.Tests.FirstRun;
+using Xamarin.Forms;
 using Xunit;
 using static VelbeVik.SubViews.StickyHeader.StickyHeaderViewModelBase;
 
@@ -84,6 +86,10 @@ namespace VelbeVik.Tests.Jobs
             var opened = (NewsItemViewModel)AppSession.BoundModel;
             Assert.Equal("New catalogue", opened.Title);
             Assert.Equal(new[] { "The 2027 catalogue is available.", "Order printed copies from your sales contact." }, opened.Paragraphs.Single().Content);
+            // the shown article lays its paragraphs out as labels (the host lays out nothing: a measure does), the first one too
+            var shown = (NewsItemContainer)((ScrollView)Page.CurrentView.Content).Content;
+            shown.GoodMeasure(360, double.PositiveInfinity);
+            Assert.Contains("The 2027 catalogue is available.", shown.Children.OfType<ExtendedLabel>().Select(l => l.Text));
             Assert.Equal("VelbeVik.Resources.news_video_placeholder.jpg", opened.VideoLinks.Single().Id);
             Assert.Contains(opened.VideoLinks.Single().Id, opened.NewsVideosImagesSizes.Keys);
         }

@@ -217,11 +217,20 @@ namespace VelbeVik.SubViews.News
             // and 1 content strings give 2 + 4 = 6 labels. Layout consumes them in that order
             // through _paraLabelCounter and relies on this count.
             var totalLabelCount = _paragraphs.Length + _paragraphs.Sum(p => p.Content.Count);
+            if (_paragraphLabels != null)
+                foreach (var oldLabel in _paragraphLabels)
+                    Children.Remove(oldLabel);
             _paragraphLabels = new List<ExtendedLabel>(totalLabelCount);
             for ( int i = 0; i< totalLabelCount; i++) {
                 var paraLabel = CreateSingleNewsLabel(string.Empty, FontStyleProvider.FSStandard, Colors.GrayTextColor());
                 _paragraphLabels.Add(paraLabel);
                 Children.Add(paraLabel);
+            }
+
+            if (_abstractLabel != null)
+            {
+                Children.Remove(_abstractLabel);
+                _abstractLabel = null;
             }
 
             if (!string.IsNullOrEmpty(newsItemViewModel.Abstract))
@@ -384,7 +393,7 @@ namespace VelbeVik.SubViews.News
         {
             // Content index 0 is skipped only for the first paragraph with more than one content
             // string, because the title label already shows it when no abstract exists.
-            int paragraphStartPoint = firstParagraph &&  para.Content.Count > 1 ? 1 : 0;
+            int paragraphStartPoint = firstParagraph && _abstractLabel == null && para.Content.Count > 1 ? 1 : 0;
             
             // A paragraph with no content strings adds nothing and leaves the label counter where
             // it was.
@@ -438,7 +447,9 @@ namespace VelbeVik.SubViews.News
                         {
                             //If NewsImage comes after the current positioned paragraph , do nothing, This will eventually be covered when the paragraph label 
                             //of that position is laid out
-                            if (!_extraNewsImageIdToSizeDictionary.ContainsKey(newsImage.ImageId) || newsImage.PositionAfterParagraphId > _paraLabelCounter) //We received a image with wrong position, ignore
+                            if (!_extraNewsImageIdToSizeDictionary.ContainsKey(newsImage.ImageId))
+                                continue;
+                            if (newsImage.PositionAfterParagraphId > _paraLabelCounter) //We received a image with wrong position, ignore
                                 return position;
 
                             // An image is placed when its position equals the labels consumed so
