@@ -74,8 +74,8 @@ namespace VelbeVik.SubViews.News
             Headline = newsItem.Headline;
             Paragraphs = newsItem.Paragraphs;
             ImageUrl = _offlineImagesService.GetImagePathFor(newsItem);
-            // At most the first ten extra images are kept; this throws if ExtraImages is null.
-            ExtraNewsImages = newsItem.ExtraImages.GetRange(0, Math.Min(10, newsItem.ExtraImages.Count));
+            // At most the first ten extra images are kept; a null ExtraImages leaves this null.
+            ExtraNewsImages = newsItem.ExtraImages?.GetRange(0, Math.Min(10, newsItem.ExtraImages.Count));
             Links = newsItem.Links;
             VideoLinks = newsItem.VideoLinks;
             // The cover image is hidden only for notifications while AppConstants.InChina is set.
@@ -124,7 +124,7 @@ namespace VelbeVik.SubViews.News
 
         private void CalculateExtraImagesSizes(NewsContentDto news)
         {
-            var extraImagesSizes = _offlineImagesSizesService.GetAllWithIds(news.ExtraImages?.Select(m => m.ImageId).ToArray());
+            var extraImagesSizes = _offlineImagesSizesService.GetAllWithIds(news.ExtraImages?.Select(m => m.ImageId).ToArray() ?? new string[] { });
             ExtraNewsImagesSizes = MapImageSizesCollectionToDictionary(extraImagesSizes);
         }
 
