@@ -122,6 +122,10 @@ namespace VelbeVik.SubViews.Others
                         });
                         ShouldScan = false;
                     }
+                    else
+                    {
+                        IsParsingBarcode = false;
+                    }
                     
                     // True means a product was found, even when navigation was skipped because
                     // scanning had already stopped.
