@@ -66,7 +66,8 @@ namespace VelbeVik.SubViews.PdfEditor
 
             // The replacement is created and navigated to first; the old document is deleted only
             // after that, so the two briefly share the same name.
-            await AddDocumentAndNavigateAsync(CreateDocument());
+            if (!await AddDocumentAndNavigateAsync(CreateDocument()))
+                return;
 
             await _documentService.DeleteDocument(docToDelete);
         }
@@ -153,39 +154,44 @@ namespace VelbeVik.SubViews.PdfEditor
         }
         
         /// <summary>
-        /// AddDocumentAsync is not awaited: navigation starts while the document and PDF are still
-        /// being created.
+        /// AddDocumentAsync is awaited: navigation starts only after the document and PDF have
+        /// been created, and is skipped when nothing was created.
         /// </summary>
-        private async Task AddDocumentAndNavigateAsync(LocalDocumentBO document)
+        private async Task<bool> AddDocumentAndNavigateAsync(LocalDocumentBO document)
         {
-            AddDocumentAsync(document);
+            if (!await AddDocumentAsync(document))
+                return false;
             await _navigator.NavigateBack(3);
             await _navigator.ShowLocalFile(document.Gid);
+            return true;
         }
 
-        private async void AddDocumentAsync(LocalDocumentBO document)
+        private async Task<bool> AddDocumentAsync(LocalDocumentBO document)
         {
             var sourceDocument = _documentService.GetDocumentByGuid(PdfDraft.SourceDocumentGid);
-            await _documentService.CreateDocument(document);
             if (PdfDraft.BaseDocument == null)
             {
+                await _documentService.CreateDocument(document);
                 _pdfProcessorService.CreateNewPdf(document, sourceDocument, PdfDraft.Pages);
             }
             else
             {
-                // Same 50-page limit as appending; when it is exceeded the document record from
-                // CreateDocument is already stored, only the PDF content is skipped.
+                // Same 50-page limit as appending; when it is exceeded no document record is
+                // stored and no PDF content is created.
                 if (_pdfProcessorService.PageNumber(PdfDraft.BaseDocument.LocalPath) +
                     PdfDraft.Pages.Count < 50)
                 {
+                    await _documentService.CreateDocument(document);
                     _pdfProcessorService.CreateNewPdfBasedOnExisting(document, sourceDocument, PdfDraft.Pages,
                         PdfDraft.BaseDocument);
                 }
                 else
                 {
                     await DisplayPopupPdfPageLimitAsync();
+                    return false;
                 }
             }
+            return true;
         }
 
         private async Task DisplayPopupPdfPageLimitAsync()
