@@ -138,13 +138,13 @@ namespace VelbeVik.SubViews.PdfEditor
         /// </summary>
         private async Task AddDocumentAndNavigateAsync(LocalDocumentBO document)
         {
-            // Not awaited; navigation proceeds while creation continues in the background.
-            AddDocumentAsync(document);
+            // Awaited so the document and its PDF exist before navigation shows it.
+            await AddDocumentAsync(document);
             await _navigator.NavigateBack(2);
             await _navigator.ShowLocalFile(document.Gid);
         }
 
-        private async void AddDocumentAsync(LocalDocumentBO document)
+        private async Task AddDocumentAsync(LocalDocumentBO document)
         {
             var sourceDocument = _localDocumentService.GetDocumentByGuid(PdfDraft.SourceDocumentGid);
             await _localDocumentService.CreateDocument(document);
