@@ -273,8 +273,8 @@ namespace VelbeVik.SubViews.PdfEditor
                 initialStart = _pagesLayout.Children[1].X <= 0;
             }
 
-            // Attachment is computed off the calling thread through TaskManager.
-            TaskManager.Run(() => InitAndReuseTiles(scrollPosition, initialStart ? _visibleTiles : ItemsSource.Count));
+            // Attachment is computed on the main thread, where the layout and pages are changed.
+            Device.BeginInvokeOnMainThread(() => InitAndReuseTiles(scrollPosition, initialStart ? _visibleTiles : ItemsSource.Count));
         }
 
         /// <summary>
@@ -399,7 +399,6 @@ namespace VelbeVik.SubViews.PdfEditor
                 var tile = new PdfPageTile
                 {
                     BindingContext = page,
-                    Selected = false,
                     MainView = this
                 };
 
@@ -414,11 +413,11 @@ namespace VelbeVik.SubViews.PdfEditor
             {
                 _pagesLayout = tmpLayout;
                 _scroller.Content = _pagesLayout;
+                ForceLayout();
+                ScrollerOnScrollPositionChanged(this, _scroller.ScrollPosition);
             });
             // Numbering runs right away and does not wait for the queued swap.
             UpdateTileNumbers();
-
-            ScrollerOnScrollPositionChanged(this, _scroller.ScrollPosition);
         }
 
         void OnTileDragStarted(object sender, EventArgs e)
