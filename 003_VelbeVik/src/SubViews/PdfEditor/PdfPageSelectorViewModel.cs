@@ -49,6 +49,10 @@ namespace VelbeVik.SubViews.PdfEditor
         private readonly Queue<PdfPageQueueItem> _pdfPagesQueue;
 
         private CancellationTokenSource _cts;
+        /// <summary>
+        /// Set once the current run has finished enqueuing; access goes through Sync.
+        /// </summary>
+        private bool _enqueueCompleted;
 
         private IList<PdfPage> _pages;
         private int _readyPages;
@@ -216,6 +220,10 @@ namespace VelbeVik.SubViews.PdfEditor
             // Throws if the current source is already cancelled; CreateDocument catches that.
             token.ThrowIfCancellationRequested();
             _pdfPagesQueue.Clear();
+            lock (Sync)
+            {
+                _enqueueCompleted = false;
+            }
 
             // Pages already stored for this document count as ready, so only the rest are
             // rendered.
@@ -226,9 +234,19 @@ namespace VelbeVik.SubViews.PdfEditor
             try
             {
                 // Enqueuing runs in the background, so the queue may still be empty when the
-                // workers start; they poll until ReadyPages reaches TotalPages or the token is
-                // cancelled.
-                TaskManager.Run(() => EnqueueMissingPages(token, availablePages), token);
+                // workers start; they poll until ReadyPages reaches TotalPages, the queue is drained
+                // after enqueuing ends, or the token is cancelled.
+                TaskManager.Run(() =>
+                {
+                    try
+                    {
+                        EnqueueMissingPages(token, availablePages);
+                    }
+                    finally
+                    {
+                        MarkEnqueueCompleted(token);
+                    }
+                }, token);
             }
             catch (ArgumentException e)
             {
@@ -247,7 +265,7 @@ namespace VelbeVik.SubViews.PdfEditor
                     ? 1
                     : Environment.ProcessorCount - 1
 
-                }, async () => await CreateProcessingTask(token));
+                }, async () => await Task.Run(() => CreateProcessingTask(token)));
             }
             catch (OperationCanceledException)
             {
@@ -256,6 +274,17 @@ namespace VelbeVik.SubViews.PdfEditor
             catch (ObjectDisposedException)
             {
                 // ignored
+            }
+        }
+
+        private void MarkEnqueueCompleted(CancellationToken token)
+        {
+            lock (Sync)
+            {
+                if (!token.IsCancellationRequested)
+                {
+                    _enqueueCompleted = true;
+                }
             }
         }
 
@@ -295,10 +324,16 @@ namespace VelbeVik.SubViews.PdfEditor
 
         private async Task CreateProcessingTask(CancellationToken token)
         {
-            // Spins without waiting while the queue is empty. Stops only on cancellation or once
-            // every page is counted ready.
+            // Yields while the queue is empty. Stops on cancellation, once every page is counted
+            // ready, or once the queue is empty after enqueuing has finished.
             while (!token.IsCancellationRequested && ReadyPages < TotalPages)
             {
+                bool enqueueCompleted;
+                lock (Sync)
+                {
+                    enqueueCompleted = _enqueueCompleted;
+                }
+
                 var item = TryDequeueItem();
                 if (item != null)
                 {
@@ -324,6 +359,15 @@ namespace VelbeVik.SubViews.PdfEditor
 
 
                     }
+                }
+                else
+                {
+                    if (enqueueCompleted)
+                    {
+                        break;
+                    }
+
+                    await Task.Yield();
                 }
             }
         }
