@@ -187,9 +187,9 @@ namespace VelbeVik.SubViews.Portfolios
                 HideOtherTopBarItems();
             }
 
-            // Flat mode only when both filters are active; with just one active, grouping stays on
-            // while UpdateContent still hands the list flat Items.
-            ChangeDataTemplate(context.IsFilterActive && context.IsExtensionFilterActive);
+            // Flat mode when either filter is active, matching the flat Items UpdateContent hands
+            // the list.
+            ChangeDataTemplate(context.IsFilterActive || context.IsExtensionFilterActive);
 
             UpdateContent(context);
         }
@@ -255,8 +255,8 @@ namespace VelbeVik.SubViews.Portfolios
         }
 
         /// <summary>
-        /// The red icon marks an active filter; clearing it restores the black icon but does not
-        /// show the other top bar items again.
+        /// The red icon marks an active filter; clearing it restores the black icon and, with the
+        /// drawer closed, shows the other top bar items and the grouped list again.
         /// </summary>
         private void OnFilterIsActiveChanged(object sender, bool isActive)
         {
@@ -268,6 +268,12 @@ namespace VelbeVik.SubViews.Portfolios
             else
             {
                 _openFilterButton.Icon = SvgImageProvider.FilterBlack;
+                if (!IsFilterOpened)
+                {
+                    EnableAllTopBarItems();
+                    _addNewPresentationButton.IsVisible = true;
+                    ChangeDataTemplate(false);
+                }
             }
         }
 
