@@ -169,8 +169,8 @@ namespace VelbeVik.SubViews.Portfolios
 
         public virtual Task OnNavigatedTo(object parameter)
         {
-            // Read-only portfolios are never editable on navigation. The messenger callback,
-            // however, only checks the update state.
+            // Read-only portfolios are never editable on navigation. The messenger callback
+            // applies the same check.
             IsEditingEnabled = !UpdateService.IsDuringUpdate && !IsReadOnly;
             FillViewItems();
 
@@ -297,7 +297,7 @@ namespace VelbeVik.SubViews.Portfolios
         {
             // Messenger callbacks may arrive off the UI thread, so the binding property is set on
             // the main thread.
-            Device.BeginInvokeOnMainThread(() => { IsEditingEnabled = !UpdateService.IsDuringUpdate; });
+            Device.BeginInvokeOnMainThread(() => { IsEditingEnabled = !UpdateService.IsDuringUpdate && !IsReadOnly; });
         }
 
         private void ReorderItems()
