@@ -80,9 +80,10 @@ namespace VelbeVik.SubViews.Portfolios
             _context.SelectionChanged -= OnAnyItemSelectedChanged;
             _context.SelectionChanged += OnAnyItemSelectedChanged;
 
-            // The list was already added in AddContent, so each binding change adds it to the
-            // layout again.
-            _mainLayout.Children.Add(_listView);
+            // The list was already added in AddContent, so it is added here only when it is not
+            // already in the layout.
+            if (!_mainLayout.Children.Contains(_listView))
+                _mainLayout.Children.Add(_listView);
 
             // This lambda cannot be removed, so every binding change adds one more refresh handler
             // to the context.
