@@ -118,9 +118,9 @@ namespace VelbeVik.SubViews.Portfolios
             context.SelectionChanged -= OnAnyItemSelectedChanged;
             context.SelectionChanged += OnAnyItemSelectedChanged;
 
-            // _firstView starts true, so this delayed refresh runs only once _firstView is false,
-            // and only this branch sets it to false.
-            if (!_firstView)
+            // _firstView starts true, so this delayed refresh runs on the first binding change,
+            // and this branch then sets it to false.
+            if (_firstView)
             {
                 TaskManager.Run(async () =>
                 {
