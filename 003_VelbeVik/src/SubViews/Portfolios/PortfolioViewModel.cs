@@ -257,6 +257,7 @@ namespace VelbeVik.SubViews.Portfolios
             if (PortfolioModel == null) return;
 
             IsReadOnly = PortfolioModel.IsPredefined;
+            IsPredefined = PortfolioModel.IsPredefined;
             _title = PortfolioModel.Name;
             if (!string.IsNullOrEmpty(PortfolioModel.Headline))
             {
