@@ -75,6 +75,7 @@ namespace VelbeVik.SubViews.Portfolios
 
         protected override void OnBindingContextChanged()
         {
+            base.OnBindingContextChanged();
             // Sorting setup only happens for view models implementing ISortableViewModel;
             // otherwise the sort item keeps its previous visibility and binding.
             if (!(BindingContext is ISortableViewModel viewModel)) return;
