@@ -49,6 +49,8 @@ namespace VelbeVik.SubViews.Products
 		    if (!(BindingContext is BaseProductViewModel context))
 		        return;
 
+		    _image.ImageSizeChanged -= OnImageSizeChanged;
+		    _image.ImageSizeChanged += OnImageSizeChanged;
 		    _image.ImagePath = context.Element.ImageLocalPath;
 
 		    TitleLabel.Text = "Application_ChallengeSolution_Title".Localize();
