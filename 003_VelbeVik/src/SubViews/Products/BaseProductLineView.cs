@@ -150,9 +150,8 @@ namespace VelbeVik.SubViews.Products
                 _documents = new DocumentsSection();
                 ScrollerStack.Children.Add(_documents);
 
-                // _features is listed but never added to the stack, and the tools stack is not
-                // listed, so Clear leaves the tools stack in place.
-                Controls.AddRange(new View[] { _header, _features, _details, _documents, _subProductLink, _partnersSection });
+                // _features is listed but never added to the stack.
+                Controls.AddRange(new View[] { _header, _features, _details, _documents, _subProductLink, _partnersSection, _toolsLinkStack });
             }
 
             public override void BindContext(ProductLineViewModel context)
@@ -165,8 +164,8 @@ namespace VelbeVik.SubViews.Products
                 _details.IsInSales = childContext.IsInSales;
                 _toolsLinkStack.BindingContext = context;
 
-                // Products in sales lose documents and sub-product links. The removal is permanent
-                // for this set, so they come back only when the set is rebuilt.
+                // Products in sales lose documents and sub-product links. Other products get them
+                // back in their display positions.
                 if (context.IsInSales)
                 {
                     Controls.Remove(_documents);
@@ -175,9 +174,23 @@ namespace VelbeVik.SubViews.Products
                     Controls.Remove(_subProductLink);
                     ScrollerStack.Children.Remove(_subProductLink);
                 }
+                else
+                {
+                    if (!Controls.Contains(_subProductLink))
+                    {
+                        Controls.Add(_subProductLink);
+                        ScrollerStack.Children.Insert(ScrollerStack.Children.IndexOf(_details) + 1, _subProductLink);
+                    }
+
+                    if (!Controls.Contains(_documents))
+                    {
+                        Controls.Add(_documents);
+                        ScrollerStack.Children.Insert(ScrollerStack.Children.IndexOf(_partnersSection) + 1, _documents);
+                    }
+                }
 
                 // bind all but the subProduct link stack to the child context
-                foreach (var control in Controls.Where(x => !(x is SubProductLinkStack)))
+                foreach (var control in Controls.Where(x => !(x is SubProductLinkStack) && x != _toolsLinkStack))
                 {
                     control.BindingContext = childContext;
                 }
