@@ -60,9 +60,8 @@ namespace VelbeVik.SubViews.Products
                 }
             }
 
-            // Visibility depends only on the items, so with no highlights the section stays hidden
-            // even when more documents exist.
-            IsVisible = Items?.Any() ?? false;
+            // Visible when there are highlights or a link to more documents.
+            IsVisible = (Items?.Any() ?? false) || _hasMoreDocuments;
 
             MakeDirty();
             if (PerformedLayout)
