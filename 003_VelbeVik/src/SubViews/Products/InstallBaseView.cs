@@ -75,9 +75,9 @@ namespace VelbeVik.SubViews.Products
         protected override void OnBindingChanged(InstallBaseViewModel context)
         {
             _benefits.HasMargins = false;
-            // ToList fails if ServiceSolutions is null, and it stays null when the element has no
-            // application details.
-            _benefits.Items = context.ServiceSolutions.ToList();
+            // ServiceSolutions stays null when the element has no application details, so the
+            // items are then left null.
+            _benefits.Items = context.ServiceSolutions?.ToList();
         }
 
         protected override void OnSizeAllocated(double width, double height)
