@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using VelbeVik.Base.GenericViewModel;
 using VelbeVik.Controls.Buttons;
@@ -76,6 +78,8 @@ namespace VelbeVik.SubViews.Products
         private readonly string[] _countriesWithOurBusinessEnabledLanguageCodes = { "de", "dech", "ar" };
         private readonly string[] _countriesWithLorviRioEnabled = { "engp", "zh", "de", "dech", "ptbr", "ar" };
         private readonly string[] _countriesWithBuildingAndPackingEnabled = { "GP" };
+        private static readonly ConditionalWeakTable<NavigationElement, List<NavigationElement>> _insertedEntries =
+            new ConditionalWeakTable<NavigationElement, List<NavigationElement>>();
 
         public Task OnNavigatedTo(object parameter)
         {
@@ -84,6 +88,14 @@ namespace VelbeVik.SubViews.Products
             // A parameter that is not a NavigationElement leaves Element null, and every later Add
             // or Insert is then skipped through the null-conditional calls.
             Element = parameter as NavigationElement;
+
+            var inserted = Element?.SubItems != null ? _insertedEntries.GetOrCreateValue(Element) : null;
+            if (inserted != null)
+            {
+                foreach (var entry in inserted)
+                    Element.SubItems.Remove(entry);
+                inserted.Clear();
+            }
 
             // For FR the incoming sub-items are dropped and replaced by this fixed list. The
             // change is made in place on the list passed in, so it also reaches whoever holds that
@@ -147,6 +159,8 @@ namespace VelbeVik.SubViews.Products
                 { ContentLink = "https://new.vendor.example/low-voltage/fr/business/equipementiers" });
             }
             
+            var countBefore = Element?.SubItems?.Count ?? 0;
+
             // Requires both the matching country and a signed-in internal user.
             if (_countriesWithBuildingAndPackingEnabled.Contains(_userCurrentSettings.Country) && _authenticationManager.IsInternalUserLoggedIn)
             {
@@ -190,6 +204,10 @@ namespace VelbeVik.SubViews.Products
                 ));
             }
             
+            if (inserted != null)
+                for (var i = 0; i < Element.SubItems.Count - countBefore; i++)
+                    inserted.Add(Element.SubItems[i]);
+
             GoogleAnalyticsGateway.TrackScreen("Our Business section", "");
             return Task.FromResult(true);
         }
