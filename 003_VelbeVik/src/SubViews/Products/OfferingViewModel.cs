@@ -63,7 +63,7 @@ namespace VelbeVik.SubViews.Products
                 Type = ContentType.Invalid
             };
 
-            var subitems = GetSections().ToList();
+            var subitems = (GetSections() ?? Enumerable.Empty<NavigationElement>()).ToList();
             var element = new NavigationElement(contentItem, subitems);
             subitems.ForEach(x => x.Parent = element);
             return Task.FromResult(element);
