@@ -197,7 +197,7 @@ namespace VelbeVik.SubViews.Products.Partners
                 // the content.
                 var imageY = imageSize.Height < sizeContent.Height
                     ? (sizeContent.Height - imageSize.Height) / 2
-                    : imageSize.Height + AppConstants.StandardSpace;
+                    : AppConstants.StandardSpace;
                 _image.Layout(GetBounds(0, imageY, imageSize.Width, imageSize.Height));
             }
 
