@@ -182,7 +182,7 @@ namespace VelbeVik.SubViews.Products
                 else
                 {
                     bool hideDescription = CollapseMode == CollapseMode.DescriptionHidden;
-                    Task descriptionTask = TitleLabel.FadeTo(0, AnimationLength / 3, Easing.SinOut);
+                    Task descriptionTask = hideDescription ? TitleLabel.FadeTo(0, AnimationLength / 3, Easing.SinOut) : Task.CompletedTask;
                     Task featuresTask = _features.FadeTo(0, AnimationLength / 3, Easing.SinOut);
                     Task buttonTask = LayoutHelper.LayoutTo(_resizeButton, buttonBounds, AnimationLength, Easing.SinOut);
                     await Task.WhenAll(descriptionTask, featuresTask, buttonTask);
@@ -292,11 +292,11 @@ namespace VelbeVik.SubViews.Products
                 }
 
                 // Collapsed height is padding plus the button. DescriptionVisible also adds the
-                // description, a margin and the button height a second time.
+                // description and a margin.
                 double collapsedHeight = AppConstants.StandardSpace * 4 + buttonSize.Height;
                 if (CollapseMode == CollapseMode.DescriptionVisible)
                 {
-                    collapsedHeight += descriptionSize.Height + AppConstants.ContentMargin + buttonSize.Height;
+                    collapsedHeight += descriptionSize.Height + AppConstants.ContentMargin;
                 }
 
                 return new Size(width, collapsedHeight);
