@@ -68,7 +68,7 @@ namespace VelbeVik.SubViews.Products
 
         public override void RecycleControl()
         {
-            // Detached on recycle; the constructor is the only place it is attached.
+            // Detached on recycle; attached again when a new binding context arrives.
             _image.ImageSizeChanged -= OnImageSizeChanged;
             base.RecycleControl();
         }
@@ -76,6 +76,9 @@ namespace VelbeVik.SubViews.Products
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+
+            _image.ImageSizeChanged -= OnImageSizeChanged;
+            _image.ImageSizeChanged += OnImageSizeChanged;
 
             BaseProductViewModel productViewModel = BindingContext as BaseProductViewModel;
             if (productViewModel == null)
