@@ -74,8 +74,7 @@ namespace VelbeVik.SubViews.Products
         {
             context.ProductContextChanged += OnProductContextChanged;
 
-            // Only controls still in the stack are removed; the case-study and web-link sections
-            // are not in this list and stay in the stack.
+            // Only controls still in the stack are removed.
             if (_productControls != null)
             {
                 ScrollerStackBase.BatchBegin();
@@ -140,14 +139,15 @@ namespace VelbeVik.SubViews.Products
                 _webLinksSection = new WebLinksSection();
                 ScrollerStackBase.Children.Add(_webLinksSection);
 
-                // Only these four are rebound on each change; the case-study and web-link sections
-                // are not rebound here.
+                // These controls are rebound on each change.
                 _productControls = new List<View>
                 {
                     productHeader,
                     productBenefitSection,
                     overviewSection,
-                    documentSection
+                    documentSection,
+                    _caseStudiesSection,
+                    _webLinksSection
                 };
                 shouldPreserveScroll = false;
             }
