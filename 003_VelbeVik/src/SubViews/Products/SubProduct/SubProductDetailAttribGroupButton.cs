@@ -37,8 +37,13 @@ namespace VelbeVik.SubViews.Products.SubProduct
             _groupTitle.Text = item.GroupName;
 
           
-            // Rows are appended on every context change without removing earlier ones, so
-            // rebinding adds duplicates.
+            // Rows from an earlier context are removed before the new ones are appended.
+            foreach (var oldButton in _attribButtons)
+            {
+                Children.Remove(oldButton);
+            }
+            _attribButtons.Clear();
+
             foreach (var viewItem in item.AttribItems)
             {
                 AddAttrib(viewItem, item.Code);
