@@ -157,11 +157,11 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 secondY = y + ratingFunctionalitySize.Height + (2 * space);
                 // In stacked mode, y ends below all three labels. Each label adds its height plus
                 // 2 spaces, so later content does not overlap them.
-                y += ratingInstallationLabelSize.Height;
+                y += ratingFunctionalitySize.Height;
                 y += (2 * space);
 
                 thirdY = y + ratingInstallationLabelSize.Height + (2 * space);
-                y += ratingPriceSize.Height;
+                y = thirdY + ratingPriceSize.Height;
                 y += (2 * space);
             }
             else
@@ -185,8 +185,9 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 _userCommentsLabel.Layout(GetBounds(diagonalMargin, y, userCommentsSize.Width, userCommentsSize.Height));
             }
 
-            // Only the margin is added after the header, not its height, so the first comment
-            // starts one margin below the header's top.
+            // The header height and a margin are added after the header, so the first comment
+            // starts one margin below the header's bottom.
+            y += userCommentsSize.Height;
             y += diagonalMargin;
 
             foreach (var comment in _comments)
