@@ -300,9 +300,9 @@ namespace VelbeVik.SubViews.Products.SubProduct
                     topPadding += priceSize.Height + standardSpace;
                 }
 
-                // _noEFinderLabel is only created when the locator was unavailable at binding, yet
-                // it is measured here unconditionally.
-                var noEfinderInfoSize = _noEFinderLabel.MeasureText(width, height);
+                // _noEFinderLabel is only created when the locator was unavailable at binding, so
+                // it is measured and laid out only when it exists.
+                var noEfinderInfoSize = _noEFinderLabel?.MeasureText(width, height) ?? Size.Zero;
                 if (_isMirakleStoreAvailable == false)
                 {
                     if (shouldLayout)
@@ -311,7 +311,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                         // notice's space.
                         if (_isEFinderInitialized)
                         {
-                            _noEFinderLabel.Layout(GetBounds(
+                            _noEFinderLabel?.Layout(GetBounds(
                                 AppConstants.ContentMargin + SafeArea.Left,
                                 topPadding,
                             noEfinderInfoSize.Width,
