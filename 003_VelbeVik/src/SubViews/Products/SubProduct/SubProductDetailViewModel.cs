@@ -636,7 +636,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 // language is.
                 this.Price = symbol + storeOffers.LowestPrice.ToString(CultureInfo.InvariantCulture);
 
-                this.IsGoToStoreButtonVisible = true;
+                this.IsGoToStoreButtonVisible = !string.IsNullOrEmpty(this._storeUrl);
             }
 
             WeakEventManager.InvokeHandlers(nameof(GettingPriceEnded), this);
