@@ -110,7 +110,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             var headerHeight = Math.Max(resultsSize.Height, wordEntrySize.Height);
 
             var x = 0.0;
-            var y = (headerHeight - resultsSize.Height / 2);
+            var y = (headerHeight + resultsSize.Height) / 2;
             _totalResultsLabel.Layout(GetBounds(x, y - resultsSize.Height, halfWidth, resultsSize.Height));
 
             x = width - wordEntryCalcWidth - space;
