@@ -309,6 +309,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             var packet = await _subProductService.SearchSubProductsAsync(ProductCid, Filter, new DataPage(0, SubProductPageSize), ct)
                     ?? SubProductSearchResult.EmptyResult;
 
+            SubProductPageIndex = 0;
             TotalCount = packet.SubProductItemsCount;
             SetAttributes(packet.AvailableAttribs);
             SetSubProducts(packet.SubProducts);
@@ -324,8 +325,8 @@ namespace VelbeVik.SubViews.Products.SubProduct
         }
 
         /// <summary>
-        /// SubProductPageIndex is never reset when a new search starts, so after a reload the next
-        /// page requested continues from the previous count.
+        /// SubProductPageIndex is reset when a new search loads page 0, so after a reload the next
+        /// page requested is page 1.
         /// </summary>
         private async Task LoadMoreSubProducts()
         {
