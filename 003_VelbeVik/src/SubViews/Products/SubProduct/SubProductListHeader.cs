@@ -75,9 +75,9 @@ namespace VelbeVik.SubViews.Products.SubProduct
             // reduced by padding.
             var descriptionColumnWidth = width - iconColumnWidth;
             var descriptionLabelDescriptionSize = _descriptionColumnLabel.MeasureText(descriptionColumnWidth, double.PositiveInfinity);
-            // In right-to-left layouts the description x is computed differently from the
-            // left-to-right case.
-            var descriptionXPosition = IsRightToLeft ? iconColumnWidth - horizontalPadding : horizontalPadding + iconColumnWidth + (AppConstants.StandardSpace*2);
+            // The description x is computed the same way for right-to-left and left-to-right
+            // layouts, as for the product column.
+            var descriptionXPosition = horizontalPadding + iconColumnWidth + (AppConstants.StandardSpace*2);
             if (shouldLayout)
             {
                 _descriptionColumnLabel.Layout(GetBounds(descriptionXPosition, verticalY, descriptionColumnWidth, descriptionLabelDescriptionSize.Height));
