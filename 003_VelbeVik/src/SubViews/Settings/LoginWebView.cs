@@ -50,6 +50,7 @@ namespace VelbeVik.SubViews.Settings
                     {
                         await context.CloseLoginWebView();
                         context.TaskCompletionSource?.SetResult(false);
+                        return;
                     }
 
                     await context.HandleIfErrorOccurred(newUrl);
