@@ -12,6 +12,7 @@ namespace VelbeVik.SubViews.Settings
         public DashboardProgressBar ProgressBar { get; set; }
         static readonly List<string> NavigationHistory = new List<string>();
         readonly ExtendedWebView _webView;
+        bool _isLogoutHandled;
 
         public LogoutWebView()
         {
@@ -33,6 +34,10 @@ namespace VelbeVik.SubViews.Settings
                 if (!(BindingContext is LogoutViewModel context))
                     return;
 
+                if (_isLogoutHandled || context.TaskCompletionSource?.Task.IsCompleted == true)
+                    return;
+
+                _isLogoutHandled = true;
                 await context.HandleLogout();
             };
         }
@@ -61,7 +66,7 @@ namespace VelbeVik.SubViews.Settings
             context.CloseCommandExecuted += (sender, e) =>
             {
                 SetProgressBar(false);
-                context.TaskCompletionSource?.SetResult(false);
+                context.TaskCompletionSource?.TrySetResult(false);
             };
         }
 
