@@ -163,6 +163,7 @@ namespace VelbeVik.SubViews.Settings.Sections
         
         private void SetupThemePicker(string selectedTheme)
         {
+            _themePicker.SelectedIndexChanged -= ThemePickerOnSelectedIndexChanged;
             _themePicker.Items.Clear();
 
             var themes = Enum.GetNames(typeof(Xamarin.Forms.OSAppTheme)).ToList();
