@@ -276,10 +276,10 @@ namespace VelbeVik.SubViews.Settings.Sections
                 HideBusinessPicker();
             }
 
+            _businessPicker.SelectedIndexChanged -= PickerOnIndexChanged;
             InitBusinessPicker(context);
             // Subscribed after InitBusinessPicker sets SelectedIndex, so the initial selection is
             // not written back to the view model.
-            _businessPicker.SelectedIndexChanged -= PickerOnIndexChanged;
             _businessPicker.SelectedIndexChanged += PickerOnIndexChanged;
         }
 
@@ -353,7 +353,7 @@ namespace VelbeVik.SubViews.Settings.Sections
         {
             // Returns when no language is selected, which also happens while the language list is
             // being cleared and refilled.
-            if (_languagePicker.SelectedIndex == -1)
+            if (_languagePicker.SelectedIndex == -1 || _countryPicker.SelectedIndex == -1)
                 return;
 
             // The download size is stale after a localisation change, so the spinner is shown and
