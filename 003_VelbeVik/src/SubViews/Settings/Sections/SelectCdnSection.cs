@@ -1,3 +1,4 @@
+using System;
 using VelbeVik.Controls;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.Settings.Interfaces;
@@ -14,6 +15,7 @@ namespace VelbeVik.SubViews.Settings.Sections
     public class SelectCdnSection : BaseSettingsSection
     {
         private readonly Picker _picker;
+        private EventHandler _selectedIndexChangedHandler;
 
         public SelectCdnSection()
         {
@@ -40,11 +42,18 @@ namespace VelbeVik.SubViews.Settings.Sections
 
         protected override void OnBindingContextChanged()
         {
+            if (_selectedIndexChangedHandler != null)
+            {
+                _picker.SelectedIndexChanged -= _selectedIndexChangedHandler;
+                _selectedIndexChangedHandler = null;
+            }
+
             if (!(BindingContext is ICdnAndServerSelectorViewModel context))
                 return;
 
-            // Items are appended without clearing first, and the handler below is added again on
-            // every binding-context change.
+            // Items are rebuilt, and the handler below replaces the previous one, on every
+            // binding-context change.
+            _picker.Items.Clear();
             foreach (var si in context.CdnSourcePickerSource)
             {
                 _picker.Items.Add(si);
@@ -57,7 +66,7 @@ namespace VelbeVik.SubViews.Settings.Sections
                 : context.CdnSourcePickerSource.IndexOf(context.CdnSource);
             _picker.SelectedIndex = index < 0 ? 0 : index;
 
-            _picker.SelectedIndexChanged += async (s, e) =>
+            _selectedIndexChangedHandler = async (s, e) =>
             {
                 // Index 0 is stored as an empty string, the inverse of the mapping above, so the
                 // first entry always means the default source.
@@ -65,6 +74,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
                 await context.ChangeCdnSource();
             };
+            _picker.SelectedIndexChanged += _selectedIndexChangedHandler;
         }
     }
 }
