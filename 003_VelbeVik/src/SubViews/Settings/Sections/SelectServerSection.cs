@@ -1,3 +1,4 @@
+using System;
 using VelbeVik.Services.Language;
 using VelbeVik.SubViews.Settings.Interfaces;
 using Xamarin.Forms;
@@ -7,6 +8,7 @@ namespace VelbeVik.SubViews.Settings.Sections
     public class SelectServerSection : BaseSettingsSection
     {
         private readonly Controls.Picker _picker;
+        private EventHandler _selectedIndexChanged;
 
         public SelectServerSection()
         {
@@ -40,8 +42,11 @@ namespace VelbeVik.SubViews.Settings.Sections
             if (context == null)
                 return;
 
-            // Entries are appended without clearing, so each new compatible binding context adds
-            // the list again.
+            // The handler of a previous context is removed and the entries are cleared, so each new
+            // compatible binding context starts from its own list.
+            if (_selectedIndexChanged != null)
+                _picker.SelectedIndexChanged -= _selectedIndexChanged;
+            _picker.Items.Clear();
             foreach (var entry in context.ServerSourcePickerSource)
                 _picker.Items.Add(entry);
 
@@ -51,12 +56,13 @@ namespace VelbeVik.SubViews.Settings.Sections
             _picker.SelectedIndex = index < 0 ? 0 : index;
             // Handler is attached after the initial SelectedIndex so that setting the start value
             // does not trigger a server change.
-            _picker.SelectedIndexChanged += async (s, e) =>
+            _selectedIndexChanged = async (s, e) =>
             {
                 context.ServerSource = context.ServerSourcePickerSource[_picker.SelectedIndex];
 
                 await context.ChangeServerSource();
             };
+            _picker.SelectedIndexChanged += _selectedIndexChanged;
         }
     }
 }
