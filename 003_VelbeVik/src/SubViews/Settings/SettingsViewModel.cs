@@ -1091,6 +1091,7 @@ namespace VelbeVik.SubViews.Settings
 
         private async Task LoadUpdateSizeAsync(CancellationToken ct)
         {
+            var ownsLoad = false;
             try
             {
                 // This polls every 100 ms until no other size load and no content update is
@@ -1106,6 +1107,7 @@ namespace VelbeVik.SubViews.Settings
                 lock (_loadUpdateSizeLock)
                 {
                     _loadUpdateSizeIsBusy = true;
+                    ownsLoad = true;
                 }
 
                 // The user's chosen country, language and business area are written into the live
@@ -1157,12 +1159,16 @@ namespace VelbeVik.SubViews.Settings
             }
             finally
             {
-                // This restore runs on every exit path: success, cancellation and failure. The
+                // This restore runs on every exit path once this load has left the wait loop:
+                // success, cancellation and failure. The
                 // temporary country, language and stream therefore never outlive one size query.
                 // The base server is recomputed afterwards so URLs match the restored settings
                 // again.
-                await _userCurrentSettings.RestoreFromInMemoryBackup();
-                _urlGenerator.UpdateBaseServerFromSettings();
+                if (ownsLoad)
+                {
+                    await _userCurrentSettings.RestoreFromInMemoryBackup();
+                    _urlGenerator.UpdateBaseServerFromSettings();
+                }
 
                 // UpdateSizeLoaded is raised for both success and failure, but not for a cancelled
                 // load.
@@ -1173,9 +1179,12 @@ namespace VelbeVik.SubViews.Settings
 
                 // The flag is cleared last, after settings are restored. A waiting load then
                 // starts from the real settings, not from another load's temporary ones.
-                lock (_loadUpdateSizeLock)
+                if (ownsLoad)
                 {
-                    _loadUpdateSizeIsBusy = false;
+                    lock (_loadUpdateSizeLock)
+                    {
+                        _loadUpdateSizeIsBusy = false;
+                    }
                 }
             }
         }
