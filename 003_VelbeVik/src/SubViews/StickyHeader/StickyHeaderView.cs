@@ -64,6 +64,8 @@ namespace VelbeVik.SubViews.StickyHeader
         protected override void OnBindingChanged(StickyHeaderViewModelBase context)
         {
             _stickyHeaderViewModel = context;
+            if (_headerControls != null)
+                _headerControls = new List<StickyHeaderControl>();
             // The layout is forced so that OnSizeAllocated runs again and can build the sections
             // from the new view model.
             ForceLayout();
