@@ -86,7 +86,7 @@ namespace VelbeVik.Controls.BasicControls
 				{
 					var verticalMargin = (textHeight - textSize.Height) / 2;
 					if (shouldLayout)
-						TitleLabel.Layout(GetBounds(TextHorizontalMargin, verticalMargin, width - 2 * TextHorizontalMargin + iconWidth, textSize.Height));					
+						TitleLabel.Layout(GetBounds(TextHorizontalMargin, verticalMargin, width - 2 * TextHorizontalMargin - iconWidth, textSize.Height));					
 				}
 			}
 
