@@ -348,6 +348,8 @@ namespace VelbeVik.Base.StickyHeaderBase
 
             _busy = true;
             _navigator.SetIsBusy(true);
+            try
+            {
             Header.ForceSingleSection = false;
 
             if (sender is StickyHeaderControl sectionSender && _canExecute)
@@ -399,10 +401,13 @@ namespace VelbeVik.Base.StickyHeaderBase
                RefreshScrollAfterRotation();
                 _refreshViewAfterRotation = false;
             }
-
+            }
+            finally
+            {
             _busy = false;
             LayoutChildren(0, 0, Width, Height);
             _navigator.SetIsBusy(false);
+            }
         }
     }
 }
