@@ -129,8 +129,8 @@ namespace VelbeVik.SubViews.Products.SubProduct
 				context.GetSubProductPriceCommand.Execute(null);
 			}
 
-			// This subscription has no matching unsubscribe, so binding the same view model again
-			// adds another handler.
+			// Unsubscribing before subscribing keeps a repeated binding from adding a second handler.
+			context.EFinderVisibilityChanged -= ContextOnEFinderVisibilityChanged;
 			context.EFinderVisibilityChanged += ContextOnEFinderVisibilityChanged;
 			InvalidateLayout();
 			MakeDirty();
