@@ -1968,13 +1968,17 @@ namespace VelbeVik.Navigator
                     IsNavigationAllowed = false;
                 }
 
-                // If the action throws, navigation stays disabled, because the flag is reset only
-                // on success.
-                await action.Invoke();
-
-                lock (NavigationLock)
+                // The flag is reset even if the action throws, so later navigation is not blocked.
+                try
                 {
-                    IsNavigationAllowed = true;
+                    await action.Invoke();
+                }
+                finally
+                {
+                    lock (NavigationLock)
+                    {
+                        IsNavigationAllowed = true;
+                    }
                 }
 
                 Messenger.Send(MessageKeys.NavigationDone);
