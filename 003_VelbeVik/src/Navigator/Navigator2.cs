@@ -425,9 +425,13 @@ namespace VelbeVik.Navigator
 
         private static string GetScreenNameForNavigationType(NavigationTypeKey navigationType)
         {
-            if (NavigationNames.TryGetValue(navigationType, out var screenName))
+            string screenName;
+            lock (NavigationNames)
             {
-                return screenName;
+                if (NavigationNames.TryGetValue(navigationType, out screenName))
+                {
+                    return screenName;
+                }
             }
 
             // Reads the EnumDescriptionAttribute from the enum field that has the value's name. A
@@ -436,10 +440,13 @@ namespace VelbeVik.Navigator
             var description = navigationType.GetType().GetRuntimeField(navigationType.ToString()).GetCustomAttribute<EnumDescriptionAttribute>();
             screenName = description != null ? description.Name : "Other View";
 
-            // Cache of screen names. The dictionary is static and unsynchronized, while this
-            // method runs inside Task.Run, so concurrent first lookups of the same key can make
-            // Add throw on a duplicate key.
-            NavigationNames.Add(navigationType, screenName);
+            // Cache of screen names. The dictionary is static and this method runs inside Task.Run,
+            // so it is read and written under a lock; concurrent first lookups of the same key
+            // store the same name.
+            lock (NavigationNames)
+            {
+                NavigationNames[navigationType] = screenName;
+            }
             return screenName;
         }
 
