@@ -1221,6 +1221,9 @@ namespace VelbeVik.Navigator
                 {
                     return;
                 }
+                // The element that the push below put on the stack; null until then, or when there
+                // was no current element to push.
+                NavigationHistoryElement pushedElement = null;
                 try
                 {
                     if (!CanNavigate())
@@ -1276,6 +1279,7 @@ namespace VelbeVik.Navigator
 
                     // Direct element navigation always records the previous view in history.
                     PushToBackStack(() => true);
+                    pushedElement = CurrentNavigationHistoryElement;
                     SetNavigationElementForProductLine(navigationElement);
                     // Throws when the content type has no view registered. The catch below then
                     // undoes the push.
@@ -1295,12 +1299,11 @@ namespace VelbeVik.Navigator
                 {
                     lock (NavigationLock)
                     {
-                        // Undoes the push only when the failed view's key is already in the stack.
-                        // The new element uses Initial as its key, so the match depends on an
-                        // earlier element with that key.
-                        if (BackstackManager.Contains(CurrentNavigationHistoryElement.NavigationTypeKey))
+                        // Undoes the push: the element that was current before it is popped and
+                        // is current again.
+                        if (pushedElement != null)
                         {
-                            BackstackManager.Pop();
+                            CurrentNavigationHistoryElement = BackstackManager.Pop();
                             CallOnViewAppearing();
                         }
                     }
