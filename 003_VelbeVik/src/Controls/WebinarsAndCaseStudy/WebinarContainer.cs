@@ -36,6 +36,7 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
 
             // base.OnBindingContextChanged has already restored the picker indices before the
             // ItemsSource lists below are assigned.
+            if (_context != null) _context.PropertyChanged -= OnPropertyChanged;
             _context = BindingContext as WebinarViewModel;
             if (_context == null)
                 return;
@@ -46,8 +47,7 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
             ListView.ItemsSource = _context.WebinarViewItems;
             FourthPicker.IsVisible = false;
 
-            // Subscribes again on every binding context change, and the old view model is never
-            // unsubscribed.
+            // The handler is removed from an earlier context before being added to the new one.
             _context.PropertyChanged += OnPropertyChanged;
         }
 
