@@ -336,6 +336,7 @@ namespace VelbeVik.SubViews.DocumentationSection
                     }
                     else
                     {
+                        LastDocumentsTextList = null;
                         foreach (var contentKey in ContentKeys)
                         {
                             if (ctx.IsCancellationRequested) return;
