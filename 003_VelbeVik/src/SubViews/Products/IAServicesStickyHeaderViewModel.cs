@@ -129,7 +129,7 @@ namespace VelbeVik.SubViews.Products
 
         private IEnumerable<NavigationElement> GetIAServices()
         {
-            var services = NavigationElementService.Get(GetRootElementName()).SubItems;
+            var services = NavigationElementService.Get(GetRootElementName())?.SubItems ?? Enumerable.Empty<NavigationElement>();
             // Only root sub items whose content key is in this key list are kept, in their
             // original order.
             var relevantContentForMyProfileService = Resolver.Resolve<IContentItemService>().GetIAServicesContentKeys();
