@@ -95,13 +95,13 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
             // Each binding-context change adds another handler to the view model, and none is ever
             // removed here.
-            viewModel.IsBusyChanged += (_, _) =>
+            viewModel.IsBusyChanged += (_, _) => Device.BeginInvokeOnMainThread(() =>
             {
                 // The count stays hidden until the first busy change, so the initial zero text is
                 // not shown before a search has run.
                 TitleLabel.IsVisible = true;
                 TitleLabel.Text = "LifecycleManagement_ResultCount".LocalizePlural2(viewModel.ResultsCount);
-            };
+            });
 
             var timePeriods = viewModel.TimePeriods.ToList();
 
