@@ -142,16 +142,10 @@ namespace VelbeVik.Controls
                     }
                     else
                     {
-                        // A child that would overflow the row ends it and the previous tile is
-                        // stretched to the right edge; if nothing has been placed yet, the row is
-                        // cut short.
+                        // A child after the row's first that would overflow the row ends it, and the
+                        // previous tile is stretched to the right edge.
                         if (!ReferenceEquals(child, rowChildren.First()) && x + request.Width > width - margin.Right - SafeArea.Right)
                         {
-                            if (layoutChildCount <= 0)
-                            {
-                                break;
-                            }
-
                             var previous = layoutInfo[layoutChildCount - 1];
                             var l = previous.Item2;
                             var newWidth = width - margin.Right - SafeArea.Right - l.X;

@@ -380,10 +380,6 @@ namespace VelbeVik.SubViews.FullTextSearch
                     }
                 }
             }
-            catch (Exception e)
-            {
-                throw;
-            }
             finally
             {
                 // Always released, including on exceptions, or CanOpen would stay false for good.
