@@ -17,10 +17,9 @@ namespace VelbeVik.SubViews.Tools
         private const int MinimumColumnWidth = 300;
 
         /// <summary>
-        /// Starts at 2 although the layout begins with one column, so a first width that yields two
-        /// columns does not rebuild the layout.
+        /// Starts at 1 to match the initial one-column layout.
         /// </summary>
-        private int _currentCollectionViewSpan = 2;
+        private int _currentCollectionViewSpan = 1;
 
         public MyToolsView()
         {
