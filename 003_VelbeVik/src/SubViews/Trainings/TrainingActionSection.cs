@@ -19,6 +19,8 @@ namespace VelbeVik.SubViews.Trainings
 
         private const int IndicatorSize = 30;
 
+        private TrainingViewItem _subscribedContext;
+
         private bool ActivityIndicatorActive
         {
             get => _activityIndicator.IsVisible;
@@ -45,23 +47,26 @@ namespace VelbeVik.SubViews.Trainings
 
         protected override void OnBindingContextChanged()
         {
+            if (_subscribedContext != null)
+            {
+                _subscribedContext.IsUserRegisteredChanged -= OnIsUserRegisteredChanged;
+                _subscribedContext = null;
+            }
             if (!(BindingContext is TrainingViewItem context))
             {
                 return;
             }
-            // The label is set from the context only while it is still empty. Later updates come
+            // The label is set from the context on every binding. Later updates come
             // through the registration-changed event.
-            if (string.IsNullOrEmpty(_actionButton.Text))
-            {
-                _actionButton.Text = context.IsUserRegistered
-                    ? "Trainings_Unregister".Localize()
-                    : "Trainings_Register".Localize();
-                Invalidate();
-            }
+            _actionButton.Text = context.IsUserRegistered
+                ? "Trainings_Unregister".Localize()
+                : "Trainings_Register".Localize();
+            Invalidate();
 
-            // Each binding context change adds another subscription. Cleanup removes only the one
-            // for the current context.
+            // The subscription to the previous context is removed above, so only the current
+            // context stays subscribed. Cleanup removes it.
             context.IsUserRegisteredChanged += OnIsUserRegisteredChanged;
+            _subscribedContext = context;
             _actionButton.Command = new DelegateCommand(async () =>
             {
                 // Toggling rather than setting true and false keeps the two calls symmetric.
