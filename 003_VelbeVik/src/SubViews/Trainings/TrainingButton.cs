@@ -21,6 +21,7 @@ namespace VelbeVik.SubViews.Trainings
         private readonly ActivityIndicator _activityIndicator;
         private readonly ExtendedLabel _dateLabel;
         private readonly TileButton2 _registerButton;
+        private TrainingViewItem _subscribedContext;
 
         public TrainingButton()
         {
@@ -50,6 +51,12 @@ namespace VelbeVik.SubViews.Trainings
 
         protected override void OnBindingContextChanged()
         {
+            if (_subscribedContext != null)
+            {
+                _subscribedContext.IsUserRegisteredChanged -= OnContextIsUserRegisteredChanged;
+                _subscribedContext = null;
+            }
+
             if (!(BindingContext is TrainingViewItem context))
             {
                 return;
@@ -61,9 +68,9 @@ namespace VelbeVik.SubViews.Trainings
                 await context.TrainingButtonRegistrationAction();
                 ActivityIndicatorActive = !ActivityIndicatorActive;
             });
-            // The anonymous handler can't be unsubscribed, so a reused row stays subscribed to
-            // every training it was bound to.
-            context.IsUserRegisteredChanged += (sender, isRegistered) => OnIsUserRegisteredChanged(isRegistered);
+            // The handler is removed again when the row is rebound to another training.
+            context.IsUserRegisteredChanged += OnContextIsUserRegisteredChanged;
+            _subscribedContext = context;
 
             DisplayTopBorder = context.DisplayTopBorder;
             TitleLabel.Text = context.Text;
@@ -71,6 +78,11 @@ namespace VelbeVik.SubViews.Trainings
             _registerButton.CommandParameter = context.Item;
             // Sets the initial button text, which the event handler keeps current afterwards.
             OnIsUserRegisteredChanged(context.IsUserRegistered);
+        }
+
+        private void OnContextIsUserRegisteredChanged(object sender, bool isRegistered)
+        {
+            OnIsUserRegisteredChanged(isRegistered);
         }
 
         private void OnIsUserRegisteredChanged(bool isUserRegistered)
