@@ -98,12 +98,15 @@ namespace VelbeVik.SubViews.Trainings
                 var trainingServiceResult = await _trainingService
                     .RegisterToTraining(trainingId);
 
-                // The success alert is shown before the status code is checked, so it appears even
-                // when the result is not a success.
-                await _popupManager.DisplaySimpleAlert("Trainings_RegisterSuccessAndEmailSent".Localize());
-
                 // A null result or any status other than Success counts as failure.
-                return trainingServiceResult?.StatusCode == (int)TrainingResult.Success;
+                var isSuccess = trainingServiceResult?.StatusCode == (int)TrainingResult.Success;
+
+                // The success alert is shown only when the result is a success.
+                await _popupManager.DisplaySimpleAlert(isSuccess
+                    ? "Trainings_RegisterSuccessAndEmailSent".Localize()
+                    : "Trainings_RegisterError".Localize());
+
+                return isSuccess;
             }
             catch (Exception exception)
             {
@@ -126,11 +129,15 @@ namespace VelbeVik.SubViews.Trainings
                 var trainingServiceResult = await _trainingService
                     .UnregisterFromTraining(trainingId);
 
-                // As with registering, the success alert is shown before the status code is
-                // checked.
-                await _popupManager.DisplaySimpleAlert("Trainings_UnregisterSuccess".Localize());
+                var isSuccess = trainingServiceResult?.StatusCode == (int)TrainingResult.Success;
 
-                return trainingServiceResult?.StatusCode == (int)TrainingResult.Success;
+                // As with registering, the success alert is shown only when the result is a
+                // success.
+                await _popupManager.DisplaySimpleAlert(isSuccess
+                    ? "Trainings_UnregisterSuccess".Localize()
+                    : "Trainings_UnregisterError".Localize());
+
+                return isSuccess;
             }
             catch (Exception exception)
             {
