@@ -100,23 +100,24 @@ namespace VelbeVik.Utilities
 
                 // This performs a blocking network request, so calling it on the UI thread stalls
                 // the screen.
-                var response = request.GetResponse() as HttpWebResponse;
-
-                if (response?.Headers["Content-Disposition"] != null)
+                using (var response = request.GetResponse() as HttpWebResponse)
                 {
-                    return true;
+                    if (response?.Headers["Content-Disposition"] != null)
+                    {
+                        return true;
+                    }
+
+                    string contentType = response?.ContentType;
+
+                    var extensionTypes = new List<string> 
+                    {
+                        "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", 
+                        "application/vnd.openxmlformats-officedocument.spreadsheetml.template", 
+                        "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
+                        "application/pdf"
+                    };
+                    return extensionTypes.Contains(contentType);
                 }
-
-                string contentType = response?.ContentType;
-
-                var extensionTypes = new List<string> 
-                {
-                    "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", 
-                    "application/vnd.openxmlformats-officedocument.spreadsheetml.template", 
-                    "application/vnd.openxmlformats-officedocument.wordprocessingml.document",
-                    "application/pdf"
-                };
-                return extensionTypes.Contains(contentType);
             }
             catch
             {
