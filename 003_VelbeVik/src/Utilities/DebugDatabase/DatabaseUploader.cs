@@ -44,9 +44,9 @@ namespace VelbeVik.Utilities.DebugDatabase
             using (var client = _clientFactory.GetHttpClient())
             using (var content = new ByteArrayContent(file))
             {
-                await client.PostAsync(_uploadUrl, content);
+                var response = await client.PostAsync(_uploadUrl, content);
 
-                return true;
+                return response.IsSuccessStatusCode;
             }
         }
     }
