@@ -55,9 +55,10 @@ namespace VelbeVik.Utilities.Layout
             {
                 // NOTE: In some cases the animation with the same name causes
                 // an Exception on iOS, which is swallowed here.
+                tcs.TrySetResult(false);
             }
 
-            // If Commit throws and is swallowed, this task never completes.
+            // If Commit throws and is swallowed, this task completes with false.
             return tcs.Task;
 
             Rectangle LayoutFunc(double progress)
@@ -113,6 +114,7 @@ namespace VelbeVik.Utilities.Layout
             {
                 // NOTE: In some cases the animation with the same name causes
                 // an Exception on iOS, which is swallowed here.
+                tcs.TrySetResult(false);
             }
 
             return tcs.Task;
