@@ -370,14 +370,20 @@ namespace VelbeVik.VmServices.ClientSettings
         public async Task CreateInMemoryBackup()
         {
             await _semaphoreSlim.WaitAsync();
-            _languageBackup = Language;
-            _countryBackup = Country;
-            _cdnSourceBackup = CdnSource;
-            _serverSourceBackup = ServerSource;
-            _imageQualityBackup = ImageQuality;
-            _businessBackup = BusinessStream;
-            _serverBackup = CurrentServer;
-            _semaphoreSlim.Release();
+            try
+            {
+                _languageBackup = Language;
+                _countryBackup = Country;
+                _cdnSourceBackup = CdnSource;
+                _serverSourceBackup = ServerSource;
+                _imageQualityBackup = ImageQuality;
+                _businessBackup = BusinessStream;
+                _serverBackup = CurrentServer;
+            }
+            finally
+            {
+                _semaphoreSlim.Release();
+            }
         }
 
         /// <summary>
@@ -413,9 +419,9 @@ namespace VelbeVik.VmServices.ClientSettings
         public ImageQuality ImageQuality { get; set; }
 
         /// <summary>
-        /// In Auto mode the density is rounded, then values of 2 and 3 map to 2, anything above 4
-        /// maps to 4 and the rest map to 1. For example, 2.6 gives 3 and then 2; 0.75 gives 1; 4.0
-        /// gives 4 and then 1.
+        /// In Auto mode the density is rounded, then values of 2 and 3 map to 2, 4 and anything above
+        /// map to 4 and the rest map to 1. For example, 2.6 gives 3 and then 2; 0.75 gives 1; 4.0
+        /// gives 4.
         /// </summary>
         public int GetImageQualityValue()
         {
@@ -429,7 +435,7 @@ namespace VelbeVik.VmServices.ClientSettings
                 }
                 else
                 {
-                    value = value > 4 ? 4 : 1;
+                    value = value >= 4 ? 4 : 1;
                 }
 
                 return value;
