@@ -94,13 +94,18 @@ namespace VelbeVik.VmServices.Notification
 
 			try
 			{
+				// unset dirty flag before processing, so changes made during the send keep it set
+				_isDirty = false;
+
 				// Profile registration runs before the stored-documents report. If either throws,
-				// _isDirty stays set and the next call sends everything again.
+				// _isDirty is set again and the next call sends everything again.
 				await RegisterOrUpdateApp(updateInProgress);
 				await UpdateStoredDocuments(updateInProgress);
-
-				// unset dirty flag - all data processed
-				_isDirty = false;
+			}
+			catch
+			{
+				_isDirty = true;
+				throw;
 			}
 			finally
 			{
@@ -161,6 +166,12 @@ namespace VelbeVik.VmServices.Notification
 
 			var urlContent = this._urlGenerator.GetAppRegistrationUrl();
             var response = await this._downloadService.PostAsync<AppInstance>(urlContent, JsonConvert.SerializeObject(inputDto), updateInProgress);
+            if (response == null)
+            {
+                _isDirty = true;
+                return;
+            }
+
             var responseLastModifiedDate = this.ParseLastModifiedDate(inputDto.UserProfileLastModifiedDate, DateTime.UtcNow);
 			// The local date parsed from the request stands in for the server's answer only when
 			// ours is blank; a blank local value becomes "now", so any server date up to now
@@ -285,11 +296,14 @@ namespace VelbeVik.VmServices.Notification
 
 			try
 			{
-                // A null response is not guarded here, unlike in the merge path. Only
+                // A null response keeps the local data, as in the merge path. Only
                 // HttpRequestException is caught, so other failures propagate.
                 var response = await this._downloadService.PostAsync<AppInstance>(urlContent, string.Empty, updateInProgress);
                 
-				await OverwriteUserProfileIndustriesAndRelationships(response, updateInProgress);
+				if (response != null)
+				{
+					await OverwriteUserProfileIndustriesAndRelationships(response, updateInProgress);
+				}
 			}
 			catch (HttpRequestException)
 			{
