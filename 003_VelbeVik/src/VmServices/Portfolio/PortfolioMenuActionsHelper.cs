@@ -201,10 +201,18 @@ namespace VelbeVik.VmServices.Portfolio
                 return;
             }
 
-            // The GUID fallback throws on a key that is not a GUID, and a miss on both leaves a
-            // null document.
-            var localDocumentBO = _localDocumentService.GetDocument(item.ContentKey, item.DravevioDocumentPartId) ??
-                                  _localDocumentService.GetDocumentByGuid(Guid.Parse(item.ContentKey));
+            // Falls back to the key parsed as a GUID when it is one; a miss on both leaves a null
+            // document.
+            var localDocumentBO = _localDocumentService.GetDocument(item.ContentKey, item.DravevioDocumentPartId);
+            if (localDocumentBO == null && Guid.TryParse(item.ContentKey, out var contentGuid))
+            {
+                localDocumentBO = _localDocumentService.GetDocumentByGuid(contentGuid);
+            }
+
+            if (localDocumentBO == null)
+            {
+                return;
+            }
 
             await _externalAppOpener.OpenFile(localDocumentBO.LocalPath);
         }
