@@ -127,6 +127,7 @@ namespace VelbeVik.VmServices.Portfolio
             if (_started)
             {
                 _started = false;
+                _paused = false;
 
                 // Resetting to -1 makes the next LoadItems reload items and begin at the start
                 // slide.
@@ -177,6 +178,7 @@ namespace VelbeVik.VmServices.Portfolio
         private async Task ShowContentWithCurrentIndex(bool forward)
         {
             _isNavigationBusy = true;
+            var moveForward = forward;
 
             // In right-to-left layouts the transition direction is mirrored while the index still
             // moves the same way.
@@ -211,9 +213,9 @@ namespace VelbeVik.VmServices.Portfolio
                     // Busy is cleared before skipping, otherwise CanGoRight/CanGoLeft would refuse
                     // the step; items with no document are skipped in the direction of travel.
                     _isNavigationBusy = false;
-                    // The direction passed here may already be mirrored for right-to-left, so the
-                    // skip follows the visual direction.
-                    await GoToTheNextView(forward);
+                    // The direction passed here is the unmirrored one, so the skip follows the
+                    // index direction.
+                    await GoToTheNextView(moveForward);
                     return;
                 }
 
@@ -235,7 +237,7 @@ namespace VelbeVik.VmServices.Portfolio
                 if (navigationElement == null)
                 {
                     _isNavigationBusy = false;
-                    await GoToTheNextView(forward);
+                    await GoToTheNextView(moveForward);
                     return;
                 }
 
