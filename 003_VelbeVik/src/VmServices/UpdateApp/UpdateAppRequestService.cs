@@ -188,19 +188,23 @@ namespace VelbeVik.VmServices.UpdateApp
 
         private bool CheckUserCondition()
         {
-            // Dots are dropped, and the running version is cut or zero-padded to the configured
-            // length. Example: configured "2.1.0" gives 210, running "2.0.15" gives "2015" cut to
-            // 201, so the prompt shows. int.Parse throws on non-digits or an empty string.
-            string configurationVersion = GetCurrentAppVersion().Replace(".", string.Empty);
-            string privateVersion = _networkGatewayService.GetVersion().Replace(".", string.Empty);
+            // Versions are compared part by part as numbers, up to the configured number of parts;
+            // missing running parts count as 0. Example: configured "2.1.0" against running
+            // "2.0.15" shows the prompt. int.Parse throws on non-digits or an empty string.
+            string[] configurationParts = GetCurrentAppVersion().Split('.');
+            string[] privateParts = _networkGatewayService.GetVersion().Split('.');
 
-            privateVersion = privateVersion.Substring(0, privateVersion.Length < configurationVersion.Length ? privateVersion.Length : configurationVersion.Length);
-            while (privateVersion.Length < configurationVersion.Length)
+            for (int i = 0; i < configurationParts.Length; i++)
             {
-                privateVersion += "0";
+                int configurationPart = int.Parse(configurationParts[i]);
+                int privatePart = i < privateParts.Length ? int.Parse(privateParts[i]) : 0;
+                if (configurationPart != privatePart)
+                {
+                    return configurationPart > privatePart;
+                }
             }
 
-            return int.Parse(configurationVersion) > int.Parse(privateVersion);
+            return false;
         }
 
         private async Task OnUpdateClickAction()
