@@ -66,9 +66,10 @@ namespace App1
 
             sendDetailsToMe.Click += (sender, args) =>
             {
-                // Only the address and subject are set; the body is left for the user to fill.
+                // The address, subject and body carrying the log text are set.
                 var email = new Intent(Intent.ActionSendto, Uri.FromParts("mailto", "app.errors@mail.example", null));
                 email.PutExtra(Intent.ExtraSubject, "VelbeVik - log file for DRAVEVIO Android App");
+                email.PutExtra(Intent.ExtraText, logFileContents);
                 StartActivity(Intent.CreateChooser(email, "Send error details"));
                 // Finishing right after launching the chooser means back does not return to this
                 // screen.
