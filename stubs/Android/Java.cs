@@ -59,6 +59,13 @@ namespace Java.IO
 		}
 	}
 
+	public class FileNotFoundException : IOException
+	{
+		public FileNotFoundException(string message, Exception inner = null) : base(message, inner)
+		{
+		}
+	}
+
 	public class File : Java.Lang.Object
 	{
 		public File(string path)
@@ -141,19 +148,20 @@ namespace Java.IO
 
 	public class FileOutputStream : OutputStream
 	{
-		public FileOutputStream(string path) : base(OpenFile(path))
+		public FileOutputStream(string path, bool append = false) : base(OpenFile(path, append))
 		{
 		}
 
-		private static System.IO.Stream OpenFile(string path)
+		// As in Java, a file that can't be opened for any reason gives a FileNotFoundException.
+		private static System.IO.Stream OpenFile(string path, bool append)
 		{
 			try
 			{
-				return new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+				return new System.IO.FileStream(path, append ? System.IO.FileMode.Append : System.IO.FileMode.Create, System.IO.FileAccess.Write);
 			}
 			catch (Exception e) when (e is System.IO.IOException || e is UnauthorizedAccessException)
 			{
-				throw new IOException(e.Message, e);
+				throw new FileNotFoundException(e.Message, e);
 			}
 		}
 	}

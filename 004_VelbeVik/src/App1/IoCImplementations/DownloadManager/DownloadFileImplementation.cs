@@ -258,8 +258,9 @@ namespace App1.IoCImplementations.DownloadManager
                 var success = false;
                 var downloaded = false;
                 var failed = false;
-                // Retries without limit, waiting one second after each IOException.
-                while (!downloaded)
+                // Retries until cancelled, waiting one second after each IOException that does not
+                // end the download as Failed.
+                while (!downloaded && !_cancel)
                 {
                     try
                     {
@@ -271,9 +272,17 @@ namespace App1.IoCImplementations.DownloadManager
                             urlConnection.SetRequestProperty("Range", $"bytes={(int)TotalBytesWritten}-");
                         }
                         urlConnection.Connect();
-                        TotalBytesExpected = urlConnection.ContentLength;
+                        // Appends only when the server honoured the range request.
+                        var append = failed && (urlConnection as HttpURLConnection)?.ResponseCode == HttpStatus.Partial;
+                        if (!append)
+                        {
+                            TotalBytesWritten = 0;
+                        }
+                        TotalBytesExpected = append && urlConnection.ContentLength >= 0
+                            ? TotalBytesWritten + urlConnection.ContentLength
+                            : urlConnection.ContentLength;
                         using (var iStream = new BufferedInputStream(urlConnection.InputStream))
-                        using (var oStream = new FileOutputStream(DestinationPath))
+                        using (var oStream = new FileOutputStream(DestinationPath, append))
                         {
                             // Make the copy
                             success = await CopyStreams(iStream, oStream, serviceHandler);
@@ -281,11 +290,11 @@ namespace App1.IoCImplementations.DownloadManager
 
                         downloaded = true;
                     }
-                    catch (IOException)
+                    catch (IOException e)
                     {
                         // An IOException may come from missing storage access, so the permissions
-                        // are requested here. The request does not block, and the loop retries
-                        // after the delay whatever the user answers.
+                        // are requested here. The request does not block, and unless the download
+                        // fails below, the loop retries after the delay whatever the user answers.
                         if (ContextCompat.CheckSelfPermission(
                                 _context,
                                 Manifest.Permission.WriteExternalStorage) == Permission.Denied ||
@@ -296,6 +305,13 @@ namespace App1.IoCImplementations.DownloadManager
                             ActivityCompat.RequestPermissions(CrossCurrentActivity.Current.Activity,
                                 _permissions,
                                 StoragePermissionsRequestId);
+                        }
+                        if (TotalBytesWritten == 0 && (e is FileNotFoundException || e is UnknownHostException ||
+                                                       e is ConnectException))
+                        {
+                            StatusDetails = e.Message;
+                            Status = DownloadFileStatus.Failed;
+                            break;
                         }
                         await Task.Delay(TimeSpan.FromSeconds(1));
                         failed = true;
@@ -363,7 +379,7 @@ namespace App1.IoCImplementations.DownloadManager
 
                 // Keeps the percentage at or below 100 when more bytes arrive than the reported
                 // length.
-                if (TotalBytesWritten > TotalBytesExpected)
+                if (TotalBytesExpected >= 0 && TotalBytesWritten > TotalBytesExpected)
                 {
                     TotalBytesWritten = TotalBytesExpected;
                 }
@@ -403,6 +419,10 @@ namespace App1.IoCImplementations.DownloadManager
         {
             _paused = true;
             Status = DownloadFileStatus.Paused;
+            if (_builder == null)
+            {
+                return;
+            }
             var notificationManager = _context.GetSystemService(Context.NotificationService) as NotificationManager;
             // The button set is rebuilt so Pause swaps to Resume, with Cancel always second.
             _builder.MActions.Clear();
@@ -415,6 +435,10 @@ namespace App1.IoCImplementations.DownloadManager
         {
             _paused = false;
             Status = DownloadFileStatus.Running;
+            if (_builder == null)
+            {
+                return;
+            }
             var notificationManager = _context.GetSystemService(Context.NotificationService) as NotificationManager;
             _builder.MActions.Clear();
             _builder.AddAction(Resource.Drawable.notification, _downloadManagerPauseLabel, _pausePendingIntent)
@@ -478,7 +502,7 @@ namespace App1.IoCImplementations.DownloadManager
 
         public void AbortAll()
         {
-            foreach (var item in Queue)
+            foreach (var item in new List<IDownloadFile>(Queue))
             {
                 Abort(item);
             }
