@@ -160,7 +160,7 @@ namespace App1.IoCImplementations
 			{
 				using (var stmOut = File.Create(path))
 				{
-					var bytes = new byte[stream.Length];
+					var bytes = new byte[81920];
 
 					int numBytesRead;
 					while ((numBytesRead = stream.Read(bytes, 0, bytes.Length)) > 0)
