@@ -10,7 +10,7 @@ namespace App1.IoCImplementations
 {
 	public class TitleBarColorService : ITitleBarColorService
 	{	
-		private static readonly Activity _context = CrossCurrentActivity.Current.Activity;
+		private static Activity _context => CrossCurrentActivity.Current.Activity;
 		public Color? CurrentColor { get; set; }
 
 		public void SwitchToDefaultColor()
