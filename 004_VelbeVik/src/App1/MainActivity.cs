@@ -474,10 +474,10 @@ namespace App1
                 if (cursor != null)
                 {
                     // If the provider lacks _display_name, nameIndex is -1, and an empty cursor
-                    // makes MoveToFirst false. GetString then throws.
+                    // makes MoveToFirst false. Either case falls through to an empty name.
                     int nameIndex = cursor.GetColumnIndex("_display_name");
-                    cursor.MoveToFirst();
-                    return cursor.GetString(nameIndex);
+                    if (nameIndex >= 0 && cursor.MoveToFirst())
+                        return cursor.GetString(nameIndex);
                 }
             }
             finally
@@ -502,7 +502,7 @@ namespace App1
                         // used, and its last path segment becomes the name.
                         if (dataIndex == -1)
                             dataIndex = cursor.GetColumnIndex("_display_name");
-                        var data = cursor.GetString(dataIndex);
+                        var data = dataIndex >= 0 ? cursor.GetString(dataIndex) : null;
 
                         if (data != null)
                             uri = Android.Net.Uri.Parse(data);
@@ -566,8 +566,8 @@ namespace App1
                     }
                 }
 
-                // The retry runs only up to API 28.
-                if (allPermissionsGranted && (int)Build.VERSION.SdkInt <= (int)BuildVersionCodes.P)
+                // The parked import is retried once the permissions are granted.
+                if (allPermissionsGranted)
                 {
                     await HandleImportedFile(_importedFilesIntent);
                 }
