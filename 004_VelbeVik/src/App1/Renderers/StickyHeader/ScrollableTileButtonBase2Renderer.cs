@@ -37,7 +37,10 @@ namespace App1.Renderers.StickyHeader
 
         private void OnChildViewAdded(object o, ChildViewAddedEventArgs childViewAddedEventArgs)
         {
-            childViewAddedEventArgs.Child.Touch += ChildOnTouch;
+            if (!(Element is ConnectCarouselView))
+            {
+                childViewAddedEventArgs.Child.Touch += ChildOnTouch;
+            }
         }
 
         public void ChildOnTouch(object sender, TouchEventArgs touchEventArgs)
