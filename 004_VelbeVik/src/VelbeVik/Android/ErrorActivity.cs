@@ -46,6 +46,7 @@ namespace VelbeVik.Android
                 // ActionSendto with a mailto URI lists only e-mail apps in the chooser.
                 var emailIntent = new Intent(Intent.ActionSendto, Net.Uri.FromParts("mailto", "error-reports@mail.example", null));
                 emailIntent.PutExtra(Intent.ExtraSubject, "VelbeVik - log file for DRAVEVIO Android App");
+                emailIntent.PutExtra(Intent.ExtraText, logTxt);
                 StartActivity(Intent.CreateChooser(emailIntent, "Send error details"));
                 // The error screen closes once the chooser is started, so going back does not
                 // return here.
