@@ -179,7 +179,8 @@ namespace Java.Net
 			_url = url;
 		}
 
-		public URLConnection OpenConnection() => new URLConnection(_url);
+		// An http(s) URL opens an HttpURLConnection, as on Android.
+		public URLConnection OpenConnection() => new HttpURLConnection(_url);
 
 		public override string ToString() => _url;
 	}
@@ -189,7 +190,7 @@ namespace Java.Net
 	{
 		private static readonly HttpClient Client = new HttpClient();
 		private readonly HttpRequestMessage _request;
-		private HttpResponseMessage _response;
+		protected HttpResponseMessage _response;
 
 		internal URLConnection(string url)
 		{
@@ -201,12 +202,12 @@ namespace Java.Net
 			_request.Headers.TryAddWithoutValidation(key, value);
 		}
 
+		// As on Android, an error status does not fail the connect.
 		public async Task ConnectAsync()
 		{
 			try
 			{
 				_response = await Client.SendAsync(_request, HttpCompletionOption.ResponseHeadersRead);
-				_response.EnsureSuccessStatusCode();
 			}
 			catch (HttpRequestException e)
 			{
@@ -216,7 +217,25 @@ namespace Java.Net
 
 		public int ContentLength => (int)(_response?.Content.Headers.ContentLength ?? -1);
 
-		public Java.IO.InputStream InputStream => new Java.IO.InputStream(_response.Content.ReadAsStream());
+		// As on Android, a status of 400 or above gives a FileNotFoundException here.
+		public Java.IO.InputStream InputStream => (int)_response.StatusCode >= 400
+			? throw new Java.IO.FileNotFoundException(_request.RequestUri.ToString())
+			: new Java.IO.InputStream(_response.Content.ReadAsStream());
+	}
+
+	public class HttpURLConnection : URLConnection
+	{
+		internal HttpURLConnection(string url) : base(url)
+		{
+		}
+
+		public HttpStatus ResponseCode => (HttpStatus)(int)_response.StatusCode;
+	}
+
+	/// <summary>Only the codes that 004 names.</summary>
+	public enum HttpStatus
+	{
+		Partial = 206
 	}
 }
 

@@ -40,6 +40,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
         private bool _paused, _cancel;
         private DownloadFileStatus _status;
         private float _totalBytesExpected, _totalBytesWritten;
+        private long _bytesReceived;
         private string _downloadManagerTitleLabel;
         private string _downloadManagerContentTitleLabel;
         private string _downloadManagerPauseLabel;
@@ -53,9 +54,9 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
             Headers = headers;
             Status = DownloadFileStatus.Initialized;
             DestinationPath = destinationPath;
-            // Progress starts from the length of any file already at DestinationPath. Java's
-            // File.Length returns 0 when no file exists, so a new download starts at 0.
-            TotalBytesWritten = new Java.IO.File(DestinationPath).Length();
+            // Progress starts at 0, since the first attempt rewrites any file already at
+            // DestinationPath.
+            TotalBytesWritten = 0;
             // The Id in [0, int.MaxValue) is the notification id and the base for the four
             // PendingIntent request codes (Id-1 to Id-4).
             Id = new Random().Next(0, int.MaxValue);
@@ -227,8 +228,8 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
         }
 
         /// <summary>
-        /// Retries every IOException after one second with no limit, so the loop ends only when an
-        /// attempt completes without one.
+        /// Retries an IOException after one second with no limit, except a FileNotFoundException,
+        /// which ends the download as Failed.
         /// </summary>
         public async void StartDownloadFile()
         {
@@ -257,29 +258,44 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                             // bytes=1048576-".
                             if (failed)
                             {
-                                connection.SetRequestProperty("Range", $"bytes={(int) TotalBytesWritten}-");
+                                connection.SetRequestProperty("Range", $"bytes={_bytesReceived}-");
                             }
 
                             await connection.ConnectAsync();
+
+                            // The file is appended to only when the server answered the range
+                            // request with 206; a full answer rewrites it from the start.
+                            if (!(connection is Java.Net.HttpURLConnection http && http.ResponseCode == Java.Net.HttpStatus.Partial))
+                            {
+                                _bytesReceived = 0;
+                            }
 
                             TotalBytesExpected = (float) connection.ContentLength;
 
                             using (Java.IO.InputStream iStream = new Java.IO.BufferedInputStream(connection.InputStream))
                             {
-                                using (Java.IO.FileOutputStream oStream = new Java.IO.FileOutputStream(DestinationPath))
+                                using (Java.IO.FileOutputStream oStream = new Java.IO.FileOutputStream(DestinationPath, _bytesReceived > 0))
                                 {
                                     success = await CopyStreams(iStream, oStream, serviceHandler);
                                 }
                             }
                         }
                     }
-                    catch (Java.IO.IOException)
+                    catch (Java.IO.IOException e)
                     {
                         // An IOException may come from missing storage access, so permission is
-                        // requested from the current activity. The retry happens either way.
+                        // requested from the current activity. A FileNotFoundException (an error
+                        // status from the server, or a file that can't be opened) ends the download
+                        // as Failed; other exceptions are retried.
                         if (ContextCompat.CheckSelfPermission(_context, Manifest.Permission.WriteExternalStorage) == Permission.Denied || ContextCompat.CheckSelfPermission(_context, Manifest.Permission.ReadExternalStorage) == Permission.Denied)
                         {
                             ActivityCompat.RequestPermissions(Platform.CurrentActivity, _permissions, StoragePermissionsRequestId);
+                        }
+
+                        if (e is Java.IO.FileNotFoundException)
+                        {
+                            Status = DownloadFileStatus.Failed;
+                            break;
                         }
 
                         await Task.Delay(TimeSpan.FromSeconds(1));
@@ -349,7 +365,8 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                         await outputStream.WriteAsync(buffer, 0, readCount);
 
 
-                        TotalBytesWritten += readCount;
+                        _bytesReceived += readCount;
+                        TotalBytesWritten = _bytesReceived;
                     }
                     catch (Java.Lang.ArrayIndexOutOfBoundsException)
                     {
