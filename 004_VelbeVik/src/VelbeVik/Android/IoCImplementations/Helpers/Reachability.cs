@@ -79,6 +79,11 @@ namespace VelbeVik.Android.IoCImplementations.Helpers
                     {
                         return NetworkStatus.ReachableViaLAN;
                     }
+
+                    if (networkCapabilities.HasTransport(TransportType.Ethernet))
+                    {
+                        return NetworkStatus.ReachableViaLAN;
+                    }
                 }
                 else
                 {
