@@ -597,8 +597,8 @@ namespace VelbeVik.Android
 					}
 				}
 
-				// <= 28 does not have READ_MEDIA_IMAGES permission so we can call directly the callback
-				if (apply && Build.VERSION.SdkInt <= BuildVersionCodes.P)
+				// The kept intent is imported once the storage permissions are granted
+				if (apply)
 				{
 					await HandleImportedFile(_importedFilesIntent);
 				}
