@@ -95,9 +95,6 @@ namespace VelbeVik.Android.NativeServices
                                 .SetAutoCancel(true)
                                 .SetContentIntent(pendingIntent);
                             notificationBuilder.SetDefaults((int)NotificationDefaults.Vibrate | (int)NotificationDefaults.Sound);
-                            // Build's result is discarded, and nothing here calls Notify. The
-                            // pop-up below is the only visible result.
-                            notificationBuilder.Build();
 
                             var notificationManager = Xamarin.Essentials.Platform.AppContext.GetSystemService(Context.NotificationService) as NotificationManager;
 
@@ -109,6 +106,9 @@ namespace VelbeVik.Android.NativeServices
                                 notificationManager?.CreateNotificationChannel(notificationChannel);
                                 notificationBuilder.SetChannelId(ChannelId);
                             }
+
+                            // Built only after the channel id is set, then posted to the system.
+                            notificationManager?.Notify(notificationIntId, notificationBuilder.Build());
 
                             // The pop-up is shown in the app as well as the system notification,
                             // and it has to run on the UI thread.
