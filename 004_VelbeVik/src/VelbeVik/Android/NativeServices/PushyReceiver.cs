@@ -106,9 +106,9 @@ namespace VelbeVik.Android.NativeServices
                                 notificationBuilder.SetChannelId(ChannelId);
                             }
 
-                            // A fixed id of 1 means each new Pushy notification replaces the
-                            // previous one in the shade.
-                            notificationManager?.Notify(1, notification);
+                            // Posting under the parsed id means only a notification with the
+                            // same id replaces the previous one in the shade.
+                            notificationManager?.Notify(notificationIntId, notification);
 
                             // Resolved when the lambda runs on the main thread, so the
                             // IPopupManager registration must be in place by then.
