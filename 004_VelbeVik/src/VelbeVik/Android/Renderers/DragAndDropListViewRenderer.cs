@@ -275,7 +275,7 @@ namespace VelbeVik.Android.Renderers
             }
 
             var position = GetPositionOfTouch(e);
-            if (position <= 0) // header
+            if (position <= 0 || position > GetItemsCount()) // header or footer
             {
                 return;
             }
