@@ -213,7 +213,7 @@ namespace VelbeVik.Android.Renderers
                     // height 100, size 16 and line height 24 give (100 + 24 - 16) / 24 = 4.5, so 4
                     // lines.
                     int maxLines = (int)((height + lineHeight - Control.TextSize) / lineHeight);
-                    if (height > 0 && t > 0 && b > 0 && maxLines >= 0)
+                    if (height > 0 && t >= 0 && b > 0 && maxLines >= 0)
                     {
                         Control.SetMaxLines(maxLines);
                     }
