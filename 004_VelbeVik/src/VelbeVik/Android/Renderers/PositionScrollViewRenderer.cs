@@ -54,7 +54,7 @@ namespace VelbeVik.Android.Renderers
 
             OverScrollMode = OverScrollMode.Never;
 
-            // Runs on a pool thread, so the ScrollPosition property is set off the UI thread.
+            // Runs on a pool thread; the ScrollPosition property is set on the UI thread.
             Task.Run(async () => {
                 try
                 {
@@ -72,7 +72,8 @@ namespace VelbeVik.Android.Renderers
             {
                 await Task.Delay(TimeSpan.FromSeconds(UpdateDelaySeconds), token);
                 // Converts pixels to Forms units, for example 900 px at density 3 gives 300.
-                _scrollView.ScrollPosition = (int)(_scrollPosition / _density);
+                var position = (int)(_scrollPosition / _density);
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => _scrollView.ScrollPosition = position);
             }
         }
 
