@@ -116,7 +116,8 @@ namespace VelbeVik.Android.Renderers.StickyHeader
             _detector = new GestureDetector(Xamarin.Essentials.Platform.AppContext, _listener);
 
             // Element is usually not set yet during construction, so this check can pass, and
-            // child-touch hooks then get registered anyway.
+            // child-touch hooks then get registered anyway; ChildOnTouch skips the detector for
+            // the carousel.
             if (Element is ConnectCarouselView) return;
 
             ChildViewAdded += OnChildViewAdded;
@@ -134,12 +135,16 @@ namespace VelbeVik.Android.Renderers.StickyHeader
         }
 
         /// <summary>
-        /// Feeds a child's touch to the gesture detector first, then passes it on to the child so
-        /// the child still handles its own taps.
+        /// Feeds a child's touch to the gesture detector first (the carousel's detector is fed
+        /// through interception instead), then passes it on to the child so the child still
+        /// handles its own taps.
         /// </summary>
         public void ChildOnTouch(object sender, TouchEventArgs touchEventArgs)
         {
-            _detector.OnTouchEvent(touchEventArgs.Event);
+            if (!(Element is ConnectCarouselView))
+            {
+                _detector.OnTouchEvent(touchEventArgs.Event);
+            }
             (sender as View)?.OnTouchEvent(touchEventArgs.Event);
         }
 
