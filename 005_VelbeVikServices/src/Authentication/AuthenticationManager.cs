@@ -234,8 +234,8 @@ namespace VelbeVik.Services.Authentication
 
         public async Task<string> GetValidUserAuthenticationToken()
         {
-            // Despite its name, this allows one minute of margin, not five.
-            var fiveMinutesEarly = DateTime.UtcNow.AddMinutes(-1);
+            // Tokens expiring within the next five minutes are treated as expired.
+            var fiveMinutesEarly = DateTime.UtcNow.AddMinutes(5);
 
             // Regenerate token if expired soon or is not authenticated
             // or if more than 1 day passed since last token generation (to add eventual changes in the user)
@@ -290,8 +290,10 @@ namespace VelbeVik.Services.Authentication
                         new ClientSetting(ClientSettingType.ClientAuthenticationToken, newToken.ClientAuthenticationToken));
                 }
 
-                // The new token is stored and returned, but the cached _authToken is not re-read,
-                // so its claims and dates stay as they were.
+                // The new token is stored, cached in _authToken and returned.
+                _authToken = string.IsNullOrEmpty(newToken.ClientAuthenticationToken)
+                    ? null
+                    : AuthToken.Deserialize(newToken.ClientAuthenticationToken);
                 return newToken.ClientAuthenticationToken;
             }
         }
