@@ -83,6 +83,10 @@ namespace VelbeVik.Services.Authentication
                     {
                         await BeginPortfolioUpdateAsync(portfolioUpdateProgress);
                     }
+                    else
+                    {
+                        _progressReporterService.Disable();
+                    }
                 }
 
                 // These flags and messages are set only when every step before them succeeded. An
