@@ -85,9 +85,18 @@ namespace VelbeVik.Services.BackgroundTaskManager
                 }
 
                 // Each cycle waits for the first task to finish, for Add to cancel the token, or
-                // for 575 seconds, whichever comes first.
+                // until the next task is due (at most 575 seconds), whichever comes first.
                 _cts = new CancellationTokenSource();
-                _cts.CancelAfter(_maxBackgroundTaskTime);
+                var wait = _maxBackgroundTaskTime;
+                foreach (var schedule in Schedules.Where(s => !s.Value.IsRunning))
+                {
+                    var remaining = schedule.Value.Interval - (DateTime.Now - schedule.Value.ExecutedDateTime);
+                    if (remaining < wait)
+                    {
+                        wait = remaining < TimeSpan.Zero ? TimeSpan.Zero : remaining;
+                    }
+                }
+                _cts.CancelAfter(wait);
 
                 taskToAwait.Add(Task.Delay(Timeout.Infinite, _cts.Token));
 
