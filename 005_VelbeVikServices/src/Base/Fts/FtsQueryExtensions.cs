@@ -102,44 +102,49 @@ namespace VelbeVik.Services.Base.Fts
         private static string PrepareFtsQuery(string query)
         {
             var sb = new StringBuilder();
+            var leadingExcluded = new StringBuilder();
+            string pendingOperator = null;
             var words = query.ToLower().Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries);
             foreach (var word in words)
             {
                 if (word == "and")
                 {
-                    sb.Append(" AND ");
+                    pendingOperator = " AND ";
                 }
                 else if (word == "|" || word == "or")
                 {
-                    sb.Append(" OR ");
+                    pendingOperator = " OR ";
                 }
                 else if (word == "not")
                 {
-                    sb.Append(" NOT ");
+                    pendingOperator = " NOT ";
                 }
                 else
                 {
-                    // Operators already carry their own spaces; this separates adjacent plain
-                    // terms, which FTS then treats as an implicit AND.
-                    if (sb.Length > 0)
-                        sb.Append(" ");
-
+                    // Operators already carry their own spaces and are only written between terms;
+                    // a single space separates adjacent plain terms, which FTS then treats as an
+                    // implicit AND. Excluded terms with no term before them are moved to the end.
                     var format = "\"{0}\"";
                     var wordToProcess = word;
                     if (word.StartsWith("-"))
                     {
                         wordToProcess = word.TrimStart('-');
-                        format = " NOT " + format;
+                        pendingOperator = " NOT ";
                     }
 
                     // Each word becomes a quoted phrase of its single characters, so "ab" yields
                     // "a b" and "-ab" yields NOT "a b". This only matches when the index stores
                     // one token per character.
-                    sb.Append(string.Format(format, string.Join(" ", wordToProcess.ToCharArray())));
+                    var phrase = string.Format(format, string.Join(" ", wordToProcess.ToCharArray()).Replace("\"", "\"\""));
+                    if (sb.Length == 0 && pendingOperator == " NOT ")
+                        leadingExcluded.Append(" NOT ").Append(phrase);
+                    else
+                        sb.Append(sb.Length > 0 ? pendingOperator ?? " " : string.Empty).Append(phrase);
+                    pendingOperator = null;
                 }
             }
 
-            var res = sb.ToString();
+            var res = sb.Length > 0 ? sb.Append(leadingExcluded).ToString() : string.Empty;
             return res;
         }
     }
