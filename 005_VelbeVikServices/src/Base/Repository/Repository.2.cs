@@ -114,7 +114,7 @@ namespace VelbeVik.Services.Base.Repository
                 }
             }
 
-            query += sortOrder;
+            query += sortOrder == null ? null : " ORDER BY " + TableInfoRetriever.GetFirstPrimaryKeyTableName(typeof(T)) + sortOrder;
 
             return Query(query).ToList();
         }
