@@ -13,12 +13,12 @@ namespace VelbeVik.Services.Base.UnitOfWork
         }
 
         /// <summary>
-        /// Splits the script on ';' and drops empty pieces. A ';' inside a string literal would
-        /// also split, and whitespace-only pieces are kept.
+        /// Splits the script on ';' and drops empty and whitespace-only pieces. A ';' inside a
+        /// string literal would also split.
         /// </summary>
         public string[] GetSingleQueries()
         {
-            return _queryText.Split(';').Where(m => !string.IsNullOrEmpty(m)).ToArray();
+            return _queryText.Split(';').Where(m => !string.IsNullOrWhiteSpace(m)).ToArray();
         }
 
     }
