@@ -48,8 +48,6 @@ namespace VelbeVik.Services.Base.UnitOfWork
         public IUnitOfWork Create()
         {
             _creationDisabledSemaphore.Wait();
-            // Marks that a unit exists; Delete sets this again when the last unit is removed.
-            _canBeDisabledResetEvent.Reset();
             
             try
             {
@@ -65,6 +63,8 @@ namespace VelbeVik.Services.Base.UnitOfWork
                 lock (_locker)
                 {
                     _units.Add(unit);
+                    // Marks that a unit exists; Delete sets this again when the last unit is removed.
+                    _canBeDisabledResetEvent.Reset();
                 }
 
                 return unit;
@@ -153,6 +153,7 @@ namespace VelbeVik.Services.Base.UnitOfWork
                 lock (_locker)
                 {
                     _units.Add(unit);
+                    _canBeDisabledResetEvent.Reset();
                 }
 
                 return unit;
