@@ -39,10 +39,10 @@ namespace VelbeVik.Services.ContentItem
         public string ConnectImageId { get; set; }
 
         /// <summary>
-        /// Falls back to raw Content when neither details object applies, for example for types
-        /// outside both groups or empty Content.
+        /// Falls back to raw Content when neither details object gives a description, for example
+        /// for types outside both groups, empty Content or plain-text Content.
         /// </summary>
-        [Ignore] public string Description => ApplicationDetails != null ? ApplicationDetails.Description : ProductDetails != null ? ProductDetails.Description : Content;
+        [Ignore] public string Description => ApplicationDetails?.Description ?? ProductDetails?.Description ?? Content;
 
         [Ignore] public int SortOrder => ApplicationDetails != null ? ApplicationDetails.SortOrder : ProductDetails != null ? ProductDetails.SortOrder : DefaultSortOrder;
 
@@ -128,7 +128,7 @@ namespace VelbeVik.Services.ContentItem
                 {
                     // The object is cached before parsing. When Content is not parseable XML, an
                     // empty details object is returned and kept, even if Content changes later.
-                    _applicationDetails = new ApplicationDetailsItem();
+                    _applicationDetails = new ApplicationDetailsItem { SortOrder = DefaultSortOrder };
 
                     var item = GetXElement();
                     if (item != null)
@@ -178,7 +178,7 @@ namespace VelbeVik.Services.ContentItem
 
                 try
                 {
-                    _productDetails = new ProductDetailsItem();
+                    _productDetails = new ProductDetailsItem { SortOrder = DefaultSortOrder };
                     var item = GetXElement();
                     if (item != null)
                     {
