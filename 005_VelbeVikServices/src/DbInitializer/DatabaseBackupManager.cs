@@ -71,7 +71,7 @@ namespace VelbeVik.Services.DbInitializer
             string sourceWALPath = _sqLiteConnectionProvider.GetDatabaseBackupWALPath();
             string destinationPath = _sqLiteConnectionProvider.GetDatabaseFilePath();
             string destinationWALPath = _sqLiteConnectionProvider.GetDatabaseWALPath();
-            string destinationSHMPath = _sqLiteConnectionProvider.GetDatabaseBackupSharedMemoryPath();
+            string destinationSHMPath = _sqLiteConnectionProvider.GetDatabaseSharedMemoryPath();
 
             try
             {
@@ -81,7 +81,7 @@ namespace VelbeVik.Services.DbInitializer
                 // by the catch.
                 DataAccessSettings.IsDatabaseBeingCopied = true;
                 // Stale WAL and SHM files are removed first so they are not paired with the new
-                // main file. This one comes from the backup shared-memory path getter.
+                // main file.
                 if (_fileSystem.FileExists(destinationWALPath))
                 {
                     _fileSystem.DeleteFile(destinationWALPath);
