@@ -24,12 +24,12 @@ namespace VelbeVik.Services.DbInitializer
 
         /// <summary>
         /// Must be an unstarted Task. Start throws on a Task that is already running, and that
-        /// exception is swallowed.
+        /// exception propagates to the caller of Apply.
         /// </summary>
         public Task Action { private get; set; }
 
         /// <summary>
-        /// A null Action does nothing. Exceptions from starting or awaiting the Task are discarded.
+        /// A null Action does nothing. Exceptions from starting or awaiting the Task propagate to the caller.
         /// </summary>
         public async Task Apply()
         {
@@ -45,6 +45,7 @@ namespace VelbeVik.Services.DbInitializer
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
     }
