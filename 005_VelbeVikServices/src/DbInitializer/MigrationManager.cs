@@ -149,6 +149,7 @@ namespace VelbeVik.Services.DbInitializer
         /// </summary>
         public async Task ForceApplyAllMigrations()
         {
+            await InitializeMigrations();
             foreach (var migration in _migrations.Values)
             {
                 await Apply(migration);
