@@ -18,6 +18,7 @@ namespace VelbeVik.Services.Download.AsyncManager
 	{
 		private readonly IDownloadManager<TItem, TId, TResult> _innerManager;
 		private ConcurrentQueue<WaitingDownloadInfo<TItem>> _waitingQueue;
+		private readonly object _startLock = new object();
 
 		private const int DefaultDownloadLimit = 10;
 
@@ -76,13 +77,16 @@ namespace VelbeVik.Services.Download.AsyncManager
 		{
 			// A request under the limit starts at once; otherwise it waits until some download
 			// completes.
-			if ( !IsLimitReached )
+			lock ( _startLock )
 			{
-				_innerManager.StartDownload( uri, item, progress );
-			}
-			else
-			{
-				EnqueueDownload( uri, item, progress );
+				if ( !IsLimitReached )
+				{
+					_innerManager.StartDownload( uri, item, progress );
+				}
+				else
+				{
+					EnqueueDownload( uri, item, progress );
+				}
 			}
 		}
 
@@ -173,21 +177,24 @@ namespace VelbeVik.Services.Download.AsyncManager
 			}
 			DownloadCompeted?.Invoke( this, downloadInfo );
 
-			if ( _waitingQueue.IsEmpty )
+			lock ( _startLock )
 			{
-				return;
-			}
+				if ( _waitingQueue.IsEmpty )
+				{
+					return;
+				}
 
-			// Another thread may empty the queue between the IsEmpty check and this call, so a
-			// failed dequeue just returns.
-			if ( !_waitingQueue.TryDequeue( out var awaitedItem ) )
-			{
-				return;
+				// Another thread may empty the queue between the IsEmpty check and this call, so a
+				// failed dequeue just returns.
+				if ( !_waitingQueue.TryDequeue( out var awaitedItem ) )
+				{
+					return;
+				}
+				// Raised before the start so listeners can move the item out of the waiting list
+				// first.
+				WaitingFinished?.Invoke( this, awaitedItem );
+				_innerManager.StartDownload( awaitedItem.Uri, awaitedItem.Item, awaitedItem.Progress );
 			}
-			// Raised before the start so listeners can move the item out of the waiting list
-			// first.
-			WaitingFinished?.Invoke( this, awaitedItem );
-			_innerManager.StartDownload( awaitedItem.Uri, awaitedItem.Item, awaitedItem.Progress );
 		}
 	}
 
