@@ -169,8 +169,8 @@ namespace VelbeVik.Services.Download
                     {
                         case DownloadFileStatus.COMPLETED:
                             // Completion, cancellation and failure all end the wait the same way.
-                            // The code after the wait then marks the file as completed regardless
-                            // of which of these occurred.
+                            // The code after the wait then marks the file as completed only when
+                            // the status is COMPLETED.
                             cancellationTokenSource.Cancel();
                             break;
                         case DownloadFileStatus.CANCELED:
@@ -186,14 +186,22 @@ namespace VelbeVik.Services.Download
                     // status handler above.
                     await Task.Delay(Timeout.Infinite, cancellationTokenSource.Token);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException oce)
                 {
+                    var finalStatus = file.Status;
                     // Aborts on every exit from the wait, including normal completion.
                     CrossDownloadManager.Current.Abort(file);
 
                     if (!_networkManager.IsConnected)
                     {
                         throw new NetworkException(ErrorSettings.NoInternetConnection);
+                    }
+
+                    cancellationToken.ThrowIfCancellationRequested();
+
+                    if (finalStatus != DownloadFileStatus.COMPLETED)
+                    {
+                        throw new DataDownloadException("Unable to download data from " + _urlToDownload, oce);
                     }
                 }
 
