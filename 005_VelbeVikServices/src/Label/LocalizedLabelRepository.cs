@@ -17,9 +17,9 @@ namespace VelbeVik.Services.Label
 		{
 			var conn = AsyncConnection.GetConnection();
 			string query = "SELECT * FROM Localizations WHERE Key = ?";
-			// SingleOrDefault throws if the key matches more than one row, such as one key stored
+			// FirstOrDefault takes the first row if the key matches more than one row, such as one key stored
 			// for several languages. Zero rows gives null.
-			var row = conn.Query<LocalizedLabel>(query, key).SingleOrDefault();
+			var row = conn.Query<LocalizedLabel>(query, key).FirstOrDefault();
 		
 			if( row != null )
 			{
