@@ -135,7 +135,7 @@ namespace VelbeVik.Services.Lifecycle
 
         /// <summary>
         /// States in past years are excluded and those in later years included; in the current year
-        /// the check is true if the state's half or the current half is the second.
+        /// the check is true if the state's half is the current half or a later one.
         /// </summary>
         private static bool StateEndsInFuture(LifecycleState state, int currentYear, bool currentlyIsSecondHalf)
         {
@@ -150,7 +150,7 @@ namespace VelbeVik.Services.Lifecycle
             }
 
             return IsSecondHalfOfYear(state.StartDate)
-            | currentlyIsSecondHalf;
+            || !currentlyIsSecondHalf;
         }
 
         private static bool IsSecondHalfOfYear(DateTime date)
