@@ -38,8 +38,7 @@ namespace VelbeVik.Services.Pdf
 
         public PdfPageNO GetByGuid(Guid guid)
         {
-            string strGid = guid.ToString("N");
-            return Connection.Get<PdfPage>(p => p.Gid == strGid).Map<PdfPageNO>();
+            return Connection.Get<PdfPage>(p => p.Gid == guid).Map<PdfPageNO>();
         }
         
         public PdfPageNO GetById(int id)
