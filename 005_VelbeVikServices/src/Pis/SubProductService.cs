@@ -191,6 +191,10 @@ namespace VelbeVik.Services.Pis
                 if (subProduct == null)
                     return;
 
+                // Carries the existing local image id over, because the remote copy does not hold
+                // it.
+                subProduct.LocalImageId = data.LocalImageId;
+
                 // The write goes through the update-copy unit of work rather than the one the rows
                 // were read with.
                 using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
@@ -200,10 +204,17 @@ namespace VelbeVik.Services.Pis
                     await subProductRepo.Update(data);
                 }
 
-                // Carries the existing local image id over, because the remote copy does not hold
-                // it.
-                subProduct.LocalImageId = data.LocalImageId;
-                await _imageService.StoreImage(subProduct, ctx);
+                var localImageId = await _imageService.StoreImage(subProduct, ctx);
+                if (!Equals(localImageId, subProduct.LocalImageId))
+                {
+                    subProduct.LocalImageId = localImageId;
+                    using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
+                    {
+                        var subProductRepo = new Repository<SubProductData>(uow);
+                        data.FillWith(subProduct);
+                        await subProductRepo.Update(data);
+                    }
+                }
             }
             catch (Exception)
             {
