@@ -261,7 +261,7 @@ namespace VelbeVik.Services.Portfolio
                 var settingsRepository = new ClientSettingsRepository(uow);
                 // If the stored user id is not an integer, the portfolio is created with a null
                 // UserId.
-                if (int.TryParse(settingsRepository.Get(ClientSettingType.PortfolioUserId).Value, out var id))
+                if (int.TryParse(settingsRepository.Get(ClientSettingType.PortfolioUserId)?.Value, out var id))
                 {
                     userId = id;
                 }
