@@ -84,8 +84,8 @@ namespace VelbeVik.Services.Portfolio
                         var portfolioRepository = new PortfolioIsolatedRepository(unitOfWork);
                         var portfolioContentRepository = new PortfolioContentIsolatedRepository(unitOfWork);
 
-                        // The stored section portfolio is not null-checked, so a missing one
-                        // throws here.
+                        // A missing section portfolio is created and stored by the lookup, so there
+                        // is always one to delete.
                         var favoritesDocumentationSectionPortfolio = await portfolioRepository.GetFavoritesDocumentationSection();
                         var favoritesContents = portfolioContentRepository.GetPortfolioContentsByPortfolioGid(favoritesDocumentationSectionPortfolio.Gid.ToString().Replace("-", string.Empty));
 
