@@ -37,10 +37,10 @@ namespace VelbeVik.Services.Product
         public string[] Benefits { get; set; }
 
         /// <summary>
-        /// XmlArray on a bool, not an array, so the serializer does not treat this as an element
+        /// A bool, not an array, so it is written as a single element rather than an element
         /// list.
         /// </summary>
-        [XmlArray("ShouldDisplayProducts")]
+        [XmlElement("ShouldDisplayProducts")]
         public bool ShouldDisplayProducts { get; set; }
 
         [XmlElement(ElementName = "ExtraWebLink")]
