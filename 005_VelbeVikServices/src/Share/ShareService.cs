@@ -27,9 +27,17 @@ namespace VelbeVik.Services.Share
         public async Task SharePortfolio(PortfolioContentBO portfolioContentBO)
         {
             GoogleAnalyticsGateway.TrackAction(Actions.PortfolioUserClicksOnShareButton, "");
-            // Falls back to looking up by ContentKey parsed as a GUID; Guid.Parse throws on a
-            // non-GUID key, and a null result fails at LocalPath.
-            var localDocument = _localDocumentService.GetDocument(portfolioContentBO.ContentKey, portfolioContentBO.DravevioDocumentPartId) ?? _localDocumentService.GetDocumentByGuid(System.Guid.Parse(portfolioContentBO.ContentKey));
+            // Falls back to looking up by ContentKey parsed as a GUID when it is one; nothing
+            // opens when neither lookup finds a local copy.
+            var localDocument = _localDocumentService.GetDocument(portfolioContentBO.ContentKey, portfolioContentBO.DravevioDocumentPartId);
+            if (localDocument == null && System.Guid.TryParse(portfolioContentBO.ContentKey, out var contentGuid))
+            {
+                localDocument = _localDocumentService.GetDocumentByGuid(contentGuid);
+            }
+            if (localDocument == null)
+            {
+                return;
+            }
             await _externalAppOpener.OpenFile(localDocument.LocalPath, null, ActionType.Share);
         }
 
