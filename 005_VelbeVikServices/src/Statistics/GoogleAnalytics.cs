@@ -69,6 +69,7 @@ namespace VelbeVik.Services.Statistics
             AppVersion = appVersion;
             AppId = appId;
             AppInstallerId = appInstallerId;
+            _authenticationManager = Resolver.Resolve<IAuthenticationManager>();
 
             // The loop never ends, so it lives as long as the process; StartNew with an async
             // lambda returns before the loop's first await completes.
@@ -126,8 +127,7 @@ namespace VelbeVik.Services.Statistics
                                 url += string.Format("&cm1={0}", Convert.ToInt32(trackDate.Duration.TotalMilliseconds));
                             }
 
-                            // _authenticationManager is never assigned in this class, so this
-                            // dereference throws and every hit takes the error path.
+                            // Adds the user id when a user is logged in.
                             if (_authenticationManager.IsUserLoggedIn)
                             {
                                 url += "&uid=" + WebUtility.UrlEncode(_authenticationManager.Uid);
