@@ -63,8 +63,12 @@ namespace VelbeVik.Services.TaskManager
         private static TaskWrapper AddNewTask(Task task)
         {
             var item = new TaskWrapper(task);
-            SubscribeItemEvents(item);
             var wasTaskSuccessfullyAdded = TaskItems.TryAdd(item.Id, item);
+            SubscribeItemEvents(item);
+            if (item.Task.IsCompleted)
+            {
+                FinishTask(item, item.Task.IsFaulted);
+            }
 
             return item;
         }
