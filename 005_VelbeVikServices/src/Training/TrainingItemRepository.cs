@@ -26,12 +26,12 @@ namespace VelbeVik.Services.Training
 
         /// <summary>
         /// Full-text search over TrainingsFts, ordered by title; drops untitled rows and sessions
-        /// whose start is not after the current local time, while undated trainings are kept.
+        /// whose start is not after the current UTC time, while undated trainings are kept.
         /// </summary>
         public IEnumerable<TrainingItem> FindTrainingsFullText(string textToSearch)
         {
             return AsyncConnection.GetConnection().FtsQuery<TrainingsFts, TrainingItem, string>(textToSearch, true, " ORDER BY et.Title")
-                .Where(e => !string.IsNullOrEmpty(e.Title) && (!e.SessionStartUtc.HasValue || e.SessionStartUtc > DateTime.Now))
+                .Where(e => !string.IsNullOrEmpty(e.Title) && (!e.SessionStartUtc.HasValue || e.SessionStartUtc > DateTime.UtcNow))
                 .ToList()
                 .ToList();
         }
