@@ -43,9 +43,9 @@ namespace VelbeVik.Services.Update
                 await uow.EnterWriteTransaction();
                 // The table is emptied first, so a null or empty list leaves it empty after
                 // commit.
-                repo.ClearTable();
+                await repo.ClearTable();
                 if(dbEntities!= null)
-                    repo.InsertAll(dbEntities);
+                    await repo.InsertAll(dbEntities);
                 
                 uow.Commit();
             }
@@ -59,7 +59,7 @@ namespace VelbeVik.Services.Update
 
                 await uow.EnterWriteTransaction();
                 // Appends without clearing; duplicate primary keys make the insert throw.
-                repo.InsertAll(dbEntities);
+                await repo.InsertAll(dbEntities);
 
                 uow.Commit();
             }
@@ -72,9 +72,9 @@ namespace VelbeVik.Services.Update
                 var repo = new Repository<T>(uow);
 
                 await uow.EnterWriteTransaction();
-                repo.ClearTable();
+                await repo.ClearTable();
                 if (dbEntities != null)
-                    repo.InsertAll(dbEntities);
+                    await repo.InsertAll(dbEntities);
 
                 uow.Commit();
             } 
@@ -89,9 +89,9 @@ namespace VelbeVik.Services.Update
                 var repo = new Repository<T>(uow);
 
                 await uow.EnterWriteTransaction();
-                repo.ClearTable();
+                await repo.ClearTable();
                 if (dbEntities != null)
-                    repo.InsertAll(dbEntities);
+                    await repo.InsertAll(dbEntities);
 
                 uow.Commit();
             }
