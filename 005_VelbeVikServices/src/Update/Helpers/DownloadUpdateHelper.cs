@@ -168,6 +168,12 @@ namespace VelbeVik.Services.Update.Helpers
                             //OK
                         }
 
+                        if (!success && cancellationToken.IsCancellationRequested)
+                        {
+                            CrossDownloadManager.Current.Abort(putDataFile);
+                            cancellationToken.ThrowIfCancellationRequested();
+                        }
+
                         if (success)
                         {
                             using (FileStream filestream = File.OpenRead(putDataFile.DestinationPath))
