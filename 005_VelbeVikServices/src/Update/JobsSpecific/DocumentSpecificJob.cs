@@ -250,9 +250,8 @@ namespace VelbeVik.Services.Update.JobsSpecific
 
             List<DocumentItem> mergedDocs;
 
-            // Removals are applied to downloaded docs only when nothing is stored. In the other
-            // branch they filter only stored docs, so a new downloaded id is appended even if it
-            // is also listed as removed.
+            // Removals are applied to downloaded docs in both branches. In the other branch they
+            // also filter stored docs, so an id listed as removed is never kept.
             if (existingDocs.Count == 0)
             {
                 mergedDocs = downloadedDocs
@@ -289,7 +288,8 @@ namespace VelbeVik.Services.Update.JobsSpecific
                         })
                     .ToList();
 
-                mergedDocs.AddRange(downloadedItemsDictionary.Values);
+                mergedDocs.AddRange(downloadedItemsDictionary.Values
+                    .Where(doc => !documentsToRemoveSet.Contains(doc.DocumentId)));
             }
 
             return mergedDocs;
