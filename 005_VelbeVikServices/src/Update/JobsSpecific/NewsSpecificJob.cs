@@ -78,7 +78,9 @@ namespace VelbeVik.Services.Update.JobsSpecific
                 NewsToDownload = newsOnServer.Where(sn =>
                     !localNews.Any(ln => sn.ETag == ln.ETag && sn.NewsId == ln.NewsId)
                     && sn.CompressedNewsSize.HasValue).ToList(),
-                DownloadSize = newsOnServer.Sum(ntd => ntd.CompressedNewsSize.GetValueOrDefault()),
+                DownloadSize = newsOnServer.Where(sn =>
+                    !localNews.Any(ln => sn.ETag == ln.ETag && sn.NewsId == ln.NewsId))
+                    .Sum(ntd => ntd.CompressedNewsSize.GetValueOrDefault()),
                 NewsToRemove = localNews.Where(ln =>
                     !newsOnServer.Any(sn => sn.ETag == ln.ETag && sn.NewsId == ln.NewsId))
                     .Select(ln => ln.NewsId)
