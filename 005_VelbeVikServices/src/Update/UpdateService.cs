@@ -233,16 +233,16 @@ namespace VelbeVik.Services.Update
                 _appConstantsService.ReloadRightToLeftProperty(_userCurrentSettings);
             }
 
-            // Runs before the try, so an exception here leaves _isDuringUpdate set to true,
-            // because only the finally below clears it.
-            await ActivateFallBackCdnIfNeeded(ct);
-
             var continueToFinish = true;
             
             try
             {
                 try
                 {
+                    // Runs inside the try, so the finally below clears _isDuringUpdate even if
+                    // this throws.
+                    await ActivateFallBackCdnIfNeeded(ct);
+
                     _currentCancellationToken = ct;
                     List<TableSettings> tablesForUpdate;
                     var contentItems = new List<ContentItemModel>();
@@ -480,10 +480,10 @@ namespace VelbeVik.Services.Update
                                             currentDocumentUpdateId, job,
                                             _currentCancellationToken);
                                     case UpdateJob.News:
-                                        // PrepareNewsDownloadUrls can return null, and that null
-                                        // would be passed on into the download stage as an array
-                                        // element.
-                                        return new[] {await PrepareNewsDownloadUrls(dataVersionIdForDownload, job)};
+                                        // PrepareNewsDownloadUrls can return null; in that case no
+                                        // news job is passed on into the download stage.
+                                        var newsJob = await PrepareNewsDownloadUrls(dataVersionIdForDownload, job);
+                                        return newsJob == null ? Array.Empty<UpdateJobToDownload>() : new[] {newsJob};
                                     case UpdateJob.ImagesSingleZip:
                                         var url = _urlGenerator.GetImagesSingleZipUrl();
 
