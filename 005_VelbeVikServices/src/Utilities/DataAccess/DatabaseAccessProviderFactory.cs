@@ -24,18 +24,17 @@ namespace VelbeVik.Services.Utilities.DataAccess
         }
 
         /// <summary>
-        /// This changes this instance for every later ClaimAccess call, not just the next one;
-        /// there is no way to switch back to the main database semaphore.
+        /// This returns a separate provider for the update copy; this instance keeps using
+        /// the main database semaphore.
         /// </summary>
         public IAccessProvider ForUpdateCopy()
         {
-            _semaphore = UpdateCopySemaphore;
-            return this;
+            return new DatabaseAccessProviderFactory { _semaphore = UpdateCopySemaphore };
         }
 
         /// <summary>
         /// The semaphore is copied before waiting so the lock releases the same semaphore that it
-        /// acquired, even if ForUpdateCopy later switches _semaphore.
+        /// acquired.
         /// </summary>
         public async Task<IAccessLock> ClaimAccess()
         {
