@@ -165,8 +165,8 @@ namespace VelbeVik.Services.Utilities
                 {
                     for (int k = 0; k < firstRowCount; k++)
                     {
-                        // This cast runs before the type test, so a plain string key throws.
-                        var row = (List<object>)itemKeys[k];
+                        // This cast runs before the type test; a plain string key gives null.
+                        var row = itemKeys[k] as List<object>;
                         if (itemKeys[k] is List<object>)
                         {
                             var objectLookup = new List<object>();
@@ -216,7 +216,7 @@ namespace VelbeVik.Services.Utilities
 
                 for (int k = 0; k < firstRowCount; k++)
                 {
-                    var row = (List<object>)itemKeys[k];
+                    var row = itemKeys[k] as List<object>;
                         if (itemKeys[k] is List<object>)
                         {
                             var itemKey = (string)row[0];
