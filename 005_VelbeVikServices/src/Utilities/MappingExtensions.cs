@@ -11,8 +11,8 @@ namespace VelbeVik.Services.Utilities
 
         /// <summary>
         /// Copies MappingBootstrapper.Mapper when this type is first used. If that happens before
-        /// InitializeMappings, the copy stays null, and it never picks up a later
-        /// re-initialisation.
+        /// InitializeMappings, the copy is null until InitializeMappings assigns Mapper itself,
+        /// as it does on every run.
         /// </summary>
         static MappingExtensions()
         {
