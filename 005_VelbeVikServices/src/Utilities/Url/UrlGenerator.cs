@@ -669,9 +669,9 @@ namespace VelbeVik.Services.Utilities.Url
 
             string newCdnName;
 
-            if (!_userCurrentSettings.CdnSource.Any(char.IsDigit))
+            if (!(_userCurrentSettings.CdnSource ?? ServerUrls.CdnSourceEnums.Auto.ToString()).Any(char.IsDigit))
             {
-                newCdnName = _userCurrentSettings.CdnSource + 1;
+                newCdnName = (_userCurrentSettings.CdnSource ?? ServerUrls.CdnSourceEnums.Auto.ToString()) + 1;
             }
             else
             {
