@@ -76,7 +76,8 @@ namespace VelbeVik.Services.WhatsNew
         public async Task ResetMarkAsHiddenFlag()
         {
             // Storing 0.0 makes any current major above zero count as not hidden again.
-            await SetSettingType(ClientSettingType.WhatsNewHiddenVersion, new AppVersion("0.0"));
+            _hiddenVersion = new AppVersion("0.0");
+            await SetSettingType(ClientSettingType.WhatsNewHiddenVersion, _hiddenVersion);
         }
     }
 }
