@@ -228,8 +228,8 @@ namespace Mivoza.Pdf.Render.Pcl
 						// zero-width or zero-height BBox gives scale 0.
 						double sx = bboxValues[2] == bboxValues[0] ? 0 : annotationWidth/(bboxValues[2] - bboxValues[0]);
 						double sy = bboxValues[3] == bboxValues[1] ? 0 : annotationHeight/(bboxValues[3] - bboxValues[1]);
-						double ox = annotationX1 - bboxValues[0];
-						double oy = annotationY1 - bboxValues[1];
+						double ox = annotationX1 - bboxValues[0] * sx;
+						double oy = annotationY1 - bboxValues[1] * sy;
 
 						PdfRenderingGraphicsState rgs = new PdfRenderingGraphicsState();
 						rgs.CTM = new PdfMatrix(sx, 0, 0, sy, ox, oy);
@@ -519,9 +519,9 @@ namespace Mivoza.Pdf.Render.Pcl
 					
 					if (trGroup != null)
 					{
-						// When the blend mode is not Normal, the bbox was already transformed by
-						// ctm above, so it is transformed only once here.
-						if (pgs.BlendMode == PdfBlendMode.Normal)
+						// When the blend mode is not Normal or a soft mask is active, the bbox was
+						// already transformed by ctm above, so it is transformed only once here.
+						if ((pgs.BlendMode == PdfBlendMode.Normal) && (pgs.UpdateImage == null))
 						{
 							PackageDesigner.PrintReference(ctm, bbox);
 						}
