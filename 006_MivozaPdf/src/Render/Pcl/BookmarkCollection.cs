@@ -25,17 +25,17 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Each output pixel is four bytes and each source pixel three, so output position
 				// 8 maps to source index 6.
 				int index = (int)(m_Position / 4) * 3;
+				var position = m_Position;
 				while (count > 0)
 				{
 					// Writes the channels in reversed order (BGR to RGB) and adds an opaque alpha
-					// of 255; each pass emits four bytes, so count should be a multiple of four.
-					buffer[offset] = surface.Bitmap[index + 2];
-					buffer[offset + 1] = surface.Bitmap[index + 1];
-					buffer[offset + 2] = surface.Bitmap[index];
-					buffer[offset + 3] = 255;
-					index += 3;
-					count -= 4;
-					offset += 4;
+					// of 255; each pass emits one byte, so any count and position are handled.
+					int channel = (int)(position % 4);
+					buffer[offset] = (channel == 3) ? (byte)255 : surface.Bitmap[index + 2 - channel];
+					if (channel == 3) index += 3;
+					position++;
+					count--;
+					offset++;
 				}
 				m_Position += numberOfBytes;
 				return numberOfBytes;
