@@ -81,6 +81,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             catch
             {
+                glyph = new GlyphDefinition();
             }
 
             return glyph;
@@ -313,7 +314,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     offsetY = component.Argument2;
                 }
 
-                if ((component.Flags & 0x40) == 0x40)
+                if ((component.Flags & 0x40) == 0x40 || (component.Flags & 0x08) == 0x08)
                 {
                     scaleX = component.XScale;
                     scaleY = component.YScale;
