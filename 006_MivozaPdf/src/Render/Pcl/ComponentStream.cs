@@ -194,6 +194,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
             for (; current < this.logAvailable.Count; current++)
             {
+                record = this.logAvailable[current];
+
                 // can optimize with last record
                 if (record.ReduceStub == PackageSettings.filterLength)
                 {
@@ -262,9 +264,9 @@ namespace Mivoza.Pdf.Render.Pcl
                         // Two single-code records with values that do not continue each other can
                         // become one indexed record whose values are stored in the codepoint list.
                         bool added = this.CopyAddin(this.logAvailable[last].ConnectSelection);
-                        added |= this.CopyAddin(this.logAvailable[current].ConnectSelection);
+                        added = added && this.CopyAddin(this.logAvailable[current].ConnectSelection);
 
-                        if (added == false)
+                        if (added)
                         {
                             // replace record
                             this.logAvailable[last].ReduceStub = PackageSettings.lockID;
@@ -286,7 +288,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             {
                                 if (this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig <= 16383)
                                 {
-                                    if (!this.CopyAddin(this.logAvailable[current].ConnectSelection))
+                                    if (this.CopyAddin(this.logAvailable[current].ConnectSelection))
                                     {
                                         this.logAvailable[last].SearchControl = (ushort)(this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig);
                                         continue;
@@ -309,6 +311,8 @@ namespace Mivoza.Pdf.Render.Pcl
                     this.logAvailable[++last] = this.logAvailable[current];
                 }
             }
+
+            this.logAvailable.RemoveRange(last + 1, this.logAvailable.Count - (last + 1));
         }
 
         /// <summary>
