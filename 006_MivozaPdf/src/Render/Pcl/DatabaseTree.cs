@@ -359,11 +359,12 @@ namespace Mivoza.Pdf.Render.Pcl
 					}
 					while (count-- > 0)
 					{
-						source.GetNthPixel(sourceHeight - sourceIndex, pixel, 0);
+						source.GetNthPixel(sourceIndex, pixel, 0);
 						for (channel = 0; channel < components; channel++)
 						{
 							sums[channel] += (int)pixel[channel] * weights[index];
 						}
+						sourceIndex--;
 						index++;
 					}
 					for (channel = 0; channel < components; channel++)
@@ -513,8 +514,8 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			int[] weights = filter.AttachView;
 			int index = filter.AttachView[0];
-			// Fixed-size scratch: a single filter span must not exceed 1024 pixels here.
-			byte[] pixels = new byte[1024 * filter.ConnectSelection];
+			// Scratch holds a whole source row, enough for any span.
+			byte[] pixels = new byte[source.ClearFile * source.Width];
 			if (filter.TestNetwork)
 			{
 				offset += filter.ShowStream;
@@ -677,12 +678,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			int taps = 0;
 			byte[] output = new byte[rowLength];
 			int position = 0;
-			// Skips the first-row entry; what follows is the tap count, then the weights.
-			index++;
+			// Reads the first-row entry; what follows is the tap count, then the weights.
+			int firstRow = weights[index++];
 			taps = weights[index++];
 			for (int i = rowLength; i > 0; i--)
 			{
-				int bufferIndex = column;
+				int bufferIndex = (firstRow % (rows.Length / rowLength)) * rowLength + column;
 				int sum = 0;
 				int weightIndex = index;
 				for (int j = taps; j > 0; j--)
@@ -691,6 +692,10 @@ namespace Mivoza.Pdf.Render.Pcl
 					// buffer, one row length apart.
 					sum += rows[bufferIndex] * weights[weightIndex++];
 					bufferIndex += rowLength;
+					if (bufferIndex >= rows.Length)
+					{
+						bufferIndex -= rows.Length;
+					}
 				}
 				// Horizontal 8-bit and vertical 8-bit fixed point multiply to 16 bits, so adding
 				// 32768 and shifting by 16 rounds to the nearest byte.
