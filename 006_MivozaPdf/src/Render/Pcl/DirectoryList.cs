@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // backdrops.
             if (backdrop < 64)
             {
-                d = MultiplyRound(MultiplyRound((backdrop << 4) - 12, backdrop) + 4, backdrop);
+                d = MultiplyRound(MultiplyRound((backdrop << 4) - 12 * 255, backdrop) + 4 * 255, backdrop);
             }
             else
             {
