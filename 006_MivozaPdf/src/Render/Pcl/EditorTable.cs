@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             var glyphIndex = this.PublishCondition(timerList);
 
-            if (glyphIndex == 0)
+            if (glyphIndex == 0 && timerList >= 0 && timerList <= 0xFF)
             {
                 // Symbol fonts map their codes into the U+F000–U+F0FF private-use range, so 0x41
                 // is retried as 0xF041.
