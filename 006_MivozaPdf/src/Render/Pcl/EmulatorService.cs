@@ -251,8 +251,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             }
             if (shading.UseBackground) {
                 shading.ColorSpace.ConvertToRgb(shading.Background, 0, colorBuffer, 0);
-                // The alpha index follows the colour space's component count.
-                colorBuffer[shading.ColorSpace.ColorComponentCount] = 255;
+                // Alpha follows the RGB colour in byte 3.
+                colorBuffer[3] = 255;
                 if (target.Type == PdfRenderingSurfaceType.GrayscaleByte || target.ClearFile == 2) {
                     colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
                     colorBuffer[1] = 255;
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                     }
                 }
             }
-            ReferenceStream.ConnectSelection(shading, matrix, surface, bounds);
+            ReferenceStream.ConnectSelection(shading, matrix, target, bounds);
             if (state.FillAlpha < 1.0) {
                 FormFactory.SearchAction(surface, target, (int)(state.FillAlpha * 255.0), colorBuffer);
             }
@@ -409,9 +409,8 @@ namespace Mivoza.Pdf.Render.Pcl {
                 colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
                 colorBuffer[1] = (byte)(state.FillAlpha * 255.0);
             }
-            // The stencil is drawn in the fill colour over the whole surface bounds, not the clip
-            // box.
-            MenuType.ReplaceFile(stencil, surface, surface.Bounds, imageMatrix, colorBuffer, 0, (int)(state.FillAlpha * 255.0));
+            // The stencil is drawn in the fill colour within the clip box.
+            MenuType.ReplaceFile(stencil, surface, clipBox, imageMatrix, colorBuffer, 0, (int)(state.FillAlpha * 255.0));
             ViewDrive(state as PdfRenderingGraphicsState);
         }
 
