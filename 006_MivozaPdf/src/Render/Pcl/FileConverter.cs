@@ -24,18 +24,21 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Maps the four-byte output position to a three-byte source pixel; output position
 				// 4 starts at source index 3.
 				int index = (int)(m_Position / 4) * 3;
+				int channel = (int)(m_Position % 4);
 				PdfRgbByteRenderingSurface surface = m_RenderingSurface as PdfRgbByteRenderingSurface;
 				while (count > 0)
 				{
-					buffer[offset] = surface.Bitmap[index];
-					buffer[offset + 1] = surface.Bitmap[index + 1];
-					buffer[offset + 2] = surface.Bitmap[index + 2];
 					// The channel order is kept and a fourth byte of 255 is added as an opaque
 					// alpha.
-					buffer[offset + 3] = 255;
-					index += 3;
-					count -= 4;
-					offset += 4;
+					buffer[offset] = (channel < 3) ? surface.Bitmap[index + channel] : (byte)255;
+					channel++;
+					if (channel == 4)
+					{
+						channel = 0;
+						index += 3;
+					}
+					count--;
+					offset++;
 				}
 				m_Position += numberOfBytes;
 				return numberOfBytes;
