@@ -363,14 +363,14 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 r = 0;
 
-                // Unlike the fixed-layout paths, these coordinates are not shifted by the surface
+                // As in the fixed-layout paths, these coordinates are shifted by the surface
                 // origin.
-                destination.GetPixel(x, y, buffer, 128);
+                destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
                 for (; r < components; r++)
                 {
                     buffer[r] = (byte)(source[offset++] + DirectoryList.SelectAssistant(buffer[128 + r], v));
                 }
-                destination.SetPixel(x, y, buffer, 0);
+                destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
                 x++;
             }
 
@@ -434,13 +434,13 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 r = 0;
 
-                destination.GetPixel(x, y, buffer, 128);
+                destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
                 for (; r < components; r++)
                 {
                     buffer[r] = (byte)DirectoryList.PrintReference(source[offset++], buffer[128 + r], mask);
                 }
 
-                destination.SetPixel(x, y, buffer, 0);
+                destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
                 x++;
             }
@@ -578,9 +578,9 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 i = 0;
 
-                source.GetPixel(x, y, sp, 0);
-                destination.GetPixel(x, y, dp, 0);
-                mask.GetPixel(x, y, ag, 0);
+                source.GetPixel(x - source.X, y - source.Y, sp, 0);
+                destination.GetPixel(x - destination.X, y - destination.Y, dp, 0);
+                mask.GetPixel(x - mask.X, y - mask.Y, ag, 0);
 
                 m = ag[0];
                 m = DirectoryList.SearchAction(m);
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     dp[i] = (byte)(DirectoryList.FreeEditor(sp[i], m, dp[i], k));
                 }
 
-                destination.SetPixel(x, y, dp, 0);
+                destination.SetPixel(x - destination.X, y - destination.Y, dp, 0);
 
                 x++;
             }
