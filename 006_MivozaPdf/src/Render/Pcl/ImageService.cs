@@ -889,7 +889,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double y3 = cp.ConnectSelection();
 
             path.ReplaceFile(x1, 0.0, x2, x3, y1, 0.0);
-            path.ReplaceFile(y2, 0.0, x4, 0.0, y3, 0.0);
+            path.ReplaceFile(y2, 0.0, x4, -x3, y3, 0.0);
             cp.TestNetwork();
         }
 
@@ -913,8 +913,8 @@ namespace Mivoza.Pdf.Render.Pcl
             double dx = (xm0 + xm1 + xm2 + xm3 + xm4);
             double dy = (ym0 + ym1 + ym2 + ym3 + ym4);
             double xend = cp.ConnectSelection();
-            double x3 = 0.0;
-            double y3 = 0.0;
+            double x3 = -dx;
+            double y3 = -dy;
 
             if (Math.Abs(dx) > Math.Abs(dy))
             {
@@ -943,7 +943,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double y4 = cp.ConnectSelection();
 
             path.ReplaceFile(x1, x2, y1, y2, x3, 0.0);
-            path.ReplaceFile(x4, 0.0, x5, y3, y4, 0.0);
+            path.ReplaceFile(x4, 0.0, x5, y3, y4, -(x2 + y2 + y3));
             cp.TestNetwork();
         }
 
