@@ -185,9 +185,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (var i = 0; i < lineID; i++)
                 {
                     // With C, M and Y left at zero, ink appears only in the K channel. K is the
-                    // gray byte as it stands, not inverted, so gray 0 gives K = 0.
+                    // inverted gray byte, so gray 0 gives K = 255.
                     currentCancel[5 * i] = currentCancel[5 * i + 1] = currentCancel[5 * i + 2] = 0;
-                    currentCancel[5 * i + 3] = logMap[2 * i];
+                    currentCancel[5 * i + 3] = (byte)(255 - logMap[2 * i]);
                     currentCancel[5 * i + 4] = logMap[2 * i + 1];
                 }
 
