@@ -568,13 +568,15 @@ namespace Mivoza.Pdf.Render.Pcl {
                 if (subtype != null) {
                     if (subtype.Value == "Type0") {
                         font = PageProvider.SelectAssistant(fontDictionary);
-                    } else if (subtype.Value == "Type1") {
+                    } else if (subtype.Value == "Type1" || subtype.Value == "TrueType") {
                         font = PageProvider.SearchAction(fontDictionary);
                     } else if (subtype.Value == "Type1C") {
                         font = PageProvider.SearchAction(fontDictionary);
                     } else if (subtype.Value == "CIDFontType0C") {
                         font = PageProvider.SearchAction(fontDictionary);
                     } else if (subtype.Value == "CIDFontType2") {
+                        font = PageProvider.TestNetwork(fontDictionary);
+                    } else if (subtype.Value == "Type3") {
                         font = PageProvider.TestNetwork(fontDictionary);
                     }
                 } else if (charProc != null) {
