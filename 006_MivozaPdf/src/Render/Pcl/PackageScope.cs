@@ -710,7 +710,14 @@ namespace Mivoza.Pdf.Render.Pcl
             if (valueLength < 0 || valueLength < lenIV || valueLength > dataLength - position)
                 return;
 
-            byte[] dataBytes = Decrypt(data, position, valueLength, 4330, lenIV);
+            byte[] dataBytes;
+            if (lenIV < 0)
+            {
+                dataBytes = new byte[valueLength];
+                Array.Copy(data, position, dataBytes, 0, valueLength);
+            }
+            else
+                dataBytes = Decrypt(data, position, valueLength, 4330, lenIV);
 
             subroutines[keyLength] = dataBytes;
 
@@ -764,7 +771,14 @@ namespace Mivoza.Pdf.Render.Pcl
             if (readLen < 0 || readLen < lenIV || readLen > dataLength - position)
                 return;
 
-            byte[] dataBytes = Decrypt(data, position, readLen, 4330, lenIV);
+            byte[] dataBytes;
+            if (lenIV < 0)
+            {
+                dataBytes = new byte[readLen];
+                Array.Copy(data, position, dataBytes, 0, readLen);
+            }
+            else
+                dataBytes = Decrypt(data, position, readLen, 4330, lenIV);
 
             charStrings[key] = dataBytes;
 
