@@ -107,7 +107,10 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             slot.ViewDrive = false;
             slot.ViewEditor = EditorQueue.ConnectProject(null, "", fontName, 0, true);
-            slot.ConnectProject = slot.ViewEditor.ConnectSelection.InsertClient;
+            if (slot.ViewEditor.ConnectSelection != null)
+            {
+                slot.ConnectProject = slot.ViewEditor.ConnectSelection.InsertClient;
+            }
         }
 
         private static void LoadSystemFont(CommandType slot, string fontName, bool hasDescriptor)
@@ -145,7 +148,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             DeploymentConverter charsetOption = fontInfo.SearchDialog;
 
-            for (charCode = 0; charCode < fontInfo.DisposeOptions.Length; charCode++)
+            for (charCode = 0; fontInfo.DisposeOptions != null && charCode < fontInfo.DisposeOptions.Length; charCode++)
             {
                 EncodingRecord eachCMap = fontInfo.DisposeOptions[charCode];
 
@@ -220,9 +223,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
                             if (glyphIndexValue != null && index >= 0 && index < glyphIndices.Length)
                             {
-                                if (glyphIndexValue.Value.Length > 1)
+                                if (glyphIndexValue.Value.Length > 0)
                                 {
-                                    glyphIndices[index++] = glyphIndexValue.Value.Substring(1);
+                                    glyphIndices[index++] = glyphIndexValue.Value;
                                 }
                             }
                         }
@@ -425,7 +428,8 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             string cidFontSubType = cidFontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
-            LoadFontDescriptor(glyphSource, fontDescriptor, "", "", cidFontSubType, true);
+            string cidBaseFontName = cidFontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
+            LoadFontDescriptor(glyphSource, fontDescriptor, "", cidBaseFontName, cidFontSubType, true);
 
             EditorTable fontInfo = glyphSource.ViewEditor.ConnectSelection;
 
