@@ -15,8 +15,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (length == 0 || position == length)
 				return 0;
 
-			// Reads are done in 4-byte groups, so count should be a multiple of 4 to avoid writing
-			// past the reported amount.
+			// Reads are done byte by byte, mapping each position to its byte in the source pixel.
 			int toRead = (int)Math.Min(length - position, count);
 
 			count = toRead;
@@ -27,14 +26,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				// Each source pixel's bytes 1, 2, 3 and 0 are reordered so the first source byte
 				// ends up last.
-				buffer[offset] = bmap.Bitmap[position + 1];
-				buffer[offset + 1] = bmap.Bitmap[position + 2];
-				buffer[offset + 2] = bmap.Bitmap[position + 3];
-				buffer[offset + 3] = bmap.Bitmap[position];
+				var pixel = position - position % 4;
+				buffer[offset] = bmap.Bitmap[pixel + (position + 1) % 4];
 
-				count -= 4;
-				offset += 4;
-				position += 4;
+				count -= 1;
+				offset += 1;
+				position += 1;
 			}
 
 			return toRead;
