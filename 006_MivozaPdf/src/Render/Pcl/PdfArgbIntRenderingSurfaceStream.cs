@@ -13,8 +13,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			: base(surface)
 		{
 			channel = pixel = 0;
-			// Each output byte takes the bits at these shifts in turn: 16, 8, 0 and then 24. The
-			// cursor keeps its place in channel and pixel between calls.
+			// Each output byte takes the bits at these shifts in turn: 16, 8, 0 and then 24.
 			shifts = new byte[] { 16, 8, 0, 24 };
 		}
 
@@ -28,6 +27,9 @@ namespace Mivoza.Pdf.Render.Pcl
 			count = toRead;
 
 			var isf = surface as PdfArgbIntRenderingSurface;
+
+			pixel = (int)(position / 4);
+			channel = (int)(position % 4);
 
 			while (count > 0)
 			{
@@ -45,8 +47,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				offset++;
 			}
 
-			// Position is advanced for bookkeeping only. Seek does not move the separate pixel and
-			// channel cursor.
+			// Position is advanced here; the pixel and channel cursor is taken from it on each
+			// call.
 			position += toRead;
 			return toRead;
 		}
