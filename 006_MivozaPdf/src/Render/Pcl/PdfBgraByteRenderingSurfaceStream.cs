@@ -23,6 +23,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			while (count > 0)
 			{
+				if (count < 4 || position % 4 != 0)
+				{
+					int idx = (int)(position % 4);
+					buffer[offset] = bmap.Bitmap[position - idx + (idx == 0 ? 2 : idx == 2 ? 0 : idx)];
+					count--;
+					offset++;
+					position++;
+					continue;
+				}
+
 				// Source bytes 0 and 2 are swapped for each 4-byte pixel, while bytes 1 and 3 stay
 				// in place.
 				buffer[offset] = bmap.Bitmap[position + 2];
