@@ -29,6 +29,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			var isf = surface as PdfBgraIntRenderingSurface;
 
+			pixel = (int)(position / 4);
+			channel = (int)(position % 4);
+
 			while (count > 0)
 			{
 				buffer[offset] = (byte)((isf.Bitmap[pixel] >> shifts[channel]) & 0xff);
@@ -45,8 +48,8 @@ namespace Mivoza.Pdf.Render.Pcl
 				offset++;
 			}
 
-			// Only position moves here. The pixel and channel cursor never rewinds on Seek or on
-			// the reset inside WriteTo.
+			// Only position moves here. The pixel and channel cursor is derived from position at
+			// the start of each read, so Seek and the reset inside WriteTo rewind it.
 			position += toRead;
 			return toRead;
 		}
