@@ -19,13 +19,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			// The position is saved before writing and restored afterwards, so WriteTo does not
 			// disturb a reader's current position.
 			long osp = Position;
+			Position = 0;
 
 			while (csp-- > 0)
 			{
-				// Writes one row of width*4 bytes per pass. It writes the whole buffer even when
-				// Read returns fewer bytes.
-				Read(buffer, 0, buffer.Length);
-				stream.Write(buffer, 0, buffer.Length);
+				// Writes one row of width*4 bytes per pass. It writes only the bytes that
+				// Read returns.
+				int n = Read(buffer, 0, buffer.Length);
+				stream.Write(buffer, 0, n);
 			}
 
 			Position = osp;
