@@ -427,9 +427,9 @@ namespace Mivoza.Pdf.Render.Pcl
             if (gs.UseBackground)
             {
                 gs.ColorSpace.ConvertToRgb(gs.Background, 0, this.colorBuffer, 0);
-                // The background is fully opaque. Its alpha byte goes right after the last colour
-                // component, not always at index 3.
-                this.colorBuffer[gs.ColorSpace.ColorComponentCount] = 255;
+                // The background is fully opaque. After conversion to RGB its alpha byte goes at
+                // index 3.
+                this.colorBuffer[3] = 255;
 
                 if (ts.Type == PdfRenderingSurfaceType.GrayscaleByte || ts.ClearFile == 2)
                 {
