@@ -25,15 +25,20 @@ namespace Mivoza.Pdf.Render.Pcl
 				// Each output pixel is four bytes and each source pixel one, so output position 12
 				// maps to source index 3.
 				int index = (int)(m_Position / 4);
+				int channel = (int)(m_Position % 4);
 				while (count > 0)
 				{
 					// Repeats the gray value into three color channels and sets the fourth byte to
 					// 255, so each source pixel becomes four bytes.
-					buffer[offset] = buffer[offset + 1] = buffer[offset + 2] = surface.Bitmap[index];
-					buffer[offset + 3] = 255;
-					index++;
-					count -= 4;
-					offset += 4;
+					buffer[offset] = (channel == 3) ? (byte)255 : surface.Bitmap[index];
+					channel++;
+					if (channel == 4)
+					{
+						channel = 0;
+						index++;
+					}
+					count--;
+					offset++;
 				}
 				m_Position += numberOfBytes;
 				return numberOfBytes;
