@@ -168,6 +168,15 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (version == 0x74746366)
 			{
+				long ttcVersion = PdfNumberReader.ReadUInt(stream, this.buffer);
+				long numFonts = PdfNumberReader.ReadUInt(stream, this.buffer);
+				this.collection.SearchControl = new long[numFonts];
+
+				for (long i = 0; i < numFonts; i++)
+				{
+					this.collection.SearchControl[i] = PdfNumberReader.ReadUInt(stream, this.buffer);
+				}
+
 				return;
 			}
 
@@ -405,12 +414,16 @@ namespace Mivoza.Pdf.Render.Pcl
 											if (idRangeOffset[k] > 0)
 											{
 												int ndxa = ((idRangeOffset[k] + (k + 1) * 2) / 2
-													- (cnt + 1) + (l - startCode[k])
-													+ idDelta[k]) % 65536;
+													- (cnt + 1) + (l - startCode[k])) % 65536;
 
 												if (ndxa >= 0 && ndxa < idCollection.Length)
 												{
 													idVal = idCollection[ndxa];
+
+													if (idVal != 0)
+													{
+														idVal = (ushort)((idVal + idDelta[k]) % 65536);
+													}
 												}
 											}
 											else
