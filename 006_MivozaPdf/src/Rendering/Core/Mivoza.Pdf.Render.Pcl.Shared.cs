@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else if (image.BitsPerComponent == 2)
 			{
-				int length = (count + 3) / 4;
+				int length = (x % 4 + count + 3) / 4;
 				byte[] data = new byte[length];
 				position = y * rowLength + x / 4;
 				image.ImageStream.Position = position;
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					for (int i = 0; i < count; i++)
 					{
-						buffer[offset + 2 * i] = (byte)(((data[i / 4] >> (2 * (3 - i % 4))) & 3) * 85);
+						buffer[offset + 2 * i] = (byte)(((data[(x % 4 + i) / 4] >> (2 * (3 - (x % 4 + i) % 4))) & 3) * 85);
 						buffer[offset + 2 * i + 1] = 255;
 					}
 				}
@@ -587,13 +587,13 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					for (int i = 0; i < count; i++)
 					{
-						buffer[offset + i] = (byte)(((data[i / 4] >> (2 * (3 - i % 4))) & 3) * 85);
+						buffer[offset + i] = (byte)(((data[(x % 4 + i) / 4] >> (2 * (3 - (x % 4 + i) % 4))) & 3) * 85);
 					}
 				}
 			}
 			else if (image.BitsPerComponent == 4)
 			{
-				int length = (count + 1) / 2;
+				int length = (x % 2 + count + 1) / 2;
 				byte[] data = new byte[length];
 				position = y * rowLength + x / 2;
 				image.ImageStream.Position = position;
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					for (int i = 0; i < count; i++)
 					{
-						buffer[offset + 2 * i] = (byte)((data[i / 2] >> (4 * (1 - i % 2))) & 15);
+						buffer[offset + 2 * i] = (byte)((data[(x % 2 + i) / 2] >> (4 * (1 - (x % 2 + i) % 2))) & 15);
 						buffer[offset + 2 * i] = (byte)(buffer[offset + 2 * i] + (buffer[offset + 2 * i] << 4));
 						buffer[offset + 2 * i + 1] = 255;
 					}
@@ -611,7 +611,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				{
 					for (int i = 0; i < count; i++)
 					{
-						buffer[offset + i] = (byte)((data[i / 2] >> (4 * (1 - i % 2))) & 15);
+						buffer[offset + i] = (byte)((data[(x % 2 + i) / 2] >> (4 * (1 - (x % 2 + i) % 2))) & 15);
 						buffer[offset + i] = (byte)(buffer[offset + i] + (buffer[offset + i] << 4));
 					}
 				}
@@ -653,6 +653,9 @@ namespace Mivoza.Pdf.Render.Pcl
 				case 1:
 					rowLength = (image.Width + 7) / 8;
 					break;
+				case 2:
+					rowLength = (image.Width + 3) / 4;
+					break;
 				case 4:
 					rowLength = (image.Width + 1) / 2;
 					break;
@@ -670,6 +673,14 @@ namespace Mivoza.Pdf.Render.Pcl
 				image.ImageStream.Position = position;
 				image.ImageStream.Read(buffer, offset, 1);
 				buffer[offset] = (byte)((buffer[offset] >> (7 - x % 8)) & 1);
+				buffer[offset + 1] = 255;
+			}
+			else if (image.BitsPerComponent == 2)
+			{
+				position = y * rowLength + x / 4;
+				image.ImageStream.Position = position;
+				image.ImageStream.Read(buffer, offset, 1);
+				buffer[offset] = (byte)((buffer[offset] >> (2 * (3 - x % 4))) & 3);
 				buffer[offset + 1] = 255;
 			}
 			else if (image.BitsPerComponent == 4)
@@ -693,27 +704,40 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			if (image.BitsPerComponent == 1)
 			{
-				int length = (count + 7) / 8;
+				int length = (x % 8 + count + 7) / 8;
 				byte[] data = new byte[length];
 				position = y * rowLength + x / 8;
 				image.ImageStream.Position = position;
 				image.ImageStream.Read(data, 0, length);
 				for (int i = 0; i < count; i++)
 				{
-					buffer[offset + 2 * i] = (byte)((data[i / 8] >> (7 - i % 8)) & 1);
+					buffer[offset + 2 * i] = (byte)((data[(x % 8 + i) / 8] >> (7 - (x % 8 + i) % 8)) & 1);
 					buffer[offset + 2 * i + 1] = 255;
 				}
 			}
 			else if (image.BitsPerComponent == 4)
 			{
-				int length = (count + 1) / 2;
+				int length = (x % 2 + count + 1) / 2;
 				byte[] data = new byte[length];
 				position = y * rowLength + x / 2;
 				image.ImageStream.Position = position;
 				image.ImageStream.Read(data, 0, length);
 				for (int i = 0; i < count; i++)
 				{
-					buffer[offset + 2 * i] = (byte)((data[i / 2] >> (4 * (1 - i % 2))) & 15);
+					buffer[offset + 2 * i] = (byte)((data[(x % 2 + i) / 2] >> (4 * (1 - (x % 2 + i) % 2))) & 15);
+					buffer[offset + 2 * i + 1] = 255;
+				}
+			}
+			else if (image.BitsPerComponent == 2)
+			{
+				int length = (x % 4 + count + 3) / 4;
+				byte[] data = new byte[length];
+				position = y * rowLength + x / 4;
+				image.ImageStream.Position = position;
+				image.ImageStream.Read(data, 0, length);
+				for (int i = 0; i < count; i++)
+				{
+					buffer[offset + 2 * i] = (byte)((data[(x % 4 + i) / 4] >> (2 * (3 - (x % 4 + i) % 4))) & 3);
 					buffer[offset + 2 * i + 1] = 255;
 				}
 			}
@@ -792,9 +816,10 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				for (j = 0; j < componentCount; j++)
 				{
-					buffer[offset + i * componentCount + j] = data[i * componentCount + j];
+					components[j] = data[i * componentCount + j] / 255d;
 				}
-				buffer[offset + i * componentCount + j] = 255;
+				image.ColorSpace.ConvertToRgb(components, 0, buffer, offset + 4 * i);
+				buffer[offset + 4 * i + 3] = 255;
 			}
 		}
 	}
