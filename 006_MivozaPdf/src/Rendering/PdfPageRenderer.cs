@@ -173,7 +173,8 @@ namespace Mivoza.Pdf.Rendering
 			PdfRenderingSurface surface = settings.RenderingSurface;
 
 			// A black-and-white surface is not drawn on directly: the page is drawn in grey and
-			// later thresholded into that surface by the encoders.
+			// later thresholded into that surface: by the encoders for PNG and TIFF, otherwise
+			// right after drawing.
 			if (surface != null && surface.Type == PdfRenderingSurfaceType.BlackWhiteByte)
 			{
 				// create gray scale surface
@@ -201,6 +202,16 @@ namespace Mivoza.Pdf.Rendering
 			tileRenderer.PrintReference = _graphicRenderer;
 
 			tileRenderer.RenderSurface(surface, rect, settings, renderList, _page.Rotation);
+
+			if (settings.RenderingSurface != null && settings.RenderingSurface.Type == PdfRenderingSurfaceType.BlackWhiteByte
+				&& (stream == null || (pageImageFormat != PdfPageImageFormat.Png && pageImageFormat != PdfPageImageFormat.Tiff)))
+			{
+				// apply threshold filter (to black and white)
+				PdfBlackWhiteByteRenderingSurface blackWhiteSurface = settings.RenderingSurface as PdfBlackWhiteByteRenderingSurface;
+				blackWhiteSurface.BinarizationFilter.SearchControl(surface as PdfGrayscaleByteRenderingSurface, blackWhiteSurface);
+
+				surface = blackWhiteSurface;
+			}
 
 			// With no stream the result stays only on the surface, and only the size is returned.
 			if (stream != null)
