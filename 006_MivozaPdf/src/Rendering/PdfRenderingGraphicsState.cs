@@ -48,6 +48,7 @@ namespace Mivoza.Pdf.Rendering
 			_glyphContexts.AddRange(source.RegisterCommand);
 
 			_primaryMatrix = new PdfMatrix(source.UpdateReference);
+			_secondaryMatrix = new PdfMatrix();
 			_allocateNode = source._allocateNode;
 			_softMask = source._softMask;
 		}
