@@ -311,12 +311,22 @@ object imageRef = null;
 PdfMatrix imageInvMatrix = null;
 
 // Locking the node stops two threads from scaling the same image at once; the cache itself is only
-// written under its own lock.
+// read and written under its own lock.
 lock (node)
 
 {
 
-if (!this.renderingCache.TryGetValue(node, out imageRef))
+bool imageCached;
+
+lock (this.renderingCache)
+
+{
+
+imageCached = this.renderingCache.TryGetValue(node, out imageRef);
+
+}
+
+if (!imageCached)
 
 {
 
@@ -343,7 +353,13 @@ this.renderingCache[imageRef] = imageInvMatrix;
 
 
 // Read back from the cache even on a miss, so both paths take the inverse matrix the same way.
+lock (this.renderingCache)
+
+{
+
 imageInvMatrix = (PdfMatrix)this.renderingCache[imageRef];
+
+}
 
 }
 
@@ -365,7 +381,17 @@ lock (node)
 
 {
 
-if (!this.renderingCache.TryGetValue(node, out maskRef))
+bool maskCached;
+
+lock (this.renderingCache)
+
+{
+
+maskCached = this.renderingCache.TryGetValue(node, out maskRef);
+
+}
+
+if (!maskCached)
 
 {
 
@@ -391,7 +417,13 @@ this.renderingCache[maskRef] = maskInvMatrix;
 
 
 
+lock (this.renderingCache)
+
+{
+
 maskInvMatrix = (PdfMatrix)this.renderingCache[maskRef];
+
+}
 
 }
 
@@ -415,7 +447,17 @@ lock (node)
 
 {
 
-if (!this.renderingCache.TryGetValue(node, out imageMaskRef))
+bool imageMaskCached;
+
+lock (this.renderingCache)
+
+{
+
+imageMaskCached = this.renderingCache.TryGetValue(node, out imageMaskRef);
+
+}
+
+if (!imageMaskCached)
 
 {
 
@@ -464,7 +506,15 @@ this.renderingCache[imageMaskRef] = new object[] { imageMaskInvMatrix, maskMaskR
 
 
 
-object[] arr = (object[])this.renderingCache[imageMaskRef];
+object[] arr;
+
+lock (this.renderingCache)
+
+{
+
+arr = (object[])this.renderingCache[imageMaskRef];
+
+}
 
 
 
