@@ -121,12 +121,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             byte g = (byte)((color >> 8) & 0xff);
             byte b = (byte)(color & 0xff);
 
-            // Writes the bytes in the order r, g, b for each 3-byte pixel.
+            // Writes the bytes in the order b, g, r for each 3-byte pixel.
             for (int i = 0; i < _bitmap.Length; i += 3)
             {
-                this._bitmap[i] = r;
+                this._bitmap[i] = b;
                 this._bitmap[i + 1] = g;
-                this._bitmap[i + 2] = b;
+                this._bitmap[i + 2] = r;
             }
         }
 
