@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void Clear(int color)
         {
-            // color is read as 0xAARRGGBB. The four bytes are written in the order a, r, g, b at
+            // color is read as 0xAARRGGBB. The four bytes are written in the order b, g, r, a at
             // each pixel.
             byte a = (byte)((color >> 24) & 0xff);
             byte r = (byte)((color >> 16) & 0xff);
@@ -123,10 +123,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             for (int i = 0; i < _bitmap.Length; i += 4)
             {
-                this._bitmap[i] = a;
-                this._bitmap[i + 1] = r;
-                this._bitmap[i + 2] = g;
-                this._bitmap[i + 3] = b;
+                this._bitmap[i] = b;
+                this._bitmap[i + 1] = g;
+                this._bitmap[i + 2] = r;
+                this._bitmap[i + 3] = a;
             }
         }
 
