@@ -66,9 +66,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal override void AttachView(int x, int y, int width, int height)
 		{
 			hasAlphaChannel = false;
-			// Every call to AttachView resets the filter to Floyd-Steinberg dithering, so a filter
-			// set before re-attaching is lost.
-			binarizationFilter = new PdfFloydSteinbergDitheringFilter();
+			// The filter defaults to Floyd-Steinberg dithering, and a filter set before
+			// re-attaching is kept.
+			if(binarizationFilter == null)
+			{
+				binarizationFilter = new PdfFloydSteinbergDitheringFilter();
+			}
 
 			this.x = x;
 			this.y = y;
