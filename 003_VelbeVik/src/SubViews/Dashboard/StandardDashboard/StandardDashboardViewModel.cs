@@ -665,7 +665,7 @@ namespace VelbeVik.SubViews.Dashboard.StandardDashboard
                 // Trainings without a start are always kept. Dated ones are kept only if they
                 // start in the future. The grouping splits the two kinds.
                 var items = (await new Repository<TrainingItem>(uow).GetAll())
-                    .Where(t => !t.SessionStartUtc.HasValue || t.SessionStartUtc > DateTime.Now)
+                    .Where(t => !t.SessionStartUtc.HasValue || t.SessionStartUtc > DateTime.UtcNow)
                     .GroupBy(t => t.SessionStartUtc.HasValue)
                     .ToList();
 
