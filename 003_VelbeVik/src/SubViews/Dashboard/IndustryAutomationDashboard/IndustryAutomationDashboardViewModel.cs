@@ -311,7 +311,7 @@ namespace VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard
 				// Keeps trainings with no session start and those starting later than now; the
 				// GroupBy key is true for dated trainings and false for undated ones.
 				var grouped = trainings
-					.Where(t => t.SessionStartUtc == null || t.SessionStartUtc > DateTime.Now)
+					.Where(t => t.SessionStartUtc == null || t.SessionStartUtc > DateTime.UtcNow)
 					.GroupBy(t => t.SessionStartUtc != null)
 					.ToList();
 
