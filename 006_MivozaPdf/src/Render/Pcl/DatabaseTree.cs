@@ -606,8 +606,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			int[] weights = filter.AttachView;
 			int index = filter.AttachView[0];
 			int components = filter.ConnectSelection;
-			// Fixed-size scratch: a single filter span must not exceed 2048 pixels here.
-			byte[] pixels = new byte[components * 2048];
+			// Scratch holds a whole source row, enough for any span.
+			byte[] pixels = new byte[source.ClearFile * source.Width];
 			if (filter.TestNetwork)
 			{
 				offset += 4 * filter.ShowStream;
