@@ -133,10 +133,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void Clear(int color)
         {
-            // color is stored as the packed int, without reordering.
+            // color is read as 0xAARRGGBB and packed as B<<24 | G<<16 | R<<8 | A.
+            int pixel = ((color & 0xff) << 24) | (((color >> 8) & 0xff) << 16) | (((color >> 16) & 0xff) << 8) | ((color >> 24) & 0xff);
             for (int i = 0; i < _bitmap.Length; i += 1)
             {
-                this._bitmap[i] = color;
+                this._bitmap[i] = pixel;
             }
         }
 
