@@ -31,9 +31,11 @@ namespace Mivoza.Pdf.Render.Pcl
 				int numberOfBytes = (int)Math.Min((m_Size - m_Position), count);
 				count = numberOfBytes;
 				PdfRgbaIntRenderingSurface surface = m_RenderingSurface as PdfRgbaIntRenderingSurface;
+				m_DestinationIndex = (int)(m_Position / 4);
+				m_SourceIndex = (int)(m_Position % 4);
 				while(count > 0)
 				{
-					// m_SourceIndex and m_DestinationIndex persist between calls, so a read may
+					// m_SourceIndex and m_DestinationIndex are taken from m_Position, so a read may
 					// end partway through a pixel and the next call resumes there.
 					buffer[offset] = (byte)((surface.Bitmap[m_DestinationIndex] >> m_RightShiftFactors[m_SourceIndex]) & 0xFF);
 					m_SourceIndex++;
