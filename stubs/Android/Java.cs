@@ -202,12 +202,20 @@ namespace Java.Net
 			_request.Headers.TryAddWithoutValidation(key, value);
 		}
 
-		// As on Android, an error status does not fail the connect.
+		// As on Android, an error status does not fail the connect; a host that can't be resolved or reached does.
 		public async Task ConnectAsync()
 		{
 			try
 			{
 				_response = await Client.SendAsync(_request, HttpCompletionOption.ResponseHeadersRead);
+			}
+			catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.NameResolutionError)
+			{
+				throw new UnknownHostException(e.Message, e);
+			}
+			catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.ConnectionError)
+			{
+				throw new ConnectException(e.Message, e);
 			}
 			catch (HttpRequestException e)
 			{
@@ -236,6 +244,20 @@ namespace Java.Net
 	public enum HttpStatus
 	{
 		Partial = 206
+	}
+
+	public class UnknownHostException : Java.IO.IOException
+	{
+		public UnknownHostException(string message, Exception inner = null) : base(message, inner)
+		{
+		}
+	}
+
+	public class ConnectException : Java.IO.IOException
+	{
+		public ConnectException(string message, Exception inner = null) : base(message, inner)
+		{
+		}
 	}
 }
 

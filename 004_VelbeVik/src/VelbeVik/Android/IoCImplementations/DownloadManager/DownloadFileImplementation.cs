@@ -228,8 +228,9 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
         }
 
         /// <summary>
-        /// Retries an IOException after one second with no limit, except a FileNotFoundException,
-        /// which ends the download as Failed.
+        /// Retries an IOException after one second until cancelled, except a FileNotFoundException,
+        /// or a host that can't be resolved or reached before any byte arrived, which ends the
+        /// download as Failed.
         /// </summary>
         public async void StartDownloadFile()
         {
@@ -245,7 +246,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
 
                 var failed = false;
 
-                while (!downloaded)
+                while (!downloaded && !_cancel)
                 {
                     try
                     {
@@ -286,13 +287,15 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                         // An IOException may come from missing storage access, so permission is
                         // requested from the current activity. A FileNotFoundException (an error
                         // status from the server, or a file that can't be opened) ends the download
-                        // as Failed; other exceptions are retried.
+                        // as Failed, as does an unreachable server before any byte arrived; other
+                        // exceptions are retried.
                         if (ContextCompat.CheckSelfPermission(_context, Manifest.Permission.WriteExternalStorage) == Permission.Denied || ContextCompat.CheckSelfPermission(_context, Manifest.Permission.ReadExternalStorage) == Permission.Denied)
                         {
                             ActivityCompat.RequestPermissions(Platform.CurrentActivity, _permissions, StoragePermissionsRequestId);
                         }
 
-                        if (e is Java.IO.FileNotFoundException)
+                        if (e is Java.IO.FileNotFoundException ||
+                            _bytesReceived == 0 && (e is Java.Net.UnknownHostException || e is Java.Net.ConnectException))
                         {
                             Status = DownloadFileStatus.Failed;
                             break;
