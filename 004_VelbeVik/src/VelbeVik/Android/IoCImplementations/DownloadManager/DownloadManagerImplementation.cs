@@ -66,7 +66,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
 
         public void AbortAll()
         {
-            foreach (var downloadFile in Queue)
+            foreach (var downloadFile in new List<IDownloadFile>(Queue))
                 Abort(downloadFile);
         }
 
