@@ -193,7 +193,7 @@ namespace App1.IoCImplementations.Renderers
 				double height = b - t;
 				var lineHeight = Control.TextSize * Control.LineSpacingMultiplier + Control.LineSpacingExtra;
 				var lines = (int)((height + lineHeight - Control.TextSize) / lineHeight);
-				if (height > 0 && t > 0 && b > 0 && lines >= 0)
+				if (height > 0 && t >= 0 && b > 0 && lines >= 0)
 				{
 					Control.SetMaxLines(lines);
 				}
