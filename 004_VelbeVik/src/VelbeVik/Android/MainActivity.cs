@@ -511,11 +511,13 @@ namespace VelbeVik.Android
 				cursor = resolver.Query(uri, null, null, null, null);
 				if (cursor != null)
 				{
-					// If the _display_name column is missing, the index is -1 and GetString is
-					// expected to throw. The cursor is still closed by the finally block.
+					// If the _display_name column is missing or the cursor is empty, the name
+					// falls through to empty. The cursor is still closed by the finally block.
 					int nameIndex = cursor.GetColumnIndex("_display_name");
-					cursor.MoveToFirst();
-					return cursor.GetString(nameIndex);
+					if (nameIndex >= 0 && cursor.MoveToFirst())
+					{
+						return cursor.GetString(nameIndex);
+					}
 				}
 			}
 			finally
@@ -544,7 +546,7 @@ namespace VelbeVik.Android
 						{
 							index = cursor.GetColumnIndex("_display_name");
 						}
-						result = cursor.GetString(index);
+						result = index >= 0 ? cursor.GetString(index) : null;
 						if (result != null)
 						{
 							uri = global::Android.Net.Uri.Parse(result);
