@@ -53,6 +53,7 @@ namespace App1.IoCImplementations.DownloadManager
         private DownloadFileStatus _status;
         private float _totalBytesExpected;
         private float _totalBytesWritten;
+        private long _bytesReceived;
         private DateTime _lastDateTime = DateTime.MinValue;
         private string _downloadManagerTitleLabel;
         private string _downloadManagerContentTitleLabel;
@@ -268,18 +269,19 @@ namespace App1.IoCImplementations.DownloadManager
                         if (failed)
                         {
                             // After a failure, the request asks the server to resume from the
-                            // bytes already counted. Example: 5000 written gives "bytes=5000-".
-                            urlConnection.SetRequestProperty("Range", $"bytes={(int)TotalBytesWritten}-");
+                            // bytes already received. Example: 5000 received gives "bytes=5000-".
+                            urlConnection.SetRequestProperty("Range", $"bytes={_bytesReceived}-");
                         }
                         urlConnection.Connect();
                         // Appends only when the server honoured the range request.
                         var append = failed && (urlConnection as HttpURLConnection)?.ResponseCode == HttpStatus.Partial;
                         if (!append)
                         {
+                            _bytesReceived = 0;
                             TotalBytesWritten = 0;
                         }
                         TotalBytesExpected = append && urlConnection.ContentLength >= 0
-                            ? TotalBytesWritten + urlConnection.ContentLength
+                            ? _bytesReceived + urlConnection.ContentLength
                             : urlConnection.ContentLength;
                         using (var iStream = new BufferedInputStream(urlConnection.InputStream))
                         using (var oStream = new FileOutputStream(DestinationPath, append))
@@ -369,7 +371,8 @@ namespace App1.IoCImplementations.DownloadManager
                         }
 
                         await outputStream.WriteAsync(buffer, 0, readCount);
-                        TotalBytesWritten += readCount;
+                        _bytesReceived += readCount;
+                        TotalBytesWritten = _bytesReceived;
                     }
                     catch (Java.Lang.ArrayIndexOutOfBoundsException)
                     {
