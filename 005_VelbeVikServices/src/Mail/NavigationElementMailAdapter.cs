@@ -25,7 +25,7 @@ namespace VelbeVik.Services.Mail
             _builder = new StringBuilder();
         }
         
-        public string Title => _element.Title;
+        public string Title => _element?.Title;
 
         public string FormatBody(ITextFormatter formatter)
         {
