@@ -51,9 +51,9 @@ namespace VelbeVik.Tests.Jobs
         private static void Type(AndroidHost host, string text) => Tree(host.MainPage).OfType<DashboardTopBar>().Single().SearchHeader.SetText(text);
 
         /// <summary>
-        /// The menu's search: a term lists the stored products, content and documents that hold it; online, the
-        /// sub-products group counts the backend's hits and opens them; a term that nothing holds shows the "no results"
-        /// placeholder; an empty term lists nothing.
+        /// The menu's search: a term lists the stored products, content and documents that hold it (a "-" word leaves out
+        /// those that hold that word); online, the sub-products group counts the backend's hits and opens them; a term
+        /// that nothing holds shows the "no results" placeholder; an empty term lists nothing.
         /// </summary>
         [Fact]
         public void SearchListsLocalAndOnlineHits()
@@ -83,6 +83,12 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => AppSession.BoundModel is PortfolioDraftViewModel && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "no new portfolio");
             ((PortfolioDraftViewModel)AppSession.BoundModel).SavePortfolioCommand.Execute(new PortfolioDraftItem { Name = "Found" });
             Assert.True(host.RunUntil(() => AppSession.BoundModel == search && !navigator.IsBusy, TimeSpan.FromSeconds(30)), "not back in the search");
+
+            // A leading "-" excludes a word: the same term without the brochure.
+            online = null;
+            Type(host, "-brochure switch");
+            Assert.True(host.RunUntil(() => online != null, TimeSpan.FromSeconds(30)), "no search");
+            Assert.Equal(new[] { "Switches", "Wall switch", "Water treatment" }, Hits());
 
             online = null;
             Type(host, "zzzz");
