@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using Android.App;
 using Android.Content;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
+using Firebase.Messaging;
 using Newtonsoft.Json;
 using Stubs.Android;
 using Stubs.AndroidHost;
+using VelbeVik.Android.NativeServices;
 using VelbeVik.Controls.BasicControls;
 using VelbeVik.Controls.ControlsBase;
 using VelbeVik.Controls.WebinarsAndCaseStudy;
@@ -30,6 +33,7 @@ using VelbeVik.Tests.FirstRun;
 using Xamarin.Forms;
 using Xunit;
 using static VelbeVik.SubViews.StickyHeader.StickyHeaderViewModelBase;
+using Application = Android.App.Application;
 
 namespace VelbeVik.Tests.Jobs
 {
@@ -97,7 +101,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J31: the menu's Notifications opens the inbox with the "new" section and one per notification category of the
         /// backend's news; a category lists its notification. A tapped push (a mass notification's extras, delivered to the
-        /// running app) pops out with its title, message and link.
+        /// running app) pops out with its title, message and link. A push that arrives (Firebase's) is posted to the
+        /// system's shade under its id and pops out.
         /// </summary>
         [Fact]
         public void NotificationsListTheInboxAndAPushPopsOut()
@@ -118,6 +123,13 @@ namespace VelbeVik.Tests.Jobs
             Assert.True(host.RunUntil(() => (Page.Content as PopOutLayout)?.PopOutView?.BindingContext is NotificationPopOutContext, TimeSpan.FromSeconds(30)), "no pop-out");
             var popOut = (NotificationPopOutContext)((PopOutLayout)Page.Content).PopOutView.BindingContext;
             Assert.Equal(("Price update", "New prices from January.", "Price list", "https://news.example/prices"), (popOut.Title, popOut.Message, popOut.UrlTitle, popOut.UrlLink));
+
+            string Push(int id, string title) => $"<n type=\"MassNotification\"><id>{id}</id><title>{title}</title><msg>Now in stock.</msg></n>";
+            bool PopsOut(string title) => host.RunUntil(() => (Page.Content as PopOutLayout)?.PopOutView?.BindingContext is NotificationPopOutContext { Title: var shown } && shown == title, TimeSpan.FromSeconds(30));
+            var shade = ((NotificationManager)Application.Context.GetSystemService(Context.NotificationService)).Active;
+            new ConnectFirebaseMessagingService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["xml"] = Push(7, "Pump A") }));
+            Assert.True(PopsOut("Pump A"), "no pop-out for the Firebase push");
+            Assert.Equal("Pump A: Now in stock.", shade.GetValueOrDefault(7)?.ToString());
         }
 
         /// <summary>
