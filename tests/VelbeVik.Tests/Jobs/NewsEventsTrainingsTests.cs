@@ -101,8 +101,8 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>
         /// J31: the menu's Notifications opens the inbox with the "new" section and one per notification category of the
         /// backend's news; a category lists its notification. A tapped push (a mass notification's extras, delivered to the
-        /// running app) pops out with its title, message and link. A push that arrives (Firebase's) is posted to the
-        /// system's shade under its id and pops out.
+        /// running app) pops out with its title, message and link. A push that arrives (Firebase's, Pushy's) is posted to the
+        /// system's shade under its id and pops out; two Pushy pushes both stay in the shade.
         /// </summary>
         [Fact]
         public void NotificationsListTheInboxAndAPushPopsOut()
@@ -130,6 +130,10 @@ namespace VelbeVik.Tests.Jobs
             new ConnectFirebaseMessagingService().OnMessageReceived(new RemoteMessage(new Dictionary<string, string> { ["xml"] = Push(7, "Pump A") }));
             Assert.True(PopsOut("Pump A"), "no pop-out for the Firebase push");
             Assert.Equal("Pump A: Now in stock.", shade.GetValueOrDefault(7)?.ToString());
+            new PushyReceiver().OnReceive(Application.Context, new Intent("pushy.me").PutExtra("xml", Push(8, "Pump B")));
+            new PushyReceiver().OnReceive(Application.Context, new Intent("pushy.me").PutExtra("xml", Push(9, "Pump C")));
+            Assert.True(PopsOut("Pump C"), "no pop-out for the Pushy push");
+            Assert.Equal(new[] { "Pump B: Now in stock.", "Pump C: Now in stock." }, new[] { 8, 9 }.Select(id => shade.GetValueOrDefault(id)?.ToString()));
         }
 
         /// <summary>
