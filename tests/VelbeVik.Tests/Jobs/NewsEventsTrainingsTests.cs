@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
@@ -198,6 +199,7 @@ namespace VelbeVik.Tests.Jobs
         /// trainings in the user's language. A training's details (a modal) show its prerequisites; Register reaches the
         /// backend, which keeps the registration, the user's profile holds it and, once the user has read the alert, the
         /// button offers Unregister, also when the learning center is opened again; Unregister takes it back at the backend.
+        /// A double tap on Register gives one success alert: the second tap, while the first is on its way, is told it failed.
         /// </summary>
         [Fact]
         public void TrainingsListAndRegisterAndDeregisterAtTheBackend()
@@ -218,18 +220,21 @@ namespace VelbeVik.Tests.Jobs
                 Assert.Equal(new[] { "Electrical installation licence", "Safety training" }, details.Prerequisites);
                 return details.TrainingViewItem;
             }
-            // the button, then OK on the alert that tells the outcome
-            void Press(TrainingViewItem training, string outcome)
+            // OK on the alert that tells the outcome of a tap, once the tap is done
+            void Answer(Task tapped, string outcome)
             {
-                var tapped = training.TrainingButtonRegistrationAction();
                 Assert.True(host.RunUntil(() => AndroidSystem.Dialogs.Any(d => d.Message == outcome.Localize()), TimeSpan.FromSeconds(30)), "no alert " + outcome);
                 AndroidSystem.Dialogs.Single(d => d.Message == outcome.Localize()).Answer("OK");
                 host.Wait(tapped);
             }
+            void Press(TrainingViewItem training, string outcome) => Answer(training.TrainingButtonRegistrationAction(), outcome);
 
             var t2 = Open();
             Assert.False(t2.IsUserRegistered);
-            Press(t2, "Trainings_RegisterSuccessAndEmailSent");
+            // a double tap: the second tap comes while the first one's registration is on its way
+            var first = t2.TrainingButtonRegistrationAction();
+            Press(t2, "Trainings_RegisterError");
+            Answer(first, "Trainings_RegisterSuccessAndEmailSent");
             Assert.True(t2.IsUserRegistered);
             Assert.Contains("T-2", Registrations());
             Assert.Contains("T-2", Resolver.Resolve<ITrainingService>().GetUserTraining());
