@@ -211,7 +211,8 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// J46: a user in Mexico, once the first download has ended and the app has run for three minutes (the update
-        /// prompt's timer), is asked to get the newer version that the backend's configuration names; its button opens
+        /// prompt's timer), is asked to get the newer version that the backend's configuration names (not while running a
+        /// newer one, 10.0 against 1.1); its button opens
         /// the configured address. Once this version has been used long enough and this launch for three minutes (its
         /// timer's clock), the rate prompt asks; Rate opens the app's page in the store.
         /// </summary>
@@ -234,6 +235,17 @@ namespace VelbeVik.Tests.Jobs
                 var update = (ITimer)typeof(UpdateAppRequestService).GetField("_timer", BindingFlags.NonPublic | BindingFlags.Instance)
                     .GetValue(Resolver.Resolve<IUpdateAppRequestService>());
                 update.TotalTimeInSeconds = 200;
+                // Running a newer version (10.0) than the configuration's 1.1, the user is not asked.
+                AndroidSystem.VersionName = "10.0";
+                try
+                {
+                    update.Tick();
+                    Assert.False(host.RunUntil(() => AndroidSystem.Dialogs.Any(d => d.Title == "ChinaPopup_Title"), TimeSpan.FromSeconds(3)), "asked to update 10.0 to 1.1");
+                }
+                finally
+                {
+                    AndroidSystem.VersionName = "1.0";
+                }
                 update.Tick();
                 host.Answer("ChinaPopup_Title", "ChinaPopup_GetTheApp");
                 Assert.True(host.RunUntil(() => opened != null, Minute), "the update's address was not opened");
