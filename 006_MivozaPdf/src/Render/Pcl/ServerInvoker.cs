@@ -923,9 +923,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.colorBuffer[1] = (byte)(node.Alpha * 255);
             }
 
-            // The image acts as a stencil painted in the node colour, clipped to the whole surface
-            // bounds rather than clipBounds.
-            MenuType.ReplaceFile(img, this.surface, this.surface.Bounds, imageMatrix, this.colorBuffer, 0, (int)(node.Alpha * 255));
+            // The image acts as a stencil painted in the node colour, within clipBounds.
+            MenuType.ReplaceFile(img, this.surface, this.clipBounds, imageMatrix, this.colorBuffer, 0, (int)(node.Alpha * 255));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
@@ -978,7 +977,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 this.colorBuffer[1] = (byte)(node.Alpha * 255);
             }
 
-            MenuType.ReplaceFile(gImg, this.surface, this.surface.Bounds, ctmImage, this.colorBuffer, 0, (int)(node.Alpha * 255));
+            MenuType.ReplaceFile(gImg, this.surface, this.clipBounds, ctmImage, this.colorBuffer, 0, (int)(node.Alpha * 255));
 
             EndGroup(node.SoftMask, node.BlendMode);
         }
