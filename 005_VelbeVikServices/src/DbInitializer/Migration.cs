@@ -33,20 +33,13 @@ namespace VelbeVik.Services.DbInitializer
         /// </summary>
         public async Task Apply()
         {
-            try
+            if (Action == null)
             {
-                if (Action == null)
-                {
-                    return;
-                }
+                return;
+            }
 
-                Action.Start();
-                await Action;
-            }
-            catch (System.Exception)
-            {
-                throw;
-            }
+            Action.Start();
+            await Action;
         }
     }
 }

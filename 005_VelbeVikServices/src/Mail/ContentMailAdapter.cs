@@ -16,18 +16,15 @@ namespace VelbeVik.Services.Mail
         /// </summary>
         private readonly NavigationElementMailAdapter _inner;
 
-        private readonly bool _hasNavigationElement;
-
         public ContentMailAdapter(ContentItem.ContentItem contentItem, INavigationElementService navigationElementService)
         {
             // Get may return null when the key is missing; the inner adapter then writes an empty
             // body and Title is empty.
             var navigationElement = navigationElementService.Get(contentItem.Key);
-            _hasNavigationElement = navigationElement != null;
             _inner = new NavigationElementMailAdapter(navigationElement, navigationElementService);
         }
 
-        public string Title => _hasNavigationElement ? _inner.Title : Empty;
+        public string Title => _inner.Title;
 
         public string FormatBody(ITextFormatter formatter)
         {

@@ -25,7 +25,7 @@ namespace VelbeVik.Services.Mail
             _builder = new StringBuilder();
         }
         
-        public string Title => _element?.Title;
+        public string Title => _element == null ? string.Empty : _element.Title;
 
         public string FormatBody(ITextFormatter formatter)
         {

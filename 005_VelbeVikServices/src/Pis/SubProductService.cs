@@ -197,23 +197,24 @@ namespace VelbeVik.Services.Pis
 
                 // The write goes through the update-copy unit of work rather than the one the rows
                 // were read with.
-                using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
+                async Task Write()
                 {
-                    var subProductRepo = new Repository<SubProductData>(uow);
-                    data.FillWith(subProduct);
-                    await subProductRepo.Update(data);
-                }
-
-                var localImageId = await _imageService.StoreImage(subProduct, ctx);
-                if (!Equals(localImageId, subProduct.LocalImageId))
-                {
-                    subProduct.LocalImageId = localImageId;
                     using (var uow = _unitOfWorkFactory.CreateForUpdateCopy())
                     {
                         var subProductRepo = new Repository<SubProductData>(uow);
                         data.FillWith(subProduct);
                         await subProductRepo.Update(data);
                     }
+                }
+
+                await Write();
+
+                // The row is written again only when the stored image's id changed.
+                var localImageId = await _imageService.StoreImage(subProduct, ctx);
+                if (!Equals(localImageId, subProduct.LocalImageId))
+                {
+                    subProduct.LocalImageId = localImageId;
+                    await Write();
                 }
             }
             catch (Exception)

@@ -347,6 +347,15 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private byte[] Decrypt(byte[] data, int offset, int count, int key, int skipCount)
         {
+            // A negative skip count (lenIV -1) marks bytes that are not encrypted: they are copied
+            // as they are.
+            if (skipCount < 0)
+            {
+                byte[] plain = new byte[count];
+                Array.Copy(data, offset, plain, 0, count);
+                return plain;
+            }
+
             byte[] temp = new byte[count - skipCount];
             int c1 = 52845;
             int c2 = 22719;
@@ -710,14 +719,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (valueLength < 0 || valueLength < lenIV || valueLength > dataLength - position)
                 return;
 
-            byte[] dataBytes;
-            if (lenIV < 0)
-            {
-                dataBytes = new byte[valueLength];
-                Array.Copy(data, position, dataBytes, 0, valueLength);
-            }
-            else
-                dataBytes = Decrypt(data, position, valueLength, 4330, lenIV);
+            byte[] dataBytes = Decrypt(data, position, valueLength, 4330, lenIV);
 
             subroutines[keyLength] = dataBytes;
 
@@ -771,14 +773,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (readLen < 0 || readLen < lenIV || readLen > dataLength - position)
                 return;
 
-            byte[] dataBytes;
-            if (lenIV < 0)
-            {
-                dataBytes = new byte[readLen];
-                Array.Copy(data, position, dataBytes, 0, readLen);
-            }
-            else
-                dataBytes = Decrypt(data, position, readLen, 4330, lenIV);
+            byte[] dataBytes = Decrypt(data, position, readLen, 4330, lenIV);
 
             charStrings[key] = dataBytes;
 

@@ -266,7 +266,8 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
 
                             // The file is appended to only when the server answered the range
                             // request with 206; a full answer rewrites it from the start.
-                            if (!(connection is Java.Net.HttpURLConnection http && http.ResponseCode == Java.Net.HttpStatus.Partial))
+                            var append = failed && (connection as Java.Net.HttpURLConnection)?.ResponseCode == Java.Net.HttpStatus.Partial;
+                            if (!append)
                             {
                                 _bytesReceived = 0;
                             }
@@ -275,7 +276,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
 
                             using (Java.IO.InputStream iStream = new Java.IO.BufferedInputStream(connection.InputStream))
                             {
-                                using (Java.IO.FileOutputStream oStream = new Java.IO.FileOutputStream(DestinationPath, _bytesReceived > 0))
+                                using (Java.IO.FileOutputStream oStream = new Java.IO.FileOutputStream(DestinationPath, append))
                                 {
                                     success = await CopyStreams(iStream, oStream, serviceHandler);
                                 }
