@@ -304,8 +304,7 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
                 builder.Append("&uid=" + WebUtility.UrlEncode(AuthenticationManagerGateway.AuthenticatedUserId));
             }
 
-            var url = builder.ToString();
-            return url;
+            return builder.ToString();
         }
 
         private string GetUserLoggedInfoString()
