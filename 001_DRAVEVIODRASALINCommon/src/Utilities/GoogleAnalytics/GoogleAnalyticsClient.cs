@@ -208,8 +208,8 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
 
             // Queue time in ms since the item was tracked, e.g. 1.5 s ago gives qt=1500. It is
             // clamped so Convert.ToInt32 cannot overflow.
-            var t = DateTime.UtcNow - data.Time;
-            var milliseconds = t.TotalMilliseconds;
+            var queueTime = DateTime.UtcNow - data.Time;
+            var milliseconds = queueTime.TotalMilliseconds;
             if (milliseconds > int.MaxValue) milliseconds = int.MaxValue;
 
             var qt = Convert.ToInt32(milliseconds).ToString();
