@@ -34,10 +34,10 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel.Model.News
                 return;
             }
 
-            var md5Hasher = new UTF8Encoding();
+            var utf8Encoding = new UTF8Encoding();
             // The Id is the lowercased MD5 of the UTF-8 bytes of SourceLink followed directly by
             // ThumbnailLink, so changing either link changes the Id.
-            Id = hashProvider.GetMd5Hash(md5Hasher.GetBytes(SourceLink + ThumbnailLink)).ToLower();
+            Id = hashProvider.GetMd5Hash(utf8Encoding.GetBytes(SourceLink + ThumbnailLink)).ToLower();
         }
 
         public string Id { get; set; }
