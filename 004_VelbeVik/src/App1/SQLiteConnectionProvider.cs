@@ -48,8 +48,7 @@ namespace App1
         /// </summary>
         protected override string GetDatabaseFilePath(string databaseName)
         {
-            var datasource = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), databaseName);
-            return datasource;
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), databaseName);
         }
     }
 }

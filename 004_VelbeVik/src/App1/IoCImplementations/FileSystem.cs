@@ -114,8 +114,7 @@ namespace App1.IoCImplementations
 
 		public long GetFileSize(string filename)
 		{
-			var fileInfo = new FileInfo(filename);
-			return fileInfo.Length;
+			return new FileInfo(filename).Length;
 		}
 
 		public System.IO.Stream OpenGZipStream(System.IO.Stream stream, bool compress)

@@ -23,8 +23,7 @@ namespace App1.IoCImplementations
 			UserAgent = "User-Agent: Mozilla/5.0 (iPad; U;) AppleWebKit/531.21.10 (KHTML, like Gecko) Mobile/7B405";
 			using (var webView = new WebView(Application.Context))
 			{
-				var userAgentMobileBrowser = webView.Settings.UserAgentString;
-				UserAgent = userAgentMobileBrowser + " VelbeVik";
+				UserAgent = webView.Settings.UserAgentString + " VelbeVik";
 			}
 			_previousCheckTime = DateTime.MinValue;
 		}

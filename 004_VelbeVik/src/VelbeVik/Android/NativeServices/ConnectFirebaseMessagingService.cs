@@ -144,7 +144,6 @@ namespace VelbeVik.Android.NativeServices
         {
             try
             {
-                var authToken = token;
                 // Resolution is retried on every call until it succeeds. After that the service is
                 // cached for the life of the process.
                 _notificationService ??= ResolveNotificationService();
@@ -154,7 +153,7 @@ namespace VelbeVik.Android.NativeServices
                     throw new Exception("Unable to resolve INotificationServiceProxy");
                 }
 
-                await _notificationService.UpdatePushToken(authToken, provider);
+                await _notificationService.UpdatePushToken(token, provider);
             }
             catch (Exception exception)
             {

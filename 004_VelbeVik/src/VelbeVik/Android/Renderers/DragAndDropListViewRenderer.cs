@@ -98,8 +98,7 @@ namespace VelbeVik.Android.Renderers
         {
             // Count includes header and footer rows, so they are subtracted to leave the data
             // items only.
-            var itemsCount = Control.Count - Control.HeaderViewsCount - Control.FooterViewsCount;
-            return itemsCount;
+            return Control.Count - Control.HeaderViewsCount - Control.FooterViewsCount;
         }
 
         private void OnTouch(object sender, TouchEventArgs touchEventArgs)

@@ -93,8 +93,7 @@ namespace VelbeVik.Android.Renderers
                     }
                     else
                     {
-                        var tf = _label.IsChinese ? FaceCn : Face;
-                        Control.Typeface = tf;
+                        Control.Typeface = _label.IsChinese ? FaceCn : Face;
                     }
 
                     switch (_label.Ellipsis)

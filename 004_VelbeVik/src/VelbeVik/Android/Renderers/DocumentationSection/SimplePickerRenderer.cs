@@ -76,8 +76,7 @@ namespace VelbeVik.Android.Renderers.DocumentationSection
                 }
                 else
                 {
-                    var face = Face;
-                    Control.Typeface = face;
+                    Control.Typeface = Face;
                 }
             }
         }
