@@ -57,7 +57,7 @@ namespace App1.IoCImplementations
 
 		public string GetVersion()
 		{
-			return ((Context)Context).PackageManager
+			return Context.PackageManager
 				.GetPackageInfo(Application.Context.PackageName, 0).VersionName;
 		}
 
@@ -90,7 +90,7 @@ namespace App1.IoCImplementations
 
 		internal static string GetVersionS()
 		{
-			return ((Context)Context).PackageManager
+			return Context.PackageManager
 				.GetPackageInfo(Application.Context.PackageName, 0).VersionName;
 		}
 

@@ -389,7 +389,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                         var message = serviceHandler.ObtainMessage();
                         var bundle = new Bundle();
                         bundle.PutInt("ID", Id);
-                        bundle.PutInt("PROGRESS", (int)currentPercent);
+                        bundle.PutInt("PROGRESS", currentPercent);
                         bundle.PutString("FILENAME", FileName);
                         message.Data = bundle;
                         serviceHandler.SendMessage(message);
