@@ -26,10 +26,10 @@ namespace App1.IoCImplementations
 
         private static string GetSetting(string key)
         {
-            var coded = new SettingsHelper();
+            var settingsHelper = new SettingsHelper();
             try
             {
-                return coded.GetByKey(key);
+                return settingsHelper.GetByKey(key);
             }
             catch (Exception)
             {
