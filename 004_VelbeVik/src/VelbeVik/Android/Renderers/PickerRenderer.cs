@@ -37,11 +37,11 @@ namespace VelbeVik.Android.Renderers
         void IPickerRenderer.OnClick()
         {
             Context context;
-            var currentFocus = Context as Activity; // Activity isn't immediately returned on modals
+            var activity = Context as Activity; // Activity isn't immediately returned on modals
             // A finishing activity can't host the dialog, so the current activity from
             // Xamarin.Essentials is used instead.
-            if (currentFocus != null)
-                context = !currentFocus.IsFinishing ? Context : GetCurrentActivity();
+            if (activity != null)
+                context = !activity.IsFinishing ? Context : GetCurrentActivity();
             else
                 context = GetCurrentActivity();
 
