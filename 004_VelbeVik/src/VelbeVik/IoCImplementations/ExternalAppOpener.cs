@@ -108,8 +108,8 @@ namespace VelbeVik.IoCImplementations
 
         public Task OpenUri(string uri)
         {
-            var urlCase = Uri.Parse(uri);
-            var intent = new Intent(Intent.ActionView, urlCase);
+            var parsedUri = Uri.Parse(uri);
+            var intent = new Intent(Intent.ActionView, parsedUri);
             // With no app that can handle the URI, StartActivity throws; CanOpenUri checks this
             // first.
             _context.StartActivity(intent);
@@ -127,9 +127,9 @@ namespace VelbeVik.IoCImplementations
                     FileProvider.GetUriForFile(_context, _context.PackageName + ".fileprovider", file) :
                                Uri.FromFile(file);
             }
-            catch (System.Exception io)
+            catch (System.Exception exception)
             {
-                System.Console.WriteLine("ExternalAppOpener unable get uri from file: " + io);
+                System.Console.WriteLine("ExternalAppOpener unable get uri from file: " + exception);
             }
             return uri;
         }
