@@ -34,9 +34,9 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
             return new DownloadFileImplementation(_context, url, headers, destinationPath, visibleDownloadNotification);
         }
 
-        public void Start(IDownloadFile i)
+        public void Start(IDownloadFile downloadFile)
         {
-            if (i is DownloadFileImplementation file)
+            if (downloadFile is DownloadFileImplementation file)
             {
                 // StartDownloadFile is async void, so this task finishes at its first await and
                 // nothing from the download reaches this caller.
@@ -45,9 +45,9 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                     file.StartDownloadFile();
                 });
 
-                if (Queue is List<IDownloadFile> c)
+                if (Queue is List<IDownloadFile> queue)
                 {
-                    c.Add(file);
+                    queue.Add(file);
                 }
                 
                 // The manager stays subscribed until the file reaches a final status;
@@ -58,9 +58,9 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
             }
         }
 
-        public void Abort(IDownloadFile f)
+        public void Abort(IDownloadFile downloadFile)
         {
-            if (f is DownloadFileImplementation file)
+            if (downloadFile is DownloadFileImplementation file)
                 file.CancelDownload();
         }
 
@@ -70,15 +70,15 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                 Abort(downloadFile);
         }
 
-        public void PauseDownload(IDownloadFile f)
+        public void PauseDownload(IDownloadFile downloadFile)
         {
-            if (f is DownloadFileImplementation file)
+            if (downloadFile is DownloadFileImplementation file)
                 file.PauseDownload();
         }
 
-        public void ResumeDownload(IDownloadFile f)
+        public void ResumeDownload(IDownloadFile downloadFile)
         {
-            if (f is DownloadFileImplementation file)
+            if (downloadFile is DownloadFileImplementation file)
                 file.ResumeDownload();
         }
 
@@ -96,13 +96,13 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                         || file.Status == DownloadFileStatus.Error)
                     {
                         file.PropertyChanged -= FileOnPropertyChanged;
-                        if (Queue is List<IDownloadFile> c)
+                        if (Queue is List<IDownloadFile> queue)
                         {
-                            if (c.Contains(file))
+                            if (queue.Contains(file))
                             {
                                 try
                                 {
-                                    c.Remove(file);
+                                    queue.Remove(file);
                                 }
                                 catch (System.ArgumentOutOfRangeException)
                                 {
