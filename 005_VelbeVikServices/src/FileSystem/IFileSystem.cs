@@ -62,9 +62,9 @@ namespace VelbeVik.Services.FileSystem
         System.DateTime GetLastWriteTimeUtc(string filePath);
 
         /// <summary>
-        /// When ass is null, the implementation chooses which assembly to read from.
+        /// When assembly is null, the implementation chooses which assembly to read from.
         /// </summary>
-        Stream GetResourceStream(string name, Assembly ass = null);
+        Stream GetResourceStream(string name, Assembly assembly = null);
 
         string TempPath { get; }
 

@@ -142,13 +142,13 @@ namespace App1.IoCImplementations
 			return File.GetLastWriteTimeUtc(filePath);
 		}
 
-		public Stream GetResourceStream(string name, Assembly ass = null)
+		public Stream GetResourceStream(string name, Assembly assembly = null)
 		{
-			if (ass == null)
+			if (assembly == null)
 			{
-				ass = typeof(AppConstants).Assembly;
+				assembly = typeof(AppConstants).Assembly;
 			}
-			return ass.GetManifestResourceStream(name);
+			return assembly.GetManifestResourceStream(name);
 		}
 
 		public string TempPath { get; }
