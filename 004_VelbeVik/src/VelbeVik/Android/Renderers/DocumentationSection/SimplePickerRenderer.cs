@@ -51,10 +51,10 @@ namespace VelbeVik.Android.Renderers.DocumentationSection
 
                 if (element.FontSize2 != null)
                 {
-                    var s = element.FontSize2();
+                    var fontStyle = element.FontSize2();
                     // A weight not listed here leaves the typeface as it was, while size and
                     // spacing are still applied.
-                    switch (s.Weight)
+                    switch (fontStyle.Weight)
                     {
                         case FontStyle.FontWeight.Regular:
                             Control.Typeface = Face;
@@ -68,11 +68,11 @@ namespace VelbeVik.Android.Renderers.DocumentationSection
                             Control.Typeface = FaceLight;
                             break;
                     }
-                    Control.TextSize = (float)s.Size;
+                    Control.TextSize = (float)fontStyle.Size;
                     // SetLineSpacing takes a multiplier, so the line height is stated as a ratio
                     // of the size. For example, interline 24 at size 16 gives 1.5. A size of 0
                     // would give an infinite multiplier.
-                    Control.SetLineSpacing(0, (float)s.Interline / (float)s.Size);
+                    Control.SetLineSpacing(0, (float)fontStyle.Interline / (float)fontStyle.Size);
                 }
                 else
                 {
