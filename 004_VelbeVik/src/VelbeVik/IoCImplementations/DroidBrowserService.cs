@@ -26,19 +26,19 @@ namespace VelbeVik.IoCImplementations
             WasLastOpenUriRanWithTaskCompletionSource = taskCompletionSource != null;
             _loginTaskCompletionSource = taskCompletionSource;
 
-            var customTabsIntent = new CustomTabsIntent.Builder();
-            customTabsIntent.SetStartAnimations(CrossCurrentActivity.Current.Activity, global::Android.Resource.Animation.FadeIn,
+            var customTabsIntentBuilder = new CustomTabsIntent.Builder();
+            customTabsIntentBuilder.SetStartAnimations(CrossCurrentActivity.Current.Activity, global::Android.Resource.Animation.FadeIn,
                 0);
-            customTabsIntent.SetExitAnimations(CrossCurrentActivity.Current.Activity, 0,
+            customTabsIntentBuilder.SetExitAnimations(CrossCurrentActivity.Current.Activity, 0,
                 global::Android.Resource.Animation.FadeOut);
-            customTabsIntent.SetCloseButtonIcon(BitmapFactory.DecodeResource(activity.Resources, 17301560));
-            customTabsIntent.SetToolbarColor(Color.White.ToArgb());
-            var finalCustomTabsIntent = customTabsIntent.Build();
+            customTabsIntentBuilder.SetCloseButtonIcon(BitmapFactory.DecodeResource(activity.Resources, 17301560));
+            customTabsIntentBuilder.SetToolbarColor(Color.White.ToArgb());
+            var customTabsIntent = customTabsIntentBuilder.Build();
             // The tab is pinned to the package CustomTabsHelper picks. PossibleToOpenBrowserInApp
             // reports whether one was found.
-            finalCustomTabsIntent.Intent.SetPackage(packageName);
+            customTabsIntent.Intent.SetPackage(packageName);
 
-            finalCustomTabsIntent.LaunchUrl(activity, Uri.Parse(uri));
+            customTabsIntent.LaunchUrl(activity, Uri.Parse(uri));
         }
 
         public bool PossibleToOpenBrowserInApp => !string.IsNullOrEmpty(GetChromePackageName());
