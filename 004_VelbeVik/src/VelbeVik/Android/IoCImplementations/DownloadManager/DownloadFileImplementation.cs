@@ -27,7 +27,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
     public class DownloadFileImplementation : IDownloadFile
     {
         private const int StoragePermissionsRequestId = 10;
-        private const int NotificationIconResourceId = 2131492864;
+        private const int NotificationIconResourceId = Resource.Mipmap.icon;
         private readonly string[] _permissions = new string[] { Manifest.Permission.ReadExternalStorage, Manifest.Permission.WriteExternalStorage };
         private const string ChannelId = "VelbeVik - Download Manager";
         private readonly Context _context;
