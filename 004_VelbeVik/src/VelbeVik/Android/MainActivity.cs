@@ -290,15 +290,15 @@ namespace VelbeVik.Android
 		{
 			if (intent?.Extras != null)
 			{
-				if (intent.Extras.ContainsKey("DOWNLOADMANAGER"))
+				if (intent.Extras.ContainsKey(DownloadManagerHelper.OpenDownloadManagerKey))
 				{
 					await Resolver.Resolve<INavigator>().ShowRootView(NavigationTypeKey.DocumentsDownload);
 					return;
 				}
 
-				if (intent.Extras.ContainsKey("CANCEL"))
+				if (intent.Extras.ContainsKey(DownloadManagerHelper.CancelDownloadKey))
 				{
-					int downloadId = intent.Extras.GetInt("CANCEL");
+					int downloadId = intent.Extras.GetInt(DownloadManagerHelper.CancelDownloadKey);
 					IDownloadFile file = CrossDownloadManager.Current.Queue.FirstOrDefault(file => file.Id == downloadId);
 					if (file != null)
 					{
@@ -307,9 +307,9 @@ namespace VelbeVik.Android
 					return;
 				}
 
-				if (intent.Extras.ContainsKey("PAUSE"))
+				if (intent.Extras.ContainsKey(DownloadManagerHelper.PauseDownloadKey))
 				{
-					int downloadId = intent.Extras.GetInt("PAUSE");
+					int downloadId = intent.Extras.GetInt(DownloadManagerHelper.PauseDownloadKey);
 					IDownloadFile file = CrossDownloadManager.Current.Queue.FirstOrDefault(file => file.Id == downloadId);
 					if (file != null)
 					{
@@ -318,9 +318,9 @@ namespace VelbeVik.Android
 					return;
 				}
 
-				if (intent.Extras.ContainsKey("RESUME"))
+				if (intent.Extras.ContainsKey(DownloadManagerHelper.ResumeDownloadKey))
 				{
-					int downloadId = intent.Extras.GetInt("RESUME");
+					int downloadId = intent.Extras.GetInt(DownloadManagerHelper.ResumeDownloadKey);
 					IDownloadFile file = CrossDownloadManager.Current.Queue.FirstOrDefault(file => file.Id == downloadId);
 					if (file != null)
 					{

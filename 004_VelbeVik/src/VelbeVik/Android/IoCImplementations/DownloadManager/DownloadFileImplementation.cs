@@ -165,7 +165,7 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
 
             var resultIntent = new Intent(Application.Context, typeof(MainActivity));
 
-            resultIntent.PutExtra("DOWNLOADMANAGER", Id);
+            resultIntent.PutExtra(DownloadManagerHelper.OpenDownloadManagerKey, Id);
             resultIntent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.BroughtToFront | ActivityFlags.ReorderToFront);
 
             // Each PendingIntent gets its own request code. Intents that differ only in extras
@@ -210,19 +210,19 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
         private void InitializePendingIntents()
         {
             var cancelIntent = new Intent(Application.Context, typeof(MainActivity));
-            cancelIntent.PutExtra("CANCEL", Id);
+            cancelIntent.PutExtra(DownloadManagerHelper.CancelDownloadKey, Id);
             cancelIntent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.BroughtToFront | ActivityFlags.ReorderToFront);
 
             _cancelPendingIntent = PendingIntent.GetActivity(Application.Context, Id - 2, cancelIntent, PendingIntentFlags.UpdateCurrent);
 
             var pauseIntent = new Intent(Application.Context, typeof(MainActivity));
-            pauseIntent.PutExtra("PAUSE", Id);
+            pauseIntent.PutExtra(DownloadManagerHelper.PauseDownloadKey, Id);
             pauseIntent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.BroughtToFront | ActivityFlags.ReorderToFront);
 
             _pausePendingIntent = PendingIntent.GetActivity(Application.Context, Id - 3, pauseIntent, PendingIntentFlags.UpdateCurrent);
 
             var resumeIntent = new Intent(Application.Context, typeof(MainActivity));
-            resumeIntent.PutExtra("RESUME", Id);
+            resumeIntent.PutExtra(DownloadManagerHelper.ResumeDownloadKey, Id);
             resumeIntent.SetFlags(ActivityFlags.SingleTop | ActivityFlags.BroughtToFront | ActivityFlags.ReorderToFront);
             _resumePendingIntent = PendingIntent.GetActivity(Application.Context, Id - 4, resumeIntent, PendingIntentFlags.UpdateCurrent);
         }
@@ -388,9 +388,9 @@ namespace VelbeVik.Android.IoCImplementations.DownloadManager
                     {
                         var message = serviceHandler.ObtainMessage();
                         var bundle = new Bundle();
-                        bundle.PutInt("ID", Id);
-                        bundle.PutInt("PROGRESS", currentPercent);
-                        bundle.PutString("FILENAME", FileName);
+                        bundle.PutInt(DownloadManagerHelper.NotificationIdKey, Id);
+                        bundle.PutInt(DownloadManagerHelper.NotificationProgressKey, currentPercent);
+                        bundle.PutString(DownloadManagerHelper.NotificationFileNameKey, FileName);
                         message.Data = bundle;
                         serviceHandler.SendMessage(message);
 
