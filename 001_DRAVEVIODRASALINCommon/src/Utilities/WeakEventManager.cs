@@ -37,20 +37,20 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities
         {
             // For a static handler Target is null, so the WeakReference is never alive and the
             // entry is dropped on the first raise without being invoked.
-            var notifier = callback.Target;
+            var subscriber = callback.Target;
 
             var methodInfo = callback.GetMethodInfo();
 
-            SubscribeInternal(notifier, methodInfo, eventName);
+            SubscribeInternal(subscriber, methodInfo, eventName);
         }
 
         public void WeakSubscribe(EventHandler callback, [CallerMemberName] string eventName = null)
         {
-            var notifier = callback.Target;
+            var subscriber = callback.Target;
 
             var methodInfo = callback.GetMethodInfo();
 
-            SubscribeInternal(notifier, methodInfo, eventName);
+            SubscribeInternal(subscriber, methodInfo, eventName);
 
         }
 
