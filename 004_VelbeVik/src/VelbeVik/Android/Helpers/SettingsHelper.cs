@@ -13,12 +13,12 @@ namespace VelbeVik.Android.Helpers
         {
             var applicationContext = Application.Context;
             var pkgManager = applicationContext.PackageManager;
-            string packageNameToken = applicationContext.PackageName;
-            if (packageNameToken == null)
+            string packageName = applicationContext.PackageName;
+            if (packageName == null)
             {
                 throw new Exception("Empty PackageName");
             }
-            var appInfo = pkgManager.GetApplicationInfo(packageNameToken, PackageInfoFlags.MetaData);
+            var appInfo = pkgManager.GetApplicationInfo(packageName, PackageInfoFlags.MetaData);
             string value = appInfo.MetaData.GetString(key);
             // Numeric meta-data is stored as an integer, not a string, so fall back to it; a
             // missing key then yields "0".
