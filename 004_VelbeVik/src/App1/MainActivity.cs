@@ -621,11 +621,11 @@ namespace App1
         { 
             builder.RegisterType<NetworkManager>().As<INetworkManager>().SingleInstance();
             builder.RegisterType<MailManager>().As<IMailManager>();
-            var gh = new GraphicsHelper();
+            var graphicsHelper = new GraphicsHelper();
             // DrawableItemFactory gets the same GraphicsHelper instance that the container hands
             // out.
-            DrawableItemFactory._init(gh);
-            builder.RegisterInstance(gh).As<IGraphicsHelper>().SingleInstance();
+            DrawableItemFactory._init(graphicsHelper);
+            builder.RegisterInstance(graphicsHelper).As<IGraphicsHelper>().SingleInstance();
             builder.RegisterInstance(new ExternalAppOpener()).As<IExternalAppOpener>().SingleInstance();
             builder.RegisterType<CalendarManager>().As<ICalendarManager>();
             builder.RegisterInstance(new PhoneService()).As<IPhoneService>().SingleInstance();

@@ -169,16 +169,16 @@ namespace NControl.Droid
                 canvas.ClipRect(new Android.Graphics.Rect(0, 0, Width, Height));
             }
 
-            var c = new CanvasCanvas(canvas);
-            var r = new NGraphics.Rect(0, 0, Width, Height);
+            var graphicsCanvas = new CanvasCanvas(canvas);
+            var bounds = new NGraphics.Rect(0, 0, Width, Height);
             // A fully transparent background skips the fill. The base Draw runs last, so native
             // children appear over the element's drawing.
             if (Element.BackgroundColor.A != 0)
             {
-                c.FillRectangle(r, new NGraphics.Color(Element.BackgroundColor.R, Element.BackgroundColor.G, Element.BackgroundColor.B, Element.BackgroundColor.A));
+                graphicsCanvas.FillRectangle(bounds, new NGraphics.Color(Element.BackgroundColor.R, Element.BackgroundColor.G, Element.BackgroundColor.B, Element.BackgroundColor.A));
             }
 
-            Element.Draw(c, r);
+            Element.Draw(graphicsCanvas, bounds);
             base.Draw(canvas);
         }
 

@@ -18,8 +18,8 @@ namespace VelbeVik.Droid.Helpers
             {
                 throw new Exception("Empty PackageName");
             }
-            var ai = packageManager.GetApplicationInfo(name, PackageInfoFlags.MetaData);
-            return ai.MetaData.GetString(key);
+            var appInfo = packageManager.GetApplicationInfo(name, PackageInfoFlags.MetaData);
+            return appInfo.MetaData.GetString(key);
         }
     }
 }
