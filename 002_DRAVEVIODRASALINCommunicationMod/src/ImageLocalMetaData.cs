@@ -22,9 +22,8 @@ namespace DRAVEVIO.DRASALIN.CommunicationModel
 
 		/// <summary>
 		/// e.g. c7eca4b98b90f9d5e66d00a684854ede
-		/// I was sometimes getting this as e.g. c7eca4b98b90f9d5e66d00a684854ede/4 when the Etag I got from DB was in fact c7eca4b98b90f9d5e66d00a684854ede/4cb
-		/// so then the ETag got converted to e.g. c7eca4b98b90f9d5e66d00a684854ede/4 from the JSON
-		/// So now since slash was removed all were fine
+		/// An ETag from the database may hold a slash, e.g. c7eca4b98b90f9d5e66d00a684854ede/4cb, and such a value
+		/// can come through the JSON cut short, e.g. c7eca4b98b90f9d5e66d00a684854ede/4; so every slash is removed.
 		/// </summary>
 		public string ETag
 		{
