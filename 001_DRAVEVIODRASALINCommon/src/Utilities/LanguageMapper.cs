@@ -165,9 +165,7 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities
             {
                 // Reached only for codes of two characters or fewer, so bare country-style codes
                 // are the only ones remapped here.
-                connectLanguageCode = RemapLatinLanguages(connectLanguageCode);
-
-                return connectLanguageCode;
+                return RemapLatinLanguages(connectLanguageCode);
             }
         }
 
