@@ -247,8 +247,6 @@ namespace VelbeVik.Services.Update.JobsSpecific
 
                 var allTableSettingsAll = await tableAccessRepository.GetAll();
 
-                var allTableSettingsAll2 = allTableSettingsAll;
-
                 tablesForUpdate.AddRange(await tableAccessRepository.GetAll());
 
                 var documentsTableName = TableInfoRetriever.GetTableName(typeof(DocumentItem));
@@ -257,9 +255,9 @@ namespace VelbeVik.Services.Update.JobsSpecific
                 // settings, a placeholder with endpoint "empty" stands in.
                 if (tablesForUpdate.All(tu => tu.TableName != documentsTableName))
                 {
-                    if (allTableSettingsAll2.Any(ts => ts.TableName == documentsTableName))
+                    if (allTableSettingsAll.Any(ts => ts.TableName == documentsTableName))
                     {
-                        tablesForUpdate.Add(allTableSettingsAll2.First(ts => ts.TableName == documentsTableName));
+                        tablesForUpdate.Add(allTableSettingsAll.First(ts => ts.TableName == documentsTableName));
                     }
                     else
                     {
