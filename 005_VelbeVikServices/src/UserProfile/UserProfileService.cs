@@ -314,18 +314,18 @@ namespace VelbeVik.Services.UserProfile
 
         public IEnumerable<string> GetSelectedRelationshipContentKeys()
         {
-            var relationship = GetRelationshipDto();
+            var relationships = GetRelationshipDto();
             var profile = GetCurrentProfile();
             // Same as the industry path: selected keys are mapped to IDs, and entries without an
             // ID are dropped.
-            var selectedIndustriesArray = relationship.Where(
-                relationship1 => profile.SelectedRelationshipKeys.Contains(relationship1.Key) && relationship1.ID.HasValue)
-                .Select(relationship1 => relationship1.ID.Value).ToList();
+            var selectedRelationshipIds = relationships.Where(
+                relationship => profile.SelectedRelationshipKeys.Contains(relationship.Key) && relationship.ID.HasValue)
+                .Select(relationship => relationship.ID.Value).ToList();
 
             using (var uow = _unitOfWorkFactory.Create())
             {
                 var contentItemsRepository = new ContentItemRepository(uow);
-                return contentItemsRepository.GetRelationshipContentKeys(selectedIndustriesArray);
+                return contentItemsRepository.GetRelationshipContentKeys(selectedRelationshipIds);
             }
         }
 
