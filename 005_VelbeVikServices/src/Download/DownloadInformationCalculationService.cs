@@ -107,13 +107,13 @@ namespace VelbeVik.Services.Download
                 var timeDifferenceMeasure = _lastDownloadUnits[i - 1].CreationDate - _lastDownloadUnits[i].CreationDate;
                 var bytesDifferenceMeasure = _lastDownloadUnits[i - 1].DownloadedBytes - _lastDownloadUnits[i].DownloadedBytes;
 
-                speedMeasuresSum += (bytesDifferenceMeasure / (double)timeDifferenceMeasure.TotalSeconds);
+                speedMeasuresSum += (bytesDifferenceMeasure / timeDifferenceMeasure.TotalSeconds);
             }
 
             var newestDownloadUnit = GetNewestDownloadUnitFromTheList();
             var timeDifferenceBetweenNewestAndOldest = (newestDownloadUnit.CreationDate - _downloadStartUnit.CreationDate);
             var bytesDifferenceBetweenNewestAndOldest = (newestDownloadUnit.DownloadedBytes - _downloadStartUnit.DownloadedBytes);
-            speedMeasuresSum += (bytesDifferenceBetweenNewestAndOldest / (double)timeDifferenceBetweenNewestAndOldest.TotalSeconds) * WeightOfDifferencesBetweenFirstAndLastDownloadUnit;
+            speedMeasuresSum += (bytesDifferenceBetweenNewestAndOldest / timeDifferenceBetweenNewestAndOldest.TotalSeconds) * WeightOfDifferencesBetweenFirstAndLastDownloadUnit;
 
             return speedMeasuresSum / ((_lastDownloadUnits.Count - 1) + WeightOfDifferencesBetweenFirstAndLastDownloadUnit);
         }

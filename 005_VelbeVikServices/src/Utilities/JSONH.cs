@@ -226,7 +226,7 @@ namespace VelbeVik.Services.Utilities
                                 for (int lookupIndex = 1; lookupIndex < outputCount; lookupIndex++)
                                 {
                                     var subKeyIndex = output[lookupIndex][k];
-                                    output[lookupIndex][k] = (object)row[(int)subKeyIndex];
+                                    output[lookupIndex][k] = row[(int)subKeyIndex];
                                 }
                                 itemKeys[k] = itemKey;
                             }
