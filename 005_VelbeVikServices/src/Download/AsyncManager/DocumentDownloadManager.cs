@@ -139,14 +139,14 @@ namespace VelbeVik.Services.Download.AsyncManager
 
         private string GetLocalFilePath(DocumentItem document)
         {
-            var ami = _localDocumentService.EncodeDravevioDocumentName(document.DravevioDocumentId);
+            var encodedDocumentId = _localDocumentService.EncodeDravevioDocumentName(document.DravevioDocumentId);
 
-            var amp = _localDocumentService.EncodeDravevioDocumentName(document.DravevioDocumentPartId);
+            var encodedPartId = _localDocumentService.EncodeDravevioDocumentName(document.DravevioDocumentPartId);
 
             // The file name includes the change date's ticks, so a changed document downloads to a
             // new path instead of overwriting the old one.
             return Path
-                .Combine(_pathManager.GetOfflineDocumentsPath(), $"{ami}.{amp}.{document.ChangedDate.Ticks}");
+                .Combine(_pathManager.GetOfflineDocumentsPath(), $"{encodedDocumentId}.{encodedPartId}.{document.ChangedDate.Ticks}");
         }
 
         private void AddMapping(Guid downloadId, DocumentItem document)
