@@ -60,9 +60,9 @@ namespace VelbeVik.Services.Download
 
             var downloadSpeed = CalculateDownloadSpeedFromLastDownloadUnits();
             // Remaining time is truncated to whole seconds.
-            var gta = TimeSpan.FromSeconds((int)((downloadUnit.TotalDownloadSizeInBytes - downloadUnit.DownloadedBytes) / downloadSpeed));
+            var timeRemaining = TimeSpan.FromSeconds((int)((downloadUnit.TotalDownloadSizeInBytes - downloadUnit.DownloadedBytes) / downloadSpeed));
 
-            return new DownloadInformation(downloadSpeed, downloadUnit.DownloadedBytes, downloadUnit.TotalDownloadSizeInBytes, gta);
+            return new DownloadInformation(downloadSpeed, downloadUnit.DownloadedBytes, downloadUnit.TotalDownloadSizeInBytes, timeRemaining);
         }
 
         private void RemoveOldDownloadUnits()
