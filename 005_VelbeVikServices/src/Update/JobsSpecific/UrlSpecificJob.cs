@@ -80,7 +80,7 @@ namespace VelbeVik.Services.Update.JobsSpecific
                 int? currentDataVersionId = null;
 
                 List<TableSettings> allTableSettings;
-                IList<TableSettings> allTableSettingsAll2;
+                IList<TableSettings> allTableSettingsAll;
 
                 // This unit of work is closed before the server call, so no database handle is
                 // held open during the network request.
@@ -89,9 +89,9 @@ namespace VelbeVik.Services.Update.JobsSpecific
 
                     var repo = new TableSettingsRepository(uow);
 
-                    allTableSettingsAll2 = await repo.GetAll();
+                    allTableSettingsAll = await repo.GetAll();
 
-                    allTableSettings = allTableSettingsAll2.Where(m => operationsManager.GetEnabledActionIdentifiers().Any(tn => tn == m.TableName)).OrderBy(m => m.TableName).ToList();
+                    allTableSettings = allTableSettingsAll.Where(m => operationsManager.GetEnabledActionIdentifiers().Any(tn => tn == m.TableName)).OrderBy(m => m.TableName).ToList();
 
 
                     var clientSettingsRepository = new ClientSettingsRepository(uow);
@@ -218,8 +218,8 @@ namespace VelbeVik.Services.Update.JobsSpecific
                     {
                         if (allTableSettings.Any(ts => ts.TableName == documentsTableName))
                             tablesForUpdate.Add(allTableSettings.First(ts => ts.TableName == documentsTableName));
-                        else if (allTableSettingsAll2.Any(ts => ts.TableName == documentsTableName))
-                            tablesForUpdate.Add(allTableSettingsAll2.First(ts => ts.TableName == documentsTableName));
+                        else if (allTableSettingsAll.Any(ts => ts.TableName == documentsTableName))
+                            tablesForUpdate.Add(allTableSettingsAll.First(ts => ts.TableName == documentsTableName));
                         else
                         {
                             var x = new TableSettings() { TableName = documentsTableName, UrlEndpoint = "aaaaaaaaaaaa" };
