@@ -119,11 +119,11 @@ namespace VelbeVik.Services.Base.Repository
             return Query(query).ToList();
         }
 
-        public T SelectById(object predefinedPortfolioId)
+        public T SelectById(object primaryKeyValue)
         {
             // The key value is passed as a parameter; if nothing is found, null is returned.
             var query = "SELECT * FROM " + _tableName + " WHERE " + TableInfoRetriever.GetFirstPrimaryKeyTableName(typeof(T)) + " = ?";
-            return Connection.FindWithQuery<T>(query, predefinedPortfolioId);
+            return Connection.FindWithQuery<T>(query, primaryKeyValue);
         }
     }
 }
