@@ -184,8 +184,8 @@ namespace VelbeVik.Services.Language
         {
             using (var uow = _uowFactory.Create())
             {
-                var getxValues = new Repository<LanguageItem>(uow);
-                return await getxValues.GetAll();
+                var repository = new Repository<LanguageItem>(uow);
+                return await repository.GetAll();
             }
         }
 
@@ -193,8 +193,8 @@ namespace VelbeVik.Services.Language
         {
             using (var uow = _uowFactory.Create())
             {
-                var getxValues = new Repository<CountryItem>(uow);
-                return await getxValues.GetAll();
+                var repository = new Repository<CountryItem>(uow);
+                return await repository.GetAll();
             }
         }
 
