@@ -72,8 +72,7 @@ namespace VelbeVik.Services.Document
         private long ReadLastWriteTimeUtc(string filePath)
         {
             // 1000 days earlier than the real write time; the result is in ticks.
-            var tmp = _fileSystem.GetLastWriteTimeUtc(filePath).Subtract(TimeSpan.FromDays(1000.0)); ;
-            return tmp.Ticks;
+            return _fileSystem.GetLastWriteTimeUtc(filePath).Subtract(TimeSpan.FromDays(1000.0)).Ticks;
         }
 
         public IEnumerable<DocumentFile> GetLocalDocumentFiles()
