@@ -311,16 +311,14 @@ namespace VelbeVik.Services.Utilities.Url
             // News lists use language-country order, while the news package below uses
             // country-language.
             var url = $"{BaseUrl}rest/list/{versionIdOnServer}/news2/{"{language}"}-{"{country}"}/{"{businessStream}"}";
-            var urlWithParameters = ReplacePlaceholders(url);
-            return urlWithParameters;
+            return ReplacePlaceholders(url);
         }
 
         [SuppressMessage("Microsoft.Design", "CA1057:StringUriOverloadsCallSystemUriOverloads", Justification = "<Pending>")]
         public string GetNewsPackageUrl(int versionIdOnServer)
         {
             var uri = $"{BaseUrl}rest/news2/{versionIdOnServer}/{"{country}"}-{"{language}"}/{"{businessStream}"}";
-            var urlWithParameters = ReplacePlaceholders(uri);
-            return urlWithParameters;
+            return ReplacePlaceholders(uri);
         }
 
         public string GetDocumentChangesUrl(int currentDocumentUpdateId, int updIdForCache)
@@ -444,29 +442,25 @@ namespace VelbeVik.Services.Utilities.Url
         public string GetSubProductSingleRelativeUrl(string subProductId)
         {
             string baseUrl = "subproduct/" + UrlCountryAndLanguagePlaceholder + "/" + subProductId;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductMirakleStoreAvabilityRelativeUrl()
         {
             string baseUrl = "subproductoffers/{country}";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductOffersRelativeUrl(string subProductId)
         {
             string baseUrl = "subproductoffers/{country}/" + subProductId;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductListRelativeUrl(string parentCid)
         {
             var baseUrl = "subproduct/" + UrlCountryAndLanguagePlaceholder + "/search/" + parentCid;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductListPagedAbsoluteUrl(string parentCid, DataPage? page)
@@ -476,21 +470,18 @@ namespace VelbeVik.Services.Utilities.Url
                 : "subproduct/" + UrlCountryAndLanguagePlaceholder + "/search/" + parentCid;
             // Unlike the other subproduct methods, this one returns an absolute URL with the base
             // prepended.
-            var url = BaseUrl + ReplacePlaceholders(baseUrl);
-            return url;
+            return BaseUrl + ReplacePlaceholders(baseUrl);
         }
         public string GetSubProductsAttribsRelativeUrl(string parentCid)
         {
             var baseUrl = "subproduct/" + UrlCountryAndLanguagePlaceholder + "/attributes/" + parentCid;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductAttribValuesRelativeUrl(string parentCid, string attribCode)
         {
             var baseUrl = "subproduct/" + UrlCountryAndLanguagePlaceholder + "/attribvalues/" + parentCid + "/" + attribCode;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductLinksRelativeUrl(string parentCid, DataPage? page)
@@ -498,8 +489,7 @@ namespace VelbeVik.Services.Utilities.Url
             var baseUrl = page != null
                 ? $"subproduct/{UrlCountryAndLanguagePlaceholder}/links/{parentCid}/{page.Value.PageIndex}/{page.Value.PageSize}"
                 : "subproduct/" + UrlCountryAndLanguagePlaceholder + "/links/" + parentCid;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetPisSearcherRelativeUrl(string keyWord, DataPage? page)
@@ -507,8 +497,7 @@ namespace VelbeVik.Services.Utilities.Url
             var baseUrl = page != null
                 ? $"searcher/{UrlCountryAndLanguagePlaceholder}/pis/?keyword={Uri.EscapeDataString(keyWord)}&pageIndex={page.Value.PageIndex}&pageSize={page.Value.PageSize}"
                 : "searcher/" + UrlCountryAndLanguagePlaceholder + $"/pis/?keyword={Uri.EscapeDataString(keyWord)}";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductPriceRelativeUrl(string id, string countryCode, string languageCode)
@@ -516,8 +505,7 @@ namespace VelbeVik.Services.Utilities.Url
             // Country and language come from the caller, so the settings are not used here.
             // ReplacePlaceholders still fills any tokens left in the id.
             string baseUrl = "subproduct/" + countryCode + "-" + languageCode + "/getprice/" + id;
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetSubProductByBarcodeAbsoluteUrl()
@@ -528,15 +516,13 @@ namespace VelbeVik.Services.Utilities.Url
         public string GetCitiesByCountryRelativeUrl(string productCid)
         {
             string baseUrl = "partner/cities/{country}/" + productCid + "/";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetPartnersByCountryRelativeUrl()
         {
             string baseUrl = "partner/{version}/{country}-{language}";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetPartnersByCityRelativeUrl(string productCid, string city)
@@ -544,8 +530,7 @@ namespace VelbeVik.Services.Utilities.Url
             // Whitespace is trimmed from both ends of the city name, but the name is otherwise
             // inserted unescaped.
             string baseUrl = "partner/{country}/" + productCid + "/" + city.TrimStart().TrimEnd() + "/";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetPartnersByLocationRelativeUrl(string productCid, GeoCoordinates location, double? distanceKm = null)
@@ -555,15 +540,13 @@ namespace VelbeVik.Services.Utilities.Url
             string baseUrl = distanceKm != null
                 ? "partner/{country}/" + productCid + "/" + location.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + location.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + distanceKm.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/"
                 : "partner/{country}/" + productCid + "/" + location.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + location.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetPartnersByCountryRelativeUrl(string productCid, GeoCoordinates location)
         {
             string baseUrl = "partner/all/{country}/" + productCid + "/" + location.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/" + location.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture) + "/";
-            var url = ReplacePlaceholders(baseUrl);
-            return url;
+            return ReplacePlaceholders(baseUrl);
         }
 
         public string GetRegisterToTrainingAbsoluteUrl(string trainingId)
@@ -581,8 +564,7 @@ namespace VelbeVik.Services.Utilities.Url
             // A null timestamp drops the whole trailing segment, slash included.
             var formatedTimestamp = timeStamp != null ? $"/{timeStamp.Value}" : string.Empty;
             var url = BaseUrl + $"ahevent/{UrlCountryAndLanguagePlaceholder}{formatedTimestamp}";
-            var urlWithParams = ReplacePlaceholders(url);
-            return urlWithParams;
+            return ReplacePlaceholders(url);
         }
         public void SetSnapshotVersion(int documentSnapshotVersion)
         {
@@ -593,8 +575,7 @@ namespace VelbeVik.Services.Utilities.Url
         {
             // Country and language are passed in rather than read from settings.
             string url = "services/configurator/" + countryCode + "-" + languageCode + "/" + id;
-            var absoluteUrl = BaseUrl + ReplacePlaceholders(url);
-            return absoluteUrl;
+            return BaseUrl + ReplacePlaceholders(url);
         }
 
         public void SetDataVersion(int? dataVersionId)
