@@ -35,8 +35,7 @@ namespace VelbeVik.Services.ClientSettings
             var query = $"SELECT * FROM {TableInfoRetriever.GetTableName(typeof(ClientSetting))} WHERE Id = {keyValue}";
             // SingleOrDefault gives null when the setting is missing; the primary key rules out
             // duplicates.
-            var result = Connection.Query<ClientSetting>(query).SingleOrDefault();
-            return result;
+            return Connection.Query<ClientSetting>(query).SingleOrDefault();
         }
 
         /// <summary>
@@ -55,8 +54,7 @@ namespace VelbeVik.Services.ClientSettings
 
             // int.Parse throws on text that is not a number; only a missing or null value falls
             // back to the default.
-            var value = int.Parse(setting.Value);
-            return value;
+            return int.Parse(setting.Value);
         }
 
         /// <summary>

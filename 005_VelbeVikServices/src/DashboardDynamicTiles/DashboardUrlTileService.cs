@@ -24,8 +24,7 @@ namespace VelbeVik.Services.DashboardDynamicTiles
                 var repository = new DashboardUrlTileRepository(uow);
                 // SQLite-net's Query returns a materialised list, so the result stays usable after
                 // the unit of work is disposed.
-                var dashboardUrlTiles = repository.GetDashboardUrlTiles();
-                return dashboardUrlTiles;
+                return repository.GetDashboardUrlTiles();
             }
         }
     }

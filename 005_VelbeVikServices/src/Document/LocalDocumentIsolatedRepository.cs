@@ -38,8 +38,7 @@ namespace VelbeVik.Services.Document
             var modelList = AsyncConnection.GetConnection().Query<LocalDocument>(query);
             if (modelList.Count > 0)
             {
-                var result = modelList.Select(doc => doc.LocalIndex).Max();
-                return result;
+                return modelList.Select(doc => doc.LocalIndex).Max();
             }
 
             return 0;

@@ -38,8 +38,7 @@ namespace VelbeVik.Services.EFinder
 
                 try
                 {
-                    var result = JsonConvert.DeserializeObject<EFinderConfig>(responseContent);
-                    return result;
+                    return JsonConvert.DeserializeObject<EFinderConfig>(responseContent);
                 }
                 catch (Exception ex)
                 {

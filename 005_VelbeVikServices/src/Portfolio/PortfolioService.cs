@@ -195,8 +195,7 @@ namespace VelbeVik.Services.Portfolio
             // A null portfolio gives an empty list instead of throwing.
             if (portfolio == null)
             {
-                var emptyList = new List<PortfolioContentBO>();
-                return emptyList;
+                return new List<PortfolioContentBO>();
             }
             return GetPortfolioItems(portfolio.Gid, portfolio.IsPredefined);
         }

@@ -144,8 +144,7 @@ namespace VelbeVik.Services.Base.Fts
                 }
             }
 
-            var res = sb.Length > 0 ? sb.Append(leadingExcluded).ToString() : string.Empty;
-            return res;
+            return sb.Length > 0 ? sb.Append(leadingExcluded).ToString() : string.Empty;
         }
     }
 }

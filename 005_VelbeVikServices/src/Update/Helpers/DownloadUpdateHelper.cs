@@ -394,8 +394,7 @@ namespace VelbeVik.Services.Update.Helpers
                     {
                         var sr = new StreamReader(ms);
                         var jsonString = sr.ReadToEnd();
-                        var dataItems = JsonConvert.DeserializeObject<List<T>>(jsonString);
-                        return dataItems;
+                        return JsonConvert.DeserializeObject<List<T>>(jsonString);
                     }
                 }
                 catch (JsonException jsonException)
