@@ -17,7 +17,7 @@ namespace VelbeVik.Services.Document
         /// <summary>
         /// The Id of the ClientSetting row whose Value is parsed as the user's BusinessStream.
         /// </summary>
-        private const int CountryNameSettingId = 62;
+        private const int BusinessStreamSettingId = 62;
 
         /// <summary>
         /// Gets business stream query string.
@@ -25,12 +25,12 @@ namespace VelbeVik.Services.Document
         /// <returns>The business stream query.</returns>
         public string GetBusinessStreamQuery()
         {
-            var hasBusinessStream = this.GetBusinessStream();
-            var businessStreamValue = (int)hasBusinessStream;
+            var businessStream = this.GetBusinessStream();
+            var businessStreamValue = (int)businessStream;
 
             // For All, documents with no stream are also included; any specific stream matches
             // only its own value.
-            if (hasBusinessStream == BusinessStream.All)
+            if (businessStream == BusinessStream.All)
             {
                 return $"({nameof(DocumentItem.BusinessStream)} IS NULL OR {nameof(DocumentItem.BusinessStream)}={businessStreamValue})";
             }
@@ -47,19 +47,19 @@ namespace VelbeVik.Services.Document
         private BusinessStream GetBusinessStream()
         {
             // The setting id is a constant int, so interpolating it into the SQL is fixed text.
-            var queryGetCountryNameId = $"SELECT * FROM {TableInfoRetriever.GetTableName(typeof(ClientSetting))} WHERE {nameof(ClientSetting.Id)} = {CountryNameSettingId}";
-            var countryNameSetting = this.AsyncConnection.GetConnection().Query<ClientSetting>(queryGetCountryNameId).SingleOrDefault();
+            var businessStreamSettingQuery = $"SELECT * FROM {TableInfoRetriever.GetTableName(typeof(ClientSetting))} WHERE {nameof(ClientSetting.Id)} = {BusinessStreamSettingId}";
+            var businessStreamSetting = this.AsyncConnection.GetConnection().Query<ClientSetting>(businessStreamSettingQuery).SingleOrDefault();
 
             // When the setting row is missing, no business area filter is narrowed and All is
             // used.
-            if (countryNameSetting == null)
+            if (businessStreamSetting == null)
             {
                 return BusinessStream.All;
             }
 
             // When parsing fails, TryParse leaves the enum at its default value of 0 and the
             // result is ignored. A numeric string also parses, even if it names no member.
-            Enum.TryParse(countryNameSetting.Value, out BusinessStream userBusinessStream);
+            Enum.TryParse(businessStreamSetting.Value, out BusinessStream userBusinessStream);
 
             return userBusinessStream;
         }
