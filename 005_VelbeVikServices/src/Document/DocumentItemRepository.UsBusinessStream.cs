@@ -17,7 +17,7 @@ namespace VelbeVik.Services.Document
         /// <summary>
         /// The Id of the ClientSetting row whose Value is parsed as the user's BusinessStream.
         /// </summary>
-        private const int BusinessStreamSettingId = 62;
+        private const int BusinessStreamSettingId = (int)ClientSettingType.BusinessStream;
 
         /// <summary>
         /// Gets business stream query string.
