@@ -155,7 +155,7 @@ namespace VelbeVik.Services.Lifecycle
 
         private static bool IsSecondHalfOfYear(DateTime date)
         {
-            return date.Month > 6;
+            return date.Month > firstHalfYearLastMonth;
         }
 
         private static int GetYearHalf(DateTime date)
@@ -328,7 +328,7 @@ namespace VelbeVik.Services.Lifecycle
         {
             // The half is chosen from local time while the month arithmetic below uses UTC, so
             // near a half-year boundary the two can differ.
-            var isSecondHalf = DateTime.Now.Month > 6;
+            var isSecondHalf = DateTime.Now.Month > firstHalfYearLastMonth;
 
             var currentDate = DateTime.UtcNow;
             var currentMonth = currentDate.Month;
@@ -354,7 +354,7 @@ namespace VelbeVik.Services.Lifecycle
         /// </summary>
         private static DateTime GetYearHalfEndingDate(DateTime date)
         {
-            var currentlyIsSecondHalf = date.Month > 6;
+            var currentlyIsSecondHalf = date.Month > firstHalfYearLastMonth;
 
             var currentMonth = date.Month;
 
