@@ -83,7 +83,7 @@ namespace VelbeVik.Services.Update.Helpers
             {
                 foreach (PredefinedPortfolioContent content in item.Items)
                 {
-                    if (content.ContentTypeId == 258)
+                    if (content.ContentTypeId == (int)DRAVEVIO.DRASALIN.CommunicationModel.Enum.ContentType.Folder)
                     {
                         // Cid is normalised only for content type 258; Guid.Parse throws if the
                         // value is not a GUID.
