@@ -47,8 +47,8 @@ namespace VelbeVik.Services.UserProfile
         /// </summary>
         public async Task SaveProfile(UserProfile profile, bool updateInProgress = false, string lastModifiedDateToSet = null)
         {
-            var slz = Serialize(profile);
-            await StoreProfile(slz, updateInProgress, lastModifiedDateToSet);
+            var serializedProfile = Serialize(profile);
+            await StoreProfile(serializedProfile, updateInProgress, lastModifiedDateToSet);
 
             _messenger.Send(MessageKeys.UserProfileChanged);
         }
