@@ -74,7 +74,7 @@ namespace VelbeVik.Services.Document
         /// id&gt;.&lt;changed date ticks&gt;" (the names that DocumentStorageService reads);
         /// OnDownloadCompleted registers it as a local document. Success means started.
         /// </summary>
-        public async Task<DocumentDownloadResult> StartDownloadDocumentOfflineAsync(DocumentItem documentItem, IProgress<DownloadBytesProgress> progressReporter, CancellationToken cts = default)
+        public async Task<DocumentDownloadResult> StartDownloadDocumentOfflineAsync(DocumentItem documentItem, IProgress<DownloadBytesProgress> progressReporter, CancellationToken cancellationToken = default)
         {
             var old = _localDocumentService.GetDocument(documentItem.DravevioDocumentId, documentItem.DravevioDocumentPartId);
             if (old != null)

@@ -26,7 +26,7 @@ namespace VelbeVik.Services.Document
         /// Returns a DocumentDownloadResult rather than throwing for the expected NoVpn and
         /// InvalidFileType outcomes.
         /// </summary>
-        Task<DocumentDownloadResult> StartDownloadDocumentOfflineAsync(DocumentItem documentItem, IProgress<DownloadBytesProgress> progressReporter, CancellationToken cts = default);
+        Task<DocumentDownloadResult> StartDownloadDocumentOfflineAsync(DocumentItem documentItem, IProgress<DownloadBytesProgress> progressReporter, CancellationToken cancellationToken = default);
 
         bool IsDocumentDownloadedOffline(DocumentItem documentItem);
 
