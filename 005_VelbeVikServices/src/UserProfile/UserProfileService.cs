@@ -276,7 +276,7 @@ namespace VelbeVik.Services.UserProfile
         public IEnumerable<string> GetSelectedIndustryContentKeys()
         {
             var industries = GetIndustriesDto();
-            var selectedIndustriesArray = new List<int>();
+            var selectedIndustryIds = new List<int>();
 
             var currentProfile = GetCurrentProfile();
             // Industries without an ID are skipped even if selected, since only IDs are passed to
@@ -287,7 +287,7 @@ namespace VelbeVik.Services.UserProfile
                 {
                     if (industry.ID.HasValue)
                     {
-                        selectedIndustriesArray.Add(industry.ID.Value);
+                        selectedIndustryIds.Add(industry.ID.Value);
                     }
                 }
             }
@@ -295,7 +295,7 @@ namespace VelbeVik.Services.UserProfile
             using (var uow = _unitOfWorkFactory.Create())
             {
                 var contentItemsRepository = new ContentItemRepository(uow);
-                return contentItemsRepository.GetIndustriesContentKeys(selectedIndustriesArray);
+                return contentItemsRepository.GetIndustriesContentKeys(selectedIndustryIds);
             }
         }
 
