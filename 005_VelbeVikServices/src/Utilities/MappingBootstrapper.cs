@@ -54,7 +54,7 @@ namespace VelbeVik.Services.Utilities
                     .ForMember(pcb => pcb.Type, opt => opt.MapFrom(pcd => pcd.LinkedItemType))
                     .WithStringToGuid(pcb => pcb.PortfolioGid, pcd => pcd.PortfolioGid)
                     .ReverseMap().ForMember(pcd => pcd.LinkedItemType, opt => opt.MapFrom(pcb => pcb.Type))
-                    .ForMember(pcd => pcd.FolderName, opt => opt.MapFrom(pcd => pcd.Name))  //POrtfolio Content mapper
+                    .ForMember(pcd => pcd.FolderName, opt => opt.MapFrom(pcb => pcb.Name))  //POrtfolio Content mapper
                     .WithGuidToString(pcd => pcd.PortfolioGid, pcb => pcb.PortfolioGid);
 
                 cfg.CreateMap<Portfolio.PortfolioContent, ContentItem>()
