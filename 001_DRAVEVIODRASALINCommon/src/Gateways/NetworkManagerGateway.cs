@@ -25,9 +25,9 @@ namespace DRAVEVIO.DRASALIN.Common.Gateways
         /// Returns a null Task while uninitialized, and awaiting that throws
         /// NullReferenceException.
         /// </summary>
-        public static Task<bool> PostData(string url)
+        public static Task<bool> GetWithUserAgent(string url)
         {
-            return _networkGatewayService?.PostData(url);
+            return _networkGatewayService?.GetWithUserAgent(url);
         }
 
         /// <summary>

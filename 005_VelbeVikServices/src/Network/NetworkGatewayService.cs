@@ -23,9 +23,9 @@ namespace VelbeVik.Services.Network
         }
 
         /// <summary>
-        /// Despite its name, this issues a GET carrying the device user agent.
+        /// Issues a GET carrying the device user agent.
         /// </summary>
-        public Task<bool> PostData(string url)
+        public Task<bool> GetWithUserAgent(string url)
         {
             return _downloadService.GetWithSpecifiedUserAgentAsync(url, UserAgent());
         }

@@ -8,7 +8,7 @@ namespace DRAVEVIO.DRASALIN.Common.Gateways.Interfaces
     /// </summary>
     public interface INetworkGatewayService
     {
-        Task<bool> PostData(string url);
+        Task<bool> GetWithUserAgent(string url);
 
         Task PostJsonAsync(string url, string content);
 

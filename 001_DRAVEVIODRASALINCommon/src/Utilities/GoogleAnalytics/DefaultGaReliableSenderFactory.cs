@@ -46,7 +46,7 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
 
             foreach (var trackData in aggregatedData)
             {
-                if (await NetworkManagerGateway.PostData(GoogleAnalyticsGateway.PrepareUrl(trackData.RestoredData)))
+                if (await NetworkManagerGateway.GetWithUserAgent(GoogleAnalyticsGateway.PrepareUrl(trackData.RestoredData)))
                     FileSystemGateway.DeleteFile(trackData.Filename);
             }
         }

@@ -170,7 +170,7 @@ namespace DRAVEVIO.DRASALIN.Common.Utilities.GoogleAnalytics
             {
                 if (NetworkManagerGateway.IsConnected())
                 {
-                    sendingFailed = !await NetworkManagerGateway.PostData(PrepareUrl(trackData));
+                    sendingFailed = !await NetworkManagerGateway.GetWithUserAgent(PrepareUrl(trackData));
                     if (!sendingFailed)
                         SafeDequeue();
                 }
