@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// more than once, the last assignment in this method decides its code. Reordering the
         /// lines can therefore change the result.
         /// </summary>
-        private static void ClearStore()
+        private static void BuildContainerSet()
         {
             // A new instance is assigned rather than the old one being cleared. Anyone still
             // holding the previous dictionary keeps seeing the old contents, and readers of

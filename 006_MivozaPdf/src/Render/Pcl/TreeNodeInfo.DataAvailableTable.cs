@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// the earlier code instead of throwing. The table therefore holds at most 223 entries and
         /// fewer whenever keys repeat.
         /// </summary>
-        private static void ReplaceTemplate()
+        private static void BuildDataAvailable()
         {
             // A new dictionary replaces whatever dataAvailable held before, so a repeat call drops
             // any entries added since the last build. It uses the default string comparer, so

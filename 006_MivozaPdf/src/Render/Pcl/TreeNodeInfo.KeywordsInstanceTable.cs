@@ -11,7 +11,7 @@ internal partial class TreeNodeInfo:EditorTable{
 /// to 222 in the order written. Because several keys repeat, the table holds at most 216 entries,
 /// not 223. Order matters: for a repeated keyword, the last assignment decides its code.
 /// </summary>
-private static void SearchDeployment(){
+private static void BuildKeywordsInstance(){
 // The indexer is used below instead of Add on purpose. Add would throw on the repeated keywords,
 // while the indexer lets a later entry replace an earlier one. If SelectAssistant returns null,
 // the indexer throws and the table is left partly filled. The default string comparer is ordinal

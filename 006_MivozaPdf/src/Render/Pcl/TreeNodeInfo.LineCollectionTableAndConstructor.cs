@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// A dictionary built by an earlier call stays with anyone who already holds a reference to
 		/// it.
 		/// </summary>
-		private static void BatchBuildActivator()
+		private static void BuildLineCollection()
 		{
 			// Entries use index-initializer syntax, which goes through the indexer's set accessor
 			// rather than Add. A key that repeats overwrites the earlier value instead of

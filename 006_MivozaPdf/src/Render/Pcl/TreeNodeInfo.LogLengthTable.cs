@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// throws, a repeated name keeps only the last index assigned to it. So the order of these
         /// lines is part of the mapping, and the table can hold fewer than 223 names.
         /// </summary>
-        private static void PrintDialog()
+        private static void BuildLogLength()
         {
             // A new instance is created on every call, so nothing from an earlier call survives.
             // The default comparer is ordinal and case-sensitive, so names that differ only in

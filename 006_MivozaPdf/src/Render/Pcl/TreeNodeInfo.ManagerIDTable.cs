@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// it. Because the table is built with indexer writes, the order of the lines matters: when
 		/// two lines produce the same key, the later line decides that key's code.
 		/// </summary>
-		private static void CloseDialog()
+		private static void BuildManagerID()
 		{
 			// A new dictionary replaces any earlier instance, so calling this method again
 			// rebuilds the table from scratch and keeps no stale entries. Code that already holds

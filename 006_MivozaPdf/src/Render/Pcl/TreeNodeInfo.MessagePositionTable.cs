@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// replaces the earlier one. The order of the lines therefore decides the outcome wherever
 		/// a key repeats, and moving a duplicate line changes which position the lookup returns.
 		/// </summary>
-		static void GenerateControl()
+		static void BuildMessagePosition()
 		{
 			// A new dictionary is assigned on every call, so any entries added to the previous
 			// table are dropped rather than merged. A reader holding the old reference keeps the

@@ -13,7 +13,7 @@ internal partial class TreeNodeInfo : EditorTable
  /// string comparer, which is case-sensitive and ordinal, so lookups must match the exact spelling
  /// returned by SelectAssistant.
  /// </summary>
- static void UnregisterAddin()
+ static void BuildNextFont()
     {
         // A fresh dictionary is assigned before any entry is added. Code that reads nextFont while
         // this method is still running can see a table that is only partly filled.

@@ -10,7 +10,7 @@ internal partial class TreeNodeInfo : EditorTable
     /// order. A name that is not in the table has no code, and reading it through the indexer
     /// throws KeyNotFoundException, so callers that may meet unknown names should use TryGetValue.
     /// </summary>
-    private static void QuoteActivity()
+    private static void BuildParentCaption()
     {
         // The new dictionary replaces any earlier table, so calling the method again rebuilds it
         // instead of adding to it. The field points at the empty dictionary before any entry is

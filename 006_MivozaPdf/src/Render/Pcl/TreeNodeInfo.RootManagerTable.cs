@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// <summary>
 		/// Builds the name-to-code lookup table.
 		/// </summary>
-		private static void CloseNetwork()
+		private static void BuildRootManager()
 		{
 			// A fresh dictionary is assigned on every call, so entries from an earlier run never
 			// carry over. The new table is stored only after this line runs, and it fills in place

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// remains. The dictionary uses the default comparer, which is ordinal and case-sensitive.
         /// A lookup must therefore match a stored name exactly, including its case.
         /// </summary>
-        private static void TestLine()
+        private static void BuildRootVersion()
         {
             // Assigning through the indexer, rather than calling Add, means a key that comes up
             // again overwrites its earlier value instead of throwing. Several keys below come up

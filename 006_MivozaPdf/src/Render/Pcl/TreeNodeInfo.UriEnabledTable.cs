@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// earlier value and nothing throws. The table can therefore hold fewer than 223 entries,
         /// and some numbers in that range may end up with no key pointing to them.
         /// </summary>
-        static void UncheckMenu()
+        static void BuildUriEnabled()
         {   
             // A new dictionary replaces the field instead of clearing the old one. Code that
             // already holds the previous instance keeps reading the old contents. It uses the

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// names repeat overwrite earlier entries, so the table ends with fewer keys than the 223
 		/// writes.
 		/// </summary>
-		static void QuoteDockingPane()
+		static void BuildWindowHeader()
 		{
 			// A new dictionary replaces any earlier table, so calling this method again rebuilds
 			// from empty rather than adding to old entries. It uses the default string comparer,
