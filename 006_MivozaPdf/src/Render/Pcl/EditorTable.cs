@@ -179,19 +179,19 @@ namespace Mivoza.Pdf.Render.Pcl
         /// after that. The result is null when a stream is given but neither sniff matches and the
         /// media type is none of the listed ones.
         /// </summary>
-        internal static EditorTable JoinStore(Stream timerList, String lineID, String lockID, Int32 filterLength)
+        internal static EditorTable JoinStore(Stream stream, String mediaType, String fontName, Int32 fontIndex)
         {
             EditorTable edt = null;
 
-            if (timerList != null)
+            if (stream != null)
             {
-                var initPosition = timerList.Position;
+                var initPosition = stream.Position;
 
                 // HideStub reads from the stream, so the position is restored before any parser
                 // sees it. Every later branch rewinds again for the same reason.
-                var isSfnt = WindowStack.HideStub(timerList);
+                var isSfnt = WindowStack.HideStub(stream);
 
-                timerList.Position = initPosition;
+                stream.Position = initPosition;
 
                 if (isSfnt)
                 {
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     // A null result means the WindowStack parsed the data itself. Otherwise the
                     // returned bytes are parsed again as a ClientQueue, and that object replaces
                     // the WindowStack.
-                    var huffFont = initFont.DetachNode(timerList, filterLength);
+                    var huffFont = initFont.DetachNode(stream, fontIndex);
 
                     if (huffFont == null)
                     {
@@ -219,35 +219,35 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    timerList.Position = initPosition;
+                    stream.Position = initPosition;
 
-                    if (PackageScope.OpenImage(timerList))
+                    if (PackageScope.OpenImage(stream))
                     {
-                        timerList.Position = initPosition;
+                        stream.Position = initPosition;
 
                         var t1Font = new PackageScope();
 
-                        t1Font.DetachNode(timerList);
+                        t1Font.DetachNode(stream);
 
                         edt = t1Font;
                     }
-                    else if (lineID == "application/x-font-ttf" || lineID == "font/woff")
+                    else if (mediaType == "application/x-font-ttf" || mediaType == "font/woff")
                     {
-                        timerList.Position = initPosition;
+                        stream.Position = initPosition;
 
                         var ttFont = new ClientQueue();
 
-                        ttFont.DetachNode(timerList, true);
+                        ttFont.DetachNode(stream, true);
 
                         edt = ttFont;
                     }
-                    else if (lineID == "font/otf")
+                    else if (mediaType == "font/otf")
                     {
-                        timerList.Position = initPosition;
+                        stream.Position = initPosition;
 
                         var t2Font = new PackageScope();
 
-                        t2Font.DetachNode(timerList);
+                        t2Font.DetachNode(stream);
 
                         edt = t2Font;
                     }
@@ -256,16 +256,16 @@ namespace Mivoza.Pdf.Render.Pcl
             else
             {
                 // With no font bytes, a Type 1 media type gets a TemplateResolver, and nothing is
-                // loaded into it here. Any other media type goes by the name in lockID.
-                if (lineID == "application/x-font-type1")
+                // loaded into it here. Any other media type goes by the name in fontName.
+                if (mediaType == "application/x-font-type1")
                 {
                     edt = new TemplateResolver();
                 }
-                else if (TreeNodeInfo.FormatBitmap(lockID))
+                else if (TreeNodeInfo.FormatBitmap(fontName))
                 {
                     var winFont = new TreeNodeInfo();
 
-                    winFont.DetachNode(lockID);
+                    winFont.DetachNode(fontName);
 
                     edt = winFont;
                 }
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     var babelFish = new DiskOptions();
 
-                    babelFish.DetachNode(lockID);
+                    babelFish.DetachNode(fontName);
 
                     edt = babelFish;
                 }
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// The base implementation resolves every name to glyph 0.
         /// </summary>
-        internal virtual Int32 CloseRegistry(String timerList)
+        internal virtual Int32 CloseRegistry(String glyphName)
         {
             return 0;
         }
@@ -294,22 +294,22 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Glyph index 0 is .notdef, so a 0 from each lookup means missing and the next fallback is
         /// tried.
         /// </summary>
-        internal Int32 BuildMenuItem(Int32 timerList)
+        internal Int32 BuildMenuItem(Int32 charCode)
         {
-            var glyphIndex = this.PublishCondition(timerList);
+            var glyphIndex = this.PublishCondition(charCode);
 
-            if (glyphIndex == 0 && timerList >= 0 && timerList <= 0xFF)
+            if (glyphIndex == 0 && charCode >= 0 && charCode <= 0xFF)
             {
                 // Symbol fonts map their codes into the U+F000–U+F0FF private-use range, so 0x41
                 // is retried as 0xF041.
-                glyphIndex = this.PublishCondition(0xF000 + timerList);
+                glyphIndex = this.PublishCondition(0xF000 + charCode);
             }
 
             if (glyphIndex == 0)
             {
                 // A missing U+22EF (midline horizontal ellipsis) falls back to U+2026 (horizontal
                 // ellipsis).
-                if (timerList == 0x22EF)
+                if (charCode == 0x22EF)
                 {
                     glyphIndex = this.PublishCondition(0x2026);
                 }
@@ -322,11 +322,11 @@ namespace Mivoza.Pdf.Render.Pcl
         /// The code is cast to Char, so only its low 16 bits are looked up, and 0x1F600 is looked
         /// up as 0xF600. fontEnabled must be set before this is called, or the lookup throws.
         /// </summary>
-        internal virtual Int32 PublishCondition(Int32 timerList)
+        internal virtual Int32 PublishCondition(Int32 charCode)
         {
-            if (this.fontEnabled.EncodingMap.ContainsKey((Char)timerList))
+            if (this.fontEnabled.EncodingMap.ContainsKey((Char)charCode))
             {
-                return this.fontEnabled.EncodingMap[(Char)timerList];
+                return this.fontEnabled.EncodingMap[(Char)charCode];
             }
 
             return 0;
@@ -336,20 +336,20 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Glyphs are cached by code alone. lineID is stored on every call, even on a cache hit,
         /// but a cached glyph is returned as it was first built.
         /// </summary>
-        internal GlyphDefinition RegisterAction(Int32 timerList, CommandType lineID)
+        internal GlyphDefinition RegisterAction(Int32 glyphIndex, CommandType lineID)
         {
             this.timerList = lineID;
 
-            if (this.childTimer.ContainsKey(timerList))
+            if (this.childTimer.ContainsKey(glyphIndex))
             {
-                return this.childTimer[timerList];
+                return this.childTimer[glyphIndex];
             }
 
             // The glyph is built only on a miss and stored even if it is null. A null result is
             // therefore not rebuilt later.
-            var glyph = this.EnableTreeNode(timerList);
+            var glyph = this.EnableTreeNode(glyphIndex);
 
-            this.childTimer[timerList] = glyph;
+            this.childTimer[glyphIndex] = glyph;
 
             return glyph;
         }
