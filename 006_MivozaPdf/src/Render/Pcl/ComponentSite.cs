@@ -50,9 +50,9 @@ namespace Mivoza.Pdf.Render.Pcl
                             {
                                 font.SearchWindow.Seek(font.OrderActivator[glyphIndex], SeekOrigin.Begin);
                                 short contourCount = PdfNumberReader.ReadShort(font.SearchWindow, buffer);
-                                // Scales from font units to a unit square. With ToggleMethod =
+                                // Scales from font units to a unit square. With UnitsPerEm =
                                 // 2048, a point at x = 1024 ends at 0.5.
-                                PdfMatrix matrix = new PdfMatrix(1.0 / font.ToggleMethod, 0, 0, 1.0 / font.ToggleMethod, 0, 0);
+                                PdfMatrix matrix = new PdfMatrix(1.0 / font.UnitsPerEm, 0, 0, 1.0 / font.UnitsPerEm, 0, 0);
                                 // A positive contour count marks a simple glyph. Zero or negative
                                 // goes to the composite reader, which expects the stream to sit
                                 // just after the count.

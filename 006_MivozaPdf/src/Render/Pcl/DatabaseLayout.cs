@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 var path = new GraphicPath(item);
                 this.ReadPathCommands(glyphData, path);
                 path.TestNetwork();
-                // Divides font units by ToggleMethod on both axes; with a value of 1000, a point
+                // Divides font units by UnitsPerEm on both axes; with a value of 1000, a point
                 // at 500 becomes 0.5.
-                var matrix = new PdfMatrix(1.0 / this.font.ToggleMethod, 0.0, 0.0, 1.0 / this.font.ToggleMethod, 0.0, 0.0);
+                var matrix = new PdfMatrix(1.0 / this.font.UnitsPerEm, 0.0, 0.0, 1.0 / this.font.UnitsPerEm, 0.0, 0.0);
                 path.ConnectAction(matrix);
                 result.SelectAssistant.Add(path);
             }

@@ -51,8 +51,8 @@ namespace Mivoza.Pdf.Render.Pcl
             // One slot for each single-byte code, matching the 0 to 255 range the glyph builder
             // accepts.
             font.EditXmlFile = new string[256];
-            captionToken = font.ToggleMethod;
-            nameInstance = font.DeleteActivator;
+            unitsPerEm = font.UnitsPerEm;
+            bounds = font.Bounds;
         }
         
         internal override int PublishCondition(int charCode)

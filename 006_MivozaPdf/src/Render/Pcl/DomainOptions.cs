@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 // measured from (0,0).
                 GraphicPath c = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.Start, Points = new double[2] });
                 ReduceStub(b, 0, new XmlFileInvoker(), new XmlFileInvoker(), c);
-                // Scales from the font's outline units by the reciprocal of ToggleMethod; with a
+                // Scales from the font's outline units by the reciprocal of UnitsPerEm; with a
                 // value of 1000, a coordinate of 500 becomes 0.5.
-                PdfMatrix d = new PdfMatrix(1 / lineID.ToggleMethod, 0, 0, 1 / lineID.ToggleMethod, 0, 0);
+                PdfMatrix d = new PdfMatrix(1 / lineID.UnitsPerEm, 0, 0, 1 / lineID.UnitsPerEm, 0, 0);
                 c.ConnectAction(d);
                 a.SelectAssistant.Add(c);
             }

@@ -13,34 +13,34 @@ namespace Mivoza.Pdf.Render.Pcl
     {
         private CommandType timerList;
         protected DeploymentConverter lineID;
-        private int lockID;
-        private int filterLength;
+        private int fontCount;
+        private int fontIndex;
         private int logAvailable;
         private int logMap;
-        private int currentCancel;
+        private int glyphCount;
         private string filter;
         private string childUri;
         private int valuesCollection;
         protected EncodingRecord fontEnabled;
         protected string[] valuesHandle;
-        protected BoundingBox nameInstance;
-        protected UInt16 captionToken;
-        protected Int16 nextAddress;
-        protected Int16 parentAddress;
-        protected Int16 keywordsDisposed;
-        protected Int16 rootSyncObject;
+        protected BoundingBox bounds;
+        protected UInt16 unitsPerEm;
+        protected Int16 ascent;
+        protected Int16 descent;
+        protected Int16 lineSpacing;
+        protected Int16 maxAdvanceWidth;
         protected Int16 parentOptions;
-        protected Int16 queryCount;
-        protected Int16 lastLog;
+        protected Int16 underlinePosition;
+        protected Int16 underlineThickness;
         protected PdfMatrix childValues;
 
-        private Dictionary<Int32, GlyphDefinition> childTimer;
+        private Dictionary<Int32, GlyphDefinition> glyphCache;
 
         internal EditorTable()
         {
             // The glyph cache lives as long as this font and only grows. Entries are never
             // removed.
-            this.childTimer = new Dictionary<Int32, GlyphDefinition>();
+            this.glyphCache = new Dictionary<Int32, GlyphDefinition>();
         }
 
         internal CommandType JoinForm
@@ -53,16 +53,16 @@ namespace Mivoza.Pdf.Render.Pcl
             get { return this.lineID; }
         }
 
-        internal Int32 QuoteAssistant
+        internal Int32 FontCount
         {
-            get { return this.lockID; }
-            set { this.lockID = value; }
+            get { return this.fontCount; }
+            set { this.fontCount = value; }
         }
 
-        internal Int32 BatchBuildDomain
+        internal Int32 FontIndex
         {
-            get { return this.filterLength; }
-            set { this.filterLength = value; }
+            get { return this.fontIndex; }
+            set { this.fontIndex = value; }
         }
 
         internal Int32 InsertClient
@@ -77,10 +77,10 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.logMap = value; }
         }
 
-        internal Int32 FormatPackage
+        internal Int32 GlyphCount
         {
-            get { return this.currentCancel; }
-            set { this.currentCancel = value; }
+            get { return this.glyphCount; }
+            set { this.glyphCount = value; }
         }
 
         internal String DeleteServer
@@ -113,40 +113,40 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.valuesHandle = value; }
         }
 
-        internal BoundingBox DeleteActivator
+        internal BoundingBox Bounds
         {
-            get { return this.nameInstance; }
-            set { this.nameInstance = value; }
+            get { return this.bounds; }
+            set { this.bounds = value; }
         }
 
-        internal UInt16 ToggleMethod
+        internal UInt16 UnitsPerEm
         {
-            get { return this.captionToken; }
-            set { this.captionToken = value; }
+            get { return this.unitsPerEm; }
+            set { this.unitsPerEm = value; }
         }
 
-        internal Int16 ExitAction
+        internal Int16 Ascent
         {
-            get { return this.nextAddress; }
-            set { this.nextAddress = value; }
+            get { return this.ascent; }
+            set { this.ascent = value; }
         }
 
-        internal Int16 CopyAspect
+        internal Int16 Descent
         {
-            get { return this.parentAddress; }
-            set { this.parentAddress = value; }
+            get { return this.descent; }
+            set { this.descent = value; }
         }
 
-        internal Int16 TestTextFile
+        internal Int16 LineSpacing
         {
-            get { return this.keywordsDisposed; }
-            set { this.keywordsDisposed = value; }
+            get { return this.lineSpacing; }
+            set { this.lineSpacing = value; }
         }
 
-        internal Int16 ConnectNetwork
+        internal Int16 MaxAdvanceWidth
         {
-            get { return this.rootSyncObject; }
-            set { this.rootSyncObject = value; }
+            get { return this.maxAdvanceWidth; }
+            set { this.maxAdvanceWidth = value; }
         }
 
         internal Int16 DisableNode
@@ -155,16 +155,16 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.parentOptions = value; }
         }
 
-        internal Int16 HideAssistant
+        internal Int16 UnderlinePosition
         {
-            get { return this.queryCount; }
-            set { this.queryCount = value; }
+            get { return this.underlinePosition; }
+            set { this.underlinePosition = value; }
         }
 
-        internal Int16 PrintDomain
+        internal Int16 UnderlineThickness
         {
-            get { return this.lastLog; }
-            set { this.lastLog = value; }
+            get { return this.underlineThickness; }
+            set { this.underlineThickness = value; }
         }
 
         internal PdfMatrix BatchBuildSolution
@@ -340,16 +340,16 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             this.timerList = lineID;
 
-            if (this.childTimer.ContainsKey(glyphIndex))
+            if (this.glyphCache.ContainsKey(glyphIndex))
             {
-                return this.childTimer[glyphIndex];
+                return this.glyphCache[glyphIndex];
             }
 
             // The glyph is built only on a miss and stored even if it is null. A null result is
             // therefore not rebuilt later.
             var glyph = this.EnableTreeNode(glyphIndex);
 
-            this.childTimer[glyphIndex] = glyph;
+            this.glyphCache[glyphIndex] = glyph;
 
             return glyph;
         }

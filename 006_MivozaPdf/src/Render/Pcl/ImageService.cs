@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                 }
             }
-            else if (name >= font.FormatPackage)
+            else if (name >= font.GlyphCount)
             {
                 return glyphdef;
             }

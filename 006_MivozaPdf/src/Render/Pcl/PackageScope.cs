@@ -276,8 +276,8 @@ namespace Mivoza.Pdf.Render.Pcl
             ParseSubroutines(fontBytes, fontBytesCount);
             ParseCharStrings(fontBytes, fontBytesCount);
 
-            FormatPackage = charStrings.Count;
-            captionToken = 1000;
+            GlyphCount = charStrings.Count;
+            unitsPerEm = 1000;
 
             this.encodingRecords = new EncodingRecord[1];
             EncodingRecord encodingRecord = new EncodingRecord();
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         double[] bboxData = ReadNumberArray(data, index, dataLength, '{', '}');
                         if (bboxData.Length >= 4)
-                            this.nameInstance = new BoundingBox(bboxData[0],
+                            this.bounds = new BoundingBox(bboxData[0],
                                 bboxData[1],
                                 bboxData[2],
                                 bboxData[3]);

@@ -262,9 +262,9 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal TreeNodeInfo()
 		{
 			// 0x800 is 2048.
-			captionToken = 0x800;
-			// 0x100 is 256, one eighth of captionToken's default.
-			FormatPackage = 0x100;
+			unitsPerEm = 0x800;
+			// 0x100 is 256, one eighth of unitsPerEm's default.
+			GlyphCount = 0x100;
 		}
 		#endregion Internal Constructors
 	}

@@ -112,43 +112,43 @@ namespace Mivoza.Pdf.Render.Pcl
 				return cffFont;
 			}
 
-			this.QuoteAssistant = this.collection.SearchControl.Length;
-			this.BatchBuildDomain = fontIndex;
+			this.FontCount = this.collection.SearchControl.Length;
+			this.FontIndex = fontIndex;
 
 			this.ReadTables(stream);
 
-			this.FormatPackage = (int)this.maxpTable.NumGlyphs;
-			this.nameInstance = new BoundingBox(this.headTable.Bounds[0], this.headTable.Bounds[1], this.headTable.Bounds[2], this.headTable.Bounds[3]);
+			this.GlyphCount = (int)this.maxpTable.NumGlyphs;
+			this.bounds = new BoundingBox(this.headTable.Bounds[0], this.headTable.Bounds[1], this.headTable.Bounds[2], this.headTable.Bounds[3]);
 
-			this.captionToken = this.headTable.UnitsPerEm;
+			this.unitsPerEm = this.headTable.UnitsPerEm;
 
-			this.nextAddress = (short)this.hheaTable.Ascender;
-			this.parentAddress = (short)this.hheaTable.Descender;
-			this.TestTextFile = (short)(this.nextAddress - this.parentAddress + this.hheaTable.LineGap);
+			this.ascent = (short)this.hheaTable.Ascender;
+			this.descent = (short)this.hheaTable.Descender;
+			this.LineSpacing = (short)(this.ascent - this.descent + this.hheaTable.LineGap);
 
-			if (this.nextAddress == 0 && this.parentAddress == 0 && this.os2Table != null)
+			if (this.ascent == 0 && this.descent == 0 && this.os2Table != null)
 			{
 				if (this.os2Table.TypoAscender != 0 || this.os2Table.TypoDescender != 0)
 				{
-					this.nextAddress = this.os2Table.TypoAscender;
-					this.parentAddress = this.os2Table.TypoDescender;
-					this.keywordsDisposed = (short)(this.nextAddress - this.parentAddress + this.os2Table.TypoLineGap);
+					this.ascent = this.os2Table.TypoAscender;
+					this.descent = this.os2Table.TypoDescender;
+					this.lineSpacing = (short)(this.ascent - this.descent + this.os2Table.TypoLineGap);
 				}
 				else
 				{
-					this.nextAddress = (short)this.os2Table.WinAscent;
-					this.parentAddress = (short)(-this.os2Table.WinDescent);
-					this.keywordsDisposed = (short)(this.nextAddress - this.parentAddress);
+					this.ascent = (short)this.os2Table.WinAscent;
+					this.descent = (short)(-this.os2Table.WinDescent);
+					this.lineSpacing = (short)(this.ascent - this.descent);
 				}
 			}
 
-			this.rootSyncObject = (short)this.hheaTable.AdvanceWidthMax;
-			this.parentOptions = this.keywordsDisposed;
+			this.maxAdvanceWidth = (short)this.hheaTable.AdvanceWidthMax;
+			this.parentOptions = this.lineSpacing;
 
 			if (this.postTable != null)
 			{
-				this.queryCount = (short)(this.postTable.UnderlinePosition - this.postTable.UnderlineThickness / 2);
-				this.lastLog = (short)this.postTable.UnderlineThickness;
+				this.underlinePosition = (short)(this.postTable.UnderlinePosition - this.postTable.UnderlineThickness / 2);
+				this.underlineThickness = (short)this.postTable.UnderlineThickness;
 			}
 
 			this.childValues = new Graphics.PdfMatrix();
