@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Render.Pcl
         {
         }
         
-        internal override Mivoza.Pdf.Graphics.Fonts.TrueType.EncodingRecord[] DisposeOptions
+        internal override Mivoza.Pdf.Graphics.Fonts.TrueType.EncodingRecord[] EncodingRecords
         {
-            get { return font.DisposeOptions; }
+            get { return font.EncodingRecords; }
         }
         
         internal override string[] EditXmlFile
@@ -55,12 +55,12 @@ namespace Mivoza.Pdf.Render.Pcl
             bounds = font.Bounds;
         }
         
-        internal override int PublishCondition(int charCode)
+        internal override int LookUpGlyphIndex(int charCode)
         {
-            return font.PublishCondition(charCode);
+            return font.LookUpGlyphIndex(charCode);
         }
         
-        protected override GlyphDefinition EnableTreeNode(int charCode)
+        protected override GlyphDefinition BuildGlyph(int charCode)
         {
             // A new layout is made for each call, so glyphs are rebuilt every time and nothing is
             // cached here.

@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		internal static EditorQueue ConnectProject(Stream stream, string type, string title, int titleIndex, bool authorized)
 		{
 			EditorQueue img = new EditorQueue();
-			// If EditorTable.JoinStore fails, the error is swallowed and ConnectSelection stays
+			// If EditorTable.LoadFont fails, the error is swallowed and ConnectSelection stays
 			// null. Callers must handle that null.
 			try {
-				img.ConnectSelection = EditorTable.JoinStore(stream, type, title, titleIndex);
+				img.ConnectSelection = EditorTable.LoadFont(stream, type, title, titleIndex);
 			}
 			catch { }
 			img.PrintActivator = authorized;

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.Pcl
         private string filter;
         private string childUri;
         private int valuesCollection;
-        protected EncodingRecord fontEnabled;
+        protected EncodingRecord cmap;
         protected string[] valuesHandle;
         protected BoundingBox bounds;
         protected UInt16 unitsPerEm;
@@ -101,10 +101,10 @@ namespace Mivoza.Pdf.Render.Pcl
             set { this.valuesCollection = value; }
         }
 
-        internal EncodingRecord InsertAction
+        internal EncodingRecord Cmap
         {
-            get { return this.fontEnabled; }
-            set { this.fontEnabled = value; }
+            get { return this.cmap; }
+            set { this.cmap = value; }
         }
 
         internal virtual String[] EditXmlFile
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// after that. The result is null when a stream is given but neither sniff matches and the
         /// media type is none of the listed ones.
         /// </summary>
-        internal static EditorTable JoinStore(Stream stream, String mediaType, String fontName, Int32 fontIndex)
+        internal static EditorTable LoadFont(Stream stream, String mediaType, String fontName, Int32 fontIndex)
         {
             EditorTable edt = null;
 
@@ -187,9 +187,9 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 var initPosition = stream.Position;
 
-                // HideStub reads from the stream, so the position is restored before any parser
+                // IsSfnt reads from the stream, so the position is restored before any parser
                 // sees it. Every later branch rewinds again for the same reason.
-                var isSfnt = WindowStack.HideStub(stream);
+                var isSfnt = WindowStack.IsSfnt(stream);
 
                 stream.Position = initPosition;
 
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     stream.Position = initPosition;
 
-                    if (PackageScope.OpenImage(stream))
+                    if (PackageScope.IsType1Font(stream))
                     {
                         stream.Position = initPosition;
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// The base implementation resolves every name to glyph 0.
         /// </summary>
-        internal virtual Int32 CloseRegistry(String glyphName)
+        internal virtual Int32 GetGlyphIndexByName(String glyphName)
         {
             return 0;
         }
@@ -294,15 +294,15 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Glyph index 0 is .notdef, so a 0 from each lookup means missing and the next fallback is
         /// tried.
         /// </summary>
-        internal Int32 BuildMenuItem(Int32 charCode)
+        internal Int32 GetGlyphIndex(Int32 charCode)
         {
-            var glyphIndex = this.PublishCondition(charCode);
+            var glyphIndex = this.LookUpGlyphIndex(charCode);
 
             if (glyphIndex == 0 && charCode >= 0 && charCode <= 0xFF)
             {
                 // Symbol fonts map their codes into the U+F000–U+F0FF private-use range, so 0x41
                 // is retried as 0xF041.
-                glyphIndex = this.PublishCondition(0xF000 + charCode);
+                glyphIndex = this.LookUpGlyphIndex(0xF000 + charCode);
             }
 
             if (glyphIndex == 0)
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // ellipsis).
                 if (charCode == 0x22EF)
                 {
-                    glyphIndex = this.PublishCondition(0x2026);
+                    glyphIndex = this.LookUpGlyphIndex(0x2026);
                 }
             }
 
@@ -320,13 +320,13 @@ namespace Mivoza.Pdf.Render.Pcl
 
         /// <summary>
         /// The code is cast to Char, so only its low 16 bits are looked up, and 0x1F600 is looked
-        /// up as 0xF600. fontEnabled must be set before this is called, or the lookup throws.
+        /// up as 0xF600. cmap must be set before this is called, or the lookup throws.
         /// </summary>
-        internal virtual Int32 PublishCondition(Int32 charCode)
+        internal virtual Int32 LookUpGlyphIndex(Int32 charCode)
         {
-            if (this.fontEnabled.EncodingMap.ContainsKey((Char)charCode))
+            if (this.cmap.EncodingMap.ContainsKey((Char)charCode))
             {
-                return this.fontEnabled.EncodingMap[(Char)charCode];
+                return this.cmap.EncodingMap[(Char)charCode];
             }
 
             return 0;
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Glyphs are cached by code alone. lineID is stored on every call, even on a cache hit,
         /// but a cached glyph is returned as it was first built.
         /// </summary>
-        internal GlyphDefinition RegisterAction(Int32 glyphIndex, CommandType lineID)
+        internal GlyphDefinition GetGlyph(Int32 glyphIndex, CommandType lineID)
         {
             this.timerList = lineID;
 
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The glyph is built only on a miss and stored even if it is null. A null result is
             // therefore not rebuilt later.
-            var glyph = this.EnableTreeNode(glyphIndex);
+            var glyph = this.BuildGlyph(glyphIndex);
 
             this.glyphCache[glyphIndex] = glyph;
 
@@ -355,26 +355,26 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         /// <summary>
-        /// Selects the Unicode cmap used by PublishCondition. If no Unicode entry exists,
-        /// fontEnabled keeps its previous value.
+        /// Selects the Unicode cmap used by LookUpGlyphIndex. If no Unicode entry exists,
+        /// cmap keeps its previous value.
         /// </summary>
-        internal void IncreaseQueue()
+        internal void SelectUnicodeCmap()
         {
-            if (this.DisposeOptions != null)
+            if (this.EncodingRecords != null)
             {
                 // The first pass looks only for the full-repertoire tables, Windows (3,10) or
                 // Unicode (0,4). Scanning from the end lets a later entry win over an earlier one.
-                for (var i = this.DisposeOptions.Length - 1; i >= 0; i--)
+                for (var i = this.EncodingRecords.Length - 1; i >= 0; i--)
                 {
-                    if (this.DisposeOptions[i] != null
-                            && this.DisposeOptions[i].Encoding == PdfFontEncoding.Unicode)
+                    if (this.EncodingRecords[i] != null
+                            && this.EncodingRecords[i].Encoding == PdfFontEncoding.Unicode)
                     {
-                        if ((this.DisposeOptions[i].PlatformID == 3
-                                    && this.DisposeOptions[i].EncodingID == 10)
-                                || (this.DisposeOptions[i].PlatformID == 0
-                                    && this.DisposeOptions[i].EncodingID == 4))
+                        if ((this.EncodingRecords[i].PlatformID == 3
+                                    && this.EncodingRecords[i].EncodingID == 10)
+                                || (this.EncodingRecords[i].PlatformID == 0
+                                    && this.EncodingRecords[i].EncodingID == 4))
                         {
-                            this.fontEnabled = this.DisposeOptions[i];
+                            this.cmap = this.EncodingRecords[i];
                             return;
                         }
                     }
@@ -382,11 +382,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // If neither full-repertoire table exists, the last Unicode entry of any platform
                 // is taken.
-                for (var i = this.DisposeOptions.Length - 1; i >= 0; i--)
+                for (var i = this.EncodingRecords.Length - 1; i >= 0; i--)
                 {
-                    if (this.DisposeOptions[i] != null && this.DisposeOptions[i].Encoding == PdfFontEncoding.Unicode)
+                    if (this.EncodingRecords[i] != null && this.EncodingRecords[i].Encoding == PdfFontEncoding.Unicode)
                     {
-                        this.fontEnabled = this.DisposeOptions[i];
+                        this.cmap = this.EncodingRecords[i];
                         return;
                     }
                 }

@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             timerList.RegisterCommand.Add(context);
 
             if (timerList.ExitMemory.ViewEditor.ConnectSelection.SearchDialog != DeploymentConverter.logAvailable) {
-                GlyphDefinition glyph = timerList.ExitMemory.ViewEditor.ConnectSelection.RegisterAction(glyphIndex, timerList.ExitMemory);
+                GlyphDefinition glyph = timerList.ExitMemory.ViewEditor.ConnectSelection.GetGlyph(glyphIndex, timerList.ExitMemory);
                 context.VectorGlyph = glyph;
             }
 

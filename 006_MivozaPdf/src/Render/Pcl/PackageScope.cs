@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.Render.Pcl
             InitializeGlyphNames();
         }
 
-        internal override EncodingRecord[] DisposeOptions
+        internal override EncodingRecord[] EncodingRecords
         {
             get { return encodingRecords; }
         }
 
-        internal static bool OpenImage(Stream inputStream)
+        internal static bool IsType1Font(Stream inputStream)
         {
             byte[] testHeaderBytes = new byte[24];
             inputStream.Read(testHeaderBytes, 0, testHeaderBytes.Length);
@@ -212,12 +212,12 @@ namespace Mivoza.Pdf.Render.Pcl
             glyphNames[251] = ProcessInvoker.SelectAssistant(2057);
         }
 
-        internal override int PublishCondition(int glyphid)
+        internal override int LookUpGlyphIndex(int glyphid)
         {
             return glyphid;
         }
 
-        protected override GlyphDefinition EnableTreeNode(int glyphid)
+        protected override GlyphDefinition BuildGlyph(int glyphid)
         {
             DomainOptions reader = new DomainOptions(this);
             GlyphDefinition glyphDefinition = reader.ShowStream(glyphid);
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return glyphDefinition;
         }
 
-        internal override int CloseRegistry(string glyphName)
+        internal override int GetGlyphIndexByName(string glyphName)
         {
             int result = 0;
             for (int index = 0; index < glyphNames.Length; index++)
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Render.Pcl
             encodingRecord.EncodingID = 1;
             encodingRecord.Encoding = PdfFontEncoding.Identity_H;
             encodingRecords[0] = encodingRecord;
-            fontEnabled = encodingRecord;
+            cmap = encodingRecord;
         }
 
         private int ReadClearText(Stream inputStream, byte[] buffer)

@@ -141,16 +141,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
             EncodingRecord cmap = null;
 
-            if (fontInfo.DisposeOptions != null)
+            if (fontInfo.EncodingRecords != null)
             {
-                cmap = fontInfo.DisposeOptions[0]; // choose first cmap by default
+                cmap = fontInfo.EncodingRecords[0]; // choose first cmap by default
             }
 
             DeploymentConverter charsetOption = fontInfo.SearchDialog;
 
-            for (charCode = 0; fontInfo.DisposeOptions != null && charCode < fontInfo.DisposeOptions.Length; charCode++)
+            for (charCode = 0; fontInfo.EncodingRecords != null && charCode < fontInfo.EncodingRecords.Length; charCode++)
             {
-                EncodingRecord eachCMap = fontInfo.DisposeOptions[charCode];
+                EncodingRecord eachCMap = fontInfo.EncodingRecords[charCode];
 
                 if (charsetOption == DeploymentConverter.lineID)
                 {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (cmap != null)
             {
-                fontInfo.InsertAction = cmap;
+                fontInfo.Cmap = cmap;
             }
 
             string[] glyphIndices = new string[256];
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             for (glyphIndex = 0; glyphIndex < 256; glyphIndex++)
             {
-                charSet[glyphIndex] = (ushort)fontInfo.BuildMenuItem(glyphIndex);
+                charSet[glyphIndex] = (ushort)fontInfo.GetGlyphIndex(glyphIndex);
             }
 
             string subType = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -283,13 +283,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (glyphIndices[charCode] != null)
                     {
-                        charSet[charCode] = (ushort)fontInfo.CloseRegistry(glyphIndices[charCode]);
+                        charSet[charCode] = (ushort)fontInfo.GetGlyphIndexByName(glyphIndices[charCode]);
                     }
                 }
             }
             else if (charsetOption == DeploymentConverter.timerList)
             {
-                if (!nonSymbolicCMap && fontInfo.InsertAction != null && fontInfo.InsertAction.PlatformID == 3)
+                if (!nonSymbolicCMap && fontInfo.Cmap != null && fontInfo.Cmap.PlatformID == 3)
                 {
                     for (charCode = 0; charCode < 256; charCode++)
                     {
@@ -302,12 +302,12 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                             else
                             {
-                                charSet[charCode] = (ushort)fontInfo.BuildMenuItem(code);
+                                charSet[charCode] = (ushort)fontInfo.GetGlyphIndex(code);
                             }
                         }
                     }
                 }
-                else if (!nonSymbolicCMap && fontInfo.InsertAction != null && fontInfo.InsertAction.PlatformID == 1)
+                else if (!nonSymbolicCMap && fontInfo.Cmap != null && fontInfo.Cmap.PlatformID == 1)
                 {
                     for (charCode = 0; charCode < 256; charCode++)
                     {
@@ -316,25 +316,25 @@ namespace Mivoza.Pdf.Render.Pcl
                             glyphIndex = Array.IndexOf(ContextSettings.lineID, glyphIndices[charCode]);
                             if (glyphIndex <= 0)
                             {
-                                charSet[charCode] = (ushort)fontInfo.CloseRegistry(glyphIndices[charCode]);
+                                charSet[charCode] = (ushort)fontInfo.GetGlyphIndexByName(glyphIndices[charCode]);
                             }
                             else
                             {
-                                charSet[charCode] = (ushort)fontInfo.BuildMenuItem(glyphIndex);
+                                charSet[charCode] = (ushort)fontInfo.GetGlyphIndex(glyphIndex);
                             }
                         }
                     }
                 }
-                else if (fontInfo.InsertAction == null || fontInfo.InsertAction.Encoding != PdfFontEncoding.MacRoman)
+                else if (fontInfo.Cmap == null || fontInfo.Cmap.Encoding != PdfFontEncoding.MacRoman)
                 {
                     for (charCode = 0; charCode < 256; charCode++)
                     {
                         if (glyphIndices[charCode] != null)
                         {
-                            charSet[charCode] = (ushort)fontInfo.CloseRegistry(glyphIndices[charCode]);
+                            charSet[charCode] = (ushort)fontInfo.GetGlyphIndexByName(glyphIndices[charCode]);
                             if (charSet[charCode] == 0)
                             {
-                                charSet[charCode] = (ushort)fontInfo.BuildMenuItem(charCode);
+                                charSet[charCode] = (ushort)fontInfo.GetGlyphIndex(charCode);
                             }
                         }
                     }

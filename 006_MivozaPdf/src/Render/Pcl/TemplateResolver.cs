@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 syncObjectHandle = value;
             }
         }
-        internal override EncodingRecord[] DisposeOptions
+        internal override EncodingRecord[] EncodingRecords
         {
             get
             {
@@ -68,18 +68,18 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Codes map to themselves unchanged.
         /// </summary>
-        internal override int PublishCondition(int timerList)
+        internal override int LookUpGlyphIndex(int timerList)
         {
             return timerList;
         }
         /// <summary>
         /// Returns no outline, because glyphs come from the drawing streams in DeployConfig.
         /// </summary>
-        protected override GlyphDefinition EnableTreeNode(int timerList)
+        protected override GlyphDefinition BuildGlyph(int timerList)
         {
             return null;
         }
-        internal override int CloseRegistry(string timerList)
+        internal override int GetGlyphIndexByName(string timerList)
         {
             int a = -1;
             return a;

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal override EncodingRecord[] DisposeOptions
+		internal override EncodingRecord[] EncodingRecords
 		{
 			get
 			{
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal static bool HideStub(Stream stream)
+		internal static bool IsSfnt(Stream stream)
 		{
 			long version;
 			version = PdfNumberReader.ReadUInt(stream, new byte[8]);
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 
 			this.childValues = new Graphics.PdfMatrix();
-			this.IncreaseQueue();
+			this.SelectUnicodeCmap();
 
 			return null;
 		}
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return PdfFontEncoding.None;
 		}
 
-		protected override GlyphDefinition EnableTreeNode(int glyphIndex)
+		protected override GlyphDefinition BuildGlyph(int glyphIndex)
 		{
 			var drv = new ComponentSite(this);
 			var glyphDefinition = drv.FreeEditor(glyphIndex);
