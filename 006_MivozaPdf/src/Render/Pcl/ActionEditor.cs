@@ -788,9 +788,9 @@ namespace Mivoza.Pdf.Render.Pcl
 				// becomes 0.4.
 				charMatrix.TX = (int)((charMatrix.TX - Math.Floor(charMatrix.TX) + 0.001) * 5d) / 5d;
 				charMatrix.TY = (int)((charMatrix.TY - Math.Floor(charMatrix.TY) + 0.001) * 5d) / 5d;
-				charMatrix.Multiply(font.FindSymbol);
+				charMatrix.Multiply(font.FontMatrix);
 
-				PdfStream glyphStream = font.DeployConfig(pgs.RegisterCommand[i].GlyphIndex);
+				PdfStream glyphStream = font.GetGlyphStream(pgs.RegisterCommand[i].GlyphIndex);
 				if (glyphStream != null)
 				{
 					glyphStream.Position = 0;

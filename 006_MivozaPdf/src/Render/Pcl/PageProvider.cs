@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (fontMatrix.Length == 6)
                 {
                     double[] matrix = Control.SelectAssistant(fontMatrix);
-                    fontprogram.FindSymbol = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
+                    fontprogram.FontMatrix = new PdfMatrix(matrix[0], matrix[1], matrix[2], matrix[3], matrix[4], matrix[5]);
                 }
             }
 
@@ -598,21 +598,21 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (fontBBox.Length == 4)
                 {
-                    fontprogram.ReplaceDeployment = Control.SelectAssistant(fontBBox);
+                    fontprogram.FontBBox = Control.SelectAssistant(fontBBox);
                 }
             }
 
-            fontprogram.ReplaceDeployment = fontprogram.FindSymbol.TransformRectangle(fontprogram.ReplaceDeployment[0], fontprogram.ReplaceDeployment[1],
-                fontprogram.ReplaceDeployment[2], fontprogram.ReplaceDeployment[3]);
+            fontprogram.FontBBox = fontprogram.FontMatrix.TransformRectangle(fontprogram.FontBBox[0], fontprogram.FontBBox[1],
+                fontprogram.FontBBox[2], fontprogram.FontBBox[3]);
 
             BuildEncoding(glyphSource, fontDictionary);
-            BuildWidths(glyphSource, fontDictionary, fontprogram.FindSymbol.M11 * 1000);
+            BuildWidths(glyphSource, fontDictionary, fontprogram.FontMatrix.M11 * 1000);
 
             PdfCosDictionary charProcs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
 
             if (charProcs != null)
             {
-                fontprogram.FormatStore(charProcs);
+                fontprogram.LoadGlyphStreams(charProcs);
             }
 
             return glyphSource;

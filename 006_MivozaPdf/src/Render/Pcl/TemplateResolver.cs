@@ -13,40 +13,40 @@ namespace Mivoza.Pdf.Render.Pcl
     /// </summary>
     class TemplateResolver : EditorTable
     {
-        Dictionary<int, PdfStream> sessionSet;
-        PdfMatrix urlMap;
-        double[] syncObjectHandle;
+        Dictionary<int, PdfStream> glyphStreams;
+        PdfMatrix fontMatrix;
+        double[] fontBBox;
         EncodingRecord[] handlerToken;
 
         internal TemplateResolver()
         {
             lineID = DeploymentConverter.logAvailable;
-            urlMap = new PdfMatrix();
+            fontMatrix = new PdfMatrix();
             // Default bounding box runs from 0,0 to 1,1 until a caller sets one.
-            syncObjectHandle = new double[] { 0, 0, 1, 1 };
-            sessionSet = new Dictionary<int, PdfStream>();
+            fontBBox = new double[] { 0, 0, 1, 1 };
+            glyphStreams = new Dictionary<int, PdfStream>();
             handlerToken = new EncodingRecord[1];
         }
-        internal PdfMatrix FindSymbol
+        internal PdfMatrix FontMatrix
         {
             get
             {
-                return urlMap;
+                return fontMatrix;
             }
             set
             {
-                urlMap = value;
+                fontMatrix = value;
             }
         }
-        internal double[] ReplaceDeployment
+        internal double[] FontBBox
         {
             get
             {
-                return syncObjectHandle;
+                return fontBBox;
             }
             set
             {
-                syncObjectHandle = value;
+                fontBBox = value;
             }
         }
         internal override EncodingRecord[] EncodingRecords
@@ -56,30 +56,30 @@ namespace Mivoza.Pdf.Render.Pcl
                 return handlerToken;
             }
         }
-        internal PdfStream DeployConfig(int timerList)
+        internal PdfStream GetGlyphStream(int glyphIndex)
         {
             PdfStream a = null;
-            if (sessionSet.ContainsKey(timerList))
+            if (glyphStreams.ContainsKey(glyphIndex))
             {
-                a = sessionSet[timerList];
+                a = glyphStreams[glyphIndex];
             }
             return a;
         }
         /// <summary>
         /// Codes map to themselves unchanged.
         /// </summary>
-        internal override int LookUpGlyphIndex(int timerList)
+        internal override int LookUpGlyphIndex(int charCode)
         {
-            return timerList;
+            return charCode;
         }
         /// <summary>
-        /// Returns no outline, because glyphs come from the drawing streams in DeployConfig.
+        /// Returns no outline, because glyphs come from the drawing streams in GetGlyphStream.
         /// </summary>
-        protected override GlyphDefinition BuildGlyph(int timerList)
+        protected override GlyphDefinition BuildGlyph(int glyphIndex)
         {
             return null;
         }
-        internal override int GetGlyphIndexByName(string timerList)
+        internal override int GetGlyphIndexByName(string glyphName)
         {
             int a = -1;
             return a;
@@ -90,17 +90,17 @@ namespace Mivoza.Pdf.Render.Pcl
         /// under that code. Names with no matching stream, or entries that are not streams, are
         /// skipped, and the lookup returns null for them.
         /// </summary>
-        internal void FormatStore(PdfCosDictionary timerList)
+        internal void LoadGlyphStreams(PdfCosDictionary charProcs)
         {
             for (int a = 0; a < valuesHandle.Length; a++)
             {
                 if (valuesHandle[a] != null)
                 {
-                    PdfCosStream keyStream = timerList[ProcessInvoker.SelectAssistant(11750) + valuesHandle[a]] as PdfCosStream;
+                    PdfCosStream keyStream = charProcs[ProcessInvoker.SelectAssistant(11750) + valuesHandle[a]] as PdfCosStream;
                     if (keyStream != null)
                     {
                         PdfStream b = keyStream.DecodedStream;
-                        sessionSet[a] = b;
+                        glyphStreams[a] = b;
                     }
                 }
             }
