@@ -106,9 +106,7 @@ namespace Mivoza.Pdf.Rendering
 			// transform page rectangle
 			double[] pt = _matrix.TransformRectangle(rect.LLX, rect.LLY, rect.URX, rect.URY);
 
-			BoundingBox bbox = new BoundingBox(pt[0], pt[1], pt[2], pt[3]);
-
-			return bbox;
+			return new BoundingBox(pt[0], pt[1], pt[2], pt[3]);
 		}
 
 		public PdfSize ConvertPageToImage(PdfRendererSettings settings)

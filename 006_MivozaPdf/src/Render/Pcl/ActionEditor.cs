@@ -49,9 +49,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			pageMatrix.Multiply(PdfMatrix.ScaledMatrix(imageScaleWidth, -imageScaleHeight), true);
 			pageMatrix.Multiply(PdfMatrix.RotatedMatrix(pdfPage.Rotation), true);
 
-			PdfRenderNode node = RenderPage();
-
-			return node;
+			return RenderPage();
 		}
 
 		/// <summary>

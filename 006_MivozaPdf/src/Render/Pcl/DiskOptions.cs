@@ -65,8 +65,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // A new layout is made for each call, so glyphs are rebuilt every time and nothing is
             // cached here.
             var layout = new DatabaseLayout(font);
-            var glyph = layout.SelectAssistant(charCode);
-            return glyph;
+            return layout.SelectAssistant(charCode);
         }
     }
 }

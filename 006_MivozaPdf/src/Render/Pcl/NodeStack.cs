@@ -376,9 +376,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // Weights 77, 150 and 28 sum to 255, and the shift by 8 divides by 256. Adding 1 to
             // each channel lets pure white reach 255: (256*77 + 256*150 + 256*28) >> 8 = 255, and
             // black gives (77+150+28) >> 8 = 0.
-            var lockID = (byte)((timerList[lineID] + 1) * 77 + (timerList[lineID + 1] + 1) * 150 + (timerList[lineID + 2] + 1) * 28 >> 8);
-
-            return lockID;
+            return (byte)((timerList[lineID] + 1) * 77 + (timerList[lineID + 1] + 1) * 150 + (timerList[lineID + 2] + 1) * 28 >> 8);
         }
     }
 }

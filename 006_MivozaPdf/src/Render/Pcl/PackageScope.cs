@@ -220,9 +220,7 @@ namespace Mivoza.Pdf.Render.Pcl
         protected override GlyphDefinition BuildGlyph(int glyphid)
         {
             DomainOptions reader = new DomainOptions(this);
-            GlyphDefinition glyphDefinition = reader.ShowStream(glyphid);
-
-            return glyphDefinition;
+            return reader.ShowStream(glyphid);
         }
 
         internal override int GetGlyphIndexByName(string glyphName)
@@ -340,9 +338,7 @@ namespace Mivoza.Pdf.Render.Pcl
             inputStream.Position = inputStream.Position - 1;
 
             int length = (int) (inputStream.Length - inputStream.Position);
-            int readLen = inputStream.Read(buffer, 0, System.Math.Min(length, buffer.Length));
-
-            return readLen;
+            return inputStream.Read(buffer, 0, System.Math.Min(length, buffer.Length));
         }
 
         private byte[] Decrypt(byte[] data, int offset, int count, int key, int skipCount)

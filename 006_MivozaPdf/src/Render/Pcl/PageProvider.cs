@@ -67,9 +67,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             PdfCosObject encoding = type0FontDictionary[PdfNames.Encoding];
             PdfCosStream toUnicode = type0FontDictionary[PdfNames.ToUnicode] as PdfCosStream;
-            CommandType glyphSource = LoadCidFont(cidFontDictionary, encoding, toUnicode);
-
-            return glyphSource;
+            return LoadCidFont(cidFontDictionary, encoding, toUnicode);
         }
 
         private static void LoadFontDescriptor(CommandType slot, PdfCosDictionary fontDescriptor, string reserved, string fontName, string fontSubType, bool isCidFont)

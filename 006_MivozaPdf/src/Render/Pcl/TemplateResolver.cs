@@ -81,8 +81,7 @@ namespace Mivoza.Pdf.Render.Pcl
         }
         internal override int GetGlyphIndexByName(string glyphName)
         {
-            int a = -1;
-            return a;
+            return -1;
         }
 
         /// <summary>

@@ -107,9 +107,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			if (this.tableDirectory.ContainsKey(PdfTrueTypeTags.CFF))
 			{
-				byte[] cffFont = this.ReadCffTable(stream);
-
-				return cffFont;
+				return this.ReadCffTable(stream);
 			}
 
 			this.FontCount = this.collection.SearchControl.Length;
@@ -739,9 +737,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		protected override GlyphDefinition BuildGlyph(int glyphIndex)
 		{
 			var drv = new ComponentSite(this);
-			var glyphDefinition = drv.FreeEditor(glyphIndex);
-
-			return glyphDefinition;
+			return drv.FreeEditor(glyphIndex);
 		}
 	}
 }

@@ -177,11 +177,7 @@ internal override PdfRenderingSurface PrintActivator()
 {
 
 // Builds from the current image, so a surface scaled earlier clones at its scaled size.
-ImageRenderingSurface imageRS = new ImageRenderingSurface(this.pixelProvider.Image, isMask);
-
-
-
-return imageRS;
+return new ImageRenderingSurface(this.pixelProvider.Image, isMask);
 
 }
 
