@@ -1211,8 +1211,8 @@ namespace Mivoza.Pdf.Render.Pcl
         private void SelectAddin(XmlFileInvoker cp)
         {
             double x1 = cp.ReduceStub();
-            double x2 = (double)cp.ReduceStub();
-            cp.SearchControl((double)(x1 * x2));
+            double x2 = cp.ReduceStub();
+            cp.SearchControl(x1 * x2);
         }
 
         private void UpdateImage(XmlFileInvoker cp)
@@ -1238,8 +1238,8 @@ namespace Mivoza.Pdf.Render.Pcl
             double y = cp.ReduceStub();
             double x = cp.ReduceStub();
 
-            cp.SearchControl((double)y);
-            cp.SearchControl((double)x);
+            cp.SearchControl(y);
+            cp.SearchControl(x);
         }
 
         private void RegisterCommand(XmlFileInvoker cp)
