@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 // A two-channel target takes gray plus alpha, so the RGB colour is reduced to gray
                 // in byte 0 and alpha moves to byte 1.
                 if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2) {
-                    colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
+                    colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = (byte)(state.StrokeAlpha * 255.0);
                 }
                 ComponentResolver.SearchAction(rasterizer, PdfFillMode.Winding, bounds, surface, colorBuffer, false);
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 state.FillColorSpace.ConvertToRgb(state.FillColor, 0, colorBuffer, 0);
                 colorBuffer[3] = (byte)(state.FillAlpha * 255.0);
                 if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2) {
-                    colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
+                    colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = (byte)(state.FillAlpha * 255.0);
                 }
                 ComponentResolver.SearchAction(rasterizer, fillMode, bounds, surface, colorBuffer, fastFill);
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 // Alpha follows the RGB colour in byte 3.
                 colorBuffer[3] = 255;
                 if (target.Type == PdfRenderingSurfaceType.GrayscaleByte || target.ClearFile == 2) {
-                    colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
+                    colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = 255;
                 }
                 int x;
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             // Here indexed surfaces also get the gray-plus-alpha colour, unlike the other fills,
             // which test ClearFile.
             if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ColorSpace.Type == PdfColorSpaceType.Indexed) {
-                colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
+                colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                 colorBuffer[1] = (byte)(state.FillAlpha * 255.0);
             }
             // The stencil is drawn in the fill colour within the clip box.
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                         groupColorSpace = new PdfGrayColorSpace();
                     }
                     backdrop = new double[1];
-                    NodeStack.TestNetwork(groupColorSpace, state.UpdateImage.BackdropColor, 0, new PdfGrayColorSpace(), backdrop, 0);
+                    NodeStack.ConvertColor(groupColorSpace, state.UpdateImage.BackdropColor, 0, new PdfGrayColorSpace(), backdrop, 0);
                     maskSurface.Clear((int)(backdrop[0] * 255.0 + 0.5));
                 }
                 DriveStack layer = new DriveStack();
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 state.FillColorSpace.ConvertToRgb(state.FillColor, 0, colorBuffer, 0);
                 colorBuffer[3] = (byte)(state.FillAlpha * 255.0);
                 if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte) {
-                    colorBuffer[0] = NodeStack.ClearFile(colorBuffer, 0);
+                    colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = (byte)(state.FillAlpha * 255.0);
                 }
                 int x;

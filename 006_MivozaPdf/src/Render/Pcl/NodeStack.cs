@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (var i = 0; i < lineID; i++)
                 {
-                    currentCancel[2 * i] = ClearFile(logMap, 4 * i);
+                    currentCancel[2 * i] = RgbToGray(logMap, 4 * i);
                     currentCancel[2 * i + 1] = logMap[4 * i + 3];
                 }
 
@@ -331,39 +331,39 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         /// <summary>
-        /// Converts one colour, read from lineID at offset lockID, into 0..1 doubles in the RGB or
+        /// Converts one colour, read from source at offset sourceOffset, into 0..1 doubles in the RGB or
         /// gray model. Any other target throws.
         /// </summary>
-        internal static void TestNetwork(PdfColorSpace timerList, double[] lineID, int lockID, PdfColorSpace filterLength, double[] logAvailable, int logMap)
+        internal static void ConvertColor(PdfColorSpace sourceSpace, double[] source, int sourceOffset, PdfColorSpace targetSpace, double[] target, int targetOffset)
         {
-            if (filterLength.Type == PdfColorSpaceType.DeviceRgb)
+            if (targetSpace.Type == PdfColorSpaceType.DeviceRgb)
             {
-                if (timerList.Type == PdfColorSpaceType.DeviceRgb)
+                if (sourceSpace.Type == PdfColorSpaceType.DeviceRgb)
                 {
                     // For the same RGB model, the three components are copied with no rescaling.
-                    Array.Copy(lineID, lockID, logAvailable, logMap, 3);
+                    Array.Copy(source, sourceOffset, target, targetOffset, 3);
                 }
                 else
                 {
-                    var currentCancel = new byte[3];
+                    var rgb = new byte[3];
 
-                    timerList.ConvertToRgb(lineID, lockID, currentCancel, 0);
+                    sourceSpace.ConvertToRgb(source, sourceOffset, rgb, 0);
 
-                    logAvailable[logMap] = currentCancel[0] / 255.0;
-                    logAvailable[logMap + 1] = currentCancel[1] / 255.0;
-                    logAvailable[logMap + 2] = currentCancel[2] / 255.0;
+                    target[targetOffset] = rgb[0] / 255.0;
+                    target[targetOffset + 1] = rgb[1] / 255.0;
+                    target[targetOffset + 2] = rgb[2] / 255.0;
                 }
             }
-            else if (filterLength.Type == PdfColorSpaceType.DeviceGray)
+            else if (targetSpace.Type == PdfColorSpaceType.DeviceGray)
             {
-                var logMapOld = new byte[3];
+                var rgb = new byte[3];
 
-                timerList.ConvertToRgb(lineID, lockID, logMapOld, 0);
+                sourceSpace.ConvertToRgb(source, sourceOffset, rgb, 0);
 
-                // Gray uses the same integer weights as ClearFile, scaled back to 0..1.
-                var currentCancel = ClearFile(logMapOld, 0);
+                // Gray uses the same integer weights as RgbToGray, scaled back to 0..1.
+                var gray = RgbToGray(rgb, 0);
 
-                logAvailable[logMap] = currentCancel / 255.0;
+                target[targetOffset] = gray / 255.0;
             }
             else
             {
@@ -371,12 +371,12 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static byte ClearFile(byte[] timerList, int lineID)
+        internal static byte RgbToGray(byte[] rgb, int offset)
         {
             // Weights 77, 150 and 28 sum to 255, and the shift by 8 divides by 256. Adding 1 to
             // each channel lets pure white reach 255: (256*77 + 256*150 + 256*28) >> 8 = 255, and
             // black gives (77+150+28) >> 8 = 0.
-            return (byte)((timerList[lineID] + 1) * 77 + (timerList[lineID + 1] + 1) * 150 + (timerList[lineID + 2] + 1) * 28 >> 8);
+            return (byte)((rgb[offset] + 1) * 77 + (rgb[offset + 1] + 1) * 150 + (rgb[offset + 2] + 1) * 28 >> 8);
         }
     }
 }

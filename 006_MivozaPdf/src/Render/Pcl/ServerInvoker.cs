@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // is collapsed to one gray byte.
                 if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2)
                 {
-                    this.colorBuffer[0] = NodeStack.ClearFile(this.colorBuffer, 0);
+                    this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = (byte)(node.Alpha * 255);
                 }
 
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2)
                 {
-                    this.colorBuffer[0] = NodeStack.ClearFile(this.colorBuffer, 0);
+                    this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = (byte)(node.Alpha * 255);
                 }
 
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (ts.Type == PdfRenderingSurfaceType.GrayscaleByte || ts.ClearFile == 2)
                 {
-                    this.colorBuffer[0] = NodeStack.ClearFile(this.colorBuffer, 0);
+                    this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = 255;
                 }
 
@@ -919,7 +919,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // on the surface, not by ClearFile == 2.
             if (this.surface.Type == PdfRenderingSurfaceType.GrayscaleByte || this.surface.ColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                this.colorBuffer[0] = NodeStack.ClearFile(this.colorBuffer, 0);
+                this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                 this.colorBuffer[1] = (byte)(node.Alpha * 255);
             }
 
@@ -973,7 +973,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             if (this.surface.Type == PdfRenderingSurfaceType.GrayscaleByte || this.surface.ColorSpace.Type == PdfColorSpaceType.Pattern)
             {
-                this.colorBuffer[0] = NodeStack.ClearFile(this.colorBuffer, 0);
+                this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                 this.colorBuffer[1] = (byte)(node.Alpha * 255);
             }
 
@@ -1145,7 +1145,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 if (csb == null) csb = new PdfGrayColorSpace();
 
                 double[] c = new double[1];
-                NodeStack.TestNetwork(csb, maskInfo.BackdropColor, 0, new PdfGrayColorSpace(), c, 0);
+                NodeStack.ConvertColor(csb, maskInfo.BackdropColor, 0, new PdfGrayColorSpace(), c, 0);
                 // The backdrop is converted to gray and written with rounding. For example, 0.5
                 // gives 128, so areas the mask content does not cover take the backdrop
                 // luminosity.
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // used for paths.
                 if (this.surface.Type == PdfRenderingSurfaceType.GrayscaleByte)
                 {
-                    this.colorBuffer[0] = NodeStack.ClearFile(this.colorBuffer, 0);
+                    this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = (byte)(node.Alpha * 255);
                 }
 
