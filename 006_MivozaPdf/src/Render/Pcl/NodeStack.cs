@@ -12,322 +12,322 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         /// <summary>
-        /// Picks a conversion from the source surface's colour model to filterLength's model,
-        /// giving a new surface of lineID by lockID pixels. Pairs that have no direct path,
+        /// Picks a conversion from the source surface's colour model to targetSpace's model,
+        /// giving a new surface of width by height pixels. Pairs that have no direct path,
         /// including a target that matches the source, go through SelectAssistant.
         /// </summary>
-        internal static PdfRenderingSurface SearchAction(PdfRenderingSurface timerList, int lineID, int lockID, PdfColorSpace filterLength)
+        internal static PdfRenderingSurface ConvertSurface(PdfRenderingSurface source, int width, int height, PdfColorSpace targetSpace)
         {
-            PdfRenderingSurface logAvailable = null;
+            PdfRenderingSurface result = null;
 
-            if (timerList.ColorSpace.Type == PdfColorSpaceType.DeviceGray)
+            if (source.ColorSpace.Type == PdfColorSpaceType.DeviceGray)
             {
-                if (filterLength.Type == PdfColorSpaceType.DeviceRgb)
+                if (targetSpace.Type == PdfColorSpaceType.DeviceRgb)
                 {
-                    logAvailable = PrintReference(timerList, lineID, lockID);
+                    result = GrayToRgb(source, width, height);
                 }
-                else if (filterLength.Type == PdfColorSpaceType.DeviceCmyk)
+                else if (targetSpace.Type == PdfColorSpaceType.DeviceCmyk)
                 {
-                    logAvailable = ReduceConfig(timerList, lineID, lockID);
+                    result = GrayToCmyk(source, width, height);
                 }
                 else
                 {
-                    logAvailable = SelectAssistant(timerList, lineID, lockID, filterLength);
+                    result = SelectAssistant(source, width, height, targetSpace);
                 }
             }
-            else if (timerList.ColorSpace.Type == PdfColorSpaceType.DeviceRgb)
+            else if (source.ColorSpace.Type == PdfColorSpaceType.DeviceRgb)
             {
-                if (filterLength.Type == PdfColorSpaceType.DeviceGray)
+                if (targetSpace.Type == PdfColorSpaceType.DeviceGray)
                 {
-                    logAvailable = SearchControl(timerList, lineID, lockID);
+                    result = RgbToGray(source, width, height);
                 }
-                else if (filterLength.Type == PdfColorSpaceType.DeviceCmyk)
+                else if (targetSpace.Type == PdfColorSpaceType.DeviceCmyk)
                 {
-                    logAvailable = ShowStream(timerList, lineID, lockID);
+                    result = RgbToCmyk(source, width, height);
                 }
                 else
                 {
-                    logAvailable = SelectAssistant(timerList, lineID, lockID, filterLength);
+                    result = SelectAssistant(source, width, height, targetSpace);
                 }
             }
-            else if (timerList.ColorSpace.Type == PdfColorSpaceType.DeviceCmyk)
+            else if (source.ColorSpace.Type == PdfColorSpaceType.DeviceCmyk)
             {
-                if (filterLength.Type == PdfColorSpaceType.DeviceGray)
+                if (targetSpace.Type == PdfColorSpaceType.DeviceGray)
                 {
-                    logAvailable = ReduceStub(timerList, lineID, lockID);
+                    result = CmykToGray(source, width, height);
                 }
-                else if (filterLength.Type == PdfColorSpaceType.DeviceRgb)
+                else if (targetSpace.Type == PdfColorSpaceType.DeviceRgb)
                 {
-                    logAvailable = ConnectSelection(timerList, lineID, lockID);
+                    result = CmykToRgb(source, width, height);
                 }
                 else
                 {
-                    logAvailable = SelectAssistant(timerList, lineID, lockID, filterLength);
+                    result = SelectAssistant(source, width, height, targetSpace);
                 }
             }
             else
             {
-                logAvailable = SelectAssistant(timerList, lineID, lockID, filterLength);
+                result = SelectAssistant(source, width, height, targetSpace);
             }
 
-            return logAvailable;
+            return result;
         }
 
-        private static PdfRenderingSurface SelectAssistant(PdfRenderingSurface timerList, int lineID, int lockID, PdfColorSpace filterLength)
+        private static PdfRenderingSurface SelectAssistant(PdfRenderingSurface source, int width, int height, PdfColorSpace targetSpace)
         {
-            var childUri = new PdfArgbIntRenderingSurface(lineID, lockID);
+            var argb = new PdfArgbIntRenderingSurface(width, height);
 
-            PdfRenderingSurface logAvailable = childUri;
+            PdfRenderingSurface result = argb;
 
-            var logMap = new byte[lineID * 4];
-            var currentCancel = new double[timerList.ColorSpace.ColorComponentCount];
+            var argbRow = new byte[width * 4];
+            var components = new double[source.ColorSpace.ColorComponentCount];
             // The source stride is the component count plus one alpha byte per pixel.
-            var filter = timerList.ColorSpace.ColorComponentCount + 1;
-            var childUriOld = new byte[filter * lineID];
+            var sourceStride = source.ColorSpace.ColorComponentCount + 1;
+            var sourceRow = new byte[sourceStride * width];
 
             // Init is called once, before any ConvertToRgb call on this colour space.
-            timerList.ColorSpace.Init();
+            source.ColorSpace.Init();
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, childUriOld, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
-                    FreeEditor(timerList.ColorSpace, childUriOld, filter * i, timerList.ColorSpace.ColorComponentCount, currentCancel, 0);
+                    ReadComponents(source.ColorSpace, sourceRow, sourceStride * i, source.ColorSpace.ColorComponentCount, components, 0);
 
-                    timerList.ColorSpace.ConvertToRgb(currentCancel, 0, logMap, 4 * i);
+                    source.ColorSpace.ConvertToRgb(components, 0, argbRow, 4 * i);
 
                     // Alpha is the last byte of each source pixel, after the colour components, so
                     // it is copied unchanged.
-                    logMap[4 * i + 3] = childUriOld[filter * i + filter - 1];
+                    argbRow[4 * i + 3] = sourceRow[sourceStride * i + sourceStride - 1];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, logMap, 0);
+                argb.SetSpan(0, y, width, argbRow, 0);
             }
 
             // The source is first expanded to ARGB, then narrowed to the target model. Any target
             // other than gray or CMYK keeps the ARGB surface.
-            if (filterLength.Type == PdfColorSpaceType.DeviceGray)
+            if (targetSpace.Type == PdfColorSpaceType.DeviceGray)
             {
-                logAvailable = SearchControl(childUri, lineID, lockID);
+                result = RgbToGray(argb, width, height);
             }
-            else if (filterLength.Type == PdfColorSpaceType.DeviceCmyk)
+            else if (targetSpace.Type == PdfColorSpaceType.DeviceCmyk)
             {
-                logAvailable = ShowStream(childUri, lineID, lockID);
+                result = RgbToCmyk(argb, width, height);
             }
 
-            return logAvailable;
+            return result;
         }
 
-        private static void FreeEditor(PdfColorSpace timerList, byte[] lineID, int lockID, int filterLength, double[] logAvailable, int logMap)
+        private static void ReadComponents(PdfColorSpace colorSpace, byte[] source, int sourceOffset, int count, double[] target, int targetOffset)
         {
-            if (timerList.Type == PdfColorSpaceType.CieLab)
+            if (colorSpace.Type == PdfColorSpaceType.CieLab)
             {
                 // Lab input has no conversion here, so any surface in that model throws on its
                 // first pixel.
                 throw new NotSupportedException();
             }
-            if (timerList.Type == PdfColorSpaceType.Indexed)
+            if (colorSpace.Type == PdfColorSpaceType.Indexed)
             {
                 // Indexed components hold palette indices, so they are passed on as raw values and
                 // not scaled to 0..1.
-                for (var i = 0; i < filterLength; i++)
+                for (var i = 0; i < count; i++)
                 {
-                    logAvailable[logMap + i] = lineID[lockID + i];
+                    target[targetOffset + i] = source[sourceOffset + i];
                 }
             }
             else
             {
-                for (var i = 0; i < filterLength; i++)
+                for (var i = 0; i < count; i++)
                 {
                     // Other colour spaces take components in 0..1, so bytes are divided by 255.
-                    logAvailable[logMap + i] = lineID[lockID + i] / 255.0;
+                    target[targetOffset + i] = source[sourceOffset + i] / 255.0;
                 }
             }
         }
 
-        internal static PdfRenderingSurface PrintReference(PdfRenderingSurface timerList, int lineID, int lockID)
+        internal static PdfRenderingSurface GrayToRgb(PdfRenderingSurface source, int width, int height)
         {
-            var childUri = new PdfArgbIntRenderingSurface(lineID, lockID);
+            var result = new PdfArgbIntRenderingSurface(width, height);
 
-            var logMap = new byte[lineID * 2];
-            var currentCancel = new byte[lineID * 4];
+            var sourceRow = new byte[width * 2];
+            var targetRow = new byte[width * 4];
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, logMap, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
                     // Gray is copied into all three RGB channels; the second source byte is alpha.
-                    currentCancel[4 * i] = currentCancel[4 * i + 1] = currentCancel[4 * i + 2] = logMap[2 * i];
-                    currentCancel[4 * i + 3] = logMap[2 * i + 1];
+                    targetRow[4 * i] = targetRow[4 * i + 1] = targetRow[4 * i + 2] = sourceRow[2 * i];
+                    targetRow[4 * i + 3] = sourceRow[2 * i + 1];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, currentCancel, 0);
+                result.SetSpan(0, y, width, targetRow, 0);
             }
 
-            return childUri;
+            return result;
         }
 
-        internal static PdfRenderingSurface ReduceConfig(PdfRenderingSurface timerList, int lineID, int lockID)
+        internal static PdfRenderingSurface GrayToCmyk(PdfRenderingSurface source, int width, int height)
         {
-            var childUri = new NChannelRenderingSurface(lineID, lockID, 5);
+            var result = new NChannelRenderingSurface(width, height, 5);
 
-            var logMap = new byte[lineID * 2];
-            var currentCancel = new byte[lineID * 5];
+            var sourceRow = new byte[width * 2];
+            var targetRow = new byte[width * 5];
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, logMap, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
                     // With C, M and Y left at zero, ink appears only in the K channel. K is the
                     // inverted gray byte, so gray 0 gives K = 255.
-                    currentCancel[5 * i] = currentCancel[5 * i + 1] = currentCancel[5 * i + 2] = 0;
-                    currentCancel[5 * i + 3] = (byte)(255 - logMap[2 * i]);
-                    currentCancel[5 * i + 4] = logMap[2 * i + 1];
+                    targetRow[5 * i] = targetRow[5 * i + 1] = targetRow[5 * i + 2] = 0;
+                    targetRow[5 * i + 3] = (byte)(255 - sourceRow[2 * i]);
+                    targetRow[5 * i + 4] = sourceRow[2 * i + 1];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, currentCancel, 0);
+                result.SetSpan(0, y, width, targetRow, 0);
             }
 
-            return childUri;
+            return result;
         }
 
-        internal static PdfRenderingSurface SearchControl(PdfRenderingSurface timerList, int lineID, int lockID)
+        internal static PdfRenderingSurface RgbToGray(PdfRenderingSurface source, int width, int height)
         {
-            var childUri = new PdfGrayscaleByteRenderingSurface(lineID, lockID);
+            var result = new PdfGrayscaleByteRenderingSurface(width, height);
 
-            var logMap = new byte[lineID * 4];
-            var currentCancel = new byte[lineID * 2];
+            var sourceRow = new byte[width * 4];
+            var targetRow = new byte[width * 2];
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, logMap, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
-                    currentCancel[2 * i] = RgbToGray(logMap, 4 * i);
-                    currentCancel[2 * i + 1] = logMap[4 * i + 3];
+                    targetRow[2 * i] = RgbToGray(sourceRow, 4 * i);
+                    targetRow[2 * i + 1] = sourceRow[4 * i + 3];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, currentCancel, 0);
+                result.SetSpan(0, y, width, targetRow, 0);
             }
 
-            return childUri;
+            return result;
         }
 
-        internal static PdfRenderingSurface ShowStream(PdfRenderingSurface timerList, int lineID, int lockID)
+        internal static PdfRenderingSurface RgbToCmyk(PdfRenderingSurface source, int width, int height)
         {
-            var childUri = new NChannelRenderingSurface(lineID, lockID, 5);
+            var result = new NChannelRenderingSurface(width, height, 5);
 
-            var logMap = new byte[lineID * 4];
-            var currentCancel = new byte[lineID * 5];
+            var sourceRow = new byte[width * 4];
+            var targetRow = new byte[width * 5];
 
             int k, l, m, n;
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, logMap, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
                     // Each channel is inverted to get C, M and Y, then the shared part goes into
                     // K. For example, RGB (200,100,50) gives C,M,Y = 55,155,205, so n = 55 and the
                     // output is (0,100,150,55).
-                    k = 255 - logMap[4 * i];
-                    l = 255 - logMap[4 * i + 1];
-                    m = 255 - logMap[4 * i + 2];
+                    k = 255 - sourceRow[4 * i];
+                    l = 255 - sourceRow[4 * i + 1];
+                    m = 255 - sourceRow[4 * i + 2];
 
                     n = Math.Min(k, Math.Min(l, m));
 
-                    currentCancel[5 * i] = (byte)(k - n);
-                    currentCancel[5 * i + 1] = (byte)(l - n);
-                    currentCancel[5 * i + 2] = (byte)(m - n);
-                    currentCancel[5 * i + 3] = (byte)(n);
-                    currentCancel[5 * i + 4] = logMap[4 * i + 3];
+                    targetRow[5 * i] = (byte)(k - n);
+                    targetRow[5 * i + 1] = (byte)(l - n);
+                    targetRow[5 * i + 2] = (byte)(m - n);
+                    targetRow[5 * i + 3] = (byte)(n);
+                    targetRow[5 * i + 4] = sourceRow[4 * i + 3];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, currentCancel, 0);
+                result.SetSpan(0, y, width, targetRow, 0);
             }
 
-            return childUri;
+            return result;
         }
 
-        internal static PdfRenderingSurface ReduceStub(PdfRenderingSurface timerList, int lineID, int lockID)
+        internal static PdfRenderingSurface CmykToGray(PdfRenderingSurface source, int width, int height)
         {
-            var childUri = new PdfGrayscaleByteRenderingSurface(lineID, lockID);
+            var result = new PdfGrayscaleByteRenderingSurface(width, height);
 
-            var logMap = new byte[lineID * 5];
-            var currentCancel = new byte[lineID * 2];
+            var sourceRow = new byte[width * 5];
+            var targetRow = new byte[width * 2];
 
             int k, l, m;
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, logMap, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
-                    k = DirectoryList.ReduceConfig(logMap[5 * i], 77);
-                    l = DirectoryList.ReduceConfig(logMap[5 * i + 1], 150);
-                    m = DirectoryList.ReduceConfig(logMap[5 * i + 2], 28);
+                    k = DirectoryList.ReduceConfig(sourceRow[5 * i], 77);
+                    l = DirectoryList.ReduceConfig(sourceRow[5 * i + 1], 150);
+                    m = DirectoryList.ReduceConfig(sourceRow[5 * i + 2], 28);
 
                     // Darkness is the weighted sum of C, M and Y plus K, capped at 255 so the byte
                     // cannot wrap, then inverted to get gray. Coverage at or above 255 gives black
                     // (0).
-                    currentCancel[2 * i] = (byte)(255 - Math.Min(k + l + m + logMap[5 * i + 3], 255));
-                    currentCancel[2 * i + 1] = logMap[5 * i + 4];
+                    targetRow[2 * i] = (byte)(255 - Math.Min(k + l + m + sourceRow[5 * i + 3], 255));
+                    targetRow[2 * i + 1] = sourceRow[5 * i + 4];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, currentCancel, 0);
+                result.SetSpan(0, y, width, targetRow, 0);
             }
 
-            return childUri;
+            return result;
         }
 
-        internal static PdfRenderingSurface ConnectSelection(PdfRenderingSurface timerList, int lineID, int lockID)
+        internal static PdfRenderingSurface CmykToRgb(PdfRenderingSurface source, int width, int height)
         {
-            var childUri = new PdfArgbIntRenderingSurface(lineID, lockID);
+            var result = new PdfArgbIntRenderingSurface(width, height);
 
-            var logMap = new byte[lineID * 5];
-            var currentCancel = new double[lineID * 5];
-            var filter = new byte[lineID * 4];
+            var sourceRow = new byte[width * 5];
+            var scaledRow = new double[width * 5];
+            var targetRow = new byte[width * 4];
 
-            var childUriOld = 0.0;
-            var logAvailable = 0.0;
-            var logMapOld = 0.0;
+            var r = 0.0;
+            var g = 0.0;
+            var b = 0.0;
 
-            for (var timerListState = 0; timerListState < lockID; timerListState++)
+            for (var y = 0; y < height; y++)
             {
-                timerList.GetSpan(0, timerListState, lineID, logMap, 0);
+                source.GetSpan(0, y, width, sourceRow, 0);
 
                 // Every byte, alpha included, is scaled to 0..1 for ConvertCmykToRgb, which reads
                 // from offset 5*i.
-                for (var i = 0; i < currentCancel.Length; i++)
+                for (var i = 0; i < scaledRow.Length; i++)
                 {
-                    currentCancel[i] = logMap[i] / 255.0;
+                    scaledRow[i] = sourceRow[i] / 255.0;
                 }
 
-                for (var i = 0; i < lineID; i++)
+                for (var i = 0; i < width; i++)
                 {
-                    PdfColorUtility.ConvertCmykToRgb(currentCancel, 5 * i, ref childUriOld, ref logAvailable, ref logMapOld);
+                    PdfColorUtility.ConvertCmykToRgb(scaledRow, 5 * i, ref r, ref g, ref b);
 
                     // Adding 0.5 before the cast rounds to the nearest value, for example 0.5*255
                     // + 0.5 = 128.
-                    filter[4 * i] = (byte)(childUriOld * 255.0 + 0.5);
-                    filter[4 * i + 1] = (byte)(logAvailable * 255.0 + 0.5);
-                    filter[4 * i + 2] = (byte)(logMapOld * 255.0 + 0.5);
-                    filter[4 * i + 3] = logMap[5 * i + 4];
+                    targetRow[4 * i] = (byte)(r * 255.0 + 0.5);
+                    targetRow[4 * i + 1] = (byte)(g * 255.0 + 0.5);
+                    targetRow[4 * i + 2] = (byte)(b * 255.0 + 0.5);
+                    targetRow[4 * i + 3] = sourceRow[5 * i + 4];
                 }
 
-                childUri.SetSpan(0, timerListState, lineID, filter, 0);
+                result.SetSpan(0, y, width, targetRow, 0);
             }
 
-            return childUri;
+            return result;
         }
 
         /// <summary>
