@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Rendering
                     // An existing surface is reused across pages unless the next page needs more
                     // bytes. For example, 1000x1000 RGB needs 3,000,000 bytes.
                     int numberOfBytes = (int)(pageSize.Width * pageSize.Height * bytesPerPixel);
-                    int surfaceBytes = settings.RenderingSurface.timerList * settings.RenderingSurface.lineID * bytesPerPixel;
+                    int surfaceBytes = settings.RenderingSurface.width * settings.RenderingSurface.height * bytesPerPixel;
 
                     if (numberOfBytes > surfaceBytes)
                     {
@@ -167,10 +167,10 @@ namespace Mivoza.Pdf.Rendering
                 {
                     // A fresh one-bit surface is created for each page because the filters only
                     // set bits and depend on starting from zero.
-                    PdfBlackWhiteByteRenderingSurface blackWhiteImage = new PdfBlackWhiteByteRenderingSurface(image.timerList, image.lineID);
+                    PdfBlackWhiteByteRenderingSurface blackWhiteImage = new PdfBlackWhiteByteRenderingSurface(image.width, image.height);
                     binarizationFilter.SearchControl((image) as PdfGrayscaleByteRenderingSurface, blackWhiteImage);
                     image = blackWhiteImage;
-                    CcittEncoder ccittEncoder = new CcittEncoder(blackWhiteImage.timerList, blackWhiteImage.lineID, blackWhiteImage.DisableCommand());
+                    CcittEncoder ccittEncoder = new CcittEncoder(blackWhiteImage.width, blackWhiteImage.height, blackWhiteImage.DisableCommand());
                     imageStream = ccittEncoder.Encode();
                 }
                 else
@@ -179,8 +179,8 @@ namespace Mivoza.Pdf.Rendering
                 }
 
                 encoder.Input = imageStream;
-                encoder.Width = image.timerList;
-                encoder.Height = image.lineID;
+                encoder.Width = image.width;
+                encoder.Height = image.height;
                 encoder.DpiX = (int)settings.DpiX;
                 encoder.DpiY = (int)settings.DpiY;
                 encoder.PhotometricInterpretation = photometricInterpretation;

@@ -193,8 +193,8 @@ namespace Mivoza.Pdf.Rendering
 			// set surface origin and final size
 			surface.X = bb.X1;
 			surface.Y = bb.Y1;
-			surface.timerList = bb.X2 - bb.X1;
-			surface.lineID = bb.Y2 - bb.Y1;
+			surface.width = bb.X2 - bb.X1;
+			surface.height = bb.Y2 - bb.Y1;
 
 			PdfTileRenderer tileRenderer = new PdfTileRenderer();
 			tileRenderer.PrintReference = _graphicRenderer;
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Rendering
 
 			// The encoder is built after the swap, so it reads the 1-bit surface when black and
 			// white is chosen.
-			PngEncoder pngEncoder = new PngEncoder(surface.timerList, surface.lineID, surface.DisableCommand());
+			PngEncoder pngEncoder = new PngEncoder(surface.width, surface.height, surface.DisableCommand());
 			pngEncoder.BitsPerComponent = bitsPerComponent;
 			pngEncoder.Encode(stream);
 		}
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Rendering
 				surface = blackWhiteSurface;
 
 				// CCITT
-				CcittEncoder ccittEncoder = new CcittEncoder(blackWhiteSurface.timerList, blackWhiteSurface.lineID, blackWhiteSurface.DisableCommand());
+				CcittEncoder ccittEncoder = new CcittEncoder(blackWhiteSurface.width, blackWhiteSurface.height, blackWhiteSurface.DisableCommand());
 
 				streamData = ccittEncoder.Encode();
 			}

@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         public void AttachDevice(GraphicImage image, PdfGraphicsState state) {
             // A zero-width or zero-height image draws nothing. This check comes before any layer
             // is pushed, so nothing has to be popped.
-            if (image.Image.timerList == 0 || image.Image.lineID == 0) {
+            if (image.Image.width == 0 || image.Image.height == 0) {
                 return;
             }
             // The image occupies the unit square in image space, so its device box is the CTM
@@ -300,8 +300,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             int height = (int)System.Math.Sqrt(state.CTM.M21 * state.CTM.M21 + state.CTM.M22 * state.CTM.M22);
             // The image is resampled to its device size only when both dimensions shrink. The size
             // is clamped to at least one pixel so thin placements still sample something.
-            if (width < image.Image.timerList) {
-                if (height < image.Image.lineID) {
+            if (width < image.Image.width) {
+                if (height < image.Image.height) {
                     if (width < 1) {
                         width = 1;
                     }
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             // balanced.
             DriveStack layer = new DriveStack();
             layerStack.Push(layer);
-            if (mask.Image.timerList == 0 || mask.Image.lineID == 0) {
+            if (mask.Image.width == 0 || mask.Image.height == 0) {
                 layer.ClearFile = clipBox;
                 layer.CopyAddin = null;
                 layer.AttachView = null;
@@ -345,8 +345,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             PdfMatrix imageMatrix = new PdfMatrix(state.CTM);
             int width = (int)System.Math.Sqrt(state.CTM.M11 * state.CTM.M11 + state.CTM.M12 * state.CTM.M12);
             int height = (int)System.Math.Sqrt(state.CTM.M21 * state.CTM.M21 + state.CTM.M22 * state.CTM.M22);
-            if (width < mask.Image.timerList) {
-                if (height < mask.Image.lineID) {
+            if (width < mask.Image.width) {
+                if (height < mask.Image.height) {
                     BoundingBox surfaceBounds = surface.Bounds;
                     if (width < 1) {
                         width = 1;
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Render.Pcl {
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void SplitToolbar(GraphicImage stencil, PdfGraphicsState state) {
-            if (stencil.Image.timerList == 0 || stencil.Image.lineID == 0) {
+            if (stencil.Image.width == 0 || stencil.Image.height == 0) {
                 return;
             }
             double[] stencilBounds = state.CTM.TransformRectangle(0.0, 0.0, 1.0, 1.0);
@@ -389,8 +389,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             int width = (int)System.Math.Sqrt(state.CTM.M11 * state.CTM.M11 + state.CTM.M12 * state.CTM.M12);
             int height = (int)System.Math.Sqrt(state.CTM.M21 * state.CTM.M21 + state.CTM.M22 * state.CTM.M22);
             PdfMatrix imageMatrix = new PdfMatrix(state.CTM);
-            if (width < stencil.Image.timerList) {
-                if (height < stencil.Image.lineID) {
+            if (width < stencil.Image.width) {
+                if (height < stencil.Image.height) {
                     BoundingBox surfaceBounds = surface.Bounds;
                     if (width < 1) {
                         width = 1;

@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Render.Pcl
             GraphicImage gImg = (node.DisplayItem as GraphicImage);
             // A zero-width or zero-height image yields null, and the render call is expected to
             // handle that.
-            if (gImg.Image.timerList == 0 || gImg.Image.lineID == 0)
+            if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
                 return null;
             }
@@ -507,9 +507,9 @@ namespace Mivoza.Pdf.Render.Pcl
             // The image is resampled only when it is larger than its device footprint in both
             // directions, and the target is kept at least 1×1. Upscaled images are left for the
             // drawing step to handle.
-            if (sw < gImg.Image.timerList)
+            if (sw < gImg.Image.width)
             {
-                if (sh < gImg.Image.lineID)
+                if (sh < gImg.Image.height)
                 {
                     if (sw < 1)
                     {
@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Render.Pcl
         public void FillImage(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
             GraphicImage gImg = (node.DisplayItem as GraphicImage);
-            if (gImg.Image.timerList == 0 || gImg.Image.lineID == 0)
+            if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
                 return;
             }
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.Pcl
             int sh = (int)Math.Sqrt(ctmImage.M21 * ctmImage.M21 + ctmImage.M22 * ctmImage.M22);
 
             // Same downsample-only rule as ScaleImage, with both sizes tested in one condition.
-            if (sw < gImg.Image.timerList && sh < gImg.Image.lineID)
+            if (sw < gImg.Image.width && sh < gImg.Image.height)
             {
                 if (sw < 1)
                 {
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf.Render.Pcl
         public GraphicImage ScaleClipImageMask(PdfRenderNode node, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
         {
             GraphicImage gImg = (node.DisplayItem as GraphicImage);
-            if (gImg.Image.timerList == 0 || gImg.Image.lineID == 0)
+            if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
                 return null;
             }
@@ -653,9 +653,9 @@ namespace Mivoza.Pdf.Render.Pcl
             int sw = (int)Math.Sqrt(ctmImage.M11 * ctmImage.M11 + ctmImage.M12 * ctmImage.M12);
             int sh = (int)Math.Sqrt(ctmImage.M21 * ctmImage.M21 + ctmImage.M22 * ctmImage.M22);
 
-            if (sw < gImg.Image.timerList)
+            if (sw < gImg.Image.width)
             {
-                if (sh < gImg.Image.lineID)
+                if (sh < gImg.Image.height)
                 {
                     BoundingBox bounds = this.surface.Bounds;
                     if (sw < 1)
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // An empty mask image clips everything, the same as a null mask in
             // RenderClipImageMask.
-            if (gImg.Image.timerList == 0 || gImg.Image.lineID == 0)
+            if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
                 ci.ClearFile = this.clipBounds;
                 ci.CopyAddin = null;
@@ -755,9 +755,9 @@ namespace Mivoza.Pdf.Render.Pcl
             int sw = (int)Math.Sqrt(cmtImage.M11 * cmtImage.M11 + cmtImage.M12 * cmtImage.M12);
             int sh = (int)Math.Sqrt(cmtImage.M21 * cmtImage.M21 + cmtImage.M22 * cmtImage.M22);
 
-            if (sw < gImg.Image.timerList)
+            if (sw < gImg.Image.width)
             {
-                if (sh < gImg.Image.lineID)
+                if (sh < gImg.Image.height)
                 {
                     BoundingBox bounds = this.surface.Bounds;
                     if (sw < 1)
@@ -857,7 +857,7 @@ namespace Mivoza.Pdf.Render.Pcl
         public GraphicImage ScaleImageMask(PdfRenderNode node, PdfMatrix renderingMatrix, PdfMatrix imageMatrix)
         {
             GraphicImage gImg = (node.DisplayItem as GraphicImage);
-            if (gImg.Image.timerList == 0 || gImg.Image.lineID == 0)
+            if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
                 return null;
             }
@@ -871,9 +871,9 @@ namespace Mivoza.Pdf.Render.Pcl
             int sw = (int)Math.Sqrt(ctmImage.M11 * ctmImage.M11 + ctmImage.M12 * ctmImage.M12);
             int sh = (int)Math.Sqrt(ctmImage.M21 * ctmImage.M21 + ctmImage.M22 * ctmImage.M22);
 
-            if (sw < gImg.Image.timerList)
+            if (sw < gImg.Image.width)
             {
-                if (sh < gImg.Image.lineID)
+                if (sh < gImg.Image.height)
                 {
                     BoundingBox bounds = this.surface.Bounds;
                     if (sw < 1)
@@ -939,7 +939,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             GraphicImage gImg = (node.DisplayItem as GraphicImage);
             // Returns before BeginGroup, so an empty mask leaves the group stack untouched.
-            if (gImg.Image.timerList == 0 || gImg.Image.lineID == 0)
+            if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
                 return;
             }
@@ -950,9 +950,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             int sw = (int)Math.Sqrt(ctmImage.M11 * ctmImage.M11 + ctmImage.M12 * ctmImage.M12);
             int sh = (int)Math.Sqrt(ctmImage.M21 * ctmImage.M21 + ctmImage.M22 * ctmImage.M22);
-            if (sw < gImg.Image.timerList)
+            if (sw < gImg.Image.width)
             {
-                if (sh < gImg.Image.lineID)
+                if (sh < gImg.Image.height)
                 {
                     BoundingBox bounds = this.surface.Bounds;
                     if (sw < 1)

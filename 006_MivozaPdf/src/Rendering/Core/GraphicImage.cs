@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             // Replaces the wrapped surface with the converted one, so later calls operate on the
             // new colour space.
-            this.image = NodeStack.ConvertSurface(this.image, this.image.timerList, this.image.lineID, colorSpace);
+            this.image = NodeStack.ConvertSurface(this.image, this.image.width, this.image.height, colorSpace);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

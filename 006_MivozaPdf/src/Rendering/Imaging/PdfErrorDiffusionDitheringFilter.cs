@@ -44,15 +44,15 @@ namespace Mivoza.Pdf.Rendering.Imaging
             byte pixel = 0;
             byte bit = 0;
             int error = 0;
-            int stride = (destination.timerList + 7) / 8;
+            int stride = (destination.width + 7) / 8;
 
-            for (y = 0; y < source.lineID; y++)
+            for (y = 0; y < source.height; y++)
             {
-                for (x = 0; x < source.timerList; x++)
+                for (x = 0; x < source.width; x++)
                 {
                     // The source bitmap is modified in place as errors are diffused, so the pixel
                     // read here already includes error pushed from earlier pixels.
-                    pixel = source.Bitmap[y * source.timerList + x];
+                    pixel = source.Bitmap[y * source.width + x];
                     if (pixel >= this.threshold)
                     {
                         bit = 1;
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Rendering.Imaging
                         error = pixel;
                     }
 
-                    this.DiffuseError(error, source.Bitmap, x, y, source.timerList, source.lineID);
+                    this.DiffuseError(error, source.Bitmap, x, y, source.width, source.height);
 
                     // Only set bits are written, so the destination must start all zero.
                     if (bit == 1)

@@ -29,15 +29,15 @@ namespace Mivoza.Pdf.Rendering.Imaging
             int x, y;
             byte destByte = 0;
             byte bit = 0;
-            int stride = (destination.timerList + 7) / 8;
+            int stride = (destination.width + 7) / 8;
 
-            for (y = 0; y < source.lineID; y++)
+            for (y = 0; y < source.height; y++)
             {
-                for (x = 0; x < source.timerList; x++)
+                for (x = 0; x < source.width; x++)
                 {
                     // The matrix repeats every matrixRows by matrixColumns pixels. Any grey value
                     // below 255 turns black where the entry is 255.
-                    bit = (source.Bitmap[y * source.timerList + x] < this.matrix[y % this.matrixRows, x % this.matrixColumns]) ? (byte)0 : (byte)1;
+                    bit = (source.Bitmap[y * source.width + x] < this.matrix[y % this.matrixRows, x % this.matrixColumns]) ? (byte)0 : (byte)1;
 
                     // Bits are only ever ORed in, so the destination must start all zero; rows are
                     // padded to whole bytes, most significant bit first.

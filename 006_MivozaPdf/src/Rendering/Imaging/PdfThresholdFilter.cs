@@ -22,13 +22,13 @@ namespace Mivoza.Pdf.Rendering.Imaging
             byte bit = 0;
             // Each destination row takes a whole number of bytes; for example a width of 10 gives
             // a stride of 2.
-            int stride = (destination.timerList + 7) / 8;
+            int stride = (destination.width + 7) / 8;
 
-            for (y = 0; y < source.lineID; y++)
+            for (y = 0; y < source.height; y++)
             {
-                for (x = 0; x < source.timerList; x++)
+                for (x = 0; x < source.width; x++)
                 {
-                    bit = (source.Bitmap[y * source.timerList + x] < this.threshold) ? (byte)0 : (byte)1;
+                    bit = (source.Bitmap[y * source.width + x] < this.threshold) ? (byte)0 : (byte)1;
 
                     if (bit == 1)
                     {
