@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.Render.Pcl
 			messagePosition[ProcessInvoker.SelectAssistant(562)] = 9;
 			messagePosition[ProcessInvoker.SelectAssistant(583)] = 10;
 			messagePosition[ProcessInvoker.SelectAssistant(600)] = 11;
-			// Argument 620 is passed again for position 140. If SelectAssistant returns the same
-			// string for the same argument, this entry ends up mapped to 140 and position 12 is
-			// never returned by a lookup.
 			messagePosition[ProcessInvoker.SelectAssistant(609)] = 12;
+			// Argument 620 is passed again for position 140. If SelectAssistant returns the same
+			// string for the same argument, this entry ends up mapped to 140 and position 13 is
+			// never returned by a lookup.
 			messagePosition[ProcessInvoker.SelectAssistant(620)] = 13;
 			messagePosition[ProcessInvoker.SelectAssistant(633)] = 14;
 			messagePosition[ProcessInvoker.SelectAssistant(646)] = 15;
@@ -175,8 +175,8 @@ namespace Mivoza.Pdf.Render.Pcl
 			messagePosition[ProcessInvoker.SelectAssistant(1925)] = 137;
 			messagePosition[ProcessInvoker.SelectAssistant(1346)] = 138;
 			messagePosition[ProcessInvoker.SelectAssistant(2101)] = 139;
-			// This second write with argument 620 replaces position 12 from earlier in the method.
-			// Removing this line would bring position 12 back for that key.
+			// This second write with argument 620 replaces position 13 from earlier in the method.
+			// Removing this line would bring position 13 back for that key.
 			messagePosition[ProcessInvoker.SelectAssistant(620)] = 140;
 			messagePosition[ProcessInvoker.SelectAssistant(2325)] = 141;
 			messagePosition[ProcessInvoker.SelectAssistant(1774)] = 142;
