@@ -34,7 +34,7 @@ using Xunit;
 namespace VelbeVik.Tests.Documents
 {
     /// <summary>
-    /// The documents jobs (J20-J24) on the backend's documents: the public DOC-101 "Product brochure" (Brochure, under
+    /// The documents jobs on the backend's documents: the public DOC-101 "Product brochure" (Brochure, under
     /// the product 9AAC100109C) and DOC-103 "Installation manual" (Manual, under the product and the application
     /// APP-1), and the internal DOC-102, which a user who is not signed in never sees.
     /// </summary>

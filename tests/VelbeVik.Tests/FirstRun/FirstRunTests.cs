@@ -21,7 +21,7 @@ namespace VelbeVik.Tests.FirstRun
     {
         /// <summary>
         /// The first run on an empty store (AppSession.FirstRun: welcome, country and language, download) ends on the
-        /// dashboard with the backend's tile, where Back and Home lead (J5); a second start on the same data goes
+        /// dashboard with the backend's tile, where Back and Home lead; a second start on the same data goes
         /// straight to the dashboard, still talking to the backend that the first run reached, and there every screen
         /// that the navigation factory routes to gets its view model from the container, and every key that the code
         /// navigates to is routed.
@@ -33,7 +33,7 @@ namespace VelbeVik.Tests.FirstRun
             using (var host = AppSession.FirstRun(data))
             {
                 Assert.Equal("Catalogue", ((StandardDashboardViewModel)AppSession.BoundModel).DashboardDynamicTiles.Single().Label);
-                // J5: in the first run's session, Back and Home lead from a screen to the dashboard, not to the welcome step.
+                // In the first run's session, Back and Home lead from a screen to the dashboard, not to the welcome step.
                 host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
                 Resolver.Resolve<TopBarViewModel>().GoBackCommand.Execute(null);
                 host.Shows<StandardDashboardViewModel>();

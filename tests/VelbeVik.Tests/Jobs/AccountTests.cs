@@ -18,7 +18,7 @@ namespace VelbeVik.Tests.Jobs
     public class AccountTests
     {
         /// <summary>
-        /// J41 and J42: a partner signs in through the backend's sign-in page and lands on My Profile, whose lists are
+        /// A partner signs in through the backend's sign-in page and lands on My Profile, whose lists are
         /// the backend's configuration; a chosen industry and product group are saved and reach the backend with the
         /// user's registration, and the menu offers My Profile. Signing out in Settings clears the user, opens the backend's
         /// sign-out page and takes My Profile off the menu.

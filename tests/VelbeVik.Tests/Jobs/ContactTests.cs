@@ -18,7 +18,7 @@ namespace VelbeVik.Tests.Jobs
     public class ContactTests
     {
         /// <summary>
-        /// J38 and J48 for a user who is not signed in (GB): the menu's Contact lists the backend's entries for the
+        /// For a user who is not signed in (GB): the menu's Contact lists the backend's entries for the
         /// country (the internal ones hidden) and reaches analytics; a mail button hands a mail to the mail app; the
         /// feedback form refuses an empty text and posts a filled one, with the content version, to the backend; the
         /// legal section's licence details open the contact details screen.

@@ -30,7 +30,7 @@ namespace VelbeVik.Tests.Jobs
     public class ContentUpdateTests
     {
         /// <summary>
-        /// J43: the backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
+        /// The backend's content moves to a new version (version 8, the dashboard tile renamed). With automatic
         /// updates off, the automatic check finds nothing new on the first run's unchanged content, then finds the new
         /// version; the menu's Update screen lists the new content (version 7 -> 8), and "Update now" downloads it and
         /// returns to the dashboard, with the new tile stored; the open dashboard shows the new tile and the Settings screen opened

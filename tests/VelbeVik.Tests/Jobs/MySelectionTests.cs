@@ -39,7 +39,7 @@ using Xunit;
 
 namespace VelbeVik.Tests.Jobs
 {
-    /// <summary>My Selection (J25-J29): portfolios, the local document lists, import, the PDF editor and sales mode.</summary>
+    /// <summary>My Selection: portfolios, the local document lists, import, the PDF editor and sales mode.</summary>
     public class MySelectionTests
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);

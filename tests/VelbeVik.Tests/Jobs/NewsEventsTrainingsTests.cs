@@ -39,7 +39,7 @@ using Application = Android.App.Application;
 namespace VelbeVik.Tests.Jobs
 {
     /// <summary>
-    /// J30-J35 from the dashboard of the first run's store (GB, English) against the backend's data: news, notifications,
+    /// From the dashboard of the first run's store (GB, English) against the backend's data: news, notifications,
     /// events, the ad-hoc event, trainings, webinars and case studies.
     /// </summary>
     public class NewsEventsTrainingsTests
@@ -68,7 +68,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J30: "more news" on the dashboard opens the news screen with one section per category of the backend's news (local
+        /// "More news" on the dashboard opens the news screen with one section per category of the backend's news (local
         /// last); a category lists its articles, newest first; an article opens with its paragraphs (the app measures the
         /// placeholder image that it ships), and its video, whose thumbnail is not stored, shows the placeholder.
         /// </summary>
@@ -100,7 +100,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J31: the menu's Notifications opens the inbox with the "new" section and one per notification category of the
+        /// The menu's Notifications opens the inbox with the "new" section and one per notification category of the
         /// backend's news; a category lists its notification. A tapped push (a mass notification's extras, delivered to the
         /// running app) pops out with its title, message and link. A push that arrives (Firebase's, Pushy's) is posted to the
         /// system's shade under its id and pops out; two Pushy pushes both stay in the shade.
@@ -138,7 +138,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J32: the menu's Events lists the backend's events of the user's country (GB) by start date, offers every
+        /// The menu's Events lists the backend's events of the user's country (GB) by start date, offers every
         /// country of the events, and filters by another; the event with no country (the online launch) is in no
         /// country's list, and the screen opens with it. An event's details add it to the device calendar (the calendar
         /// app gets an insert intent with the event's name and times). The screen opens while another write holds the
@@ -170,7 +170,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J33: the menu's entry of the backend's event for GB (its title) opens the event with its three tabs; the products
+        /// The menu's entry of the backend's event for GB (its title) opens the event with its three tabs; the products
         /// tab holds the promoted products, the highlights tab lists each category followed by its highlights in their
         /// order, and a highlight's "read the full story" opens its address in the browser.
         /// </summary>
@@ -195,7 +195,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J34: the dashboard's training banner lists the upcoming trainings; "more" opens the learning center with the
+        /// The dashboard's training banner lists the upcoming trainings; "more" opens the learning center with the
         /// trainings in the user's language. A training's details (a modal) show its prerequisites; Register reaches the
         /// backend, which keeps the registration, the user's profile holds it and, once the user has read the alert, the
         /// button offers Unregister, also when the learning center is opened again; Unregister takes it back at the backend.
@@ -251,7 +251,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J35: the menu's Webinars and case studies offers both lists. Webinars list the backend's two, filter by segment,
+        /// The menu's Webinars and case studies offers both lists. Webinars list the backend's two, filter by segment,
         /// and a tapped webinar opens its address outside the app; case studies list the backend's two and filter to the
         /// digital solutions and by industry.
         /// </summary>

@@ -27,7 +27,7 @@ using Xunit;
 namespace VelbeVik.Tests.Jobs
 {
     /// <summary>
-    /// The product screens (J8-J16) on the backend's data, from the dashboard's tiles and the menu, as a user who is not
+    /// The product screens on the backend's data, from the dashboard's tiles and the menu, as a user who is not
     /// signed in (country GB).
     /// </summary>
     public class ProductsTests
@@ -80,7 +80,7 @@ namespace VelbeVik.Tests.Jobs
             segment.ShowProductCommand.Execute(segment.Element.SubItems[1]);
             Assert.True(host.RunUntil(() => (segment.ProductContext as ProductViewModel)?.ProductCid == "9AAC100111C", Timeout), "the product did not open");
 
-            // J9: the industry's All products entry opens the industry's products page and lists its configurations.
+            // The industry's All products entry opens the industry's products page and lists its configurations.
             var allProducts = industry.Sections[0].SubSections.Last();
             industry.ShowThirdLevelCommand.Execute(allProducts.Element);
             Assert.Equal("Buildings", Pane<IndustryViewModel>(host, p => p.Element == allProducts.Element).Element.Parent.Title);

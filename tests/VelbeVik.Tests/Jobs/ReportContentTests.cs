@@ -17,7 +17,7 @@ namespace VelbeVik.Tests.Jobs
     public class ReportContentTests
     {
         /// <summary>
-        /// J39: an internal user on a product page reports a content problem; the report form has the report's title,
+        /// An internal user on a product page reports a content problem; the report form has the report's title,
         /// refuses an empty text, and the report reaches the backend's issue tracker (the JiraConfiguration of the
         /// backend's configuration) with the product in its summary.
         /// </summary>

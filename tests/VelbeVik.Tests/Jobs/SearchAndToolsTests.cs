@@ -31,7 +31,7 @@ using ZXing.Net.Mobile.Forms;
 
 namespace VelbeVik.Tests.Jobs
 {
-    /// <summary>Search, E-Finder, barcode scanner, price list and My Tools (issue 21), each reached from the dashboard.</summary>
+    /// <summary>Search, E-Finder, barcode scanner, price list and My Tools, each reached from the dashboard.</summary>
     public class SearchAndToolsTests
     {
         private static IEnumerable<Element> Tree(Element element) =>
@@ -153,7 +153,7 @@ namespace VelbeVik.Tests.Jobs
                 .Write("4000000000013");
             using var frame = new SKBitmap(image.Width, image.Height, SKColorType.Bgra8888, SKAlphaType.Premul);
             Marshal.Copy(image.Pixels, 0, frame.GetPixels(), image.Pixels.Length);
-            // J19: after Back from the detail the scanner reads frames again.
+            // After Back from the detail the scanner reads frames again.
             for (int scan = 0; scan < 2; scan++)
             {
                 Assert.Equal("4000000000013", camera.ProcessFrame(frame)?.Text);

@@ -25,7 +25,7 @@ namespace VelbeVik.Tests.Jobs
     public class SettingsTests
     {
         /// <summary>
-        /// J40, then J38's internal part: Settings shows the app's version, the content's version and dates, the download
+        /// Settings shows the app's version, the content's version and dates, the download
         /// size, the backend's countries and the automatic update; "Change" with the same country and language downloads
         /// nothing, with France and French it downloads that pair and returns to the dashboard. Signed in there as an
         /// internal user, Contact shows the backend's entries for every country (France has none of its own) with the

@@ -49,7 +49,7 @@ using Xunit;
 namespace VelbeVik.Tests.Jobs
 {
     /// <summary>
-    /// The start and onboarding (issue 19): the country and business-stream steps of a new install, the rate prompt,
+    /// The start and onboarding: the country and business-stream steps of a new install, the rate prompt,
     /// the migrations after an app update, what's new and the crash report.
     /// </summary>
     public class StartTests
@@ -57,7 +57,7 @@ namespace VelbeVik.Tests.Jobs
         private static readonly TimeSpan Minute = TimeSpan.FromMinutes(1);
 
         /// <summary>
-        /// J2, J5: on a new install the country step offers the backend's countries, the download asks for the pair
+        /// On a new install the country step offers the backend's countries, the download asks for the pair
         /// that the user picks (DE-de: the labels job stores the German labels it downloads, which are not downloaded a
         /// second time) and stores the backend's content.
         /// </summary>
@@ -100,7 +100,7 @@ namespace VelbeVik.Tests.Jobs
             using var db = Store(data);
             Assert.Equal("Deutschland", db.ExecuteScalar<string>("SELECT Value FROM Localizations WHERE Key = ? AND Language = ?", "Country_Name_DE", "de"));
 
-            // J5: what the first run stores is what the backend serves for the pair: its tables, news, documents and images.
+            // What the first run stores is what the backend serves for the pair: its tables, news, documents and images.
             using var client = new HttpClient { BaseAddress = new Uri(AppSession.Backend.BaseUrl) };
             JsonNode Served(string path)
             {
@@ -127,7 +127,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J1: a new install on a device in the United States asks for consent at the welcome step until it is accepted:
+        /// A new install on a device in the United States asks for consent at the welcome step until it is accepted:
         /// Reject closes the app, so the next start asks again; Accept closes the pop-up, and the country step offers the
         /// detected United States.
         /// </summary>
@@ -161,9 +161,9 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J3: an internal user who signs in on the welcome step (in the browser, whose callback reaches the app) picks
+        /// An internal user who signs in on the welcome step (in the browser, whose callback reaches the app) picks
         /// Industry Automation in the business-stream picker, which offers the global country and language, and Proceed
-        /// starts the download. J6: its dashboard's Loyalty and Calculators tiles open their configured addresses, and its link tile
+        /// starts the download. Its dashboard's Loyalty and Calculators tiles open their configured addresses, and its link tile
         /// (the backend's Catalogue) its address.
         /// </summary>
         [Fact]
@@ -210,7 +210,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J46: a user in Mexico, once the first download has ended and the app has run for three minutes (the update
+        /// A user in Mexico, once the first download has ended and the app has run for three minutes (the update
         /// prompt's timer), is asked to get the newer version that the backend's configuration names (not while running a
         /// newer one, 10.0 against 1.1); its button opens
         /// the configured address. Once this version has been used long enough and this launch for three minutes (its
@@ -269,7 +269,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J44: a store from before the migrations (the code sets it at migration 1) is migrated after the update:
+        /// A store from before the migrations (the code sets it at migration 1) is migrated after the update:
         /// the defaults that migrations 4, 5, 9, 11, 13 and 14 store as JSON are read back, and the dashboard opens.
         /// </summary>
         [Fact]
@@ -300,7 +300,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J45: after an update to a new major version the start shows what's new and keeps it; OK goes to Home.
+        /// After an update to a new major version the start shows what's new and keeps it; OK goes to Home.
         /// </summary>
         [Fact]
         public void AfterAnUpdateWhatsNewIsShownUntilTheUserConfirmsIt()
@@ -326,7 +326,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// J47: an exception on the main thread writes the crash report and ends the app; the next start shows the
+        /// An exception on the main thread writes the crash report and ends the app; the next start shows the
         /// exception page, its Proceed goes to the dashboard, and the report reaches the backend's error tracking, also
         /// when a report that an earlier crash cut off lies beside it.
         /// </summary>
@@ -337,7 +337,7 @@ namespace VelbeVik.Tests.Jobs
             using (var host = AppSession.Start())
             {
                 data = AndroidSystem.DataDir;
-                Looper.MainLooper.Post(() => throw new InvalidOperationException("J47 crash"));
+                Looper.MainLooper.Post(() => throw new InvalidOperationException("crash on the main thread"));
                 Assert.Throws<InvalidOperationException>(() => host.RunUntil(() => false, TimeSpan.FromSeconds(10)));
             }
             // Beside the pending report lies one that an earlier crash cut off while it was written (the sender's folder
@@ -351,14 +351,14 @@ namespace VelbeVik.Tests.Jobs
             again.Start(AndroidHost.LaunchIntent());
             Assert.True(again.RunUntil(() => again.MainPage is ExceptionPage, Minute), "no exception page");
             var exception = (ExceptionPageModel)again.MainPage.BindingContext;
-            Assert.Contains("J47 crash", exception.ExceptionDetails);
+            Assert.Contains("crash on the main thread", exception.ExceptionDetails);
 
             using var client = new HttpClient();
             string reports = "";
             Assert.True(again.RunUntil(() =>
             {
                 reports = again.Wait(client.GetStringAsync(AppSession.Backend.BaseUrl + "errorTracking/addErrors"));
-                return reports.Contains("J47 crash");
+                return reports.Contains("crash on the main thread");
             }, Minute), "no error report on the backend");
 
             exception.ProceedCommand.Execute(null);
