@@ -19,7 +19,7 @@ namespace Backend
 {
     public static class Program
     {
-        static Store S;
+        static Store store;
 
         public static void Main(string[] args)
         {
@@ -30,7 +30,7 @@ namespace Backend
             }
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
-            S = new Store(builder.Configuration["DataDir"] ?? Path.Combine(AppContext.BaseDirectory, "data"),
+            store = new Store(builder.Configuration["DataDir"] ?? Path.Combine(AppContext.BaseDirectory, "data"),
                 builder.Configuration["TokenKey"] ?? "backend-stand-in");
             Content(app);
             Documents(app);
@@ -57,13 +57,13 @@ namespace Backend
 
         static IResult ToFile(HttpContext ctx, JsonNode doc) => Results.Redirect($"{ctx.Request.Scheme}://{ctx.Request.Host}/files/{(string)doc["Ur"]}");
 
-        static (string Country, string Language) CL(string s) => (s.Split('-')[0], s.Substring(s.IndexOf('-') + 1));
+        static (string Country, string Language) CountryAndLanguage(string s) => (s.Split('-')[0], s.Substring(s.IndexOf('-') + 1));
 
         /// <summary>The user of the token in the Authorization header ("basic TOKEN"), null when absent or invalid.</summary>
         static User Caller(HttpRequest r)
         {
             var auth = r.Headers.Authorization.ToString();
-            return auth.Length == 0 ? null : S.UserById(Wire.ReadToken(auth.Substring(auth.IndexOf(' ') + 1), S.TokenKey));
+            return auth.Length == 0 ? null : store.UserById(Wire.ReadToken(auth.Substring(auth.IndexOf(' ') + 1), store.TokenKey));
         }
 
         /// <summary>The posted body as JSON: a form becomes an object of its fields; an empty body is null.</summary>
@@ -106,8 +106,8 @@ namespace Backend
             })
             {
                 // The app's server and CDN lists (config3 ServerSourceList, CdnSourceList) name this server as it is reached.
-                Get(app, pattern, (HttpContext ctx) => Bytes(ctx, table != "config3" ? S.TableBytes(table)
-                    : Wire.Utf8(Encoding.UTF8.GetString(S.TableBytes(table)).Replace("{server}", $"{ctx.Request.Scheme}://{ctx.Request.Host}/")), "application/json"));
+                Get(app, pattern, (HttpContext ctx) => Bytes(ctx, table != "config3" ? store.TableBytes(table)
+                    : Wire.Utf8(Encoding.UTF8.GetString(store.TableBytes(table)).Replace("{server}", $"{ctx.Request.Scheme}://{ctx.Request.Host}/")), "application/json"));
             }
             foreach (var (pattern, table) in new[]
             {
@@ -115,13 +115,13 @@ namespace Backend
                 ("partner/{v}/{cl}", "partner")
             })
             {
-                Get(app, pattern, (HttpContext ctx) => Zipped(ctx, S.TableBytes(table)));
+                Get(app, pattern, (HttpContext ctx) => Zipped(ctx, store.TableBytes(table)));
             }
             // Labels of the asked language; the English one for each key that it lacks.
             Get(app, "{v}/{lv}/labels2/{cl}", (HttpContext ctx, string cl) =>
             {
-                var language = CL(cl).Language;
-                var labels = S.Tables["labels2"].Where(l => (string)l["Language"] == language || (string)l["Language"] == "en")
+                var language = CountryAndLanguage(cl).Language;
+                var labels = store.Tables["labels2"].Where(l => (string)l["Language"] == language || (string)l["Language"] == "en")
                     .GroupBy(l => (string)l["Key"]).Select(g => g.OrderBy(l => (string)l["Language"] == language ? 0 : 1).First().DeepClone());
                 return Json(ctx, new JsonArray(labels.Select(l => { l["Language"] = language; return l; }).ToArray()));
             });
@@ -129,32 +129,32 @@ namespace Backend
             app.MapPost("version/compare", async (HttpContext ctx) =>
             {
                 var q = await Body(ctx.Request);
-                var v = S.Version;
+                var v = store.Version;
                 int id = (int)v["Id"];
                 int? userId = (int?)q?["userId"];
                 // A client behind the current version is told that every table changed (UrlSpecificJob matches each
                 // fragment against its table URLs).
                 var changes = (int?)q?["clientVersion"] == id ? new JsonArray()
-                    : new JsonArray(S.Tables.Keys.Select(k => (JsonNode)("/" + k)).ToArray());
+                    : new JsonArray(store.Tables.Keys.Select(k => (JsonNode)("/" + k)).ToArray());
                 return Json(ctx, new JsonObject
                 {
                     ["Id"] = id, ["VersionTypeId"] = 1, ["Date"] = v["Date"]?.DeepClone(),
-                    ["PortfolioHash"] = S.PortfolioHash(userId),
-                    ["PredefinedPortfolioEtag"] = Wire.Hash(S.TableBytes("predefinedportfolio4")),
+                    ["PortfolioHash"] = store.PortfolioHash(userId),
+                    ["PredefinedPortfolioEtag"] = Wire.Hash(store.TableBytes("predefinedportfolio4")),
                     ["ClientVersionId"] = (int?)q?["clientVersion"], ["ChangesForClient"] = changes.DeepClone(), ["ChangesForClientUrls"] = changes,
                     ["DocumentSnapshotVersion"] = v["DocumentSnapshotVersion"]?.DeepClone(), ["LabelsVersion"] = v["LabelsVersion"]?.DeepClone(),
                     ["ContentLength"] = new JsonArray()
                 });
             });
-            Get(app, "platformversion/backend", (HttpContext ctx) => Json(ctx, S.Version["BackendVersion"]?.DeepClone()));
+            Get(app, "platformversion/backend", (HttpContext ctx) => Json(ctx, store.Version["BackendVersion"]?.DeepClone()));
             Get(app, "efinder/EfinderConfig", (HttpContext ctx, string countryCode) => Json(ctx, new JsonObject
             {
-                ["CountryCode"] = countryCode, ["IsEnabled"] = S.EFinderParts.Any(p => (string)p["CountryCode"] == countryCode)
+                ["CountryCode"] = countryCode, ["IsEnabled"] = store.EFinderParts.Any(p => (string)p["CountryCode"] == countryCode)
             }));
 
             // News: the list the client compares with its own (ETag, size), then the package of zipped items.
-            var news = S.News.Select(n => (Id: (string)n["NewsId"], Zip: Wire.Zip("news.json", Wire.Utf8(n.ToJsonString())))).ToList();
-            Get(app, "{v}/{lc}/news2", (HttpContext ctx) => Json(ctx, S.News.DeepClone()));
+            var news = store.News.Select(n => (Id: (string)n["NewsId"], Zip: Wire.Zip("news.json", Wire.Utf8(n.ToJsonString())))).ToList();
+            Get(app, "{v}/{lc}/news2", (HttpContext ctx) => Json(ctx, store.News.DeepClone()));
             Get(app, "rest/list/{v}/news2/{lc}/{bs}", (HttpContext ctx, string v) => Json(ctx, new JsonArray(news.Select(n => (JsonNode)new JsonObject
             {
                 ["SubVersionId"] = int.TryParse(v, out var sv) ? sv : 0, ["NewsId"] = n.Id, ["ETag"] = Wire.Hash(n.Zip), ["CompressedNewsSize"] = n.Zip.Length
@@ -162,8 +162,8 @@ namespace Backend
             Get(app, "rest/news2/{v}/{cl}/{bs}", (HttpContext ctx) => Json(ctx, new JsonArray(news.Select(n => (JsonNode)Convert.ToBase64String(n.Zip)).ToArray())));
 
             // Images: the list (ImageUpdateData), one image, or all of them in one zip whose entries are named by ConnectImageId.
-            byte[] Image(JsonNode i) => File.ReadAllBytes(S.FilePath((string)i["File"]));
-            IResult ImageList(HttpContext ctx, string v) => Json(ctx, new JsonArray(S.Images.Select(i => (Id: (string)i["ConnectImageId"], Data: Image(i))).Select(i => (JsonNode)new JsonObject
+            byte[] Image(JsonNode i) => File.ReadAllBytes(store.FilePath((string)i["File"]));
+            IResult ImageList(HttpContext ctx, string v) => Json(ctx, new JsonArray(store.Images.Select(i => (Id: (string)i["ConnectImageId"], Data: Image(i))).Select(i => (JsonNode)new JsonObject
             {
                 ["ConnectImageId"] = i.Id, ["ETag"] = Wire.Hash(i.Data), ["SubVersionId"] = int.TryParse(v, out var sv) ? sv : 0, ["ImageSize"] = i.Data.Length
             }).ToArray()));
@@ -171,16 +171,16 @@ namespace Backend
             Get(app, "rest/list/{v}/image/{lc}/{q}", ImageList);
             Get(app, "rest/image/item/{sub}/{id}/{q}", (HttpContext ctx, string id) =>
             {
-                var image = S.Images.FirstOrDefault(i => (string)i["ConnectImageId"] == id);
+                var image = store.Images.FirstOrDefault(i => (string)i["ConnectImageId"] == id);
                 return image == null ? Results.NotFound() : Bytes(ctx, Image(image), "image/png");
             });
             Get(app, "{v}/offlinedata2/{cl}/{q}", (HttpContext ctx) => Bytes(ctx,
-                Wire.ZipMany(S.Images.Select(i => ((string)i["ConnectImageId"] + Path.GetExtension((string)i["File"]), Image(i))).ToArray()), "application/zip"));
+                Wire.ZipMany(store.Images.Select(i => ((string)i["ConnectImageId"] + Path.GetExtension((string)i["File"]), Image(i))).ToArray()), "application/zip"));
 
             Get(app, "{v}/ProductPricesFile/{cl}", (HttpContext ctx) =>
             {
                 var csv = new StringBuilder("ProductId;Description;ProductGroup;Price\n");
-                foreach (var p in S.Tables["productPrices"])
+                foreach (var p in store.Tables["productPrices"])
                 {
                     csv.Append($"{p["ProductId"]};{p["Description"]};{p["ProductGroup"]};{p["Price"]}\n");
                 }
@@ -191,10 +191,10 @@ namespace Backend
         /// <summary>Document metadata (the snapshot and its changes) and the documents themselves, through the library address.</summary>
         static void Documents(WebApplication app)
         {
-            int Snapshot() => (int)S.Version["DocumentSnapshotVersion"];
+            int Snapshot() => (int)store.Version["DocumentSnapshotVersion"];
             Get(app, "documents3/{snap}/{cl}", (HttpContext ctx) => Zipped(ctx, Wire.Utf8(new JsonObject
             {
-                ["UId"] = Snapshot(), ["Data"] = Wire.Pack(S.Documents), ["RemovedDocuments"] = new JsonArray()
+                ["UId"] = Snapshot(), ["Data"] = Wire.Pack(store.Documents), ["RemovedDocuments"] = new JsonArray()
             }.ToJsonString())));
             Get(app, "document_nc_changes_get_params_for_cache/{ll}/{uid}", (HttpContext ctx) => Json(ctx, new JsonObject { ["CurrentUpdateIdForCache"] = Snapshot() }));
             // The snapshot is the only state of the documents here, so the changes after it are none: an empty entry.
@@ -204,7 +204,7 @@ namespace Backend
             app.MapPost("document_updates", async (HttpContext ctx) =>
             {
                 var held = Each((await Body(ctx.Request))?["Documents"]).ToList();
-                var changed = S.Documents.Where(d => held.Any(h => (int)h["DocumentId"] == (int)d["DId"] && (string)h["Revision"] != (string)d["ArId"]));
+                var changed = store.Documents.Where(d => held.Any(h => (int)h["DocumentId"] == (int)d["DId"] && (string)h["Revision"] != (string)d["ArId"]));
                 return Json(ctx, new JsonObject
                 {
                     ["ChangedDocuments"] = new JsonArray(changed.Select(d => (JsonNode)new JsonObject
@@ -218,7 +218,7 @@ namespace Backend
             JsonNode Doc(string query)
             {
                 var q = HttpUtility.ParseQueryString(query ?? "");
-                return S.Documents.FirstOrDefault(d => (string)d["AId"] == q["DocumentID"] && (q["DocumentPartId"] == null || (string)d["AdpId"] == q["DocumentPartId"]));
+                return store.Documents.FirstOrDefault(d => (string)d["AId"] == q["DocumentID"] && (q["DocumentPartId"] == null || (string)d["AdpId"] == q["DocumentPartId"]));
             }
             // Library address: LaunchDirect redirects to the file, Thumbnail gives the document's picture, the PNG of data/files
             // named as its file (doc-101.pdf: doc-101.png); a document without one has none.
@@ -229,7 +229,7 @@ namespace Backend
                 {
                     return Results.NotFound();
                 }
-                var picture = S.FilePath(Path.ChangeExtension((string)doc["Ur"], ".png"));
+                var picture = store.FilePath(Path.ChangeExtension((string)doc["Ur"], ".png"));
                 return ctx.Request.Query["Action"] != "Thumbnail" ? ToFile(ctx, doc)
                     : File.Exists(picture) ? Bytes(ctx, File.ReadAllBytes(picture), "image/png") : Results.NotFound();
             });
@@ -250,7 +250,7 @@ namespace Backend
             });
             Get(app, "files/{name}", (HttpContext ctx, string name) =>
             {
-                var path = S.FilePath(name);
+                var path = store.FilePath(name);
                 if (!File.Exists(path))
                 {
                     return Results.NotFound();
@@ -267,12 +267,12 @@ namespace Backend
             var life = TimeSpan.FromHours(12);
             JsonObject Login(User u) => new JsonObject
             {
-                ["Username"] = u.FullName, ["FullUsername"] = u.FullName, ["ClientAuthenticationToken"] = Wire.IssueToken(u, S.TokenKey, life), ["UserId"] = u.UserId
+                ["Username"] = u.FullName, ["FullUsername"] = u.FullName, ["ClientAuthenticationToken"] = Wire.IssueToken(u, store.TokenKey, life), ["UserId"] = u.UserId
             };
             app.MapPost("login", async (HttpContext ctx) =>
             {
                 var q = await Body(ctx.Request);
-                var user = S.SignIn((string)q?["username"], (string)q?["password"]);
+                var user = store.SignIn((string)q?["username"], (string)q?["password"]);
                 return user == null ? Results.Unauthorized() : Json(ctx, Login(user));
             });
             Get(app, "login/refresh_token", (HttpContext ctx) =>
@@ -280,7 +280,7 @@ namespace Backend
                 var user = Caller(ctx.Request);
                 return Json(ctx, new JsonObject
                 {
-                    ["Success"] = user != null, ["ClientAuthenticationToken"] = user == null ? null : Wire.IssueToken(user, S.TokenKey, life)
+                    ["Success"] = user != null, ["ClientAuthenticationToken"] = user == null ? null : Wire.IssueToken(user, store.TokenKey, life)
                 });
             });
             // The browser sign-in: a form, then a redirect to the app's address with token, userid, username and email.
@@ -293,13 +293,13 @@ namespace Backend
             app.MapPost("login_sts/confirm", async (HttpContext ctx) =>
             {
                 var q = await Body(ctx.Request);
-                var user = S.SignIn((string)q?["username"], (string)q?["password"]);
+                var user = store.SignIn((string)q?["username"], (string)q?["password"]);
                 if (user == null)
                 {
                     return Form((string)q?["redirect"] ?? "");
                 }
                 var r = (string)q?["redirect"];
-                var target = (string.IsNullOrEmpty(r) ? "/login_sts/done" : r + "://login") + "?token=" + Uri.EscapeDataString(Wire.IssueToken(user, S.TokenKey, life))
+                var target = (string.IsNullOrEmpty(r) ? "/login_sts/done" : r + "://login") + "?token=" + Uri.EscapeDataString(Wire.IssueToken(user, store.TokenKey, life))
                     + "&userid=" + user.UserId + "&username=" + Uri.EscapeDataString(user.FullName) + "&email=" + Uri.EscapeDataString(user.Email);
                 return Results.Redirect(target);
             });
@@ -311,15 +311,15 @@ namespace Backend
             {
                 var q = (await Body(ctx.Request))?.AsObject() ?? new JsonObject();
                 var key = q["UserId"] != null ? "user:" + q["UserId"] : "device:" + q["DeviceId"];
-                lock (S.Lock)
+                lock (store.Lock)
                 {
                     if (!DateTime.TryParse((string)q["UserProfileLastModifiedDate"], out var modified))
                     {
                         q["UserProfileLastModifiedDate"] = (modified = DateTime.UtcNow).ToString("s");
                     }
-                    if (!S.AppInstances.TryGetValue(key, out var kept) || DateTime.Parse((string)kept["UserProfileLastModifiedDate"]) <= modified)
+                    if (!store.AppInstances.TryGetValue(key, out var kept) || DateTime.Parse((string)kept["UserProfileLastModifiedDate"]) <= modified)
                     {
-                        S.AppInstances[key] = kept = q;
+                        store.AppInstances[key] = kept = q;
                     }
                     else
                     {
@@ -339,9 +339,9 @@ namespace Backend
                 {
                     return Results.Unauthorized();
                 }
-                lock (S.Lock)
+                lock (store.Lock)
                 {
-                    return Json(ctx, S.AppInstances.TryGetValue("user:" + user.UserId, out var kept) ? kept.DeepClone()
+                    return Json(ctx, store.AppInstances.TryGetValue("user:" + user.UserId, out var kept) ? kept.DeepClone()
                         : new JsonObject { ["UserId"] = user.UserId, ["UserProfileLastModifiedDate"] = "2000-01-01T00:00:00" });
                 }
             });
@@ -358,16 +358,16 @@ namespace Backend
                     var body = await Body(ctx.Request);
                     foreach (var item in Each(body))
                     {
-                        S.Keep(path, item?.DeepClone());
+                        store.Keep(path, item?.DeepClone());
                     }
-                    return Json(ctx, S.Kept(path).Count);
+                    return Json(ctx, store.Kept(path).Count);
                 });
-                app.MapGet(path, (HttpContext ctx) => Json(ctx, S.Kept(path)));
+                app.MapGet(path, (HttpContext ctx) => Json(ctx, store.Kept(path)));
             }
 
             // The issue tracker that content reports go to (config3 JiraConfiguration: its address, user and token, which
             // the report's basic authorization carries): a created issue is kept and answered 201 with its key.
-            var jira = JsonNode.Parse((string)S.Tables["config3"].First(c => (string)c["Key"] == "JiraConfiguration")["Value"]);
+            var jira = JsonNode.Parse((string)store.Tables["config3"].First(c => (string)c["Key"] == "JiraConfiguration")["Value"]);
             string jiraPath = new Uri(((string)jira["JiraUrl"]).Replace("{server}", "http://localhost/")).AbsolutePath;
             app.MapPost(jiraPath, async (HttpContext ctx) =>
             {
@@ -376,11 +376,11 @@ namespace Backend
                 {
                     return Results.Unauthorized();
                 }
-                S.Keep(jiraPath, await Body(ctx.Request));
-                var key = "REP-" + S.Kept(jiraPath).Count;
+                store.Keep(jiraPath, await Body(ctx.Request));
+                var key = "REP-" + store.Kept(jiraPath).Count;
                 return Results.Json(new { id = key, key }, statusCode: 201);
             });
-            app.MapGet(jiraPath, (HttpContext ctx) => Json(ctx, S.Kept(jiraPath)));
+            app.MapGet(jiraPath, (HttpContext ctx) => Json(ctx, store.Kept(jiraPath)));
 
             // Portfolios of the signed-in user, stored in the shape that the app reads back (PredefinedPortfolio).
             app.MapPost("manage/synchronizeportfolio/{cl}/upsert4/{bs}", async (HttpContext ctx, string cl) =>
@@ -390,13 +390,13 @@ namespace Backend
                 {
                     return Results.Unauthorized();
                 }
-                var (country, language) = CL(cl);
+                var (country, language) = CountryAndLanguage(cl);
                 var body = await Body(ctx.Request);
-                lock (S.Lock)
+                lock (store.Lock)
                 {
-                    if (!S.Portfolios.TryGetValue(user.UserId, out var list))
+                    if (!store.Portfolios.TryGetValue(user.UserId, out var list))
                     {
-                        S.Portfolios[user.UserId] = list = new List<JsonObject>();
+                        store.Portfolios[user.UserId] = list = new List<JsonObject>();
                     }
                     foreach (var p in Each(body))
                     {
@@ -421,19 +421,19 @@ namespace Backend
                         });
                     }
                 }
-                return Json(ctx, S.UserPortfolios(user.UserId));
+                return Json(ctx, store.UserPortfolios(user.UserId));
             });
             app.MapGet("manage/synchronizeportfolio/{cl}/get/{bs}", (HttpContext ctx) =>
             {
                 var user = Caller(ctx.Request);
-                return user == null ? Results.Unauthorized() : Json(ctx, S.UserPortfolios(user.UserId));
+                return user == null ? Results.Unauthorized() : Json(ctx, store.UserPortfolios(user.UserId));
             });
             IResult ChangeDoc(HttpContext ctx, string pid, string docId, string partId, bool add)
             {
                 var user = Caller(ctx.Request);
-                lock (S.Lock)
+                lock (store.Lock)
                 {
-                    var portfolio = user != null && S.Portfolios.TryGetValue(user.UserId, out var list)
+                    var portfolio = user != null && store.Portfolios.TryGetValue(user.UserId, out var list)
                         ? list.FirstOrDefault(p => SameGid(p, pid)) : null;
                     if (portfolio == null)
                     {
@@ -457,16 +457,16 @@ namespace Backend
             // Training registrations, per signed-in user (or anonymous).
             IResult Training(HttpContext ctx, string id, bool register)
             {
-                if (!S.Tables["trainings"].Any(t => (string)t["ConnectTrainingId"] == id || (string)t["Id"] == id))
+                if (!store.Tables["trainings"].Any(t => (string)t["ConnectTrainingId"] == id || (string)t["Id"] == id))
                 {
                     return Json(ctx, new JsonObject { ["StatusCode"] = 0, ["Status"] = "UnknownTraining" });
                 }
                 var key = Caller(ctx.Request)?.UserId.ToString() ?? "anonymous";
-                lock (S.Lock)
+                lock (store.Lock)
                 {
-                    if (!S.TrainingRegistrations.TryGetValue(key, out var set))
+                    if (!store.TrainingRegistrations.TryGetValue(key, out var set))
                     {
-                        S.TrainingRegistrations[key] = set = new HashSet<string>();
+                        store.TrainingRegistrations[key] = set = new HashSet<string>();
                     }
                     var done = register ? set.Add(id) || true : set.Remove(id);
                     return Json(ctx, new JsonObject { ["StatusCode"] = done ? 1 : 0, ["Status"] = done ? (register ? "Registered" : "Deregistered") : "NotRegistered" });
@@ -478,9 +478,9 @@ namespace Backend
             app.MapGet("trainings/registrations", (HttpContext ctx) =>
             {
                 var key = Caller(ctx.Request)?.UserId.ToString() ?? "anonymous";
-                lock (S.Lock)
+                lock (store.Lock)
                 {
-                    return Json(ctx, new JsonArray((S.TrainingRegistrations.TryGetValue(key, out var set) ? set : new HashSet<string>()).Select(t => (JsonNode)t).ToArray()));
+                    return Json(ctx, new JsonArray((store.TrainingRegistrations.TryGetValue(key, out var set) ? set : new HashSet<string>()).Select(t => (JsonNode)t).ToArray()));
                 }
             });
         }
@@ -493,7 +493,7 @@ namespace Backend
                 ["Id"] = p["Id"]?.DeepClone(), ["Description"] = p["DisplayName"]?.DeepClone(), ["ProductFamilyName"] = p["ParentCid"]?.DeepClone(), ["EAN"] = p["EAN"]?.DeepClone()
             };
             IEnumerable<JsonNode> Page(IEnumerable<JsonNode> items, int? index, int? size) => size > 0 ? items.Skip(index.Value * size.Value).Take(size.Value) : items;
-            IEnumerable<JsonNode> Of(string parentCid) => S.SubProducts.Where(p => (string)p["ParentCid"] == parentCid);
+            IEnumerable<JsonNode> Of(string parentCid) => store.SubProducts.Where(p => (string)p["ParentCid"] == parentCid);
             // A keyword matches in a sub-product's id or name.
             bool Named(JsonNode p, string keyword) => ((string)p["Id"] + " " + (string)p["DisplayName"]).Contains(keyword ?? "", StringComparison.OrdinalIgnoreCase);
             // A sub-product's attributes: those of its groups, then its general info ones (as the app's SubProduct.Attributes).
@@ -518,12 +518,12 @@ namespace Backend
             Get(app, "subproduct/{cl}/search/{parentCid}/{pi:int}/{ps:int}", (HttpContext ctx, string parentCid, int pi, int ps) => Search(ctx, parentCid, pi, ps));
             Get(app, "subproduct/{cl}/{id}", (HttpContext ctx, string id) =>
             {
-                var p = S.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
+                var p = store.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
                 return p == null ? Results.NotFound() : Json(ctx, p.DeepClone());
             });
             Get(app, "subproduct/{cl}/getprice/{id}", (HttpContext ctx, string id) =>
             {
-                var p = S.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
+                var p = store.SubProducts.FirstOrDefault(s => (string)s["Id"] == id);
                 return Json(ctx, new JsonObject { ["Price"] = p?["Price"]?.DeepClone(), ["Currency"] = p?["Currency"]?.DeepClone() });
             });
             // The values that a product's sub-products give one attribute.
@@ -536,32 +536,32 @@ namespace Backend
             Get(app, "subproduct/{cl}/links/{parentCid}/{pi:int}/{ps:int}", (HttpContext ctx, string parentCid, int pi, int ps) => Links(ctx, parentCid, pi, ps));
             Get(app, "searcher/{cl}/pis", (HttpContext ctx, string keyword, int? pageIndex, int? pageSize) =>
             {
-                var found = S.SubProducts.Where(p => Named(p, keyword)).ToList();
+                var found = store.SubProducts.Where(p => Named(p, keyword)).ToList();
                 return Json(ctx, new JsonObject { ["Items"] = new JsonArray(Page(found, pageIndex, pageSize).Select(Info).ToArray()), ["Count"] = found.Count });
             });
             // Barcode lookup: by EAN or id, from the query (barcode=) or a posted object/form field "barcode".
             async Task<IResult> Barcode(HttpContext ctx)
             {
                 var code = ctx.Request.Query["barcode"].FirstOrDefault() ?? (ctx.Request.Method == "POST" ? (string)(await Body(ctx.Request))?["barcode"] : null);
-                var p = S.SubProducts.FirstOrDefault(s => code != null && ((string)s["EAN"] == code || (string)s["Id"] == code));
+                var p = store.SubProducts.FirstOrDefault(s => code != null && ((string)s["EAN"] == code || (string)s["Id"] == code));
                 return p == null ? Results.NotFound() : Json(ctx, p.DeepClone());
             }
             app.MapMethods("services/barcode_subproduct", new[] { "GET", "POST" }, (Func<HttpContext, Task<IResult>>)Barcode);
-            Get(app, "subproductoffers/{cc}", (HttpContext ctx, string cc) => Json(ctx, S.SubProducts.Any(p => Each(p["OfferCountries"]).Any(c => (string)c == cc))));
+            Get(app, "subproductoffers/{cc}", (HttpContext ctx, string cc) => Json(ctx, store.SubProducts.Any(p => Each(p["OfferCountries"]).Any(c => (string)c == cc))));
             Get(app, "subproductoffers/{cc}/{id}", (HttpContext ctx, string cc, string id) =>
             {
-                var p = S.SubProducts.FirstOrDefault(s => (string)s["Id"] == id && Each(s["OfferCountries"]).Any(c => (string)c == cc));
+                var p = store.SubProducts.FirstOrDefault(s => (string)s["Id"] == id && Each(s["OfferCountries"]).Any(c => (string)c == cc));
                 return Json(ctx, new JsonObject { ["StoreCount"] = p == null ? 0 : 1, ["LowestPrice"] = (double?)p?["Price"] ?? 0, ["CurrencyIsoCode"] = p?["Currency"]?.DeepClone() });
             });
             Get(app, "services/configurator/{cl}/{id}", (string id) => Results.Content($"<html><body>Configurator: {HttpUtility.HtmlEncode(id)}</body></html>", "text/html"));
 
             // Partners of the partner table, by product, city or distance.
-            IEnumerable<JsonNode> Partners(string cc, string cid) => S.Tables["partner"].Where(p => (string)p["CountryCode"] == cc && Each(p["ProductCids"]).Any(c => (string)c == cid));
+            IEnumerable<JsonNode> Partners(string cc, string cid) => store.Tables["partner"].Where(p => (string)p["CountryCode"] == cc && Each(p["ProductCids"]).Any(c => (string)c == cid));
             double Km(JsonNode p, double lat, double lon)
             {
-                double R(double d) => d * Math.PI / 180;
+                double Radians(double d) => d * Math.PI / 180;
                 double plat = (double)p["Location"]["Latitude"], plon = (double)p["Location"]["Longitude"];
-                var a = Math.Pow(Math.Sin(R(plat - lat) / 2), 2) + Math.Cos(R(lat)) * Math.Cos(R(plat)) * Math.Pow(Math.Sin(R(plon - lon) / 2), 2);
+                var a = Math.Pow(Math.Sin(Radians(plat - lat) / 2), 2) + Math.Cos(Radians(lat)) * Math.Cos(Radians(plat)) * Math.Pow(Math.Sin(Radians(plon - lon) / 2), 2);
                 return 12742 * Math.Asin(Math.Sqrt(a));
             }
             JsonArray List(IEnumerable<JsonNode> items) => new JsonArray(items.Select(p => p.DeepClone()).ToArray());
@@ -578,7 +578,7 @@ namespace Backend
             // The event of the country: none, up to date (the client's timestamp), or the event to take.
             IResult AhEvent(HttpContext ctx, string cl, long? ts)
             {
-                var e = S.AhEvents.FirstOrDefault(a => Each(a["Countries"]).Any(c => (string)c == CL(cl).Country))?["Event"];
+                var e = store.AhEvents.FirstOrDefault(a => Each(a["Countries"]).Any(c => (string)c == CountryAndLanguage(cl).Country))?["Event"];
                 var status = e == null ? 0 : (long)e["TimeStamp"] == ts ? 1 : 2;
                 return Json(ctx, new JsonObject { ["Status"] = status, ["AhEvent"] = status == 2 ? e.DeepClone() : null });
             }
@@ -591,7 +591,7 @@ namespace Backend
                 var searched = ctx.Request.Query["partnumbers"].Select(pn => (JsonNode)new JsonObject
                 {
                     ["SearchedPartParam"] = pn, ["SearchedPart"] = pn,
-                    ["Parts"] = List(S.EFinderParts.Where(p => (string)p["CountryCode"] == country && ((string)p["PartNum"]).StartsWith(pn, StringComparison.OrdinalIgnoreCase)))
+                    ["Parts"] = List(store.EFinderParts.Where(p => (string)p["CountryCode"] == country && ((string)p["PartNum"]).StartsWith(pn, StringComparison.OrdinalIgnoreCase)))
                 }).ToArray();
                 return Json(ctx, new JsonObject { ["SearchedPartsCount"] = searched.Length, ["SearchedParts"] = new JsonArray(searched) });
             });
