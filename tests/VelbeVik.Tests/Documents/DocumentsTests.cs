@@ -292,7 +292,7 @@ namespace VelbeVik.Tests.Documents
                 var document = new DocumentItemRepository(uow).Get("DOC-101", "1");
                 document.ChangedDate = changed;
                 document.IsUpdated = true;
-                ((SQLite.SQLiteConnection)uow.AsyncConnection.GetConnection()).Update(document);
+                uow.AsyncConnection.GetConnection().Update(document);
             }));
 
             var manager = Show<DocumentsManagerViewModel>(host, NavigationTypeKey.GoToDocumentDownloadManager, null);

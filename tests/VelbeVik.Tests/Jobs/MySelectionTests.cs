@@ -76,7 +76,7 @@ namespace VelbeVik.Tests.Jobs
 
             // the viewer's "add": My Selection for adding, where a tap on the portfolio takes the document
             host.Wait(navigator.ShowDocument(Resolver.Resolve<IDocumentService>().GetContentItemCorrespondingDocument("DOC-101", "1")));
-            var viewer = (MediaViewModel)((Xamarin.Forms.Page)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage).Navigation.ModalStack.Last().BindingContext;
+            var viewer = (MediaViewModel)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage.Navigation.ModalStack.Last().BindingContext;
             viewer.AddCommand.Execute(null);
             Assert.True(host.RunUntil(() => AppSession.BoundModel is MySelectionFilterViewModel m && m != mySelection && !navigator.IsBusy, Wait), "no My Selection to add to");
             Tap((MySelectionFilterViewModel)AppSession.BoundModel, "Trip");
@@ -346,7 +346,7 @@ namespace VelbeVik.Tests.Jobs
         }
 
         private static MediaViewModel Viewer() =>
-            ((Xamarin.Forms.Page)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage).Navigation.ModalStack.LastOrDefault()?.BindingContext as MediaViewModel;
+            Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage.Navigation.ModalStack.LastOrDefault()?.BindingContext as MediaViewModel;
 
         private static string Root()
         {

@@ -149,7 +149,7 @@ namespace VelbeVik.Tests.Jobs
 
                 using var again = StartAtTheWelcomeStep(data);
                 Consent(again).AcceptCommand.Execute(null);
-                var page = (NavigablePage)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage;
+                var page = Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage;
                 Assert.True(again.RunUntil(() => ((PopOutLayout)page.Content).PopOutView == null, Minute), "the pop-up stayed");
                 ((WelcomeVelbeVikViewModel)AppSession.BoundModel).SkipLoginCommand.Execute(null);
                 Assert.Equal("US", Shown<LanguageAndCountryDownloadSelectorPageViewModel>(again).GetCurrentCountryCode());

@@ -132,7 +132,7 @@ namespace VelbeVik.Tests.Jobs
         /// <summary>The content of the pop-out that the current page shows.</summary>
         public static T PopOut<T>(this AndroidHost host) where T : Element
         {
-            var page = (NavigablePage)Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage;
+            var page = Resolver.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage;
             T found = null;
             Assert.True(host.RunUntil(() => (found = Find<T>(((PopOutLayout)page.Content).PopOutView)) != null, TimeSpan.FromSeconds(30)), "no pop-out " + typeof(T).Name);
             return found;
