@@ -148,7 +148,7 @@ namespace VelbeVik.SubViews.MyProfile
                 var w = width - 2 * margin;
                 var titleBarSize = _titleBar.Measure(w, height).Request;
                 double y = AppConstants.ContentMargin;
-                var standardSpace = (float)AppConstants.StandardSpace;
+                var standardSpace = AppConstants.StandardSpace;
                 // Title bar starts one standard space past the content margin, less its own
                 // margin, at the content margin from the top.
                 _titleBar.Layout(GetBounds(standardSpace + margin - _titleBar.Margin(), y, titleBarSize.Width, titleBarSize.Height));

@@ -50,25 +50,25 @@ namespace VelbeVik.SubViews.Products
             var titleSize = TitleLabel.MeasureText(width - Icon.ImageSize.Width - AppConstants.StandardSpace * 3 - openButtonSize.Width, height);
             var subtitleWidth = width - openButtonWidth - AppConstants.ButtonSize;
             Size subtitleSize = string.IsNullOrEmpty(SubtitleLabel.Text) ? Size.Zero : SubtitleLabel.MeasureText(subtitleWidth, height);
-            float topMargin = (float)AppConstants.StandardSpace;
+            float topMargin = AppConstants.StandardSpace;
 
             // Branch order matters: compact layout wins over platform, and the title-height rule
             // applies only off Android and iOS.
             if (AppConstants.IsCompact)
             {
-                topMargin = (float)AppConstants.StandardSpace * 2;
+                topMargin = AppConstants.StandardSpace * 2;
             }
             else if (Device.RuntimePlatform == "Android")
             {
-                topMargin = (float)AppConstants.StandardSpace * 1.5f;
+                topMargin = AppConstants.StandardSpace * 1.5f;
             }
             else if (Device.RuntimePlatform == "iOS")
             {
-                topMargin = (float)AppConstants.StandardSpace * 1.25f;
+                topMargin = AppConstants.StandardSpace * 1.25f;
             }
             else if (titleSize.Height > 2 * AppConstants.StandardSpace)
             {
-                topMargin = (float)AppConstants.StandardSpace * 0.75f;
+                topMargin = AppConstants.StandardSpace * 0.75f;
             }
 
             // Row height is the taller of title and icon plus 2.5 standard spaces, but never less

@@ -281,7 +281,7 @@ namespace VelbeVik.SubViews.Dashboard.StandardDashboard
         /// </summary>
         protected override double LayoutSingleColumn(double y, bool shouldLayout)
         {
-            var lastForceSpace = (float)AppConstants.StandardSpace;
+            var lastForceSpace = AppConstants.StandardSpace;
 
             //Overview
             var size = ShortcutsContainer.Measure(ColumnWidth, double.PositiveInfinity).Request;
@@ -372,7 +372,7 @@ namespace VelbeVik.SubViews.Dashboard.StandardDashboard
         /// </summary>
         protected override double LayoutDoubleColumn(double y, bool shouldLayout)
         {
-            var lastForceSpace = (float)AppConstants.StandardSpace;
+            var lastForceSpace = AppConstants.StandardSpace;
 
             //Overview and explore actions
             double y1 = y, y2 = y;

@@ -103,7 +103,7 @@ namespace VelbeVik.SubViews.InitialLoad.CarouselItems
             if (_icons == null || !_areIconsVisible) return;
 
             // ReSharper disable once InconsistentNaming
-            float STANDARD_SPACE = (float)AppConstants.StandardSpace;
+            float STANDARD_SPACE = AppConstants.StandardSpace;
 
             SKRectI rect = e.Info.Rect;
             SKCanvas canvas = e.Surface.Canvas;
@@ -169,7 +169,7 @@ namespace VelbeVik.SubViews.InitialLoad.CarouselItems
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             // ReSharper disable once InconsistentNaming
-            float STANDARD_SPACE = (float)AppConstants.StandardSpace;
+            float STANDARD_SPACE = AppConstants.StandardSpace;
 
             if (shouldLayout)
             {
