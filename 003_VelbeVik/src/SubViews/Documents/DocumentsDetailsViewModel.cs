@@ -275,7 +275,7 @@ namespace VelbeVik.SubViews.Documents
             {
                 // The default filter is the user's own language for All and English for any other
                 // value. The overrides below are applied in order and the last matching one wins.
-                Func<DocumentItem, bool> filterExpression = selectedLanguage == DocumentLanguage.All ? x => x.IsUserLanguage : (Func<DocumentItem, bool>)(x => LocalizationUtil.CompareToString(Languages.EN, x.Language));
+                Func<DocumentItem, bool> filterExpression = selectedLanguage == DocumentLanguage.All ? x => x.IsUserLanguage : x => LocalizationUtil.CompareToString(Languages.EN, x.Language);
 
                 if (selectedLanguage == DocumentLanguage.All && LocalizationUtil.CompareToString(Countries.CH, _userCurrentSettings.Country) && LocalizationUtil.CompareToString(Languages.BY, _userCurrentSettings.Language))
                 {

@@ -106,7 +106,7 @@ namespace VelbeVik.SubViews.DocumentsManager
             if (Math.Abs(newPercentsReceived - PercentsReceived) > 1)
             {
                 PercentsReceived = newPercentsReceived;
-                BytesReceived = SizeUtils.ConvertSize((Int64)(downloadBytesProgress.BytesReceived));
+                BytesReceived = SizeUtils.ConvertSize(downloadBytesProgress.BytesReceived);
                 DownloadProgressChanged?.Invoke(this, new DocumentManagerProgressArgs(PercentsReceived, BytesReceived));
             }
         }

@@ -47,9 +47,8 @@ namespace VelbeVik.SubViews.FullTextSearch
             _mailComposer = mailComposer;
 
             OpenHelper = new OpenProductHelper(Navigator, PopupManager, subProductService, _navigationElementService);
-            // The cast assumes ShowItemCommand is a non-generic DelegateCommand; re-evaluating it
-            // here greys out "show" while a product is being opened.
-            OpenHelper.CanOpenChanged += (s, e) => ((DelegateCommand) ShowItemCommand).ChangeCanExecute();
+            // Re-evaluating ShowItemCommand here greys out "show" while a product is being opened.
+            OpenHelper.CanOpenChanged += (s, e) => ShowItemCommand.ChangeCanExecute();
 
             // CanExecute follows OpenHelper.CanOpen, so a second tap is refused while the first
             // open is still running.

@@ -207,7 +207,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
                 // Grouped results are counted item by item across groups, not as the number of
                 // groups.
-                ResultsCount = results.SelectMany(group => (IEnumerable<LifecycleItem>)group).Count();
+                ResultsCount = results.SelectMany(group => group).Count();
                 Results = results;
                 return;
             }

@@ -180,7 +180,7 @@ namespace VelbeVik.SubViews.NewContent
                 {
                     Name = "DownloadableData_Content".Localize(),
                     Description = string.Format(CultureInfo.DefaultThreadCurrentUICulture, "{0} {1} {2}",
-                        localizedUpdateText, SizeUtils.ConvertSize((long)available.ContentUpdateSize), NewVersionDate),
+                        localizedUpdateText, SizeUtils.ConvertSize(available.ContentUpdateSize), NewVersionDate),
                     Size = available.ContentUpdateSize,
                     Selected = true
                 });

@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Paragraph = DRAVEVIO.DRASALIN.CommunicationModel.Model.Paragraph;
 
@@ -142,7 +141,7 @@ namespace VelbeVik.SubViews.News
                 if (!alreadyCalculatedSizes.Any(m => m.ImageId == singleResourceName))
                 {
                     // Falls back to a resource file when no embedded resource stream is found.
-                    using (Stream imageStream = fileSystem.GetResourceStream(singleResourceName, (Assembly)null) ?? fileSystem.GetResourceFile(singleResourceName))
+                    using (Stream imageStream = fileSystem.GetResourceStream(singleResourceName, null) ?? fileSystem.GetResourceFile(singleResourceName))
                     {
                         await _offlineImagesSizesService.CalculateAndFillDatabaseWithSize(singleResourceName, imageStream);
                     }

@@ -22,8 +22,8 @@ namespace VelbeVik.SubViews.Settings
                 Icon = SvgImageProvider.CloseButtonIconSource,
                 BackgroundColor = Colors.GraySnow,
                 IsEnabled = true,
-                HeightRequest = (double)AppConstants.ButtonSize,
-                WidthRequest = (double)AppConstants.ButtonSize
+                HeightRequest = AppConstants.ButtonSize,
+                WidthRequest = AppConstants.ButtonSize
             };
             Children.Add(_closeButton);
 

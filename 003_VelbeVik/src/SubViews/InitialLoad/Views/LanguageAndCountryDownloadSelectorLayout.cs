@@ -330,7 +330,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
                 _refreshDownloadSizeButton.IsVisible = isVisible;
                 _refreshDownloadSizeButton.IsEnabled = isVisible;
                 // The cast is only reached when UpdateSize has a value; the ternary guards it.
-                _downloadSizeTextLabel.Text = (isVisible ? string.Empty : SizeUtils.ConvertSize((long)context.UpdateSize.Value));
+                _downloadSizeTextLabel.Text = (isVisible ? string.Empty : SizeUtils.ConvertSize(context.UpdateSize.Value));
 
                 // Download size check complete, disable activity indicator.
                 IndicatorActive = false;
