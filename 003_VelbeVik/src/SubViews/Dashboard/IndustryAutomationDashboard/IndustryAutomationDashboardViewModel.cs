@@ -182,8 +182,7 @@ namespace VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard
 			using (var uow = UnitOfWorkFactory.Create())
 			{
 				var repository = new AppConfigRepository(uow);
-				var url = repository.GetStaticAddressByKey("LoyaltyOffersUrl");
-				return url;
+				return repository.GetStaticAddressByKey("LoyaltyOffersUrl");
 			}
 		}
 
@@ -192,8 +191,7 @@ namespace VelbeVik.SubViews.Dashboard.IndustryAutomationDashboard
 			using (var uow = UnitOfWorkFactory.Create())
 			{
 				var repository = new AppConfigRepository(uow);
-				var url = repository.GetStaticAddressByKey("CalculatorsUrl");
-				return url;
+				return repository.GetStaticAddressByKey("CalculatorsUrl");
 			}
 		}
 
