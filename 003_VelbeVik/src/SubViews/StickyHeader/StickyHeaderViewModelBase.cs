@@ -326,7 +326,7 @@ namespace VelbeVik.SubViews.StickyHeader
         /// Prior to the introduction of routing - when a user would select a deeplink and the context was not
         /// being rendered for the first time the subsection was hidden to to match U9 behavior. We have discontinued 
         /// U9ish behavior on the first call to display context when selecting a deeplink but retained it when the user 
-        /// would reselect the hyperlink. Refer to BU-2484 & BU-2485 for more information. 
+        /// would reselect the hyperlink.
         /// </summary>
         public bool NoSubsections { get; set; }
 
