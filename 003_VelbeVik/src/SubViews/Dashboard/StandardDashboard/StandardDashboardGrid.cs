@@ -448,29 +448,29 @@ namespace VelbeVik.SubViews.Dashboard.StandardDashboard
             //Contact
             size = _contactInfoButton.Measure(ColumnWidth, double.PositiveInfinity).Request;
 
-            var temp1 = y1 + size.Height;
-            var temp2 = y2 + size.Height;
+            var leftBottom = y1 + size.Height;
+            var rightBottom = y2 + size.Height;
 
             // On a tie the button goes to the right column. For example, with y1 = 900, y2 = 700
-            // and a button height of 60, temp1 is 960 and temp2 is 760, so the button sits in the
+            // and a button height of 60, leftBottom is 960 and rightBottom is 760, so the button sits in the
             // right column at 700.
-            if (temp1 < temp2)
+            if (leftBottom < rightBottom)
             {
-                _contactInfoButton.Layout(GetBounds(MarginLeft + ColumnSpacing, temp1 - size.Height, ColumnWidth, size.Height));
+                _contactInfoButton.Layout(GetBounds(MarginLeft + ColumnSpacing, leftBottom - size.Height, ColumnWidth, size.Height));
                 // This takes the spacing and the button height back off the column that did not
                 // get the button. Its last StandardSpace gap is removed along with them, so
                 // Math.Max compares the real content bottoms.
-                temp2 = temp2 - (lastForceSpace + size.Height);
+                rightBottom = rightBottom - (lastForceSpace + size.Height);
             }
             else
             {
-                _contactInfoButton.Layout(GetBounds(MarginLeft + ColumnSpacing + ColumnWidth + ColumnSpacing, temp2 - size.Height, ColumnWidth, size.Height));
-                temp1 = temp1 - (lastForceSpace + size.Height);
+                _contactInfoButton.Layout(GetBounds(MarginLeft + ColumnSpacing + ColumnWidth + ColumnSpacing, rightBottom - size.Height, ColumnWidth, size.Height));
+                leftBottom = leftBottom - (lastForceSpace + size.Height);
             }
 
             // The returned height is the taller column's bottom. No trailing space is added after
             // the contact button, which matches the single-column layout.
-            return Math.Max(temp1, temp2);
+            return Math.Max(leftBottom, rightBottom);
         }
 
         /// <summary>
