@@ -195,17 +195,17 @@ namespace VelbeVik.SubViews.PdfEditor
                 return;
             }
 
-            var tmp = _list[idxFrom];
-            _list.Remove(tmp);
-            _list.Insert(idxTo, tmp);
+            var movedTile = _list[idxFrom];
+            _list.Remove(movedTile);
+            _list.Insert(idxTo, movedTile);
 
-            var tmp2 = ItemsSource[idxFrom];
-            ItemsSource.Remove(tmp2);
-            ItemsSource.Insert(idxTo, tmp2);
+            var movedPage = ItemsSource[idxFrom];
+            ItemsSource.Remove(movedPage);
+            ItemsSource.Insert(idxTo, movedPage);
 
-            var tmp3 = _pagesLayout.Children[idxFrom];
-            _pagesLayout.Children.Remove(tmp3);
-            _pagesLayout.Children.Insert(idxTo, tmp);
+            var movedChild = _pagesLayout.Children[idxFrom];
+            _pagesLayout.Children.Remove(movedChild);
+            _pagesLayout.Children.Insert(idxTo, movedTile);
         }
 
         private void RestoreTileToBasePosition(PdfPageTile tile)
