@@ -118,12 +118,12 @@ namespace VelbeVik.SubViews.Contact
             if (isHorizontal)
                 childWidth /= 2;
 
-            double space2 = 3 * AppConstants.StandardSpace;
+            double leftY = 3 * AppConstants.StandardSpace;
 
 
-            // space2 tracks the left column's bottom and y the right column's bottom; both start
+            // leftY tracks the left column's bottom and y the right column's bottom; both start
             // at the top gap.
-            var y = space2; // starting y position for the right column
+            var y = leftY; // starting y position for the right column
 
             // for the horizontal layout, the last block may span both columns
             var widthOfTwoChilds = 2 * childWidth + space;
@@ -141,24 +141,24 @@ namespace VelbeVik.SubViews.Contact
                 double x0 = space;
                 // we are the end of the stack we adjust the (visually) larger license disclaimer block to be in line with the other block
                 // then there will be place between the left and right column
-                var width1 = childStack.Count == 0 && isHorizontal && space2 > y ? widthOfTwoChilds : childWidth;
+                var blockWidth = childStack.Count == 0 && isHorizontal && leftY > y ? widthOfTwoChilds : childWidth;
 
                 // Measured with unlimited height so the block reports its full content height.
-                var measuredHeight = (int)child.Measure(width1, double.PositiveInfinity).Request.Height;
+                var measuredHeight = (int)child.Measure(blockWidth, double.PositiveInfinity).Request.Height;
 
-                child.Layout(new Rectangle(x0 + SafeArea.Left, space2, width1, measuredHeight));
-                space2 += measuredHeight + space1;
+                child.Layout(new Rectangle(x0 + SafeArea.Left, leftY, blockWidth, measuredHeight));
+                leftY += measuredHeight + space1;
 
                 x0 += childWidth + space;
                 // Keeps filling the right column while adding the next block keeps the two column
                 // heights closer than putting it on the left.
                 while (childStack.Any() && isHorizontal)
                 {
-                    var chil2 = childStack.Peek();
+                    var nextChild = childStack.Peek();
 
-                    var measuredHeight2 = chil2.Measure(width1, height).Request.Height;
+                    var measuredHeight2 = nextChild.Measure(blockWidth, height).Request.Height;
 
-                    if (chil2 is LegalDisclaimer block)
+                    if (nextChild is LegalDisclaimer block)
                     {
                         // The disclaimer reports its height through GetTotalHeight instead of its
                         // measured request.
@@ -167,23 +167,23 @@ namespace VelbeVik.SubViews.Contact
 
                     // diffY compares the columns if the block goes left, diffY2 if it goes right;
                     // a tie places it right.
-                    var diffY = Math.Abs(space2 + measuredHeight2 - y);
-                    var diffY2 = Math.Abs(y + measuredHeight2 - space2);
+                    var diffY = Math.Abs(leftY + measuredHeight2 - y);
+                    var diffY2 = Math.Abs(y + measuredHeight2 - leftY);
                     if (diffY < diffY2)
                         break;
 
-                    chil2.Layout(new Rectangle(x0 + SafeArea.Left, y, width1, measuredHeight2));
+                    nextChild.Layout(new Rectangle(x0 + SafeArea.Left, y, blockWidth, measuredHeight2));
                     childStack.Pop();
                     y += measuredHeight2 + space1;
                 }
 
                 // Columns differing by less than one ButtonSize are evened up, so the next row
                 // starts level.
-                AlignColumns(ref space2, ref y);
+                AlignColumns(ref leftY, ref y);
             }
 
             // Height is the taller column plus the bottom safe area and content margin.
-            return new Size(width + SafeArea.HorizontalMargins, Math.Max(space2, y) + SafeArea.Bottom + AppConstants.ContentMargin);
+            return new Size(width + SafeArea.HorizontalMargins, Math.Max(leftY, y) + SafeArea.Bottom + AppConstants.ContentMargin);
         }
 
         /// <summary>
