@@ -37,7 +37,7 @@ namespace VelbeVik.SubViews.DocumentsManager
 {
     public class DocumentsManagerViewModel : MenuActionViewModel<IDocumentsManagerFileItem>, INavigable, ICleanable
     {
-        private readonly CancellationTokenSource _ctx;
+        private readonly CancellationTokenSource _cts;
         private readonly IDocumentService _documentService;
         private readonly IExternalAppOpener _externalAppOpener;
         private readonly IIconProvider _iconProvider;
@@ -93,7 +93,7 @@ namespace VelbeVik.SubViews.DocumentsManager
             _messenger.Subscribe(this, MessageKeys.ChangeSorting, e => TaskManager.Run(async () =>
                 await ReloadSpecificKindDocuments(new[] { DocumentsManagerFileItemGroupKind.PresentationDocuments })));
 
-            _ctx = new CancellationTokenSource();
+            _cts = new CancellationTokenSource();
 
             SelectAllInCategoryCommand = new DelegateCommand<DocumentsManagerFileItemGroup>(SelectAllInCategoryAction);
             CancelAllDownloadsCommand = new DelegateCommand(CancelAllDownloadsAction);
@@ -646,7 +646,7 @@ namespace VelbeVik.SubViews.DocumentsManager
         {
             base.OnViewRemoved();
             _waitableDocumentDownloadManager.DownloadCompeted -= WaitableDocumentDownloadManagerOnDownloadCompeted;
-            _ctx.Cancel();
+            _cts.Cancel();
             _messenger.Unsubscribe(this, MessageKeys.ChangeSorting);
             CleanupEvent?.Invoke(this, null);
             _dravevioDocumentsGroup.Clear();
