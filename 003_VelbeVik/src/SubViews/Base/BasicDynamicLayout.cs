@@ -15,8 +15,8 @@ namespace VelbeVik.SubViews.Base
     public class BasicDynamicLayout : AbsoluteLayout
     {
         public bool _isDirty = false;
-        private double _ph;
-        private double _pw;
+        private double _previousHeight;
+        private double _previousWidth;
 
         public BasicDynamicLayout()
         {
@@ -105,9 +105,9 @@ namespace VelbeVik.SubViews.Base
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
             // Children are re-laid out only when the size changed or MakeDirty was called.
-            if (width != _pw || height != _ph || _isDirty)
+            if (width != _previousWidth || height != _previousHeight || _isDirty)
             {
-                _pw = width; _ph = height; _isDirty = false;
+                _previousWidth = width; _previousHeight = height; _isDirty = false;
                 double yPos = 0;
                 double elementHeight = 0;
                 foreach (View child in Children)

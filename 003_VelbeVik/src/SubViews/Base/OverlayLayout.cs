@@ -32,7 +32,7 @@ namespace VelbeVik.SubViews.Base
                 }
 
                 _overlayView = value;
-                _pw = double.NaN;
+                _previousWidth = double.NaN;
                 // A null value clears the overlay and is not added as a child.
                 if (_overlayView != null)
                 {
@@ -52,15 +52,15 @@ namespace VelbeVik.SubViews.Base
                 }
 
                 _content = value;
-                _pw = double.NaN;
+                _previousWidth = double.NaN;
                 // Content goes to index 0, so it stays beneath the overlay.
                 Children.Insert(0, _content);
             }
         }
 
         protected sealed override void OnChildMeasureInvalidated() { }
-        private double _pw;
-        private double _ph;
+        private double _previousWidth;
+        private double _previousHeight;
 
         protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
         {
@@ -73,9 +73,9 @@ namespace VelbeVik.SubViews.Base
             int ajustByWidth = 0;
             // Laid out on a size change or after a view is replaced. Content must be set first, or a
             // null reference is thrown.
-            if (width != _pw || height != _ph)
+            if (width != _previousWidth || height != _previousHeight)
             {
-                _pw = width; _ph = height;
+                _previousWidth = width; _previousHeight = height;
                 double ratio = AppConstants.IsPortrait ? (3/4f) : (4/3f);
                 int videoWidth; int videoHeight;
                 // The frame covers the area and overflows on one axis. For example, in landscape
