@@ -363,16 +363,16 @@ namespace VelbeVik.SubViews.News
             var sizeNextButton = _nextPageButton.GoodMeasure(width / 2, double.PositiveInfinity, Utilities.Layout.MeasureConstraint.Width);
             var sizePreviousButton = _previousPageButton.GoodMeasure(width / 2, double.PositiveInfinity, Utilities.Layout.MeasureConstraint.Width);
           
-            var height1 = sizeNextButton.Height > sizePreviousButton.Height ? sizeNextButton.Height : sizePreviousButton.Height;
-            var width1 = sizeNextButton.Width > sizePreviousButton.Width ? sizeNextButton.Width : sizePreviousButton.Width;
+            var buttonHeight = sizeNextButton.Height > sizePreviousButton.Height ? sizeNextButton.Height : sizePreviousButton.Height;
+            var buttonWidth = sizeNextButton.Width > sizePreviousButton.Width ? sizeNextButton.Width : sizePreviousButton.Width;
 
             // Both buttons get the larger of the two measured sizes and sit either side of the
             // centre line, separated by one content margin.
-            _previousPageButton.Layout(new Rectangle(width / 2 - sizePreviousButton.Width - padding / 2, 0, width1, height1));
-            _nextPageButton.Layout(new Rectangle(width / 2 + padding / 2, 0, width1, height1));
+            _previousPageButton.Layout(new Rectangle(width / 2 - sizePreviousButton.Width - padding / 2, 0, buttonWidth, buttonHeight));
+            _nextPageButton.Layout(new Rectangle(width / 2 + padding / 2, 0, buttonWidth, buttonHeight));
             
             // The returned height adds one margin below the taller button.
-            return new Size(width, height1 + padding);
+            return new Size(width, buttonHeight + padding);
         }
     }
 }
