@@ -287,10 +287,10 @@ namespace VelbeVik.SubViews.FullTextSearch
                             {
                                 overflow = true;
                                 visibleItemsCount++;
-                                var item1 = items.LastOrDefault();
-                                if (item1 != null)
+                                var lastShownItem = items.LastOrDefault();
+                                if (lastShownItem != null)
                                 {
-                                    item1.ShowLoadMoreButton = true;
+                                    lastShownItem.ShowLoadMoreButton = true;
                                 }
                             }
                             else
