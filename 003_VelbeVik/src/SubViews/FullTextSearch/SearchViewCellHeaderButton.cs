@@ -91,11 +91,11 @@ namespace VelbeVik.SubViews.FullTextSearch
             if (!this.Selected)
             {
                 // One scaled unit above the bottom edge so the line is not clipped.
-                var s1 = e.Info.Rect.Bottom - ScaleDimension(1);
-                var s2 = e.Info.Width - 2f * AppConstants.StandardSpace;
+                var lineY = e.Info.Rect.Bottom - ScaleDimension(1);
+                var lineEndX = e.Info.Width - 2f * AppConstants.StandardSpace;
                 e.Surface.Canvas.DrawLine(
-                    new SkiaSharp.SKPoint(2f * AppConstants.StandardSpace, s1),
-                    new SkiaSharp.SKPoint(s2, s1),
+                    new SkiaSharp.SKPoint(2f * AppConstants.StandardSpace, lineY),
+                    new SkiaSharp.SKPoint(lineEndX, lineY),
                     Colors.BorderColor().ToSKColor().ToPaint(SkiaSharp.SKPaintStyle.StrokeAndFill, 1f));
             }
         }
