@@ -83,7 +83,7 @@ namespace VelbeVik.SubViews.PdfEditor
         {
             _mainLayout = new FullLayout();
 
-            var list = new StackLayout
+            var footer = new StackLayout
             {
                 Padding = AppConstants.StandardSpace,
                 BackgroundColor = Colors.BackgroundColor()
@@ -95,7 +95,7 @@ namespace VelbeVik.SubViews.PdfEditor
                 TextColor = Colors.GrayTextColor(),
                 Text = "CreatePdf_Description_Text".Localize()
             };
-            list.Children.Add(_infoLabel);
+            footer.Children.Add(_infoLabel);
 
             // Grouping must be enabled for the single group and its header template to be used;
             // the description label sits in the footer below the list.
@@ -104,7 +104,7 @@ namespace VelbeVik.SubViews.PdfEditor
                 Header = new DummyHeader(),
                 SeparatorColor = Color.Transparent,
                 SeparatorVisibility = SeparatorVisibility.None,
-                Footer = list,
+                Footer = footer,
                 HasUnevenRows = true,
                 IsGroupingEnabled = true
             };
