@@ -97,7 +97,7 @@ namespace VelbeVik.SubViews.MySelectionFolders
         /// Coming back from rename, note editing or another pushed view can change names, notes or
         /// the set of documents, so the list is rebuilt.
         /// </summary>
-        private void OnNavigationBack(IMessenger obj)
+        private void OnNavigationBack(IMessenger messenger)
         {
             UpdateDocuments();
         }

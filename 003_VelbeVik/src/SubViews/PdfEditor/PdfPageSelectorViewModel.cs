@@ -99,7 +99,7 @@ namespace VelbeVik.SubViews.PdfEditor
             });
         }
 
-        private void ReceiveMemoryWarning(IMessenger obj)
+        private void ReceiveMemoryWarning(IMessenger messenger)
         {
             DelayProcessing();
         }

@@ -490,7 +490,7 @@ namespace VelbeVik.SubViews.InitialLoad.ViewModels
             Device.BeginInvokeOnMainThread(() => _networkManager.EnableSleep(true));
         }
 
-        private async void UpdateBackgroundTaskEnded(IMessenger arg1, LongRunningTaskEndedArgs taskArgs)
+        private async void UpdateBackgroundTaskEnded(IMessenger messenger, LongRunningTaskEndedArgs taskArgs)
         {
             // The message key is shared by all long-running tasks, so ends of other tasks are
             // ignored and the subscription stays until this one reports.
