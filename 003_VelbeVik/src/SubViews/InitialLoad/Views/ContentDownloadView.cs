@@ -57,14 +57,14 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             };
             _mainLayout.Children.Add(_carousel);
             Content = _mainLayout;
-            BindingContextChanged += WelcomePage2View_BindingContextChanged;
+            BindingContextChanged += ContentDownloadView_BindingContextChanged;
         }
 
         /// <summary>
         /// Each binding-context change adds event handlers to the new view model and starts the
         /// update; handlers on an earlier context are not removed.
         /// </summary>
-        private void WelcomePage2View_BindingContextChanged(object? sender, EventArgs e)
+        private void ContentDownloadView_BindingContextChanged(object? sender, EventArgs e)
         {
             _context = BindingContext as ContentDownloadPageViewModel;
 
