@@ -190,61 +190,61 @@ namespace VelbeVik.SubViews.Settings {
             // starts at (width + spacing) / 2 and holds the account sections, image quality and
             // debug.
             if (columns == 2) {
-                var yy = margin;
-                var yyy = margin;
-                _languageAndCountrySection.Layout(GetBounds(margin + SafeArea.Left, yy, languageAndCountryDesired.Width, languageAndCountryDesired.Height));
-                yy += languageAndCountryDesired.Height + halfSpacing;
+                var leftY = margin;
+                var rightY = margin;
+                _languageAndCountrySection.Layout(GetBounds(margin + SafeArea.Left, leftY, languageAndCountryDesired.Width, languageAndCountryDesired.Height));
+                leftY += languageAndCountryDesired.Height + halfSpacing;
 
-                _updateSection.Layout(GetBounds(margin + SafeArea.Left, yy, updateDesired.Width, updateDesired.Height));
-                yy += updateDesired.Height;
-                _automaticUpdateCheckBox.Layout(GetBounds(margin + SafeArea.Left, yy, automaticUpdateDesired.Width, automaticUpdateDesired.Height));
-                yy += automaticUpdateDesired.Height + halfSpacing;
+                _updateSection.Layout(GetBounds(margin + SafeArea.Left, leftY, updateDesired.Width, updateDesired.Height));
+                leftY += updateDesired.Height;
+                _automaticUpdateCheckBox.Layout(GetBounds(margin + SafeArea.Left, leftY, automaticUpdateDesired.Width, automaticUpdateDesired.Height));
+                leftY += automaticUpdateDesired.Height + halfSpacing;
 
-                _automaticDocumentsUpdateCheckBox.Layout(GetBounds(margin + SafeArea.Left, yy, automaticDocumentsUpdateDesired.Width, automaticDocumentsUpdateDesired.Height));
-                yy += automaticDocumentsUpdateDesired.Height + halfSpacing;
+                _automaticDocumentsUpdateCheckBox.Layout(GetBounds(margin + SafeArea.Left, leftY, automaticDocumentsUpdateDesired.Width, automaticDocumentsUpdateDesired.Height));
+                leftY += automaticDocumentsUpdateDesired.Height + halfSpacing;
 
-                _selectCdnSection.Layout(GetBounds(margin + SafeArea.Left, yy, selectCdnDesired.Width, selectCdnDesired.Height));
-                yy += selectCdnDesired.Height + halfSpacing;
+                _selectCdnSection.Layout(GetBounds(margin + SafeArea.Left, leftY, selectCdnDesired.Width, selectCdnDesired.Height));
+                leftY += selectCdnDesired.Height + halfSpacing;
 
-                _selectServerSection.Layout(GetBounds(margin + SafeArea.Left, yy, selectServerDesired.Width, selectServerDesired.Height));
-                yy += selectServerDesired.Height;
+                _selectServerSection.Layout(GetBounds(margin + SafeArea.Left, leftY, selectServerDesired.Width, selectServerDesired.Height));
+                leftY += selectServerDesired.Height;
 
                 if (_loginSection.IsVisible) {
-                    _loginSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, yyy, loginDesired.Width, loginDesired.Height));
-                    yyy += loginDesired.Height + halfSpacing;
+                    _loginSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, rightY, loginDesired.Width, loginDesired.Height));
+                    rightY += loginDesired.Height + halfSpacing;
                 }
 
                 if (_removeProfileSection.IsVisible) {
-                    _removeProfileSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, yyy, removeProfileDesired.Width, removeProfileDesired.Height));
+                    _removeProfileSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, rightY, removeProfileDesired.Width, removeProfileDesired.Height));
                     // The step uses the login height rather than the remove-profile height.
-                    yyy += loginDesired.Height + halfSpacing;
+                    rightY += loginDesired.Height + halfSpacing;
                 }
 
-                _imageQualitySection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, yyy, imageQualityDesired.Width, imageQualityDesired.Height));
-                yyy += imageQualityDesired.Height;
+                _imageQualitySection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, rightY, imageQualityDesired.Width, imageQualityDesired.Height));
+                rightY += imageQualityDesired.Height;
 
                 if (_logoutSection.IsVisible) {
-                    _logoutSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, yyy, logoutDesired.Width, logoutDesired.Height));
-                    yyy += logoutDesired.Height + halfSpacing;
+                    _logoutSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, rightY, logoutDesired.Width, logoutDesired.Height));
+                    rightY += logoutDesired.Height + halfSpacing;
                 }
 
                 if (_removeProfileSection.IsVisible) {
                     // Remove profile is placed a second time in this column, with the logout
                     // width, so this later Layout call decides its final position.
-                    _removeProfileSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, yyy, logoutDesired.Width, removeProfileDesired.Height));
-                    yyy += removeProfileDesired.Height + halfSpacing;
+                    _removeProfileSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, rightY, logoutDesired.Width, removeProfileDesired.Height));
+                    rightY += removeProfileDesired.Height + halfSpacing;
                 }
 
                 if (_debugSection != null) {
-                    yyy += halfSpacing;
+                    rightY += halfSpacing;
                     var debugDesired = _debugSection.Measure(requestedWidth, double.PositiveInfinity).Request;
-                    _debugSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, yyy, debugDesired.Width, debugDesired.Height));
-                    yyy += debugDesired.Height;
+                    _debugSection.Layout(GetBounds((width + spacing) / 2 + SafeArea.Left, rightY, debugDesired.Width, debugDesired.Height));
+                    rightY += debugDesired.Height;
                 }
 
                 // Each column tracks its own offset, and the content height is the larger of the
                 // two.
-                y = Math.Max(yy, yyy);
+                y = Math.Max(leftY, rightY);
                 y += margin;
 
                 return new Size(width + SafeArea.HorizontalMargins, y);
