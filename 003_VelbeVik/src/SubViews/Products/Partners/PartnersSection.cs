@@ -222,13 +222,13 @@ namespace VelbeVik.SubViews.Products.Partners
       {
         currentY += AppConstants.StandardSpace;
 
-        var tempHeight = AppConstants.ContentMargin;
+        var indicatorHeight = AppConstants.ContentMargin;
         if (shouldLayout)
         {
           // The indicator is given a fixed height of one content margin.
-          _activityIndicator.Layout(new Rectangle(Margin.Left + SafeArea.Left, currentY, width - Margin.HorizontalThickness, tempHeight));
+          _activityIndicator.Layout(new Rectangle(Margin.Left + SafeArea.Left, currentY, width - Margin.HorizontalThickness, indicatorHeight));
         }
-        currentY += tempHeight + AppConstants.StandardSpace;
+        currentY += indicatorHeight + AppConstants.StandardSpace;
       }
 
       return new Size(width, currentY);
