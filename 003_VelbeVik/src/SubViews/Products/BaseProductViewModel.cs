@@ -827,7 +827,7 @@ namespace VelbeVik.SubViews.Products
         private async Task ShowToolAction(ToolItem tool)
         {
             var toolActionGenerator = Resolver.Resolve<IToolActionGenerator>();
-            await toolActionGenerator.GetAction(tool);
+            await toolActionGenerator.RunAction(tool);
 
             TrackingService.TrackEvent(EventsToTrack.OpenATool.GetDescription());
             GoogleAnalyticsGateway.TrackAction(Actions.OpenATool, tool.Url);

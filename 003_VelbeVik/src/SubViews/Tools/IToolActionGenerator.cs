@@ -8,6 +8,6 @@ namespace VelbeVik.SubViews.Tools
     /// </summary>
     public interface IToolActionGenerator
     {
-        Task GetAction(ToolItem toolItem);
+        Task RunAction(ToolItem toolItem);
     }
 }

@@ -56,7 +56,7 @@ namespace VelbeVik.SubViews.Tools
         private async Task RunToolAction(ToolItem tool)
         {
             // Tracking runs only after the tool action has finished, and not at all if it throws.
-            await _toolActionGenerator.GetAction(tool);
+            await _toolActionGenerator.RunAction(tool);
 
             _trackingService.TrackEvent(EventsToTrack.ToolOpen.GetDescription());
             GoogleAnalyticsGateway.TrackAction(Actions.OpenTool, tool.Url);

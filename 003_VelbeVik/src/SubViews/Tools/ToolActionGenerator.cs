@@ -22,7 +22,7 @@ namespace VelbeVik.SubViews.Tools
         }
 
         /// <inheritdoc />
-        public async Task GetAction(ToolItem toolItem)
+        public async Task RunAction(ToolItem toolItem)
         {
             // Only the exact, case-sensitive value "app" launches an application; anything else is
             // treated as a link.
