@@ -208,13 +208,12 @@ namespace VelbeVik.SubViews.PdfEditor
         private LocalDocumentBO CreateDocument()
         {
             var guid = Guid.NewGuid();
-            var document = new LocalDocumentBO
+            return new LocalDocumentBO
             {
                 Name = DocumentName,
                 IsCreatedByUser = true,
                 Gid = guid
             };
-            return document;
         }
 
         public PdfDraftItem PdfDraft { get; private set; }
