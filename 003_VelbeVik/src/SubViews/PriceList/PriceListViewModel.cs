@@ -157,7 +157,7 @@ namespace VelbeVik.SubViews.PriceList
         /// </summary>
         private PriceListFilterDto GetFilterDto()
         {
-            var filterDto = new PriceListFilterDto
+            return new PriceListFilterDto
             {
                 ProductRange = string.Empty,
                 DiscountCode = CodePickerSelectedIndex != -1
@@ -167,7 +167,6 @@ namespace VelbeVik.SubViews.PriceList
                     ? GroupPickerItems.ElementAt(GroupPickerSelectedIndex)
                     : string.Empty
             };
-            return filterDto;
         }
 
         /// <summary>
@@ -234,12 +233,11 @@ namespace VelbeVik.SubViews.PriceList
         }
         private PriceListViewItem CreatePriceListViewItem(PriceItem priceItem)
         {
-            var priceListItem = new PriceListViewItem
+            return new PriceListViewItem
             {
                 Item = priceItem,
                 ShowCommand = OpenProductUrl
             };
-            return priceListItem;
         }
         #endregion
     }
