@@ -356,7 +356,7 @@ namespace VelbeVik.SubViews.PdfEditor
             {
                 // Each row starts at the left safe-area inset. Tiles touch with no gap, and the
                 // margin only shrinks the tile size.
-                var x = (double) SafeArea.Left;
+                var x = SafeArea.Left;
                 for (int j = 0; j < columns; j++)
                 {
                     var pos = i * columns + j;
