@@ -11,7 +11,6 @@ using VelbeVik.Utilities.Layout;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Autofac;
-using IDeviceService = Plugin.Settings.Abstractions.ISettings;
 
 namespace VelbeVik.SubViews.DocumentsBrowser
 {

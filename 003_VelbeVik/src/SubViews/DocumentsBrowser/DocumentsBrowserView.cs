@@ -16,7 +16,6 @@ using System;
 using System.Collections.Generic;
 using VelbeVik.Controls.DocumentationSection;
 using Autofac;
-using IDeviceService = Plugin.Settings.Abstractions.ISettings;
 using Xamarin.Forms;
 
 namespace VelbeVik.SubViews.DocumentsBrowser
