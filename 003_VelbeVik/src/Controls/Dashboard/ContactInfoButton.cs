@@ -71,32 +71,32 @@ namespace VelbeVik.Controls.Dashboard
             // A null ContactInfo keeps whatever header and text were shown before.
             if (contactInfo == null)
                 return;
-            var str1 = string.Empty;
+            var body = string.Empty;
             if (contactInfo.Lines != null)
             {
                 _contactInfoButtonContent.TextHeader = contactInfo.Lines.FirstOrDefault();
                 for (var index = 1; index < contactInfo.Lines.Count(); ++index)
                 {
-                    str1 += contactInfo.Lines.ElementAt(index);
-                    str1 += "\n";
+                    body += contactInfo.Lines.ElementAt(index);
+                    body += "\n";
                 }
             }
 
-            var str2 = false;
+            var hasEmail = false;
             if (!string.IsNullOrWhiteSpace(contactInfo.EmailAddress))
             {
-                str1 += contactInfo.EmailAddress;
-                str2 = true;
+                body += contactInfo.EmailAddress;
+                hasEmail = true;
             }
 
             if (!string.IsNullOrWhiteSpace(contactInfo.PhoneNumber))
             {
-                if (str2)
-                    str1 += "\n";
-                str1 += contactInfo.PhoneNumber;
+                if (hasEmail)
+                    body += "\n";
+                body += contactInfo.PhoneNumber;
             }
 
-            _contactInfoButtonContent.Text = str1;
+            _contactInfoButtonContent.Text = body;
         }
 
         protected override Size OnGoodLayout(
@@ -204,65 +204,65 @@ namespace VelbeVik.Controls.Dashboard
             }
 
             IsVisible = true;
-            var num1 = MarginFromBorder();
-            var num2 = MarginFromBorder();
+            var x = MarginFromBorder();
+            var topMargin = MarginFromBorder();
             // The text starts after the border margin, the icon width taken from its image height,
             // and two standard spaces.
-            num1 += (float)Icon.ImageSize.Height + 2f * AppConstants.StandardSpace;
+            x += (float)Icon.ImageSize.Height + 2f * AppConstants.StandardSpace;
             // All buttons share the width of the widest one.
-            var num3 = _contactActionButtons.Max(button =>
+            var buttonWidth = _contactActionButtons.Max(button =>
                 button.GoodMeasure(width, _buttonHeight, MeasureConstraint.WidthAndHeightUpTo).Width);
-            var widthRequest = width - num1 - MarginFromBorder();
-            var size1 = ShouldDrawIcon
+            var widthRequest = width - x - MarginFromBorder();
+            var headerSize = ShouldDrawIcon
                 ? _header.MeasureText(widthRequest, double.PositiveInfinity)
                 : Size.Zero;
-            var size2 = ShouldDrawIcon
+            var textSize = ShouldDrawIcon
                 ? _text.MeasureText(widthRequest, double.PositiveInfinity)
                 : Size.Zero;
             // Buttons move below the text when the widest text line would not leave room for the
             // button column plus four standard spaces.
-            var flag = new[]
+            var buttonsBelowText = new[]
             {
-                size1.Width,
-                size2.Width
-            }.Max() >= widthRequest - num3 - 4f * AppConstants.StandardSpace;
+                headerSize.Width,
+                textSize.Width
+            }.Max() >= widthRequest - buttonWidth - 4f * AppConstants.StandardSpace;
             if (shouldLayout)
             {
                 // Block height used for vertical centring; when buttons are stacked below, their
                 // heights and gaps are included so text and buttons are centred together.
-                var num4 = size1.Height + size2.Height + 2f * AppConstants.StandardSpace;
-                if (flag)
-                    num4 += (_buttonHeight * _contactActionButtons.Count) + (2f * AppConstants.StandardSpace * (_contactActionButtons.Count - 1));
-                var y = (height - num4) / 2.0;
-                _header.Layout(GetBounds(num1, y, size1.Width, size1.Height));
-                _text.Layout(GetBounds(num1, y + size1.Height + 2f * AppConstants.StandardSpace, size2.Width, size2.Height));
+                var blockHeight = headerSize.Height + textSize.Height + 2f * AppConstants.StandardSpace;
+                if (buttonsBelowText)
+                    blockHeight += (_buttonHeight * _contactActionButtons.Count) + (2f * AppConstants.StandardSpace * (_contactActionButtons.Count - 1));
+                var y = (height - blockHeight) / 2.0;
+                _header.Layout(GetBounds(x, y, headerSize.Width, headerSize.Height));
+                _text.Layout(GetBounds(x, y + headerSize.Height + 2f * AppConstants.StandardSpace, textSize.Width, textSize.Height));
             }
 
             // Running y for the buttons below the text: top margin, both text heights and four
             // standard spaces.
-            double num5 = num2 + size1.Height + size2.Height + 4f * AppConstants.StandardSpace;
-            if (flag)
+            double bottom = topMargin + headerSize.Height + textSize.Height + 4f * AppConstants.StandardSpace;
+            if (buttonsBelowText)
             {
                 // Stacked buttons are centred horizontally.
-                num1 = Math.Round((width - num3) / 2.0);
+                x = Math.Round((width - buttonWidth) / 2.0);
                 foreach (var contactActionButton in _contactActionButtons)
                 {
                     if (shouldLayout)
-                        contactActionButton.Layout(GetBounds(num1, num5, num3, _buttonHeight));
-                    num5 += _buttonHeight + 2f * AppConstants.StandardSpace;
+                        contactActionButton.Layout(GetBounds(x, bottom, buttonWidth, _buttonHeight));
+                    bottom += _buttonHeight + 2f * AppConstants.StandardSpace;
                 }
 
-                num5 += 2f * AppConstants.StandardSpace;
+                bottom += 2f * AppConstants.StandardSpace;
             }
             else
             {
-                var buttonNextToText = LayoutButtonNextToText(width, height, num3, shouldLayout);
+                var buttonNextToText = LayoutButtonNextToText(width, height, buttonWidth, shouldLayout);
                 // Side-by-side layout uses whichever is taller, the text column or the button
                 // column.
-                num5 = Math.Max(num5, buttonNextToText);
+                bottom = Math.Max(bottom, buttonNextToText);
             }
 
-            return new Size(width, Math.Ceiling(num5));
+            return new Size(width, Math.Ceiling(bottom));
         }
 
         public override void Draw(object sender, SKPaintSurfaceEventArgs e)
@@ -271,10 +271,10 @@ namespace VelbeVik.Controls.Dashboard
             if (!ShouldDrawIcon)
                 return;
             var height = (float)Icon.ImageSize.Height;
-            var num = ((float)e.Info.Rect.Height - height) / 2f;
+            var centeredY = ((float)e.Info.Rect.Height - height) / 2f;
             // The icon is centred vertically but never placed lower than the header's top.
-            var y = num < _header.Y
-                ? num
+            var y = centeredY < _header.Y
+                ? centeredY
                 : _header.Y;
             // In right-to-left layouts the icon is mirrored to the trailing edge, inset by four
             // standard spaces.
@@ -303,19 +303,19 @@ namespace VelbeVik.Controls.Dashboard
             bool shouldLayout)
         {
             var inlineButtonXposition = CalculateInlineButtonXPosition(width, buttonWidth);
-            var num1 = (_contactActionButtons.Count * _buttonHeight) + ((_contactActionButtons.Count - 1) * AppConstants.StandardSpace);
+            var columnHeight = (_contactActionButtons.Count * _buttonHeight) + ((_contactActionButtons.Count - 1) * AppConstants.StandardSpace);
             if (shouldLayout)
             {
-                var num2 = (height - num1) / 2.0;
+                var buttonY = (height - columnHeight) / 2.0;
                 foreach (var contactActionButton in _contactActionButtons)
                 {
-                    contactActionButton.Layout(GetBounds(inlineButtonXposition, num2, buttonWidth,
+                    contactActionButton.Layout(GetBounds(inlineButtonXposition, buttonY, buttonWidth,
                         _buttonHeight));
-                    num2 += _buttonHeight + AppConstants.StandardSpace;
+                    buttonY += _buttonHeight + AppConstants.StandardSpace;
                 }
             }
 
-            return num1 + (2f * AppConstants.StandardSpace * 2f);
+            return columnHeight + (2f * AppConstants.StandardSpace * 2f);
         }
 
         private double CalculateInlineButtonXPosition(double width, double buttonWidth)
@@ -344,10 +344,10 @@ namespace VelbeVik.Controls.Dashboard
 
             // Materialised once so the buttons and ContactActions reflect the same enumeration.
             var list = contactActions.ToList();
-            var num = 0;
+            var index = 0;
             foreach (var contactAction in list)
             {
-                var tileButtonBase2 = CreateButton(contactAction, num++);
+                var tileButtonBase2 = CreateButton(contactAction, index++);
                 Children.Add(tileButtonBase2);
                 _contactActionButtons.Add(tileButtonBase2);
             }

@@ -158,70 +158,70 @@ namespace VelbeVik.Controls.Dashboard
             bool shouldLayout,
             MeasureConstraint measureConstraint)
         {
-            double num1 = 2f * AppConstants.StandardSpace;
-            var num2 = num1;
-            var size1 = _startDate.MeasureText(width, double.PositiveInfinity);
-            Size? nullable = _extraButton?.Measure(width, double.PositiveInfinity).Request;
+            double space = 2f * AppConstants.StandardSpace;
+            var y = space;
+            var startDateSize = _startDate.MeasureText(width, double.PositiveInfinity);
+            Size? extraButtonSize = _extraButton?.Measure(width, double.PositiveInfinity).Request;
             // The title column gets what is left after two side spaces, the date or icon, and the
             // extra button's requested width.
             var widthRequest =
-                width - ((2.0 * num1) + (_shouldLayoutIconInsteadOfDate ? _icon.Width : size1.Width)) -
-                (nullable?.Width ?? 0.0);
-            var size2 = _title.MeasureText(widthRequest, double.PositiveInfinity);
-            var size3 = _countryName.MeasureText(widthRequest, double.PositiveInfinity);
-            var xPosition = (2.0 * num1) + (_shouldLayoutIconInsteadOfDate ? _icon.Width : size1.Width);
+                width - ((2.0 * space) + (_shouldLayoutIconInsteadOfDate ? _icon.Width : startDateSize.Width)) -
+                (extraButtonSize?.Width ?? 0.0);
+            var titleSize = _title.MeasureText(widthRequest, double.PositiveInfinity);
+            var countryNameSize = _countryName.MeasureText(widthRequest, double.PositiveInfinity);
+            var xPosition = (2.0 * space) + (_shouldLayoutIconInsteadOfDate ? _icon.Width : startDateSize.Width);
 
             // With a country, the title sits at the top and the country goes below it. Without
             // one, the title is centred vertically on the midpoint of the date or icon.
             if (!string.IsNullOrEmpty(_countryName.Text))
             {
-                _title.Layout(GetBounds(xPosition, num2, widthRequest, size2.Height));
-                num2 += size2.Height;
-                xPosition += size2.Width;
+                _title.Layout(GetBounds(xPosition, y, widthRequest, titleSize.Height));
+                y += titleSize.Height;
+                xPosition += titleSize.Width;
             }
             else
             {
-                num2 += (_shouldLayoutIconInsteadOfDate ? _icon.Height : size1.Height) / 2.0;
-                _title.Layout(GetBounds(xPosition, num2 - (size2.Height / 2), size2.Width, size2.Height));
-                num2 += size2.Height;
+                y += (_shouldLayoutIconInsteadOfDate ? _icon.Height : startDateSize.Height) / 2.0;
+                _title.Layout(GetBounds(xPosition, y - (titleSize.Height / 2), titleSize.Width, titleSize.Height));
+                y += titleSize.Height;
             }
 
             if (_shouldLayoutIconInsteadOfDate)
             {
                 // A zero rectangle keeps the hidden date out of the layout.
                 _startDate.Layout(GetBounds(0, 0, 0, 0));
-                _icon.Layout(GetBounds(num1, _title.Bounds.Center.Y - _icon.Icon.ImageSize.Height / 2,
+                _icon.Layout(GetBounds(space, _title.Bounds.Center.Y - _icon.Icon.ImageSize.Height / 2,
                     _icon.Icon.ImageSize.Width, _icon.Icon.ImageSize.Height));
             }
             else
             {
-                _startDate.Layout(GetBounds(num1, _title.Bounds.Y, size1.Width, size1.Height));
+                _startDate.Layout(GetBounds(space, _title.Bounds.Y, startDateSize.Width, startDateSize.Height));
             }
 
             if (!string.IsNullOrEmpty(_countryName.Text))
             {
                 // The country line is at least as tall as the date or icon.
-                var maxCountryHeight = Math.Max(size3.Height,
-                    _shouldLayoutIconInsteadOfDate ? _icon.Height : size1.Height);
+                var maxCountryHeight = Math.Max(countryNameSize.Height,
+                    _shouldLayoutIconInsteadOfDate ? _icon.Height : startDateSize.Height);
                 _countryName.Layout(GetBounds(
-                    !string.IsNullOrEmpty(_countryName.Text) ? xPosition - size2.Width : xPosition, num2, widthRequest,
+                    !string.IsNullOrEmpty(_countryName.Text) ? xPosition - titleSize.Width : xPosition, y, widthRequest,
                     maxCountryHeight));
-                num2 += maxCountryHeight;
+                y += maxCountryHeight;
             }
 
-            num2 += num1;
-            if (nullable == null)
+            y += space;
+            if (extraButtonSize == null)
             {
-                return new Size(width, num2);
+                return new Size(width, y);
             }
 
             // The extra button is shown only if the widest text plus the button fits the width;
             // otherwise it is hidden and given zero bounds.
-            if (Math.Max(size2.Width, size3.Width) + (!string.IsNullOrEmpty(_countryName.Text) ? xPosition - size2.Width : xPosition) + nullable.Value.Width < width)
+            if (Math.Max(titleSize.Width, countryNameSize.Width) + (!string.IsNullOrEmpty(_countryName.Text) ? xPosition - titleSize.Width : xPosition) + extraButtonSize.Value.Width < width)
             {
                 _extraButton.IsVisible = true;
-                _extraButton.Layout(GetBounds(width - nullable.Value.Width, (num2 - nullable.Value.Height) / 2,
-                    nullable.Value.Width, nullable.Value.Height));
+                _extraButton.Layout(GetBounds(width - extraButtonSize.Value.Width, (y - extraButtonSize.Value.Height) / 2,
+                    extraButtonSize.Value.Width, extraButtonSize.Value.Height));
             }
             else
             {
@@ -229,7 +229,7 @@ namespace VelbeVik.Controls.Dashboard
                 _extraButton.Layout(GetBounds(0, 0, 0, 0));
             }
 
-            return new Size(width, num2);
+            return new Size(width, y);
         }
 
         public override void Draw(object sender, SKPaintSurfaceEventArgs e)
