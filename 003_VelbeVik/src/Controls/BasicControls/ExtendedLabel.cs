@@ -44,9 +44,9 @@ namespace VelbeVik.Controls.BasicControls
             get
             {
                 // Look for a possible parent view cell. Grid is only using element so we can't do normal casting
-                for (var timeout = Parent; timeout != null; timeout = timeout.Parent)
+                for (var ancestor = Parent; ancestor != null; ancestor = ancestor.Parent)
                 {
-                    if (timeout is ViewCell)
+                    if (ancestor is ViewCell)
                     {
                         return false;
                     }
