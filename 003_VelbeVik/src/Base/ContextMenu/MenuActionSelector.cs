@@ -435,10 +435,10 @@ namespace VelbeVik.Base.ContextMenu
                 using (var unitOfWork = DRAVEVIO.DRASALIN.Common.Utilities.Resolver.Resolver.Resolve<Services.Base.UnitOfWork.IUnitOfWorkFactory>().Create())
                 {
                     var documentRepository = new DocumentItemRepository(unitOfWork);
-                    var retV = documentRepository.Get(localDocument.DravevioDocumentId, localDocument.DravevioDocumentPartId);
-                    if (retV != null)
+                    var documentItem = documentRepository.Get(localDocument.DravevioDocumentId, localDocument.DravevioDocumentPartId);
+                    if (documentItem != null)
                     {
-                        isInternal = retV.IsInternal;
+                        isInternal = documentItem.IsInternal;
                     }
                 }
             }
