@@ -95,7 +95,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                     else
                     {
                         prevY = subSection.Y;
-                        y = y + 44;
+                        y = y + SubSectionHeight;
                     }
                 }
 

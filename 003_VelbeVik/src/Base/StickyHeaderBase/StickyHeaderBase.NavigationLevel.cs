@@ -392,7 +392,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                     if (!yChanged)
                     {
                         tempHeight = subSectionStickyHeaderControl.Y;
-                        originalHeaderHeight += 44;
+                        originalHeaderHeight += SubSectionHeight;
                     }
                     else
                     {

@@ -569,7 +569,7 @@ namespace VelbeVik.Base.StickyHeaderBase
 
             Header.AnimatingNewSection = true;
             Header.LastSubSectionsHeight = 0;
-            foreach (var viewFrame in Header.GetSubSectionsBounds(newSubSections, 44))
+            foreach (var viewFrame in Header.GetSubSectionsBounds(newSubSections, SubSectionHeight))
             {
                 // New rows are inserted at index 2, after the first two header children, so they
                 // are drawn below the controls that come after them.
@@ -602,7 +602,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                     && tempFloat != Width
                     && _isRightToLeft)
                 {
-                    buffer += 44;
+                    buffer += SubSectionHeight;
                 }
                 else if (tempFloat >= subSection.X && !_isRightToLeft)
                 {
@@ -612,7 +612,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                     }
                     else
                     {
-                        buffer += 44;
+                        buffer += SubSectionHeight;
                     }
                 }
 

@@ -151,7 +151,7 @@ namespace VelbeVik.Base.StickyHeaderBase
         /// </summary>
         private void AddSubSectionSections(IReadOnlyList<SubSectionStickyHeaderControl> newSubSections, int width, bool includeHeaderY = true)
         {
-            foreach (var sub in Header.GetSubSectionsBounds(newSubSections, 44, true, width))
+            foreach (var sub in Header.GetSubSectionsBounds(newSubSections, SubSectionHeight, true, width))
             {              
                 // Inserting at index 2 keeps the new controls behind the first two children of the
                 // header.

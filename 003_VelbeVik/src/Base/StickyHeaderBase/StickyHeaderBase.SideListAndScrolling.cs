@@ -588,7 +588,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                     // With 44 or less of subsection height the header has no subsection row to
                     // animate into, so only the selection flags are updated and the scroll
                     // position is replayed.
-                    if (Header.SubSectionsHeight > 44)
+                    if (Header.SubSectionsHeight > SubSectionHeight)
                     {
                         Header.SelectedSection(_lastSelectedHeader);
                         var standardHeaderSubSectionsWidth =
