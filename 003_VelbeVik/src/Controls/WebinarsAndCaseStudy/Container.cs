@@ -286,9 +286,9 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
             {
                 Size showFiltersButtonSize = _showFiltersButton.Measure(availableWidth, double.PositiveInfinity).Request;
                 double showFiltersButtonIndent = _isSmallScreen ? _standardSpace : _contentMargin;
-                if (availableWidth > 1280)
+                if (availableWidth > MaxPickersWidth)
                 {
-                    showFiltersButtonIndent += (availableWidth - 1280) / 2;
+                    showFiltersButtonIndent += (availableWidth - MaxPickersWidth) / 2;
                 }
                 
                 if (shouldLayout)
@@ -301,10 +301,10 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
             double listViewIndent = _isSmallScreen ? _standardSpace : _contentMargin;
             // Below the 1280 cap the width adds SafeArea.Left.
             double listViewWidth = width - listViewIndent + SafeArea.Left;
-            if (width > 1280)
+            if (width > MaxPickersWidth)
             {
-                listViewIndent = (width - 1280) / 2;
-                listViewWidth = 1280;
+                listViewIndent = (width - MaxPickersWidth) / 2;
+                listViewWidth = MaxPickersWidth;
             }
 
             // The list fills everything from here to the bottom. If the content above is taller
