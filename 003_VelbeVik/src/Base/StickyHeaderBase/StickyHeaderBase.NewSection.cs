@@ -141,19 +141,19 @@ namespace VelbeVik.Base.StickyHeaderBase
 
                         // _buffer is read without a null check here and below, unlike the check
                         // above, so this path needs _buffer to be set.
-                        var diff3 = Header.ControlMaxHeight - _buffer.LayoutHeight;
+                        var contentTop = Header.ControlMaxHeight - _buffer.LayoutHeight;
 
                         if (enableAnimations)
                         {
                             tasks.Add(LayoutHelper.LayoutTo(_content,
-                                GetBounds(0, diff3,
-                                    contentBounds.Width + SideListWidth, Height - diff3),
+                                GetBounds(0, contentTop,
+                                    contentBounds.Width + SideListWidth, Height - contentTop),
                                 _rollAnimLength, Easing.CubicInOut, _cancellationTokenSource.Token));
                         }
                         else
                         {
-                            _content.Layout(GetBounds(0, diff3,
-                                contentBounds.Width + SideListWidth, Height - diff3));
+                            _content.Layout(GetBounds(0, contentTop,
+                                contentBounds.Width + SideListWidth, Height - contentTop));
                         }
 
                         // -SideListWidth records that the side list is parked off-screen to the
@@ -162,13 +162,13 @@ namespace VelbeVik.Base.StickyHeaderBase
                     }
                     else
                     {
-                        var diff2 = Header.ControlMaxHeight - _buffer.LayoutHeight;
+                        var contentTop = Header.ControlMaxHeight - _buffer.LayoutHeight;
                         var diff = Header.SubSectionsHeight;
                         if (enableAnimations)
                         {
                             tasks.Add(LayoutHelper.LayoutTo(_content,
-                                GetBounds(0, diff2, contentBounds.Width,
-                                    Height - diff2), _rollAnimLength, Easing.CubicInOut,
+                                GetBounds(0, contentTop, contentBounds.Width,
+                                    Height - contentTop), _rollAnimLength, Easing.CubicInOut,
                                 _cancellationTokenSource.Token));
 
                             tasks.AddRange(Header.SubSections.Select(subSection =>
@@ -179,8 +179,8 @@ namespace VelbeVik.Base.StickyHeaderBase
                         }
                         else
                         {
-                            _content.Layout(GetBounds(0, diff2, contentBounds.Width,
-                                Height - diff2));
+                            _content.Layout(GetBounds(0, contentTop, contentBounds.Width,
+                                Height - contentTop));
                             foreach (var subSection in Header.SubSections)
                             {
                                 subSection.Layout(new Rectangle(subSection.X, subSection.Y - diff,
@@ -591,20 +591,20 @@ namespace VelbeVik.Base.StickyHeaderBase
             // the header.
             var buffer = Header.ControlMaxHeight;
 
-            var tempFloat = _isRightToLeft ? Width : 0;
+            var previousX = _isRightToLeft ? Width : 0;
             var isFirst = true;
 
             foreach (SubSectionStickyHeaderControl subSection in Header.SubSections)
             {
                 // Right to left: a row whose right edge is within 10 units of Width starts a new
-                // line, except when it is the first row (tempFloat is still Width).
+                // line, except when it is the first row (previousX is still Width).
                 if (System.Math.Abs(subSection.X + subSection.Width - Width) < 10
-                    && tempFloat != Width
+                    && previousX != Width
                     && _isRightToLeft)
                 {
                     buffer += SubSectionHeight;
                 }
-                else if (tempFloat >= subSection.X && !_isRightToLeft)
+                else if (previousX >= subSection.X && !_isRightToLeft)
                 {
                     if (isFirst)
                     {
@@ -630,7 +630,7 @@ namespace VelbeVik.Base.StickyHeaderBase
                         subSection.Width, subSection.Height));
                 }
 
-                tempFloat = subSection.X;
+                previousX = subSection.X;
 
             }
 

@@ -49,17 +49,17 @@ namespace VelbeVik.Base.StickyHeaderBase
                 Header.Layout(new Rectangle(Header.X, 0, Width, Header.ControlOneRowMaxHeight), SafeArea);
                 Header.AnimatingNewSection = true;
 
-                foreach (var ssc in Header.SelectedSubSections)
+                foreach (var subSectionControl in Header.SelectedSubSections)
                 {
-                    ssc.Layout(new Rectangle(ssc.X, 0, ssc.Width, Header.ControlOneRowMaxHeight));
+                    subSectionControl.Layout(new Rectangle(subSectionControl.X, 0, subSectionControl.Width, Header.ControlOneRowMaxHeight));
 
                     // Only the last kept entry, the sender, gets the extra spacing. Later entries
                     // inherit the wider value but are removed afterwards.
-                    if (Header.SelectedSubSections.IndexOf(ssc) == Header.SelectedSubSections.Count - (countOfElementsToRemove + 1))
+                    if (Header.SelectedSubSections.IndexOf(subSectionControl) == Header.SelectedSubSections.Count - (countOfElementsToRemove + 1))
                     {
                         newSelectedSubSectionWidth += AppConstants.StickyHeaderSpacing;
                     }
-                    list.Add(LayoutHelper.LayoutTo(ssc, GetBounds(currentHeaderWidth, 0, newSelectedSubSectionWidth, Header.ControlOneRowMaxHeight), _rollAnimLength, Easing.CubicInOut,
+                    list.Add(LayoutHelper.LayoutTo(subSectionControl, GetBounds(currentHeaderWidth, 0, newSelectedSubSectionWidth, Header.ControlOneRowMaxHeight), _rollAnimLength, Easing.CubicInOut,
                         _cancellationTokenSource.Token));
                     // Each entry starts where the previous one ended, so the kept entries tile
                     // from the header's right edge.
@@ -78,10 +78,10 @@ namespace VelbeVik.Base.StickyHeaderBase
 
                 if (subSections != null)
                 {
-                    foreach (var subV in subSections)
+                    foreach (var subSection in subSections)
                     {
-                        subV.Selected = false;
-                        newSubSections.Add(subV.ToControl(true));
+                        subSection.Selected = false;
+                        newSubSections.Add(subSection.ToControl(true));
                     }
                     _heightOfHeader = Header.ControlOneRowMaxHeight;
 
@@ -270,16 +270,16 @@ namespace VelbeVik.Base.StickyHeaderBase
 
             // The section bounds are consumed in reverse, so the first section gets the last
             // bound. Sections beyond the bound count are left where they are.
-            var iterator = sectionsBounds.Count - 1;
+            var boundsIndex = sectionsBounds.Count - 1;
 
             foreach (var section in Header.Sections)
             {
-                if (iterator > -1)
+                if (boundsIndex > -1)
                 {
-                    var bounds = GetBounds(sectionsBounds[iterator].X, sectionsBounds[iterator].Y - Header.Y, sectionsBounds[iterator].Width, sectionsBounds[iterator].Height);
+                    var bounds = GetBounds(sectionsBounds[boundsIndex].X, sectionsBounds[boundsIndex].Y - Header.Y, sectionsBounds[boundsIndex].Width, sectionsBounds[boundsIndex].Height);
                     section.IsVisible = true;
                     list.Add(LayoutHelper.LayoutTo(section, bounds, 800, Easing.CubicInOut, _cancellationTokenSource.Token));
-                    iterator--;
+                    boundsIndex--;
                 }
             }
             Header.MeasureSection(Width);
