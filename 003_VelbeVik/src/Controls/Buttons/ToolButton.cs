@@ -103,23 +103,23 @@ namespace VelbeVik.Controls.Buttons
             var titleMeasureSize = TitleLabel.MeasureText(textWidth, double.PositiveInfinity);
             var subtitleMeasureSize = _subtitleLabel.MeasureText(textWidth, double.PositiveInfinity);
 
-            var floatyCoordinate = space;
+            var y = space;
 
 
-            if (shouldLayout) TitleLabel.Layout(GetBounds(textLeftMargin, floatyCoordinate, titleMeasureSize.Width, titleMeasureSize.Height));
+            if (shouldLayout) TitleLabel.Layout(GetBounds(textLeftMargin, y, titleMeasureSize.Width, titleMeasureSize.Height));
 
-            floatyCoordinate += standardSpace + titleMeasureSize.Height;
+            y += standardSpace + titleMeasureSize.Height;
 
             // The subtitle gets the remaining height down to the bottom padding, not its measured
             // height.
             if (shouldLayout)
-                _subtitleLabel.Layout(GetBounds(textLeftMargin, floatyCoordinate,
-                    subtitleMeasureSize.Width, height - floatyCoordinate - space));
+                _subtitleLabel.Layout(GetBounds(textLeftMargin, y,
+                    subtitleMeasureSize.Width, height - y - space));
 
-            floatyCoordinate += subtitleMeasureSize.Height + space;
+            y += subtitleMeasureSize.Height + space;
 
             // The entry is at least tall enough for the padded image, e.g. 40 + 32 = 72.
-            var realHeight = Math.Max(floatyCoordinate, imageSize + 2 * space);
+            var realHeight = Math.Max(y, imageSize + 2 * space);
 
             if (shouldLayout & showImage) _image.Layout(GetBounds(space, space, imageSize, imageSize));
 

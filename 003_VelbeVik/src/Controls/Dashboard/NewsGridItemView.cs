@@ -120,13 +120,13 @@ namespace VelbeVik.Controls.Dashboard
 
             // Tiles are paired by position: indexes 0,1 form row 0, indexes 2,3 row 1. An odd last
             // row has a null second tile.
-            var tile1AndTiles2= from item in _buttons.Values.Select((value, index) => new { index, value })
+            var tileRows= from item in _buttons.Values.Select((value, index) => new { index, value })
                 let row = item.index / columns 
                 group item by row
                 into g
                 select new Tuple<NewsTileButton, NewsTileButton>(g.ElementAt(0)?.value, g.Count() > 1 ? g.ElementAt(1)?.value : null);
 
-            foreach (var (tile1, tile2) in tile1AndTiles2)
+            foreach (var (tile1, tile2) in tileRows)
             {
                 var tile1Size = tile1.GoodMeasure(tileWidth, double.PositiveInfinity, MeasureConstraint.Width);
                 var tile2Size = tile2?.GoodMeasure(tileWidth, double.PositiveInfinity, MeasureConstraint.Width) ?? Size.Zero;

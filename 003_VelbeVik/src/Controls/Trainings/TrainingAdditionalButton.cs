@@ -92,10 +92,10 @@ namespace VelbeVik.Controls.Trainings
             }
             else
             {
-                var ss = _goToRegisterButton.Measure(width, double.PositiveInfinity).Request;
-                _goToRegisterButton.Layout(GetBounds(x, y, ss.Width, ss.Height));
-                y = ss.Height;
-                x = ss.Width;
+                var registerButtonSize = _goToRegisterButton.Measure(width, double.PositiveInfinity).Request;
+                _goToRegisterButton.Layout(GetBounds(x, y, registerButtonSize.Width, registerButtonSize.Height));
+                y = registerButtonSize.Height;
+                x = registerButtonSize.Width;
             }
 
             // Truncated so fractional widths don't make the measured size grow past what was laid

@@ -311,12 +311,12 @@ namespace VelbeVik.Controls.UpdateContent
             // The update button sits below whichever column is taller; Draw also uses this value
             // to end the divider line.
             _maxColumnHeight = Math.Max(newContentHeight, offlineDocumentsHeight);
-            var size1 = _updateSelectedButton.Measure(width, double.PositiveInfinity).Request;
+            var updateButtonSize = _updateSelectedButton.Measure(width, double.PositiveInfinity).Request;
             if (shouldLayout)
             {
-                _updateSelectedButton.Layout(GetBounds((width - size1.Width) / 2, _maxColumnHeight, size1.Width, size1.Height));
+                _updateSelectedButton.Layout(GetBounds((width - updateButtonSize.Width) / 2, _maxColumnHeight, updateButtonSize.Width, updateButtonSize.Height));
             }
-            newContentY = _maxColumnHeight + size1.Height + _margin;
+            newContentY = _maxColumnHeight + updateButtonSize.Height + _margin;
 
             var sizeAU = _automaticUpdateCheckBox.Measure(columnWidth, double.PositiveInfinity).Request;
             var sizeAU2 = _automaticDocumentsUpdateCheckBox.Measure(columnWidth, double.PositiveInfinity).Request;

@@ -65,26 +65,26 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 
 		protected override Size OnGoodLayout(double width, double height, bool shouldLayout,MeasureConstraint measureConstraint)
 		{
-			var heightNSpace = AppConstants.ContentMargin;
+			var y = AppConstants.ContentMargin;
 			var titleSize = TitleLabel.MeasureText(width, height);
 			if (shouldLayout)
 			{
-				TitleLabel.Layout(GetBounds((width - titleSize.Width) / 2, heightNSpace, titleSize.Width, titleSize.Height));
+				TitleLabel.Layout(GetBounds((width - titleSize.Width) / 2, y, titleSize.Width, titleSize.Height));
 			}
 
-			heightNSpace += titleSize.Height + AppConstants.ContentMargin;
+			y += titleSize.Height + AppConstants.ContentMargin;
 			// Only the close button is measured; the call button reuses that size, so both buttons
 			// come out the same width.
 			var size = _closeButton.Measure(width, double.PositiveInfinity).Request;
 			if (shouldLayout)
 			{
-				_callButton.Layout(GetBounds(new Point(width / 2 - size.Width / 2, heightNSpace), size));
-				_closeButton.Layout(GetBounds(new Point(width / 2 - size.Width / 2, heightNSpace + size.Height + 2*AppConstants.StandardSpace), size));
+				_callButton.Layout(GetBounds(new Point(width / 2 - size.Width / 2, y), size));
+				_closeButton.Layout(GetBounds(new Point(width / 2 - size.Width / 2, y + size.Height + 2*AppConstants.StandardSpace), size));
 			}
-			heightNSpace += 2 * size.Height+2*AppConstants.StandardSpace + AppConstants.ContentMargin;
+			y += 2 * size.Height+2*AppConstants.StandardSpace + AppConstants.ContentMargin;
 			// The returned width ignores the given width and the title width. It is the button
 			// width plus four content margins and four standard spaces.
-			return new Size(AppConstants.ContentMargin * 4 + AppConstants.StandardSpace * 4 + size.Width, heightNSpace);
+			return new Size(AppConstants.ContentMargin * 4 + AppConstants.StandardSpace * 4 + size.Width, y);
 		}
 	}
 }

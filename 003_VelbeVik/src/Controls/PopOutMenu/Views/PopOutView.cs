@@ -110,11 +110,11 @@ namespace VelbeVik.Controls.PopOutMenu.Views
                 _background.Layout(new Rectangle(0,0,width, height));
                 if (_popOutMenu != null)
                 {
-                    var tmp =
+                    var bounds =
                         _inflationStrategy.GetPopOutBounds(_popOutMenu, new Rectangle(0, 0, width, height), _hint);
                     // A hidden menu is moved to a zero-size spot off screen instead of its
                     // strategy bounds.
-                    _popOutMenu.Layout(_popOutMenu.IsVisible ? tmp : new Rectangle(-1,-1,0,0));
+                    _popOutMenu.Layout(_popOutMenu.IsVisible ? bounds : new Rectangle(-1,-1,0,0));
                 }
             }
             return new Size(width, height);
