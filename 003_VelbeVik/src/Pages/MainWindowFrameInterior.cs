@@ -205,10 +205,10 @@ namespace VelbeVik.Pages
 
             // The top bar sits below the return-to-sales strip, so its top equals the strip height
             // (0 when hidden).
-            var aa = GetBounds(0, _returnToSalesButtonHeight, Width, topBarHeight);
-            var t = _topBar.LayoutTo(aa, length, easing);
+            var topBarBounds = GetBounds(0, _returnToSalesButtonHeight, Width, topBarHeight);
+            var topBarLayout = _topBar.LayoutTo(topBarBounds, length, easing);
 
-            await Task.WhenAll(new Task[] { t });
+            await Task.WhenAll(new Task[] { topBarLayout });
 
             // The caller's resize work runs only after the bar has reached its new size; a full
             // layout then settles every child.

@@ -114,14 +114,14 @@ namespace VelbeVik.Pages.Browser
 
         protected override void OnBindingContextChanged()
         {
-            var temp = BindingContext as MediaViewModel;
-            if (temp == null)
+            var mediaViewModel = BindingContext as MediaViewModel;
+            if (mediaViewModel == null)
             {
                 return;
             }
 
             // Menu actions can change after binding, so the buttons are rebuilt from the event.
-            temp.MenuActionsChanged += ContextOnMenuActionsChanged;
+            mediaViewModel.MenuActionsChanged += ContextOnMenuActionsChanged;
         }
 
         private void ContextOnMenuActionsChanged(object sender, EventArgs eventArgs)

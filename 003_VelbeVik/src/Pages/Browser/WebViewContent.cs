@@ -371,22 +371,22 @@ namespace VelbeVik.Pages.Browser
             }
             else
             {
-                var context2 = BindingContext as MediaViewModel;
-                if (context2 != null)
+                var mediaContext = BindingContext as MediaViewModel;
+                if (mediaContext != null)
                 {
                     _progress.IsUnknown = true;
                     _progress.IsActive = true;
-                    _closeButton.Command = context2.CloseCommand;
+                    _closeButton.Command = mediaContext.CloseCommand;
                     // Offline documents have no history, so back is unbound and hidden by layout.
                     _backButton.Command = null;
-                    _openExternalButton.Command = context2.OpenInExternalCommand;
-                    _forwardButton.Command = context2.SendEmailCommand;
-                    _shareButton.Command = context2.AddCommand;
-                    _editButton.Command = context2.EditCommand;
+                    _openExternalButton.Command = mediaContext.OpenInExternalCommand;
+                    _forwardButton.Command = mediaContext.SendEmailCommand;
+                    _shareButton.Command = mediaContext.AddCommand;
+                    _editButton.Command = mediaContext.EditCommand;
 
-                    context2.DocumentSourceChanged += Context2_DocumentSourceChanged;
-                    context2.DocumentDownloadProgressChanged += Context2_DocumentDownloadProgressChanged;
-                    context2.Closing += Cleanup;
+                    mediaContext.DocumentSourceChanged += MediaContext_DocumentSourceChanged;
+                    mediaContext.DocumentDownloadProgressChanged += MediaContext_DocumentDownloadProgressChanged;
+                    mediaContext.Closing += Cleanup;
                 }
             }
         }
@@ -403,16 +403,16 @@ namespace VelbeVik.Pages.Browser
                 context.OnClosing -= Cleanup;
             }
 
-            var context2 = BindingContext as MediaViewModel;
-            if (context2 != null)
+            var mediaContext = BindingContext as MediaViewModel;
+            if (mediaContext != null)
             {
-                context2.DocumentSourceChanged -= Context2_DocumentSourceChanged;
-                context2.DocumentDownloadProgressChanged -= Context2_DocumentDownloadProgressChanged;
-                context2.Closing -= Cleanup;
+                mediaContext.DocumentSourceChanged -= MediaContext_DocumentSourceChanged;
+                mediaContext.DocumentDownloadProgressChanged -= MediaContext_DocumentDownloadProgressChanged;
+                mediaContext.Closing -= Cleanup;
             }
         }
 
-        private void Context2_DocumentDownloadProgressChanged(object sender, EventArgs e)
+        private void MediaContext_DocumentDownloadProgressChanged(object sender, EventArgs e)
         {
             var context = BindingContext as MediaViewModel;
             if (context == null)
@@ -437,7 +437,7 @@ namespace VelbeVik.Pages.Browser
             _progress.Progress = value;
         }
 
-        private void Context2_DocumentSourceChanged(object sender, EventArgs e)
+        private void MediaContext_DocumentSourceChanged(object sender, EventArgs e)
         {
             var context = BindingContext as MediaViewModel;
             if (context != null)
