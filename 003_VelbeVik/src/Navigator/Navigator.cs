@@ -965,8 +965,8 @@ namespace VelbeVik.Navigator
 
         public async Task<bool> ShowViewByContentId(string cid)
         {
-            var el = Resolver.Resolve<INavigationElementService>().Get(cid);
-            return await ShowView(el);
+            var navigationElement = Resolver.Resolve<INavigationElementService>().Get(cid);
+            return await ShowView(navigationElement);
         }
 
         public async Task<bool> ShowView(NavigationElement navigationElement, bool forward = true)

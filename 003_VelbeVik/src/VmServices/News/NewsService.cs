@@ -76,9 +76,9 @@ namespace VelbeVik.VmServices.News
                     var news = await newsRepository.GetWithoutLocalOrdered(_authenticationManager.IsInternalUserLoggedIn);
 
                     var serializer = new NewsDeserializer();
-                    var localIos = serializer.Deserialize(localNews);
-                    var ios = serializer.Deserialize(news);
-                    var newsContentDtos = localIos.Concat(ios);
+                    var localNewsDtos = serializer.Deserialize(localNews);
+                    var newsDtos = serializer.Deserialize(news);
+                    var newsContentDtos = localNewsDtos.Concat(newsDtos);
 
                     var newsContentPOs = newsContentDtos
                         .Select(newsContentDto => this._newsContentPoFactory.CreateNewsContentPO(newsContentDto))

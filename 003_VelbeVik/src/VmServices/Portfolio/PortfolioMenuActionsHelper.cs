@@ -231,7 +231,7 @@ namespace VelbeVik.VmServices.Portfolio
         {
             // Folders are copied with their content so a paste can rebuild them; other items go as
             // they are.
-            var items1 = items.Select<PortfolioContentBO, object>(item =>
+            var clipboardItems = items.Select<PortfolioContentBO, object>(item =>
             {
                 if (item.Type == LinkedItemType.Folder)
                 {
@@ -242,7 +242,7 @@ namespace VelbeVik.VmServices.Portfolio
                     return item;
                 }
             });
-            _clipboardService.SetClipboardContent(items1);
+            _clipboardService.SetClipboardContent(clipboardItems);
             // Lets the paste command enable itself now that the clipboard has content.
             pasteCommand.ChangeCanExecute();
             return Task.FromResult(0);

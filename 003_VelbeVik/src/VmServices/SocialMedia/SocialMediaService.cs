@@ -63,10 +63,10 @@ namespace VelbeVik.VmServices.SocialMedia
         /// </summary>
         public string GetLinkOrAddress(string key)
         {
-            using (var u = Resolver.Resolve<IUnitOfWorkFactory>().Create())
+            using (var unitOfWork = Resolver.Resolve<IUnitOfWorkFactory>().Create())
             {
-                var _appConfigRepository = new AppConfigRepository(u);
-                return _appConfigRepository.GetStaticAddressByKey(key);
+                var appConfigRepository = new AppConfigRepository(unitOfWork);
+                return appConfigRepository.GetStaticAddressByKey(key);
             }
         }
 

@@ -103,9 +103,9 @@ namespace VelbeVik.VmServices.UpdateApp
         {
             var configurationVersion = string.Empty;
 
-            using (var iow = _unitOfWorkFactory.Create())
+            using (var unitOfWork = _unitOfWorkFactory.Create())
             {
-                AppConfigRepository config = new AppConfigRepository(iow);
+                AppConfigRepository config = new AppConfigRepository(unitOfWork);
 
                 AppConfiguration versionKey = config.GetByKey(AppConfigKey.HMAAppVersion);
                 if (versionKey == null)
