@@ -147,8 +147,8 @@ namespace VelbeVik.Base
                 e.Surface.Canvas.DrawRect(
                    e.Info.Rect.Width / 2f - EmptyTileButton.ScaleDimension(23 * 0.5),
                    e.Info.Rect.Height / 2f - EmptyTileButton.ScaleDimension(23 * 0.5),
-                   (float)EmptyTileButton.ScaleDimension(23),
-                   (float)EmptyTileButton.ScaleDimension(23),
+                   EmptyTileButton.ScaleDimension(23),
+                   EmptyTileButton.ScaleDimension(23),
                     new SKPaint
                     {
                         StrokeWidth = 1,

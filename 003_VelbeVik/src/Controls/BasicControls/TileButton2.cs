@@ -467,7 +467,7 @@ namespace VelbeVik.Controls.BasicControls
             // centred on the control's Height.
             var destRect =
                 new SKPoint((float)(TitleLabel.Bounds.X + TitleLabel.Bounds.Width + AppConstants.StandardSpace),
-                            (float)Height / 2 - (float)Icon.ImageSize.Height / 2);
+                            (float)Height / 2 - Icon.ImageSize.Height / 2);
             Icon.DrawIcon(canvas, true, destRect);
         }
 

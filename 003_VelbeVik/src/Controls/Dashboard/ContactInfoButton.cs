@@ -208,7 +208,7 @@ namespace VelbeVik.Controls.Dashboard
             var topMargin = MarginFromBorder();
             // The text starts after the border margin, the icon width taken from its image height,
             // and two standard spaces.
-            x += (float)Icon.ImageSize.Height + 2f * AppConstants.StandardSpace;
+            x += Icon.ImageSize.Height + 2f * AppConstants.StandardSpace;
             // All buttons share the width of the widest one.
             var buttonWidth = _contactActionButtons.Max(button =>
                 button.GoodMeasure(width, _buttonHeight, MeasureConstraint.WidthAndHeightUpTo).Width);
@@ -270,7 +270,7 @@ namespace VelbeVik.Controls.Dashboard
             base.Draw(sender, e);
             if (!ShouldDrawIcon)
                 return;
-            var height = (float)Icon.ImageSize.Height;
+            var height = Icon.ImageSize.Height;
             var centeredY = ((float)e.Info.Rect.Height - height) / 2f;
             // The icon is centred vertically but never placed lower than the header's top.
             var y = centeredY < _header.Y

@@ -91,7 +91,7 @@ namespace VelbeVik.Controls.SubSections
 
                 // Convert.ToInt32 rounds to the nearest whole number with ties to even, e.g. a
                 // usable width of 700 gives 1.56, so 2 columns; never fewer than 1.
-                int columns = (int) Math.Max(Convert.ToInt32((width - SafeArea.HorizontalMargins)/ 450), 1);
+                int columns = Math.Max(Convert.ToInt32((width - SafeArea.HorizontalMargins)/ 450), 1);
 
                 // Columns share what is left after the side margins and a 10-unit gap between
                 // columns, truncated to a whole number.
