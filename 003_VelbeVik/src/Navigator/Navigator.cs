@@ -1851,8 +1851,7 @@ namespace VelbeVik.Navigator
 
             // The view model may veto leaving, for example by asking the user; every public
             // navigation awaits this first.
-            var result = await viewModel.OnNavigatedFrom();
-            return result;
+            return await viewModel.OnNavigatedFrom();
         }
 
         public bool IsInRoot

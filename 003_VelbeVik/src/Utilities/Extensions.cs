@@ -69,8 +69,7 @@ namespace VelbeVik.Utilities
         {
             // "$" followed by digits in newValue is doubled to "$$", so text like "$1" is inserted
             // literally and not read as a group reference.
-            var p = Regex.Replace(str, Regex.Escape(findMe), Regex.Replace(newValue, @"\$[0-9]+", @"$$$0"), RegexOptions.IgnoreCase);
-            return p;
+            return Regex.Replace(str, Regex.Escape(findMe), Regex.Replace(newValue, @"\$[0-9]+", @"$$$0"), RegexOptions.IgnoreCase);
         }
     }
 }

@@ -40,8 +40,7 @@ namespace VelbeVik.Controls.PopOutMenu
 
 			if (contextTypeInfo.IsAssignableFrom(typeof(WhatsNewPopOutContext).GetTypeInfo()))
 			{
-				var popOut = new WhatsNewPopOut();
-				return popOut;
+				return new WhatsNewPopOut();
 			}
 
 			if (contextTypeInfo.IsAssignableFrom(typeof(DialNumberPopOutContext).GetTypeInfo()))
