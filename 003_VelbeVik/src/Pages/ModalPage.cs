@@ -32,7 +32,7 @@ namespace VelbeVik.Pages
             Content = _mainLayout;
         }
 
-        private void OnSizeChanged(object aa, EventArgs bb)
+        private void OnSizeChanged(object sender, EventArgs e)
         {
             if (CurrentView is null)
                 return;

@@ -50,7 +50,7 @@ namespace VelbeVik.Pages
 
             // The safe area is copied to the current view before layout so it can pad itself
             // correctly.
-            ContainerStack.SizeChanged += (aa, bb) =>
+            ContainerStack.SizeChanged += (sender, e) =>
            {
                if (CurrentView != null)
                {
@@ -82,7 +82,7 @@ namespace VelbeVik.Pages
                height: height - SafeArea.Top);
         }
 
-        private void OnContainerStackSizeChanged(object aa, EventArgs bb)
+        private void OnContainerStackSizeChanged(object sender, EventArgs e)
         {
             if (CurrentView != null)
             {
@@ -220,9 +220,9 @@ namespace VelbeVik.Pages
         /// A left swipe moves forward and a right swipe moves back, as when turning pages. These
         /// calls are not awaited and do not refresh the button states.
         /// </summary>
-        private void OnGesture(Gesture gr, object parameter)
+        private void OnGesture(Gesture gesture, object parameter)
         {
-            switch (gr.Direction)
+            switch (gesture.Direction)
             {
                 case Directionality.Left:
                     _presentationService.GoRight();

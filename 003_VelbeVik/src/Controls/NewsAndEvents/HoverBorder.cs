@@ -13,7 +13,7 @@ namespace VelbeVik.Controls.NewsAndEvents
     /// </summary>
     public class HoverBorder : DrawableItemFactory.DrawableItem
     {
-        protected override void DrawItem(SKCanvas canvas, SKRect rr, TileButtonBase2 parent)
+        protected override void DrawItem(SKCanvas canvas, SKRect rect, TileButtonBase2 parent)
         {
             var boundaries = Boundary;
             // Clears the whole canvas first, so anything drawn on this canvas before this item is

@@ -131,7 +131,7 @@ namespace VelbeVik.Controls.SubSections
         private double descLabelsMaxWidthWithMargin;
         private double textLabelsMaxWidthWithMargin;
 
-        protected override Size OnGoodLayout(double width, double hhh, bool shouldLayout, MeasureConstraint measureConstraint)
+        protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             // Every label is measured against the full width minus the horizontal margin, with
             // unbounded height. These natural widths decide which of the two layouts is used.

@@ -339,7 +339,7 @@ namespace VelbeVik.Controls.TopBar
             OnNavigationChanged(messenger);
         }
 
-        private void OnBeforeNavigationChanged(IMessenger messenger1)
+        private void OnBeforeNavigationChanged(IMessenger messenger)
         {
             // Only the documentation finder, documentation search and trainings views are told
             // before navigation leaves them.

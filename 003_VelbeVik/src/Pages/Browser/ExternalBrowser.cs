@@ -53,7 +53,7 @@ namespace VelbeVik.Pages.Browser
 
         public float ScrollPosition { get => 0; set { } }
 
-        protected override Size OnGoodLayout(double width, double hhh, bool shouldLayout, MeasureConstraint measureConstraint)
+        protected override Size OnGoodLayout(double width, double availableHeight, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             // The label wraps within the width minus a content margin on each side.
             var layoutWidth = width - 2.0 * AppConstants.ContentMargin;
@@ -68,7 +68,7 @@ namespace VelbeVik.Pages.Browser
             height = Math.Truncate(height);
 
             // Content is centered vertically
-            var y = (hhh - height) / 2.0;
+            var y = (availableHeight - height) / 2.0;
 
             _messageLabel.Layout(GetBounds((width - _messageLabelSize.Width) / 2.0, y, _messageLabelSize.Width, _messageLabelSize.Height));
             // The margin separates the label from the button below it.
