@@ -412,7 +412,7 @@ namespace VelbeVik.Controls.DocumentationSection
 
             // This is the width left after two StandardSpace gaps and one ButtonSize for the
             // expand icon; for example, 400 − 2·8 − 40 = 344.
-            double w1 = width - 2f * AppConstants.StandardSpace - AppConstants.ButtonSize;
+            double contentWidth = width - 2f * AppConstants.StandardSpace - AppConstants.ButtonSize;
 
             // Every title width below subtracts `Icon.ImageSize.Width`, so a null icon would throw
             // here.
@@ -425,11 +425,11 @@ namespace VelbeVik.Controls.DocumentationSection
             // ButtonSize) in the same row. Compact titles do not, because those buttons are hidden
             // or moved while collapsed.
             var sizeMainLabel = isCompact ?
-                TitleLabel.MeasureText(w1 - delta - AppConstants.StandardSpace - SafeArea.Left - Icon.ImageSize.Width, double.PositiveInfinity) :
-                TitleLabel.MeasureText(w1 - Icon.ImageSize.Width - AppConstants.StandardSpace - 3 * delta - 2 * AppConstants.ButtonSize, double.PositiveInfinity);
+                TitleLabel.MeasureText(contentWidth - delta - AppConstants.StandardSpace - SafeArea.Left - Icon.ImageSize.Width, double.PositiveInfinity) :
+                TitleLabel.MeasureText(contentWidth - Icon.ImageSize.Width - AppConstants.StandardSpace - 3 * delta - 2 * AppConstants.ButtonSize, double.PositiveInfinity);
             
-            var sizeSubLabel = _languageAndFileSizeLabel.MeasureText(w1, double.PositiveInfinity);
-            var sizeSideLabel = _categoryLabel.MeasureText(w1, double.PositiveInfinity);
+            var sizeSubLabel = _languageAndFileSizeLabel.MeasureText(contentWidth, double.PositiveInfinity);
+            var sizeSideLabel = _categoryLabel.MeasureText(contentWidth, double.PositiveInfinity);
 
             // The category and change date share a fixed 70-unit column at the right, as tall as
             // one category line.
@@ -448,16 +448,16 @@ namespace VelbeVik.Controls.DocumentationSection
                     TitleLabel.Layout(GetBounds(
                         AppConstants.ButtonSize,
                         d,
-                        w1 - sizeHelper.Width - 2 * delta - AppConstants.StandardSpace - AppConstants.ContentMargin - Icon.ImageSize.Width - 2 - SafeArea.Right - 2 * AppConstants.ButtonSize,
+                        contentWidth - sizeHelper.Width - 2 * delta - AppConstants.StandardSpace - AppConstants.ContentMargin - Icon.ImageSize.Width - 2 - SafeArea.Right - 2 * AppConstants.ButtonSize,
                         sizeMainLabel.Height));
 
                     // Location and dimension of element 6 - category label
-                    double x4 = w1 - sizeHelper.Width - AppConstants.ContentMargin;
-                    _categoryLabel.Layout(GetBounds(x4, d, w1 - x4, sizeHelper.Height));
+                    double categoryX = contentWidth - sizeHelper.Width - AppConstants.ContentMargin;
+                    _categoryLabel.Layout(GetBounds(categoryX, d, contentWidth - categoryX, sizeHelper.Height));
                 }
                 else
                 {
-                    TitleLabel.Layout(GetBounds(AppConstants.ButtonSize + SafeArea.Left, d, w1 - delta - AppConstants.StandardSpace - SafeArea.Left - Icon.ImageSize.Width, sizeMainLabel.Height));
+                    TitleLabel.Layout(GetBounds(AppConstants.ButtonSize + SafeArea.Left, d, contentWidth - delta - AppConstants.StandardSpace - SafeArea.Left - Icon.ImageSize.Width, sizeMainLabel.Height));
                 }
             }
 
@@ -470,20 +470,20 @@ namespace VelbeVik.Controls.DocumentationSection
             }
 
             // Dimension of element 4 - status area
-            double x3 = AppConstants.ButtonSize + sizeSubLabel.Width + 2f * AppConstants.StandardSpace + (isCompact ? (IsRightToLeft ? SafeArea.Right : SafeArea.Left) : 0d);
-            foreach (RoundFramedLabel let in StatusRoundFramedLabels)
+            double statusX = AppConstants.ButtonSize + sizeSubLabel.Width + 2f * AppConstants.StandardSpace + (isCompact ? (IsRightToLeft ? SafeArea.Right : SafeArea.Left) : 0d);
+            foreach (RoundFramedLabel statusLabel in StatusRoundFramedLabels)
             {
-                Size iSizeVila = let.GoodMeasure(width, double.PositiveInfinity, MeasureConstraint.Width);
+                Size statusLabelSize = statusLabel.GoodMeasure(width, double.PositiveInfinity, MeasureConstraint.Width);
                 // On Android each label is centred vertically on the sub-label line; on other
                 // platforms it is raised by 1.
-                let.Layout(GetBounds(x3, d + ((Device.RuntimePlatform == Device.Android) ? (sizeSubLabel.Height - iSizeVila.Height) / 2.0 : -1.0), iSizeVila.Width, iSizeVila.Height));
-                x3 = x3 + iSizeVila.Width + AppConstants.StandardSpace;
+                statusLabel.Layout(GetBounds(statusX, d + ((Device.RuntimePlatform == Device.Android) ? (sizeSubLabel.Height - statusLabelSize.Height) / 2.0 : -1.0), statusLabelSize.Width, statusLabelSize.Height));
+                statusX = statusX + statusLabelSize.Width + AppConstants.StandardSpace;
             }
 
             // Location and dimension of element 5 - change date label
             if (shouldLayout && !isCompact)
             {
-                _changeDateLabel.Layout(GetBounds(w1 - sizeHelper.Width - AppConstants.ContentMargin, d, sizeHelper.Width + 10, sizeHelper.Height));
+                _changeDateLabel.Layout(GetBounds(contentWidth - sizeHelper.Width - AppConstants.ContentMargin, d, sizeHelper.Width + 10, sizeHelper.Height));
             }
 
             d += sizeSubLabel.Height + (delta / 2);
@@ -499,10 +499,10 @@ namespace VelbeVik.Controls.DocumentationSection
                 {
                     // In right-to-left layout the pair follows the change date; otherwise it
                     // follows the title.
-                    double x6 = IsRightToLeft ? _changeDateLabel.Bounds.Right + delta / 2 : TitleLabel.Bounds.Right + delta / 2;
+                    double iconsX = IsRightToLeft ? _changeDateLabel.Bounds.Right + delta / 2 : TitleLabel.Bounds.Right + delta / 2;
 
-                    _favoriteIcon.Layout(new Rectangle(x6, (d - AppConstants.ButtonSize) / 2 - 1, AppConstants.ButtonSize, AppConstants.ButtonSize));
-                    _flagIcon.Layout(new Rectangle(x6 + AppConstants.ButtonSize, (d - AppConstants.ButtonSize) / 2 - 1, AppConstants.ButtonSize, AppConstants.ButtonSize));
+                    _favoriteIcon.Layout(new Rectangle(iconsX, (d - AppConstants.ButtonSize) / 2 - 1, AppConstants.ButtonSize, AppConstants.ButtonSize));
+                    _flagIcon.Layout(new Rectangle(iconsX + AppConstants.ButtonSize, (d - AppConstants.ButtonSize) / 2 - 1, AppConstants.ButtonSize, AppConstants.ButtonSize));
                 }
                 else if (!_isExpanded)
                 {
@@ -519,115 +519,115 @@ namespace VelbeVik.Controls.DocumentationSection
 
                 // The image column is 70 wide while an image exists or is loading, and 0
                 // otherwise.
-                int rightWidth1 = (_image.Source != null || _isLoadingImage) ?
+                int imageWidth = (_image.Source != null || _isLoadingImage) ?
                     70 :
                     0;
                 // The height stays 0 here and is set once the detail block height is known.
-                _imageBounds = GetBounds(delta + (isCompact ? SafeArea.Left : 0), d, rightWidth1, 0.0);
+                _imageBounds = GetBounds(delta + (isCompact ? SafeArea.Left : 0), d, imageWidth, 0.0);
 
                 if (!isCompact)
                 {
-                    Size iPreviewSize = _addToButton.GoodMeasure(width, height, MeasureConstraint.Width);
-                    Size downloadSize = _shareButton.GoodMeasure(width, height, MeasureConstraint.Width);
+                    Size addToButtonSize = _addToButton.GoodMeasure(width, height, MeasureConstraint.Width);
+                    Size shareButtonSize = _shareButton.GoodMeasure(width, height, MeasureConstraint.Width);
                     Size shareDocumentSize = _shareDocumentUrlButton?.GoodMeasure(width, height, MeasureConstraint.Width) ?? Size.Zero;
 
                     // The action buttons start one ContentMargin left of the date column and
                     // stretch to the right edge.
-                    double x7 = w1 - sizeHelper.Width - 2 * AppConstants.ContentMargin;
-                    double y1 = d + 2f * AppConstants.StandardSpace;
+                    double buttonsX = contentWidth - sizeHelper.Width - 2 * AppConstants.ContentMargin;
+                    double buttonsY = d + 2f * AppConstants.StandardSpace;
 
                     if (IsRightToLeft)
                     {
-                        x7 -= delta;
+                        buttonsX -= delta;
                     }
 
                     if (shouldLayout)
                     {
-                        _shareButton.Layout(GetBounds(x7, y1, width - x7 - (IsRightToLeft ? AppConstants.ContentMargin : 0.0), downloadSize.Height));
+                        _shareButton.Layout(GetBounds(buttonsX, buttonsY, width - buttonsX - (IsRightToLeft ? AppConstants.ContentMargin : 0.0), shareButtonSize.Height));
                     }
 
                     // Share, then add-to-portfolio, then the optional share-URL button are stacked
-                    // with StandardSpace gaps; `y1` ends below the last one.
-                    y1 += downloadSize.Height + AppConstants.StandardSpace;
+                    // with StandardSpace gaps; `buttonsY` ends below the last one.
+                    buttonsY += shareButtonSize.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _addToButton.Layout(GetBounds(x7, y1, width - x7 - (IsRightToLeft ? AppConstants.ContentMargin : 0.0), iPreviewSize.Height));
+                        _addToButton.Layout(GetBounds(buttonsX, buttonsY, width - buttonsX - (IsRightToLeft ? AppConstants.ContentMargin : 0.0), addToButtonSize.Height));
                     }
 
-                    y1 += iPreviewSize.Height + AppConstants.StandardSpace;
+                    buttonsY += addToButtonSize.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _shareDocumentUrlButton?.Layout(GetBounds(x7, y1, width - x7 - (IsRightToLeft ? AppConstants.ContentMargin : 0.0), shareDocumentSize.Height));
+                        _shareDocumentUrlButton?.Layout(GetBounds(buttonsX, buttonsY, width - buttonsX - (IsRightToLeft ? AppConstants.ContentMargin : 0.0), shareDocumentSize.Height));
                     }
 
-                    y1 += shareDocumentSize.Height + AppConstants.StandardSpace;
+                    buttonsY += shareDocumentSize.Height + AppConstants.StandardSpace;
                     // Details start after the image column plus two `delta` gaps, or after one
                     // `delta` when there is no image.
-                    double x8 = ((_image.Source != null || _isLoadingImage) ? (rightWidth1 + 2 * delta) : delta);
+                    double detailsX = ((_image.Source != null || _isLoadingImage) ? (imageWidth + 2 * delta) : delta);
                     // The detail labels fill the gap up to the button column.
-                    double w3 = x7 - x8;
+                    double detailsWidth = buttonsX - detailsX;
 
                     // Document
-                    Size documentIdSize = _documentIdLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size documentIdSize = _documentIdLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _documentIdLabel.Layout(GetBounds(x8, d, w3, documentIdSize.Height));
+                        _documentIdLabel.Layout(GetBounds(detailsX, d, detailsWidth, documentIdSize.Height));
                     }
 
                     d += documentIdSize.Height + AppConstants.StandardSpace;
 
                     // DravevioDocumentPartId
-                    Size dravevioDocumentPartIdSize = _dravevioDocumentPartIdLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size dravevioDocumentPartIdSize = _dravevioDocumentPartIdLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _dravevioDocumentPartIdLabel.Layout(GetBounds(x8, d, w3, dravevioDocumentPartIdSize.Height));
+                        _dravevioDocumentPartIdLabel.Layout(GetBounds(detailsX, d, detailsWidth, dravevioDocumentPartIdSize.Height));
                     }
 
                     d += dravevioDocumentPartIdSize.Height + AppConstants.StandardSpace;
 
                     // DocumentKind
-                    Size documentKindSize = _documentKindLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size documentKindSize = _documentKindLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _documentKindLabel.Layout(GetBounds(x8, d, w3, documentKindSize.Height));
+                        _documentKindLabel.Layout(GetBounds(detailsX, d, detailsWidth, documentKindSize.Height));
                     }
 
                     d += documentKindSize.Height + AppConstants.StandardSpace;
 
                     // Published
-                    Size publishedSize = _publishedLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size publishedSize = _publishedLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _publishedLabel.Layout(GetBounds(x8, d, w3, publishedSize.Height));
+                        _publishedLabel.Layout(GetBounds(detailsX, d, detailsWidth, publishedSize.Height));
                     }
 
                     d += publishedSize.Height + AppConstants.StandardSpace;
 
                     // Revision
-                    Size revisionSize = _revisionLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size revisionSize = _revisionLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _revisionLabel.Layout(GetBounds(x8, d, w3, revisionSize.Height));
+                        _revisionLabel.Layout(GetBounds(detailsX, d, detailsWidth, revisionSize.Height));
                     }
 
                     d += revisionSize.Height + AppConstants.StandardSpace;
 
                     // FileExtension
-                    Size aspectSize = _fileExtensionLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size aspectSize = _fileExtensionLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _fileExtensionLabel.Layout(GetBounds(x8, d, w3, aspectSize.Height));
+                        _fileExtensionLabel.Layout(GetBounds(detailsX, d, detailsWidth, aspectSize.Height));
                     }
 
                     d += aspectSize.Height + AppConstants.StandardSpace;
 
                     // Summary
-                    Size summarySize = _summaryLabel.MeasureControl(w3, double.PositiveInfinity);
+                    Size summarySize = _summaryLabel.MeasureControl(detailsWidth, double.PositiveInfinity);
                     if (shouldLayout)
                     {
-                        _summaryLabel.Layout(GetBounds(x8, d, w3, summarySize.Height));
+                        _summaryLabel.Layout(GetBounds(detailsX, d, detailsWidth, summarySize.Height));
                     }
 
                     // The image is as tall as the details so far but at most 1.5 × its width; for
@@ -645,20 +645,20 @@ namespace VelbeVik.Controls.DocumentationSection
                     d += summarySize.Height + delta;
 
                     // Ensure the menu item is at least as high as the menu above, if there is one
-                    d = Math.Max(d, y1);
+                    d = Math.Max(d, buttonsY);
                 }
                 else
                 {
-                    Size iPreviewSize = _addToButton.GoodMeasure(width, height, MeasureConstraint.Width);
-                    Size downloadSize = _shareButton.GoodMeasure(width, height, MeasureConstraint.Width);
+                    Size addToButtonSize = _addToButton.GoodMeasure(width, height, MeasureConstraint.Width);
+                    Size shareButtonSize = _shareButton.GoodMeasure(width, height, MeasureConstraint.Width);
                     Size shareDocumentSize = _shareDocumentUrlButton?.GoodMeasure(width, height, MeasureConstraint.Width) ?? Size.Zero;
 
                     if (_image.Source != null || _isLoadingImage)
                     {
                         // With an image in compact mode, the buttons stack to the right of the
                         // image column.
-                        double x8 = rightWidth1 + 3 * delta + SafeArea.Left;
-                        _shareButton.Layout(GetBounds(x8, d, downloadSize.Width, downloadSize.Height));
+                        double buttonX = imageWidth + 3 * delta + SafeArea.Left;
+                        _shareButton.Layout(GetBounds(buttonX, d, shareButtonSize.Width, shareButtonSize.Height));
 
                         // On iOS favourite and flag are 2 units larger than ButtonSize.
                         int size = AppConstants.ButtonSize + (Device.RuntimePlatform == Device.iOS ? 2 : 0);
@@ -668,12 +668,12 @@ namespace VelbeVik.Controls.DocumentationSection
                         _favoriteIcon.Layout(GetBounds(width - size * 2, d, size, size));
                         _flagIcon.Layout(GetBounds(width - size, d, size, size));
 
-                        d += downloadSize.Height + AppConstants.StandardSpace;
+                        d += shareButtonSize.Height + AppConstants.StandardSpace;
 
-                        _addToButton.Layout(GetBounds(x8, d, iPreviewSize.Width, iPreviewSize.Height));
-                        d += iPreviewSize.Height;
+                        _addToButton.Layout(GetBounds(buttonX, d, addToButtonSize.Width, addToButtonSize.Height));
+                        d += addToButtonSize.Height;
 
-                        _shareDocumentUrlButton?.Layout(GetBounds(x8, d, shareDocumentSize.Width, shareDocumentSize.Height));
+                        _shareDocumentUrlButton?.Layout(GetBounds(buttonX, d, shareDocumentSize.Width, shareDocumentSize.Height));
                         d += shareDocumentSize.Height;
 
                         _imageBounds.Height = Math.Min(d - _imageBounds.Y, 1.5 * _imageBounds.Width);
@@ -690,18 +690,18 @@ namespace VelbeVik.Controls.DocumentationSection
                         // before each one. For example, width 360 and three 100-wide buttons give
                         // a gap of 20 and x positions of 20, 140 and 260. A missing share-URL
                         // button counts as width 0 but still leaves its gap.
-                        double delta1 = (width - (downloadSize.Width + iPreviewSize.Width + shareDocumentSize.Width)) / 3;
-                        double x8 = delta1;
+                        double gap = (width - (shareButtonSize.Width + addToButtonSize.Width + shareDocumentSize.Width)) / 3;
+                        double buttonX = gap;
 
-                        _shareButton.Layout(GetBounds(x8, d, downloadSize.Width, downloadSize.Height));
+                        _shareButton.Layout(GetBounds(buttonX, d, shareButtonSize.Width, shareButtonSize.Height));
 
-                        x8 += downloadSize.Width + delta1;
-                        _addToButton.Layout(GetBounds(x8, d, iPreviewSize.Width, iPreviewSize.Height));
+                        buttonX += shareButtonSize.Width + gap;
+                        _addToButton.Layout(GetBounds(buttonX, d, addToButtonSize.Width, addToButtonSize.Height));
 
-                        x8 += iPreviewSize.Width + delta1;
-                        _shareDocumentUrlButton?.Layout(GetBounds(x8, d, shareDocumentSize.Width, shareDocumentSize.Height));
+                        buttonX += addToButtonSize.Width + gap;
+                        _shareDocumentUrlButton?.Layout(GetBounds(buttonX, d, shareDocumentSize.Width, shareDocumentSize.Height));
 
-                        d += Math.Max(Math.Max(downloadSize.Height, iPreviewSize.Height), shareDocumentSize.Height) + AppConstants.StandardSpace;
+                        d += Math.Max(Math.Max(shareButtonSize.Height, addToButtonSize.Height), shareDocumentSize.Height) + AppConstants.StandardSpace;
                         int size = AppConstants.ButtonSize + (Device.RuntimePlatform == Device.iOS ? 2 : 0);
                         // Favourite and flag go one icon height lower. `d` is then moved back so
                         // that the detail labels start right after the button row.
@@ -715,57 +715,57 @@ namespace VelbeVik.Controls.DocumentationSection
                     d += 2f * AppConstants.StandardSpace;
 
                     // In right-to-left layout, the label width leaves `delta` on both sides.
-                    double w4 = IsRightToLeft ? width - 2 * delta : width - delta;
+                    double labelWidth = IsRightToLeft ? width - 2 * delta : width - delta;
 
                     if (shouldLayout)
                     {
                         // In compact mode every detail line except the summary uses the sub
                         // label's single-line height. Only the summary is measured to allow
                         // wrapping.
-                        _documentIdLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, sizeSubLabel.Height));
+                        _documentIdLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, sizeSubLabel.Height));
                     }
 
                     d += sizeSubLabel.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _dravevioDocumentPartIdLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, sizeSubLabel.Height));
+                        _dravevioDocumentPartIdLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, sizeSubLabel.Height));
                     }
 
                     d += sizeSubLabel.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _documentKindLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, sizeSubLabel.Height));
+                        _documentKindLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, sizeSubLabel.Height));
                     }
 
                     d += sizeSubLabel.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _publishedLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, sizeSubLabel.Height));
+                        _publishedLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, sizeSubLabel.Height));
                     }
 
                     d += sizeSubLabel.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _revisionLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, sizeSubLabel.Height));
+                        _revisionLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, sizeSubLabel.Height));
                     }
 
                     d += sizeSubLabel.Height + AppConstants.StandardSpace;
 
                     if (shouldLayout)
                     {
-                        _fileExtensionLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, sizeSubLabel.Height));
+                        _fileExtensionLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, sizeSubLabel.Height));
                     }
 
                     d += sizeSubLabel.Height + AppConstants.StandardSpace;
-                    Size summarySize = _summaryLabel.MeasureControl(w4, double.PositiveInfinity);
+                    Size summarySize = _summaryLabel.MeasureControl(labelWidth, double.PositiveInfinity);
 
                     if (shouldLayout)
                     {
-                        _summaryLabel.Layout(GetBounds(delta + SafeArea.Left, d, w4, summarySize.Height));
+                        _summaryLabel.Layout(GetBounds(delta + SafeArea.Left, d, labelWidth, summarySize.Height));
                     }
 
                     d += summarySize.Height + delta;
