@@ -265,7 +265,7 @@ namespace VelbeVik.Controls.StickyHeader
 					newControlWidth = EmptyTileButton.CalculateEvenValue((width - SafeArea.HorizontalMargins) / (_sections.Count / SectionRowCount));
 				}
 
-			var x2 = 0.0;
+			var currentX = 0.0;
 			var sectionControlsBounds = new Collection<Tuple<TileButtonBase2, Xamarin.Forms.Rectangle>>();
 			// With a section selected, only that section is laid out, at its own width; the other
 			// sections keep their last bounds.
@@ -330,12 +330,12 @@ namespace VelbeVik.Controls.StickyHeader
 						// Hidden sections keep their current Y and height, so only the horizontal
 						// placement changes for them.
 						var childBounds = _sections[controlCount].IsVisible
-							? new Xamarin.Forms.Rectangle(x2, yDis, nx - x2, ControlOneRowMaxHeight)
-							: new Xamarin.Forms.Rectangle(x2, _sections[controlCount].Y, nx - x2, _sections[controlCount].Height);
+							? new Xamarin.Forms.Rectangle(currentX, yDis, nx - currentX, ControlOneRowMaxHeight)
+							: new Xamarin.Forms.Rectangle(currentX, _sections[controlCount].Y, nx - currentX, _sections[controlCount].Height);
 						sectionControlsBounds.Add(new Tuple<TileButtonBase2, Xamarin.Forms.Rectangle>(_sections[controlCount],
 							childBounds));
 
-						x2 = nx;
+						currentX = nx;
 
 						controlCount--;
 					}
@@ -347,7 +347,7 @@ namespace VelbeVik.Controls.StickyHeader
 					{
 						yDis += ControlOneRowMaxHeight;
 					}
-					x2 = 0.0;
+					currentX = 0.0;
 				}
 			}
 
@@ -355,17 +355,17 @@ namespace VelbeVik.Controls.StickyHeader
 			// first row; the last one stretches to the width plus spacing.
 			if (SelectedSubSections.Count > 0 && height > ControlOneRowMaxHeight - 1)
 			{
-				x2 = newControlWidth;
+				currentX = newControlWidth;
 				for (var i = 0; i < SelectedSubSections.Count - 1; i++)
 				{
 					sectionControlsBounds.Add(new Tuple<TileButtonBase2, Xamarin.Forms.Rectangle>(SelectedSubSections[i],
-						new Xamarin.Forms.Rectangle(x2, ControlOneRowMaxHeight - SelectedSubSections[0].Height,
+						new Xamarin.Forms.Rectangle(currentX, ControlOneRowMaxHeight - SelectedSubSections[0].Height,
 							SelectedSubSections[i].ControlSize.Width, SelectedSubSections[0].Height)));
-					x2 += (int)SelectedSubSections[i].ControlSize.Width;
+					currentX += (int)SelectedSubSections[i].ControlSize.Width;
 				}
 				sectionControlsBounds.Add(new Tuple<TileButtonBase2, Xamarin.Forms.Rectangle>(SelectedSubSections.Last(),
-					new Xamarin.Forms.Rectangle(x2, ControlOneRowMaxHeight - SelectedSubSections[0].Height,
-						Width - x2 + EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing), SelectedSubSections[0].Height)));
+					new Xamarin.Forms.Rectangle(currentX, ControlOneRowMaxHeight - SelectedSubSections[0].Height,
+						Width - currentX + EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing), SelectedSubSections[0].Height)));
 			}
 
 			
@@ -429,7 +429,7 @@ namespace VelbeVik.Controls.StickyHeader
 						EmptyTileButton.CalculateEvenValue((width - SafeArea.HorizontalMargins) / (_sections.Count / SectionRowCount));
 				}
 			}
-			var x2 = 0;
+			var currentX = 0;
 			var result = new List<Xamarin.Forms.Rectangle>();
 			var controlCount = _sections.Count - 1;
 			var yDis = 0;
@@ -460,12 +460,12 @@ namespace VelbeVik.Controls.StickyHeader
 					{
 						_sections[controlCount].SafeArea = SafeArea.Empty;
 					}
-					var childBounds = new Xamarin.Forms.Rectangle(x2, yDis, nx - x2, ControlOneRowMaxHeight);
+					var childBounds = new Xamarin.Forms.Rectangle(currentX, yDis, nx - currentX, ControlOneRowMaxHeight);
 					result.Add(childBounds);
 					// Stops at index 0 so that an uneven split cannot index below the list.
 					if (controlCount > 0)
 						controlCount--;
-					x2 = nx;
+					currentX = nx;
 				}
 
 				if (Height < SectionRowCount * ControlOneRowMaxHeight && !withoutSelected)
@@ -476,7 +476,7 @@ namespace VelbeVik.Controls.StickyHeader
 				{
 					yDis += ControlOneRowMaxHeight;
 				}
-				x2 = 0;
+				currentX = 0;
 			}
 			return result;
 		}
@@ -490,7 +490,7 @@ namespace VelbeVik.Controls.StickyHeader
 			IReadOnlyList<SubSectionStickyHeaderControl> subSectionList, double height = SubSectionControlHeight,
 			bool addControls = false, double width = 0)
 		{
-			var x2 = 0.0;
+			var currentX = 0.0;
 			var rectangles = new Collection<Tuple<SubSectionStickyHeaderControl, Xamarin.Forms.Rectangle>>();
 			var result = new Collection<Tuple<SubSectionStickyHeaderControl, Xamarin.Forms.Rectangle>>();
 			var layoutableChildren = new List<Xamarin.Forms.Rectangle>();
@@ -506,12 +506,12 @@ namespace VelbeVik.Controls.StickyHeader
 					Children.Remove(control);
 				}
 				var newControlWidth = EmptyTileButton.CalculateEvenValue(size.Width);
-				var newBounds = new Xamarin.Forms.Rectangle(x2, control.Y, newControlWidth, height);
+				var newBounds = new Xamarin.Forms.Rectangle(currentX, control.Y, newControlWidth, height);
 				rectangles.Add(new Tuple<SubSectionStickyHeaderControl, Xamarin.Forms.Rectangle>(control, newBounds));
-				x2 += newControlWidth;
+				currentX += newControlWidth;
 			}
-			x2 = 0.0;
-			var x = 0;
+			currentX = 0.0;
+			var row = 0;
 			var i = -1;
 			var count = 0;
 			//Get the Y value
@@ -521,12 +521,12 @@ namespace VelbeVik.Controls.StickyHeader
 			{
 #pragma warning disable RCS1242
 				// The first item always fits, even if it is too wide, so a row is never empty.
-				if (x2 + rectangle.Item2.Width < Width - SafeArea.HorizontalMargins || first)
+				if (currentX + rectangle.Item2.Width < Width - SafeArea.HorizontalMargins || first)
 #pragma warning restore RCS1242
 				{
-					layoutableChildren.Add(new Xamarin.Forms.Rectangle(width + x2, y + SubSectionControlHeight * x, rectangle.Item2.Width,
+					layoutableChildren.Add(new Xamarin.Forms.Rectangle(width + currentX, y + SubSectionControlHeight * row, rectangle.Item2.Width,
 						rectangle.Item2.Height));
-					x2 = x2 + rectangle.Item2.Width;
+					currentX = currentX + rectangle.Item2.Width;
 					count++;
 					first = false;
 				}
@@ -534,8 +534,8 @@ namespace VelbeVik.Controls.StickyHeader
 				{
 					// The row is full: its spare width is shared among its count items before a
 					// new row starts with the current item.
-					var extraWidth = ((Width - SafeArea.HorizontalMargins) - x2) / count;
-					x2 = 0.0;
+					var extraWidth = ((Width - SafeArea.HorizontalMargins) - currentX) / count;
+					currentX = 0.0;
 					for (var j = count - 1; j > -1; j--)
 					{
 						var extraX = layoutableChildren[i - j].Width + extraWidth;
@@ -550,39 +550,39 @@ namespace VelbeVik.Controls.StickyHeader
 						}
 						if (j == 0)
 						{
-							extraX = IsRightToLeft ? Width - x2 - EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing) : Width - x2 + EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing);
+							extraX = IsRightToLeft ? Width - currentX - EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing) : Width - currentX + EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing);
 						}
 						extraX = EmptyTileButton.CalculateEvenValue(extraX);
-						var rectBounds = GetBounds(x2, layoutableChildren[i - j].Y, extraX, layoutableChildren[i - j].Height);
+						var rectBounds = GetBounds(currentX, layoutableChildren[i - j].Y, extraX, layoutableChildren[i - j].Height);
 						rectBounds.X = width + rectBounds.X;
 						layoutableChildren[i - j] = rectBounds;
 						result.Add(new Tuple<SubSectionStickyHeaderControl, Xamarin.Forms.Rectangle>(rectangles[i - j].Item1, layoutableChildren[i - j]));
-						x2 = x2 + extraX;
+						currentX = currentX + extraX;
 					}
-					x2 = 0.0;
-					x++;
+					currentX = 0.0;
+					row++;
 					count = 0;
-					layoutableChildren.Add(new Xamarin.Forms.Rectangle(width + x2, y + SubSectionControlHeight * x, rectangle.Item2.Width,
+					layoutableChildren.Add(new Xamarin.Forms.Rectangle(width + currentX, y + SubSectionControlHeight * row, rectangle.Item2.Width,
 						rectangle.Item2.Height));
-					x2 = x2 + rectangle.Item2.Width;
+					currentX = currentX + rectangle.Item2.Width;
 					count++;
 				}
 				i++;
 			}
 			// Counts the final, partly filled row in SubSectionsHeight.
 			if (subSectionList.Count > 0)
-				x++;
-			SubSectionsHeight = x * SubSectionControlHeight;
+				row++;
+			SubSectionsHeight = row * SubSectionControlHeight;
 			// With an empty list, count is 0 and this divides by zero, but the loop below then
 			// does not run.
-			var extraWidth2 = ((Width - SafeArea.HorizontalMargins) - x2) / count;
-			x2 = 0.0;
+			var lastRowExtraWidth = ((Width - SafeArea.HorizontalMargins) - currentX) / count;
+			currentX = 0.0;
 			for (var j = count - 1; j > -1; j--)
 			{
-				var extraX2 = layoutableChildren[i - j].Width + extraWidth2;
+				var lastRowExtraX = layoutableChildren[i - j].Width + lastRowExtraWidth;
 				if (j == count - 1)
 				{
-					extraX2 = extraX2 + SafeArea.Left;
+					lastRowExtraX = lastRowExtraX + SafeArea.Left;
 					rectangles[i - j].Item1.SafeArea = new SafeArea(SafeArea.Left, 0, 0, 0);
 				}
 				else
@@ -591,15 +591,15 @@ namespace VelbeVik.Controls.StickyHeader
 				}
 				if (j == 0)
 				{
-					extraX2 = IsRightToLeft ? Width - x2 - EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing) : Width - x2 + EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing);
+					lastRowExtraX = IsRightToLeft ? Width - currentX - EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing) : Width - currentX + EmptyTileButton.ScaleDimension(AppConstants.StickyHeaderSpacing);
 				}
-				extraX2 = EmptyTileButton.CalculateEvenValue(extraX2);
-				var rectBounds = GetBounds(x2, layoutableChildren[i - j].Y, extraX2, layoutableChildren[i - j].Height);
+				lastRowExtraX = EmptyTileButton.CalculateEvenValue(lastRowExtraX);
+				var rectBounds = GetBounds(currentX, layoutableChildren[i - j].Y, lastRowExtraX, layoutableChildren[i - j].Height);
 				rectBounds.X = width + rectBounds.X;
 				layoutableChildren[i - j] = rectBounds;
 				result.Add(new Tuple<SubSectionStickyHeaderControl, Xamarin.Forms.Rectangle>(rectangles[i - j].Item1,
 					layoutableChildren[i - j]));
-				x2 = x2 + extraX2;
+				currentX = currentX + lastRowExtraX;
 			}
 			return result;
 		}
