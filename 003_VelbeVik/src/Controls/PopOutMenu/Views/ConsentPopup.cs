@@ -83,11 +83,11 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			// its full length.
 			var size = _scrollView.Content.Measure(width - 2 * margin, double.PositiveInfinity).Request;
 			// Each button gets half of the width left after three margins: left, middle and right.
-			var button1Size = _rejectButton.Measure((width - 3 * margin) / 2, AppConstants.ButtonSize).Request;
-			var button2Size = _acceptButton.Measure((width - 3 * margin) / 2, AppConstants.ButtonSize).Request;
-			var buttonArea = button1Size.Width + button2Size.Width + 3 * margin <= width
+			var rejectButtonSize = _rejectButton.Measure((width - 3 * margin) / 2, AppConstants.ButtonSize).Request;
+			var acceptButtonSize = _acceptButton.Measure((width - 3 * margin) / 2, AppConstants.ButtonSize).Request;
+			var buttonArea = rejectButtonSize.Width + acceptButtonSize.Width + 3 * margin <= width
 				? AppConstants.ButtonSize
-				: button1Size.Height + margin / 2 + AppConstants.ButtonSize;
+				: rejectButtonSize.Height + margin / 2 + AppConstants.ButtonSize;
 			if (shouldLayout)
 			{
 				_scrollView.Content.Layout(GetBounds(0, 0, size.Width, size.Height));
@@ -100,21 +100,21 @@ namespace VelbeVik.Controls.PopOutMenu.Views
             y += height - 3 * margin - buttonArea;
 			// When both buttons fit on one row, each is centred in its own half. Otherwise they
 			// stack vertically, Reject first.
-			if (button1Size.Width + button2Size.Width + 3*margin <= width)
+			if (rejectButtonSize.Width + acceptButtonSize.Width + 3*margin <= width)
 			{
 				if (shouldLayout)
 				{
 					double center = width / 2;
-					_rejectButton.Layout(GetBounds((center - button1Size.Width) / 2, y, button1Size.Width, AppConstants.ButtonSize));
-					_acceptButton.Layout(GetBounds(center+(center-button2Size.Width) / 2, y, button2Size.Width, AppConstants.ButtonSize));
+					_rejectButton.Layout(GetBounds((center - rejectButtonSize.Width) / 2, y, rejectButtonSize.Width, AppConstants.ButtonSize));
+					_acceptButton.Layout(GetBounds(center+(center-acceptButtonSize.Width) / 2, y, acceptButtonSize.Width, AppConstants.ButtonSize));
 				}
 				y += AppConstants.ButtonSize + margin;
 			}
 			else
 			{
-				if (shouldLayout) _rejectButton.Layout(GetBounds((width - button1Size.Width) / 2, y, button1Size.Width, AppConstants.ButtonSize));
-				y += button1Size.Height + margin/2;
-				if (shouldLayout) _acceptButton.Layout(GetBounds((width - button2Size.Width) / 2, y, button2Size.Width, AppConstants.ButtonSize));
+				if (shouldLayout) _rejectButton.Layout(GetBounds((width - rejectButtonSize.Width) / 2, y, rejectButtonSize.Width, AppConstants.ButtonSize));
+				y += rejectButtonSize.Height + margin/2;
+				if (shouldLayout) _acceptButton.Layout(GetBounds((width - acceptButtonSize.Width) / 2, y, acceptButtonSize.Width, AppConstants.ButtonSize));
 				y += AppConstants.ButtonSize + margin;
 			}
 			return new Size(width, y);
