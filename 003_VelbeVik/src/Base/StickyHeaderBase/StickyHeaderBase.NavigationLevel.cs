@@ -380,24 +380,24 @@ namespace VelbeVik.Base.StickyHeaderBase
             }
 
             var originalHeaderHeight = Header.ControlMaxHeight;
-            var tempHeight = double.PositiveInfinity;
-            var yChanged = true;
+            var previousY = double.PositiveInfinity;
+            var isFirstRow = true;
             // Places subsections below the header. The row offset grows by 44 each time y changes,
             // but not at the first control. For example, controls at y 0, 0, 44, 88 land at
             // ControlMaxHeight, the same value, plus 44 and plus 88.
             foreach (var subSectionStickyHeaderControl in Header.SubSections)
             {
-                if (tempHeight != subSectionStickyHeaderControl.Y)
+                if (previousY != subSectionStickyHeaderControl.Y)
                 {
-                    if (!yChanged)
+                    if (!isFirstRow)
                     {
-                        tempHeight = subSectionStickyHeaderControl.Y;
+                        previousY = subSectionStickyHeaderControl.Y;
                         originalHeaderHeight += SubSectionHeight;
                     }
                     else
                     {
-                        yChanged = false;
-                        tempHeight = subSectionStickyHeaderControl.Y;
+                        isFirstRow = false;
+                        previousY = subSectionStickyHeaderControl.Y;
                     }
                 }
 
