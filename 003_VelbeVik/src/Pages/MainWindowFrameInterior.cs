@@ -228,7 +228,7 @@ namespace VelbeVik.Pages
 
 
 
-        private async Task OnSelectorCommand(NavigationTypeKey obj)
+        private async Task OnSelectorCommand(NavigationTypeKey navigationTypeKey)
         {
             //In autosimulation mode, if selectedOption on SHP grows from one to two options then ignore the animation (because it is backwards and looks weird)
             var animation = false;
@@ -241,7 +241,7 @@ namespace VelbeVik.Pages
             else
                 animation = true;
 
-            await Resolver.Resolve<INavigator>().ShowView(obj, null, animation);
+            await Resolver.Resolve<INavigator>().ShowView(navigationTypeKey, null, animation);
         }
 
   

@@ -183,11 +183,11 @@ namespace VelbeVik.Controls.BasicControls
 		{
 			// Alternates colours starting with ButtonColor2; AddOption accepts the colour
 			// parameter but does not use it.
-			var color = false;
+			var useButtonColor = false;
 			foreach (var pair in options)
 			{
-				AddOption(pair.Value, pair.Key, color ? ButtonColor : ButtonColor2);
-				color = !color;
+				AddOption(pair.Value, pair.Key, useButtonColor ? ButtonColor : ButtonColor2);
+				useButtonColor = !useButtonColor;
 			}
 			MakeDirty();
 		}
