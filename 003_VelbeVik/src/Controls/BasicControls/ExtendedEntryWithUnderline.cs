@@ -138,21 +138,21 @@ namespace VelbeVik.Controls.BasicControls
 
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, Utilities.Layout.MeasureConstraint measureConstraint)
         {
-            // Despite its name, this 4-unit inset is used on both axes, on the left and top of the
+            // This 4-unit inset is used on both axes, on the left and top of the
             // entry.
-            int yOffSet = 4; 
-            var entryWidth = width - AppConstants.StandardSpace - yOffSet;
+            int inset = 4; 
+            var entryWidth = width - AppConstants.StandardSpace - inset;
             var r = _entry.Measure(entryWidth, height - AppConstants.StandardSpace);
 
             if (shouldLayout)
             {
-                _entry.Layout(GetBounds(yOffSet, yOffSet, entryWidth, r.Request.Height + yOffSet));
+                _entry.Layout(GetBounds(inset, inset, entryWidth, r.Request.Height + inset));
                 // The error label is placed directly under the entry.
-                _errorLabel.Layout(GetBounds(_entry.X, yOffSet + r.Request.Height + yOffSet, width, 16));
+                _errorLabel.Layout(GetBounds(_entry.X, inset + r.Request.Height + inset, width, 16));
             }
 
             // The returned height adds the error label's laid-out height to the measured entry.
-            return new Size(width, r.Request.Height + yOffSet + 16 + yOffSet);
+            return new Size(width, r.Request.Height + inset + 16 + inset);
         }
 
         void DisplayError(string validationRuleErrorMessage)
