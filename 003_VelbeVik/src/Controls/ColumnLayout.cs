@@ -147,11 +147,11 @@ namespace VelbeVik.Controls
                         if (!ReferenceEquals(child, rowChildren.First()) && x + request.Width > width - margin.Right - SafeArea.Right)
                         {
                             var previous = layoutInfo[layoutChildCount - 1];
-                            var l = previous.Item2;
-                            var newWidth = width - margin.Right - SafeArea.Right - l.X;
+                            var previousBounds = previous.Item2;
+                            var newWidth = width - margin.Right - SafeArea.Right - previousBounds.X;
 
                             layoutInfo[layoutChildCount - 1] =
-                                (previous.Item1, new Rectangle(l.X, l.Y, newWidth, l.Height));
+                                (previous.Item1, new Rectangle(previousBounds.X, previousBounds.Y, newWidth, previousBounds.Height));
 
                             // Next row!
                             break;
