@@ -84,20 +84,18 @@ namespace VelbeVik.Controls.Tools
             bool hasImage = !string.IsNullOrEmpty(_image.ImagePath);
 
             double medium = AppConstants.StandardSpace;
-            // Despite the name, small is twice the standard space, e.g. 8 gives medium 8 and small
-            // 16.
-            double small = medium * 2;
+            double doubleSpace = medium * 2;
             double imageSize = AppConstants.ButtonSize;
             // With an image the text starts after the image and a gap on each side, e.g. 44 + 16 *
-            // 2 = 76; without one it starts at small.
-            double x = hasImage ? imageSize + small * 2 : small;
+            // 2 = 76; without one it starts at doubleSpace.
+            double x = hasImage ? imageSize + doubleSpace * 2 : doubleSpace;
 
-            var measure = width - x - small;
+            var measure = width - x - doubleSpace;
             Size titleMeasure = TitleLabel.MeasureText(measure);
 
             Size subtitleMeasure = _subtitleLabel.MeasureText(measure);
 
-            double y = small;
+            double y = doubleSpace;
             if (shouldLayout)
             {
                 TitleLabel.Layout(GetBounds(x, y, titleMeasure.Width, titleMeasure.Height));
@@ -109,17 +107,17 @@ namespace VelbeVik.Controls.Tools
             {
                 // The subtitle takes the rest of the height, not just its measured height, so
                 // multi-line text can use spare room.
-                _subtitleLabel.Layout(GetBounds(x, y, subtitleMeasure.Width, height - y - small));
+                _subtitleLabel.Layout(GetBounds(x, y, subtitleMeasure.Width, height - y - doubleSpace));
             }
 
-            y += subtitleMeasure.Height + small;
+            y += subtitleMeasure.Height + doubleSpace;
             // The row is at least the image height plus its top and bottom gaps, so short text
             // never clips the image.
-            var goodHeight = Math.Max(y, imageSize + 2 * small);
+            var goodHeight = Math.Max(y, imageSize + 2 * doubleSpace);
 
             if (shouldLayout & hasImage)
             {
-                _image.Layout(GetBounds(small, small, imageSize, imageSize));
+                _image.Layout(GetBounds(doubleSpace, doubleSpace, imageSize, imageSize));
             }
 
             return new Size(width, goodHeight);

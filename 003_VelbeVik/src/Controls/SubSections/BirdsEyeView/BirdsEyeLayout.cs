@@ -409,8 +409,7 @@ namespace VelbeVik.Controls.SubSections.BirdsEyeView
         {
             _isAnimating = true;
 
-            // Despite its name, this variable holds the panel height.
-            var width = CalculateDetailControlSize(Width);
+            var panelHeight = CalculateDetailControlSize(Width);
 
             if (_detailControlCurrentButton != null)
             {
@@ -424,7 +423,7 @@ namespace VelbeVik.Controls.SubSections.BirdsEyeView
             var lastChild = _displayedChildren.LastOrDefault();
             // The panel opens under the last displayed row, or at 0 when no rows have been laid
             // out yet.
-            var rect = GetBounds(OuterMargin.Left, lastChild != null ? lastChild.Y + lastChild.Height : 0, Width - OuterMargin.HorizontalThickness, width);
+            var rect = GetBounds(OuterMargin.Left, lastChild != null ? lastChild.Y + lastChild.Height : 0, Width - OuterMargin.HorizontalThickness, panelHeight);
             _detailControlExpanding = true;
             await LayoutHelper.LayoutTo(_detailControlScroll, rect, AnimLength, Easing.CubicInOut).ContinueWith(t => { _detailControlExpanding = false; });
 
