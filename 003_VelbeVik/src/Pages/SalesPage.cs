@@ -145,9 +145,8 @@ namespace VelbeVik.Pages
 
         public bool IsSideBarVisible
         {
-            // Stored in a field named for a welcome page, but exposed as sidebar visibility.
-            get { return _isWelcomePageVisible; }
-            set { Set(ref _isWelcomePageVisible, value); }
+            get { return _isSideBarVisible; }
+            set { Set(ref _isSideBarVisible, value); }
         }
 
         public string PortfolioSubtitle
@@ -235,7 +234,7 @@ namespace VelbeVik.Pages
         }
 
         private bool _busy;
-        private bool _isWelcomePageVisible;
+        private bool _isSideBarVisible;
         private string _portfolioSubtitle;
         private string _portfolioName;
         private readonly object _lockObject = new object();
