@@ -7,6 +7,6 @@ namespace VelbeVik.Utilities
     /// </summary>
     public interface IDocumentSourceHelper
     {
-        UrlWebViewSource OpenInWebView(string filePath, bool tmpFlag = false);
+        UrlWebViewSource OpenInWebView(string filePath, bool isUrl = false);
     }
 }

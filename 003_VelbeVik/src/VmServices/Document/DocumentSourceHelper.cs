@@ -10,12 +10,12 @@ namespace VelbeVik.VmServices.Document
     public class DocumentSourceHelper : IDocumentSourceHelper
     {
         /// <summary>
-        /// When tmpFlag is true, the name is used as a URL as it is; otherwise it is treated as a
+        /// When isUrl is true, the name is used as a URL as it is; otherwise it is treated as a
         /// file under the offline documents folder.
         /// </summary>
-        public UrlWebViewSource OpenInWebView(string sourceFileName, bool tmpFlag)
+        public UrlWebViewSource OpenInWebView(string sourceFileName, bool isUrl)
         {
-            if (tmpFlag == true)
+            if (isUrl == true)
             {
                 return new UrlWebViewSource { Url = sourceFileName };
             }
