@@ -1230,24 +1230,24 @@ namespace VelbeVik.Navigator
                         return;
 
                     var navigatedByBreadcrumbs = false;
-                    var tempElement = navigationElement.Parent;
+                    var ancestor = navigationElement.Parent;
                     var pathList = new List<NavigationElement>() { navigationElement };
 
                     // Climbs to the element whose parent is null, collecting every element below
                     // it. The top element itself is not added to the list; its content key picks
                     // the root view to show first.
-                    while (tempElement != null)
+                    while (ancestor != null)
                     {
-                        if (tempElement.Parent != null)
+                        if (ancestor.Parent != null)
                         {
-                            pathList.Add(tempElement);
-                            tempElement = tempElement.Parent;
+                            pathList.Add(ancestor);
+                            ancestor = ancestor.Parent;
                             continue;
                         }
 
                         try
                         {
-                            var navigationKey = RootElementNames.ToNavigationTypeKey(tempElement.ContentKey);
+                            var navigationKey = RootElementNames.ToNavigationTypeKey(ancestor.ContentKey);
                             await Navigator.ShowView(navigationKey);
                             navigatedByBreadcrumbs = true;
                         }

@@ -255,21 +255,21 @@ namespace VelbeVik.Base.StickyHeaderBase
                             var lastHeader = _lastSelectedHeader;
                             var width = lastHeader?.Width ?? SideListWidth;
 
-                            var tempWidth = width;
+                            var nextX = width;
                             for (var i = 0; i < Header.SelectedSubSections.Count - 1; ++i)
                             {
                                 var selectedSubSection = Header.SelectedSubSections[i];
                                 var sizeOfSubSection =
-                                    selectedSubSection.Measure(Width - tempWidth, Header.ControlOneRowMaxHeight).Request;
-                                selectedSubSection.Layout(GetBounds(tempWidth, 0, sizeOfSubSection.Width,
+                                    selectedSubSection.Measure(Width - nextX, Header.ControlOneRowMaxHeight).Request;
+                                selectedSubSection.Layout(GetBounds(nextX, 0, sizeOfSubSection.Width,
                                     Header.ControlOneRowMaxHeight));
                                 // The width is truncated to an int, so fractional measured widths
                                 // can leave a gap of up to one unit between controls.
-                                tempWidth += (int)sizeOfSubSection.Width;
+                                nextX += (int)sizeOfSubSection.Width;
                             }
 
                             var lastSubSectionControl = Header.SelectedSubSections.LastOrDefault();
-                            lastSubSectionControl?.Layout(GetBounds(tempWidth, 0, Width - tempWidth, Header.ControlOneRowMaxHeight));
+                            lastSubSectionControl?.Layout(GetBounds(nextX, 0, Width - nextX, Header.ControlOneRowMaxHeight));
 
                             _lastSelectedSubSection = null;
                             _selectedProduct = lastSubSubsection?.Element;

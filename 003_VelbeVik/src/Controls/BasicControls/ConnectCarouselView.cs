@@ -187,8 +187,8 @@ namespace VelbeVik.Controls.BasicControls
                 // 400 and offset -150 give 150/100 = 1.5, which rounds to 2, and the sign limits
                 // it to +1 page. An offset of -40 gives 0.4, which rounds to 0, so the carousel
                 // snaps back.
-                var tempStep = (int) Math.Round(-lastScrollPosition / (Width / 4), MidpointRounding.AwayFromZero);
-                _position += Math.Abs(tempStep) > 1 ? Math.Sign(tempStep) : tempStep;
+                var step = (int) Math.Round(-lastScrollPosition / (Width / 4), MidpointRounding.AwayFromZero);
+                _position += Math.Abs(step) > 1 ? Math.Sign(step) : step;
 
                 // Item i ends up at (i - _position) * Width, so the current page sits at x = 0.
                 var rectangleXPosition = -_position * (int)Width;
