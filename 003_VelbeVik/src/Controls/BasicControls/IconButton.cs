@@ -127,10 +127,10 @@ namespace VelbeVik.Controls.BasicControls
 
 			if (Kind != TileButtonStyle.NoHoverBackground)
 			{
-				if (IsEnabled2 && IsPressed)
+				if (IsCommandEnabled && IsPressed)
 					canvas.Clear(Colors.SimplePressedColor().ToSKColor());
 				else
-					canvas.Clear(IsEnabled2 && IsHovered ? Colors.SimpleHoverColor().ToSKColor() : Color.Transparent.ToSKColor());
+					canvas.Clear(IsCommandEnabled && IsHovered ? Colors.SimpleHoverColor().ToSKColor() : Color.Transparent.ToSKColor());
 			}
 			// The background is still cleared when hidden or zero-sized, so no stale icon remains
 			// on the surface.
@@ -139,7 +139,7 @@ namespace VelbeVik.Controls.BasicControls
 			if(Width <= 0 || Height <= 0)
 				return;
 			// Hover is passed even when not enabled, unlike the background tint which requires
-			// IsEnabled2.
+			// IsCommandEnabled.
 			Icon?.DrawIcon(canvas, IconEnabled, null, IsHovered, IsAvailableOffline, IsUpdated);
 		}
 

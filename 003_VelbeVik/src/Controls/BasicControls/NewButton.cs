@@ -28,13 +28,13 @@ namespace VelbeVik.Controls.BasicControls
             set
             {
                 _disabledTextColor = value;
-                UpdateE();
+                UpdateTitleTextColor();
             }
         }
 
         public Color BackgroundFillColor { get; set; }
 
-        protected bool IsEnabled2 { get; private set; }
+        protected bool IsCommandEnabled { get; private set; }
 
         public DelegateCommand Command
         {
@@ -46,13 +46,13 @@ namespace VelbeVik.Controls.BasicControls
                 UpdateEnabledState(value, CommandParameter);
                 if (_command != null)
                 {
-                    _command.CanExecuteChanged -= CeC;
+                    _command.CanExecuteChanged -= OnCommandCanExecuteChanged;
                 }
 
                 _command = value;
                 if (_command != null)
                 {
-                    _command.CanExecuteChanged += CeC;
+                    _command.CanExecuteChanged += OnCommandCanExecuteChanged;
                 }
             }
         }
@@ -95,9 +95,9 @@ namespace VelbeVik.Controls.BasicControls
             }
         }
 
-        void UpdateE()
+        void UpdateTitleTextColor()
         {
-            if (IsEnabled2)
+            if (IsCommandEnabled)
             {
                 TitleLabel.TextColor = TextColor;
             }
@@ -120,25 +120,25 @@ namespace VelbeVik.Controls.BasicControls
             {
                 // With no command the button counts as disabled, but the label colour and redraw
                 // state are left untouched.
-                IsEnabled2 = false;
+                IsCommandEnabled = false;
                 return;
             }
             
             if (cmd.CanExecute(par))
             {
                 TitleLabel.TextColor = TextColor;
-                IsEnabled2 = true;
+                IsCommandEnabled = true;
                 MakeDirty();
             }
             else
             {
                 TitleLabel.TextColor = DisabledTextColor;
-                IsEnabled2 = false;
+                IsCommandEnabled = false;
                 MakeDirty();
             }
         }
 
-        public void CeC(object sender, EventArgs e)
+        public void OnCommandCanExecuteChanged(object sender, EventArgs e)
         {
             UpdateEnabledState(Command, CommandParameter);
         }

@@ -69,7 +69,7 @@ namespace VelbeVik.Controls.BasicControls
             set
             {
                 _disabledTextColor = value;
-                UpdateE();
+                UpdateTitleTextColor();
             }
         }
 
@@ -85,7 +85,7 @@ namespace VelbeVik.Controls.BasicControls
             }
         }
 
-        protected bool IsEnabled2 { get; private set; }
+        protected bool IsCommandEnabled { get; private set; }
 
         public DelegateCommand Command
         {
@@ -98,10 +98,10 @@ namespace VelbeVik.Controls.BasicControls
                 // Unhooks the old command so its CanExecuteChanged no longer drives this button's
                 // state.
                 if (_command != null)
-                    _command.CanExecuteChanged -= CeC;
+                    _command.CanExecuteChanged -= OnCommandCanExecuteChanged;
                 _command = value;
                 if (_command != null)
-                    _command.CanExecuteChanged += CeC;
+                    _command.CanExecuteChanged += OnCommandCanExecuteChanged;
             }
         }
 
@@ -194,9 +194,9 @@ namespace VelbeVik.Controls.BasicControls
             }
         }
 
-        private void UpdateE()
+        private void UpdateTitleTextColor()
         {
-            if (IsEnabled2)
+            if (IsCommandEnabled)
                 TitleLabel.TextColor = TextColor;
             else
                 TitleLabel.TextColor = DisabledTextColor != Color.Default ? DisabledTextColor : GetDisabledColor();
@@ -217,26 +217,26 @@ namespace VelbeVik.Controls.BasicControls
             // they are.
             if (cmd == null)
             {
-                IsEnabled2 = false;
+                IsCommandEnabled = false;
             }
             else if (cmd.CanExecute(par))
             {
                 TitleLabel.TextColor = TextColor;
-                IsEnabled2 = true;
+                IsCommandEnabled = true;
                 MakeDirty();
             }
             else
             {
                 // The getter falls back to GetDisabledColor while no explicit color has been set.
                 TitleLabel.TextColor = DisabledTextColor;
-                IsEnabled2 = false;
+                IsCommandEnabled = false;
                 MakeDirty();
             }
             // This is raised on every update, even when the state did not change.
-            EnabledChanged(IsEnabled2);
+            EnabledChanged(IsCommandEnabled);
         }
 
-        public void CeC(object sender, EventArgs e)
+        public void OnCommandCanExecuteChanged(object sender, EventArgs e)
         {
             UpdateEnabledState(Command, CommandParameter);
         }
@@ -382,7 +382,7 @@ namespace VelbeVik.Controls.BasicControls
                         case TileButtonStyle.WireFrame:
                             {
                                 //Draw background
-                                var paint = ((IsEnabled2)
+                                var paint = ((IsCommandEnabled)
                                     ? ((IsHovered)
                                         ? Colors.ControlsGrayColor()
                                         : Colors.GrayDark)

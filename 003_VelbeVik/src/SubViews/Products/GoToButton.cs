@@ -57,9 +57,9 @@ namespace VelbeVik.SubViews.Products
             // The canvas is cleared with a pressed or hover color, and pressed wins over hover.
             if (Kind != TileButtonStyle.NoHoverBackground)
             {
-                e.Surface.Canvas.Clear(IsEnabled2 && IsPressed
+                e.Surface.Canvas.Clear(IsCommandEnabled && IsPressed
                     ? Colors.SimplePressedColor().ToSKColor()
-                    : IsEnabled2 && IsHovered
+                    : IsCommandEnabled && IsHovered
                         ? Colors.SimpleHoverColor().ToSKColor()
                         : SKColors.Transparent);
             }
