@@ -24,7 +24,7 @@ namespace VelbeVik.Pages
 
             Children.Add(_interior);
 
-            BindingContextChanged += LayoutXBindingContextChanged;
+            BindingContextChanged += MainWindowFrameOnBindingContextChanged;
 
             // Starts hidden with no animation until the first progress event.
             _updatingProgressBar = new DashboardProgressBar {IsVisible = false};
@@ -49,7 +49,7 @@ namespace VelbeVik.Pages
         #endregion Fields
 
         #region Event Handling
-        private void LayoutXBindingContextChanged(object sender, System.EventArgs e)
+        private void MainWindowFrameOnBindingContextChanged(object sender, System.EventArgs e)
         {
             _context = BindingContext as DashboardPageViewModel;
             if (_context != null)
@@ -64,7 +64,7 @@ namespace VelbeVik.Pages
         {
             _interior.Cleanup();
 
-            BindingContextChanged -= LayoutXBindingContextChanged;
+            BindingContextChanged -= MainWindowFrameOnBindingContextChanged;
             // Re-reads BindingContext so the handler is removed from the object currently bound.
             _context = BindingContext as DashboardPageViewModel;
             if (_context == null)

@@ -169,10 +169,10 @@ namespace VelbeVik.Controls.SubSections
         {
             var splitPoints = new Collection<int>();
             var stack = new Stack<int>();
-            // Spl lists every rising split combination, flattened into one collection; reversing
+            // CollectSplitPoints lists every rising split combination, flattened into one collection; reversing
             // it and cutting it into groups of columnsCount - 1 turns it back into candidate
             // splits.
-            Spl(1, sizes, 0, columnsCount - 1, stack, splitPoints);
+            CollectSplitPoints(1, sizes, 0, columnsCount - 1, stack, splitPoints);
 
             int[] bestSplit = null;
             double[] columnHeights = new double[columnsCount];
@@ -242,7 +242,7 @@ namespace VelbeVik.Controls.SubSections
         /// Each split point runs from the previous point plus 1 up to the item count; each full set
         /// is added in stack order, newest first.
         /// </summary>
-        private static void Spl(int currentSplitIndex, IReadOnlyCollection<double> sizes, int currentColumn, int maxColumns, Stack<int> recurenceStack, Collection<int> result)
+        private static void CollectSplitPoints(int currentSplitIndex, IReadOnlyCollection<double> sizes, int currentColumn, int maxColumns, Stack<int> recurenceStack, Collection<int> result)
         {
             for (int index = currentSplitIndex; index <= sizes.Count; index++)
             {
@@ -250,7 +250,7 @@ namespace VelbeVik.Controls.SubSections
 
                 if (currentColumn < maxColumns - 1)
                 {
-                    Spl(index + 1, sizes, currentColumn + 1, maxColumns, recurenceStack, result);
+                    CollectSplitPoints(index + 1, sizes, currentColumn + 1, maxColumns, recurenceStack, result);
                 }
                 else
                 {
