@@ -71,7 +71,7 @@ namespace VelbeVik.Tests.App
                 root = Path.GetDirectoryName(root);
             }
             var key = new Regex(@"(?<!(==|!=)\s*|case\s+)\bNavigationTypeKey\.(\w+)\b(?!\s*(==|!=))");
-            return new[] { "003_VelbeVik/VelbeVik.csproj", "004_VelbeVik/VelbeVik.Android.csproj", "005_VelbeVikServices/VelbeVik.Services.csproj" }
+            return new[] { "VelbeVik/VelbeVik.csproj", "VelbeVik.Android/VelbeVik.Android.csproj", "VelbeVik.Services/VelbeVik.Services.csproj" }
                 .SelectMany(project => CompiledFiles(Path.Combine(root, project)))
                 .Where(file => !new[] { "NavigationTypeKey.cs", "NavigationViewFactory.cs", "Navigator.cs" }.Contains(Path.GetFileName(file)))
                 .SelectMany(File.ReadLines)
