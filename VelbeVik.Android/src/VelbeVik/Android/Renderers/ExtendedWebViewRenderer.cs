@@ -55,7 +55,7 @@ namespace VelbeVik.Android.Renderers
         private Task OnPageReadyToNavigateToUrlRequested(object sender, PageReadyToNavigateToUrlEventArgs args)
         {
             global::Android.Webkit.CookieManager.Instance.RemoveAllCookies(null);
-            var webView = Element as Xamarin.Forms.WebView;
+            var webView = Element;
 
             if (webView != null)
             {
