@@ -18,7 +18,7 @@ namespace VelbeVik.Services.Update.JobsSpecific
             using (var uow = _unitOfWorkFactory.Create())
             {
                 var value = new ClientSettingsRepository(uow).GetString(ClientSettingType.DocumentSnapshotVersion);
-                return int.TryParse(value, out var version) ? version : (int?)null;
+                return int.TryParse(value, out var version) ? version : null;
             }
         }
 

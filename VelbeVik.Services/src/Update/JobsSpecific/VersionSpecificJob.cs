@@ -54,7 +54,7 @@ namespace VelbeVik.Services.Update.JobsSpecific
             // An empty or missing setting yields null; any other text must parse as an int or this
             // throws.
             return string.IsNullOrEmpty(dataVersionIdAfterUpdateString) ?
-                                (int?)null :
+                                null :
                                 int.Parse(dataVersionIdAfterUpdateString);
         }
 
