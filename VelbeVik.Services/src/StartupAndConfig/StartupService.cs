@@ -35,7 +35,7 @@ namespace VelbeVik.Services.StartupAndConfig
                 using (var uow = _unitOfWorkFactory.Create())
                 {
                     // An empty Navigation table means a new install.
-                    isNewInstall = !((SQLiteConnection)uow.AsyncConnection.GetConnection()).Query<NavigationItem>("SELECT * FROM Navigation").Any();
+                    isNewInstall = !uow.AsyncConnection.GetConnection().Query<NavigationItem>("SELECT * FROM Navigation").Any();
                 }
 
                 // With the old schema, an empty table still flags first run but returns false, so
@@ -75,7 +75,7 @@ namespace VelbeVik.Services.StartupAndConfig
             using (var uow = _unitOfWorkFactory.Create())
             {
                 // The schema counts as current when Navigation has no ParentId column.
-                var parentIdColumn = ((SQLiteConnection)uow.AsyncConnection.GetConnection()).GetTableInfo("Navigation").FirstOrDefault(x => x.Name == "ParentId");
+                var parentIdColumn = uow.AsyncConnection.GetConnection().GetTableInfo("Navigation").FirstOrDefault(x => x.Name == "ParentId");
                 return parentIdColumn == null;
             }
         }

@@ -22,7 +22,7 @@ namespace VelbeVik.Services.StartupAndConfig
             string query = $"SELECT * FROM {TableInfoRetriever.GetTableName(typeof(TableSettings))} WHERE TableName = ?";
             // SingleOrDefault returns null for no row; TableName is the primary key, so more than
             // one cannot occur.
-            return ((SQLite.SQLiteConnection)AsyncConnection.GetConnection()).Query<TableSettings>(query, tableName).SingleOrDefault();
+            return AsyncConnection.GetConnection().Query<TableSettings>(query, tableName).SingleOrDefault();
         }
     }
 }
