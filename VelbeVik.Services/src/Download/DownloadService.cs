@@ -95,7 +95,7 @@ namespace VelbeVik.Services.Download
             var json = list.Where(p => p.Type == ParameterType.JsonBody).ToList();
             request.Content = json.Any()
                 ? new StringContent(JsonConvert.SerializeObject(json.ToDictionary(p => p.Name, p => p.Value)), Encoding.UTF8, "application/json")
-                : (HttpContent)new FormUrlEncodedContent(list.Where(p => p.Type == ParameterType.RequestBody).Select(p => new KeyValuePair<string, string>(p.Name, p.Value?.ToString())));
+                : new FormUrlEncodedContent(list.Where(p => p.Type == ParameterType.RequestBody).Select(p => new KeyValuePair<string, string>(p.Name, p.Value?.ToString())));
 
             using (var client = _httpClientFactory.GetHttpClient(await UserToken()))
             {

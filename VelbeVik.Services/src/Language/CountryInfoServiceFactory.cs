@@ -39,7 +39,7 @@ namespace VelbeVik.Services.Language
         {
             // A new instance is created on every call; the default business gets
             // CountryInfoService and every other business gets the Industry Automation one.
-            return _businessStreamService.IsCurrentBusinessDefault ? new CountryInfoService() : (ICountryInfoService) new IndustryAutomationCountryInfoService();
+            return _businessStreamService.IsCurrentBusinessDefault ? new CountryInfoService() : new IndustryAutomationCountryInfoService();
         }
     }
 }

@@ -20,7 +20,7 @@ namespace VelbeVik.Services.Mail
             _mailManager = mailManager;
             _popupManager = popupManager;
             // Format is chosen once at construction from the mail manager's HTML support.
-            _formatter = _mailManager.IsHtmlSupported ? (ITextFormatter)new HtmlTextFormatter() : new PlainTextFormatter();
+            _formatter = _mailManager.IsHtmlSupported ? new HtmlTextFormatter() : new PlainTextFormatter();
         }
 
         public async Task Compose(IMailComposerAdapter content)

@@ -75,7 +75,7 @@ namespace VelbeVik.Services.Search
             // Groups are sorted by type name, then the stable OrderByDescending moves the Product
             // group to the front while keeping the others in name order.
             return contentItems
-                .Where(c => businessStream != 0 ? (int?)c.BusinessStream == (int)businessStream : c.BusinessStream == null || c.BusinessStream == 0)
+                .Where(c => businessStream != 0 ? c.BusinessStream == (int)businessStream : c.BusinessStream == null || c.BusinessStream == 0)
                 .GroupBy(x => x.Type)
                 .OrderBy(x => x.Key.ToString())
                 .Select(g => new FullTextSearchResultGroup
