@@ -652,7 +652,7 @@ namespace VelbeVik.Navigator
             else
             {
                 newView = await _navigationViewFactory.GenerateViewWithDataFor(navigationHistoryElement.NavigationTypeKey,
-                                                                               navigationHistoryElement.NavigationElement ?? (object)navigationHistoryElement.ModelElement);
+                                                                               navigationHistoryElement.NavigationElement ?? navigationHistoryElement.ModelElement);
             }
 
             navigationHistoryElement.View = newView;
@@ -1398,7 +1398,7 @@ namespace VelbeVik.Navigator
                 var stickyHeaderView = (IStickyHeaderContainer)_currentNavigationHistoryElement.View;
                 var contentViewModel = stickyHeaderView.CurrentView.BindingContext as StickyHeaderViewModelBase;
                 var secondLevelType = navigationTypeKey == NavigationTypeKey.EquipmentRoot ? NavigationTypeKey.EquipmentGroupingList : NavigationTypeKey.AllOffersAtoZViewSecondLevel;
-                var secondLevelView = await _navigationViewFactory.GenerateViewWithDataFor(secondLevelType, contentViewModel?.GetNavigationElement() ?? (object)true);
+                var secondLevelView = await _navigationViewFactory.GenerateViewWithDataFor(secondLevelType, contentViewModel?.GetNavigationElement() ?? true);
                 await stickyHeaderView.SetContentView(secondLevelView, false);
                 StickyHeaderContainer = stickyHeaderView;
 
@@ -1444,7 +1444,7 @@ namespace VelbeVik.Navigator
                 var stickyHeaderView = (IStickyHeaderContainer)_currentNavigationHistoryElement.View;
                 const NavigationTypeKey viewTypeKey = NavigationTypeKey.UpdateContent;
                 var navigationElemnt = navigationElement;
-                var viewForNav = await _navigationViewFactory.GenerateViewWithDataFor(viewTypeKey, navigationParameter ?? (object)navigationElemnt);
+                var viewForNav = await _navigationViewFactory.GenerateViewWithDataFor(viewTypeKey, navigationParameter ?? navigationElemnt);
                 await stickyHeaderView.SetContentView(viewForNav, false);
                 StickyHeaderContainer = stickyHeaderView;
                 _enteredStickyHeader = true;

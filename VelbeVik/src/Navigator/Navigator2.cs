@@ -1092,7 +1092,7 @@ namespace VelbeVik.Navigator
                 var stickyHeaderContentViewKey = GetStickyHeaderContentViewKey(navigationTypeKey);
                 // The root's navigation element is passed on to the content, or true when it has
                 // none.
-                var content = await NavigationViewFactory.GenerateViewWithDataFor(stickyHeaderContentViewKey, (object)stickyHeaderViewModel?.GetNavigationElement() ?? true);
+                var content = await NavigationViewFactory.GenerateViewWithDataFor(stickyHeaderContentViewKey, stickyHeaderViewModel?.GetNavigationElement() ?? true);
                 await stickyHeaderView.SetContentView(content, false);
 
                 StickyHeaderContainer = stickyHeaderView;
@@ -2098,7 +2098,7 @@ namespace VelbeVik.Navigator
                 var stickyHeaderViewModel = stickyHeaderView.CurrentView.BindingContext as StickyHeaderViewModelBase;
                 // The root's navigation element is passed on to the news content, or true when it
                 // has none.
-                var content = await NavigationViewFactory.GenerateViewWithDataFor(NavigationTypeKey.NewsOverview, (object)stickyHeaderViewModel?.GetNavigationElement() ?? true);
+                var content = await NavigationViewFactory.GenerateViewWithDataFor(NavigationTypeKey.NewsOverview, stickyHeaderViewModel?.GetNavigationElement() ?? true);
                 await stickyHeaderView.SetContentView(content, false);
 
                 StickyHeaderContainer = stickyHeaderView;
@@ -2128,7 +2128,7 @@ namespace VelbeVik.Navigator
 
                 var stickyHeaderView = (IStickyHeaderContainer)CurrentNavigationHistoryElement.View;
                 var stickyHeaderViewModel = stickyHeaderView.CurrentView.BindingContext as StickyHeaderViewModelBase;
-                var content = await NavigationViewFactory.GenerateViewWithDataFor(NavigationTypeKey.NotificationsOverview, (object)stickyHeaderViewModel?.GetNavigationElement() ?? true);
+                var content = await NavigationViewFactory.GenerateViewWithDataFor(NavigationTypeKey.NotificationsOverview, stickyHeaderViewModel?.GetNavigationElement() ?? true);
                 await stickyHeaderView.SetContentView(content, false);
 
                 StickyHeaderContainer = stickyHeaderView;
@@ -2158,7 +2158,7 @@ namespace VelbeVik.Navigator
                 var stickyHeaderView = (IStickyHeaderContainer)CurrentNavigationHistoryElement.View;
                 var elemetIndex = CurrentNavigationHistoryElement.NavigationElement;
                 var stickyHeaderViewModel = stickyHeaderView.CurrentView.BindingContext as StickyHeaderViewModelBase;
-                var content = await NavigationViewFactory.GenerateViewWithDataFor(NavigationTypeKey.AdHocEventList, (object)stickyHeaderViewModel?.GetNavigationElement() ?? true);
+                var content = await NavigationViewFactory.GenerateViewWithDataFor(NavigationTypeKey.AdHocEventList, stickyHeaderViewModel?.GetNavigationElement() ?? true);
                 await stickyHeaderView.SetContentView(content, false);
 
                 StickyHeaderContainer = stickyHeaderView;
