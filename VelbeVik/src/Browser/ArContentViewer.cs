@@ -46,7 +46,7 @@ namespace VelbeVik.Browser
         protected override Size OnGoodLayout(double width, double height, bool shouldLayout, MeasureConstraint measureConstraint)
         {
             var yOffset = (height - AppConstants.ButtonSize) / 2.0;
-            var bw = (int)(AppConstants.ButtonSize * 4);
+            var bw = AppConstants.ButtonSize * 4;
             _openButton.Layout(GetBounds((width - bw) / 2.0, yOffset, bw, AppConstants.ButtonSize));
             return new Size(width, height);
         }

@@ -49,7 +49,7 @@ namespace VelbeVik.Pages.Browser
                 case MediaType.Ar:
                     return _fileSupportInfoService.CheckSupportForFile(MediaType) == SupportFileInfo.Supported
                         ? new ArFileBrowser(_context.FilePath)
-                        : (IOfflineBrowser)new ExternalBrowser(_context);
+                        : new ExternalBrowser(_context);
                 default:
                     return new ExternalBrowser(_context);
             }

@@ -39,7 +39,7 @@ namespace VelbeVik.Pages.Browser
             _downloadService = Resolver.Resolve<IDownloadService>();
             // The formatter follows the mail client's HTML support, so the shared body holds
             // either an HTML link or plain text.
-            _textFormatter = _mailManager.IsHtmlSupported ? (ITextFormatter)new HtmlTextFormatter() : new PlainTextFormatter();
+            _textFormatter = _mailManager.IsHtmlSupported ? new HtmlTextFormatter() : new PlainTextFormatter();
             Resolver.Resolve<IRateRequestService>().OnSleep();
             Resolver.Resolve<IUpdateAppRequestService>().OnSleep();
             // Closing the page from the back message runs the same cleanup as GoBackAsync, so

@@ -147,7 +147,7 @@ namespace VelbeVik.VmServices.Notification
 				inputDto.AppVersion = this._networkManager.GetVersion();
 				// Uid must parse as an int whenever a user is logged in; otherwise int.Parse
 				// throws and the whole registration is abandoned.
-				inputDto.UserId = !this._authenticationManager.IsUserLoggedIn ? (int?) null : int.Parse(this._authenticationManager.Uid);
+				inputDto.UserId = !this._authenticationManager.IsUserLoggedIn ? null : int.Parse(this._authenticationManager.Uid);
 				// Blank tokens are sent as null.
 				inputDto.PushToken = string.IsNullOrWhiteSpace(pushNotificationToken) ? null : pushNotificationToken;
 				inputDto.NotificationProvider = pushNotificationProvider;
