@@ -329,7 +329,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
                 var isVisible = context.UpdateSize == null;
                 _refreshDownloadSizeButton.IsVisible = isVisible;
                 _refreshDownloadSizeButton.IsEnabled = isVisible;
-                // The cast is only reached when UpdateSize has a value; the ternary guards it.
+                // UpdateSize.Value is only read when UpdateSize has a value; the ternary guards it.
                 _downloadSizeTextLabel.Text = (isVisible ? string.Empty : SizeUtils.ConvertSize(context.UpdateSize.Value));
 
                 // Download size check complete, disable activity indicator.
