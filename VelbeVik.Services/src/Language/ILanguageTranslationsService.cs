@@ -16,9 +16,9 @@ namespace VelbeVik.Services.Language
         string TranslatePlural(string key, int n);
 
         /// <summary>
-        /// Takes any number of counts for keys that contain several plural forms.
+        /// Fills an already translated pattern with any number of counts, for texts that contain several plural forms.
         /// </summary>
-        string TranslatePlural2(string key, params int[] numbers);
+        string FormatPlural(string pattern, params int[] numbers);
 
         /// <summary>
         /// With no unit of work passed, the parameter defaults to null.

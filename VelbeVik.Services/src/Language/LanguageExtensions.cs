@@ -59,7 +59,7 @@ namespace VelbeVik.Services.Language
         {
             // The key is translated first, and the translated text is passed as the plural
             // pattern.
-            return LanguageTranslationsService.TranslatePlural2(key.Localize(), numbers);
+            return LanguageTranslationsService.FormatPlural(key.Localize(), numbers);
         }
 
         public static string RemoveSoftHyphens(this string input)

@@ -34,22 +34,22 @@ namespace VelbeVik.Services.Language
 
         public string TranslatePlural(string key, int n)
         {
-            return TranslatePlural2(Translate(key), n);
+            return FormatPlural(Translate(key), n);
         }
 
         /// <summary>
         /// The pattern is already translated; the counts fill its {0}, {1}… A pattern that does not
         /// take them is given back as it is.
         /// </summary>
-        public string TranslatePlural2(string key, params int[] numbers)
+        public string FormatPlural(string pattern, params int[] numbers)
         {
             try
             {
-                return string.Format(CultureInfo.CurrentCulture, key, numbers.Cast<object>().ToArray());
+                return string.Format(CultureInfo.CurrentCulture, pattern, numbers.Cast<object>().ToArray());
             }
             catch (FormatException)
             {
-                return key;
+                return pattern;
             }
         }
 
