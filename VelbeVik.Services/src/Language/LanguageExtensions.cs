@@ -50,12 +50,12 @@ namespace VelbeVik.Services.Language
             return LanguageTranslationsService.Translate(key);
         }
         /// <summary>
-        /// Localizes plural2.
+        /// Localizes the key and fills the translated pattern with the numbers.
         /// </summary>
         /// <param name="key">The key.</param>
         /// <param name="numbers">The numbers.</param>
         /// <returns></returns>
-        public static string LocalizePlural2(this string key, params int[] numbers)
+        public static string LocalizePlural(this string key, params int[] numbers)
         {
             // The key is translated first, and the translated text is passed as the plural
             // pattern.

@@ -130,7 +130,7 @@ namespace VelbeVik.Services.Lifecycle
             var yearHalfSnd = GetYearHalf(endDate);
 
             return string.Format("LifecycleManagement_History_{0}", theNewestGroup.Key)
-                .LocalizePlural2(new[] { startDate.Year, yearHalfFst, endDate.Year, yearHalfSnd });
+                .LocalizePlural(new[] { startDate.Year, yearHalfFst, endDate.Year, yearHalfSnd });
         }
 
         /// <summary>

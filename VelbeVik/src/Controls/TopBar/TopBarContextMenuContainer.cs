@@ -49,7 +49,7 @@ namespace VelbeVik.Controls.TopBar
         /// Localized with plural rules from the current count, so the text must be rebuilt whenever
         /// the count changes.
         /// </summary>
-        private string DefaultSelectedLabelText => VelbeVik.Services.Language.LanguageExtensions.LocalizePlural2("TopBarContextMenu_SelectedCount", _selectedCount);
+        private string DefaultSelectedLabelText => VelbeVik.Services.Language.LanguageExtensions.LocalizePlural("TopBarContextMenu_SelectedCount", _selectedCount);
 
         public void SelectActions(IEnumerable<MenuAction> actions)
         {

@@ -34,7 +34,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
         public LifecycleListHeader()
         {
             TitleLabel.FontSize2 = FontStyleProvider.FSStandardSingleLine;
-            TitleLabel.Text = "LifecycleManagement_ResultCount".LocalizePlural2(0);
+            TitleLabel.Text = "LifecycleManagement_ResultCount".LocalizePlural(0);
             TitleLabel.IsVisible = false;
 
             _tableHeaders = new List<ExtendedLabel>();
@@ -100,7 +100,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
                 // The count stays hidden until the first busy change, so the initial zero text is
                 // not shown before a search has run.
                 TitleLabel.IsVisible = true;
-                TitleLabel.Text = "LifecycleManagement_ResultCount".LocalizePlural2(viewModel.ResultsCount);
+                TitleLabel.Text = "LifecycleManagement_ResultCount".LocalizePlural(viewModel.ResultsCount);
             });
 
             var timePeriods = viewModel.TimePeriods.ToList();

@@ -218,7 +218,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
             }
 
             int yearHalf = GetYearHalf(startDate);
-            return localizationCode.LocalizePlural2(new[] { startDate.Year, yearHalf });
+            return localizationCode.LocalizePlural(new[] { startDate.Year, yearHalf });
         }
         
         public override void Draw(object sender, SKPaintSurfaceEventArgs e)

@@ -1071,7 +1071,7 @@ namespace VelbeVik.SubViews.Portfolios
                         return;
 
                     if (!await PopupManager.DisplayAlert("Settings_About_Text_ColoredAppName".Localize(),
-                        "MySelection_ConfirmDuplicatedContent_Message".LocalizePlural2(count),
+                        "MySelection_ConfirmDuplicatedContent_Message".LocalizePlural(count),
                         "MySelection_ConfirmDuplicatedContent_Yes".Localize(),
                         "MySelection_ConfirmDuplicatedContent_No".Localize()))
                     {

@@ -109,7 +109,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
         /// products" while it is still loading.
         /// </summary>
         public bool NoProducts => AreProductsInitialized && !SubProductItems.Any();
-        public string TotalCountText => "SubProduct_ResultsCountLabel".LocalizePlural2(TotalCount);
+        public string TotalCountText => "SubProduct_ResultsCountLabel".LocalizePlural(TotalCount);
 
         private bool AreProductsInitialized { get; set; }
         private int TotalCount
