@@ -74,16 +74,16 @@ namespace VelbeVik.Services.Document
 		{
 			// Builds a localization key, e.g. "Reference Case Study" becomes
 			// "DocumentCategory_CaseStudies" and "Brochure" becomes "DocumentCategory_Brochures".
-			var temp = input.Replace(" ", "");
+			var categoryName = input.Replace(" ", "");
 			// Necessary parts to localize category names from Xml data file
-			if (temp == "Movie")
-				temp = "Videos";
-			else if (temp == "ReferenceCaseStudy")
-				temp = "CaseStudies";
+			if (categoryName == "Movie")
+				categoryName = "Videos";
+			else if (categoryName == "ReferenceCaseStudy")
+				categoryName = "CaseStudies";
 
-			if (temp == "Brochure" || temp == "Catalogue")
-				temp = temp + "s";
-			return "DocumentCategory_" + temp;
+			if (categoryName == "Brochure" || categoryName == "Catalogue")
+				categoryName = categoryName + "s";
+			return "DocumentCategory_" + categoryName;
 		}
 
 		public static DocumentCategory ConvertDocumentCategory(string documentKind)
