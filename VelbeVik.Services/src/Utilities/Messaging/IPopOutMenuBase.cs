@@ -15,7 +15,7 @@ namespace VelbeVik.Services.Utilities.Messaging
         /// <summary>
         /// Fades over 250 milliseconds unless a length is given.
         /// </summary>
-        Task<bool> FadeTo2(double opacity, uint length = 250u, Easing easing = null);
+        Task<bool> FadeTo(double opacity, uint length = 250u, Easing easing = null);
 
         SizeRequest Measure(double widthConstraint, double heightConstraint, MeasureFlags flags = MeasureFlags.None);
     }

@@ -18,7 +18,7 @@ namespace VelbeVik.Controls.PopoutMenu.InflationStrategies
             public async Task Execute(IPopOutMenuBase menu, Rectangle parentViewRect, Point hintPoint)
             {
                 // Input stays blocked until the fade-in has finished.
-                await menu.FadeTo2(1, 150, Easing.CubicInOut);
+                await menu.FadeTo(1, 150, Easing.CubicInOut);
                 menu.InputTransparent = false;
             }
 

@@ -15,7 +15,7 @@ namespace VelbeVik.Controls.PopOutMenu.InflationStrategies
 	{
 		public async Task Execute(IPopOutMenuBase menu, Rectangle parentViewRect, Point hintPoint)
 		{
-			await menu.FadeTo2(1.0, 250, Easing.CubicInOut);
+			await menu.FadeTo(1.0, 250, Easing.CubicInOut);
 			menu.InputTransparent = false;
 		}
 

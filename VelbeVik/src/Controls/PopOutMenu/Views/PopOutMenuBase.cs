@@ -23,7 +23,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
         /// </summary>
         protected override bool IsDrawable => false;
 
-        public Task<bool> FadeTo2(double opacity, uint length = 250, Easing easing = null)
+        Task<bool> IPopOutMenuBase.FadeTo(double opacity, uint length, Easing easing)
         {
             return this.FadeTo(opacity, length, easing);
         }
