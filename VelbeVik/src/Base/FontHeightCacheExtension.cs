@@ -19,7 +19,7 @@ namespace VelbeVik.Base
 
         public static double GetFontHeight(this ExtendedLabel label)
         {
-            var key = new Tuple<FontStyle, FontAttributes>(label.FontSize2(), label.FontAttributes);
+            var key = new Tuple<FontStyle, FontAttributes>(label.FontStyle(), label.FontAttributes);
             if (FontHeightCache.ContainsKey(key))
                 return FontHeightCache[key];
 

@@ -28,19 +28,19 @@ namespace VelbeVik.Controls
         {
             IndustryLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSTileSubtitle,
+                FontStyle = FontStyleProvider.FSTileSubtitle,
                 LineBreakMode = LineBreakMode.WordWrap
             };
             Children.Add(IndustryLabel);
 
             DateLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSTileSubtitle,
+                FontStyle = FontStyleProvider.FSTileSubtitle,
                 LineBreakMode = LineBreakMode.TailTruncation
             };
             Children.Add(DateLabel);
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             TitleLabel.Ellipsis = EllipsisMode.MultiLineEllipsis;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
         }

@@ -40,11 +40,11 @@ namespace VelbeVik.Controls
             _icon = SvgImageProvider.ErrorIconSource;
 
             TitleLabel.Text = "ErrorPage_Title".Localize();
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBoldSingleLine;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBoldSingleLine;
 
             _descriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "ErrorPage_Description".Localize()
             };
             Children.Add(_descriptionLabel);

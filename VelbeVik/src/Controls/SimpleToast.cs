@@ -18,7 +18,7 @@ namespace VelbeVik.Controls
         private readonly SimpleAbsolute layout;
         private readonly ExtendedLabel textContent;
 
-        private Func<FontStyle> _fontSize2;
+        private Func<FontStyle> _fontStyle;
         private Color _backColor = Color.Red;
         private Color _textColor = Color.White;
         private string _text;
@@ -35,15 +35,15 @@ namespace VelbeVik.Controls
             }
         }
 
-        public Func<FontStyle> FontSize2
+        public Func<FontStyle> FontStyle
         {
-            get => _fontSize2;
+            get => _fontStyle;
             set
             {
-                if (_fontSize2 != value)
+                if (_fontStyle != value)
                 {
-                    _fontSize2 = value;
-                    textContent.FontSize2 = _fontSize2;
+                    _fontStyle = value;
+                    textContent.FontStyle = _fontStyle;
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace VelbeVik.Controls
                 BackColor = backColor,
                 TextColor = textColor,
                 Text = message,
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 Parent = parent,
                 Opacity = 0
             };

@@ -132,7 +132,7 @@ namespace VelbeVik.Pages
             _returnToSalesMode = new TileButton2()
             {
                 Text = "Touch_Return_To_Sales_Mode".Localize(),
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 Kind = TileButton2.TileButtonStyle.ReturnToSalesMode,
             };
 

@@ -38,7 +38,7 @@ namespace VelbeVik.Base.HierarchyFilter
 			_titleLabel = new ExtendedLabel
 			{
 				Text = "DocumentationSection_Categories".Localize(),
-				FontSize2 = FontStyleProvider.FSHeader,
+				FontStyle = FontStyleProvider.FSHeader,
 			};
 			Children.Add(_titleLabel);
 

@@ -43,7 +43,7 @@ namespace VelbeVik.Base.HierarchyFilter
 			{
 				HorizontalTextAlignment = TextAlignment.Start,
 				TextColor = Colors.BaseTextColor(),
-				FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+				FontStyle = FontStyleProvider.FSListViewItemSubtitle,
 				AutomationId = "HierarchyItemButton_TitleLabel",
 			};
 			Children.Add(_titleLabel);

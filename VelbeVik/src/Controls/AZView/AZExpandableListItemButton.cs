@@ -36,7 +36,7 @@ namespace VelbeVik.Controls.AZView
         {
             ShowBottomLine = true;
             _titleLabel = new ExtendedLabel();
-            _titleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            _titleLabel.FontStyle = FontStyleProvider.FSHeader;
             _titleLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
             _titleLabel.BackgroundColor = Color.Transparent;
             _titleLabel.TextColor = Colors.BaseTextColor();

@@ -34,12 +34,12 @@ namespace VelbeVik.Controls.AZView
     
 
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSLarger;
+            TitleLabel.FontStyle = FontStyleProvider.FSLarger;
             SubtitleLabel = new ExtendedLabel
             {
                 Text = string.Empty,
 
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             Children.Add(SubtitleLabel);
 

@@ -19,7 +19,7 @@ namespace VelbeVik.Controls.AZView
 
         public AZViewCellHeaderButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             TitleLabel.VerticalOptions = LayoutOptions.Center;
 
             this.BackgroundColor = Colors.BackgroundColor();

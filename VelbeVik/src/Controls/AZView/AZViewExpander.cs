@@ -32,7 +32,7 @@ namespace VelbeVik.Controls.AZView
         public AZViewExpander()
         {
             _titleLabel = new ExtendedLabel();
-            _titleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            _titleLabel.FontStyle = FontStyleProvider.FSHeader;
             _titleLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
             _titleLabel.BackgroundColor = Color.Transparent;
             _titleLabel.TextColor = Colors.BaseTextColor();

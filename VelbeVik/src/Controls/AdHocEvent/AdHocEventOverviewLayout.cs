@@ -45,7 +45,7 @@ namespace VelbeVik.Controls.AdHocEvent
             Children.Add(_titleBar);
             _description = new ExtendedLabel()
             {
-                FontSize2 = FSCarouselStandardText,
+                FontStyle = FSCarouselStandardText,
                 BackgroundColor = Colors.BackgroundColor(),
                 AutomationId = "AdHocEventDescriptionLabel"
             };
@@ -203,13 +203,13 @@ namespace VelbeVik.Controls.AdHocEvent
         public CalendarInfoSection()
         {
             BackgroundColor = Colors.ControlsBackgroundColor();
-            TitleLabel.FontSize2 = FSSubTitle;
+            TitleLabel.FontStyle = FSSubTitle;
             _addToCalendarButton = new TileButton2()
             {
                 Kind = TileButton2.TileButtonStyle.Engage,
                 Ellipsis = EllipsisMode.MultiLineClip,
                 TranslationKey = "AdHoc_AddToCalendar",
-                FontSize2 = FSHeader
+                FontStyle = FSHeader
             };
             _calendarImage = new IconButton()
             {

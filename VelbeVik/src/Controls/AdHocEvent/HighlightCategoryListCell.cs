@@ -45,7 +45,7 @@ namespace VelbeVik.Controls.AdHocEvent
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FSLarger
+                FontStyle = FSLarger
             };
             Children.Add(_titleLabel);
         }

@@ -47,14 +47,14 @@ namespace VelbeVik.Controls.AdHocEvent
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FSLarger
+                FontStyle = FSLarger
             };
             Children.Add(_titleLabel);
             _textLabel = new ExtendedLabel()
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FSStandard
+                FontStyle = FSStandard
             };
             Children.Add(_textLabel);
             _readButton = new GoToButton()

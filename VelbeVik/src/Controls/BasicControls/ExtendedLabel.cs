@@ -17,7 +17,7 @@ namespace VelbeVik.Controls.BasicControls
     /// </summary>
     public class ExtendedLabel : Label
     {
-        Func<FontStyle> _fontSize2;
+        Func<FontStyle> _fontStyle;
         public double FontCorrectionFactor;
 
         string _translationKey;
@@ -56,17 +56,17 @@ namespace VelbeVik.Controls.BasicControls
             set => _isSelectable = value;
         }
 
-        public Func<FontStyle> FontSize2
+        public Func<FontStyle> FontStyle
         {
-            get => _fontSize2;
+            get => _fontStyle;
             // Setting the function calls it at once, so it must not be null unless the previous
             // value was also null.
             set
             {
-                if (_fontSize2 != value)
+                if (_fontStyle != value)
                 {
-                    _fontSize2 = value;
-                    FontSize = _fontSize2().Size;
+                    _fontStyle = value;
+                    FontSize = _fontStyle().Size;
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace VelbeVik.Controls.BasicControls
         }
 
         /// <summary>
-        /// Empty or whitespace text measures as zero. Otherwise FontSize2 is required and the font
+        /// Empty or whitespace text measures as zero. Otherwise FontStyle is required and the font
         /// size is refreshed from it before measuring.
         /// </summary>
         internal Size MeasureText(double width, double height = double.PositiveInfinity)
@@ -168,18 +168,18 @@ namespace VelbeVik.Controls.BasicControls
                 return new Size(0, 0);
             }
 
-            if (_fontSize2 == null)
+            if (_fontStyle == null)
             {
-                throw new ArgumentException("FontSize2 is missing");
+                throw new ArgumentException("FontStyle is missing");
             }
 
-            FontSize = _fontSize2().Size;
+            FontSize = _fontStyle().Size;
 
             var textSize = Measure(width, height);
 
             if (Device.RuntimePlatform == Device.UWP)
             {
-                var fontStyle = _fontSize2();
+                var fontStyle = _fontStyle();
 
                 double missingHeight;
                 // On UWP, the gap between interline and font size is trimmed from the measured

@@ -50,18 +50,18 @@ namespace VelbeVik.Controls.BasicControls
                 return new Size(0, 0);
             }
 
-            if (FontSize2 == null)
+            if (FontStyle == null)
             {
-                throw new System.ArgumentException("FontSize2 is missing");
+                throw new System.ArgumentException("FontStyle is missing");
             }
 
-            FontSize = FontSize2().Size;
+            FontSize = FontStyle().Size;
 
             var textSize = Measure(width, height);
 
             if (Device.RuntimePlatform == Device.UWP)
             {
-                var fontStyle = FontSize2();
+                var fontStyle = FontStyle();
 
                 double missingHeight;
                 if (textSize.Request.Height > fontStyle.Interline - fontStyle.Size / 4 + 2)

@@ -31,7 +31,7 @@ namespace VelbeVik.Controls.BasicControls
             _image = new FocalImageButton { ScalingMode = ScalingModeKind.Fit };          
             _leftButton = new IconButton { Icon = SvgImageProvider.LeftArrowIcon, Command = new DelegateCommand(Previous) };
             _rightButton = new IconButton { Icon = SvgImageProvider.RightArrowIcon, Command = new DelegateCommand(Next) };
-            _counterLabel = new ExtendedLabel { FontSize2 = FontStyleProvider.FSStandardSingleLine, TextColor = Colors.BaseTextColor() };
+            _counterLabel = new ExtendedLabel { FontStyle = FontStyleProvider.FSStandardSingleLine, TextColor = Colors.BaseTextColor() };
 
             Children.Add(_image);
             Children.Add(_leftButton);

@@ -28,9 +28,9 @@ namespace VelbeVik.Controls.BasicControls
             Children.Add(_entry);
         }
 
-        public Func<FontStyle> FontSize2 {
-            get { return TitleLabel.FontSize2; }
-            set { TitleLabel.FontSize2 = value; }
+        public Func<FontStyle> FontStyle {
+            get { return TitleLabel.FontStyle; }
+            set { TitleLabel.FontStyle = value; }
         }
 
         public Keyboard Keyboard {

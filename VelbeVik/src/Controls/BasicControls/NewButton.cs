@@ -79,10 +79,10 @@ namespace VelbeVik.Controls.BasicControls
         /// </summary>
         public Func<bool> IsSelected { get; set; } = () => false;
         public EllipsisMode Ellipsis { get { return TitleLabel.Ellipsis; } set { TitleLabel.Ellipsis = value; } }
-        public Func<FontStyle> FontSize2
+        public Func<FontStyle> FontStyle
         {
-            get { return TitleLabel.FontSize2; }
-            set { TitleLabel.FontSize2 = value; }
+            get { return TitleLabel.FontStyle; }
+            set { TitleLabel.FontStyle = value; }
         }
 
         public object CommandParameter

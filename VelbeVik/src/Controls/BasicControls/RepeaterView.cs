@@ -46,10 +46,10 @@ namespace VelbeVik.Controls.BasicControls
 			}
 		}
 
-		public Func<FontStyle> FontSize2
+		public Func<FontStyle> FontStyle
 		{
-			get => TitleLabel.FontSize2;
-			set => TitleLabel.FontSize2 = value;
+			get => TitleLabel.FontStyle;
+			set => TitleLabel.FontStyle = value;
 		}
 
 		public DataTemplate ItemTemplate

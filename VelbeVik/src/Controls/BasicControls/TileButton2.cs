@@ -40,7 +40,7 @@ namespace VelbeVik.Controls.BasicControls
             // derives one from Kind.
             _disabledTextColor = Color.Default;
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             Kind = TileButtonStyle.None;
 
@@ -125,10 +125,10 @@ namespace VelbeVik.Controls.BasicControls
             set { TitleLabel.Ellipsis = value; }
         }
 
-        public new Func<FontStyle> FontSize2
+        public new Func<FontStyle> FontStyle
         {
-            get { return TitleLabel.FontSize2; }
-            set { TitleLabel.FontSize2 = value; }
+            get { return TitleLabel.FontStyle; }
+            set { TitleLabel.FontStyle = value; }
         }
 
         public TextAlignment VerticalTextAlignment

@@ -33,7 +33,7 @@ namespace VelbeVik.Controls.Buttons
         {
             TitleLabel.VerticalTextAlignment = TextAlignment.Center;
             TitleLabel.Ellipsis = EllipsisMode.MultiLineClip;
-            TitleLabel.FontSize2 = Utilities.FontStyleProvider.FSMyProfileSubTitle1;
+            TitleLabel.FontStyle = Utilities.FontStyleProvider.FSMyProfileSubTitle1;
 
             _buttons = new List<SelectableTileButton>();
         }

@@ -20,7 +20,7 @@ namespace VelbeVik.Controls.Buttons
 
     public DashboardContactInfoButton()
     {
-      TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+      TitleLabel.FontStyle = FontStyleProvider.FSHeader;
 
       _infoButton = new ContactInfoButton();
       Children.Add(_infoButton);

@@ -26,7 +26,7 @@ namespace VelbeVik.Controls.Buttons
       TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
       TitleLabel.LineBreakMode = LineBreakMode.CharacterWrap;
 
-      TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+      TitleLabel.FontStyle = FontStyleProvider.FSStandard;
     }
 
     public bool LabelsVisible { get; set; }

@@ -25,8 +25,8 @@ namespace VelbeVik.Controls.Buttons
 
     public HamburgerMenuButton()
     {
-      SubtitleLabel.FontSize2 = FontStyleProvider.FSMenuSubItem;
-      TitleLabel.FontSize2 = FontStyleProvider.FSMenuItem;
+      SubtitleLabel.FontStyle = FontStyleProvider.FSMenuSubItem;
+      TitleLabel.FontStyle = FontStyleProvider.FSMenuItem;
 
       TitleLabel.Justify = true;
     }

@@ -31,7 +31,7 @@ namespace VelbeVik.Controls.Buttons
             _labels = texts.Select(text => new ExtendedLabel
             {
                 Text = text,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 HorizontalTextAlignment = IsRightToLeft ? TextAlignment.End : TextAlignment.Start
             }).ToList();
 
@@ -49,7 +49,7 @@ namespace VelbeVik.Controls.Buttons
             foreach (var label in _labels)
             {
                 Children.Add(label);
-                label.FontSize2 = FontStyleProvider.FSStandard;
+                label.FontStyle = FontStyleProvider.FSStandard;
             }
         }
 

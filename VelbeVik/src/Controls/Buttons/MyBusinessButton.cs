@@ -17,7 +17,7 @@ namespace VelbeVik.Controls.Buttons
   {
     public MyBusinessButton()
     {
-      TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+      TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
       TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
     }
 

@@ -25,14 +25,14 @@ namespace VelbeVik.Controls.Buttons
 
       _titleLabel = new ExtendedLabel
       {
-        FontSize2 = FontStyleProvider.FSTileTitle,
+        FontStyle = FontStyleProvider.FSTileTitle,
         Ellipsis = Other.EllipsisMode.MultiLineClip
       };
       Children.Add(_titleLabel);
 
       _descriptionLabel = new ExtendedLabel
       {
-        FontSize2 = FontStyleProvider.FSTileSubtitle,
+        FontStyle = FontStyleProvider.FSTileSubtitle,
         Ellipsis = Other.EllipsisMode.MultiLineClip
       };
       Children.Add(_descriptionLabel);

@@ -12,7 +12,7 @@ namespace VelbeVik.Controls.Buttons
   {
     public ProductHeaderButton()
     {
-      TitleLabel.FontSize2 = FontStyleProvider.FSIconBold;
+      TitleLabel.FontStyle = FontStyleProvider.FSIconBold;
     }
 
     public ImageProxy IconSource { get; set; }

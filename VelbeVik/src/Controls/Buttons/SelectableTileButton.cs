@@ -31,7 +31,7 @@ namespace VelbeVik.Controls.Buttons
       Text = option.Item2.Localize();
       CommandParameter = option.Item1;
       Command = new DelegateCommand<string>(SelectionChanged);
-      FontSize2 = FontStyleProvider.FSStandard;
+      FontStyle = FontStyleProvider.FSStandard;
       AutomationId = option.Item1;
     }
 

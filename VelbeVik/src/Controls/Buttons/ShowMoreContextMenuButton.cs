@@ -35,7 +35,7 @@ namespace VelbeVik.Controls.Buttons
             BackgroundColor = Colors.SideListBackgroundColor();
             HasSeparator = true;
             TitleLabel.Bold = true;
-            TitleLabel.FontSize2 = FontStyleProvider.FSContextMenuItem;
+            TitleLabel.FontStyle = FontStyleProvider.FSContextMenuItem;
             TitleLabel.Ellipsis = Other.EllipsisMode.MultiLineClip;
             Kind = TileButtonStyle.SimpleHover;
             this.Clicked += OnClicked;

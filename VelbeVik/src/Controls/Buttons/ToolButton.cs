@@ -20,13 +20,13 @@ namespace VelbeVik.Controls.Buttons
 
         public ToolButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
 
 
             _subtitleLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 HorizontalTextAlignment = TextAlignment.Start
             };
 

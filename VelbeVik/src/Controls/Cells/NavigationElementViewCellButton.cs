@@ -23,7 +23,7 @@ namespace VelbeVik.Controls.Cells
 
         public NavigationElementViewCellButton()
         {
-            TitleLabel.FontSize2 = Utilities.FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = Utilities.FontStyleProvider.FSHeader;
 
             Command = new DelegateCommand(() =>
             {
@@ -39,7 +39,7 @@ namespace VelbeVik.Controls.Cells
             {
                 Text = string.Empty,
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = Utilities.FontStyleProvider.FSHeader
+                FontStyle = Utilities.FontStyleProvider.FSHeader
             };
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             Children.Add(SubtitleLabel);

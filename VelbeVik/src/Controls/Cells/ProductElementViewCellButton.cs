@@ -16,8 +16,8 @@ namespace VelbeVik.Controls.Cells
         public ProductElementViewCellButton()
         {
             Image.ScalingMode = ScalingModeKind.Fit;
-            TitleLabel.FontSize2 = Utilities.FontStyleProvider.FSTileTitle;
-            SubtitleLabel.FontSize2 = Utilities.FontStyleProvider.FSTileSubtitle;
+            TitleLabel.FontStyle = Utilities.FontStyleProvider.FSTileTitle;
+            SubtitleLabel.FontStyle = Utilities.FontStyleProvider.FSTileSubtitle;
         }
 
         protected override Xamarin.Forms.Size OnGoodLayout(double width, double height, bool shouldLayout, Utilities.Layout.MeasureConstraint measureConstraint)

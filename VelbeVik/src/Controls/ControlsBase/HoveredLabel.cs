@@ -41,7 +41,7 @@ namespace VelbeVik.Controls.ControlsBase
             _extendedLabel = new ExtendedLabel()
             {               
                 Text = labelText, 
-                FontSize2 = fontSize
+                FontStyle = fontSize
             };
 
             Children.Add(_extendedLabel);

@@ -13,7 +13,7 @@ namespace VelbeVik.Controls.ControlsBase
         public RoundFramedLabel()
         {
             _frameColor = Colors.ControlsGrayColor().ToSKColor();
-            TitleLabel.FontSize2 = FontStyleProvider.FSDocumentsStatus;
+            TitleLabel.FontStyle = FontStyleProvider.FSDocumentsStatus;
         }
 
         protected override bool IsDrawable => true;

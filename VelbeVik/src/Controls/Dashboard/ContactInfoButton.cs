@@ -140,11 +140,11 @@ namespace VelbeVik.Controls.Dashboard
             _header = new ExtendedLabel
             {
                 FontAttributes = FontAttributes.Bold,
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             _text = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Ellipsis = EllipsisMode.MultiLineClip
             };

@@ -52,9 +52,9 @@ namespace VelbeVik.Controls.Dashboard
             _countryName = new ExtendedLabel();
             _navigator = Resolver.Resolve<INavigator>();
 
-            _startDate.FontSize2 = FontStyleProvider.FSTileSubtitle;
-            _title.FontSize2 = FontStyleProvider.FSTileSubtitle;
-            _countryName.FontSize2 = FontStyleProvider.FSTileSubtitle;
+            _startDate.FontStyle = FontStyleProvider.FSTileSubtitle;
+            _title.FontStyle = FontStyleProvider.FSTileSubtitle;
+            _countryName.FontStyle = FontStyleProvider.FSTileSubtitle;
 
             Spacing = AppConstants.StandardSpace;
             _icon = new IconButton()

@@ -29,7 +29,7 @@ namespace VelbeVik.Controls.Dashboard
         public DashboardNewProductButton()
         {
             _httpClientFactory = Resolver.Resolve<IHttpClientFactory>();
-            TitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
             TitleLabel.Ellipsis = EllipsisMode.MultiLineEllipsis;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             BackgroundColor = Colors.BackgroundColor();

@@ -34,7 +34,7 @@ namespace VelbeVik.Controls.Dashboard
                 Icon = SvgImageProvider.ShowMoreIconSource,
                 BackgroundColor = Color.Transparent,
                 Text = "Show_More".Localize(),
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 TextColor = Colors.GrayTextColor(),
                 Kind = TileButton2.TileButtonStyle.None
             };
@@ -71,7 +71,7 @@ namespace VelbeVik.Controls.Dashboard
         private void Initialize()
         {
             Text = "Dashboard_News_Title".Localize();
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             BackgroundColor = Colors.DashboardBackgroundColor();
         }
 

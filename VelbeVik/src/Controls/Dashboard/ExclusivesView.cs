@@ -33,7 +33,7 @@ namespace VelbeVik.Controls.Dashboard
         {
             _buttons = new List<ExclusiveButton>();
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
 
             _moreElementsInfoView = new MoreElementsInfoView
             {

@@ -28,7 +28,7 @@ namespace VelbeVik.Controls.Dashboard
         {
             Text = title;
             _buttons = new List<DashboardGenericEventButton>();
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
         }
 
         public GoToButton MoreElements { get; set; }

@@ -21,7 +21,7 @@ namespace VelbeVik.Controls.Dashboard
         public ShortcutsButton() : base()
         {
             BackgroundColor = Colors.BackgroundColor();
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.Ellipsis = EllipsisMode.MultiLineClip;
             TitleLabel.MaxLines = 2;
 

@@ -27,7 +27,7 @@ namespace VelbeVik.Controls.Dashboard
             _moreElementsInfoView = new MoreElementsInfoView();
 
             TitleLabel.Text = "Dashboard_Trainings_Title".Localize();
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
 
         }
 

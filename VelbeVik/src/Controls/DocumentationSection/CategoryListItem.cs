@@ -45,7 +45,7 @@ namespace VelbeVik.Controls.DocumentationSection
                 TextColor = Colors.BaseTextColor(),
                 AutomationId = "CategoryListItem_TitleLabel",
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle
             };
             Children.Add(_titleLabel);
             

@@ -35,7 +35,7 @@ namespace VelbeVik.Controls.DocumentationSection
 
             _measureText = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSIconBold
+                FontStyle = FontStyleProvider.FSIconBold
             };
 
             Children.Add(_measureText);
@@ -43,7 +43,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _picker = new SimplePicker
             {
                 BackgroundColor = Color.Transparent,
-                FontSize2 = FontStyleProvider.FSIconBold
+                FontStyle = FontStyleProvider.FSIconBold
             };
 
             _picker.SelectedIndexChanged += PickerOnSelectedIndexChanged;
@@ -213,12 +213,12 @@ namespace VelbeVik.Controls.DocumentationSection
 
         public Size SizeRequest => _sizeRequest;
 
-        public Func<FontStyle> FontSize2
+        public Func<FontStyle> FontStyle
         {
             set
             {
-                _measureText.FontSize2 = value;
-                _picker.FontSize2 = value;
+                _measureText.FontStyle = value;
+                _picker.FontStyle = value;
             }
         }
 

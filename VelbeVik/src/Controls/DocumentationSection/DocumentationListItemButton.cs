@@ -74,20 +74,20 @@ namespace VelbeVik.Controls.DocumentationSection
                 BackgroundColor = Color.Transparent;
 
                 TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
-                TitleLabel.FontSize2 = FontStyleProvider.FSListViewItemTitle;
+                TitleLabel.FontStyle = FontStyleProvider.FSListViewItemTitle;
                 TitleLabel.Ellipsis = IsCompact ? EllipsisMode.SingleLineClip : EllipsisMode.SingleLineEllipsis;
                 TitleLabel.IsSelectable = true;
 
                 Children.Remove(SubtitleLabel);
 
-                _languageAndFileSizeLabel = new ExtendedLabel { FontSize2 = FontStyleProvider.FSListViewItemSubtitle };
+                _languageAndFileSizeLabel = new ExtendedLabel { FontStyle = FontStyleProvider.FSListViewItemSubtitle };
                 _languageAndFileSizeLabel.TextColor = Colors.BaseTextColor();
                 _languageAndFileSizeLabel.Ellipsis = EllipsisMode.SingleLineClip;
                 Children.Add(_languageAndFileSizeLabel);
 
                 _changeDateLabel = new ExtendedLabel
                 {
-                    FontSize2 = () => FontStyleProvider.ScaleFont(12, 14, 14, 16, FontStyle.FontWeight.Bold, 0.71)
+                    FontStyle = () => FontStyleProvider.ScaleFont(12, 14, 14, 16, Utilities.FontStyle.FontWeight.Bold, 0.71)
                 };
                 _changeDateLabel.TextColor = Colors.LightGrayTextColor();
                 _changeDateLabel.Ellipsis = EllipsisMode.SingleLineClip;
@@ -95,7 +95,7 @@ namespace VelbeVik.Controls.DocumentationSection
 
                 _categoryLabel = new ExtendedLabel
                 {
-                    FontSize2 = () => FontStyleProvider.ScaleFont(12, 14, 14, 16, FontStyle.FontWeight.Bold, 0.71)
+                    FontStyle = () => FontStyleProvider.ScaleFont(12, 14, 14, 16, Utilities.FontStyle.FontWeight.Bold, 0.71)
                 };
                 _categoryLabel.TextColor = Colors.LightGrayTextColor();
                 _categoryLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;

@@ -11,7 +11,7 @@ namespace VelbeVik.Controls.DocumentationSection
     {
         public DocumentationOptionsButton()
         {
-            TitleLabel.FontSize2 = Utilities.FontStyleProvider.FSIconBold;
+            TitleLabel.FontStyle = Utilities.FontStyleProvider.FSIconBold;
         }
 
         public Controls.ControlsBase.ImageProxy IconSource { get; set; }

@@ -68,7 +68,7 @@ namespace VelbeVik.Controls.DocumentationSection
             {
                 Kind = TileButton2.TileButtonStyle.WireFrame,
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = Utilities.FontStyleProvider.FSStandard,
+                FontStyle = Utilities.FontStyleProvider.FSStandard,
                 Text = "DocumentationSection_Show_Selected".Localize(),
                 AutomationId = "Button_DocumentationSection_Show_Selected",
             };

@@ -23,7 +23,7 @@ namespace VelbeVik.Controls.DocumentationSection
         {
             _titleLabel = new ExtendedLabel
             {
-                FontSize2 = () => FontStyleProvider.ScaleFont(10, 11, 9, 9, FontStyle.FontWeight.Bold, 0.71),
+                FontStyle = () => FontStyleProvider.ScaleFont(10, 11, 9, 9, FontStyle.FontWeight.Bold, 0.71),
                 TextColor = Colors.LightGrayTextColor(),
                 Ellipsis = EllipsisMode.SingleLineEllipsis,
                 FontAttributes = FontAttributes.Bold
@@ -33,7 +33,7 @@ namespace VelbeVik.Controls.DocumentationSection
 
             _detailsLabel = new ExtendedLabel
             {
-                FontSize2 = () => FontStyleProvider.ScaleFont(10, 11, 9, 9, FontStyle.FontWeight.Regular, 0.71),
+                FontStyle = () => FontStyleProvider.ScaleFont(10, 11, 9, 9, FontStyle.FontWeight.Regular, 0.71),
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center

@@ -51,7 +51,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _titleLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_Filters".Localize(),
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 AutomationId = "Label_FilterSection_Extension"
             };
             Children.Add(_titleLabel);
@@ -88,7 +88,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _favoriteLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_SelectFavorites".Localize(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 AutomationId = "Label_SelectFavorites"
             };
             Children.Add(_favoriteLabel);
@@ -106,7 +106,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _flagLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_SelectFlagged".Localize(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 AutomationId = "Label_SelectFlagged"
             };
             Children.Add(_flagLabel);
@@ -115,7 +115,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _categoryLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_Document_Kind".Localize(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.SingleLineClip,
             };
@@ -132,7 +132,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _formatLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_Document_Format".Localize(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.SingleLineClip,
             };
@@ -149,7 +149,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _languageLabel = new ExtendedLabel
             {
                 Text = "FullTextSearch_Language".Localize(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.SingleLineClip,
             };
@@ -168,7 +168,7 @@ namespace VelbeVik.Controls.DocumentationSection
             _internalPickerLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_Select_Internal".Localize(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.SingleLineClip
             };

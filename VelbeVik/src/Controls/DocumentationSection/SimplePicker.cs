@@ -23,21 +23,21 @@ namespace VelbeVik.Controls.DocumentationSection
                 : TextAlignment.Start; //Hack for pickers that doesnt change text align with flow direction
         }
 
-        Func<FontStyle> _fontSize2;
+        Func<FontStyle> _fontStyle;
 
         /// <summary>
         /// Hides the base member; code reaching this control through its base type sees the base
-        /// FontSize2 instead.
+        /// FontStyle instead.
         /// </summary>
-        public new Func<FontStyle> FontSize2
+        public new Func<FontStyle> FontStyle
         {
-            get { return _fontSize2; }
+            get { return _fontStyle; }
             set
             {
-                if (_fontSize2 != value)
+                if (_fontStyle != value)
                 {
-                    _fontSize2 = value;
-                    OnPropertyChanged(nameof(FontSize2));
+                    _fontStyle = value;
+                    OnPropertyChanged(nameof(FontStyle));
                 }
             }
         }

@@ -51,7 +51,7 @@ namespace VelbeVik.Controls.DocumentsManager
             _progressDownloadLabel = new ExtendedLabel
             {
                 Text = "DocumentsManager_Waiting".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             _progressDownloadLabel.TextColor = Colors.GrayTextColor();

@@ -24,7 +24,7 @@ namespace VelbeVik.Controls.DocumentsManager
 
         public DocumentsManagerGroupHeaderButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSLarger;
+            TitleLabel.FontStyle = FontStyleProvider.FSLarger;
         }
 
         public ImageProxy IconSource
@@ -56,7 +56,7 @@ namespace VelbeVik.Controls.DocumentsManager
                 _cancelAllDownloadsButton = new NewButton
                 {
                     BackgroundFillColor = Colors.RedSelectedButtonColor(),
-                    FontSize2 = FontStyleProvider.FSIconBold,
+                    FontStyle = FontStyleProvider.FSIconBold,
                     Text = "DownloadManager_CancellAll".Localize(),
                     Command = value
                 };

@@ -30,7 +30,7 @@ public class EventDetailsHeader : TileButton2
         TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
         TitleLabel.LineBreakMode = LineBreakMode.WordWrap;
 
-        TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+        TitleLabel.FontStyle = FontStyleProvider.FSHeader;
         TitleLabel.Ellipsis = Other.EllipsisMode.MultiLineEllipsis;
 
         DescriptionLabel = new ExtendedLabel
@@ -40,7 +40,7 @@ public class EventDetailsHeader : TileButton2
             TextColor = Colors.BaseTextColor(),
             LineBreakMode = LineBreakMode.WordWrap,
             Justify = true,
-            FontSize2 = FontStyleProvider.FSStandard,
+            FontStyle = FontStyleProvider.FSStandard,
         };
         Children.Add(DescriptionLabel);
 
@@ -51,7 +51,7 @@ public class EventDetailsHeader : TileButton2
             TextColor = Colors.BaseTextColor(),
             LineBreakMode = LineBreakMode.WordWrap,
             Justify = true,
-            FontSize2 = FontStyleProvider.FSBusinessCircleItemTitle
+            FontStyle = FontStyleProvider.FSBusinessCircleItemTitle
         };
         Children.Add(LocationLabel);
 
@@ -62,7 +62,7 @@ public class EventDetailsHeader : TileButton2
             TextColor = Colors.BaseTextColor(),
             LineBreakMode = LineBreakMode.WordWrap,
             Justify = true,
-            FontSize2 = FontStyleProvider.FSTileTitle
+            FontStyle = FontStyleProvider.FSTileTitle
         };
         Children.Add(ContactInformationLabel);
 
@@ -73,7 +73,7 @@ public class EventDetailsHeader : TileButton2
             TextColor = Colors.BaseTextColor(),
             LineBreakMode = LineBreakMode.WordWrap,
             Justify = true,
-            FontSize2 = FontStyleProvider.FSStandard
+            FontStyle = FontStyleProvider.FSStandard
         };
         Children.Add(WebsiteTitleLabel);
 
@@ -83,7 +83,7 @@ public class EventDetailsHeader : TileButton2
             HorizontalTextAlignment = TextAlignment.Start,
             TextColor = Colors.HypertextColor(),
             LineBreakMode = LineBreakMode.WordWrap,
-            FontSize2 = FontStyleProvider.FSStandard
+            FontStyle = FontStyleProvider.FSStandard
         };
         Children.Add(WebsiteLabel);
 
@@ -94,7 +94,7 @@ public class EventDetailsHeader : TileButton2
         {
             Text = "EventPage_FeaturesLabel".Localize(),
             HorizontalTextAlignment = TextAlignment.Start,
-            FontSize2 = FontStyleProvider.FSTileTitle
+            FontStyle = FontStyleProvider.FSTileTitle
         };
         Children.Add(FeaturesLabel);
 
@@ -102,7 +102,7 @@ public class EventDetailsHeader : TileButton2
         {
             Text = "EventPage_StartDateLabel".Localize() + ": ",
             HorizontalTextAlignment = TextAlignment.Start,
-            FontSize2 = FontStyleProvider.FSStandard
+            FontStyle = FontStyleProvider.FSStandard
         };
         Children.Add(StartDateLabel);
 
@@ -110,7 +110,7 @@ public class EventDetailsHeader : TileButton2
         {
             Text = "EventPage_EndDateLabel".Localize() + ": ",
             HorizontalTextAlignment = TextAlignment.Start,
-            FontSize2 = FontStyleProvider.FSStandard
+            FontStyle = FontStyleProvider.FSStandard
         };
         Children.Add(EndDateLabel);
     }

@@ -122,7 +122,7 @@ namespace VelbeVik.Controls.Headers
                 TextColor = Colors.BaseTextColor(),
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.StartAndExpand,
-                FontSize2 = Utilities.FontStyleProvider.FSStandard
+                FontStyle = Utilities.FontStyleProvider.FSStandard
             };
 
             Children.Add(_titleLabel);

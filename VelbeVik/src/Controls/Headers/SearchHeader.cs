@@ -289,7 +289,7 @@ namespace VelbeVik.Controls.Headers
                 BackgroundColor = Color.Transparent,
                 Text = "Advanced_Search".Localize(),
                 TextColor = Colors.GrayTextColor(),
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 Command = AdvancedSearchCommand,
             };
 
@@ -301,7 +301,7 @@ namespace VelbeVik.Controls.Headers
                 BackgroundColor = Color.Transparent,
                 Text = "DocumentationSection_Filters".Localize(),
                 TextColor = Colors.GrayTextColor(),
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 Command = DocumentationFiltersButtonCommand,
                 AutomationId = "Button_DocumentationSection_Filters"
             };
@@ -333,7 +333,7 @@ namespace VelbeVik.Controls.Headers
             {
                 Opacity = 0,
                 HintText = "FullTextSearch_Select_Language".Localize(),
-                FontSize2 = FontStyleProvider.FSStandardBold
+                FontStyle = FontStyleProvider.FSStandardBold
             };
 
             _languagePicker.OnSelectedIndexChanged += LanguagePickerOnOnSelectedIndexChanged;
@@ -345,7 +345,7 @@ namespace VelbeVik.Controls.Headers
                 Opacity = 0,
                 Text = "FullTextSearch_Language".Localize(),
                 TextColor = Colors.GrayTextColor(),
-                FontSize2 = FontStyleProvider.FSStandardBold
+                FontStyle = FontStyleProvider.FSStandardBold
             };
 
             Children.Add(_languagePickerTitle);
@@ -354,7 +354,7 @@ namespace VelbeVik.Controls.Headers
             {
                 BackgroundColor = Color.Transparent,
                 Ellipsis = EllipsisMode.SingleLineEllipsis,
-                FontSize2 = FontStyleProvider.FSSearchHeaderTitles,
+                FontStyle = FontStyleProvider.FSSearchHeaderTitles,
                 Text = "FullTextSearch_Documentation_Section".Localize(),
                 TextColor = Colors.GrayTextColor(),
                 Kind = TileButton2.TileButtonStyle.SimpleHover,
@@ -368,7 +368,7 @@ namespace VelbeVik.Controls.Headers
             {
                 BackgroundColor = Color.Transparent,
                 Ellipsis = EllipsisMode.SingleLineEllipsis,
-                FontSize2 = FontStyleProvider.FSSearchHeaderTitles,
+                FontStyle = FontStyleProvider.FSSearchHeaderTitles,
                 Text = "FullTextSearch_General_Search".Localize(),
                 TextColor = Colors.GrayTextColor(),
                 Kind = TileButton2.TileButtonStyle.SimpleHover,
@@ -382,7 +382,7 @@ namespace VelbeVik.Controls.Headers
             {
                 BackgroundColor = Color.Transparent,
                 Ellipsis = EllipsisMode.SingleLineEllipsis,
-                FontSize2 = FontStyleProvider.FSSearchHeaderTitles,
+                FontStyle = FontStyleProvider.FSSearchHeaderTitles,
                 Text = "Trainings_Title".Localize(),
                 TextColor = Colors.GrayTextColor(),
                 Kind = TileButton2.TileButtonStyle.SimpleHover,
@@ -395,7 +395,7 @@ namespace VelbeVik.Controls.Headers
             {
                 BackgroundColor = Color.Transparent,
                 Ellipsis = EllipsisMode.SingleLineEllipsis,
-                FontSize2 = FontStyleProvider.FSSearchHeaderTitles,
+                FontStyle = FontStyleProvider.FSSearchHeaderTitles,
                 Text = "EFinder_Title".Localize(),
                 TextColor = Colors.GrayTextColor(),
                 Kind = TileButton2.TileButtonStyle.SimpleHover,

@@ -32,8 +32,8 @@ namespace VelbeVik.Controls.Headers
                 HorizontalTextAlignment = TextAlignment.Start
             };
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
-            SubtitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
+            SubtitleLabel.FontStyle = FontStyleProvider.FSStandard;
             SubtitleLabel.TextColor = Colors.BaseTextColor();
             SubtitleLabel.LineBreakMode = LineBreakMode.WordWrap;
 

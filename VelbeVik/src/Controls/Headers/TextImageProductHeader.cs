@@ -34,7 +34,7 @@ namespace VelbeVik.Controls.Headers
 
             _description = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 IsSelectable = true
             };
             Children.Add(_description);

@@ -37,7 +37,7 @@ namespace VelbeVik.Controls.NewsAndEvents
         {
             TitleLabel.Ellipsis = EllipsisMode.MultiLineEllipsis;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
-            TitleLabel.FontSize2 = FontStyleProvider.FSCarouselStandardText;
+            TitleLabel.FontStyle = FontStyleProvider.FSCarouselStandardText;
 
             _imageButton = new FocalImageButton
             {
@@ -47,7 +47,7 @@ namespace VelbeVik.Controls.NewsAndEvents
 
             _publishDateLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSIcon
+                FontStyle = FontStyleProvider.FSIcon
             };
             Children.Add(_publishDateLabel);
 

@@ -16,7 +16,7 @@ namespace VelbeVik.Controls.Other
 			BackgroundColor = Colors.BackgroundColor();
 			TitleLabel.TextColor = Colors.BaseTextColor();
 			TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
-			TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+			TitleLabel.FontStyle = FontStyleProvider.FSStandard;
 		}
 
 		protected override bool IsDrawable => false;

@@ -21,7 +21,7 @@ namespace VelbeVik.Controls.Other
 			BackgroundColor = Colors.ControlsBackgroundColor();
 			TitleLabel.TextColor = Colors.BaseTextColor();
 			TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
-			TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+			TitleLabel.FontStyle = FontStyleProvider.FSStandard;
 
 			_indicator = new ActivityIndicator
 			{

@@ -25,7 +25,7 @@ namespace VelbeVik.Controls.Other
 
             _serverInfoLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 TextColor = Colors.SelectedBaseTextColor(),
                 Text = $"{UrlGenerator.CurrentServer} server"
             };

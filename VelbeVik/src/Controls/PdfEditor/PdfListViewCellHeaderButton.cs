@@ -13,7 +13,7 @@ namespace VelbeVik.Controls.PdfEditor
 		{
 			BackgroundColor = Colors.ControlsBackgroundColor();
 			TitleLabel.TextColor = Colors.BaseTextColor();
-			TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+			TitleLabel.FontStyle = FontStyleProvider.FSHeader;
 		}
 
 		protected override bool IsDrawable => false;

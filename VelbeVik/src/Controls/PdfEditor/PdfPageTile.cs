@@ -113,7 +113,7 @@ namespace VelbeVik.Controls.PdfEditor
 			TitleLabel.LineBreakMode = LineBreakMode.NoWrap;
 			TitleLabel.TextColor = Colors.BaseTextColor();
 			TitleLabel.BackgroundColor = Colors.ButtonSelectedHoverBackgroundColor();
-			TitleLabel.FontSize2 = FontStyleProvider.FSIcon;
+			TitleLabel.FontStyle = FontStyleProvider.FSIcon;
 			Children.Add(TitleLabel);
 
 			SelectionOverlayImage = new NewImage

@@ -38,7 +38,7 @@ namespace VelbeVik.Controls.PriceList
             _titleBar = new ProductTitleBar(true)
             {
                 TopSpacing = () => 2 * AppConstants.StandardSpace,
-                SubtitleFontSize2 = FontStyleProvider.FSLarger,
+                SubtitleFontStyle = FontStyleProvider.FSLarger,
                 BottomSpacing = () => 0,
                 Margin = () => AppConstants.ContentMargin,
                 Title = "PriceList_Title".Localize()
@@ -96,21 +96,21 @@ namespace VelbeVik.Controls.PriceList
             ProductGroupPicker =
                 new CustomConnectPicker
                 {
-                    FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                    FontStyle = FontStyleProvider.FSStandardSingleLine,
                     HintText = "ProductGroup_Filter".Localize()
                 };
             Children.Add(ProductGroupPicker);
             DiscountCodePicker =
                 new CustomConnectPicker
                 {
-                    FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                    FontStyle = FontStyleProvider.FSStandardSingleLine,
                     HintText = "ProductDiscount_Filter".Localize()
                 };
             Children.Add(DiscountCodePicker);
 
             _noteExtendedLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "PriceList_Note_AboutTax".Localize(),
                 HorizontalTextAlignment = TextAlignment.Center
             };
@@ -119,7 +119,7 @@ namespace VelbeVik.Controls.PriceList
             _noResultsLabel = new ExtendedLabel
             {
                 Text = "PriceList_NoResultsLabel".Localize(),
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 HorizontalTextAlignment = TextAlignment.Center,
                 IsVisible = false
             };

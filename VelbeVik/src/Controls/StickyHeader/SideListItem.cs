@@ -29,7 +29,7 @@ namespace VelbeVik.Controls.StickyHeader
 			Kind = TileButtonStyle.SimpleHover;
 			BackgroundColor = Colors.SideListItemBackgroundColor();
 			TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
-			TitleLabel.FontSize2 = FontStyleProvider.FSSideListItemTitle;
+			TitleLabel.FontStyle = FontStyleProvider.FSSideListItemTitle;
 			TitleLabel.TextColor = Colors.BaseTextColor();
 
 			_iconView = new FocalImageButton

@@ -32,7 +32,7 @@ namespace VelbeVik.Controls.StickyHeader {
             TitleLabel!.TextColor = Colors.BaseTextColor();
             TitleLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.VerticalTextAlignment = TextAlignment.Start;
             // The control is disabled while the handlers run, so a re-entrant tap is ignored.
             Command = new DelegateCommand(() =>

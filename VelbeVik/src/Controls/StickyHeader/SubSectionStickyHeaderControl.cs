@@ -27,7 +27,7 @@ namespace VelbeVik.Controls.StickyHeader
 
         public SubSectionStickyHeaderControl()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             TitleLabel.Ellipsis = Controls.Other.EllipsisMode.SingleLineEllipsis;
 

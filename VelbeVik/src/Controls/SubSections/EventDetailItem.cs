@@ -49,14 +49,14 @@ namespace VelbeVik.Controls.SubSections
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             _leftLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 HorizontalTextAlignment = TextAlignment.Start
             };
             Children.Add(_leftLabel);
 
             _rightLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 HorizontalTextAlignment = TextAlignment.Start
             };
 

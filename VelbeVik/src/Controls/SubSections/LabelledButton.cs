@@ -25,7 +25,7 @@ namespace VelbeVik.Controls.SubSections
             label = new ExtendedLabel()
             {
                 VerticalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             button = new TileButton2();

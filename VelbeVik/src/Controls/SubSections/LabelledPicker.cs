@@ -23,7 +23,7 @@ namespace VelbeVik.Controls.SubSections
             label = new ExtendedLabel()
             {
                 VerticalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             picker = new Picker();
 
@@ -38,10 +38,10 @@ namespace VelbeVik.Controls.SubSections
             set => label.TextColor = value;
         }
 
-        public Func<FontStyle> FontSize2
+        public Func<FontStyle> FontStyle
         {
-            get => label.FontSize2;
-            set => label.FontSize2 = value;
+            get => label.FontStyle;
+            set => label.FontStyle = value;
         }
 
         public static BindableProperty TextProperty = BindableProperty.Create(

@@ -55,7 +55,7 @@ namespace VelbeVik.Controls.SubSections
             {
                 IsSelectable = true,
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Ellipsis = EllipsisMode.MultiLineClip
             };
             
@@ -64,7 +64,7 @@ namespace VelbeVik.Controls.SubSections
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
                 TextColor = Colors.SelectedBaseTextColor(),
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
             };
 
             Children.Add(_benefitLabel);

@@ -25,7 +25,7 @@ namespace VelbeVik.Controls.SubSections
 
             BackgroundColor = isFeature ? Colors.BenefitsBackgroundColor() : Colors.BackgroundColor();
             TitleLabel.TextColor = Colors.BaseTextColor();
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             TitleLabel.Bold = true;
         }
 

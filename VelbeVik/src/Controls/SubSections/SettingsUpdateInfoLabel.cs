@@ -65,56 +65,56 @@ namespace VelbeVik.Controls.SubSections
         {
             appVersionDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_AppVersion_Text".Localize()
             };
             Children.Add(appVersionDescLabel);
 
             appVersionTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(appVersionTextLabel);
 
             contentVersionDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_ContentVersion_Text".Localize()
             };
             Children.Add(contentVersionDescLabel);
 
             contentVersionTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(contentVersionTextLabel);
 
             contentLastUpdatedDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_ContentLastUpdated_Text".Localize()
             };
             Children.Add(contentLastUpdatedDescLabel);
 
             contentLastUpdatedTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(contentLastUpdatedTextLabel);
 
             lastUpdateDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_LastUpdate_Text".Localize()
             };
             Children.Add(lastUpdateDescLabel);
 
             lastUpdateTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(lastUpdateTextLabel);

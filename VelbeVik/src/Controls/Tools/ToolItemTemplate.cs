@@ -21,11 +21,11 @@ namespace VelbeVik.Controls.Tools
         {
             DisplayTopBorder = true;
             DisplayRightBorder = true;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             _subtitleLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 HorizontalTextAlignment = TextAlignment.Start,
             };
             Children.Add(_subtitleLabel);

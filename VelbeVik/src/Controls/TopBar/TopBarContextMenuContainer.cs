@@ -36,7 +36,7 @@ namespace VelbeVik.Controls.TopBar
             {
                 VerticalTextAlignment = TextAlignment.Center,
                 LineBreakMode = LineBreakMode.NoWrap,
-                FontSize2 = FontStyleProvider.FSIcon,
+                FontStyle = FontStyleProvider.FSIcon,
                 Text = DefaultSelectedLabelText
             };
             Children.Add(_selectedCountLabel);

@@ -39,14 +39,14 @@ namespace VelbeVik.Controls.Trainings
             _registeredLabel = new ExtendedLabel
             {
                 Text = "Trainings_Registered".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 InputTransparent = true
             };
 
             _cancelLabel = new ExtendedLabel
             {
                 Text = "Trainings_Unregister".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.GrayTextColor(),
                 InputTransparent = true
             };
@@ -54,7 +54,7 @@ namespace VelbeVik.Controls.Trainings
             _xLabel = new ExtendedLabel
             {
                 Text = "X",
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 TextColor = Colors.GrayTextColor(),
                 InputTransparent = true
             };

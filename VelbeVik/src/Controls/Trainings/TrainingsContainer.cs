@@ -52,7 +52,7 @@ namespace VelbeVik.Controls.Trainings
             };
             
             //Hints
-            _noTrainingInfoLabel = new ExtendedLabel {FontSize2 = FontStyleProvider.FSStandardSingleLine, TextColor = Colors.BaseTextColor(), Text = "Trainings_NoTrainings".Localize()};
+            _noTrainingInfoLabel = new ExtendedLabel {FontStyle = FontStyleProvider.FSStandardSingleLine, TextColor = Colors.BaseTextColor(), Text = "Trainings_NoTrainings".Localize()};
             _distExtCheckBox = new CheckBox {Text = "Trainings_DistributorTraining".Localize(), IsVisible = true, IsEnabled = true, HorizontalOptions = LayoutOptions.Start};
             _distExtCheckBox.SelectionChanged += DistExtCheckBoxOnSelectionChanged;
 

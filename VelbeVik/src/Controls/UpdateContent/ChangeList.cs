@@ -24,7 +24,7 @@ namespace VelbeVik.Controls.UpdateContent
             _dotYPositions = new List<double>();
 
             TitleLabel.FontAttributes = FontAttributes.Bold;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
         }
 
         protected override bool IsDrawable => true;
@@ -53,7 +53,7 @@ namespace VelbeVik.Controls.UpdateContent
                 var label = new ExtendedLabel
                 {
                     Text = s,
-                    FontSize2 = FontStyleProvider.FSStandard
+                    FontStyle = FontStyleProvider.FSStandard
                 };
 
                 _list.Add(label);

@@ -33,8 +33,8 @@ namespace VelbeVik.Controls.UpdateContent
             Children.Add(_checkBox);
 
             TitleLabel.FontAttributes = FontAttributes.Bold;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
-            _subTitle.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
+            _subTitle.FontStyle = FontStyleProvider.FSStandard;
         }
 
         protected override bool IsDrawable => true;

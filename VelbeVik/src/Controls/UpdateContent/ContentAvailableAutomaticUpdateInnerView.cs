@@ -19,7 +19,7 @@ namespace VelbeVik.Controls.UpdateContent
 
         public ContentAvailableAutomaticUpdateInnerView()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             TitleLabel.Ellipsis = EllipsisMode.MultiLineClip;
             TitleLabel.Text = "GoToSettings_ToChangeAutomaticUpdateSettings".Localize();
             _updateSection = new UpdateSection();

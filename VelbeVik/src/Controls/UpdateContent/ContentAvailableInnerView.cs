@@ -186,7 +186,7 @@ namespace VelbeVik.Controls.UpdateContent
             _goToOffline = new ExtendedLabel
             {
                 Text = "Offline_Documents_Button".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 FontAttributes = FontAttributes.Bold,
                 TextColor = Colors.GrayTextColor()
             };
@@ -214,7 +214,7 @@ namespace VelbeVik.Controls.UpdateContent
         private void InitLabelsAndButtons()
         {
             TitleLabel.Text = "Content_Available_Title".Localize();
-            TitleLabel.FontSize2 = FontStyleProvider.FSLarger;
+            TitleLabel.FontStyle = FontStyleProvider.FSLarger;
             TitleLabel.FontAttributes = FontAttributes.Bold;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
         }

@@ -65,7 +65,7 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
             Header = new ProductTitleBar(true)
             {
                 TopSpacing = () => 2 * _standardSpace,
-                SubtitleFontSize2 = FontStyleProvider.FSLarger,
+                SubtitleFontStyle = FontStyleProvider.FSLarger,
                 BottomSpacing = () => 0,
                 Margin = () => _isSmallScreen ? _standardSpace : _contentMargin
             };

@@ -16,7 +16,7 @@ namespace VelbeVik.Controls.WebinarsAndCaseStudy
     {
         public WebinarsAndCaseStudyButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
         }
 

@@ -32,7 +32,7 @@ namespace VelbeVik.Pages.Browser
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = AppConstants.IsRightToLeft ? LayoutOptions.End : LayoutOptions.Start,
                 LineBreakMode = LineBreakMode.WordWrap,
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 AutomationId = "Label_ExternalBrowser_Launch_Request"
             };
             Children.Add(_messageLabel);

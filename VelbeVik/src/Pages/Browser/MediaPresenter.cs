@@ -89,42 +89,42 @@ namespace VelbeVik.Pages.Browser
         {
             _loadingDataLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "UpdatePage_LoadingData".Localize()
             };
             Children.Add(_loadingDataLabel);
 
             _sizeDescriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "UpdatePage_Size".Localize(),
             };
             Children.Add(_sizeDescriptionLabel);
 
             _sizeLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "",
             };
             Children.Add(_sizeLabel);
 
             _timeDescriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "UpdatePage_RemainingTime".Localize()
             };
             Children.Add(_timeDescriptionLabel);
 
             _remainingLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "",
             };
             Children.Add(_remainingLabel);
 
             _progressPercentLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_progressPercentLabel);

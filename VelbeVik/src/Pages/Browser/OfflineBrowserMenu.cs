@@ -31,7 +31,7 @@ namespace VelbeVik.Pages.Browser
                 HorizontalTextAlignment = TextAlignment.Start,
                 VerticalTextAlignment = TextAlignment.Center,
                 Ellipsis = EllipsisMode.MultiLineEllipsis,
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             Children.Add(_titleLabel);
 

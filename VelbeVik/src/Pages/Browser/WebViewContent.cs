@@ -66,7 +66,7 @@ namespace VelbeVik.Pages.Browser
                 AutomationId = "WebViewContentUrlLabel",
                 TextColor = Colors.BaseTextColor(),
                 BackgroundColor = Color.Transparent,
-                FontSize2 = FontStyleProvider.FSContextMenuItem,
+                FontStyle = FontStyleProvider.FSContextMenuItem,
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Start,
                 Text = string.Empty,

@@ -14,7 +14,7 @@ namespace VelbeVik.SubViews.Business
     {
         public BusinessDotText()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardSingleLine;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardSingleLine;
         }
 
         protected override void OnBindingContextChanged()

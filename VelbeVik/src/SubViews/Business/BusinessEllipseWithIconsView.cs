@@ -36,7 +36,7 @@ namespace VelbeVik.SubViews.Business
             _businessIconWithTitleSingleItemViews = new List<BusinessIconWithTitleSingleItemView>();
             _titleLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSOurBusinessStandardSubtitleBold,
+                FontStyle = FontStyleProvider.FSOurBusinessStandardSubtitleBold,
                 HorizontalTextAlignment = TextAlignment.Center,
                 Ellipsis = EllipsisMode.MultiLineClip
             };

@@ -43,7 +43,7 @@ namespace VelbeVik.SubViews.Business
                     {
                         Text = item.Text,
                         IsSelectable = true,
-                        FontSize2 = item.IsHighlighted
+                        FontStyle = item.IsHighlighted
                             ? FontStyleProvider.FSOurBusinessHighligted
                             : item.IsBold
                                 ? FontStyleProvider.FSOurBusinessStandardSubtitleBold

@@ -19,7 +19,7 @@ namespace VelbeVik.SubViews.Business
         {
             _extendedLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSOurBusinessStandardSubtitleBold,
+                FontStyle = FontStyleProvider.FSOurBusinessStandardSubtitleBold,
             };
             _icon = new IconButton();
 

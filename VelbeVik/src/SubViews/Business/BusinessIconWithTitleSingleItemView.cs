@@ -28,7 +28,7 @@ namespace VelbeVik.SubViews.Business
             };
             _label = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSBusinessCircleItemTitle,
+                FontStyle = FontStyleProvider.FSBusinessCircleItemTitle,
                 BackgroundColor = Colors.BackgroundColor(),
                 Margin = new Thickness(10)
             };

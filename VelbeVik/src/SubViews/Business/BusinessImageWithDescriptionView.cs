@@ -21,7 +21,7 @@ namespace VelbeVik.SubViews.Business
         public BusinessImageWithDescriptionView()
         {
             _businessImageWithDescriptionSingleItemViews = new List<BusinessImageWithDescriptionSingleItemView>();
-            TitleLabel.FontSize2 = FontStyleProvider.FSOurBusinessElementTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSOurBusinessElementTitle;
         }
 
         protected override bool IsDrawable

@@ -24,11 +24,11 @@ namespace VelbeVik.SubViews.Business
             };
             _title = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSOurBusinessElementTitle
+                FontStyle = FontStyleProvider.FSOurBusinessElementTitle
             };
             _subtitle = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSOurBusinessStandardSubtitle
+                FontStyle = FontStyleProvider.FSOurBusinessStandardSubtitle
             };
 
             Children.Add(_image);

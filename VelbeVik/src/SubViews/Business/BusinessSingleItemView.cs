@@ -35,8 +35,8 @@ namespace VelbeVik.SubViews.Business
 
         public BusinessSingleItemView()
         {
-            _titleBar = new ProductTitleBar(true) { SubtitleFontSize2 = FontStyleProvider.FSPrice, MarginBetweenTitleAndSubtitle = AppConstants.StandardSpace * 2 };
-            _subtitleLabel = new ExtendedLabel() { IsSelectable = true, FontSize2 = FontStyleProvider.FSPrice, TextColor = Colors.BaseTextColor() };
+            _titleBar = new ProductTitleBar(true) { SubtitleFontStyle = FontStyleProvider.FSPrice, MarginBetweenTitleAndSubtitle = AppConstants.StandardSpace * 2 };
+            _subtitleLabel = new ExtendedLabel() { IsSelectable = true, FontStyle = FontStyleProvider.FSPrice, TextColor = Colors.BaseTextColor() };
             _businessTextListWithTitleItemView = new BusinessTextListWithTitleItemView();
             _businessTextWithLineView = new BusinessTextWithLineView();
             _businessGridElement = new BusinessGridElement();

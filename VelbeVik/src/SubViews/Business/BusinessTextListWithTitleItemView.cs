@@ -41,14 +41,14 @@ namespace VelbeVik.SubViews.Business
                     var titleLabel = new ExtendedLabel
                     {
                         IsSelectable = true,
-                        FontSize2 = FontStyleProvider.FSOurBusinessStandardSubtitleBold,
+                        FontStyle = FontStyleProvider.FSOurBusinessStandardSubtitleBold,
                         Text = businessTextListWithTitleItemSingleItem.Title
                     };
 
                     var labelsLabel = new ExtendedLabel
                     {
                         IsSelectable = true,
-                        FontSize2 = FontStyleProvider.FSOurBusinessStandardSubtitle,
+                        FontStyle = FontStyleProvider.FSOurBusinessStandardSubtitle,
                         Text = businessTextListWithTitleItemSingleItem.Labels
                     };
 

@@ -7,7 +7,7 @@ namespace VelbeVik.SubViews.Business
     {
         public BusinessTextWithLineView()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSPrice;
+            TitleLabel.FontStyle = FontStyleProvider.FSPrice;
             TitleLabel.TextColor = Colors.BaseTextColor();
             TitleLabel.IsSelectable = true;
         }

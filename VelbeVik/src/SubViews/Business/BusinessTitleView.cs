@@ -14,11 +14,11 @@ namespace VelbeVik.SubViews.Business
 
         public BusinessTitleView()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSTitle;
             TitleLabel.TextColor = Colors.SelectedBaseTextColor();
             TitleLabel.Ellipsis = EllipsisMode.MultiLineClip;
 
-            SubtitleLabel = new ExtendedLabel { FontSize2 = FontStyleProvider.FSPrice, TextColor = Colors.SelectedBaseTextColor() };
+            SubtitleLabel = new ExtendedLabel { FontStyle = FontStyleProvider.FSPrice, TextColor = Colors.SelectedBaseTextColor() };
 
             Children.Add(SubtitleLabel);
         }

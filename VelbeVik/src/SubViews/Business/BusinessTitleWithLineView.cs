@@ -10,7 +10,7 @@ namespace VelbeVik.SubViews.Business
 
         public BusinessTitleWithLineView()
         {
-            _title = new ExtendedLabel { FontSize2 = FontStyleProvider.FSOurBusinessElementTitle, TextColor = Colors.BaseTextColor() };
+            _title = new ExtendedLabel { FontStyle = FontStyleProvider.FSOurBusinessElementTitle, TextColor = Colors.BaseTextColor() };
             Children.Add(_title);
         }
 

@@ -41,7 +41,7 @@ namespace VelbeVik.SubViews.Business
             _titleBar = new ProductTitleBar(true){ BackgroundColor = Colors.ControlsBackgroundColor(), TopSpacing = GetTopSpacing };
             _mainLayout.Children.Add(_titleBar);
 
-            _description = new ExtendedLabel { FontSize2 =  FontStyleProvider.FSStandard };
+            _description = new ExtendedLabel { FontStyle =  FontStyleProvider.FSStandard };
             _mainLayout.Children.Add(_description);
 
             _documentsSection = new StickyHeaderRootViewDocumentsSection("LorviRioDocumentsSection");
@@ -126,7 +126,7 @@ namespace VelbeVik.SubViews.Business
             // spaces.
             if (context.SubtitleFont != null)
             {
-                _titleBar.SubtitleFontSize2 = context.SubtitleFont;
+                _titleBar.SubtitleFontStyle = context.SubtitleFont;
                 _titleBar.MarginBetweenTitleAndSubtitle = AppConstants.StandardSpace * 2;
             }
         }

@@ -44,7 +44,7 @@ namespace VelbeVik.SubViews.Contact
             {
                 Icon = SvgImageProvider.ExpandDownIconRed,
                 BackgroundColor = Color.Transparent,
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 TextColor = Colors.GrayTextColor()
             };
             Children.Add(_readMoreButton);

@@ -25,7 +25,7 @@ namespace VelbeVik.SubViews.Contact
             Children.Add(_header);
 
             _header.FontAttributes = FontAttributes.Bold;
-            _header.FontSize2 = FontStyleProvider.FSHeader;
+            _header.FontStyle = FontStyleProvider.FSHeader;
 
             _contactAboutControlContent = new ContactAboutControlContent();
             Children.Add(_contactAboutControlContent);

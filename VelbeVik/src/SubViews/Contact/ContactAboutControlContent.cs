@@ -28,13 +28,13 @@ namespace VelbeVik.SubViews.Contact
             _content2 = new ExtendedLabel();
 
             _content1.Text = nameof(SetResource.Settings_About_Text).LocalizePerBusinessStream() + Environment.NewLine + Environment.NewLine + nameof(SetResource.Settings_About_FurtherQuestions_Text).LocalizePerBusinessStream();
-            _content1.FontSize2 = FontStyleProvider.FSStandard;
+            _content1.FontStyle = FontStyleProvider.FSStandard;
 
             _header2.Text = nameof(SetResource.Settings_About_CEO_Title).LocalizePerBusinessStream() + " " + nameof(SetResource.Settings_About_CEO_Text).LocalizePerBusinessStream();
-            _header2.FontSize2 = FontStyleProvider.FSStandardBold;
+            _header2.FontStyle = FontStyleProvider.FSStandardBold;
 
             _content2.Text = nameof(SetResource.Settings_About_Address_Text).LocalizePerBusinessStream() + "\n" + nameof(SetResource.Settings_About_Phone_Title).LocalizePerBusinessStream() + " " + nameof(SetResource.Settings_About_Phone_Text).LocalizePerBusinessStream();
-            _content2.FontSize2 = FontStyleProvider.FSStandard;
+            _content2.FontStyle = FontStyleProvider.FSStandard;
 
             // Added header first, but OnGoodLayout places _content1 above it, so child order does
             // not set the visual order.

@@ -62,7 +62,7 @@ namespace VelbeVik.SubViews.Contact
             ItemTemplate = new DataTemplate(typeof(ContactInfoButton)),
             HasBorder = true,
             Text = title,
-            FontSize2 = FontStyleProvider.FSHeader
+            FontStyle = FontStyleProvider.FSHeader
         };
 
         protected override void OnBindingContextChanged()

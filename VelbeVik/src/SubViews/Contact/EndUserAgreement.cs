@@ -10,8 +10,8 @@ namespace VelbeVik.SubViews.Contact
     {
         public EndUserAgreement()
         {
-            _header.FontSize2 = FontStyleProvider.FSTitle;
-            _content.FontSize2 = FontStyleProvider.FSStandard;
+            _header.FontStyle = FontStyleProvider.FSTitle;
+            _content.FontStyle = FontStyleProvider.FSStandard;
             BackgroundColor = Colors.LegalDisclaimerBackgroundColor();
         }
     }

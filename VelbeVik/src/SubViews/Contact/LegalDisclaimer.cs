@@ -52,7 +52,7 @@ namespace VelbeVik.SubViews.Contact
             EventManager = new ConnectWeakEventManager();
 
             _header.FontAttributes = FontAttributes.Bold;
-            _header.FontSize2 = FontStyleProvider.FSHeader;
+            _header.FontStyle = FontStyleProvider.FSHeader;
 
             // The lambdas read the fields when run, not when built, so the fields are set by the
             // time a tap can occur.

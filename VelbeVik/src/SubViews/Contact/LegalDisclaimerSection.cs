@@ -42,10 +42,10 @@ namespace VelbeVik.SubViews.Contact
         {
             Margin = new Thickness(4 * AppConstants.StandardSpace, AppConstants.StandardSpace, 4 * AppConstants.StandardSpace, AppConstants.StandardSpace);
 
-            _header = new ExtendedLabel { FontSize2 = FontStyleProvider.FSStandardBold, TextColor = Colors.BaseTextColor() };
+            _header = new ExtendedLabel { FontStyle = FontStyleProvider.FSStandardBold, TextColor = Colors.BaseTextColor() };
             Children.Add(_header);
 
-            _content = new ExtendedLabelWithHyperlink { FontSize2 = FontStyleProvider.FSStandard, TextColor = Colors.BaseTextColor() };
+            _content = new ExtendedLabelWithHyperlink { FontStyle = FontStyleProvider.FSStandard, TextColor = Colors.BaseTextColor() };
             Children.Add(_content);
         }
 

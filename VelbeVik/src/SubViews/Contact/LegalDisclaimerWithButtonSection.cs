@@ -21,7 +21,7 @@ namespace VelbeVik.SubViews.Contact
             {
                 Icon = SvgImageProvider.ExpandRightIconRed,
                 BackgroundColor = Color.Transparent,
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 TextColor = Colors.GrayTextColor(),
             };
             // Added after the base constructor, so it comes after the header and content in

@@ -59,7 +59,7 @@ namespace VelbeVik.SubViews.Contact
             _descriptionLabel = new ExtendedLabel
             {
                 Text = "China_Contact_Wechat_QR_Caption".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             Children.Add(_descriptionLabel);
 
@@ -77,7 +77,7 @@ namespace VelbeVik.SubViews.Contact
             _description2Label = new ExtendedLabel
             {
                 Text = "China_Contact_Wechat_QR_2_Caption".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             Children.Add(_description2Label);
         }

@@ -47,7 +47,7 @@ namespace VelbeVik.SubViews.Contact
             _descriptionLabel = new ExtendedLabel
             {
                 Text = "China_Contact_Wechat_QR_Caption".Localize(),
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             Children.Add(_shareButton);

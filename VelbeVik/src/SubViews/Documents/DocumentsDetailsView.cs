@@ -59,7 +59,7 @@ namespace VelbeVik.SubViews.Documents
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
                 TextColor = Colors.GrayTextColor(),
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "DocumentsFilteredLabel".Localize(),
                 IsVisible = false,
             };

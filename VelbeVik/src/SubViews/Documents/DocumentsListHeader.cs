@@ -22,11 +22,11 @@ namespace VelbeVik.SubViews.Documents
             _subtitleLabel = new ExtendedLabel
                              {
                                  Bold      = true,
-                                 FontSize2 = FontStyleProvider.FSStandard
+                                 FontStyle = FontStyleProvider.FSStandard
                              };
 
             TitleLabel.Bold                     = true;
-            TitleLabel.FontSize2                = FontStyleProvider.FSTitle;
+            TitleLabel.FontStyle                = FontStyleProvider.FSTitle;
 
             Children.Add(_subtitleLabel);
         }

@@ -64,7 +64,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
             _selectAllButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_SelectAll_Title".Localize(),
                 BackgroundFillColor = Colors.MarkerColor(),
                 TextColor = Colors.WhiteTextColor(),
@@ -75,7 +75,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
             var categoriesButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_CategoriesButton_Title".Localize(),
                 IsSelected = () => IsAnyCategorySelected,
                 Command = shortcutsCommand,
@@ -85,7 +85,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
             var kindsButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_KindButton_Title".Localize(),
                 IsSelected = () => IsAnyKindSelected,
                 Command = shortcutsCommand,
@@ -95,7 +95,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
             var formatButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_FormatButton_Title".Localize(),
                 IsSelected = () => IsAnyFormatSelected,
                 Command = shortcutsCommand,
@@ -106,7 +106,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
             // This key is passed without Localize(), unlike the other buttons.
             var sortByNameButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_SortByName_Title",
                 IsSelected = () => _sortByNameSelected,
                 Command = new DelegateCommand(SortByNameAction)
@@ -115,7 +115,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
             var stateButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_DownloadedButton_Title".Localize(),
                 IsSelected = () => IsDocumentStatusSelected,
                 Command = shortcutsCommand,
@@ -127,7 +127,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
 
             var flaggedDocumentsButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_FlaggedButton_Title".Localize(),
                 IsSelected = () => _flaggedFilterSelected,
                 Command = flagSelectionCommand
@@ -137,7 +137,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
             DelegateCommand favoritesCommand = new DelegateCommand(FavAction);
             var favoritesButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_FavoritesButton_Title".Localize(),
                 IsSelected = () => _favoritesFilterSelected,
                 Command = favoritesCommand
@@ -155,7 +155,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
                 BackgroundColor = Color.Transparent,
                 TranslationKey = "DocumentsBrowser_ResetFiltersButton_Title".Localize(),
                 TextColor = Colors.GrayTextColor(),
-                FontSize2 = FontStyleProvider.FSDocumentsStatus,
+                FontStyle = FontStyleProvider.FSDocumentsStatus,
                 Command = new DelegateCommand(() =>
                 {
                     // The three toggles kept in this class are cleared here, because the view
@@ -309,7 +309,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
         {
             var languageFilterButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_LanguageButton_Title".Localize(),
                 IsSelected = () => IsAnyLanguageSelected,
                 Command = CreateShortcutsCommand(),
@@ -326,7 +326,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser
         {
             var availabilityFilterButton = new NewButton
             {
-                FontSize2 = FontStyleProvider.FSIconBold,
+                FontStyle = FontStyleProvider.FSIconBold,
                 TranslationKey = "DocumentsBrowser_AvailableButton_Title".Localize(),
                 IsSelected = () => IsDocumentAvailabilitySelected,
                 Command = CreateShortcutsCommand(),

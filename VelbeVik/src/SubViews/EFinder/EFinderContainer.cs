@@ -28,7 +28,7 @@ namespace VelbeVik.SubViews.EFinder
             _noResultsCodeExtendedLabel = new ExtendedLabel
             {
                 Text = "EFinderEnterProductCode".Localize(),
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 HorizontalTextAlignment = TextAlignment.Center,
                 IsVisible = false
             };

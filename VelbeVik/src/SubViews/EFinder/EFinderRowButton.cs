@@ -39,7 +39,7 @@ namespace VelbeVik.SubViews.EFinder
                 this.TitleLabel.Text = "EFinder_Distributor".Localize();
             }
 
-            this.TitleLabel.FontSize2 = isHeader ? FontStyleProvider.FSStandardBoldSingleLine : FontStyleProvider.FSMenuSubItem;
+            this.TitleLabel.FontStyle = isHeader ? FontStyleProvider.FSStandardBoldSingleLine : FontStyleProvider.FSMenuSubItem;
             this.TitleLabel.TextColor = Colors.BaseTextColor();
             this.TitleLabel.Ellipsis = isHeader ? VelbeVik.Controls.Other.EllipsisMode.SingleLineEllipsis : VelbeVik.Controls.Other.EllipsisMode.MultiLineEllipsis;
             this.TitleLabel.VerticalTextAlignment = TextAlignment.Center;
@@ -47,7 +47,7 @@ namespace VelbeVik.SubViews.EFinder
             this._lastUpdateLabel = new VelbeVik.Controls.BasicControls.ExtendedLabel
             {
                 Text = isHeader ? "EFinder_LastUpdated".Localize() : string.Empty,
-                FontSize2 = isHeader ? FontStyleProvider.FSStandardBoldSingleLine : FontStyleProvider.FSMenuSubItem,
+                FontStyle = isHeader ? FontStyleProvider.FSStandardBoldSingleLine : FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = VelbeVik.Controls.Other.EllipsisMode.MultiLineEllipsis,
                 HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Center,
@@ -59,7 +59,7 @@ namespace VelbeVik.SubViews.EFinder
             this._qtyLabel = new VelbeVik.Controls.BasicControls.ExtendedLabel
             {
                 Text = isHeader ? "EFinder_Quantity".Localize() : string.Empty,
-                FontSize2 = isHeader ? FontStyleProvider.FSStandardBoldSingleLine : FontStyleProvider.FSMenuSubItem,
+                FontStyle = isHeader ? FontStyleProvider.FSStandardBoldSingleLine : FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = VelbeVik.Controls.Other.EllipsisMode.MultiLineEllipsis,
                 HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Center,
@@ -76,7 +76,7 @@ namespace VelbeVik.SubViews.EFinder
                 this._shopLabel = new VelbeVik.Controls.BasicControls.ExtendedLabel()
                 {
                     Text = "EFinder_ShopNow".Localize(),
-                    FontSize2 = FontStyleProvider.FSStandardBoldSingleLine,
+                    FontStyle = FontStyleProvider.FSStandardBoldSingleLine,
                     TextColor = Colors.BaseTextColor(),
                     Ellipsis = VelbeVik.Controls.Other.EllipsisMode.SingleLineEllipsis,
                     HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Center,

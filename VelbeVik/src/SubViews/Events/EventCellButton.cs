@@ -22,14 +22,14 @@ namespace VelbeVik.SubViews.Events
         
         public EventCellButton()
         {
-            // This font size is overridden by FontSize2, which is set at the end of the
+            // This font size is overridden by FontStyle, which is set at the end of the
             // constructor.
             TitleLabel.FontSize = 19.0;
             TitleLabel.TextColor = AppConstants.ColorOrangeI1;
 
             _descriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = AppConstants.ColorGrey1,
                 HorizontalTextAlignment = IsRightToLeft ? TextAlignment.End : TextAlignment.Start
             };
@@ -40,14 +40,14 @@ namespace VelbeVik.SubViews.Events
 
             _dateLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = AppConstants.ColorGrey3,
                 HorizontalTextAlignment = IsRightToLeft ? TextAlignment.End : TextAlignment.Start
             };
 
             Children.Add(_dateLabel);
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
         }
 
         private void UpdateDateText()

@@ -51,7 +51,7 @@ namespace VelbeVik.SubViews.FolderFileManagement
 
             _cancelButton = new TileButton2
             {
-                FontSize2 = FontStyleProvider.FSMenuItem,
+                FontStyle = FontStyleProvider.FSMenuItem,
                 TranslationKey = nameof(AppStrings.Cancel_Button),
                 Kind = TileButton2.TileButtonStyle.WireFrame,
                 VerticalTextAlignment = TextAlignment.Center,

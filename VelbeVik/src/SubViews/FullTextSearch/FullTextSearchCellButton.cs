@@ -32,10 +32,10 @@ namespace VelbeVik.SubViews.FullTextSearch
             BackgroundColor = Colors.BackgroundColor();
 
             IconLeftMargin = (int)AppConstants.StandardSpace / 2;
-            TitleLabel.FontSize2 = FontStyleProvider.FSListViewItemTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSListViewItemTitle;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             SubtitleLabel.TextColor = Colors.GrayTextColor();
-            SubtitleLabel.FontSize2 = FontStyleProvider.FSListViewItemSubtitle;
+            SubtitleLabel.FontStyle = FontStyleProvider.FSListViewItemSubtitle;
 
             Children.Add(SubtitleLabel);
 
@@ -44,7 +44,7 @@ namespace VelbeVik.SubViews.FullTextSearch
                 Icon = SvgImageProvider.ShowMoreIconSource,
                 BackgroundColor = Color.Transparent,
                 Text = VelbeVik.Services.Language.LanguageExtensions.Localize("Show_More"),
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 TextColor = Colors.GrayTextColor(),
                 IsVisible = false,
                 IsRecycleElement = true,

@@ -33,7 +33,7 @@ namespace VelbeVik.SubViews.FullTextSearch
                 Icon = SvgImageProvider.ShowMoreIconSource,
                 BackgroundColor = Color.Transparent,
                 Text = "Show_More".Localize(),
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
                 TextColor = Colors.GrayTextColor(),
                 IsVisible = false,
                 IsRecycleElement = true

@@ -29,14 +29,14 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
             _productFilterLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 Text = "LifecycleManagement_Product".Localize(),
 
             };
 
             _statusFilterLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 Text = "LifecycleManagement_Status".Localize(),
 
             };

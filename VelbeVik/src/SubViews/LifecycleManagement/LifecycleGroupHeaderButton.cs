@@ -15,7 +15,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
     {
         public LifecycleGroupHeaderButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             BackgroundColor = Colors.ControlsBackgroundColor();
         }
 

@@ -33,7 +33,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
         public LifecycleListHeader()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardSingleLine;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardSingleLine;
             TitleLabel.Text = "LifecycleManagement_ResultCount".LocalizePlural(0);
             TitleLabel.IsVisible = false;
 
@@ -78,7 +78,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
         {
             return new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
             };

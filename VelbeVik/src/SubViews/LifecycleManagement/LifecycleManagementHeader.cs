@@ -23,7 +23,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
 
         public LifecycleManagementHeader()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSTitle;
             TitleLabel.Text = "LifecycleManagement_SearchBy".Localize();
             _filtersSection = new LifecycleFilterSection();
             _activityIndicator = new ActivityIndicator

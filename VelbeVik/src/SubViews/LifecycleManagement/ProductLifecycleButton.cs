@@ -38,7 +38,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
                
         public ProductLifecycleButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
 
             // The row order here must match the assignment order in FillGeneralInfoLabels, which
             // fills the value labels by position; adding or moving a row shifts every later value
@@ -117,7 +117,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
                 Text = text,
                 HorizontalTextAlignment = TextAlignment.Center,
                 VerticalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 Ellipsis = EllipsisMode.MultiLineClip,
                 LineBreakMode = LineBreakMode.WordWrap
             };
@@ -127,7 +127,7 @@ namespace VelbeVik.SubViews.LifecycleManagement
         {
             return new ExtendedLabel
             {
-                FontSize2 = bold ? FontStyleProvider.FSStandardBold : FontStyleProvider.FSStandard,
+                FontStyle = bold ? FontStyleProvider.FSStandardBold : FontStyleProvider.FSStandard,
                 Text = text
             };
         }

@@ -36,7 +36,7 @@ namespace VelbeVik.SubViews.MyProfile
                 Kind = TileButton2.TileButtonStyle.WireFrame,
                 HeightRequest = AppConstants.PushButtonHeight,
                 WidthRequest = 4 * AppConstants.ButtonSize,
-                FontSize2 = Utilities.FontStyleProvider.FSStandard,
+                FontStyle = Utilities.FontStyleProvider.FSStandard,
                 HorizontalOptions = LayoutOptions.Center,
                 AutomationId = "OkBtn"
             };

@@ -29,7 +29,7 @@ namespace VelbeVik.SubViews.MyProfile
         /// </summary>
         public ProductFamiliesSection()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
 
             _labels = new List<ExtendedLabel>();
         }
@@ -64,7 +64,7 @@ namespace VelbeVik.SubViews.MyProfile
         {
             return new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = family
             };
         }
@@ -184,7 +184,7 @@ namespace VelbeVik.SubViews.MyProfile
             {
                 Text = title.Localize(),
                 IsRequired = required,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 IsPassword = isPassword,
                 EditingEnabled = false,
                 Keyboard = keyboard ?? Keyboard.Default

@@ -369,7 +369,7 @@ namespace VelbeVik.SubViews.News
                 // content string instead of the title, so the text under the title bar opens with
                 // body text.
                 singleParaLabel.Text = firstParagraph && _abstractLabel == null ? para.Content.FirstOrDefault() : paragraphTitle;
-                singleParaLabel.FontSize2 = string.IsNullOrEmpty(para.Subtitle) ? titleStyle : subtitleStyle;
+                singleParaLabel.FontStyle = string.IsNullOrEmpty(para.Subtitle) ? titleStyle : subtitleStyle;
                 singleParaLabel.TextColor = textColor;
                 singleParaLabel.LineHeight = TextLineHeight;
 
@@ -406,7 +406,7 @@ namespace VelbeVik.SubViews.News
                 var singleParaLabel = _paragraphLabels[_paraLabelCounter];
                 _paraLabelCounter++;
                 singleParaLabel.Text = paraContent;
-                singleParaLabel.FontSize2 = _paraTextFontSize;
+                singleParaLabel.FontStyle = _paraTextFontSize;
                 singleParaLabel.LineHeight = TextLineHeight;
 
                 // Layout runs many times, so a tap recognizer is added only if none with this link
@@ -627,7 +627,7 @@ namespace VelbeVik.SubViews.News
             ExtendedLabel newLabel = new ExtendedLabel
             {
                 LineHeight = TextLineHeight,
-                FontSize2 = fontSize,
+                FontStyle = fontSize,
                 TextColor = textColor,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Text = text,

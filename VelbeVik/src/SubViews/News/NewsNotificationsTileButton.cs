@@ -29,11 +29,11 @@ namespace VelbeVik.SubViews.News
             _pen = SkiaSharpHelper.ToPaint(Colors.BorderColor().ToSKColor(), SKPaintStyle.Stroke, 1f);
             TitleLabel.Ellipsis = EllipsisMode.MultiLineEllipsis;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
 
             _publishDateLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSIcon
+                FontStyle = FontStyleProvider.FSIcon
             };
             Children.Add(_publishDateLabel);
 

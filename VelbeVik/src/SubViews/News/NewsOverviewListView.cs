@@ -333,7 +333,7 @@ namespace VelbeVik.SubViews.News
             {
 	            Text = "Next_Page".Localize(),
 	            WrapText = false,
-                FontSize2 = Utilities.FontStyleProvider.FSCarouselStandardText,
+                FontStyle = Utilities.FontStyleProvider.FSCarouselStandardText,
                 Kind = Controls.BasicControls.TileButton2.TileButtonStyle.WireFrame,
 	            AutomationId = "NewsOverviewNext"
             };
@@ -344,7 +344,7 @@ namespace VelbeVik.SubViews.News
             {
 	            Text = "Previous_Page".Localize(),
 	            WrapText = false,
-                FontSize2 = Utilities.FontStyleProvider.FSCarouselStandardText,
+                FontStyle = Utilities.FontStyleProvider.FSCarouselStandardText,
                 Kind = Controls.BasicControls.TileButton2.TileButtonStyle.WireFrame,
 	            AutomationId = "NewsOverviewPrevious"
             };

@@ -41,7 +41,7 @@ namespace VelbeVik.SubViews.Others
             {
                 TextColor = Colors.DarkGrayTextColor(),
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             Children.Add(_topBox);

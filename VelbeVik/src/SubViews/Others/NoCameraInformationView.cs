@@ -15,7 +15,7 @@ namespace VelbeVik.SubViews.Others
         {
             _label = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardBold,
+                FontStyle = FontStyleProvider.FSStandardBold,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalTextAlignment = TextAlignment.Center,

@@ -91,7 +91,7 @@ namespace VelbeVik.SubViews.PdfEditor
             _infoLabel = new ExtendedLabel
             {
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.GrayTextColor(),
                 Text = "CreatePdf_Description_Text".Localize()
             };

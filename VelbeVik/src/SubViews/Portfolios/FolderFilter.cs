@@ -87,7 +87,7 @@ namespace VelbeVik.SubViews.Portfolios
             {
                 Kind = TileButton2.TileButtonStyle.WireFrame,
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "DocumentationSection_Show_Selected".Localize(),
                 AutomationId = "Button_DocumentationSection_Show_Selected"
             };

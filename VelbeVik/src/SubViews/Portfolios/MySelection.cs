@@ -97,7 +97,7 @@ namespace VelbeVik.SubViews.Portfolios
     {
         public MySelectionFilterFolderCellButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
         }
     }
 

@@ -22,7 +22,7 @@ namespace VelbeVik.SubViews.Portfolios
             _placeholderImage = SvgImageProvider.NoDocumentsIconSource;
             TitleLabel.TextColor = Colors.BaseTextColor();
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
         }
 
         protected override bool IsDrawable => true;

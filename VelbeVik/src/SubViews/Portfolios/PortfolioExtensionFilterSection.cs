@@ -34,7 +34,7 @@ namespace VelbeVik.SubViews.Portfolios
             _titleLabel = new ExtendedLabel
             {
                 Text = "DocumentationSection_Filters".Localize(),
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 AutomationId = "Label_FilterSection_Extension"
             };
             Children.Add(_titleLabel);
@@ -52,7 +52,7 @@ namespace VelbeVik.SubViews.Portfolios
             {
                 Text = "DocumentationSection_Document_Kind".Localize(),
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 Ellipsis = EllipsisMode.SingleLineClip
             };
             Children.Add(_categoryLabel);
@@ -68,7 +68,7 @@ namespace VelbeVik.SubViews.Portfolios
             {
                 Text = "DocumentationSection_Document_Format".Localize(),
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 Ellipsis = EllipsisMode.SingleLineClip
             };
             Children.Add(_formatLabel);

@@ -77,7 +77,7 @@ namespace VelbeVik.SubViews.PriceList
             // opens details.
             ProductCode = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 TextDecorations = TextDecorations.Underline,
                 Ellipsis = EllipsisMode.MultiLineClip,
@@ -87,7 +87,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             Description = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardBold,
+                FontStyle = FontStyleProvider.FSStandardBold,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -96,7 +96,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             ProductGroup = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -106,7 +106,7 @@ namespace VelbeVik.SubViews.PriceList
 
             ProductType = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -116,7 +116,7 @@ namespace VelbeVik.SubViews.PriceList
 
             ProductRange = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -125,7 +125,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             Price = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -134,7 +134,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             DiscountCode = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -146,7 +146,7 @@ namespace VelbeVik.SubViews.PriceList
 
             SmallProductCode = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 TextDecorations = TextDecorations.Underline,
                 Ellipsis = EllipsisMode.MultiLineClip,
@@ -156,7 +156,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             SmallDescription = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardBold,
+                FontStyle = FontStyleProvider.FSStandardBold,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.SingleLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -165,7 +165,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             SmallProductGroup = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -175,7 +175,7 @@ namespace VelbeVik.SubViews.PriceList
 
             SmallProductType = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -186,7 +186,7 @@ namespace VelbeVik.SubViews.PriceList
 
             SmallProductRange = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -195,7 +195,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             SmallPrice = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -204,7 +204,7 @@ namespace VelbeVik.SubViews.PriceList
             };
             SmallDiscountCode = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,

@@ -50,7 +50,7 @@ namespace VelbeVik.SubViews.PriceList
             {
                 TextDecorations = TextDecorations.None,
                 Text = "ProductCode".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -60,7 +60,7 @@ namespace VelbeVik.SubViews.PriceList
             Description = new ExtendedLabel
             {
                 Text = "Description".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -71,7 +71,7 @@ namespace VelbeVik.SubViews.PriceList
             ProductGroup = new ExtendedLabel
             {
                 Text = "ProductGroup".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -81,7 +81,7 @@ namespace VelbeVik.SubViews.PriceList
             ProductType = new ExtendedLabel
             {
                 Text = "ProductType".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -91,7 +91,7 @@ namespace VelbeVik.SubViews.PriceList
             ProductRange = new ExtendedLabel
             {
                 Text = "ProductRange".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -101,7 +101,7 @@ namespace VelbeVik.SubViews.PriceList
             Price = new ExtendedLabel
             {
                 Text = "Price".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,
@@ -111,7 +111,7 @@ namespace VelbeVik.SubViews.PriceList
             DiscountCode = new ExtendedLabel
             {
                 Text = "DiscountCode".Localize(),
-                FontSize2 = FontStyleProvider.FSMenuSubItem,
+                FontStyle = FontStyleProvider.FSMenuSubItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center,

@@ -59,7 +59,7 @@ namespace VelbeVik.SubViews.PriceList
             _titleBar = new ProductTitleBar(true)
             {
                 TopSpacing = () => 2 * AppConstants.StandardSpace,
-                SubtitleFontSize2 = FontStyleProvider.FSLarger,
+                SubtitleFontStyle = FontStyleProvider.FSLarger,
                 BottomSpacing = () => 0,
                 Margin = () => AppConstants.ContentMargin,
                 Title = "PriceList_Title".Localize()
@@ -115,21 +115,21 @@ namespace VelbeVik.SubViews.PriceList
             _mainLayout.Children.Add(_priceListHeader);
             ProductGroupPicker = new CustomConnectPicker
             {
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 HintText = "ProductGroup_Filter".Localize()
             };
             _mainLayout.Children.Add(ProductGroupPicker);
 
             DiscountCodePicker = new CustomConnectPicker
             {
-                FontSize2 = FontStyleProvider.FSStandardSingleLine,
+                FontStyle = FontStyleProvider.FSStandardSingleLine,
                 HintText = "ProductDiscount_Filter".Localize()
             };
             _mainLayout.Children.Add(DiscountCodePicker);
 
             _noteExtendedLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "PriceList_Note_AboutTax".Localize(),
                 HorizontalTextAlignment = TextAlignment.Center
             };

@@ -32,7 +32,7 @@ namespace VelbeVik.SubViews.Products
         public ApplicationFeaturesSection()
         {
             TitleLabel.Text = "MostImportantFeatures_Title".Localize();
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             _resizeButton = new GoToButton
             {
                 Text = "Applicationview_features_show".Localize(),
@@ -79,7 +79,7 @@ namespace VelbeVik.SubViews.Products
             foreach (var featureText in contextApplication.Features)
             {
                 // Labels start hidden and are revealed only by the expand animation.
-                var featureLabel = new ExtendedLabel { Text = featureText, FontSize2 = FontStyleProvider.FSStandard, IsVisible = false };
+                var featureLabel = new ExtendedLabel { Text = featureText, FontStyle = FontStyleProvider.FSStandard, IsVisible = false };
                 _features.Add(featureLabel);
 
                 Children.Add(featureLabel);

@@ -26,7 +26,7 @@ namespace VelbeVik.SubViews.Products
 			_challengeSolutionSection = new ChallengeSolutionSection();
 			Children.Add(_challengeSolutionSection);
 
-			TitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
+			TitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
 			Children.Add(_image);
 			
 			// Small screens drop the title bar's top spacing to zero. Other screens use the
@@ -54,7 +54,7 @@ namespace VelbeVik.SubViews.Products
 		    _image.ImagePath = context.Element.ImageLocalPath;
 
 		    TitleLabel.Text = "Application_ChallengeSolution_Title".Localize();
-		    TitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
+		    TitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
 
 		    // Checked again so a null section never receives the binding context below.
 		    if (_challengeSolutionSection == null)

@@ -46,7 +46,7 @@ namespace VelbeVik.SubViews.Products
             Buttons = new List<TButton>();
             FixedColumnWidth = 150;
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             IsTranslationEnabled = false;
         }
         
@@ -270,7 +270,7 @@ namespace VelbeVik.SubViews.Products
                     // the tile.
                     if (item != null && item.Title.Length > 9)
                     {
-                        button.FontSize2 = FontStyleProvider.FSMenuSubItem;
+                        button.FontStyle = FontStyleProvider.FSMenuSubItem;
                     }
                     button.CommandParameter = element;
                     button.Command = _selectedCommand;

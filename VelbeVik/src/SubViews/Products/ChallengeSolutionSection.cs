@@ -75,7 +75,7 @@ namespace VelbeVik.SubViews.Products
             return new ExtendedLabel
             {
                 Text = benefit,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Justify = true
             };
         }
@@ -85,7 +85,7 @@ namespace VelbeVik.SubViews.Products
             return new ExtendedLabel
             {
                 Text = challenge,
-                FontSize2 = FontStyleProvider.FSTileTitle,
+                FontStyle = FontStyleProvider.FSTileTitle,
             };
         }
 

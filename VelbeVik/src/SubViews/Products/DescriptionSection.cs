@@ -15,7 +15,7 @@ namespace VelbeVik.SubViews.Products
 
         public DescriptionSection()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.LineBreakMode = LineBreakMode.WordWrap;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             TitleLabel.Justify = true;

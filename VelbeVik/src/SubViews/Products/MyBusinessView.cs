@@ -71,7 +71,7 @@ namespace VelbeVik.SubViews.Products
                 Text = "MyBusiness_Title".Localize(),
                 Subtitle = "MyBusiness_Text".Localize(),
                 TopSpacing = () => AppConstants.ContentMargin,
-                SubtitleFontSize2 = FontStyleProvider.FSLarger
+                SubtitleFontStyle = FontStyleProvider.FSLarger
             };
             ScrollerStackBase.Children.Add(_titleBar);
 

@@ -39,7 +39,7 @@ namespace VelbeVik.SubViews.Products
 
         public ProductDetailsSection()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.LineBreakMode = LineBreakMode.WordWrap;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             TitleLabel.Justify = true;

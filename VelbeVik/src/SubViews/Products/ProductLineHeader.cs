@@ -17,7 +17,7 @@ namespace VelbeVik.SubViews.Products
 
         public ProductLineHeader()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             _image = new FocalImageButton
             {
                 ScalingMode = ScalingModeKind.Fit,

@@ -22,16 +22,16 @@ namespace VelbeVik.SubViews.Products
         {
             BackgroundColor = Colors.BackgroundColor();
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSTitle;
             TitleLabel.TextColor = Colors.BaseTextColor();
             TitleLabel.IsSelectable = true;
             if (useLabelWithHyperLink)
             {
-                _subtitleLabel = new ExtendedLabelWithHyperlink { IsSelectable = true, FontSize2 = FontStyleProvider.FSSubTitle, TextColor = Colors.BaseTextColor(), HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start };
+                _subtitleLabel = new ExtendedLabelWithHyperlink { IsSelectable = true, FontStyle = FontStyleProvider.FSSubTitle, TextColor = Colors.BaseTextColor(), HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start };
             }
             else
             {
-                _subtitleLabel = new ExtendedLabel { IsSelectable = true, FontSize2 = FontStyleProvider.FSTileSubtitle, TextColor = Colors.BaseTextColor(), HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start };
+                _subtitleLabel = new ExtendedLabel { IsSelectable = true, FontStyle = FontStyleProvider.FSTileSubtitle, TextColor = Colors.BaseTextColor(), HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start };
             }
             Children.Add(_subtitleLabel);
             TitleLabel.HorizontalTextAlignment = Xamarin.Forms.TextAlignment.Start;
@@ -69,10 +69,10 @@ namespace VelbeVik.SubViews.Products
 
         public double MarginBetweenTitleAndSubtitle { get; set; }
 
-        public Func<FontStyle> SubtitleFontSize2
+        public Func<FontStyle> SubtitleFontStyle
         {
-            get => _subtitleLabel.FontSize2;
-            set => _subtitleLabel.FontSize2 = value;
+            get => _subtitleLabel.FontStyle;
+            set => _subtitleLabel.FontStyle = value;
         }
 
         public Func<double> TopSpacing { get; set; }

@@ -24,11 +24,11 @@ namespace VelbeVik.SubViews.Products
         public SingleLineButton(string linkText)
         {
             TitleLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;
-            TitleLabel.FontSize2 = FontStyleProvider.FSMenuSubItem;
+            TitleLabel.FontStyle = FontStyleProvider.FSMenuSubItem;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
 
             SubtitleLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;
-            SubtitleLabel.FontSize2 = FontStyleProvider.FSIcon;
+            SubtitleLabel.FontStyle = FontStyleProvider.FSIcon;
 
             _openButton = new GoToButton
             {

@@ -20,7 +20,7 @@ namespace VelbeVik.SubViews.Products
         {
             BackgroundColor = System.Drawing.Color.Transparent;
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             TitleLabel.TextColor = Colors.BaseTextColor();
 
             _lineButtons = new List<SingleLineButton>();

@@ -98,12 +98,12 @@ namespace VelbeVik.SubViews.Sales
             BackgroundColor = Colors.ColorSalesModeBackground();
 
             TextColor = Colors.BlackTextColor();
-            TitleLabel.FontSize2 = FontStyleProvider.FSPresentationTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSPresentationTitle;
 
             _subtitle = new ExtendedLabel
             {
                 TextColor = Colors.BlackTextColor(),
-                FontSize2 = FontStyleProvider.FSPresentationSubTitle,
+                FontStyle = FontStyleProvider.FSPresentationSubTitle,
                 HorizontalTextAlignment = TextAlignment.Start,
                 AutomationId = "Label_PresentationStartSlide"
             };

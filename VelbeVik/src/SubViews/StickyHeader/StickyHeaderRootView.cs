@@ -84,7 +84,7 @@ namespace VelbeVik.SubViews.StickyHeader
 
             _description = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
             };
             _mainLayout.Children.Add(_description);
 
@@ -242,7 +242,7 @@ namespace VelbeVik.SubViews.StickyHeader
             {
                 // A custom subtitle font also widens the gap between the title and the subtitle to
                 // two standard spaces.
-                _titleBar.SubtitleFontSize2 = context.SubtitleFont;
+                _titleBar.SubtitleFontStyle = context.SubtitleFont;
                 _titleBar.MarginBetweenTitleAndSubtitle = AppConstants.StandardSpace * 2;
             }
         }

@@ -25,7 +25,7 @@ namespace VelbeVik.SubViews.Trainings
 
         public TrainingButton()
         {
-            _dateLabel = new ExtendedLabel { FontSize2 = FontStyleProvider.FSTileSubtitle, LineBreakMode = LineBreakMode.TailTruncation };
+            _dateLabel = new ExtendedLabel { FontStyle = FontStyleProvider.FSTileSubtitle, LineBreakMode = LineBreakMode.TailTruncation };
             Children.Add(_dateLabel);
 
             _registerButton = new TileButton2() { Kind = TileButton2.TileButtonStyle.WireFrame };
@@ -34,7 +34,7 @@ namespace VelbeVik.SubViews.Trainings
             _activityIndicator = new ActivityIndicator { Color = Colors.Red, IsRunning = true, IsVisible = false };
             Children.Add(_activityIndicator);
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = FontStyleProvider.FSHeader;
             TitleLabel.Ellipsis = EllipsisMode.MultiLineEllipsis;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
         }

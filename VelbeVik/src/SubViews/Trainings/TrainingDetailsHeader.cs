@@ -19,7 +19,7 @@ namespace VelbeVik.SubViews.Trainings
         {
             _descriptionLabel = new ExtendedLabel
             {
-                FontSize2 = Utilities.FontStyleProvider.FSStandard,
+                FontStyle = Utilities.FontStyleProvider.FSStandard,
                 HorizontalTextAlignment = TextAlignment.Start,
                 LineBreakMode = LineBreakMode.WordWrap,
             };
@@ -33,7 +33,7 @@ namespace VelbeVik.SubViews.Trainings
             };
             Children.Add(_webPageButton);
 
-            TitleLabel.FontSize2 = Utilities.FontStyleProvider.FSHeader;
+            TitleLabel.FontStyle = Utilities.FontStyleProvider.FSHeader;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
         }
         

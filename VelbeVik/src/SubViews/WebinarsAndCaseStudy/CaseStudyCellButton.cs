@@ -156,7 +156,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
         {
             TitleLinkLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 TextDecorations = TextDecorations.Underline,
                 Ellipsis = EllipsisMode.MultiLineClip,
@@ -165,7 +165,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
 
             IndustryLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center
@@ -173,7 +173,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
 
             IsDigitalSolutionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 VerticalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center
@@ -181,7 +181,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
 
             CountryLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 VerticalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center

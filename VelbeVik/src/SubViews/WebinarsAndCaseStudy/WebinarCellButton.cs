@@ -233,7 +233,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
         {
             WebinarTitleLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 TextDecorations = TextDecorations.Underline,
                 Ellipsis = EllipsisMode.MultiLineClip,
@@ -241,21 +241,21 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
             };
             SegmentLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip,
                 VerticalTextAlignment = TextAlignment.Center
             };
             DateLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 VerticalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center
             };
             LanguageLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSListViewItem,
+                FontStyle = FontStyleProvider.FSListViewItem,
                 TextColor = Colors.BaseTextColor(),
                 VerticalTextAlignment = TextAlignment.Center,
                 VerticalOptions = LayoutOptions.Center

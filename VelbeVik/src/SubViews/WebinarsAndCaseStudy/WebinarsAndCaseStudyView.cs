@@ -63,7 +63,7 @@ namespace VelbeVik.SubViews.WebinarsAndCaseStudy
                 Text = "WebinarCaseStudy_Title".Localize(),
                 Subtitle = "WebinarCaseStudy_Description".Localize(),
                 TopSpacing = () => 2 * AppConstants.StandardSpace,
-                SubtitleFontSize2 = FontStyleProvider.FSLarger,
+                SubtitleFontStyle = FontStyleProvider.FSLarger,
                 Margin = () => _isSmallScreen ? AppConstants.StandardSpace : AppConstants.ContentMargin
             };
             ScrollerStackBase.Children.Add(_titleBar);

@@ -55,9 +55,9 @@ namespace App1.IoCImplementations.Renderers
 			
 			try
 			{
-				if (_label.FontSize2 != null)
+				if (_label.FontStyle != null)
 				{
-					fontStyle = _label.FontSize2();
+					fontStyle = _label.FontStyle();
 					switch (fontStyle.Weight)
 					{
 						case FontStyle.FontWeight.Default:

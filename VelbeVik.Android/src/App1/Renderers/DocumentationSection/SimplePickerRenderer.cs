@@ -45,9 +45,9 @@ namespace App1.Renderers.DocumentationSection
                 // The hint is set again whenever a change removes text without inserting any.
                 Control.BeforeTextChanged += ControlOnBeforeTextChanged;
 
-                if (simplePicker.FontSize2 != null)
+                if (simplePicker.FontStyle != null)
                 {
-                    var style = simplePicker.FontSize2();
+                    var style = simplePicker.FontStyle();
                     // Any weight other than these three keeps the current typeface.
                     switch (style.Weight)
                     {

@@ -69,9 +69,9 @@ namespace VelbeVik.Android.Renderers
 
                 try
                 {
-                    if (_label.FontSize2 != null)
+                    if (_label.FontStyle != null)
                     {
-                        fontStyle = _label.FontSize2();
+                        fontStyle = _label.FontStyle();
 
                         // Any other weight leaves the current typeface unchanged.
                         switch (fontStyle.Weight)

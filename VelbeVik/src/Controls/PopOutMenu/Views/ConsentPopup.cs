@@ -29,7 +29,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			var titleBar = new ProductTitleBar(true) {
 				Title = "ConsentPopup_Title".Localize("Welcome to  Contoso  Connect!"),
 				Subtitle = "ConsentPopup_Body".Localize("Contoso respect your data privacy a top priority! \n\n1. In order to provide you with basic services, we only collect the information provided by your equipment: installation ID. \n2. In order to provide you with better service, you can log via MyContoso account and share your contact information and other information related to our business with you.Such as your name, email, interest and preference for Contoso products and your feedback to us. \n3. We use your personal data to provide you with product and service information, provide customer support, send marketing information, etc."),
-				SubtitleFontSize2 = FontStyleProvider.FSStandard,
+				SubtitleFontStyle = FontStyleProvider.FSStandard,
 				Margin = () => 0
 			};
 			stack.Children.Add(titleBar);
@@ -37,7 +37,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			{
 				Text = "ConsentPopup_BottomUrlText".Localize("You can read the full version of the <a href=\"https://www.contoso.example/privacy-policy\">Privacy Policy</a>"),
 				TextColor = Colors.BaseTextColor(),
-				FontSize2 = FontStyleProvider.FSStandard
+				FontStyle = FontStyleProvider.FSStandard
 			};
 			stack.Children.Add(hyper);
 			_scrollView = new ScrollView

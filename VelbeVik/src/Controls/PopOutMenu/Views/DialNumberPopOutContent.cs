@@ -24,7 +24,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 		{
 			BackgroundColor = Colors.ControlsBackgroundColor();
 			Children.Add(TitleLabel);
-			TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+			TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
 			_closeButton = new Controls.BasicControls.TileButton2()
 			{
 				Text = "CONTACTINFORMATION_POPUP_CLOSE".Localize(),

@@ -25,7 +25,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             
             // TitleLabel comes from the base class and is shown here with the phone number.
             Children.Add(TitleLabel);
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
             
             _closeButton = new GoToButton
             {

@@ -32,7 +32,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			TitleLabel.Text = "FeedbackForm_Popup_Title".LocalizePerBusinessStream();
 			TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
 			TitleLabel.Justify = true;
-			TitleLabel.FontSize2 = FontStyleProvider.FSStandardBoldSingleLine;
+			TitleLabel.FontStyle = FontStyleProvider.FSStandardBoldSingleLine;
 			_closeButton = new GoToButton
 			{
 				Icon = SvgImageProvider.CloseRedButtonIconSource,
@@ -51,7 +51,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			{
 				Text = "FEEDBACKFORM_POPUP_DETAILS".Localize(),
 				TextColor = Colors.GrayTextColor(),
-				FontSize2 = FontStyleProvider.FSAllCaps
+				FontStyle = FontStyleProvider.FSAllCaps
 			};
 
 			_detailsEditor = new Editor

@@ -29,7 +29,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             TitleLabel.Text = VelbeVik.Services.Language.LanguageExtensions.Localize("FeedbackForm_Popup_Title");
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             TitleLabel.Justify = true;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBoldSingleLine;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBoldSingleLine;
             BackgroundColor = AppConstants.ColorWhite;
             
             _closeButton = new GoToButton
@@ -51,7 +51,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             {
                 Text = LanguageExtensions.Localize("FEEDBACKFORM_POPUP_DETAILS"),
                 TextColor = AppConstants.ShowMoreTextColor,
-                FontSize2 = FontStyleProvider.FSAllCaps
+                FontStyle = FontStyleProvider.FSAllCaps
             };
 
             _detailsEditor = new Editor();

@@ -35,7 +35,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
                 {
                     Text = viewModel.Title,
                     TextColor = Colors.BaseTextColor(),
-                    FontSize2 = FontStyleProvider.FSHeader,
+                    FontStyle = FontStyleProvider.FSHeader,
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                 };
                 Children.Add(TitleLabel);
@@ -44,7 +44,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
                 {
                     Text = viewModel.Body,
                     TextColor = Colors.BaseTextColor(),
-                    FontSize2 = FontStyleProvider.FSCarouselStandardText,
+                    FontStyle = FontStyleProvider.FSCarouselStandardText,
                     HorizontalOptions = LayoutOptions.CenterAndExpand,
                 };
                 Children.Add(_bodyLabel);

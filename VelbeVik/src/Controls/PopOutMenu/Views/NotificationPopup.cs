@@ -38,7 +38,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
             {
                 Text = bindingContext?.Title,
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
             };
 
             Children.Add(TitleLabel);
@@ -66,11 +66,11 @@ namespace VelbeVik.Controls.PopOutMenu.Views
                                 // The text gathered before the link is flushed first, so labels
                                 // keep the word order; it may be empty when the line starts with a
                                 // link.
-                                var contentLabel = new ExtendedLabel { Text = stringBuilder.ToString(), TextColor = Colors.BaseTextColor(), FontSize2 = FontStyleProvider.FSCarouselStandardText };
+                                var contentLabel = new ExtendedLabel { Text = stringBuilder.ToString(), TextColor = Colors.BaseTextColor(), FontStyle = FontStyleProvider.FSCarouselStandardText };
                                 _contentLabels.Add(contentLabel);
                                 Children.Add(contentLabel);
                                 
-                                var hyperLabel = new ExtendedLabel { Text = word.Trim(), TextColor = Colors.HypertextColor(), TextDecorations = TextDecorations.Underline, FontSize2 = FontStyleProvider.FSCarouselStandardText };
+                                var hyperLabel = new ExtendedLabel { Text = word.Trim(), TextColor = Colors.HypertextColor(), TextDecorations = TextDecorations.Underline, FontStyle = FontStyleProvider.FSCarouselStandardText };
                                 hyperLabel.GestureRecognizers.Add(new TapGestureRecognizer{Command = bindingContext.OpenLinkCommand, CommandParameter = word.Trim()});
                                 _contentLabels.Add(hyperLabel);
                                 Children.Add(hyperLabel);
@@ -90,7 +90,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
                     // words adds nothing.
                     if (stringBuilder.Length > 0)
                     {
-                        var hyperLabel = new ExtendedLabel { Text = stringBuilder.ToString(), TextColor = Colors.BaseTextColor(), FontSize2 = FontStyleProvider.FSCarouselStandardText };
+                        var hyperLabel = new ExtendedLabel { Text = stringBuilder.ToString(), TextColor = Colors.BaseTextColor(), FontStyle = FontStyleProvider.FSCarouselStandardText };
                         _contentLabels.Add(hyperLabel);
                         Children.Add(hyperLabel);
                     }
@@ -105,7 +105,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
                 {
                     if (Uri.IsWellFormedUriString(bindingContext?.UrlLink, UriKind.Absolute))
                     {
-                        var openUrlLabel = new ExtendedLabel { Text = bindingContext?.UrlTitle, TextColor = Colors.HypertextColor(), TextDecorations = TextDecorations.Underline, FontSize2 = FontStyleProvider.FSCarouselStandardText };
+                        var openUrlLabel = new ExtendedLabel { Text = bindingContext?.UrlTitle, TextColor = Colors.HypertextColor(), TextDecorations = TextDecorations.Underline, FontStyle = FontStyleProvider.FSCarouselStandardText };
                         openUrlLabel.GestureRecognizers.Add(new TapGestureRecognizer { Command = bindingContext.OpenLinkCommand, CommandParameter = bindingContext.UrlLink });
                         _contentLabels.Add(openUrlLabel);
                         Children.Add(openUrlLabel);
@@ -117,7 +117,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
             {
                 foreach (var product in bindingContext.Products)
                 {
-                    var openProductLabel = new ExtendedLabel { Text = product.Name, TextColor = Colors.HypertextColor(), TextDecorations = TextDecorations.Underline, FontSize2 = FontStyleProvider.FSCarouselStandardText };
+                    var openProductLabel = new ExtendedLabel { Text = product.Name, TextColor = Colors.HypertextColor(), TextDecorations = TextDecorations.Underline, FontStyle = FontStyleProvider.FSCarouselStandardText };
                     openProductLabel.GestureRecognizers.Add(new TapGestureRecognizer { Command = bindingContext.OpenProductCommand, CommandParameter = product});
                     _contentLabels.Add(openProductLabel);
                     Children.Add(openProductLabel);

@@ -34,7 +34,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
             TitleLabel.Text = "SupportForm_Popup_Title".Localize();
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             TitleLabel.Justify = true;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
 
             _closeButton = new GoToButton { Icon = SvgImageProvider.ShowMoreIconSource, Text = "CONTACTINFORMATION_POPUP_CLOSE".Localize()};
             
@@ -42,9 +42,9 @@ namespace VelbeVik.Controls.PopOutMenu.Views
             _closeIcon = new IconButton { Icon = closeIconSource};
             _closeIconSize = new Size(closeIconSource.ImageSize.Width, closeIconSource.ImageSize.Height);
 
-            _summaryEntryTitle = new ExtendedLabel {Text = "SUPPORTFORM_POPUP_SUMMARY".Localize(), TextColor = Colors.GrayTextColor(), FontSize2 = FontStyleProvider.FSAllCaps};
+            _summaryEntryTitle = new ExtendedLabel {Text = "SUPPORTFORM_POPUP_SUMMARY".Localize(), TextColor = Colors.GrayTextColor(), FontStyle = FontStyleProvider.FSAllCaps};
             _summaryEntry = new Entry {};
-            _detailsEditorTitle = new ExtendedLabel { Text = "SUPPORTFORM_POPUP_DETAILS".Localize(), TextColor = Colors.GrayTextColor(), FontSize2 = FontStyleProvider.FSAllCaps };
+            _detailsEditorTitle = new ExtendedLabel { Text = "SUPPORTFORM_POPUP_DETAILS".Localize(), TextColor = Colors.GrayTextColor(), FontStyle = FontStyleProvider.FSAllCaps };
             _detailsEditor = new Editor {};
             // The editor gets a border effect looked up by name.
             _detailsEditor.Effects.Add(Effect.Resolve("DRAVEVIO.BorderEffect"));

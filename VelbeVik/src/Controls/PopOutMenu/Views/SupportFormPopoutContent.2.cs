@@ -36,7 +36,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             TitleLabel.Text = "SupportForm_Popup_Title".Localize();
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             TitleLabel.Justify = true;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandardBold;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandardBold;
             BackgroundColor = AppConstants.ColorWhite;
 
             _closeButton = new GoToButton
@@ -53,14 +53,14 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             {
                 Text = "SUPPORTFORM_POPUP_SUMMARY".Localize(),
                 TextColor = AppConstants.ShowMoreTextColor,
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
             };
             _summaryEntry = new Entry();
             _detailsEditorTitle = new ExtendedLabel
             {
                 Text = "SUPPORTFORM_POPUP_DETAILS".Localize(),
                 TextColor = AppConstants.ShowMoreTextColor,
-                FontSize2 = FontStyleProvider.FSAllCaps,
+                FontStyle = FontStyleProvider.FSAllCaps,
             };
             _detailsEditor = new Editor();
             _detailsEditor.Effects.Add(Effect.Resolve("DRAVEVIO.BorderEffect"));

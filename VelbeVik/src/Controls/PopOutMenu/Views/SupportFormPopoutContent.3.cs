@@ -42,7 +42,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             TitleLabel.Text = VelbeVik.Services.Language.LanguageExtensions.Localize("SupportForm_Popup_Title");
             TitleLabel.HorizontalTextAlignment = TextAlignment.Center;
             TitleLabel.Justify = true;
-            TitleLabel.FontSize2 = FontStyleProvider.FSLargeText;
+            TitleLabel.FontStyle = FontStyleProvider.FSLargeText;
 
             BackgroundColor = AppConstants.ColorWhite;
 
@@ -112,7 +112,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             {
                 Text = LanguageExtensions.Localize("SUPPORTFORM_POPUP_DETAILS_TITLE"),
                 TextColor = AppConstants.ShowMoreTextColor,
-                FontSize2 = FontStyleProvider.FSAllCaps
+                FontStyle = FontStyleProvider.FSAllCaps
             };
 
             _detailsEditor = new Editor();

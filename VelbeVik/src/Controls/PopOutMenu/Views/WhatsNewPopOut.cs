@@ -31,7 +31,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 		{
 			BackgroundColor = Colors.ControlsBackgroundColor();
 
-			TitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
+			TitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
 			TitleLabel.Text = "WhatsNew_Title".Localize();
 			TitleLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;
 			Children.Add(TitleLabel);
@@ -39,7 +39,7 @@ namespace VelbeVik.Controls.PopOutMenu.Views
 			_closeButton = new TileButton2
 			{
 				Text = "WhatsNew_Close".Localize(),
-				FontSize2 = FontStyleProvider.FSTileTitle
+				FontStyle = FontStyleProvider.FSTileTitle
 			};
 
 			_features = new List<NewFeatureButton>();

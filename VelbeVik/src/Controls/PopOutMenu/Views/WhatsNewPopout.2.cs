@@ -35,7 +35,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
         {
             BackgroundColor = AppConstants.ColorWhite;
 
-            TitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
+            TitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
             TitleLabel.Text = "WhatsNew_Title".Localize();
             TitleLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;
 
@@ -44,7 +44,7 @@ namespace VelbeVik.Controls.PopoutMenu.Views
             _closeButton = new TileButton2
             {
                 Text = "WhatsNew_Close".Localize(),
-                FontSize2 = FontStyleProvider.FSTileTitle
+                FontStyle = FontStyleProvider.FSTileTitle
             };
 
             _features = new List<NewFeatureButton>();

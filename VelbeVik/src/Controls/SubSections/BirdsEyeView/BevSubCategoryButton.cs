@@ -14,7 +14,7 @@ namespace VelbeVik.Controls.SubSections.BirdsEyeView
         {
             TextColor = Colors.BaseTextColor();
             VerticalTextAlignment = TextAlignment.Start;
-            FontSize2 = isCategory ? FontStyleProvider.FSStandardBold : FontStyleProvider.FSStandard;
+            FontStyle = isCategory ? FontStyleProvider.FSStandardBold : FontStyleProvider.FSStandard;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace VelbeVik.Controls.SubSections.BirdsEyeView
 
         public SectionButton()
         {
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             BackgroundColor = Colors.BackgroundColor();
         }
 

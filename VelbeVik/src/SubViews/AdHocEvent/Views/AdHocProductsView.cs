@@ -49,7 +49,7 @@ namespace VelbeVik.SubViews.AdHocEvent.Views
 
             _description = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             _mainLayout.Children.Add(_description);
         }

@@ -48,7 +48,7 @@ namespace VelbeVik.SubViews.AdHocEvent.Views
 
             _description = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             _mainLayout.Children.Add(_description);
 
@@ -111,7 +111,7 @@ namespace VelbeVik.SubViews.AdHocEvent.Views
             // A custom subtitle font also widens the gap between the title and the subtitle.
             if (context.SubtitleFont != null)
             {
-                _titleBar.SubtitleFontSize2 = context.SubtitleFont;
+                _titleBar.SubtitleFontStyle = context.SubtitleFont;
                 _titleBar.MarginBetweenTitleAndSubtitle = AppConstants.StandardSpace * 2;
             }
         }

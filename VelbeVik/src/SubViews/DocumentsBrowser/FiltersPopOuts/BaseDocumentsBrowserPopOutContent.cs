@@ -29,7 +29,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts {
             _showSelectedButton = new TileButton2 {
                 Kind = TileButtonStyle.WireFrame,
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "DocumentationSection_Show_Selected".Localize(),
                 AutomationId = "Button_DocumentationSection_Show_Selected"
             };

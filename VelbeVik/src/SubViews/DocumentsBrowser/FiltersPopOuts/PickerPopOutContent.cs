@@ -19,7 +19,7 @@ namespace VelbeVik.SubViews.DocumentsBrowser.FiltersPopOuts {
             var content = new CustomStackLayout();
 
             _pickerTitleLabel = new ExtendedLabel {
-                FontSize2 = FontStyleProvider.FSListViewItemSubtitle,
+                FontStyle = FontStyleProvider.FSListViewItemSubtitle,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.SingleLineClip
             };

@@ -65,13 +65,13 @@ namespace VelbeVik.SubViews.InitialLoad.CarouselItems
         {
             if (_compactLayout)
             {
-                _subtitleLabel.FontSize2 = FontStyleProvider.FSCarouselSmallText;
-                TitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
+                _subtitleLabel.FontStyle = FontStyleProvider.FSCarouselSmallText;
+                TitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
             }
             else
             {
-                _subtitleLabel.FontSize2 = FontStyleProvider.FSTileTitle;
-                TitleLabel.FontSize2 = FontStyleProvider.FSPresentationTitle;
+                _subtitleLabel.FontStyle = FontStyleProvider.FSTileTitle;
+                TitleLabel.FontStyle = FontStyleProvider.FSPresentationTitle;
             }
         }
 

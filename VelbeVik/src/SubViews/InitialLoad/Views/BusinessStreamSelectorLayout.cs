@@ -63,7 +63,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FontStyleProvider.FSTitle,
+                FontStyle = FontStyleProvider.FSTitle,
                 Text = "BusinessStreamSelector_HeaderTitle".Localize()
             };
 
@@ -78,7 +78,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Text = "BusinessStreamSelector_HeaderText".Localize()
             };
@@ -86,14 +86,14 @@ namespace VelbeVik.SubViews.InitialLoad.Views
 
             _downloadSizeDescriptionLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Content_UpdateSize".Localize()
             };
             Children.Add(_downloadSizeDescriptionLabel);
 
             _downloadSizeTextLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = string.Empty
             };
             Children.Add(_downloadSizeTextLabel);

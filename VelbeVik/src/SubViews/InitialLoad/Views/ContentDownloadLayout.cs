@@ -45,13 +45,13 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             // loading label
             _loadingDataLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "UpdatePage_LoadingData".Localize()
             };
             Children.Add(_loadingDataLabel);
             _progressPercentLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_progressPercentLabel);
@@ -64,14 +64,14 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             Children.Add(Progress);
             _updateJobLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Update_Status_Starting".Localize(),
                 TextColor = Colors.BaseTextColor()
             };
             Children.Add(_updateJobLabel);
             _updateJobProgressPercentLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_updateJobProgressPercentLabel);
@@ -84,13 +84,13 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             // size
             _sizeDescriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "UpdatePage_Size".Localize()
             };
             Children.Add(_sizeDescriptionLabel);
             _sizeLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_sizeLabel);
@@ -98,13 +98,13 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             // remaining time
             _remainingDescriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "UpdatePage_RemainingTime".Localize()
             };
             Children.Add(_remainingDescriptionLabel);
             _remainingLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_remainingLabel);
@@ -112,7 +112,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             // try again
             _cancelButton = new TileButton2
             {
-                FontSize2 = FontStyleProvider.FSMenuItem,
+                FontStyle = FontStyleProvider.FSMenuItem,
                 Text = "Alert_UpdateProcess_Vpn_Cancel".Localize(),
                 AutomationId = "WelcomePage2_cancelButton",
                 Kind = TileButton2.TileButtonStyle.WireFrame,
@@ -121,14 +121,14 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             Children.Add(_cancelButton);
             _errorRetryButton = new TileButton2
             {
-                FontSize2 = FontStyleProvider.FSMenuItem,
+                FontStyle = FontStyleProvider.FSMenuItem,
                 Text = "UpdateProcess_Retry_Title".Localize(),
                 AutomationId = "WelcomePage2_retryButton",
                 Kind = TileButton2.TileButtonStyle.WireFrame
             };
             _errorCloseButton = new TileButton2
             {
-                FontSize2 = FontStyleProvider.FSMenuItem,
+                FontStyle = FontStyleProvider.FSMenuItem,
                 Text = "UpdateProcess_Close_Title".Localize(),
                 AutomationId = "WelcomePage2_closeButton",
                 Kind = TileButton2.TileButtonStyle.WireFrame
@@ -137,7 +137,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             Children.Add(_errorCloseButton);
             _exceptionTryCloseText = new TileButton2
             {
-                FontSize2 = FontStyleProvider.FSMenuItem,
+                FontStyle = FontStyleProvider.FSMenuItem,
                 Text = "Update_Failed_RetryClose_Text".Localize(),
                 AutomationId = "WelcomePage2_Update_Failed_RetryClose_Text",
                 IsVisible = false

@@ -85,7 +85,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _welcomeHeader = new ExtendedLabel()
             {
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 GestureRecognizers =
                 {
                     new TapGestureRecognizer {Command = new DelegateCommand(ShowForceNonProdEnvironmentButton)}
@@ -96,7 +96,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _welcomeHeaderText = new ExtendedLabel()
             {
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSMenuItem,
+                FontStyle = FontStyleProvider.FSMenuItem,
                 LineBreakMode = LineBreakMode.WordWrap
             };
             Children.Add(_welcomeHeaderText);
@@ -104,7 +104,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _languageDetectedLabel = new ExtendedLabel()
             {
                 HorizontalTextAlignment = TextAlignment.Center,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
             };
             Children.Add(_languageDetectedLabel);
 
@@ -116,14 +116,14 @@ namespace VelbeVik.SubViews.InitialLoad.Views
 
             _downloadSizeDescriptionLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Content_UpdateSize".Localize()
             };
             Children.Add(_downloadSizeDescriptionLabel);
 
             _downloadSizeTextLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = string.Empty
             };
             Children.Add(_downloadSizeTextLabel);

@@ -40,7 +40,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
                 Text = "UserPreferences_HeaderTitle".Localize(),
-                FontSize2 = FontStyleProvider.FSTitle
+                FontStyle = FontStyleProvider.FSTitle
             };
             Children.Add(_header);
             
@@ -49,7 +49,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
                 HorizontalTextAlignment = TextAlignment.Start,
                 TextColor = Colors.BaseTextColor(),
                 Text = "UserPreferences_HeaderText".Localize(),
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 LineBreakMode = LineBreakMode.WordWrap
             };
             Children.Add(_headerText);

@@ -39,7 +39,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _header = new ExtendedLabel
             {
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = FontStyleProvider.FSTitle,
+                FontStyle = FontStyleProvider.FSTitle,
                 TextColor = Colors.BaseTextColor()
             };
             Children.Add(_header);
@@ -47,7 +47,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _headerText = new ExtendedLabel
             {
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = FontStyleProvider.FSLarger,
+                FontStyle = FontStyleProvider.FSLarger,
                 LineBreakMode = LineBreakMode.WordWrap,
                 TextColor = Colors.BaseTextColor()
             };
@@ -56,7 +56,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _distributorHeader = new ExtendedLabel
             {
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = FontStyleProvider.FSTileTitle,
+                FontStyle = FontStyleProvider.FSTileTitle,
                 LineBreakMode = LineBreakMode.WordWrap,
                 TextColor = Colors.BaseTextColor()
             };
@@ -65,7 +65,7 @@ namespace VelbeVik.SubViews.InitialLoad.Views
             _distributorText = new ExtendedLabel
             {
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontSize2 = FontStyleProvider.FSTileSubtitle,
+                FontStyle = FontStyleProvider.FSTileSubtitle,
                 LineBreakMode = LineBreakMode.WordWrap,
                 TextColor = Colors.BaseTextColor()
             };

@@ -31,7 +31,7 @@ namespace VelbeVik.SubViews.Products.Partners
         public PartnerCellButton()
         {
             TitleLabel.Ellipsis = EllipsisMode.SingleLineEllipsis;
-            TitleLabel.FontSize2 = FontStyleProvider.FSStandard;
+            TitleLabel.FontStyle = FontStyleProvider.FSStandard;
             TitleLabel.HorizontalTextAlignment = TextAlignment.Start;
             TitleLabel.TextDecorations = TextDecorations.Underline;
             // Tapping the title runs the item's open-URL command, while tapping elsewhere on the
@@ -266,19 +266,19 @@ namespace VelbeVik.SubViews.Products.Partners
 
         public PartnerDetailExpansion()
         {
-            _emailLabel = new ExtendedLabel {Text = VelbeVik.Services.Language.LanguageExtensions.Localize("PartnerList_Email"), FontSize2 = FontStyleProvider.FSStandard};
+            _emailLabel = new ExtendedLabel {Text = VelbeVik.Services.Language.LanguageExtensions.Localize("PartnerList_Email"), FontStyle = FontStyleProvider.FSStandard};
             Children.Add(_emailLabel);
-            _email = new ExtendedLabel {FontSize2 = FontStyleProvider.FSStandard, TextColor = Colors.UrlColor()};
+            _email = new ExtendedLabel {FontStyle = FontStyleProvider.FSStandard, TextColor = Colors.UrlColor()};
             _email.GestureRecognizers.Add(new TapGestureRecognizer{Command = new DelegateCommand(SendEmailAction)});
             Children.Add(_email);
-            _phoneLabel = new ExtendedLabel {Text = VelbeVik.Services.Language.LanguageExtensions.Localize("PartnerList_Phone"), FontSize2 = FontStyleProvider.FSStandard};
+            _phoneLabel = new ExtendedLabel {Text = VelbeVik.Services.Language.LanguageExtensions.Localize("PartnerList_Phone"), FontStyle = FontStyleProvider.FSStandard};
             Children.Add(_phoneLabel);
-            _phone = new ExtendedLabel {FontSize2 = FontStyleProvider.FSStandard, TextColor = Colors.UrlColor()};
+            _phone = new ExtendedLabel {FontStyle = FontStyleProvider.FSStandard, TextColor = Colors.UrlColor()};
             _phone.GestureRecognizers.Add(new TapGestureRecognizer{Command = new DelegateCommand(CallAction)});
             Children.Add(_phone);
-            _detailsLabel = new ExtendedLabel {Text = VelbeVik.Services.Language.LanguageExtensions.Localize("PartnerList_Details"), FontSize2 = FontStyleProvider.FSStandard};
+            _detailsLabel = new ExtendedLabel {Text = VelbeVik.Services.Language.LanguageExtensions.Localize("PartnerList_Details"), FontStyle = FontStyleProvider.FSStandard};
             Children.Add(_detailsLabel);
-            _details = new ExtendedLabel {FontSize2 = FontStyleProvider.FSStandard};
+            _details = new ExtendedLabel {FontStyle = FontStyleProvider.FSStandard};
             Children.Add(_details);
         }
 

@@ -31,7 +31,7 @@ namespace VelbeVik.SubViews.Products.Partners
 
       AutomationId = "PartnersSection";
 
-      TitleLabel.FontSize2 = FontStyleProvider.FSHeader;
+      TitleLabel.FontStyle = FontStyleProvider.FSHeader;
       TitleLabel.TextColor = Colors.BaseTextColor();
 
       _eventManager = new ConnectWeakEventManager();

@@ -16,7 +16,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 WrapText                = true,
-                FontSize2               = Utilities.FontStyleProvider.FSStandardSingleLine,
+                FontStyle               = Utilities.FontStyleProvider.FSStandardSingleLine,
             };
 
             viewButton = button;

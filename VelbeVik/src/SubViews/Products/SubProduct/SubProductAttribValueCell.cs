@@ -16,7 +16,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             {
                 HorizontalTextAlignment = TextAlignment.Start,
                 WrapText                = true,
-                FontSize2               = Utilities.FontStyleProvider.FSStandard,
+                FontStyle               = Utilities.FontStyleProvider.FSStandard,
             };
 
             viewButton = button;

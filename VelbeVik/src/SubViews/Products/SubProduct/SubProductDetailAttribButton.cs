@@ -20,13 +20,13 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _label = new ExtendedLabel
             {
-                FontSize2 = Utilities.FontStyleProvider.FSStandardBoldSingleLine,
+                FontStyle = Utilities.FontStyleProvider.FSStandardBoldSingleLine,
             };
             Children.Add(_label);
 
             _value = new ExtendedLabel
             {
-                FontSize2 = Utilities.FontStyleProvider.FSStandardSingleLine,
+                FontStyle = Utilities.FontStyleProvider.FSStandardSingleLine,
             };
             Children.Add(_value);
         }

@@ -18,7 +18,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _groupTitle = new ExtendedLabel
             {
-                FontSize2 = Utilities.FontStyleProvider.FSSubTitle,
+                FontStyle = Utilities.FontStyleProvider.FSSubTitle,
             };
 
             Children.Add(_groupTitle);

@@ -32,14 +32,14 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _commentDateLabel = new ExtendedLabel
             {
-                FontSize2 = Utilities.FontStyleProvider.FSStandardSingleLine,
+                FontStyle = Utilities.FontStyleProvider.FSStandardSingleLine,
             };
 
             Children.Add(_commentDateLabel);
 
             _commentLabel = new ExtendedLabel
             {
-                FontSize2 = Utilities.FontStyleProvider.FSStandard,
+                FontStyle = Utilities.FontStyleProvider.FSStandard,
                 TextColor = Colors.BaseTextColor(),
             };
 

@@ -227,42 +227,42 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _ratingLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSPresentationTitle,
+                FontStyle = FontStyleProvider.FSPresentationTitle,
                 TextColor = Colors.BaseTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start
             };
 
             _commentsCountLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.BaseTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start
             };
 
             _ratingFunctionalityLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSIcon,
+                FontStyle = FontStyleProvider.FSIcon,
                 TextColor = Colors.LightGrayTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start
             };
 
             _ratingInstallationLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSIcon,
+                FontStyle = FontStyleProvider.FSIcon,
                 TextColor = Colors.LightGrayTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start
             };
 
             _ratingPriceLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSIcon,
+                FontStyle = FontStyleProvider.FSIcon,
                 TextColor = Colors.LightGrayTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start
             };
 
             _userCommentsLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandardToUpper,
+                FontStyle = FontStyleProvider.FSStandardToUpper,
                 TextColor = Colors.BaseTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start,
                 Text = "CommentsRating_UserCommentsHeader".Localize()
@@ -300,7 +300,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _poweredByVoltimumLink = new GoToButton
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.LightGrayTextColor(),
                 Text = "CommentRaiting_PoweredBy".Localize(),
                 Command = context.GoToVoltimumCommentsCommand
@@ -314,7 +314,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 BackgroundColor = Color.Transparent,
                 TextColor = Colors.BaseTextColor(),
                 Command = context.GoToCommentsListCommand,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "CommentsRating_ShowAllComments".Localize()
             };
 

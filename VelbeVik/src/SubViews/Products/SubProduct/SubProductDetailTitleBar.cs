@@ -44,7 +44,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _descriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.BaseTextColor(),
                 HorizontalTextAlignment = TextAlignment.Start
             };
@@ -52,7 +52,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _sellersText = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSPrice,
+                FontStyle = FontStyleProvider.FSPrice,
                 TextColor = Colors.BaseTextColor(),
                 Ellipsis = EllipsisMode.MultiLineClip
             };
@@ -113,7 +113,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                     _activityIndicator.IsVisible = false;
                     _priceLabel.Text = value;
                     _priceDescriptionLabel.Text = "SubProduct_Price".Localize();
-                    _priceDescriptionLabel.FontSize2 = FontStyleProvider.FSPriceBold;
+                    _priceDescriptionLabel.FontStyle = FontStyleProvider.FSPriceBold;
                     MakeDirty();
                 }
             }
@@ -149,7 +149,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             {
                 _priceDescriptionLabel = new ExtendedLabel
                 {
-                    FontSize2 = FontStyleProvider.FSPrice,
+                    FontStyle = FontStyleProvider.FSPrice,
                     TextColor = Colors.BaseTextColor(),
                     Text = "PisPrice_LoadingPrice".Localize()
                 };
@@ -157,7 +157,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
                 _priceLabel = new ExtendedLabel
                 {
-                    FontSize2 = FontStyleProvider.FSPriceBold,
+                    FontStyle = FontStyleProvider.FSPriceBold,
                     TextColor = Colors.BaseTextColor(),
                     Ellipsis = EllipsisMode.MultiLineClip
                 };
@@ -191,7 +191,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
                 _noEFinderLabel = new ExtendedLabelWithHyperlink
                 {
                     Text = "EFinder_NoEFinderUrlLabel".Localize(),
-                    FontSize2 = FontStyleProvider.FSStandardBold
+                    FontStyle = FontStyleProvider.FSStandardBold
                 };
 
                 Children.Add(_noEFinderLabel);

@@ -64,7 +64,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             _filterLabel = new ExtendedLabel
             {
                 Text = "SubProductFilterSubtitle".Localize(),
-                FontSize2 = FontStyleProvider.FSStandardBoldSingleLine
+                FontStyle = FontStyleProvider.FSStandardBoldSingleLine
             };
             Children.Add(_filterLabel);
 

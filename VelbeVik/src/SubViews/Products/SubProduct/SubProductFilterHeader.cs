@@ -21,7 +21,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             _titleLabel = new ExtendedLabel
             {
                 Text = "ProductFilterHeader2".Localize(),
-                FontSize2 = FontStyleProvider.FSHeader
+                FontStyle = FontStyleProvider.FSHeader
             };
             Children.Add(_titleLabel);
         }

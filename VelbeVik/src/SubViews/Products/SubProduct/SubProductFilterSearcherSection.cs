@@ -22,7 +22,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _totalResultsLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardBoldSingleLine,
+                FontStyle = FontStyleProvider.FSStandardBoldSingleLine,
                 BackgroundColor = Color.Transparent
             };
             Children.Add(_totalResultsLabel);

@@ -43,7 +43,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
             {
                 AutomationId = "ViewAllProductsStackButton",
                 Icon = SvgImageProvider.InfoIconSource24,
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 IsVisible = false,
             };
 

@@ -26,7 +26,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _idLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Ellipsis = EllipsisMode.MultiLineClip,
                 HorizontalTextAlignment = TextAlignment.Start,
             };
@@ -35,7 +35,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _descriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Ellipsis = EllipsisMode.MultiLineClip,
                 HorizontalTextAlignment = TextAlignment.Start,
             };

@@ -25,7 +25,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
         {
             _productColumnLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardBoldSingleLine,
+                FontStyle = FontStyleProvider.FSStandardBoldSingleLine,
                 HorizontalTextAlignment = TextAlignment.Start,
                 Text = "Subproduct_Product_Column".Localize(),
             };
@@ -34,7 +34,7 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
             _descriptionColumnLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandardBoldSingleLine,
+                FontStyle = FontStyleProvider.FSStandardBoldSingleLine,
                 HorizontalTextAlignment = TextAlignment.Start,
                 Text = "Subproduct_Information_Column".Localize(),
             };

@@ -24,7 +24,7 @@ namespace VelbeVik.SubViews.Settings.Sections
         {
             GetSectionTitleControl = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 TextColor = Colors.BaseTextColor()
             };
 

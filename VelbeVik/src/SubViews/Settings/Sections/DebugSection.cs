@@ -69,7 +69,7 @@ namespace VelbeVik.SubViews.Settings.Sections
             _installationId = new ExtendedLabel
             {
                 Text = $"InstallationId: {GoogleAnalytics.GoogleAnalyticsClient.InstallationGuid}",
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 IsSelectable = true
             };
 
@@ -79,21 +79,21 @@ namespace VelbeVik.SubViews.Settings.Sections
             // start empty.
             _commitId = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             Children.Add(_commitId);
 
             _branchName = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             Children.Add(_branchName);
 
             _buildNumber = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
 
             Children.Add(_buildNumber);

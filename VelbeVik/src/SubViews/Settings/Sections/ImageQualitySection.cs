@@ -28,7 +28,7 @@ namespace VelbeVik.SubViews.Settings.Sections
             SectionTitle = "Image_Quality".Localize();
             _imageQualityTitleLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.BaseTextColor(),
                 Text = "CHOOSE_IMAGE_QUALITY".Localize(),
             };
@@ -50,7 +50,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _themeSectionTitleLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 TextColor = Colors.BaseTextColor(),
                 Text = "Settings_ThemeSectionTitle".Localize()
             };
@@ -59,7 +59,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _themePickerTitleLabel = new ExtendedLabel()
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TextColor = Colors.BaseTextColor(),
                 Text = "Settings_ThemePickerTitle".Localize()
             };

@@ -58,7 +58,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _countryTitle = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSTileTitle,
+                FontStyle = FontStyleProvider.FSTileTitle,
                 TextColor = Colors.GrayTextColor(),
                 Text = "CHOOSE_COUNTRY".Localize()
             };
@@ -73,7 +73,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _languageTitle = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSTileTitle,
+                FontStyle = FontStyleProvider.FSTileTitle,
                 TextColor = Colors.GrayTextColor(),
                 Text = "CHOOSE_LANGUAGE".Localize()
             };
@@ -88,7 +88,7 @@ namespace VelbeVik.SubViews.Settings.Sections
             
             _bussinessTitle = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSTileTitle,
+                FontStyle = FontStyleProvider.FSTileTitle,
                 TextColor = Colors.GrayTextColor(),
                 Text = "CHOOSE_BUSINESS_STREAM".Localize()
             };
@@ -112,14 +112,14 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _downloadSizeDescriptionLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Content_UpdateSize".Localize(),
             };
             Children.Add(_downloadSizeDescriptionLabel);
 
             _downloadSizeTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = string.Empty,
             };
             Children.Add(_downloadSizeTextLabel);

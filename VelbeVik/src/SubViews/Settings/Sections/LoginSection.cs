@@ -22,7 +22,7 @@ namespace VelbeVik.SubViews.Settings.Sections
         {
             _description = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSHeader,
+                FontStyle = FontStyleProvider.FSHeader,
                 TextColor = Colors.BaseTextColor(),
                 Text = "If_Already_Have_Account".Localize(),
                 HorizontalTextAlignment = TextAlignment.Center

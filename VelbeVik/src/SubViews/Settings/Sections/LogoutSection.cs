@@ -30,7 +30,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _loggedAsText = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard
+                FontStyle = FontStyleProvider.FSStandard
             };
             Children.Add(_loggedAsText);
         }

@@ -34,7 +34,7 @@ namespace VelbeVik.SubViews.Settings.Sections
 
             _removeProfileSettingsLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 TranslationKey = "Settings_RemoveProfileSettingsSection_Text"
             };
             Children.Add(_removeProfileSettingsLabel);

@@ -39,61 +39,61 @@ namespace VelbeVik.SubViews.Settings.Sections
             _labelMargin = new Thickness(0, 0, 0, 0);
             _appVersionDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_AppVersion_Text".Localize()
             };
             Children.Add(_appVersionDescLabel);
             _appVersionTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_appVersionTextLabel);
             _contentVersionDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_ContentVersion_Text".Localize()
             };
             Children.Add(_contentVersionDescLabel);
             _contentVersionTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_contentVersionTextLabel);
             _contentLastUpdatedDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_ContentLastUpdated_Text".Localize()
             };
             Children.Add(_contentLastUpdatedDescLabel);
             _contentLastUpdatedTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_contentLastUpdatedTextLabel);
             _lastUpdateDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_LastUpdate_Text".Localize()
             };
             Children.Add(_lastUpdateDescLabel);
             _lastUpdateTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_lastUpdateTextLabel);
             _lastUpdateSizeDescLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = "Settings_LastUpdateSize_Text".Localize()
             };
             Children.Add(_lastUpdateSizeDescLabel);
             _lastUpdateSizeTextLabel = new ExtendedLabel
             {
-                FontSize2 = FontStyleProvider.FSStandard,
+                FontStyle = FontStyleProvider.FSStandard,
                 Text = ""
             };
             Children.Add(_lastUpdateSizeTextLabel);

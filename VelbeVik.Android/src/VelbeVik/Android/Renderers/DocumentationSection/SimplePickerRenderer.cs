@@ -49,9 +49,9 @@ namespace VelbeVik.Android.Renderers.DocumentationSection
                 Control.BeforeTextChanged += ControlOnBeforeTextChanged;
                 Control.Gravity = AppConstants.IsRightToLeft ? GravityFlags.Right : GravityFlags.Left;
 
-                if (element.FontSize2 != null)
+                if (element.FontStyle != null)
                 {
-                    var fontStyle = element.FontSize2();
+                    var fontStyle = element.FontStyle();
                     // A weight not listed here leaves the typeface as it was, while size and
                     // spacing are still applied.
                     switch (fontStyle.Weight)

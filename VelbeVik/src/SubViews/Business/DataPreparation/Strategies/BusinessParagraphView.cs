@@ -22,7 +22,7 @@ namespace VelbeVik.SubViews.Business.DataPreparation.Strategies
             // The paragraph uses the hyperlink-capable label, while the title is a plain label
             // with a fixed bold subtitle font.
             _label = new ExtendedLabelWithHyperlink { IsSelectable = true, TextColor = Colors.BaseTextColor() };
-            _titleLabel = new ExtendedLabel { IsSelectable = true, TextColor = Colors.BaseTextColor(), FontSize2 = FontStyleProvider.FSOurBusinessStandardSubtitleBold};
+            _titleLabel = new ExtendedLabel { IsSelectable = true, TextColor = Colors.BaseTextColor(), FontStyle = FontStyleProvider.FSOurBusinessStandardSubtitleBold};
             // The title is added first. Layout places the title at the top and the paragraph below
             // it.
             Children.Add(_titleLabel);
@@ -39,8 +39,8 @@ namespace VelbeVik.SubViews.Business.DataPreparation.Strategies
         /// </summary>
         public Func<FontStyle> FontSize
         {
-            get => _label.FontSize2;
-            set => _label.FontSize2 = value;
+            get => _label.FontStyle;
+            set => _label.FontStyle = value;
         }
 
         public string LabelText
