@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.Pcl
         internal DriveStack()
         {
         }
-        internal BoundingBox ClearFile { get; set; }
-		internal PdfRenderingSurface AttachView { get; set; }
-		internal PdfRenderingSurface CopyAddin { get; set; }
+        internal BoundingBox SavedClipBox { get; set; }
+		internal PdfRenderingSurface SavedSurface { get; set; }
+		internal PdfRenderingSurface MaskSurface { get; set; }
 		internal PdfBlendMode PrintActivator { get; set; }
 		internal int CloneNode { get; set; }
       

@@ -145,13 +145,13 @@ namespace Mivoza.Pdf.Render.Pcl {
             layerStack.Push(layer);
             BoundingBox bounds = rasterizer.ReduceConfig;
             bounds = BoundingBox.Intersect(bounds, clipBox);
-            layer.CopyAddin = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+            layer.MaskSurface = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             PdfRenderingSurface layerSurface = surface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
-            ComponentResolver.SearchAction(rasterizer, PdfFillMode.Winding, bounds, layer.CopyAddin, null, false);
+            ComponentResolver.SearchAction(rasterizer, PdfFillMode.Winding, bounds, layer.MaskSurface, null, false);
             // The outer clip box and surface are saved before they are replaced, so the pop can
             // restore them.
-            layer.ClearFile = clipBox;
-            layer.AttachView = surface;
+            layer.SavedClipBox = clipBox;
+            layer.SavedSurface = surface;
             clipBox = bounds;
             surface = layerSurface;
         }
@@ -199,16 +199,16 @@ namespace Mivoza.Pdf.Render.Pcl {
             // is narrowed. No mask or surface is made, and the layer's null mask and parent make
             // PrintActivator restore just the clip box.
             if (bounds.X1 == bounds.X2 || rasterizer.SearchControl) {
-                layer.ClearFile = clipBox;
+                layer.SavedClipBox = clipBox;
                 clipBox = bounds;
                 return;
             }
-            layer.CopyAddin = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+            layer.MaskSurface = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             // The trailing true argument is passed only here, unlike the stroke-clip surface.
             PdfRenderingSurface layerSurface = surface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1, true);
-            ComponentResolver.SearchAction(rasterizer, fillMode, bounds, layer.CopyAddin, null, false);
-            layer.ClearFile = clipBox;
-            layer.AttachView = surface;
+            ComponentResolver.SearchAction(rasterizer, fillMode, bounds, layer.MaskSurface, null, false);
+            layer.SavedClipBox = clipBox;
+            layer.SavedSurface = surface;
             clipBox = bounds;
             surface = layerSurface;
         }
@@ -218,9 +218,9 @@ namespace Mivoza.Pdf.Render.Pcl {
             // Popping an empty stack does nothing.
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
-                clipBox = layer.ClearFile;
-                PdfRenderingSurface mask = layer.CopyAddin;
-                PdfRenderingSurface parent = layer.AttachView;
+                clipBox = layer.SavedClipBox;
+                PdfRenderingSurface mask = layer.MaskSurface;
+                PdfRenderingSurface parent = layer.SavedSurface;
                 // Compositing happens only for layers that own both a mask and a parent surface.
                 // Rectangle-only clips and empty stencil layers just restore the clip box.
                 if (mask != null && parent != null) {
@@ -329,9 +329,9 @@ namespace Mivoza.Pdf.Render.Pcl {
             DriveStack layer = new DriveStack();
             layerStack.Push(layer);
             if (mask.Image.width == 0 || mask.Image.height == 0) {
-                layer.ClearFile = clipBox;
-                layer.CopyAddin = null;
-                layer.AttachView = null;
+                layer.SavedClipBox = clipBox;
+                layer.MaskSurface = null;
+                layer.SavedSurface = null;
                 // An empty mask turns the clip into a zero box, so everything drawn until the pop
                 // is clipped out.
                 clipBox = new BoundingBox(0, 0, 0, 0);
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             double[] maskRectangle = state.CTM.TransformRectangle(0.0, 0.0, 1.0, 1.0);
             BoundingBox bounds = new BoundingBox(maskRectangle[0], maskRectangle[1], maskRectangle[2], maskRectangle[3]);
             bounds = BoundingBox.Intersect(bounds, clipBox);
-            layer.CopyAddin = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+            layer.MaskSurface = new SingleChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             PdfRenderingSurface layerSurface = surface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             PdfMatrix imageMatrix = new PdfMatrix(state.CTM);
             int width = (int)System.Math.Sqrt(state.CTM.M11 * state.CTM.M11 + state.CTM.M12 * state.CTM.M12);
@@ -359,9 +359,9 @@ namespace Mivoza.Pdf.Render.Pcl {
             }
             // The mask is drawn into its own coverage surface at full opacity, and the fill alpha
             // is not applied here.
-            MenuType.ReplaceFile(mask, layer.CopyAddin, layer.CopyAddin.Bounds, imageMatrix, null, 0, 255);
-            layer.ClearFile = clipBox;
-            layer.AttachView = surface;
+            MenuType.ReplaceFile(mask, layer.MaskSurface, layer.MaskSurface.Bounds, imageMatrix, null, 0, 255);
+            layer.SavedClipBox = clipBox;
+            layer.SavedSurface = surface;
             clipBox = bounds;
             surface = layerSurface;
         }
@@ -424,8 +424,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             layerStack.Push(layer);
             BoundingBox bounds = new BoundingBox(patternBox[0], patternBox[1], patternBox[2], patternBox[3]);
             PdfRenderingSurface layerSurface = surface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
-            layer.ClearFile = clipBox;
-            layer.AttachView = surface;
+            layer.SavedClipBox = clipBox;
+            layer.SavedSurface = surface;
             clipBox = bounds;
             surface = layerSurface;
         }
@@ -435,12 +435,12 @@ namespace Mivoza.Pdf.Render.Pcl {
             PdfRenderingSurface result = null;
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
-                clipBox = layer.ClearFile;
+                clipBox = layer.SavedClipBox;
                 result = surface;
                 // A layer without a parent leaves the current surface in place, but the drawn
                 // surface is returned either way.
-                if (layer.AttachView != null) {
-                    surface = layer.AttachView;
+                if (layer.SavedSurface != null) {
+                    surface = layer.SavedSurface;
                 }
             }
             return result;
@@ -511,8 +511,8 @@ namespace Mivoza.Pdf.Render.Pcl {
                 }
                 DriveStack layer = new DriveStack();
                 layerStack.Push(layer);
-                layer.ClearFile = clipBox;
-                layer.AttachView = surface;
+                layer.SavedClipBox = clipBox;
+                layer.SavedSurface = surface;
                 clipBox = bounds;
                 surface = maskSurface;
             }
@@ -546,8 +546,8 @@ namespace Mivoza.Pdf.Render.Pcl {
                     // The finished mask is stored on the state, and ViewEditor applies it to later
                     // painting.
                     state.UpdateImage.SoftMaskSurface = softMask;
-                    clipBox = layer.ClearFile;
-                    surface = layer.AttachView;
+                    clipBox = layer.SavedClipBox;
+                    surface = layer.SavedSurface;
                 }
             }
         }
@@ -559,9 +559,9 @@ namespace Mivoza.Pdf.Render.Pcl {
             if (state.UpdateImage != null) {
                 DriveStack maskLayer = new DriveStack();
                 layerStack.Push(maskLayer);
-                maskLayer.ClearFile = clipBox;
-                maskLayer.CopyAddin = state.UpdateImage.SoftMaskSurface;
-                maskLayer.AttachView = surface;
+                maskLayer.SavedClipBox = clipBox;
+                maskLayer.MaskSurface = state.UpdateImage.SoftMaskSurface;
+                maskLayer.SavedSurface = surface;
                 BoundingBox maskBounds = state.UpdateImage.SoftMaskSurface.Bounds;
                 PdfRenderingSurface maskedSurface = surface.CreateCompatibleSurface(maskBounds.X1, maskBounds.Y1, maskBounds.X2 - maskBounds.X1, maskBounds.Y2 - maskBounds.Y1);
                 clipBox = maskBounds;
@@ -574,8 +574,8 @@ namespace Mivoza.Pdf.Render.Pcl {
                     DriveStack blendLayer = new DriveStack();
                     layerStack.Push(blendLayer);
                     PdfRenderingSurface blendSurface = surface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
-                    blendLayer.ClearFile = clipBox;
-                    blendLayer.AttachView = surface;
+                    blendLayer.SavedClipBox = clipBox;
+                    blendLayer.SavedSurface = surface;
                     clipBox = bounds;
                     surface = blendSurface;
                 }
@@ -590,9 +590,9 @@ namespace Mivoza.Pdf.Render.Pcl {
                     if (layerStack.Count > 0) {
                         DriveStack layer = layerStack.Pop();
                         blendSurface = surface;
-                        if (layer.AttachView != null) {
-                            clipBox = layer.ClearFile;
-                            surface = layer.AttachView;
+                        if (layer.SavedSurface != null) {
+                            clipBox = layer.SavedClipBox;
+                            surface = layer.SavedSurface;
                             // The blend layer is merged into its parent with the layer's own
                             // alpha, rounded. For example, 0.5 gives 128.
                             FormFactory.ReplaceFile(surface, blendSurface, (int)(blendSurface.Alpha * 255.0 + 0.5), colorBuffer, state.BlendMode);
@@ -624,8 +624,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             state.FillAlpha = 1.0;
             state.StrokeAlpha = 1.0;
             state.BlendMode = PdfBlendMode.Normal;
-            layer.ClearFile = clipBox;
-            layer.AttachView = surface;
+            layer.SavedClipBox = clipBox;
+            layer.SavedSurface = surface;
             clipBox = bounds;
             surface = groupSurface;
         }
@@ -636,9 +636,9 @@ namespace Mivoza.Pdf.Render.Pcl {
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
                 groupSurface = surface;
-                if (layer.AttachView != null) {
-                    clipBox = layer.ClearFile;
-                    surface = layer.AttachView;
+                if (layer.SavedSurface != null) {
+                    clipBox = layer.SavedClipBox;
+                    surface = layer.SavedSurface;
                     FormFactory.SearchAction(surface, groupSurface, (int)(groupSurface.Alpha * 255.0 + 0.5), colorBuffer);
                 }
             }
@@ -713,8 +713,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             DriveStack layer = new DriveStack();
             layerStack.Push(layer);
             PdfRenderingSurface glyphSurface = new NChannelRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1, 2);
-            layer.ClearFile = clipBox;
-            layer.AttachView = surface;
+            layer.SavedClipBox = clipBox;
+            layer.SavedSurface = surface;
             clipBox = bounds;
             surface = glyphSurface;
             // Returns the glyph surface height including the margin. RemoveProject pops the layer
@@ -727,10 +727,10 @@ namespace Mivoza.Pdf.Render.Pcl {
             PdfRenderingSurface result = null;
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
-                clipBox = layer.ClearFile;
+                clipBox = layer.SavedClipBox;
                 result = surface;
-                if (layer.AttachView != null) {
-                    surface = layer.AttachView;
+                if (layer.SavedSurface != null) {
+                    surface = layer.SavedSurface;
                 }
             }
             return result;

@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Render.Pcl
         private DiskResolver rasterizer;
         private PdfRenderingSurface surface;
         /// <summary>
-        /// Each entry holds the state to restore: ClearFile is the saved clip box, AttachView the
-        /// saved surface, and CopyAddin the optional single-channel mask used when compositing
-        /// back.
+        /// Each entry holds the state to restore: SavedClipBox is the saved clip box, SavedSurface
+        /// the saved surface, and MaskSurface the optional single-channel mask used when
+        /// compositing back.
         /// </summary>
         private Stack<DriveStack> clipStack;
         /// <summary>
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             BoundingBox pathBox = this.rasterizer.ReduceConfig;
             pathBox = BoundingBox.Intersect(pathBox, this.clipBounds);
-            ci.CopyAddin = new SingleChannelRenderingSurface(pathBox.X1,
+            ci.MaskSurface = new SingleChannelRenderingSurface(pathBox.X1,
                 pathBox.Y1,
                 pathBox.X2 - pathBox.X1,
                 pathBox.Y2 - pathBox.Y1);
@@ -246,11 +246,11 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The stroke outline is rasterised into the mask with no colour, and only its coverage
             // is kept.
-            ComponentResolver.SearchAction(this.rasterizer, PdfFillMode.EvenOdd, pathBox, ci.CopyAddin, null, false);
+            ComponentResolver.SearchAction(this.rasterizer, PdfFillMode.EvenOdd, pathBox, ci.MaskSurface, null, false);
 
-            ci.ClearFile = this.clipBounds;
+            ci.SavedClipBox = this.clipBounds;
 
-            ci.AttachView = this.surface;
+            ci.SavedSurface = this.surface;
 
             // From here on, drawing goes to the compatible surface, limited to the clipped stroke
             // box, until ApplyClipPath.
@@ -332,12 +332,12 @@ namespace Mivoza.Pdf.Render.Pcl
             // bounds, since CopyAddin and AttachView stay null.
             if (pathBox.X1 == pathBox.X2 || this.rasterizer.SearchControl)
             {
-                ci.ClearFile = this.clipBounds;
+                ci.SavedClipBox = this.clipBounds;
                 this.clipBounds = pathBox;
                 return;
             }
 
-            ci.CopyAddin = new SingleChannelRenderingSurface(pathBox.X1,
+            ci.MaskSurface = new SingleChannelRenderingSurface(pathBox.X1,
                 pathBox.Y1,
                 pathBox.X2 - pathBox.X1,
                 pathBox.Y2 - pathBox.Y1);
@@ -349,11 +349,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 true);
 
             PdfFillMode fillMode = ((node.Flags & 0x2) == 0x2 ? PdfFillMode.EvenOdd : PdfFillMode.Nonzero);
-            ComponentResolver.SearchAction(this.rasterizer, fillMode, pathBox, ci.CopyAddin, null, false);
+            ComponentResolver.SearchAction(this.rasterizer, fillMode, pathBox, ci.MaskSurface, null, false);
 
-            ci.ClearFile = this.clipBounds;
+            ci.SavedClipBox = this.clipBounds;
 
-            ci.AttachView = this.surface;
+            ci.SavedSurface = this.surface;
 
             this.clipBounds = pathBox;
 
@@ -371,10 +371,10 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 DriveStack ci = this.clipStack.Pop();
 
-                this.clipBounds = ci.ClearFile;
+                this.clipBounds = ci.SavedClipBox;
 
-                PdfRenderingSurface ms = ci.CopyAddin;
-                PdfRenderingSurface ca = ci.AttachView;
+                PdfRenderingSurface ms = ci.MaskSurface;
+                PdfRenderingSurface ca = ci.SavedSurface;
                 // Only entries that carry both a mask and a saved surface composite the current
                 // surface back. Bounds-only entries just restore the clip box.
                 if (ms != null && ca != null)
@@ -689,9 +689,9 @@ namespace Mivoza.Pdf.Render.Pcl
             this.clipStack.Push(ci);
             if (imgMask == null)
             {
-                ci.ClearFile = this.clipBounds;
-                ci.CopyAddin = null;
-                ci.AttachView = null;
+                ci.SavedClipBox = this.clipBounds;
+                ci.MaskSurface = null;
+                ci.SavedSurface = null;
                 // A missing mask clips everything away: the box becomes empty, and ApplyClipPath
                 // restores it without compositing.
                 this.clipBounds = new BoundingBox(0, 0, 0, 0);
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Render.Pcl
             BoundingBox imageBox = new BoundingBox(pixelsBox[0], pixelsBox[1], pixelsBox[2], pixelsBox[3]);
             imageBox = BoundingBox.Intersect(imageBox, this.clipBounds);
 
-            ci.CopyAddin = new SingleChannelRenderingSurface(imageBox.X1,
+            ci.MaskSurface = new SingleChannelRenderingSurface(imageBox.X1,
                 imageBox.Y1,
                 imageBox.X2 - imageBox.X1,
                 imageBox.Y2 - imageBox.Y1);
@@ -715,10 +715,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Mask coverage is drawn with full alpha into the single-channel surface, in the
             // mask's own bounds.
-            MenuType.ReplaceFile(imgMask, ci.CopyAddin, ci.CopyAddin.Bounds, imageMatrix, null, 0, 255);
+            MenuType.ReplaceFile(imgMask, ci.MaskSurface, ci.MaskSurface.Bounds, imageMatrix, null, 0, 255);
 
-            ci.ClearFile = this.clipBounds;
-            ci.AttachView = this.surface;
+            ci.SavedClipBox = this.clipBounds;
+            ci.SavedSurface = this.surface;
             this.clipBounds = imageBox;
             this.surface = ca;
         }
@@ -739,9 +739,9 @@ namespace Mivoza.Pdf.Render.Pcl
             // RenderClipImageMask.
             if (gImg.Image.width == 0 || gImg.Image.height == 0)
             {
-                ci.ClearFile = this.clipBounds;
-                ci.CopyAddin = null;
-                ci.AttachView = null;
+                ci.SavedClipBox = this.clipBounds;
+                ci.MaskSurface = null;
+                ci.SavedSurface = null;
                 this.clipBounds = new BoundingBox(0, 0, 0, 0);
                 return;
             }
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
             }
 
-            ci.CopyAddin = new SingleChannelRenderingSurface(imageBox.X1,
+            ci.MaskSurface = new SingleChannelRenderingSurface(imageBox.X1,
                 imageBox.Y1,
                 imageBox.X2 - imageBox.X1,
                 imageBox.Y2 - imageBox.Y1);
@@ -783,10 +783,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 imageBox.X2 - imageBox.X1,
                 imageBox.Y2 - imageBox.Y1);
 
-            MenuType.ReplaceFile(gImg, ci.CopyAddin, ci.CopyAddin.Bounds, cmtImage, null, 0, 255);
+            MenuType.ReplaceFile(gImg, ci.MaskSurface, ci.MaskSurface.Bounds, cmtImage, null, 0, 255);
 
-            ci.ClearFile = this.clipBounds;
-            ci.AttachView = this.surface;
+            ci.SavedClipBox = this.clipBounds;
+            ci.SavedSurface = this.surface;
             this.clipBounds = imageBox;
             this.surface = ca;
         }
@@ -1007,8 +1007,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 tileBox.X2 - tileBox.X1,
                 tileBox.Y2 - tileBox.Y1);
 
-            ci.ClearFile = this.clipBounds;
-            ci.AttachView = this.surface;
+            ci.SavedClipBox = this.clipBounds;
+            ci.SavedSurface = this.surface;
             // The tile clip box is not intersected with the current clip, so the whole cell is
             // rendered even if it lies off-page.
             this.clipBounds = tileBox;
@@ -1032,11 +1032,11 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 DriveStack ci = this.clipStack.Pop();
 
-                this.clipBounds = ci.ClearFile;
+                this.clipBounds = ci.SavedClipBox;
                 ts = this.surface;
-                if (ci.AttachView != null)
+                if (ci.SavedSurface != null)
                 {
-                    this.surface = ci.AttachView;
+                    this.surface = ci.SavedSurface;
                 }
             }
 
@@ -1155,8 +1155,8 @@ namespace Mivoza.Pdf.Render.Pcl
             DriveStack ci = new DriveStack();
             this.clipStack.Push(ci);
 
-            ci.ClearFile = this.clipBounds;
-            ci.AttachView = this.surface;
+            ci.SavedClipBox = this.clipBounds;
+            ci.SavedSurface = this.surface;
             this.clipBounds = cb;
             this.surface = ts;
         }
@@ -1211,8 +1211,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 // CopyAddin of later groups.
                 maskInfo.SoftMaskSurface = mask;
 
-                this.clipBounds = ci.ClearFile;
-                this.surface = ci.AttachView;
+                this.clipBounds = ci.SavedClipBox;
+                this.surface = ci.SavedSurface;
             }
         }
 
@@ -1260,9 +1260,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 DriveStack ci = new DriveStack();
                 this.clipStack.Push(ci);
 
-                ci.ClearFile = this.clipBounds;
-                ci.CopyAddin = softMask.SoftMaskSurface;
-                ci.AttachView = this.surface;
+                ci.SavedClipBox = this.clipBounds;
+                ci.MaskSurface = softMask.SoftMaskSurface;
+                ci.SavedSurface = this.surface;
                 BoundingBox bounds = softMask.SoftMaskSurface.Bounds;
                 PdfRenderingSurface ca = this.surface.CreateCompatibleSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
                 // Drawing under a soft mask is limited to the mask's own bounds, not intersected
@@ -1286,8 +1286,8 @@ namespace Mivoza.Pdf.Render.Pcl
                     this.clipStack.Push(ci);
                     PdfRenderingSurface ca = this.surface.CreateCompatibleSurface(cb.X1, cb.Y1, cb.X2 - cb.X1, cb.Y2 - cb.Y1);
 
-                    ci.ClearFile = this.clipBounds;
-                    ci.AttachView = this.surface;
+                    ci.SavedClipBox = this.clipBounds;
+                    ci.SavedSurface = this.surface;
                     this.clipBounds = cb;
                     this.surface = ca;
                 }
@@ -1313,10 +1313,10 @@ namespace Mivoza.Pdf.Render.Pcl
                         DriveStack ci = this.clipStack.Pop();
 
                         current = this.surface;
-                        if (ci.AttachView != null)
+                        if (ci.SavedSurface != null)
                         {
-                            this.clipBounds = ci.ClearFile;
-                            this.surface = ci.AttachView;
+                            this.clipBounds = ci.SavedClipBox;
+                            this.surface = ci.SavedSurface;
 
                             // The layer is composited with the chosen blend mode at its own alpha,
                             // rounded. For example, 1.0 gives 255.
@@ -1370,8 +1370,8 @@ namespace Mivoza.Pdf.Render.Pcl
             // back.
             tg.Alpha = node.Alpha;
 
-            ci.ClearFile = this.clipBounds;
-            ci.AttachView = this.surface;
+            ci.SavedClipBox = this.clipBounds;
+            ci.SavedSurface = this.surface;
             this.clipBounds = tb;
             this.surface = tg;
         }
@@ -1390,10 +1390,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 DriveStack ci = this.clipStack.Pop();
 
                 tg = this.surface;
-                if (ci.AttachView != null)
+                if (ci.SavedSurface != null)
                 {
-                    this.clipBounds = ci.ClearFile;
-                    this.surface = ci.AttachView;
+                    this.clipBounds = ci.SavedClipBox;
+                    this.surface = ci.SavedSurface;
 
                     // The group is blended onto its parent at the stored alpha, rounded. For
                     // example, 0.75 gives 191.
@@ -1523,8 +1523,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 cb.Y2 - cb.Y1,
                 2);
 
-            ci.ClearFile = this.clipBounds;
-            ci.AttachView = this.surface;
+            ci.SavedClipBox = this.clipBounds;
+            ci.SavedSurface = this.surface;
             this.clipBounds = cb;
             this.surface = ca;
 
@@ -1545,13 +1545,13 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 DriveStack ci = this.clipStack.Pop();
 
-                this.clipBounds = ci.ClearFile;
+                this.clipBounds = ci.SavedClipBox;
 
                 // This assumes the glyph surface from BeginType3Glyph is still current.
                 cs = this.surface as NChannelRenderingSurface;
-                if (ci.AttachView != null)
+                if (ci.SavedSurface != null)
                 {
-                    this.surface = ci.AttachView;
+                    this.surface = ci.SavedSurface;
                 }
 
                 SingleChannelRenderingSurface mask = new SingleChannelRenderingSurface(cs.X, cs.Y, cs.Width, cs.Height);
