@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				horizontalFilter = Aspect.ConnectProject(source.Width, x, width, window, 0, targetWidth, source.ClearFile, flipX);
+				horizontalFilter = Aspect.ConnectProject(source.Width, x, width, window, 0, targetWidth, source.ChannelCount, flipX);
 				if (horizontalFilter == null)
 				{
 					return null;
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 			else
 			{
-				verticalFilter = Aspect.ConnectProject(source.Height, y, height, window, 1, targetHeight, source.ClearFile, flipY);
+				verticalFilter = Aspect.ConnectProject(source.Height, y, height, window, 1, targetHeight, source.ChannelCount, flipY);
 				if (verticalFilter == null)
 				{
 					return null;
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			{
 				BitmapSettings filterRow = null;
 				// Each buffered row holds one int sum per output pixel per channel.
-				int rowLength = horizontalFilter.ShowStream * source.ClearFile;
+				int rowLength = horizontalFilter.ShowStream * source.ChannelCount;
 				// The ring buffer keeps as many filtered source rows as the vertical filter may
 				// span, and the check keeps its size within int range.
 				int bufferRows = verticalFilter.ReduceStub;
@@ -178,15 +178,15 @@ namespace Mivoza.Pdf.Render.Pcl
 					rowBuffer = new int[rowLength * bufferRows];
 					// Specialised row filters for one, two and four channels; any other count uses
 					// the generic per-pixel path.
-					if (source.ClearFile == 1)
+					if (source.ChannelCount == 1)
 					{
 						filterRow = new BitmapSettings(FilterRow1);
 					}
-					else if (source.ClearFile == 2)
+					else if (source.ChannelCount == 2)
 					{
 						filterRow = new BitmapSettings(FilterRow2);
 					}
-					else if (source.ClearFile == 4)
+					else if (source.ChannelCount == 4)
 					{
 						filterRow = new BitmapSettings(FilterRow4);
 					}
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		private static void FillWithFirstPixel(PdfRenderingSurface target, PdfRenderingSurface source, int width, int height)
 		{
-			byte[] pixel = new byte[source.ClearFile];
+			byte[] pixel = new byte[source.ChannelCount];
 			source.GetPixel(0, 0, pixel, 0);
 			for (int row = 0; row < height; row++)
 			{
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					position++;
 				}
 			}
-			byte[] firstRow = new byte[target.Width * target.ClearFile];
+			byte[] firstRow = new byte[target.Width * target.ChannelCount];
 			target.GetSpan(0, 0, target.Width, firstRow, 0);
 			// Rows below the first are copies of row 0; row 0 itself is already written.
 			while ((targetHeight--) > 1)
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			int[] weights = filter.AttachView;
 			int index = filter.AttachView[0];
 			int[] sums = new int[32];
-			int components = source.ClearFile;
+			int components = source.ChannelCount;
 			byte[] pixel = new byte[components];
 			int position = 0;
 			if (flip)
@@ -515,7 +515,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			int[] weights = filter.AttachView;
 			int index = filter.AttachView[0];
 			// Scratch holds a whole source row, enough for any span.
-			byte[] pixels = new byte[source.ClearFile * source.Width];
+			byte[] pixels = new byte[source.ChannelCount * source.Width];
 			if (filter.TestNetwork)
 			{
 				offset += filter.ShowStream;
@@ -556,7 +556,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			int[] weights = filter.AttachView;
 			int index = filter.AttachView[0];
 			// Scratch holds a whole source row, enough for any span.
-			byte[] pixels = new byte[source.ClearFile * source.Width];
+			byte[] pixels = new byte[source.ChannelCount * source.Width];
 			if (filter.TestNetwork)
 			{
 				offset += 2 * filter.ShowStream;
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			int index = filter.AttachView[0];
 			int components = filter.ConnectSelection;
 			// Scratch holds a whole source row, enough for any span.
-			byte[] pixels = new byte[source.ClearFile * source.Width];
+			byte[] pixels = new byte[source.ChannelCount * source.Width];
 			if (filter.TestNetwork)
 			{
 				offset += 4 * filter.ShowStream;
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				output[position++] = (byte)sum;
 				column++;
 			}
-			target.SetNthPixels(offset, rowLength / target.ClearFile, output, 0);
+			target.SetNthPixels(offset, rowLength / target.ChannelCount, output, 0);
 		}
 	}
 }

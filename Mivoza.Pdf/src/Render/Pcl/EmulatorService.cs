@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 colorBuffer[3] = (byte)(state.StrokeAlpha * 255.0);
                 // A two-channel target takes gray plus alpha, so the RGB colour is reduced to gray
                 // in byte 0 and alpha moves to byte 1.
-                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2) {
+                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ChannelCount == 2) {
                     colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = (byte)(state.StrokeAlpha * 255.0);
                 }
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 bool fastFill = rasterizer.SearchControl && optimizeFill && !exactFill;
                 state.FillColorSpace.ConvertToRgb(state.FillColor, 0, colorBuffer, 0);
                 colorBuffer[3] = (byte)(state.FillAlpha * 255.0);
-                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2) {
+                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ChannelCount == 2) {
                     colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = (byte)(state.FillAlpha * 255.0);
                 }
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 shading.ColorSpace.ConvertToRgb(shading.Background, 0, colorBuffer, 0);
                 // Alpha follows the RGB colour in byte 3.
                 colorBuffer[3] = 255;
-                if (target.Type == PdfRenderingSurfaceType.GrayscaleByte || target.ClearFile == 2) {
+                if (target.Type == PdfRenderingSurfaceType.GrayscaleByte || target.ChannelCount == 2) {
                     colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                     colorBuffer[1] = 255;
                 }
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             state.FillColorSpace.ConvertToRgb(state.FillColor, 0, colorBuffer, 0);
             colorBuffer[3] = (byte)(state.FillAlpha * 255.0);
             // Here indexed surfaces also get the gray-plus-alpha colour, unlike the other fills,
-            // which test ClearFile.
+            // which test ChannelCount.
             if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ColorSpace.Type == PdfColorSpaceType.Indexed) {
                 colorBuffer[0] = NodeStack.RgbToGray(colorBuffer, 0);
                 colorBuffer[1] = (byte)(state.FillAlpha * 255.0);

@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
             
-            // One row of source pixels; the width is in pixels and ClearFile is the bytes per
+            // One row of source pixels; the width is in pixels and ChannelCount is the bytes per
             // pixel.
-            byte[] buff = new byte[w * source.ClearFile];
+            byte[] buff = new byte[w * source.ChannelCount];
                 
             while (h-- > 0)
             {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // The row is composited with the destination's component count, so both surfaces
                 // are expected to share a pixel layout.
-                ShowStream(destination, x, y, buff, 0, destination.ClearFile, w, alpha, scratch);
+                ShowStream(destination, x, y, buff, 0, destination.ChannelCount, w, alpha, scratch);
 
                 y++;
             }
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            byte[] buff = new byte[w * source.ClearFile];
+            byte[] buff = new byte[w * source.ChannelCount];
 
             while (h-- > 0)
             {
@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (destination.ColorSpace != null)
                 {
-                    PrintReference(destination, x, y, buff, 0, destination.ClearFile, w, color);
+                    PrintReference(destination, x, y, buff, 0, destination.ChannelCount, w, color);
                 }
                 else
                 {
                     // Here color is passed as the scratch buffer of the opaque path, so it must be
                     // at least as long as the row being composited.
-                    ShowStream(destination, x, y, buff, 0, destination.ClearFile, w, 255, color);
+                    ShowStream(destination, x, y, buff, 0, destination.ChannelCount, w, 255, color);
                 }
 
                 y++;
@@ -117,13 +117,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            byte[] buff = new byte[w * source.ClearFile];
+            byte[] buff = new byte[w * source.ChannelCount];
 
             while (h-- > 0)
             {
                 source.GetSpan(x - source.X, y - source.Y, w, buff, 0);
 
-                ShowStream(destination, x, y, buff, 0, destination.ClearFile, w, alpha, scratch);
+                ShowStream(destination, x, y, buff, 0, destination.ChannelCount, w, alpha, scratch);
 
                 y++;
             }
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
 
-            int cn = source.ClearFile;
+            int cn = source.ChannelCount;
 
             while (h-- > 0)
             {
@@ -567,8 +567,8 @@ namespace Mivoza.Pdf.Render.Pcl
             int m, k;
             // The source pixel length sets where alpha is read, while the loop runs over the
             // component count passed in.
-            byte[] sp = new byte[source.ClearFile];
-            byte[] dp = new byte[destination.ClearFile];
+            byte[] sp = new byte[source.ChannelCount];
+            byte[] dp = new byte[destination.ChannelCount];
 
             byte[] ag = new byte[1];
 
@@ -616,10 +616,10 @@ namespace Mivoza.Pdf.Render.Pcl
                 return;
             }
             
-            byte[] buff = new byte[w * source.ClearFile];
+            byte[] buff = new byte[w * source.ChannelCount];
             // Hue, Saturation, Color and Luminosity mix channels together, so four-byte pixels
             // take the non-separable path; other layouts use the per-channel path.
-            if ((source.ClearFile == 4) && (mode >= PdfBlendMode.Hue))
+            if ((source.ChannelCount == 4) && (mode >= PdfBlendMode.Hue))
             {
                 while (h-- > 0)
                 {
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal static void ViewActivator(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, PdfBlendMode mode, byte[] buffer)
         {
-            var cn = destination.ClearFile;
+            var cn = destination.ChannelCount;
             destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 
             int hd = 0;

@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // Grayscale targets need gray plus alpha in the first two bytes, so the RGB value
                 // is collapsed to one gray byte.
-                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2)
+                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ChannelCount == 2)
                 {
                     this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = (byte)(node.Alpha * 255);
@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 node.ColorSpace.ConvertToRgb(node.Color, 0, this.colorBuffer, 0);
                 this.colorBuffer[3] = (byte)(node.Alpha * 255);
 
-                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ClearFile == 2)
+                if (surface.Type == PdfRenderingSurfaceType.GrayscaleByte || surface.ChannelCount == 2)
                 {
                     this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = (byte)(node.Alpha * 255);
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // index 3.
                 this.colorBuffer[3] = 255;
 
-                if (ts.Type == PdfRenderingSurfaceType.GrayscaleByte || ts.ClearFile == 2)
+                if (ts.Type == PdfRenderingSurfaceType.GrayscaleByte || ts.ChannelCount == 2)
                 {
                     this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
                     this.colorBuffer[1] = 255;
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf.Render.Pcl
             this.colorBuffer[3] = (byte)(node.Alpha * 255);
 
             // Unlike the path fills, the gray collapse here is triggered by a pattern colour space
-            // on the surface, not by ClearFile == 2.
+            // on the surface, not by ChannelCount == 2.
             if (this.surface.Type == PdfRenderingSurfaceType.GrayscaleByte || this.surface.ColorSpace.Type == PdfColorSpaceType.Pattern)
             {
                 this.colorBuffer[0] = NodeStack.RgbToGray(this.colorBuffer, 0);
@@ -1423,7 +1423,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 node.ColorSpace.ConvertToRgb(node.Color, 0, this.colorBuffer, 0);
                 this.colorBuffer[3] = (byte)(node.Alpha * 255);
-                // Only the surface type triggers the gray collapse here, not the ClearFile test
+                // Only the surface type triggers the gray collapse here, not the ChannelCount test
                 // used for paths.
                 if (this.surface.Type == PdfRenderingSurfaceType.GrayscaleByte)
                 {

@@ -287,11 +287,10 @@ return this.height;
 
 [EditorBrowsableAttribute(EditorBrowsableState.Never)]
 
-public virtual int ClearFile
+public virtual int ChannelCount
 
 {
 
-// Despite its name, this returns the channel count.
 get
 
 {
