@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {             
                 // The helper appears to rescale the inverse of the source byte for the multiply
                 // that follows; a single-component pixel acts as its own alpha.
-                v = DirectoryList.SearchAction(255 - source[offset]);
+                v = DirectoryList.Multiply255(255 - source[offset]);
 
                 destination.GetPixel(x - destination.X, y - destination.Y, buff, 0);
                 // Premultiplied over: result = src + dst * (1 - srcAlpha); for example src 100
@@ -320,7 +320,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // The inverse source alpha comes from the second byte of each pixel and is read
                 // before offset advances past it.
-                v = DirectoryList.SearchAction(255 - source[offset + 1]);
+                v = DirectoryList.Multiply255(255 - source[offset + 1]);
 
                 buffer[2 * i] = (byte)(source[offset++] + DirectoryList.SelectAssistant(buffer[2 * i], v));
                 buffer[2 * i + 1] = (byte)(source[offset++] + DirectoryList.SelectAssistant(buffer[2 * i + 1], v));
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             for (; i < count; i++)
             {
-                v = DirectoryList.SearchAction(255 - source[offset + 3]);
+                v = DirectoryList.Multiply255(255 - source[offset + 3]);
 
                 buffer[4 * i] = (byte)(source[offset++] + DirectoryList.SelectAssistant(buffer[4 * i], v));
                 buffer[4 * i + 1] = (byte)(source[offset++] + DirectoryList.SelectAssistant(buffer[4 * i + 1], v));
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Render.Pcl
             int r;
             while (count-- > 0)
             {
-                v = DirectoryList.SearchAction(255 - source[offset + components - 1]);
+                v = DirectoryList.Multiply255(255 - source[offset + components - 1]);
 
                 r = 0;
 
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             // The opacity is rescaled once per row; each pixel's weight is the source alpha
             // multiplied by this opacity.
-            alpha = DirectoryList.SearchAction(alpha);
+            alpha = DirectoryList.Multiply255(alpha);
             int s;
 
             while (count-- > 0)
@@ -391,8 +391,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-                buffer[0] = (byte)DirectoryList.PrintReference(source[offset++], buffer[0], s);
-                buffer[1] = (byte)DirectoryList.PrintReference(source[offset++], buffer[1], s);
+                buffer[0] = (byte)DirectoryList.Interpolate(source[offset++], buffer[0], s);
+                buffer[1] = (byte)DirectoryList.Interpolate(source[offset++], buffer[1], s);
 
                 destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
                 x++;
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal static void CopyAddin(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, int alpha, byte[] buffer)
         {
-            alpha = DirectoryList.SearchAction(alpha);
+            alpha = DirectoryList.Multiply255(alpha);
 
             int s;
 
@@ -411,10 +411,10 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 destination.GetPixel(x - destination.X, y - destination.Y, buffer, 0);
 
-                buffer[0] = (byte)DirectoryList.PrintReference(source[offset++], buffer[0], s);
-                buffer[1] = (byte)DirectoryList.PrintReference(source[offset++], buffer[1], s);
-                buffer[2] = (byte)DirectoryList.PrintReference(source[offset++], buffer[2], s);
-                buffer[3] = (byte)DirectoryList.PrintReference(source[offset++], buffer[3], s);
+                buffer[0] = (byte)DirectoryList.Interpolate(source[offset++], buffer[0], s);
+                buffer[1] = (byte)DirectoryList.Interpolate(source[offset++], buffer[1], s);
+                buffer[2] = (byte)DirectoryList.Interpolate(source[offset++], buffer[2], s);
+                buffer[3] = (byte)DirectoryList.Interpolate(source[offset++], buffer[3], s);
            
                 destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
                 x++;
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             int r;
 
-            alpha = DirectoryList.SearchAction(alpha);
+            alpha = DirectoryList.Multiply255(alpha);
 
             int mask = 0;
             while (count-- > 0)
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 destination.GetPixel(x - destination.X, y - destination.Y, buffer, 128);
                 for (; r < components; r++)
                 {
-                    buffer[r] = (byte)DirectoryList.PrintReference(source[offset++], buffer[128 + r], mask);
+                    buffer[r] = (byte)DirectoryList.Interpolate(source[offset++], buffer[128 + r], mask);
                 }
 
                 destination.SetPixel(x - destination.X, y - destination.Y, buffer, 0);
@@ -512,16 +512,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // The mask value is rescaled first; k becomes the rescaled inverse of the masked
                 // source alpha.
-                ma = DirectoryList.SearchAction(ma);
+                ma = DirectoryList.Multiply255(ma);
 
                 var k = DirectoryList.SelectAssistant(sp[1], ma);
                 k = 255 - k;
-                k = DirectoryList.SearchAction(k);
+                k = DirectoryList.Multiply255(k);
                 
                 // Alpha is written before gray here; every channel takes the source and
                 // destination values from before this pixel was written.
-                dp[1] = (byte)(DirectoryList.FreeEditor(sp[1], ma, dp[1], k));
-                dp[0] = (byte)(DirectoryList.FreeEditor(sp[0], ma, dp[0], k));
+                dp[1] = (byte)(DirectoryList.Blend(sp[1], ma, dp[1], k));
+                dp[0] = (byte)(DirectoryList.Blend(sp[0], ma, dp[0], k));
 
                 destination.SetPixel(x - destination.X, y - destination.Y, dp, 0);
 
@@ -545,16 +545,16 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 int ma = m[0];
 
-                ma = DirectoryList.SearchAction(ma);
+                ma = DirectoryList.Multiply255(ma);
 
                 var k = DirectoryList.SelectAssistant(sp[3], ma);
                 k = 255 - k;
-                k = DirectoryList.SearchAction(k);
+                k = DirectoryList.Multiply255(k);
 
-                dp[3] = (byte)(DirectoryList.FreeEditor(sp[3], ma, dp[3], k));
-                dp[0] = (byte)(DirectoryList.FreeEditor(sp[0], ma, dp[0], k));
-                dp[1] = (byte)(DirectoryList.FreeEditor(sp[1], ma, dp[1], k));
-                dp[2] = (byte)(DirectoryList.FreeEditor(sp[2], ma, dp[2], k));               
+                dp[3] = (byte)(DirectoryList.Blend(sp[3], ma, dp[3], k));
+                dp[0] = (byte)(DirectoryList.Blend(sp[0], ma, dp[0], k));
+                dp[1] = (byte)(DirectoryList.Blend(sp[1], ma, dp[1], k));
+                dp[2] = (byte)(DirectoryList.Blend(sp[2], ma, dp[2], k));               
 
                 destination.SetPixel(x - destination.X, y - destination.Y, dp, 0);
 
@@ -583,16 +583,16 @@ namespace Mivoza.Pdf.Render.Pcl
                 mask.GetPixel(x - mask.X, y - mask.Y, ag, 0);
 
                 m = ag[0];
-                m = DirectoryList.SearchAction(m);
+                m = DirectoryList.Multiply255(m);
 
                 k = DirectoryList.SelectAssistant(sp[sp.Length - 1], m);
                 k = 255 - k;
-                k = DirectoryList.SearchAction(k);
+                k = DirectoryList.Multiply255(k);
 
 
                 for (; i < components; i++)
                 {
-                    dp[i] = (byte)(DirectoryList.FreeEditor(sp[i], m, dp[i], k));
+                    dp[i] = (byte)(DirectoryList.Blend(sp[i], m, dp[i], k));
                 }
 
                 destination.SetPixel(x - destination.X, y - destination.Y, dp, 0);
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // d is the product of source and destination alpha, the weight given to the
                 // blended color.
-                int d = DirectoryList.ReduceConfig(sa, da);
+                int d = DirectoryList.MultiplyRound(sa, da);
 
 
                 // 65280 / alpha is 255 * 256 / alpha, used to undo premultiplication; e.g. a
@@ -688,13 +688,13 @@ namespace Mivoza.Pdf.Render.Pcl
                             ff = ffs;
                             break;
                         case PdfBlendMode.Multiply:
-                            ff = DirectoryList.ReduceConfig(ffd, ffs);
+                            ff = DirectoryList.MultiplyRound(ffd, ffs);
                             break;
                         case PdfBlendMode.Screen:
-                            ff = DirectoryList.SearchControl(ffd, ffs);
+                            ff = DirectoryList.Screen(ffd, ffs);
                             break;
                         case PdfBlendMode.Overlay:
-                            ff = DirectoryList.ShowStream(ffs, ffd);
+                            ff = DirectoryList.HardLight(ffs, ffd);
                             break;
                         case PdfBlendMode.Darken:
                             ff = ffd < ffs ? ffd : ffs;
@@ -703,28 +703,28 @@ namespace Mivoza.Pdf.Render.Pcl
                             ff = ffd > ffs ? ffd : ffs;
                             break;
                         case PdfBlendMode.ColorDodge:
-                            ff = DirectoryList.ReduceStub(ffd, ffs);
+                            ff = DirectoryList.ColorDodge(ffd, ffs);
                             break;
                         case PdfBlendMode.ColorBurn:
-                            ff = DirectoryList.ConnectSelection(ffd, ffs);
+                            ff = DirectoryList.ColorBurn(ffd, ffs);
                             break;
                         case PdfBlendMode.HardLight:
-                            ff = DirectoryList.ShowStream(ffd, ffs);
+                            ff = DirectoryList.HardLight(ffd, ffs);
                             break;
                         case PdfBlendMode.SoftLight:
-                            ff = DirectoryList.TestNetwork(ffd, ffs);
+                            ff = DirectoryList.SoftLight(ffd, ffs);
                             break;
                         case PdfBlendMode.Difference:
                             ff = System.Math.Abs(ffd - ffs);
                             break;
                         case PdfBlendMode.Exclusion:
-                            ff = ffd + ffs - (DirectoryList.ReduceConfig(ffd, ffs) << 1);
+                            ff = ffd + ffs - (DirectoryList.MultiplyRound(ffd, ffs) << 1);
                             break;
                     }
 
                     // Standard separable compositing: (1 - as) * dst + (1 - ad) * src + as * ad *
                     // B, on premultiplied channels.
-                    buffer[hd + i] = (byte)(DirectoryList.ReduceConfig(255 - sa, buffer[hd + i]) + DirectoryList.ReduceConfig(255 - da, source[offset + i]) + DirectoryList.ReduceConfig(d, ff)); 
+                    buffer[hd + i] = (byte)(DirectoryList.MultiplyRound(255 - sa, buffer[hd + i]) + DirectoryList.MultiplyRound(255 - da, source[offset + i]) + DirectoryList.MultiplyRound(d, ff)); 
                 
                 }
 
@@ -753,7 +753,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 var sa = source[offset + 3];
                 var da = buffer[hd + 3];
 
-                int d = DirectoryList.ReduceConfig(sa, da);
+                int d = DirectoryList.MultiplyRound(sa, da);
 
                 var fs = sa != 0 ? 65280 / sa : 0;
                 var fd = da != 0 ? 65280 / da : 0;
@@ -774,20 +774,20 @@ namespace Mivoza.Pdf.Render.Pcl
                         DirectoryList.PrintActivator(ff0b, ff0a, ff0, ffab, ffaa, ffa, out kc, out ff, out od);
                         break;
                     case PdfBlendMode.Color:
-                        DirectoryList.ClearFile(ff0b, ff0a, ff0, ffab, ffaa, ffa, out kc, out ff, out od);
+                        DirectoryList.BlendColor(ff0b, ff0a, ff0, ffab, ffaa, ffa, out kc, out ff, out od);
                         break;
                     case PdfBlendMode.Luminosity:
                         DirectoryList.CopyAddin(ff0b, ff0a, ff0, ffab, ffaa, ffa, out kc, out ff, out od);
                         break;
                     case PdfBlendMode.Hue:
                     default:
-                        DirectoryList.AttachView(ff0b, ff0a, ff0, ffab, ffaa, ffa, out kc, out ff, out od);
+                        DirectoryList.BlendHue(ff0b, ff0a, ff0, ffab, ffaa, ffa, out kc, out ff, out od);
                         break;
                 }
 
-                buffer[hd + 2] = (byte)(DirectoryList.ReduceConfig(255 - sa, buffer[hd + 2]) + DirectoryList.ReduceConfig(255 - da, source[offset + 2]) + DirectoryList.ReduceConfig(d, kc));
-                buffer[hd + 1] = (byte)(DirectoryList.ReduceConfig(255 - sa, buffer[hd + 1]) + DirectoryList.ReduceConfig(255 - da, source[offset + 1]) + DirectoryList.ReduceConfig(d, ff));
-                buffer[hd] = (byte)(DirectoryList.ReduceConfig(255 - sa, buffer[hd]) + DirectoryList.ReduceConfig(255 - da, source[offset]) + DirectoryList.ReduceConfig(d, od));
+                buffer[hd + 2] = (byte)(DirectoryList.MultiplyRound(255 - sa, buffer[hd + 2]) + DirectoryList.MultiplyRound(255 - da, source[offset + 2]) + DirectoryList.MultiplyRound(d, kc));
+                buffer[hd + 1] = (byte)(DirectoryList.MultiplyRound(255 - sa, buffer[hd + 1]) + DirectoryList.MultiplyRound(255 - da, source[offset + 1]) + DirectoryList.MultiplyRound(d, ff));
+                buffer[hd] = (byte)(DirectoryList.MultiplyRound(255 - sa, buffer[hd]) + DirectoryList.MultiplyRound(255 - da, source[offset]) + DirectoryList.MultiplyRound(d, od));
                 // Alpha is written last so the color lines above still read the original
                 // destination alpha.
                 buffer[hd + 3] = (byte)(da + sa - d);

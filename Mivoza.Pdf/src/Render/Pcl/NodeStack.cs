@@ -272,9 +272,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (var i = 0; i < width; i++)
                 {
-                    k = DirectoryList.ReduceConfig(sourceRow[5 * i], 77);
-                    l = DirectoryList.ReduceConfig(sourceRow[5 * i + 1], 150);
-                    m = DirectoryList.ReduceConfig(sourceRow[5 * i + 2], 28);
+                    k = DirectoryList.MultiplyRound(sourceRow[5 * i], 77);
+                    l = DirectoryList.MultiplyRound(sourceRow[5 * i + 1], 150);
+                    m = DirectoryList.MultiplyRound(sourceRow[5 * i + 2], 28);
 
                     // Darkness is the weighted sum of C, M and Y plus K, capped at 255 so the byte
                     // cannot wrap, then inverted to get gray. Coverage at or above 255 gives black
