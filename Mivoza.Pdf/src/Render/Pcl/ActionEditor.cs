@@ -214,12 +214,12 @@ namespace Mivoza.Pdf.Render.Pcl
 						PdfCosArray matrix = normalAppearance[PdfNames.Matrix] as PdfCosArray;
 
 						PdfMatrix m = matrix != null
-							? PackageDesigner.FreeEditor(matrix)
+							? PackageDesigner.MatrixFromArray(matrix)
 							: new PdfMatrix();
 
 						// The BBox is first transformed by the appearance Matrix, or by identity
 						// if there is none, and only then compared with Rect.
-						PackageDesigner.PrintReference(m, bboxValues);
+						PackageDesigner.TransformBounds(m, bboxValues);
 
 						// The scale maps the transformed BBox onto Rect. Example: Rect
 						// 100,100,200,150 with BBox 0,0,50,25 gives sx 2, sy 2, ox 100, oy 100. A
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					// soft mask. It is closed under the same condition further down.
 					if ((pgs.BlendMode != PdfBlendMode.Normal) || (pgs.UpdateImage != null))
 					{
-						PackageDesigner.PrintReference(ctm, bbox);
+						PackageDesigner.TransformBounds(ctm, bbox);
 						BeginClipping(bbox, state);
 					}
 
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						// already transformed by ctm above, so it is transformed only once here.
 						if ((pgs.BlendMode == PdfBlendMode.Normal) && (pgs.UpdateImage == null))
 						{
-							PackageDesigner.PrintReference(ctm, bbox);
+							PackageDesigner.TransformBounds(ctm, bbox);
 						}
 
 						BeginTransparencyGroup(bbox, state, trGroup);
@@ -582,8 +582,8 @@ namespace Mivoza.Pdf.Render.Pcl
 
 				// The mask BBox is taken through the mask matrix, then the CTM, then the page
 				// matrix, ending in device coordinates.
-				PackageDesigner.PrintReference(maskMatrix, bbox);
-				PackageDesigner.PrintReference(pageMatrix, bbox);
+				PackageDesigner.TransformBounds(maskMatrix, bbox);
+				PackageDesigner.TransformBounds(pageMatrix, bbox);
 				pdfToRasterRenderer.ConnectProject(bbox, pgs);
 
 				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(pgs);
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			// transform.
 			double[] pageBBox = new double[bbox.Length];
 			Array.Copy(bbox, pageBBox, bbox.Length);
-			PackageDesigner.PrintReference(pageMatrix, pageBBox);
+			PackageDesigner.TransformBounds(pageMatrix, pageBBox);
 
 			pdfToRasterRenderer.ConnectAction(pageBBox, pgs, ctm, trGroup);
 		}
@@ -866,7 +866,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			double[] pageBBox = new double[bbox.Length];
 			Array.Copy(bbox, pageBBox, bbox.Length);
-			PackageDesigner.PrintReference(pageMatrix, pageBBox);
+			PackageDesigner.TransformBounds(pageMatrix, pageBBox);
 
 			pdfToRasterRenderer.ReplaceFile(pageBBox, pgs);
 		}

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         [EditorBrowsable(EditorBrowsableState.Never)]
         public double[] ConnectSelection(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, bool stroke) {
             BoundingBox bounds = null;
-            double scale = PackageDesigner.SearchAction(matrix);
+            double scale = PackageDesigner.GetScale(matrix);
             // The flattening tolerance is 0.3 device pixels expressed in user units. For example,
             // scale 4 gives a tolerance of 0.075.
             double tolerance = 0.3 / scale;
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.Pcl {
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void TestNetwork(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix) {
-            double scale = PackageDesigner.SearchAction(matrix);
+            double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
             double lineWidth = state.LineWidth;
             if (lineWidth * scale < 0.3) {
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             // mask, and later drawing goes to a fresh surface until PrintActivator composites it
             // back through that mask.
             state.ClipDepth++;
-            double scale = PackageDesigner.SearchAction(matrix);
+            double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
             double lineWidth = state.LineWidth;
             if (lineWidth * scale < 0.3) {
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.Pcl {
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void AttachView(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool exactFill) {
-            double scale = PackageDesigner.SearchAction(matrix);
+            double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
             rasterizer.ShowStream(clipBox);
             rasterizer.AttachView(path.Start, matrix, tolerance);
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             // ClipDepth is raised here and the layer is pushed unconditionally, so every call
             // needs exactly one PrintActivator.
             state.ClipDepth++;
-            double scale = PackageDesigner.SearchAction(matrix);
+            double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
             rasterizer.ShowStream(clipBox);
             rasterizer.AttachView(path.Start, matrix, tolerance);

@@ -41,7 +41,7 @@ internal class DialogStream
 	{
 		BoundingBox boundingBox = null;
 		PdfMatrix renderingMatrix = new PdfMatrix();
-		double maxZ = PackageDesigner.SearchAction(renderingMatrix);
+		double maxZ = PackageDesigner.GetScale(renderingMatrix);
 		// The flatness tolerance shrinks as the matrix scale grows. For example, a maxZ of 2 gives
 		// 0.15, and a maxZ of 0.5 gives 0.6.
 		double flatness = 0.3 / maxZ;

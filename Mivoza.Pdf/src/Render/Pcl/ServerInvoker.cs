@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Device scale of the rendering matrix. The flatness and minimum-width rules below are
             // expressed in pixels through it.
-            double sx = PackageDesigner.SearchAction(renderingMatrix);
+            double sx = PackageDesigner.GetScale(renderingMatrix);
 
             // Flatness of 0.3 pixel in user units. For example, a scale of 2 gives 0.15.
             double flatness = 0.3 / sx;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             // Same flatness and one-pixel hairline rules as ComputePathBounds. Keep the two in
             // step so the computed bounds match what is drawn.
-            double sx = PackageDesigner.SearchAction(renderingMatrix);
+            double sx = PackageDesigner.GetScale(renderingMatrix);
 
             double flatness = 0.3 / sx;
 
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double sx = PackageDesigner.SearchAction(renderingMatrix);
+            double sx = PackageDesigner.GetScale(renderingMatrix);
 
             double flatness = 0.3 / sx;
 
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void FillPath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double sx = PackageDesigner.SearchAction(renderingMatrix);
+            double sx = PackageDesigner.GetScale(renderingMatrix);
 
             double flatness = 0.3 / sx;
 
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.Pcl
         [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
         public void ClipPath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            double sx = PackageDesigner.SearchAction(renderingMatrix);
+            double sx = PackageDesigner.GetScale(renderingMatrix);
 
             double flatness = 0.3 / sx;
 
