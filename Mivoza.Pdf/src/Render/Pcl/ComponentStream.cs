@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Render.Pcl
             // Sorting by start code must come first because merging only looks at the neighbouring
             // record, and the binary searches in ConnectProject and SplitToolbar require sorted
             // records.
-            this.logAvailable.Sort(SymbolContext.TestNetwork);
+            this.logAvailable.Sort(SymbolContext.Compare);
 
             // Records are compacted in place. last is the index of the record currently being
             // extended, and every record that cannot be merged is copied to ++last.

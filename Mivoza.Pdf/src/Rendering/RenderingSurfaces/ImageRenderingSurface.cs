@@ -97,7 +97,7 @@ this.interpolate = image.Interpolate;
 
 
 
-this.pixelProvider = PixelProvider.TestNetwork(image, isMask);
+this.pixelProvider = PixelProvider.Create(image, isMask);
 
 }
 
