@@ -148,10 +148,10 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             SymbolContext symbolContext = new SymbolContext();
-            symbolContext.ReduceConfig = start;
-            symbolContext.SearchControl = (ushort)(end - start);
-            symbolContext.ReduceStub = kind;
-            symbolContext.ConnectSelection = offset;
+            symbolContext.Start = start;
+            symbolContext.Length = (ushort)(end - start);
+            symbolContext.Kind = kind;
+            symbolContext.Offset = offset;
 
             this.logAvailable.Add(symbolContext);
         }
@@ -197,43 +197,43 @@ namespace Mivoza.Pdf.Render.Pcl
                 record = this.logAvailable[current];
 
                 // can optimize with last record
-                if (record.ReduceStub == PackageSettings.filterLength)
+                if (record.Kind == PackageSettings.filterLength)
                 {
                     this.logAvailable[++last] = this.logAvailable[current];
                 }
-                else if (this.logAvailable[last].ShowStream + 1 == this.logAvailable[current].ReduceConfig)
+                else if (this.logAvailable[last].End + 1 == this.logAvailable[current].Start)
                 {
                     // optimize
-                    if (this.logAvailable[last].ShowStream - this.logAvailable[last].ReduceConfig +
-                        this.logAvailable[last].ConnectSelection + 1 == this.logAvailable[current].ConnectSelection)
+                    if (this.logAvailable[last].End - this.logAvailable[last].Start +
+                        this.logAvailable[last].Offset + 1 == this.logAvailable[current].Offset)
                     {
                         // ranges
-                        if (this.logAvailable[last].ReduceStub == PackageSettings.timerList ||
-                            this.logAvailable[last].ReduceStub == PackageSettings.lineID)
+                        if (this.logAvailable[last].Kind == PackageSettings.timerList ||
+                            this.logAvailable[last].Kind == PackageSettings.lineID)
                         {
                             // The merged span must stay within the 16383 record length limit.
                             // Otherwise the records are kept apart.
-                            if (this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig <= 16383)
+                            if (this.logAvailable[current].End - this.logAvailable[last].Start <= 16383)
                             {
-                                this.logAvailable[last].ReduceStub = PackageSettings.lineID;
-                                this.logAvailable[last].SearchControl = (ushort)(this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig);
+                                this.logAvailable[last].Kind = PackageSettings.lineID;
+                                this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
 
                                 continue;
                             }
                         }
 
-                        if (this.logAvailable[last].ReduceStub == PackageSettings.lockID)
+                        if (this.logAvailable[last].Kind == PackageSettings.lockID)
                         {
-                            if (this.logAvailable[current].ReduceStub == PackageSettings.timerList)
+                            if (this.logAvailable[current].Kind == PackageSettings.timerList)
                             {
-                                if (this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig <= 16383)
+                                if (this.logAvailable[current].End - this.logAvailable[last].Start <= 16383)
                                 {
                                     // The current value is appended to the indexed codepoints of
                                     // the last record only when there is room. If the list is
                                     // full, the record is copied over unchanged.
-                                    if (this.CopyAddin(this.logAvailable[current].ConnectSelection))
+                                    if (this.CopyAddin(this.logAvailable[current].Offset))
                                     {
-                                        this.logAvailable[last].SearchControl = (ushort)(this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig);
+                                        this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
                                         continue;
                                     }
                                     else
@@ -246,9 +246,9 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                         }
 
-                        if (this.logAvailable[last].ReduceStub == PackageSettings.lockID)
+                        if (this.logAvailable[last].Kind == PackageSettings.lockID)
                         {
-                            if (this.logAvailable[current].ReduceStub == PackageSettings.lineID)
+                            if (this.logAvailable[current].Kind == PackageSettings.lineID)
                             {
                                 this.logAvailable[++last] = this.logAvailable[current];
 
@@ -258,22 +258,22 @@ namespace Mivoza.Pdf.Render.Pcl
 
                         this.logAvailable[++last] = this.logAvailable[current];
                     }
-                    else if (this.logAvailable[last].ReduceStub == PackageSettings.timerList &&
-                             this.logAvailable[current].ReduceStub == PackageSettings.timerList)
+                    else if (this.logAvailable[last].Kind == PackageSettings.timerList &&
+                             this.logAvailable[current].Kind == PackageSettings.timerList)
                     {
                         // Two single-code records with values that do not continue each other can
                         // become one indexed record whose values are stored in the codepoint list.
-                        bool added = this.CopyAddin(this.logAvailable[last].ConnectSelection);
-                        added = added && this.CopyAddin(this.logAvailable[current].ConnectSelection);
+                        bool added = this.CopyAddin(this.logAvailable[last].Offset);
+                        added = added && this.CopyAddin(this.logAvailable[current].Offset);
 
                         if (added)
                         {
                             // replace record
-                            this.logAvailable[last].ReduceStub = PackageSettings.lockID;
-                            this.logAvailable[last].SearchControl = (ushort)(this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig);
+                            this.logAvailable[last].Kind = PackageSettings.lockID;
+                            this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
                             // The offset points at the first of the two codepoints just appended,
                             // which is Count - 2.
-                            this.logAvailable[last].ConnectSelection = (ushort)(this.logMap.Count - 2);
+                            this.logAvailable[last].Offset = (ushort)(this.logMap.Count - 2);
                         }
                         else
                         {
@@ -282,15 +282,15 @@ namespace Mivoza.Pdf.Render.Pcl
                     }
                     else
                     {
-                        if (this.logAvailable[last].ReduceStub == PackageSettings.lockID)
+                        if (this.logAvailable[last].Kind == PackageSettings.lockID)
                         {
-                            if (this.logAvailable[current].ReduceStub == PackageSettings.timerList)
+                            if (this.logAvailable[current].Kind == PackageSettings.timerList)
                             {
-                                if (this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig <= 16383)
+                                if (this.logAvailable[current].End - this.logAvailable[last].Start <= 16383)
                                 {
-                                    if (this.CopyAddin(this.logAvailable[current].ConnectSelection))
+                                    if (this.CopyAddin(this.logAvailable[current].Offset))
                                     {
-                                        this.logAvailable[last].SearchControl = (ushort)(this.logAvailable[current].ShowStream - this.logAvailable[last].ReduceConfig);
+                                        this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
                                         continue;
                                     }
                                     else
@@ -374,13 +374,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 // overlap, as AttachDevice leaves them.
                 int middle = (low + high) >> 1;
 
-                if (code < this.logAvailable[middle].ReduceConfig)
+                if (code < this.logAvailable[middle].Start)
                 {
                     high = middle - 1;
                     continue;
                 }
 
-                if (code > this.logAvailable[middle].ShowStream)
+                if (code > this.logAvailable[middle].End)
                 {
                     low = middle + 1;
                     continue;
@@ -389,15 +389,15 @@ namespace Mivoza.Pdf.Render.Pcl
                 // For range records, the value is the distance into the range plus the offset. For
                 // example, the record { 160, 253, 326 } maps code 165 to 165 - 160 + 326 = 331.
                 // For indexed records, the same number is an index into the codepoint list.
-                int valueIndex = code - this.logAvailable[middle].ReduceConfig + this.logAvailable[middle].ConnectSelection;
+                int valueIndex = code - this.logAvailable[middle].Start + this.logAvailable[middle].Offset;
 
                 // get value from indexed codepoints
-                if (this.logAvailable[middle].ReduceStub == PackageSettings.lockID)
+                if (this.logAvailable[middle].Kind == PackageSettings.lockID)
                 {
                     return (int)this.logMap[valueIndex];
                 }
 
-                if (this.logAvailable[middle].ReduceStub == PackageSettings.filterLength)
+                if (this.logAvailable[middle].Kind == PackageSettings.filterLength)
                 {
                     // Records of this kind hold several values, which this single-value lookup
                     // cannot return.
@@ -433,33 +433,33 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 int middle = (low + high) >> 1;
 
-                if (code < this.logAvailable[middle].ReduceConfig)
+                if (code < this.logAvailable[middle].Start)
                 {
                     high = middle - 1;
                     continue;
                 }
 
-                if (code > this.logAvailable[middle].ShowStream)
+                if (code > this.logAvailable[middle].End)
                 {
                     low = middle + 1;
                     continue;
                 }
 
-                int offset = code - this.logAvailable[middle].ReduceConfig + this.logAvailable[middle].ConnectSelection;
+                int offset = code - this.logAvailable[middle].Start + this.logAvailable[middle].Offset;
 
                 // get value from indexed codepoints
-                if (this.logAvailable[middle].ReduceStub == PackageSettings.lockID)
+                if (this.logAvailable[middle].Kind == PackageSettings.lockID)
                 {
                     values[0] = this.logMap[offset];
                     return 1;
                 }
 
-                if (this.logAvailable[middle].ReduceStub == PackageSettings.filterLength)
+                if (this.logAvailable[middle].Kind == PackageSettings.filterLength)
                 {
                     // For multi-value records, the offset points at a count stored in the
                     // codepoint list, followed by that many values. The caller's array must be
                     // long enough to hold them.
-                    int length = this.logAvailable[middle].ConnectSelection;
+                    int length = this.logAvailable[middle].Offset;
 
                     for (int i = 0; i < this.logMap[length]; i++)
                     {

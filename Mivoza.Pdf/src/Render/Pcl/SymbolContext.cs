@@ -3,65 +3,65 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
-    /// Holds two 16-bit values, a PackageSettings reference and a fourth 16-bit value; the
-    /// parameterless constructor leaves all of them zero or null.
+    /// Holds one mapping record of a character map: its start code, its length past the start,
+    /// its kind and its offset; the parameterless constructor leaves all of them zero.
     /// </summary>
     internal class SymbolContext
     {
-        private ushort x;
-        private ushort y;
-        private PackageSettings tileX;
-        private ushort tileY;
+        private ushort start;
+        private ushort length;
+        private PackageSettings kind;
+        private ushort offset;
 
         internal SymbolContext() { }
 
-        internal SymbolContext(ushort x, ushort y, PackageSettings tileX, ushort tileY)
+        internal SymbolContext(ushort start, ushort length, PackageSettings kind, ushort offset)
         {
-            this.x = x;
-            this.y = y;
-            this.tileX = tileX;
-            this.tileY = tileY;
+            this.start = start;
+            this.length = length;
+            this.kind = kind;
+            this.offset = offset;
         }
 
-        internal ushort C
+        internal ushort Start
         {
-            get { return x; }
-            set { x = value; }
+            get { return start; }
+            set { start = value; }
         }
 
-        internal ushort M
+        internal ushort Length
         {
-            get { return y; }
-            set { y = value; }
+            get { return length; }
+            set { length = value; }
         }
 
         /// <summary>
-        /// Sum of C and M, cut back to 16 bits, so 65535 + 1 wraps to 0.
+        /// Sum of Start and Length, cut back to 16 bits, so 65535 + 1 wraps to 0.
         /// </summary>
-        internal ushort K
+        internal ushort End
         {
-            get { return (ushort)(x + y); }
+            get { return (ushort)(start + length); }
         }
 
-        internal PackageSettings Y
+        internal PackageSettings Kind
         {
-            get { return tileX; }
-            set { tileX = value; }
+            get { return kind; }
+            set { kind = value; }
         }
 
-        internal ushort Tx
+        internal ushort Offset
         {
-            get { return tileY; }
-            set { tileY = value; }
+            get { return offset; }
+            set { offset = value; }
         }
 
         /// <summary>
-        /// Orders by C alone; ushort operands widen to int, so the subtraction cannot overflow and
-        /// the sign gives the order.
+        /// Orders by Start alone; ushort operands widen to int, so the subtraction cannot overflow
+        /// and the sign gives the order.
         /// </summary>
         internal static int Compare(SymbolContext x, SymbolContext y)
         {
-            return x.C - y.C;
+            return x.Start - y.Start;
         }
     }
 }
