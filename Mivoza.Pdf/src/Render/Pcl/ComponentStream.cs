@@ -341,9 +341,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (offset = 0; offset < this.filterLength.Count; offset++)
                 {
                     // check number of bytes
-                    if (this.filterLength[offset].PrintReference == i + 1)
+                    if (this.filterLength[offset].ByteCount == i + 1)
                     {
-                        if (code >= this.filterLength[offset].ReduceConfig && code <= this.filterLength[offset].SearchControl)
+                        if (code >= this.filterLength[offset].Low && code <= this.filterLength[offset].High)
                         {
                             // get code bytes count (1..4)
                             byteCount = i + 1;

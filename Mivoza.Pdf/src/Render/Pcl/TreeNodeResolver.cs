@@ -3,38 +3,38 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
-    /// Holds three unsigned 16-bit values, exposed as C, M and Y; the setters allow each to change
-    /// after construction.
+    /// Holds one code range of a character map: the number of bytes in a code and the lowest and
+    /// highest code; the setters allow each to change after construction.
     /// </summary>
     internal class TreeNodeResolver
     {
-        private ushort x;
-        private ushort y;
-        private ushort tileX;
+        private ushort byteCount;
+        private ushort low;
+        private ushort high;
 
-        internal TreeNodeResolver(ushort x, ushort y, ushort tileX)
+        internal TreeNodeResolver(ushort byteCount, ushort low, ushort high)
         {
-            this.x = x;
-            this.y = y;
-            this.tileX = tileX;
+            this.byteCount = byteCount;
+            this.low = low;
+            this.high = high;
         }
 
-        internal ushort C
+        internal ushort ByteCount
         {
-            get { return x; }
-            set { x = value; }
+            get { return byteCount; }
+            set { byteCount = value; }
         }
 
-        internal ushort M
+        internal ushort Low
         {
-            get { return y; }
-            set { y = value; }
+            get { return low; }
+            set { low = value; }
         }
 
-        internal ushort Y
+        internal ushort High
         {
-            get { return tileX; }
-            set { tileX = value; }
+            get { return high; }
+            set { high = value; }
         }
     }
 }
