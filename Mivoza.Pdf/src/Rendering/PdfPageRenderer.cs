@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Rendering
 					// Any unrecognised format falls back to raw pixel output.
 					default:
 						{
-							surface.CloneNode(stream);
+							surface.WriteTo(stream);
 
 							break;
 						}

@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Writes the buffer exactly as stored, with no reordering of channels.
         /// </summary>
-        internal override void CloneNode(Stream stream)
+        internal override void WriteTo(Stream stream)
         {
             stream.Write(_bitmap, 0, _bitmap.Length);
         }

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// Writes one row at a time in R, G, B, A order through a single reused row buffer of
         /// width*4 bytes.
         /// </summary>
-        internal override void CloneNode(System.IO.Stream target)
+        internal override void WriteTo(System.IO.Stream target)
         {
             int offset = 0;
             byte[] buffer = new byte[4 * this.width];

@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneNode(System.IO.Stream stream)
+        internal override void WriteTo(System.IO.Stream stream)
         {
             // Converts at most 8192 pixels per pass. At 4 bytes each, that exactly fills the
             // 32768-byte buffer.

@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneNode(System.IO.Stream target)
+        internal override void WriteTo(System.IO.Stream target)
         {
             // Writes the stored B, G, R bytes unchanged, covering width*height*3 bytes.
             target.Write(_bitmap, 0, this.width * this.height * 3);

@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Writes row by row in R, G, B, A order through one reused width*4 buffer.
         /// </summary>
-        internal override void CloneNode(System.IO.Stream target)
+        internal override void WriteTo(System.IO.Stream target)
         {
             int offset = 0;
             byte[] buffer = new byte[4 * this.width];

@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void CloneNode(System.IO.Stream stream)
+        internal override void WriteTo(System.IO.Stream stream)
         {
             // Works in passes of up to 8192 pixels, which fill the 32768-byte buffer. The last
             // pass takes the remainder, and an empty bitmap writes nothing.

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 		}
 
-		internal override void CloneNode(Stream stream)
+		internal override void WriteTo(Stream stream)
 		{
 			stream.Write(bitmap, 0, bitmap.Length);
 		}

@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void CloneNode(Stream stream)
+		internal override void WriteTo(Stream stream)
 		{
 			// Writes width*height bytes rather than bitmap.Length, so a shared or larger buffer is
 			// cut to the current size.

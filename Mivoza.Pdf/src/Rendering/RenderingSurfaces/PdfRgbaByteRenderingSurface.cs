@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			System.Array.Copy(span, spanOffset, bitmap, index, (width << 2));
 		}
 
-		internal override void CloneNode(Stream stream)
+		internal override void WriteTo(Stream stream)
 		{
 			stream.Write(bitmap, 0, width*height*4);
 		}

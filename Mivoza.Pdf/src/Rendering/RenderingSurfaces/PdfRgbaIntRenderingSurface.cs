@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void CloneNode(System.IO.Stream stream)
+		internal override void WriteTo(System.IO.Stream stream)
 		{
 			// Converts the ints in chunks of up to 8192 pixels, which is 32768 bytes per Write.
 			// Each int is written as four big-endian bytes, matching GetPixel order.

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			System.Array.Copy(span, spanOffset, bitmap, (y*this.width) + x, width);
 		}
 
-		internal override void CloneNode(Stream stream)
+		internal override void WriteTo(Stream stream)
 		{
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
