@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Rendering
 
 
 			// The surface must accept the page's pixel size, otherwise rendering cannot go on.
-			if (surface.ConnectProject(bb.X2 - bb.X1, bb.Y2 - bb.Y1) == false)
+			if (surface.CanHoldSize(bb.X2 - bb.X1, bb.Y2 - bb.Y1) == false)
 			{
 				throw new ArgumentException(PdfResourceStrings.InvalidRenderingSurfaceSize);
 			}

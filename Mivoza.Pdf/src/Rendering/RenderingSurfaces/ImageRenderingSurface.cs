@@ -172,7 +172,7 @@ this.height = this.pixelProvider.Image.Height;
 
 
 
-internal override PdfRenderingSurface PrintActivator()
+internal override PdfRenderingSurface CreateInstance()
 
 {
 

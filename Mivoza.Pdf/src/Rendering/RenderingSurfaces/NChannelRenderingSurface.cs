@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// The new surface shares this surface's byte array, so drawing on either one shows in
         /// both.
         /// </summary>
-        internal override PdfRenderingSurface PrintActivator()
+        internal override PdfRenderingSurface CreateInstance()
         {
             NChannelRenderingSurface bitmap = new NChannelRenderingSurface(0, 0, 1);
             bitmap._bitmap = _bitmap;
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// True when a width x height image fits into the existing buffer, so the buffer can be
         /// reused.
         /// </summary>
-        internal override bool ConnectProject(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             return (width * height * channelCount) <= _bitmap.Length;
         }

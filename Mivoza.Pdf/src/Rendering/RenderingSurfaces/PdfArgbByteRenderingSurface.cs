@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             type = PdfRenderingSurfaceType.ArgbByte;
         }
 
-        internal override PdfRenderingSurface PrintActivator()
+        internal override PdfRenderingSurface CreateInstance()
         {
             // The result shares this surface's byte array. Writes through either surface are seen
             // by both.
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Four bytes per pixel, so width*height*4 must fit in the existing buffer.
         /// </summary>
-        internal override bool ConnectProject(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             return (width * height * 4) <= _bitmap.Length;
         }

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             type = PdfRenderingSurfaceType.ArgbInt;
         }
 
-        internal override PdfRenderingSurface PrintActivator()
+        internal override PdfRenderingSurface CreateInstance()
         {
             // The result shares this surface's int array.
             PdfArgbIntRenderingSurface bitmap = new PdfArgbIntRenderingSurface(0, 0);
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new StubSite(this);
         }
 
-        internal override bool ConnectProject(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // The limit is counted in pixels, since one int holds a whole pixel.
             return (width * height) <= _bitmap.Length;

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             type = PdfRenderingSurfaceType.BgrByte;
         }
 
-        internal override PdfRenderingSurface PrintActivator()
+        internal override PdfRenderingSurface CreateInstance()
         {
             // The result shares this surface's byte array.
             PdfBgrByteRenderingSurface bitmap = new PdfBgrByteRenderingSurface(0, 0);
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <summary>
         /// Three bytes per pixel, so width*height*3 must fit in the existing buffer.
         /// </summary>
-        internal override bool ConnectProject(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             return (width * height * 3) <= _bitmap.Length;
         }

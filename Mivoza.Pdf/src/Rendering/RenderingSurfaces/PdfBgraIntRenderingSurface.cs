@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             type = PdfRenderingSurfaceType.BgraInt;
         }
 
-        internal override PdfRenderingSurface PrintActivator()
+        internal override PdfRenderingSurface CreateInstance()
         {
             // The result shares this surface's int array.
             PdfBgraIntRenderingSurface bitmap = new PdfBgraIntRenderingSurface(0, 0);
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return new ActivityService(this);
         }
 
-        internal override bool ConnectProject(int width, int height)
+        internal override bool CanHoldSize(int width, int height)
         {
             // The limit is counted in pixels, one int each.
             return (width * height) <= _bitmap.Length;

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfBlackWhiteByteRenderingSurfaceStream(this);
 		}
 
-		internal override bool ConnectProject(int width, int height)
+		internal override bool CanHoldSize(int width, int height)
 		{
 			// This reports whether a width x height image fits in the current buffer, using the
 			// same rounded-up byte-per-row size as AttachView.

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			type = PdfRenderingSurfaceType.GrayscaleByte;
 		}
 
-		internal override PdfRenderingSurface PrintActivator()
+		internal override PdfRenderingSurface CreateInstance()
 		{
 			// The new instance shares this bitmap array and does not copy it, so writes through
 			// either surface show up in both. Its width and height stay at 0.
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfGrayscaleByteRenderingSurfaceMaskStream(this);
 		}
 
-		internal override bool ConnectProject(int width, int height)
+		internal override bool CanHoldSize(int width, int height)
 		{
 			return (width*height) <= bitmap.Length;
 		}

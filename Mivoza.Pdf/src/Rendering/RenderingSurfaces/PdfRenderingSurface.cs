@@ -525,7 +525,7 @@ public PdfRenderingSurface ShallowClone()
 
 // The subclass builds the new instance; all shared fields are then overwritten with this surface's
 // values, so the new surface's geometry and flags match this one.
-PdfRenderingSurface res = PrintActivator();
+PdfRenderingSurface res = CreateInstance();
 
 
 

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			type = PdfRenderingSurfaceType.RgbByte;
 		}
 
-		internal override PdfRenderingSurface PrintActivator()
+		internal override PdfRenderingSurface CreateInstance()
 		{
 			var r = new PdfRgbByteRenderingSurface(0, 0);
 			r.bitmap = bitmap;
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		}
 
 
-		internal override bool ConnectProject(int width, int height)
+		internal override bool CanHoldSize(int width, int height)
 		{
 			// Reports whether width*height pixels at 3 bytes each fit in the current buffer.
 			return (width*height*3) <= bitmap.Length;

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			rawBitmap = bitmap;
 		}
 
-		internal override PdfRenderingSurface PrintActivator()
+		internal override PdfRenderingSurface CreateInstance()
 		{
 			// Shares the same bitmap array rather than copying it. The clone's own width and
 			// height are 0.
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfRgbaByteRenderingSurfaceStream(this);
 		}
 
-		internal override bool ConnectProject(int width, int height)
+		internal override bool CanHoldSize(int width, int height)
 		{
 			// Reports whether width*height pixels at 4 bytes each fit in the existing buffer.
 			return (width*height*4) <= bitmap.Length;

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			rawBitmap = bitmap;
 		}
 
-		internal override PdfRenderingSurface PrintActivator()
+		internal override PdfRenderingSurface CreateInstance()
 		{
 			// The new surface shares the int array by reference and has zero dimensions.
 			var r = new PdfRgbaIntRenderingSurface(0, 0);
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfRgbaIntRenderingSurfaceStream(this);
 		}
 
-		internal override bool ConnectProject(int width, int height)
+		internal override bool CanHoldSize(int width, int height)
 		{
 			// This counts pixels, since each int is one whole pixel.
 			return (width*height) <= bitmap.Length;

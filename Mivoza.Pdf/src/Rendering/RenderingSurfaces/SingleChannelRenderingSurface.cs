@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			get { return bitmap; }
 		}
 
-		internal override PdfRenderingSurface PrintActivator()
+		internal override PdfRenderingSurface CreateInstance()
 		{
 			var r = new SingleChannelRenderingSurface(0, 0);
 			// The returned surface shares this byte array and has zero size.
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
 
-		internal override bool ConnectProject(int width, int height)
+		internal override bool CanHoldSize(int width, int height)
 		{
 			return (width*height) <= bitmap.Length;
 		}
