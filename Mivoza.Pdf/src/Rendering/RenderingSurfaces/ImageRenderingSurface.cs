@@ -257,7 +257,7 @@ public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 
 {
 
-this.pixelProvider.SearchControl(x, y, color, colorOffset);
+this.pixelProvider.GetPixel(x, y, color, colorOffset);
 
 
 
@@ -290,7 +290,7 @@ public override void GetSpan(int x, int y, int width, byte[] span, int spanOffse
 
 {
 
-this.pixelProvider.ShowStream(x, y, width, span, spanOffset);
+this.pixelProvider.GetPixels(x, y, width, span, spanOffset);
 
 }
 
@@ -322,7 +322,7 @@ public ImageRenderingSurface Copy()
 // later does not replace this surface's image.
 PdfVisualImage image = new PdfVisualImage(this.pixelProvider.Image);
 
-return new ImageRenderingSurface(image, this.pixelProvider.ReduceStub);
+return new ImageRenderingSurface(image, this.pixelProvider.IsMask);
 
 }
 
