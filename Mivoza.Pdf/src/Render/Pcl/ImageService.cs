@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
             GraphicPath path = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.MoveTo, Points = new double[2] });
             XmlFileInvoker cp = new XmlFileInvoker();
 
-            this.ReduceConfig(cs, len, cp, ref fl, path);
+            this.Execute(cs, len, cp, ref fl, path);
 
             // A matrix from the first entry of GenerateIcon, when present, takes precedence over
             // the font's own matrix.
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Interprets one program buffer. It is re-entered through RunNested for subroutines and
         /// composition, and all levels share one operand stack, hint count and path.
         /// </summary>
-        private void ReduceConfig(byte[] cs, int len, XmlFileInvoker cp, ref int fl, GraphicPath fricLoss)
+        private void Execute(byte[] cs, int len, XmlFileInvoker cp, ref int fl, GraphicPath fricLoss)
         {
             bool firstPoint = true;
             int command = 0;
@@ -331,31 +331,31 @@ namespace Mivoza.Pdf.Render.Pcl
                     // Three-byte operand: a signed big-endian 16-bit integer. The short cast makes
                     // 0xFFFF read as -1 rather than 65535.
                     case 28: if (i + 2 >= cs.Length) return; donorDensity = (short)((cs[i + 1] << 8) + cs[i + 2]); cp.SearchControl(donorDensity); i += 2; break;
-                    case 1: this.SearchControl(cp, ref fl, ref firstPoint); break;
-                    case 3: this.ShowStream(cp, ref fl, ref firstPoint); break;
-                    case 18: this.SearchControl(cp, ref fl, ref firstPoint); break;
-                    case 23: this.ShowStream(cp, ref fl, ref firstPoint); break;
-                    case 4: this.AttachView(cp, fricLoss, ref firstPoint); break;
-                    case 5: this.CopyAddin(cp, fricLoss); break;
-                    case 6: this.PrintActivator(cp, fricLoss); break;
-                    case 7: this.CloneNode(cp, fricLoss); break;
-                    case 8: this.AttachDevice(cp, fricLoss); break;
-                    case 30: this.ViewActivator(cp, fricLoss); break;
-                    case 31: this.ConnectAction(cp, fricLoss); break;
-                    case 24: this.DisableCommand(cp, fricLoss); break;
-                    case 25: this.ConnectProject(cp, fricLoss); break;
-                    case 26: this.SplitToolbar(cp, fricLoss); break;
-                    case 27: this.ReplaceFile(cp, fricLoss); break;
-                    case 21: this.TestNetwork(cp, fricLoss, ref firstPoint); break;
-                    case 22: this.ClearFile(cp, fricLoss, ref firstPoint); break;
-                    case 29: this.ReduceEmulator(len, cp, ref fl, fricLoss); break;
-                    case 10: this.DeployStore(len, cp, ref fl, fricLoss); break;
-                    case 14: this.CloseConnection(len, cp, ref fl, fricLoss); break;
+                    case 1: this.HStem(cp, ref fl, ref firstPoint); break;
+                    case 3: this.VStem(cp, ref fl, ref firstPoint); break;
+                    case 18: this.HStem(cp, ref fl, ref firstPoint); break;
+                    case 23: this.VStem(cp, ref fl, ref firstPoint); break;
+                    case 4: this.VMoveTo(cp, fricLoss, ref firstPoint); break;
+                    case 5: this.RLineTo(cp, fricLoss); break;
+                    case 6: this.HLineTo(cp, fricLoss); break;
+                    case 7: this.VLineTo(cp, fricLoss); break;
+                    case 8: this.RRCurveTo(cp, fricLoss); break;
+                    case 30: this.VHCurveTo(cp, fricLoss); break;
+                    case 31: this.HVCurveTo(cp, fricLoss); break;
+                    case 24: this.RCurveLine(cp, fricLoss); break;
+                    case 25: this.RLineCurve(cp, fricLoss); break;
+                    case 26: this.VVCurveTo(cp, fricLoss); break;
+                    case 27: this.HHCurveTo(cp, fricLoss); break;
+                    case 21: this.RMoveTo(cp, fricLoss, ref firstPoint); break;
+                    case 22: this.HMoveTo(cp, fricLoss, ref firstPoint); break;
+                    case 29: this.CallGSubr(len, cp, ref fl, fricLoss); break;
+                    case 10: this.CallSubr(len, cp, ref fl, fricLoss); break;
+                    case 14: this.EndChar(len, cp, ref fl, fricLoss); break;
                     // Mask operators are followed by inline mask bytes, one per 8 counted hints.
                     // The returned byte count is skipped here so those bytes are not run as
                     // operators.
-                    case 19: i += this.ReduceStub(cp, ref fl, ref firstPoint); break;
-                    case 20: i += this.ConnectSelection(cp, ref fl, ref firstPoint); break;
+                    case 19: i += this.HintMask(cp, ref fl, ref firstPoint); break;
+                    case 20: i += this.CntrMask(cp, ref fl, ref firstPoint); break;
                     // Byte 12 is an escape prefix; the following byte picks the operator. A
                     // missing second byte ends interpretation.
                     case 12:
@@ -363,30 +363,30 @@ namespace Mivoza.Pdf.Render.Pcl
                         byte info = cs[i + 1];
                         switch (info)
                         {
-                            case 3: this.DisconnectProject(cp); break;
-                            case 4: this.RemoveProject(cp); break;
-                            case 5: this.EditBitmap(cp); break;
-                            case 9: this.UpdatePage(cp); break;
-                            case 10: this.DisconnectContext(cp); break;
-                            case 11: this.TestStub(cp); break;
-                            case 12: this.DisableStore(cp); break;
-                            case 14: this.CopyView(cp); break;
-                            case 15: this.CheckSelection(cp); break;
-                            case 18: this.AllocateNode(cp); break;
-                            case 20: this.IncreaseDisk(cp); break;
-                            case 21: this.BuildDockingPane(cp); break;
-                            case 22: this.ExitEditor(cp); break;
-                            case 23: this.DisableToolbar(cp); break;
-                            case 24: this.SelectAddin(cp); break;
-                            case 26: this.UpdateImage(cp); break;
-                            case 27: this.FreePackage(cp); break;
-                            case 28: this.ExitMemory(cp); break;
-                            case 29: this.RegisterCommand(cp); break;
-                            case 30: this.UpdateReference(cp); break;
-                            case 34: this.ConnectPackage(cp, fricLoss); break;
-                            case 35: this.ChangeNode(cp, fricLoss); break;
-                            case 36: this.ViewDrive(cp, fricLoss); break;
-                            case 37: this.ViewEditor(cp, fricLoss); break;
+                            case 3: this.And(cp); break;
+                            case 4: this.Or(cp); break;
+                            case 5: this.Not(cp); break;
+                            case 9: this.Abs(cp); break;
+                            case 10: this.Add(cp); break;
+                            case 11: this.Sub(cp); break;
+                            case 12: this.Div(cp); break;
+                            case 14: this.Neg(cp); break;
+                            case 15: this.Eq(cp); break;
+                            case 18: this.Drop(cp); break;
+                            case 20: this.Put(cp); break;
+                            case 21: this.Get(cp); break;
+                            case 22: this.IfElse(cp); break;
+                            case 23: this.PushRandom(cp); break;
+                            case 24: this.Mul(cp); break;
+                            case 26: this.Sqrt(cp); break;
+                            case 27: this.Dup(cp); break;
+                            case 28: this.Exch(cp); break;
+                            case 29: this.Index(cp); break;
+                            case 30: this.Roll(cp); break;
+                            case 34: this.HFlex(cp, fricLoss); break;
+                            case 35: this.Flex(cp, fricLoss); break;
+                            case 36: this.HFlex1(cp, fricLoss); break;
+                            case 37: this.Flex1(cp, fricLoss); break;
                         }
 
                         // Escape operators use two bytes; this skips the second byte even when it
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// leading extra value, which is dropped. Each remaining pair counts as one hint in count
         /// and is popped without drawing.
         /// </summary>
-        private void SearchControl(XmlFileInvoker cp, ref int count, ref bool firstPoint)
+        private void HStem(XmlFileInvoker cp, ref int count, ref bool firstPoint)
         {
             if (firstPoint && (cp.ReduceConfig % 2 == 1))
             {
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void ShowStream(XmlFileInvoker cp, ref int count, ref bool firstPoint)
+        private void VStem(XmlFileInvoker cp, ref int count, ref bool firstPoint)
         {
             if (firstPoint && (cp.ReduceConfig % 2 == 1))
             {
@@ -435,13 +435,13 @@ namespace Mivoza.Pdf.Render.Pcl
         /// When operands remain, they are implicit vertical hints and are counted first. With 9
         /// hints the mask takes (9-1)/8+1 = 2 bytes.
         /// </summary>
-        private int ReduceStub(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
+        private int HintMask(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
         {
             int num = 0;
 
             if (locationDec.ReduceConfig > 0)
             {
-                ShowStream(locationDec, ref charsSequence, ref firstPoint);
+                VStem(locationDec, ref charsSequence, ref firstPoint);
             }
 
             if (charsSequence > 0)
@@ -453,13 +453,13 @@ namespace Mivoza.Pdf.Render.Pcl
             return num;
         }
 
-        private int ConnectSelection(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
+        private int CntrMask(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
         {
             int num = 0;
 
             if (locationDec.ReduceConfig > 0)
             {
-                ShowStream(locationDec, ref charsSequence, ref firstPoint);
+                VStem(locationDec, ref charsSequence, ref firstPoint);
             }
 
             if (charsSequence > 0)
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Two-coordinate move: an odd count on the first operator means a leading extra value,
         /// which is removed before the dx,dy pair.
         /// </summary>
-        private void TestNetwork(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
+        private void RMoveTo(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
         {
             if (firstPoint)
             {
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// One-coordinate moves expect one operand, so an even count on the first operator is what
         /// signals the extra leading value.
         /// </summary>
-        private void ClearFile(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
+        private void HMoveTo(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
         {
             if (firstPoint)
             {
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.TestNetwork();
         }
 
-        private void AttachView(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
+        private void VMoveTo(XmlFileInvoker cp, GraphicPath path, ref bool firstPoint)
         {
             if (firstPoint)
             {
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Each pair draws one relative line segment. Any single leftover operand is discarded by
         /// the clear.
         /// </summary>
-        private void CopyAddin(XmlFileInvoker cp, GraphicPath path)
+        private void RLineTo(XmlFileInvoker cp, GraphicPath path)
         {
             for (; cp.ReduceConfig >= 2; )
             {
@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// vertical, horizontal. An even count is consumed as horizontal/vertical pairs. The stack
         /// is not cleared afterwards.
         /// </summary>
-        private void PrintActivator(XmlFileInvoker cp, GraphicPath path)
+        private void HLineTo(XmlFileInvoker cp, GraphicPath path)
         {
             if ((cp.ReduceConfig % 2) == 1)
             {
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Same as the horizontal form, but the alternation starts with a vertical segment.
         /// </summary>
-        private void CloneNode(XmlFileInvoker cp, GraphicPath fricLoss)
+        private void VLineTo(XmlFileInvoker cp, GraphicPath fricLoss)
         {
             if ((cp.ReduceConfig % 2) == 1)
             {
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void AttachDevice(XmlFileInvoker cp, GraphicPath path)
+        private void RRCurveTo(XmlFileInvoker cp, GraphicPath path)
         {
             for (; cp.ReduceConfig >= 6; )
             {
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Curves are taken in groups of six while at least eight remain, so the final two operands
         /// always form a trailing line.
         /// </summary>
-        private void DisableCommand(XmlFileInvoker cp, GraphicPath path)
+        private void RCurveLine(XmlFileInvoker cp, GraphicPath path)
         {
             for (; cp.ReduceConfig >= 8; )
             {
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Lines are taken while eight or more remain, leaving six operands for the final curve. At
         /// least six operands are needed when the operator runs.
         /// </summary>
-        private void ConnectProject(XmlFileInvoker cp, GraphicPath path)
+        private void RLineCurve(XmlFileInvoker cp, GraphicPath path)
         {
             for (; (cp.ReduceConfig >= 8); )
             {
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// An odd count supplies a first-curve start offset; it applies only to the first curve,
         /// and later curves use 0.
         /// </summary>
-        private void SplitToolbar(XmlFileInvoker cp, GraphicPath path)
+        private void VVCurveTo(XmlFileInvoker cp, GraphicPath path)
         {
             double val = 0;
 
@@ -704,7 +704,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.TestNetwork();
         }
 
-        private void ReplaceFile(XmlFileInvoker cp, GraphicPath path)
+        private void HHCurveTo(XmlFileInvoker cp, GraphicPath path)
         {
             double val = 0;
 
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// 0 or 1 modulo 8 starts with a horizontal one. A count that matches neither pattern draws
         /// nothing and only clears.
         /// </summary>
-        private void ViewActivator(XmlFileInvoker cp, GraphicPath path)
+        private void VHCurveTo(XmlFileInvoker cp, GraphicPath path)
         {
             int count = cp.ReduceConfig;
 
@@ -793,7 +793,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.TestNetwork();
         }
 
-        private void ConnectAction(XmlFileInvoker cp, GraphicPath path)
+        private void HVCurveTo(XmlFileInvoker cp, GraphicPath path)
         {
             int count = cp.ReduceConfig;
 
@@ -851,7 +851,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.TestNetwork();
         }
 
-        private void ChangeNode(XmlFileInvoker cp, GraphicPath path)
+        private void Flex(XmlFileInvoker cp, GraphicPath path)
         {
             double x1 = cp.ConnectSelection();
             double y1 = cp.ConnectSelection();
@@ -878,7 +878,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Two curves sharing a horizontal baseline: seven operands, with all y movement on the
         /// inner control points.
         /// </summary>
-        private void ConnectPackage(XmlFileInvoker cp, GraphicPath path)
+        private void HFlex(XmlFileInvoker cp, GraphicPath path)
         {
             double x1 = cp.ConnectSelection();
             double x2 = cp.ConnectSelection();
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// first five points. For example, with dx=100 and dy=20 the final value is taken as an x
         /// offset.
         /// </summary>
-        private void ViewEditor(XmlFileInvoker cp, GraphicPath fricLoss)
+        private void Flex1(XmlFileInvoker cp, GraphicPath fricLoss)
         {
             double xm0 = cp.ConnectSelection();
             double ym0 = cp.ConnectSelection();
@@ -930,7 +930,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.TestNetwork();
         }
 
-        private void ViewDrive(XmlFileInvoker cp, GraphicPath path)
+        private void HFlex1(XmlFileInvoker cp, GraphicPath path)
         {
             double x1 = cp.ConnectSelection();
             double x2 = cp.ConnectSelection();
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// shifted by the offset, and then the accent is drawn. The hint count is reset before the
         /// accent.
         /// </summary>
-        private void CloseConnection(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void EndChar(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
         {
             byte[] trueCS;
             byte[] falseCS;
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Render.Pcl
             nestingDepth++;
             try
             {
-                this.ReduceConfig(cs, charsLength, reader, ref codePage, fricLoss);
+                this.Execute(cs, charsLength, reader, ref codePage, fricLoss);
             }
             finally
             {
@@ -1029,7 +1029,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Local subroutine call: the index comes from the top of the stack, and a missing
         /// subroutine is skipped.
         /// </summary>
-        private void DeployStore(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void CallSubr(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
         {
             int littleIndex = (int)reader.ReduceStub();
             byte[] cs = font.ChangePath(charsLength, littleIndex, true);
@@ -1040,7 +1040,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void ReduceEmulator(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void CallGSubr(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
         {
             int bigIndex = (int)reader.ReduceStub();
             byte[] cs = font.ClearBuilder(bigIndex, true);
@@ -1051,7 +1051,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void DisconnectProject(XmlFileInvoker cp)
+        private void And(XmlFileInvoker cp)
         {
             double x2 = cp.ReduceStub();
             double x1 = cp.ReduceStub();
@@ -1066,7 +1066,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void RemoveProject(XmlFileInvoker cp)
+        private void Or(XmlFileInvoker cp)
         {
             double x2 = cp.ReduceStub();
             double x1 = cp.ReduceStub();
@@ -1081,7 +1081,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void EditBitmap(XmlFileInvoker cp)
+        private void Not(XmlFileInvoker cp)
         {
             double x = cp.ReduceStub();
 
@@ -1095,7 +1095,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void CheckSelection(XmlFileInvoker cp)
+        private void Eq(XmlFileInvoker cp)
         {
             double y = cp.ReduceStub();
             double x = cp.ReduceStub();
@@ -1110,7 +1110,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void ExitEditor(XmlFileInvoker cp)
+        private void IfElse(XmlFileInvoker cp)
         {
             double falseDefault = cp.ReduceStub();
             double falseSubr1 = cp.ReduceStub();
@@ -1129,7 +1129,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void IncreaseDisk(XmlFileInvoker cp)
+        private void Put(XmlFileInvoker cp)
         {
             int i = (int)cp.ReduceStub();
             double v = cp.ReduceStub();
@@ -1142,7 +1142,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void BuildDockingPane(XmlFileInvoker cp)
+        private void Get(XmlFileInvoker cp)
         {
             int i = (int)cp.ReduceStub();
 
@@ -1152,27 +1152,27 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void UpdatePage(XmlFileInvoker cp)
+        private void Abs(XmlFileInvoker cp)
         {
             double x = cp.ReduceStub();
             cp.SearchControl(Math.Abs(x));
         }
 
-        private void DisconnectContext(XmlFileInvoker cp)
+        private void Add(XmlFileInvoker cp)
         {
             double x2 = cp.ReduceStub();
             double x1 = cp.ReduceStub();
             cp.SearchControl(x1 + x2);
         }
 
-        private void TestStub(XmlFileInvoker cp)
+        private void Sub(XmlFileInvoker cp)
         {
             double x2 = cp.ReduceStub();
             double x1 = cp.ReduceStub();
             cp.SearchControl(x1 - x2);
         }
 
-        private void DisableStore(XmlFileInvoker cp)
+        private void Div(XmlFileInvoker cp)
         {
             double x2 = cp.ReduceStub();
             double x1 = cp.ReduceStub();
@@ -1188,13 +1188,13 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void CopyView(XmlFileInvoker cp)
+        private void Neg(XmlFileInvoker cp)
         {
             double x = cp.ReduceStub();
             cp.SearchControl(-x);
         }
 
-        private void DisableToolbar(XmlFileInvoker cp)
+        private void PushRandom(XmlFileInvoker cp)
         {
             // A zero draw is replaced by 1.0, so the pushed value is always in (0,1].
             Random rand = new Random();
@@ -1208,14 +1208,14 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.SearchControl(val);
         }
 
-        private void SelectAddin(XmlFileInvoker cp)
+        private void Mul(XmlFileInvoker cp)
         {
             double x1 = cp.ReduceStub();
             double x2 = cp.ReduceStub();
             cp.SearchControl(x1 * x2);
         }
 
-        private void UpdateImage(XmlFileInvoker cp)
+        private void Sqrt(XmlFileInvoker cp)
         {
             double x = cp.ReduceStub();
 
@@ -1228,12 +1228,12 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.SearchControl((float)Math.Sqrt(x));
         }
 
-        private void AllocateNode(XmlFileInvoker cp)
+        private void Drop(XmlFileInvoker cp)
         {
             cp.ReduceStub();
         }
 
-        private void ExitMemory(XmlFileInvoker cp)
+        private void Exch(XmlFileInvoker cp)
         {
             double y = cp.ReduceStub();
             double x = cp.ReduceStub();
@@ -1242,7 +1242,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.SearchControl(x);
         }
 
-        private void RegisterCommand(XmlFileInvoker cp)
+        private void Index(XmlFileInvoker cp)
         {
             int n = (int)cp.ReduceStub();
 
@@ -1255,7 +1255,7 @@ namespace Mivoza.Pdf.Render.Pcl
             cp.SearchControl(cp[cp.ReduceConfig - n - 1]);
         }
 
-        private void UpdateReference(XmlFileInvoker cp)
+        private void Roll(XmlFileInvoker cp)
         {
             int j = (int)cp.ReduceStub();
             int n = (int)cp.ReduceStub();
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        private void FreePackage(XmlFileInvoker cp)
+        private void Dup(XmlFileInvoker cp)
         {
             cp.SearchControl(cp.ShowStream());
         }
