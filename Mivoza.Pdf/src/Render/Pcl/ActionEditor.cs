@@ -709,9 +709,9 @@ namespace Mivoza.Pdf.Render.Pcl
 				for (int j = 0; j < pgs.RegisterCommand[i].VectorGlyph.SelectAssistant.Count; j++)
 				{
 					GraphicPath outlineContours = new GraphicPath(pgs.RegisterCommand[i].VectorGlyph.SelectAssistant[j]);
-					outlineContours.ConnectAction(glyphMatrix);
-					outlineContours.ClearFile(glyphMatrix.TX, glyphMatrix.TY);
-					outlineContours.AttachView();
+					outlineContours.Transform(glyphMatrix);
+					outlineContours.InsertMoveTo(glyphMatrix.TX, glyphMatrix.TY);
+					outlineContours.ClosePath();
 
 					// Invisible and clipping render modes draw nothing here.
 					switch (pgs.TextRenderingMode)
@@ -823,10 +823,10 @@ namespace Mivoza.Pdf.Render.Pcl
 		private GraphicPath CreateRectanglePath(double[] bbox)
 		{
 			GraphicPath path = new GraphicPath(new GraphicPathItem { ItemType = 0, Points = new double[] { bbox[0], bbox[1] } });
-			path.ConnectSelection(new GraphicPathItem { ItemType = 1, Points = new double[] { bbox[2], bbox[1] } });
-			path.ConnectSelection(new GraphicPathItem { ItemType = 1, Points = new double[] { bbox[2], bbox[3] } });
-			path.ConnectSelection(new GraphicPathItem { ItemType = 1, Points = new double[] { bbox[0], bbox[3] } });
-			path.ConnectSelection(new GraphicPathItem { ItemType = 5, Points = new double[0] });
+			path.AddItem(new GraphicPathItem { ItemType = 1, Points = new double[] { bbox[2], bbox[1] } });
+			path.AddItem(new GraphicPathItem { ItemType = 1, Points = new double[] { bbox[2], bbox[3] } });
+			path.AddItem(new GraphicPathItem { ItemType = 1, Points = new double[] { bbox[0], bbox[3] } });
+			path.AddItem(new GraphicPathItem { ItemType = 5, Points = new double[0] });
 
 			return path;
 		}

@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     i--;
                 }
 
-                path.CloneNode(startX, startY);
+                path.MoveTo(startX, startY);
                 while (i < end)
                 {
                     i++;
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     pointType = (byte)(flags[i] & 3);
                     if (pointType == 1)
                     {
-                        path.DisableCommand(points[i].X, points[i].Y);
+                        path.LineTo(points[i].X, points[i].Y);
                     }
                     else if (pointType == 0)
                     {
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             double y = points[i].Y;
                             if (pointType == 1)
                             {
-                                path.ViewActivator(controlX, controlY, x, y);
+                                path.QuadraticCurveTo(controlX, controlY, x, y);
                                 segmentDone = true;
                                 break;
                             }
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                             double midX = (controlX + x) / 2;
                             double midY = (controlY + y) / 2;
-                            path.ViewActivator(controlX, controlY, midX, midY);
+                            path.QuadraticCurveTo(controlX, controlY, midX, midY);
 
                             controlX = x;
                             controlY = y;
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                         // A contour ending on an off-curve point closes with a quad back to the
                         // start.
-                        path.ViewActivator(controlX, controlY, startX, startY);
+                        path.QuadraticCurveTo(controlX, controlY, startX, startY);
                         closeContour = false;
                         break;
                     }
@@ -473,11 +473,11 @@ namespace Mivoza.Pdf.Render.Pcl
                         {
                             double x3 = points[i].X;
                             double y3 = points[i].Y;
-                            path.SplitToolbar(x1, y1, x2, y2, x3, y3);
+                            path.CurveTo(x1, y1, x2, y2, x3, y3);
                         }
                         else
                         {
-                            path.SplitToolbar(x1, y1, x2, y2, startX, startY);
+                            path.CurveTo(x1, y1, x2, y2, startX, startY);
                             closeContour = false;
                             break;
                         }
@@ -486,15 +486,15 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (closeContour)
                 {
-                    path.DisableCommand(startX, startY);
+                    path.LineTo(startX, startY);
                 }
 
                 // Resyncs i to the next contour, since the start adjustments may have moved it.
                 i = endPoints[contour] + 1;
             }
 
-            path.AttachView();
-            path.TestNetwork();
+            path.ClosePath();
+            path.RemoveFirst();
             return path;
         }
     }

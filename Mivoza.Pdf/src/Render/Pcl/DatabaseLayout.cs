@@ -37,11 +37,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 var item = new GraphicPathItem {ItemType = GraphicPathItemType.MoveTo, Points = new double[2]};
                 var path = new GraphicPath(item);
                 this.ReadPathCommands(glyphData, path);
-                path.TestNetwork();
+                path.RemoveFirst();
                 // Divides font units by UnitsPerEm on both axes; with a value of 1000, a point
                 // at 500 becomes 0.5.
                 var matrix = new PdfMatrix(1.0 / this.font.UnitsPerEm, 0.0, 0.0, 1.0 / this.font.UnitsPerEm, 0.0, 0.0);
-                path.ConnectAction(matrix);
+                path.Transform(matrix);
                 result.SelectAssistant.Add(path);
             }
             
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         // give -2.
                         var moveX = (short)((commands[i + 1] * 256) + commands[i + 2]);
                         var moveY = (short)((commands[i + 3] * 256) + commands[i + 4]);
-                        path.CloneNode(moveX, moveY);
+                        path.MoveTo(moveX, moveY);
                         i += 5;
                         break;
                     
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         
                         var lineX = (short)((commands[i + 1] * 256) + commands[i + 2]);
                         var lineY = (short)((commands[i + 3] * 256) + commands[i + 4]);
-                        path.DisableCommand(lineX, lineY);
+                        path.LineTo(lineX, lineY);
                         i += 5;
                         break;
                     
@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Render.Pcl
                         var y2 = (short)((commands[i + 7] * 256) + commands[i + 8]);
                         var x3 = (short)((commands[i + 9] * 256) + commands[i + 10]);
                         var y3 = (short)((commands[i + 11] * 256) + commands[i + 12]);
-                        path.SplitToolbar(x1, y1, x2, y2, x3, y3);
+                        path.CurveTo(x1, y1, x2, y2, x3, y3);
                         i += 13;
                         break;
                     
                     // Has no operands, so only the opcode byte is consumed.
                     case 104:
-                        path.AttachView();
+                        path.ClosePath();
                         i++;
                         break;
                     

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // Scales from the font's outline units by the reciprocal of UnitsPerEm; with a
                 // value of 1000, a coordinate of 500 becomes 0.5.
                 PdfMatrix d = new PdfMatrix(1 / lineID.UnitsPerEm, 0, 0, 1 / lineID.UnitsPerEm, 0, 0);
-                c.ConnectAction(d);
+                c.Transform(d);
                 a.SelectAssistant.Add(c);
             }
             return a;
@@ -394,12 +394,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    lineID.AttachDevice(b, a);
+                    lineID.RelativeMoveTo(b, a);
                 }
             }
             else
             {
-                lineID.AttachDevice(b, a);
+                lineID.RelativeMoveTo(b, a);
             }
             timerList.TestNetwork();
         }
@@ -417,12 +417,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    lineID.AttachDevice(a, 0);
+                    lineID.RelativeMoveTo(a, 0);
                 }
             }
             else
             {
-                lineID.AttachDevice(a, 0);
+                lineID.RelativeMoveTo(a, 0);
             }
             timerList.TestNetwork();
         }
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             else
             {
-                lineID.AttachDevice(0, a);
+                lineID.RelativeMoveTo(0, a);
             }
             timerList.TestNetwork();
         }
@@ -444,13 +444,13 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
-            lineID.ConnectProject(b, a);
+            lineID.RelativeLineTo(b, a);
             timerList.TestNetwork();
         }
         void ConnectAction(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
-            lineID.ConnectProject(a, 0);
+            lineID.RelativeLineTo(a, 0);
             timerList.TestNetwork();
         }
         /// <summary>
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Render.Pcl
         void ChangeNode(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
-            lineID.ConnectProject(0, a);
+            lineID.RelativeLineTo(0, a);
         }
         /// <summary>
         /// Six values are popped in reverse, so the curve gets them in the order they were pushed.
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double d = timerList.ReduceStub();
             double e = timerList.ReduceStub();
             double f = timerList.ReduceStub();
-            lineID.ReplaceFile(f, e, d, c, b, a);
+            lineID.RelativeCurveTo(f, e, d, c, b, a);
             timerList.TestNetwork();
         }
         void ViewEditor(XmlFileInvoker timerList, GraphicPath lineID)
@@ -485,11 +485,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 double d = timerList.ConnectSelection();
                 double e = timerList.ConnectSelection();
                 double f = timerList.ConnectSelection();
-                lineID.ReplaceFile(a, b, c, d, e, f);                
+                lineID.RelativeCurveTo(a, b, c, d, e, f);                
             }
             double g = timerList.ConnectSelection();
             double h = timerList.ConnectSelection();
-            lineID.ConnectProject(g, h);
+            lineID.RelativeLineTo(g, h);
             timerList.TestNetwork();
         }
         void ViewDrive(XmlFileInvoker timerList, GraphicPath lineID)
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 double a = timerList.ConnectSelection();
                 double b = timerList.ConnectSelection();
-                lineID.ConnectProject(a, b);
+                lineID.RelativeLineTo(a, b);
                 
             }
             double c = timerList.ConnectSelection();
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double f = timerList.ConnectSelection();
             double g = timerList.ConnectSelection();
             double h = timerList.ConnectSelection();
-            lineID.ReplaceFile(c, d, e, f, g, h);
+            lineID.RelativeCurveTo(c, d, e, f, g, h);
             timerList.TestNetwork();
         }
         /// <summary>
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double y1 = timerList.ConnectSelection();
                 double x2 = timerList.ConnectSelection();
                 double y2 = timerList.ConnectSelection();
-                lineID.ReplaceFile(yzero, x1, y1, x2, 0, y2);
+                lineID.RelativeCurveTo(yzero, x1, y1, x2, 0, y2);
                 yzero = 0;
             }
             timerList.TestNetwork();
@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double x1 = timerList.ConnectSelection();
                 double y2 = timerList.ConnectSelection();
                 double x2 = timerList.ConnectSelection();
-                lineID.ReplaceFile(y1, xzero, x1, y2, x2, 0);
+                lineID.RelativeCurveTo(y1, xzero, x1, y2, x2, 0);
                 xzero = 0;
             }
             timerList.TestNetwork();
@@ -558,7 +558,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double b = timerList.ReduceStub();
             double c = timerList.ReduceStub();
             double d = timerList.ReduceStub();
-            lineID.ReplaceFile(0, d, c, b, a, 0);
+            lineID.RelativeCurveTo(0, d, c, b, a, 0);
             timerList.TestNetwork();
         }
         void ReduceEmulator(XmlFileInvoker timerList, GraphicPath lineID)
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double b = timerList.ReduceStub();
             double c = timerList.ReduceStub();
             double d = timerList.ReduceStub();
-            lineID.ReplaceFile(d, 0, c, b, 0, a);
+            lineID.RelativeCurveTo(d, 0, c, b, 0, a);
             timerList.TestNetwork();
         }
         void DisconnectProject(XmlFileInvoker timerList, GraphicPath lineID)
@@ -578,14 +578,14 @@ namespace Mivoza.Pdf.Render.Pcl
             double d = timerList.ConnectSelection();
             double e = timerList.ConnectSelection();
             double f = timerList.ConnectSelection();
-            lineID.ReplaceFile(a, b, c, d, e, f);
+            lineID.RelativeCurveTo(a, b, c, d, e, f);
             a = timerList.ConnectSelection();
             b = timerList.ConnectSelection();
             c = timerList.ConnectSelection();
             d = timerList.ConnectSelection();
             e = timerList.ConnectSelection();
             f = timerList.ConnectSelection();
-            lineID.ReplaceFile(a, b, c, d, e, f);
+            lineID.RelativeCurveTo(a, b, c, d, e, f);
             timerList.TestNetwork();
         }
         void RemoveProject(XmlFileInvoker timerList, GraphicPath lineID)
@@ -597,8 +597,8 @@ namespace Mivoza.Pdf.Render.Pcl
             double e = timerList.ConnectSelection();
             double f = timerList.ConnectSelection();
             double g = timerList.ConnectSelection();
-            lineID.ReplaceFile(a, 0, b, c, d, 0);
-            lineID.ReplaceFile(e, 0, f, 0, g, 0);
+            lineID.RelativeCurveTo(a, 0, b, c, d, 0);
+            lineID.RelativeCurveTo(e, 0, f, 0, g, 0);
             timerList.TestNetwork();
         }
         void EditBitmap(XmlFileInvoker timerList, GraphicPath lineID)
@@ -628,8 +628,8 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 xzero = k;
             }
-            lineID.ReplaceFile(a, b, c, d, e, f);
-            lineID.ReplaceFile(g, h, i, j, yzero, xzero);
+            lineID.RelativeCurveTo(a, b, c, d, e, f);
+            lineID.RelativeCurveTo(g, h, i, j, yzero, xzero);
             timerList.TestNetwork();
         }
         void CheckSelection(XmlFileInvoker timerList, GraphicPath lineID)
@@ -643,17 +643,17 @@ namespace Mivoza.Pdf.Render.Pcl
             double g = timerList.ConnectSelection();
             double h = timerList.ConnectSelection();
             double i = timerList.ConnectSelection();
-            lineID.ReplaceFile(a, b, c, d, e, 0);
-            lineID.ReplaceFile(f, 0, g, h, i, 0);
+            lineID.RelativeCurveTo(a, b, c, d, e, 0);
+            lineID.RelativeCurveTo(f, 0, g, h, i, 0);
             timerList.TestNetwork();
         }
         void ExitEditor(XmlFileInvoker timerList, GraphicPath lineID)
         {
-            lineID.AttachView();
+            lineID.ClosePath();
         }
         void IncreaseDisk(XmlFileInvoker timerList, GraphicPath lineID)
         {
-            lineID.AttachView();
+            lineID.ClosePath();
         }
         /// <summary>
         /// Composite glyph: draws the accent program, shifts by the given offset, then draws the
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     subrNesting++;
                     ReduceStub(b, 0, timerList, lineID, lockID);
-                    lockID.CloneNode(c, d);
+                    lockID.MoveTo(c, d);
                     ReduceStub(a, 0, timerList, lineID, lockID);
                     subrNesting--;
                 }

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The outline is built in glyph units and scaled only once, after the whole program
             // including nested subroutines has run.
-            path.ConnectAction(new PdfMatrix(matrix));
+            path.Transform(new PdfMatrix(matrix));
 
             glyphdef.SelectAssistant.Add(path);
             return glyphdef;
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double xMove = cp.ConnectSelection();
             double yMove = cp.ConnectSelection();
 
-            path.AttachDevice(xMove, yMove);
+            path.RelativeMoveTo(xMove, yMove);
             cp.TestNetwork();
         }
 
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             double xMove = cp.ConnectSelection();
 
-            path.AttachDevice(xMove, 0.0);
+            path.RelativeMoveTo(xMove, 0.0);
             cp.TestNetwork();
         }
 
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             double yMove = cp.ConnectSelection();
 
-            path.AttachDevice(0.0, yMove);
+            path.RelativeMoveTo(0.0, yMove);
             cp.TestNetwork();
         }
 
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double xMove = cp.ConnectSelection();
                 double yMove = cp.ConnectSelection();
 
-                path.ConnectProject(xMove, yMove);
+                path.RelativeLineTo(xMove, yMove);
             }
 
             cp.TestNetwork();
@@ -558,14 +558,14 @@ namespace Mivoza.Pdf.Render.Pcl
             if ((cp.ReduceConfig % 2) == 1)
             {
                 double xMove = cp.ConnectSelection();
-                path.ConnectProject(xMove, 0.0);
+                path.RelativeLineTo(xMove, 0.0);
 
                 for (; cp.ReduceConfig > 0; )
                 {
                     double yMove = cp.ConnectSelection();
-                    path.ConnectProject(0.0, yMove);
+                    path.RelativeLineTo(0.0, yMove);
                     xMove = cp.ConnectSelection();
-                    path.ConnectProject(xMove, 0.0);
+                    path.RelativeLineTo(xMove, 0.0);
                 }
             }
             else
@@ -573,9 +573,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (; cp.ReduceConfig > 0; )
                 {
                     double xMove = cp.ConnectSelection();
-                    path.ConnectProject(xMove, 0.0);
+                    path.RelativeLineTo(xMove, 0.0);
                     double yMove = cp.ConnectSelection();
-                    path.ConnectProject(0.0, yMove);
+                    path.RelativeLineTo(0.0, yMove);
                 }
             }
         }
@@ -588,14 +588,14 @@ namespace Mivoza.Pdf.Render.Pcl
             if ((cp.ReduceConfig % 2) == 1)
             {
                 double yMove = cp.ConnectSelection();
-                fricLoss.ConnectProject(0.0, yMove);
+                fricLoss.RelativeLineTo(0.0, yMove);
 
                 for (; cp.ReduceConfig > 0; )
                 {
                     double xMove = cp.ConnectSelection();
-                    fricLoss.ConnectProject(xMove, 0.0);
+                    fricLoss.RelativeLineTo(xMove, 0.0);
                     yMove = cp.ConnectSelection();
-                    fricLoss.ConnectProject(0.0, yMove);
+                    fricLoss.RelativeLineTo(0.0, yMove);
                 }
             }
             else
@@ -603,9 +603,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (; cp.ReduceConfig > 0; )
                 {
                     double yMove = cp.ConnectSelection();
-                    fricLoss.ConnectProject(0.0, yMove);
+                    fricLoss.RelativeLineTo(0.0, yMove);
                     double xMove = cp.ConnectSelection();
-                    fricLoss.ConnectProject(xMove, 0.0);
+                    fricLoss.RelativeLineTo(xMove, 0.0);
                 }
             }
         }
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double xMove = cp.ConnectSelection();
                 double yMove = cp.ConnectSelection();
 
-                path.ReplaceFile(x1, y1, x2, y2, xMove, yMove);
+                path.RelativeCurveTo(x1, y1, x2, y2, xMove, yMove);
             }
 
             cp.TestNetwork();
@@ -642,13 +642,13 @@ namespace Mivoza.Pdf.Render.Pcl
                 double x3 = cp.ConnectSelection();
                 double y3 = cp.ConnectSelection();
 
-                path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+                path.RelativeCurveTo(x1, y1, x2, y2, x3, y3);
             }
 
             double xMove = cp.ConnectSelection();
             double yMove = cp.ConnectSelection();
 
-            path.ConnectProject(xMove, yMove);
+            path.RelativeLineTo(xMove, yMove);
             cp.TestNetwork();
         }
 
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double xMove = cp.ConnectSelection();
                 double yMove = cp.ConnectSelection();
 
-                path.ConnectProject(xMove, yMove);
+                path.RelativeLineTo(xMove, yMove);
             }
 
             double x1 = cp.ConnectSelection();
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double x3 = cp.ConnectSelection();
             double y3 = cp.ConnectSelection();
 
-            path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+            path.RelativeCurveTo(x1, y1, x2, y2, x3, y3);
             cp.TestNetwork();
         }
 
@@ -697,7 +697,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double x2 = cp.ConnectSelection();
                 double y2 = cp.ConnectSelection();
 
-                path.ReplaceFile(val, x1, y1, x2, 0.0, y2);
+                path.RelativeCurveTo(val, x1, y1, x2, 0.0, y2);
                 val = 0.0;
             }
 
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 double x2 = cp.ConnectSelection();
                 double y2 = cp.ConnectSelection();
 
-                path.ReplaceFile(x1, val, y1, x2, y2, 0.0);
+                path.RelativeCurveTo(x1, val, y1, x2, y2, 0.0);
                 val = 0.0;
             }
 
@@ -748,14 +748,14 @@ namespace Mivoza.Pdf.Render.Pcl
                     x3 = cp.ReduceStub();
                 }
 
-                path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), x3);
+                path.RelativeCurveTo(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), x3);
 
                 x3 = 0.0;
 
                 for (; cp.ReduceConfig >= 8; )
                 {
 
-                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), 0.0, cp.ConnectSelection());
+                    path.RelativeCurveTo(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), 0.0, cp.ConnectSelection());
 
                     if (cp.ReduceConfig == 5)
                     {
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         x3 = 0.0;
                     }
 
-                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), x3);
+                    path.RelativeCurveTo(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), x3);
                 }
             }
             else if (((count % 8) == 0) || ((count % 8) == 1))
@@ -775,7 +775,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (; (cp.ReduceConfig >= 8); )
                 {
-                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), 0.0);
+                    path.RelativeCurveTo(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), 0.0);
 
                     if (cp.ReduceConfig == 5)
                     {
@@ -786,7 +786,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         y3 = 0.0;
                     }
 
-                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), y3, cp.ConnectSelection());
+                    path.RelativeCurveTo(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), y3, cp.ConnectSelection());
                 }
             }
 
@@ -806,14 +806,14 @@ namespace Mivoza.Pdf.Render.Pcl
                     x3 = cp.ReduceStub();
                 }
 
-                path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), x3, cp.ConnectSelection());
+                path.RelativeCurveTo(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), x3, cp.ConnectSelection());
 
                 x3 = 0.0;
 
                 for (; cp.ReduceConfig >= 8; )
                 {
 
-                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), 0.0);
+                    path.RelativeCurveTo(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), 0.0);
 
                     if (cp.ReduceConfig == 5)
                     {
@@ -824,7 +824,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         x3 = 0.0;
                     }
 
-                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), x3, cp.ConnectSelection());
+                    path.RelativeCurveTo(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), x3, cp.ConnectSelection());
                 }
             }
             else if (((count % 8) == 0) || ((count % 8) == 1))
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 for (; (cp.ReduceConfig >= 8); )
                 {
-                    path.ReplaceFile(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), 0.0, cp.ConnectSelection());
+                    path.RelativeCurveTo(cp.ConnectSelection(), 0.0, cp.ConnectSelection(), cp.ConnectSelection(), 0.0, cp.ConnectSelection());
 
                     if (cp.ReduceConfig == 5)
                     {
@@ -844,7 +844,7 @@ namespace Mivoza.Pdf.Render.Pcl
                         y3 = 0.0;
                     }
 
-                    path.ReplaceFile(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), y3);
+                    path.RelativeCurveTo(0.0, cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), cp.ConnectSelection(), y3);
                 }
             }
 
@@ -860,7 +860,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double x3 = cp.ConnectSelection();
             double y3 = cp.ConnectSelection();
 
-            path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+            path.RelativeCurveTo(x1, y1, x2, y2, x3, y3);
 
             x1 = cp.ConnectSelection();
             y1 = cp.ConnectSelection();
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Render.Pcl
             x3 = cp.ConnectSelection();
             y3 = cp.ConnectSelection();
 
-            path.ReplaceFile(x1, y1, x2, y2, x3, y3);
+            path.RelativeCurveTo(x1, y1, x2, y2, x3, y3);
             cp.TestNetwork();
 
         }
@@ -888,8 +888,8 @@ namespace Mivoza.Pdf.Render.Pcl
             double x4 = cp.ConnectSelection();
             double y3 = cp.ConnectSelection();
 
-            path.ReplaceFile(x1, 0.0, x2, x3, y1, 0.0);
-            path.ReplaceFile(y2, 0.0, x4, -x3, y3, 0.0);
+            path.RelativeCurveTo(x1, 0.0, x2, x3, y1, 0.0);
+            path.RelativeCurveTo(y2, 0.0, x4, -x3, y3, 0.0);
             cp.TestNetwork();
         }
 
@@ -925,8 +925,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 y3 = xend;
             }
 
-            fricLoss.ReplaceFile(xm0, ym0, xm1, ym1, xm2, ym2);
-            fricLoss.ReplaceFile(xm3, ym3, xm4, ym4, x3, y3);
+            fricLoss.RelativeCurveTo(xm0, ym0, xm1, ym1, xm2, ym2);
+            fricLoss.RelativeCurveTo(xm3, ym3, xm4, ym4, x3, y3);
             cp.TestNetwork();
         }
 
@@ -942,8 +942,8 @@ namespace Mivoza.Pdf.Render.Pcl
             double y3 = cp.ConnectSelection();
             double y4 = cp.ConnectSelection();
 
-            path.ReplaceFile(x1, x2, y1, y2, x3, 0.0);
-            path.ReplaceFile(x4, 0.0, x5, y3, y4, -(x2 + y2 + y3));
+            path.RelativeCurveTo(x1, x2, y1, y2, x3, 0.0);
+            path.RelativeCurveTo(x4, 0.0, x5, y3, y4, -(x2 + y2 + y3));
             cp.TestNetwork();
         }
 
@@ -964,7 +964,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (trueCS != null && falseCS != null)
             {
                 this.RunNested(falseCS, charsLength, reader, ref codePage, fricLoss);
-                fricLoss.CloneNode(brushID, brushScreen);
+                fricLoss.MoveTo(brushID, brushScreen);
                 codePage = 0;
                 this.RunNested(trueCS, charsLength, reader, ref codePage, fricLoss);
             }

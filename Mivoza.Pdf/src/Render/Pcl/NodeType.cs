@@ -194,55 +194,55 @@ namespace Mivoza.Pdf.Render.Pcl {
                 PdfGraphicsState state = graphicsState.Peek();
                 state.CTM.Multiply(matrix, false);
             } else if (op == PdfContentStreamOperatorType.MoveToOperator) {
-                if (timerEnabled.ReduceStub.ItemType == GraphicPathItemType.MoveToOperator) {
-                    timerEnabled.ReduceStub.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                if (timerEnabled.Last.ItemType == GraphicPathItemType.MoveToOperator) {
+                    timerEnabled.Last.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
                 } else {
                     GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.MoveToOperator, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                    timerEnabled.ConnectSelection(item);
+                    timerEnabled.AddItem(item);
                 }
             } else if (op == PdfContentStreamOperatorType.LineToOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.RectangleOperator) {
                 double doX = doubleOperands[1];
                 double doY = doubleOperands[2];
                 double dWidth = doubleOperands[3];
                 double dHeight = doubleOperands[4];
                 GraphicPathItem item = null;
-                if (timerEnabled.ReduceStub.ItemType == GraphicPathItemType.MoveToOperator) {
-                    timerEnabled.ReduceStub.Points = new double[2] { doX, doY };
+                if (timerEnabled.Last.ItemType == GraphicPathItemType.MoveToOperator) {
+                    timerEnabled.Last.Points = new double[2] { doX, doY };
                 } else {
                     item = new GraphicPathItem() { ItemType = GraphicPathItemType.MoveToOperator, Points = new double[2] { doX, doY } };
-                    timerEnabled.ConnectSelection(item);
+                    timerEnabled.AddItem(item);
                 }
 
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doX + dWidth, doY } };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doX + dWidth, doY + dHeight } };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doX, doY + dHeight } };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.CurveTo1Operator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.CurveTo1Operator, Points = new double[6] { 
                     doubleOperands[1], doubleOperands[2], doubleOperands[3], 
                     doubleOperands[4], doubleOperands[5], doubleOperands[6] } 
                 };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.CurveTo2Operator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.CurveTo2Operator, Points = new double[4] { 
                     doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]} 
                 };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.CurveTo3Operator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.CurveTo3Operator, Points = new double[4] { 
                     doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]} 
                 };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.ClosePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.EndPathNoFillOperator) {
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.SetLineWidthOperator) {
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.CloseFillStrokePathEvenOddOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
                 handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.FillPathOperator || op == PdfContentStreamOperatorType.FillPath2Operator) {
@@ -274,13 +274,13 @@ namespace Mivoza.Pdf.Render.Pcl {
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.FillCloseStrokePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
                 lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
                 handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillCloseStrokePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.ConnectSelection(item);
+                timerEnabled.AddItem(item);
                 lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
                 handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
