@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             font = fontSet;
             buffer = new byte[32];
-            unionType = new double[64];
+            transientArray = new double[64];
         }
 
         /// <summary>
@@ -48,13 +48,13 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             int len = font.DeleteXmlFile(name);
-            int fl = 0;
+            int hintCount = 0;
             // The path starts with a MoveTo at the origin, so the first relative move in the
             // program is measured from (0,0).
             GraphicPath path = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.MoveTo, Points = new double[2] });
             XmlFileInvoker cp = new XmlFileInvoker();
 
-            this.Execute(cs, len, cp, ref fl, path);
+            this.Execute(cs, len, cp, ref hintCount, path);
 
             // A matrix from the first entry of GenerateIcon, when present, takes precedence over
             // the font's own matrix.
@@ -80,11 +80,11 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Interprets one program buffer. It is re-entered through RunNested for subroutines and
         /// composition, and all levels share one operand stack, hint count and path.
         /// </summary>
-        private void Execute(byte[] cs, int len, XmlFileInvoker cp, ref int fl, GraphicPath fricLoss)
+        private void Execute(byte[] cs, int len, XmlFileInvoker cp, ref int hintCount, GraphicPath path)
         {
             bool firstPoint = true;
             int command = 0;
-            double donorDensity;
+            double operand;
 
             for (int i = 0; i < cs.Length; i++)
             {
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     case 246:
                         // Single-byte operand: bytes 32..246 encode -107..107 as the byte minus
                         // 139, so 139 pushes 0 and 32 pushes -107.
-                        donorDensity = command - 139; cp.SearchControl(donorDensity); break;
+                        operand = command - 139; cp.SearchControl(operand); break;
                     case 247:
                     case 248:
                     case 249:
@@ -316,46 +316,46 @@ namespace Mivoza.Pdf.Render.Pcl
                     // starting at 108. For example 247 followed by 0 gives 108, and 250 followed
                     // by 255 gives 3*256+255+108 = 1131. A truncated operand at the end of the
                     // buffer stops interpretation of the whole program.
-                    case 250: { if (i + 1 >= cs.Length) return; int bt = cs[i + 1]; donorDensity = (command - 247) * 256 + bt + 108; cp.SearchControl(donorDensity); i++; } break;
+                    case 250: { if (i + 1 >= cs.Length) return; int bt = cs[i + 1]; operand = (command - 247) * 256 + bt + 108; cp.SearchControl(operand); i++; } break;
                     case 251:
                     case 252:
                     case 253:
                     // Mirror of the positive band. For example 251 followed by 0 gives -108, and
                     // 254 followed by 255 gives -1131.
-                    case 254: { if (i + 1 >= cs.Length) return; int bt = cs[i + 1]; donorDensity = -(command - 251) * 256 - bt - 108; cp.SearchControl(donorDensity); i++; } break;
+                    case 254: { if (i + 1 >= cs.Length) return; int bt = cs[i + 1]; operand = -(command - 251) * 256 - bt - 108; cp.SearchControl(operand); i++; } break;
                     // Five-byte operand read as 16.16 fixed point: a signed 16-bit integer part
                     // plus an unsigned 16-bit fraction over 65536. For example bytes 00 01 80 00
                     // give 1 + 32768/65536 = 1.5. The fraction is divided as float, so precision
                     // is limited to single precision.
-                    case 255: { if (i + 4 >= cs.Length) return; int intFromBytes = (short)((cs[i + 1] << 8) + cs[i + 2]); int fracFromBytes = (cs[i + 3] << 8) + cs[i + 4]; donorDensity = intFromBytes + fracFromBytes / 65536f; cp.SearchControl(donorDensity); i += 4; } break;
+                    case 255: { if (i + 4 >= cs.Length) return; int intFromBytes = (short)((cs[i + 1] << 8) + cs[i + 2]); int fracFromBytes = (cs[i + 3] << 8) + cs[i + 4]; operand = intFromBytes + fracFromBytes / 65536f; cp.SearchControl(operand); i += 4; } break;
                     // Three-byte operand: a signed big-endian 16-bit integer. The short cast makes
                     // 0xFFFF read as -1 rather than 65535.
-                    case 28: if (i + 2 >= cs.Length) return; donorDensity = (short)((cs[i + 1] << 8) + cs[i + 2]); cp.SearchControl(donorDensity); i += 2; break;
-                    case 1: this.HStem(cp, ref fl, ref firstPoint); break;
-                    case 3: this.VStem(cp, ref fl, ref firstPoint); break;
-                    case 18: this.HStem(cp, ref fl, ref firstPoint); break;
-                    case 23: this.VStem(cp, ref fl, ref firstPoint); break;
-                    case 4: this.VMoveTo(cp, fricLoss, ref firstPoint); break;
-                    case 5: this.RLineTo(cp, fricLoss); break;
-                    case 6: this.HLineTo(cp, fricLoss); break;
-                    case 7: this.VLineTo(cp, fricLoss); break;
-                    case 8: this.RRCurveTo(cp, fricLoss); break;
-                    case 30: this.VHCurveTo(cp, fricLoss); break;
-                    case 31: this.HVCurveTo(cp, fricLoss); break;
-                    case 24: this.RCurveLine(cp, fricLoss); break;
-                    case 25: this.RLineCurve(cp, fricLoss); break;
-                    case 26: this.VVCurveTo(cp, fricLoss); break;
-                    case 27: this.HHCurveTo(cp, fricLoss); break;
-                    case 21: this.RMoveTo(cp, fricLoss, ref firstPoint); break;
-                    case 22: this.HMoveTo(cp, fricLoss, ref firstPoint); break;
-                    case 29: this.CallGSubr(len, cp, ref fl, fricLoss); break;
-                    case 10: this.CallSubr(len, cp, ref fl, fricLoss); break;
-                    case 14: this.EndChar(len, cp, ref fl, fricLoss); break;
+                    case 28: if (i + 2 >= cs.Length) return; operand = (short)((cs[i + 1] << 8) + cs[i + 2]); cp.SearchControl(operand); i += 2; break;
+                    case 1: this.HStem(cp, ref hintCount, ref firstPoint); break;
+                    case 3: this.VStem(cp, ref hintCount, ref firstPoint); break;
+                    case 18: this.HStem(cp, ref hintCount, ref firstPoint); break;
+                    case 23: this.VStem(cp, ref hintCount, ref firstPoint); break;
+                    case 4: this.VMoveTo(cp, path, ref firstPoint); break;
+                    case 5: this.RLineTo(cp, path); break;
+                    case 6: this.HLineTo(cp, path); break;
+                    case 7: this.VLineTo(cp, path); break;
+                    case 8: this.RRCurveTo(cp, path); break;
+                    case 30: this.VHCurveTo(cp, path); break;
+                    case 31: this.HVCurveTo(cp, path); break;
+                    case 24: this.RCurveLine(cp, path); break;
+                    case 25: this.RLineCurve(cp, path); break;
+                    case 26: this.VVCurveTo(cp, path); break;
+                    case 27: this.HHCurveTo(cp, path); break;
+                    case 21: this.RMoveTo(cp, path, ref firstPoint); break;
+                    case 22: this.HMoveTo(cp, path, ref firstPoint); break;
+                    case 29: this.CallGSubr(len, cp, ref hintCount, path); break;
+                    case 10: this.CallSubr(len, cp, ref hintCount, path); break;
+                    case 14: this.EndChar(len, cp, ref hintCount, path); break;
                     // Mask operators are followed by inline mask bytes, one per 8 counted hints.
                     // The returned byte count is skipped here so those bytes are not run as
                     // operators.
-                    case 19: i += this.HintMask(cp, ref fl, ref firstPoint); break;
-                    case 20: i += this.CntrMask(cp, ref fl, ref firstPoint); break;
+                    case 19: i += this.HintMask(cp, ref hintCount, ref firstPoint); break;
+                    case 20: i += this.CntrMask(cp, ref hintCount, ref firstPoint); break;
                     // Byte 12 is an escape prefix; the following byte picks the operator. A
                     // missing second byte ends interpretation.
                     case 12:
@@ -383,10 +383,10 @@ namespace Mivoza.Pdf.Render.Pcl
                             case 28: this.Exch(cp); break;
                             case 29: this.Index(cp); break;
                             case 30: this.Roll(cp); break;
-                            case 34: this.HFlex(cp, fricLoss); break;
-                            case 35: this.Flex(cp, fricLoss); break;
-                            case 36: this.HFlex1(cp, fricLoss); break;
-                            case 37: this.Flex1(cp, fricLoss); break;
+                            case 34: this.HFlex(cp, path); break;
+                            case 35: this.Flex(cp, path); break;
+                            case 36: this.HFlex1(cp, path); break;
+                            case 37: this.Flex1(cp, path); break;
                         }
 
                         // Escape operators use two bytes; this skips the second byte even when it
@@ -435,39 +435,39 @@ namespace Mivoza.Pdf.Render.Pcl
         /// When operands remain, they are implicit vertical hints and are counted first. With 9
         /// hints the mask takes (9-1)/8+1 = 2 bytes.
         /// </summary>
-        private int HintMask(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
+        private int HintMask(XmlFileInvoker cp, ref int hintCount, ref bool firstPoint)
         {
             int num = 0;
 
-            if (locationDec.ReduceConfig > 0)
+            if (cp.ReduceConfig > 0)
             {
-                VStem(locationDec, ref charsSequence, ref firstPoint);
+                VStem(cp, ref hintCount, ref firstPoint);
             }
 
-            if (charsSequence > 0)
+            if (hintCount > 0)
             {
-                num = ((charsSequence - 1) / 8) + 1;
+                num = ((hintCount - 1) / 8) + 1;
             }
 
-            locationDec.TestNetwork();
+            cp.TestNetwork();
             return num;
         }
 
-        private int CntrMask(XmlFileInvoker locationDec, ref int charsSequence, ref bool firstPoint)
+        private int CntrMask(XmlFileInvoker cp, ref int hintCount, ref bool firstPoint)
         {
             int num = 0;
 
-            if (locationDec.ReduceConfig > 0)
+            if (cp.ReduceConfig > 0)
             {
-                VStem(locationDec, ref charsSequence, ref firstPoint);
+                VStem(cp, ref hintCount, ref firstPoint);
             }
 
-            if (charsSequence > 0)
+            if (hintCount > 0)
             {
-                num = ((charsSequence - 1) / 8) + 1;
+                num = ((hintCount - 1) / 8) + 1;
             }
 
-            locationDec.TestNetwork();
+            cp.TestNetwork();
             return num;
         }
 
@@ -583,19 +583,19 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Same as the horizontal form, but the alternation starts with a vertical segment.
         /// </summary>
-        private void VLineTo(XmlFileInvoker cp, GraphicPath fricLoss)
+        private void VLineTo(XmlFileInvoker cp, GraphicPath path)
         {
             if ((cp.ReduceConfig % 2) == 1)
             {
                 double yMove = cp.ConnectSelection();
-                fricLoss.RelativeLineTo(0.0, yMove);
+                path.RelativeLineTo(0.0, yMove);
 
                 for (; cp.ReduceConfig > 0; )
                 {
                     double xMove = cp.ConnectSelection();
-                    fricLoss.RelativeLineTo(xMove, 0.0);
+                    path.RelativeLineTo(xMove, 0.0);
                     yMove = cp.ConnectSelection();
-                    fricLoss.RelativeLineTo(0.0, yMove);
+                    path.RelativeLineTo(0.0, yMove);
                 }
             }
             else
@@ -603,9 +603,9 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (; cp.ReduceConfig > 0; )
                 {
                     double yMove = cp.ConnectSelection();
-                    fricLoss.RelativeLineTo(0.0, yMove);
+                    path.RelativeLineTo(0.0, yMove);
                     double xMove = cp.ConnectSelection();
-                    fricLoss.RelativeLineTo(xMove, 0.0);
+                    path.RelativeLineTo(xMove, 0.0);
                 }
             }
         }
@@ -898,7 +898,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// first five points. For example, with dx=100 and dy=20 the final value is taken as an x
         /// offset.
         /// </summary>
-        private void Flex1(XmlFileInvoker cp, GraphicPath fricLoss)
+        private void Flex1(XmlFileInvoker cp, GraphicPath path)
         {
             double xm0 = cp.ConnectSelection();
             double ym0 = cp.ConnectSelection();
@@ -925,8 +925,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 y3 = xend;
             }
 
-            fricLoss.RelativeCurveTo(xm0, ym0, xm1, ym1, xm2, ym2);
-            fricLoss.RelativeCurveTo(xm3, ym3, xm4, ym4, x3, y3);
+            path.RelativeCurveTo(xm0, ym0, xm1, ym1, xm2, ym2);
+            path.RelativeCurveTo(xm3, ym3, xm4, ym4, x3, y3);
             cp.TestNetwork();
         }
 
@@ -952,21 +952,21 @@ namespace Mivoza.Pdf.Render.Pcl
         /// shifted by the offset, and then the accent is drawn. The hint count is reset before the
         /// accent.
         /// </summary>
-        private void EndChar(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void EndChar(int charsLength, XmlFileInvoker reader, ref int hintCount, GraphicPath path)
         {
-            byte[] trueCS;
-            byte[] falseCS;
-            double brushID;
-            double brushScreen;
+            byte[] accentProgram;
+            byte[] baseProgram;
+            double offsetX;
+            double offsetY;
 
-            ImportProperties(reader, out trueCS, out falseCS, out brushID, out brushScreen);
+            ReadCompositeOperands(reader, out accentProgram, out baseProgram, out offsetX, out offsetY);
 
-            if (trueCS != null && falseCS != null)
+            if (accentProgram != null && baseProgram != null)
             {
-                this.RunNested(falseCS, charsLength, reader, ref codePage, fricLoss);
-                fricLoss.MoveTo(brushID, brushScreen);
-                codePage = 0;
-                this.RunNested(trueCS, charsLength, reader, ref codePage, fricLoss);
+                this.RunNested(baseProgram, charsLength, reader, ref hintCount, path);
+                path.MoveTo(offsetX, offsetY);
+                hintCount = 0;
+                this.RunNested(accentProgram, charsLength, reader, ref hintCount, path);
             }
         }
 
@@ -974,7 +974,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Caps nesting at 10. Deeper calls are silently skipped, so self-referencing subroutines
         /// cannot recurse without bound. The depth is restored even when an exception is thrown.
         /// </summary>
-        private void RunNested(byte[] cs, int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void RunNested(byte[] cs, int charsLength, XmlFileInvoker reader, ref int hintCount, GraphicPath path)
         {
             if (nestingDepth >= MaxNestingDepth)
             {
@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.Render.Pcl
             nestingDepth++;
             try
             {
-                this.Execute(cs, charsLength, reader, ref codePage, fricLoss);
+                this.Execute(cs, charsLength, reader, ref hintCount, path);
             }
             finally
             {
@@ -997,12 +997,12 @@ namespace Mivoza.Pdf.Render.Pcl
         /// earlier operands are discarded. With fewer than four operands both outputs stay null, so
         /// no composition happens.
         /// </summary>
-        private void ImportProperties(XmlFileInvoker reader, out byte[] trueCS, out byte[] falseCS, out double brushID, out double brushScreen)
+        private void ReadCompositeOperands(XmlFileInvoker reader, out byte[] accentProgram, out byte[] baseProgram, out double offsetX, out double offsetY)
         {
-            int trueSubrLength = 0;
-            int falseSubrLength = 0;
-            trueCS = falseCS = null;
-            brushID = brushScreen = 0.0;
+            int accentCode = 0;
+            int baseCode = 0;
+            accentProgram = baseProgram = null;
+            offsetX = offsetY = 0.0;
 
             if (reader.ReduceConfig >= 4)
             {
@@ -1011,17 +1011,17 @@ namespace Mivoza.Pdf.Render.Pcl
                     double arg = reader.ConnectSelection();
                 }
 
-                brushID = reader.ConnectSelection();
-                brushScreen = reader.ConnectSelection();
+                offsetX = reader.ConnectSelection();
+                offsetY = reader.ConnectSelection();
 
-                falseSubrLength = (int)reader.ConnectSelection();
-                trueSubrLength = (int)reader.ConnectSelection();
+                baseCode = (int)reader.ConnectSelection();
+                accentCode = (int)reader.ConnectSelection();
 
-                trueSubrLength = font.DeleteAspect(trueSubrLength);
-                trueCS = font.SortDrive(trueSubrLength);
+                accentCode = font.DeleteAspect(accentCode);
+                accentProgram = font.SortDrive(accentCode);
 
-                falseSubrLength = font.DeleteAspect(falseSubrLength);
-                falseCS = font.SortDrive(falseSubrLength);
+                baseCode = font.DeleteAspect(baseCode);
+                baseProgram = font.SortDrive(baseCode);
             }
         }
 
@@ -1029,25 +1029,25 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Local subroutine call: the index comes from the top of the stack, and a missing
         /// subroutine is skipped.
         /// </summary>
-        private void CallSubr(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void CallSubr(int charsLength, XmlFileInvoker reader, ref int hintCount, GraphicPath path)
         {
-            int littleIndex = (int)reader.ReduceStub();
-            byte[] cs = font.ChangePath(charsLength, littleIndex, true);
+            int subrIndex = (int)reader.ReduceStub();
+            byte[] cs = font.ChangePath(charsLength, subrIndex, true);
 
             if (cs != null)
             {
-                this.RunNested(cs, charsLength, reader, ref codePage, fricLoss);
+                this.RunNested(cs, charsLength, reader, ref hintCount, path);
             }
         }
 
-        private void CallGSubr(int charsLength, XmlFileInvoker reader, ref int codePage, GraphicPath fricLoss)
+        private void CallGSubr(int charsLength, XmlFileInvoker reader, ref int hintCount, GraphicPath path)
         {
-            int bigIndex = (int)reader.ReduceStub();
-            byte[] cs = font.ClearBuilder(bigIndex, true);
+            int globalSubrIndex = (int)reader.ReduceStub();
+            byte[] cs = font.ClearBuilder(globalSubrIndex, true);
 
             if (cs != null)
             {
-                this.RunNested(cs, charsLength, reader, ref codePage, fricLoss);
+                this.RunNested(cs, charsLength, reader, ref hintCount, path);
             }
         }
 
@@ -1112,20 +1112,20 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private void IfElse(XmlFileInvoker cp)
         {
-            double falseDefault = cp.ReduceStub();
-            double falseSubr1 = cp.ReduceStub();
-            double trueDefault = cp.ReduceStub();
-            double trueSubr1 = cp.ReduceStub();
+            double v2 = cp.ReduceStub();
+            double v1 = cp.ReduceStub();
+            double s2 = cp.ReduceStub();
+            double s1 = cp.ReduceStub();
 
             // Pushes the first pair's value when the second is not greater than the first, and the
             // other value otherwise. Operands are popped in reverse of how they were pushed.
-            if (falseSubr1 <= falseDefault)
+            if (v1 <= v2)
             {
-                cp.SearchControl(trueSubr1);
+                cp.SearchControl(s1);
             }
             else
             {
-                cp.SearchControl(trueDefault);
+                cp.SearchControl(s2);
             }
         }
 
@@ -1136,9 +1136,9 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // Transient storage has 64 slots. Out-of-range indexes are ignored on store, and on
             // load nothing is pushed.
-            if ((i >= 0) && (i < unionType.Length))
+            if ((i >= 0) && (i < transientArray.Length))
             {
-                unionType[i] = v;
+                transientArray[i] = v;
             }
         }
 
@@ -1146,9 +1146,9 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             int i = (int)cp.ReduceStub();
 
-            if ((i >= 0) && (i < unionType.Length))
+            if ((i >= 0) && (i < transientArray.Length))
             {
-                cp.SearchControl(unionType[i]);
+                cp.SearchControl(transientArray[i]);
             }
         }
 
@@ -1274,7 +1274,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private const int MaxNestingDepth = 10;
 
-        private double[] unionType;
+        private double[] transientArray;
         private ClientQueue font;
         private byte[] buffer;
         private int nestingDepth;
