@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             double b = timerList.ReduceStub();
             double a = timerList.ReduceStub();
-            lineID.PrintActivator(a, 0);
+            lineID.SetOffset(a, 0);
             timerList.TestNetwork();
         }
         void DisableCommand(XmlFileInvoker timerList, GraphicPath lineID)
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Render.Pcl
             double d = timerList.ReduceStub();
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
-            lineID.PrintActivator(b, a);
+            lineID.SetOffset(b, a);
             timerList.TestNetwork();
         }
         /// <summary>
@@ -747,14 +747,14 @@ namespace Mivoza.Pdf.Render.Pcl
                         double s2 = logAvailable[2].Y;
                         double r3 = logAvailable[3].X;
                         double s3 = logAvailable[3].Y;
-                        lockID.ReplaceFile(r1, s1, r2, s2, r3, s3);
+                        lockID.RelativeCurveTo(r1, s1, r2, s2, r3, s3);
                         double v3 = logAvailable[4].X;
                         double w3 = logAvailable[4].Y;
                         double v4 = logAvailable[5].X;
                         double w4 = logAvailable[5].Y;
                         double v5 = logAvailable[6].X;
                         double w5 = logAvailable[6].Y;
-                        lockID.ReplaceFile(v3, w3, v4, w4, v5, w5);
+                        lockID.RelativeCurveTo(v3, w3, v4, w4, v5, w5);
                     }
                     // Collection ends whether or not the curves were drawn, and two of the popped
                     // values go back on the stack for the calls that follow.
