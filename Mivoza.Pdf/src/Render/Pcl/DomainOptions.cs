@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
     /// Interprets a compact charstring outline program for one glyph and builds its path. State
-    /// fields are reset per glyph in ShowStream; the 7-slot point buffer and the flag/counter pair
+    /// fields are reset per glyph in BuildGlyph; the 7-slot point buffer and the flag/counter pair
     /// are only used between the case 1 and case 0 operations of the 12 16 escape.
     /// </summary>
     class DomainOptions
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lockID = new double[64];
             logAvailable = new PdfPoint[7];
         }
-        internal GlyphDefinition ShowStream(int timerList)
+        internal GlyphDefinition BuildGlyph(int timerList)
         {
             GlyphDefinition a = new GlyphDefinition();
             // Codes of 256 or more get an empty glyph definition rather than a lookup.
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // The path opens with a Start item at the origin, so the first relative move is
                 // measured from (0,0).
                 GraphicPath c = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.Start, Points = new double[2] });
-                ReduceStub(b, 0, new XmlFileInvoker(), new XmlFileInvoker(), c);
+                Execute(b, 0, new XmlFileInvoker(), new XmlFileInvoker(), c);
                 // Scales from the font's outline units by the reciprocal of UnitsPerEm; with a
                 // value of 1000, a coordinate of 500 becomes 0.5.
                 PdfMatrix d = new PdfMatrix(1 / lineID.UnitsPerEm, 0, 0, 1 / lineID.UnitsPerEm, 0, 0);
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// operators. A truncated multi-byte number clears the stack and ends this program, except
         /// for code 28, which clears and keeps reading.
         /// </summary>
-        void ReduceStub(byte[] timerList, int lineID, XmlFileInvoker lockID, XmlFileInvoker filterLength, GraphicPath logAvailable)
+        void Execute(byte[] timerList, int lineID, XmlFileInvoker lockID, XmlFileInvoker filterLength, GraphicPath logAvailable)
         {
             bool a = true;
             int b = 0;
@@ -121,46 +121,46 @@ namespace Mivoza.Pdf.Render.Pcl
                     switch (b)
                     {
                         case 1:
-                            ConnectSelection(lockID);
+                            HStem(lockID);
                             break;
 
                         case 2:
                             break;
 
                         case 3:
-                            ClearFile(lockID);
+                            VStem(lockID);
                             break;
 
                         case 4:
-                            ReplaceFile(lockID, logAvailable, ref a);
+                            VMoveTo(lockID, logAvailable, ref a);
                             break;
 
                         case 5:
-                            ViewActivator(lockID, logAvailable);
+                            RLineTo(lockID, logAvailable);
                             break;
 
                         case 6:
-                            ConnectAction(lockID, logAvailable);
+                            HLineTo(lockID, logAvailable);
                             break;
 
                         case 7:
-                            ChangeNode(lockID, logAvailable);
+                            VLineTo(lockID, logAvailable);
                             break;
 
                         case 8:
-                            ConnectPackage(lockID, logAvailable);
+                            RRCurveTo(lockID, logAvailable);
                             break;
 
                         case 9:
-                            ExitEditor(lockID, logAvailable);
+                            ClosePath(lockID, logAvailable);
                             break;
 
                         case 10:
-                            TestStub(lineID, lockID, filterLength, logAvailable);
+                            CallSubr(lineID, lockID, filterLength, logAvailable);
                             break;
 
                         case 11:
-                            DisconnectContext();
+                            Return();
                             break;
 
                         case 12:
@@ -175,11 +175,11 @@ namespace Mivoza.Pdf.Render.Pcl
                             switch (g)
                             {
                                 case 1:
-                                    AttachView(lockID);
+                                    VStem3(lockID);
                                     break;
 
                                 case 2:
-                                    TestNetwork(lockID);
+                                    HStem3(lockID);
                                     break;
 
                                 // These escaped codes are accepted and ignored; the trailing d++
@@ -190,27 +190,27 @@ namespace Mivoza.Pdf.Render.Pcl
                                     break;
 
                                 case 6:
-                                    BuildDockingPane(lockID, filterLength, logAvailable);
+                                    Seac(lockID, filterLength, logAvailable);
                                     break;
 
                                 case 7:
-                                    DisableCommand(lockID, logAvailable);
+                                    Sbw(lockID, logAvailable);
                                     break;
 
                                 case 12:
-                                    AddPartition(lockID);
+                                    Div(lockID);
                                     break;
 
                                 case 16:
-                                    DisableStore(lockID, filterLength, logAvailable);
+                                    CallOtherSubr(lockID, filterLength, logAvailable);
                                     break;
 
                                 case 17:
-                                    CopyView(lockID, filterLength);
+                                    Pop(lockID, filterLength);
                                     break;
 
                                 case 33:
-                                    CloneNode(lockID, logAvailable);
+                                    SetCurrentPoint(lockID, logAvailable);
                                     break;
                             }
                             // Skips the escape's second byte, whichever branch ran, including
@@ -219,23 +219,23 @@ namespace Mivoza.Pdf.Render.Pcl
                             break;
 
                         case 13:
-                            AttachDevice(lockID, logAvailable);
+                            Hsbw(lockID, logAvailable);
                             break;
 
                         case 14:
-                            IncreaseDisk(lockID, logAvailable);
+                            EndChar(lockID, logAvailable);
                             break;
 
                         case 18:
-                            ConnectSelection(lockID);
+                            HStem(lockID);
                             break;
 
                         case 21:
-                            ConnectProject(lockID, logAvailable, ref a);
+                            RMoveTo(lockID, logAvailable, ref a);
                             break;
 
                         case 22:
-                            SplitToolbar(lockID, logAvailable, ref a);
+                            HMoveTo(lockID, logAvailable, ref a);
                             break;
 
                         case 28:
@@ -254,11 +254,11 @@ namespace Mivoza.Pdf.Render.Pcl
                             break;
 
                         case 30:
-                            DeployStore(lockID, logAvailable);
+                            VHCurveTo(lockID, logAvailable);
                             break;
 
                         case 31:
-                            ReduceEmulator(lockID, logAvailable);
+                            HVCurveTo(lockID, logAvailable);
                             break;
 
                         case 255:
@@ -288,13 +288,13 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Consumes the two hint arguments, draws nothing, then clears the stack.
         /// </summary>
-        void ConnectSelection(XmlFileInvoker timerList)
+        void HStem(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             timerList.ReduceStub();
             timerList.TestNetwork();
         }
-        void TestNetwork(XmlFileInvoker timerList)
+        void HStem3(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -304,13 +304,13 @@ namespace Mivoza.Pdf.Render.Pcl
             double e = timerList.ReduceStub();
             timerList.TestNetwork();
         }
-        void ClearFile(XmlFileInvoker timerList)
+        void VStem(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             timerList.ReduceStub();
             timerList.TestNetwork();
         }
-        void AttachView(XmlFileInvoker timerList)
+        void VStem3(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -324,12 +324,12 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Consumes a pending argument pair, if any, and returns bytes a mask would need for the
         /// given count, one per eight: 1 to 8 give 1, 9 gives 2, 0 gives 0.
         /// </summary>
-        int CopyAddin(XmlFileInvoker timerList, ref int lineID, ref bool lockID)
+        int HintMask(XmlFileInvoker timerList, ref int lineID, ref bool lockID)
         {
             int a = 0;
             if (timerList.ReduceConfig > 0)
             {
-                ClearFile(timerList);
+                VStem(timerList);
             }
             if (lineID > 0)
             {
@@ -338,12 +338,12 @@ namespace Mivoza.Pdf.Render.Pcl
             timerList.TestNetwork();
             return a;
         }
-        int PrintActivator(XmlFileInvoker timerList, ref int lineID, ref bool lockID)
+        int CntrMask(XmlFileInvoker timerList, ref int lineID, ref bool lockID)
         {
             int a = 0;
             if (timerList.ReduceConfig > 0)
             {
-                ClearFile(timerList);
+                VStem(timerList);
             }
             if (lineID > 0)
             {
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Render.Pcl
             timerList.TestNetwork();
             return a;
         }
-        void CloneNode(XmlFileInvoker timerList, GraphicPath lineID)
+        void SetCurrentPoint(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -361,14 +361,14 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Arguments come off the top, so the first value read is the last one pushed.
         /// </summary>
-        void AttachDevice(XmlFileInvoker timerList, GraphicPath lineID)
+        void Hsbw(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double b = timerList.ReduceStub();
             double a = timerList.ReduceStub();
             lineID.SetOffset(a, 0);
             timerList.TestNetwork();
         }
-        void DisableCommand(XmlFileInvoker timerList, GraphicPath lineID)
+        void Sbw(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double c = timerList.ReduceStub();
             double d = timerList.ReduceStub();
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// the case 0 step can later draw them as two curves. Once the buffer is full, moves go to
         /// the path again.
         /// </summary>
-        void ConnectProject(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
+        void RMoveTo(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Render.Pcl
             timerList.TestNetwork();
         }
 
-        void SplitToolbar(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
+        void HMoveTo(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
         {
             double a = timerList.ReduceStub();
             if (filterLength)
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             timerList.TestNetwork();
         }
-        void ReplaceFile(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
+        void VMoveTo(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
         {
             double a = timerList.ReduceStub();
             if (filterLength && logMap >= 0 && logMap < 7)
@@ -440,14 +440,14 @@ namespace Mivoza.Pdf.Render.Pcl
             timerList.TestNetwork();
         }
 
-        void ViewActivator(XmlFileInvoker timerList, GraphicPath lineID)
+        void RLineTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
             lineID.RelativeLineTo(b, a);
             timerList.TestNetwork();
         }
-        void ConnectAction(XmlFileInvoker timerList, GraphicPath lineID)
+        void HLineTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             lineID.RelativeLineTo(a, 0);
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Unlike the other line operations, this one leaves the stack as it is afterwards.
         /// </summary>
-        void ChangeNode(XmlFileInvoker timerList, GraphicPath lineID)
+        void VLineTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             lineID.RelativeLineTo(0, a);
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Six values are popped in reverse, so the curve gets them in the order they were pushed.
         /// </summary>
-        void ConnectPackage(XmlFileInvoker timerList, GraphicPath lineID)
+        void RRCurveTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(f, e, d, c, b, a);
             timerList.TestNetwork();
         }
-        void ViewEditor(XmlFileInvoker timerList, GraphicPath lineID)
+        void RCurveLine(XmlFileInvoker timerList, GraphicPath lineID)
         {
             while (timerList.ReduceConfig >= 8)
             {
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeLineTo(g, h);
             timerList.TestNetwork();
         }
-        void ViewDrive(XmlFileInvoker timerList, GraphicPath lineID)
+        void RLineCurve(XmlFileInvoker timerList, GraphicPath lineID)
         {
             while (timerList.ReduceConfig >= 8)
             {
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// An odd count means the first value is an extra starting offset; it applies only to the
         /// first curve and is then reset to zero.
         /// </summary>
-        void CloseConnection(XmlFileInvoker timerList, GraphicPath lineID)
+        void VVCurveTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double yzero = 0;
             if (timerList.ReduceConfig % 2 == 1)
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             timerList.TestNetwork();
         }
-        void FreeView(XmlFileInvoker timerList, GraphicPath lineID)
+        void HHCurveTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double xzero = 0;
             if (timerList.ReduceConfig % 2 == 1)
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             timerList.TestNetwork();
         }
-        void DeployStore(XmlFileInvoker timerList, GraphicPath lineID)
+        void VHCurveTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(0, d, c, b, a, 0);
             timerList.TestNetwork();
         }
-        void ReduceEmulator(XmlFileInvoker timerList, GraphicPath lineID)
+        void HVCurveTo(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(d, 0, c, b, 0, a);
             timerList.TestNetwork();
         }
-        void DisconnectProject(XmlFileInvoker timerList, GraphicPath lineID)
+        void Flex(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ConnectSelection();
             double b = timerList.ConnectSelection();
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(a, b, c, d, e, f);
             timerList.TestNetwork();
         }
-        void RemoveProject(XmlFileInvoker timerList, GraphicPath lineID)
+        void HFlex(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ConnectSelection();
             double b = timerList.ConnectSelection();
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(e, 0, f, 0, g, 0);
             timerList.TestNetwork();
         }
-        void EditBitmap(XmlFileInvoker timerList, GraphicPath lineID)
+        void Flex1(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ConnectSelection();
             double b = timerList.ConnectSelection();
@@ -632,7 +632,7 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(g, h, i, j, yzero, xzero);
             timerList.TestNetwork();
         }
-        void CheckSelection(XmlFileInvoker timerList, GraphicPath lineID)
+        void HFlex1(XmlFileInvoker timerList, GraphicPath lineID)
         {
             double a = timerList.ConnectSelection();
             double b = timerList.ConnectSelection();
@@ -647,11 +647,11 @@ namespace Mivoza.Pdf.Render.Pcl
             lineID.RelativeCurveTo(f, 0, g, h, i, 0);
             timerList.TestNetwork();
         }
-        void ExitEditor(XmlFileInvoker timerList, GraphicPath lineID)
+        void ClosePath(XmlFileInvoker timerList, GraphicPath lineID)
         {
             lineID.ClosePath();
         }
-        void IncreaseDisk(XmlFileInvoker timerList, GraphicPath lineID)
+        void EndChar(XmlFileInvoker timerList, GraphicPath lineID)
         {
             lineID.ClosePath();
         }
@@ -660,24 +660,24 @@ namespace Mivoza.Pdf.Render.Pcl
         /// base program. Nothing is drawn unless both programs resolve and the depth limit allows
         /// it.
         /// </summary>
-        void BuildDockingPane(XmlFileInvoker timerList, XmlFileInvoker lineID, GraphicPath lockID)
+        void Seac(XmlFileInvoker timerList, XmlFileInvoker lineID, GraphicPath lockID)
         {            
             byte[] a, b;
             double c, d;
-            UpdatePage(timerList, out a, out b, out c, out d);
+            ReadSeacOperands(timerList, out a, out b, out c, out d);
             if (a != null)
             {
                 if (b != null && subrNesting < MaxSubrNesting)
                 {
                     subrNesting++;
-                    ReduceStub(b, 0, timerList, lineID, lockID);
+                    Execute(b, 0, timerList, lineID, lockID);
                     lockID.MoveTo(c, d);
-                    ReduceStub(a, 0, timerList, lineID, lockID);
+                    Execute(a, 0, timerList, lineID, lockID);
                     subrNesting--;
                 }
             }
         }
-        void UpdatePage(XmlFileInvoker timerList, out byte[] lineID, out byte[] lockID, out double filterLength, out double logAvailable)
+        void ReadSeacOperands(XmlFileInvoker timerList, out byte[] lineID, out byte[] lockID, out double filterLength, out double logAvailable)
         {
             int a = 0;
             int b = 0;
@@ -699,11 +699,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 lockID = this.lineID.SortDrive(b);
             }
         }
-        void DisconnectContext()
+        void Return()
         {
             // nothing
         }
-        void TestStub(int timerList, XmlFileInvoker lineID, XmlFileInvoker lockID, GraphicPath filterLength)
+        void CallSubr(int timerList, XmlFileInvoker lineID, XmlFileInvoker lockID, GraphicPath filterLength)
         {
             int a = (int)lineID.ReduceStub();
             byte[] b = this.lineID.PublishCommand(a);
@@ -712,7 +712,7 @@ namespace Mivoza.Pdf.Render.Pcl
             if (b != null && subrNesting < MaxSubrNesting)
             {
                 subrNesting++;
-                ReduceStub(b, timerList, lineID, lockID, filterLength);
+                Execute(b, timerList, lineID, lockID, filterLength);
                 subrNesting--;
             }
         }
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// and case 0 draws the seven collected points as two curves when exactly seven slots were
         /// counted.
         /// </summary>
-        void DisableStore(XmlFileInvoker timerList, XmlFileInvoker lineID, GraphicPath lockID)
+        void CallOtherSubr(XmlFileInvoker timerList, XmlFileInvoker lineID, GraphicPath lockID)
         {
             int a = (int)timerList.ReduceStub();
             double n = timerList.ReduceStub();
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Moves one value from the second stack to the main one; when the second stack is empty, 0
         /// is pushed instead, so callers always get a value.
         /// </summary>
-        void CopyView(XmlFileInvoker timerList, XmlFileInvoker lineID)
+        void Pop(XmlFileInvoker timerList, XmlFileInvoker lineID)
         {
             if (lineID.ReduceConfig > 0)
             {
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(0);
             }
         }
-        void DisableToolbar(XmlFileInvoker timerList)
+        void And(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(0);
             }
         }
-        void SelectAddin(XmlFileInvoker timerList)
+        void Or(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -820,7 +820,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(0);
             }
         }
-        void UpdateImage(XmlFileInvoker timerList)
+        void Not(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             if (a != 0)
@@ -832,7 +832,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(1);
             }
         }
-        void AllocateNode(XmlFileInvoker timerList)
+        void Eq(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(0);
             }
         }
-        void ExitMemory(XmlFileInvoker timerList)
+        void IfElse(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -860,7 +860,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(c);
             }
         }
-        void RegisterCommand(XmlFileInvoker timerList)
+        void Put(XmlFileInvoker timerList)
         {
             int a = (int)timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 lockID[a] = b;
             }
         }
-        void UpdateReference(XmlFileInvoker timerList)
+        void Get(XmlFileInvoker timerList)
         {
             int a = (int)timerList.ReduceStub();
             if (a >= 0 && a < lockID.Length)
@@ -877,24 +877,24 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(lockID[a]);
             }
         }
-        void FreePackage(XmlFileInvoker timerList)
+        void Abs(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             timerList.SearchControl(System.Math.Abs(a));
         }
-        void ResolveAddin(XmlFileInvoker timerList)
+        void Add(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
             timerList.SearchControl(b + a);
         }
-        void IncreaseMethod(XmlFileInvoker timerList)
+        void Sub(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
             timerList.SearchControl(b - a);
         }
-        void AddPartition(XmlFileInvoker timerList)
+        void Div(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
@@ -909,12 +909,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.SearchControl(b / a);
             }
         }
-        void ShowDialog(XmlFileInvoker timerList)
+        void Neg(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             timerList.SearchControl(-a);
         }
-        void RemoveFunction(XmlFileInvoker timerList)
+        void PushRandom(XmlFileInvoker timerList)
         {
             Random a = new Random();
             // Zero is replaced with 1 so the pushed value falls in (0, 1].
@@ -925,13 +925,13 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             timerList.SearchControl(b);
         }
-        void ExitOutline(XmlFileInvoker timerList)
+        void Mul(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
             timerList.SearchControl(b * a);
         }
-        void ToggleWindow(XmlFileInvoker timerList)
+        void Sqrt(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             if (a < 0)
@@ -941,18 +941,18 @@ namespace Mivoza.Pdf.Render.Pcl
             // Negative input is clamped to 0 first, so the result is never NaN.
             timerList.SearchControl((float)System.Math.Sqrt(a));
         }
-        void FreeResource(XmlFileInvoker timerList)
+        void Drop(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
         }
-        void ClearSymbol(XmlFileInvoker timerList)
+        void Exch(XmlFileInvoker timerList)
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
             timerList.SearchControl(a);
             timerList.SearchControl(b);
         }
-        void EditWindow(XmlFileInvoker timerList)
+        void Index(XmlFileInvoker timerList)
         {
             int a = (int)timerList.ReduceStub();
             // An index out of range falls back to 0, which copies the top of the stack.
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
             timerList.SearchControl(timerList[timerList.ReduceConfig - a - 1]);
         }
-        void PublishView(XmlFileInvoker timerList)
+        void Roll(XmlFileInvoker timerList)
         {
             int a = (int)timerList.ReduceStub();
             int b = (int)timerList.ReduceStub();
@@ -973,7 +973,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 timerList.AttachView(b, a);
             }
         }
-        void ListMenuItem(XmlFileInvoker timerList)
+        void Dup(XmlFileInvoker timerList)
         {
             timerList.SearchControl(timerList.ShowStream());
         }

@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Render.Pcl
         protected override GlyphDefinition BuildGlyph(int glyphid)
         {
             DomainOptions reader = new DomainOptions(this);
-            return reader.ShowStream(glyphid);
+            return reader.BuildGlyph(glyphid);
         }
 
         internal override int GetGlyphIndexByName(string glyphName)
