@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			#endregion
 
-			return pdfToRasterRenderer.FreeEditor;
+			return pdfToRasterRenderer.RootNode;
 		}
 
 		/// <summary>
@@ -297,33 +297,33 @@ namespace Mivoza.Pdf.Render.Pcl
 
 							// The clip calls at this point and further down bracket the shading
 							// paint and must stay paired.
-							double[] testbbox = pdfToRasterRenderer.PrintReference(path, pgs, true);
-							pdfToRasterRenderer.ReplaceFile(testbbox, pgs);
+							double[] testbbox = pdfToRasterRenderer.GetPathBoundingBox(path, pgs, true);
+							pdfToRasterRenderer.BeginTransparencyGroupOrMask(testbbox, pgs);
 
 							#endregion
 
-							pdfToRasterRenderer.ReduceStub(path, pgs, ctm);
-							pdfToRasterRenderer.TestNetwork(pgs.StrokePattern.Shading, pgs, pageMatrix, false);
-							pdfToRasterRenderer.ConnectSelection();
+							pdfToRasterRenderer.ClipStrokePath(path, pgs, ctm);
+							pdfToRasterRenderer.FillShading(pgs.StrokePattern.Shading, pgs, pageMatrix, false);
+							pdfToRasterRenderer.EndClip();
 
 							#region apply clipping
 
-							pdfToRasterRenderer.ViewActivator(pgs);
+							pdfToRasterRenderer.EndTransparencyGroupOrMask(pgs);
 
 							#endregion
 						}
 						else
 						{
-							pdfToRasterRenderer.ReduceStub(path, pgs, ctm);
-							pdfToRasterRenderer.DisableCommand(path, pgs, pageMatrix, true);
-							pdfToRasterRenderer.ConnectSelection();
+							pdfToRasterRenderer.ClipStrokePath(path, pgs, ctm);
+							pdfToRasterRenderer.RenderPattern(path, pgs, pageMatrix, true);
+							pdfToRasterRenderer.EndClip();
 						}
 
 						return;
 					}
 				}
 
-				pdfToRasterRenderer.ReduceConfig(path, pgs, ctm);
+				pdfToRasterRenderer.StrokePath(path, pgs, ctm);
 			}
 		}
 
@@ -346,29 +346,29 @@ namespace Mivoza.Pdf.Render.Pcl
 						{
 							#region apply clipping
 							
-							double[] testbbox = pdfToRasterRenderer.PrintReference(path, pgs, antiAlias);
-							pdfToRasterRenderer.ReplaceFile(testbbox, pgs);
+							double[] testbbox = pdfToRasterRenderer.GetPathBoundingBox(path, pgs, antiAlias);
+							pdfToRasterRenderer.BeginTransparencyGroupOrMask(testbbox, pgs);
 
 							#endregion
 
-							pdfToRasterRenderer.ShowStream(path, pgs, ctm, fillMode);
-							pdfToRasterRenderer.TestNetwork(pgs.FillPattern.Shading, pgs, pageMatrix, antiAlias);
-							pdfToRasterRenderer.ConnectSelection();						
+							pdfToRasterRenderer.ClipPath(path, pgs, ctm, fillMode);
+							pdfToRasterRenderer.FillShading(pgs.FillPattern.Shading, pgs, pageMatrix, antiAlias);
+							pdfToRasterRenderer.EndClip();						
 
 							#region apply clipping
 
 							// ClipDepth is decremented before the closing clip call, so that call
 							// sees the reduced depth.
 							pgs.ClipDepth = pgs.ClipDepth - 1;
-							pdfToRasterRenderer.ViewActivator(pgs);
+							pdfToRasterRenderer.EndTransparencyGroupOrMask(pgs);
 
 							#endregion
 						}
 						else
 						{
-							pdfToRasterRenderer.ShowStream(path, pgs, ctm, fillMode);
-							pdfToRasterRenderer.DisableCommand(path, pgs, pageMatrix, antiAlias);
-							pdfToRasterRenderer.ConnectSelection();
+							pdfToRasterRenderer.ClipPath(path, pgs, ctm, fillMode);
+							pdfToRasterRenderer.RenderPattern(path, pgs, pageMatrix, antiAlias);
+							pdfToRasterRenderer.EndClip();
 
 							#region apply clipping
 
@@ -381,7 +381,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					}
 				}
 
-				pdfToRasterRenderer.SearchControl(path, pgs, ctm, fillMode, antiAlias);
+				pdfToRasterRenderer.FillPath(path, pgs, ctm, fillMode, antiAlias);
 			}
 		}
 		
@@ -389,12 +389,12 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			PdfMatrix ctm = new PdfMatrix(pgs.CTM);
 			ctm.Multiply(pageMatrix, true);
-			pdfToRasterRenderer.ShowStream(path, pgs, ctm, fillMode);
+			pdfToRasterRenderer.ClipPath(path, pgs, ctm, fillMode);
 		}
 		
 		private void PdfToRasterRenderer_OnPageDrawn()
 		{
-			pdfToRasterRenderer.ConnectSelection();
+			pdfToRasterRenderer.EndClip();
 		}
 		
 		private void PdfToRasterRenderer_PaintShading(GraphicShading shading, PdfRenderingGraphicsState pgs)
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix ctm = new PdfMatrix(pgs.CTM);
 			ctm.Multiply(pageMatrix, true);
 			// Shadings painted directly always use anti-aliasing.
-			pdfToRasterRenderer.TestNetwork(shading, pgs, ctm, true); //antialias = true
+			pdfToRasterRenderer.FillShading(shading, pgs, ctm, true); //antialias = true
 		}
 
 		private void PdfToRasterRenderer_PaintImage(GraphicImage dImage, PdfRenderingGraphicsState pgs)
@@ -419,7 +419,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double ty = ctm.TY;
 
 			ctm.Multiply(pageMatrix, true);
-			pdfToRasterRenderer.ClearFile(dImage, pgs);
+			pdfToRasterRenderer.FillImage(dImage, pgs);
 
 			ctm.M11 = m11;
 			ctm.M12 = m12;
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double ty = ctm.TY;
 
 			ctm.Multiply(pageMatrix, true);
-			pdfToRasterRenderer.CopyAddin(dImage, pgs);
+			pdfToRasterRenderer.FillImageWithMask(dImage, pgs);
 
 			ctm.M11 = m11;
 			ctm.M12 = m12;
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			double ty = ctm.TY;
 
 			ctm.Multiply(pageMatrix, true);
-			pdfToRasterRenderer.PrintActivator(dImage, pgs);
+			pdfToRasterRenderer.FillImageMask(dImage, pgs);
 			
 			ctm.M11 = m11;
 			ctm.M12 = m12;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				// matrix, ending in device coordinates.
 				PackageDesigner.TransformBounds(maskMatrix, bbox);
 				PackageDesigner.TransformBounds(pageMatrix, bbox);
-				pdfToRasterRenderer.ConnectProject(bbox, pgs);
+				pdfToRasterRenderer.BeginSoftMask(bbox, pgs);
 
 				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(pgs);
 				maskState.UpdateImage = null;
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				PdfToRasterRenderer_PaintFormXObject(pgs.UpdateImage.Mask.CosDictionary as PdfCosStream, maskState);
 				pgs.UpdateImage.Mask.TransparencyGroup = maskGroup;
 
-				pdfToRasterRenderer.SplitToolbar(pgs);
+				pdfToRasterRenderer.EndSoftMask(pgs);
 			}
 		}
 
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (pgs.ExitMemory.ViewEditor.ConnectSelection.SearchDialog == DeploymentConverter.logAvailable)
 			{
 				PaintGlyphProcedures(pgs);
-				pdfToRasterRenderer.ConnectPackage(pgs, ctm);
+				pdfToRasterRenderer.RenderType3Glyph(pgs, ctm);
 
 				return;
 			}
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf.Render.Pcl
 				if (glyphStream != null)
 				{
 					glyphStream.Position = 0;
-					pdfToRasterRenderer.ViewEditor(glyphStream, pgs, pageMatrix, charMatrix);
+					pdfToRasterRenderer.BeginType3Glyph(glyphStream, pgs, pageMatrix, charMatrix);
 
 					// The page matrix is swapped for the glyph matrix so nested handlers map glyph
 					// content through it. It must be restored after parsing or later page content
@@ -811,7 +811,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					UnsubscribeFromEvents(parser);
 
 					pageMatrix = savedPageMatrix;
-					pdfToRasterRenderer.ViewDrive(pgs.RegisterCommand[i]);
+					pdfToRasterRenderer.EndType3Glyph(pgs.RegisterCommand[i]);
 				}
 			}
 		}
@@ -835,12 +835,12 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			PdfMatrix ctm = new PdfMatrix(pgs.CTM);
 			ctm.Multiply(pageMatrix, true);
-			pdfToRasterRenderer.CloneNode(pattern, pgs, ctm);
+			pdfToRasterRenderer.BeginPatternTile(pattern, pgs, ctm);
 		}
 
 		private void EndPattern(GraphicPattern pattern)
 		{
-			pdfToRasterRenderer.AttachDevice(pattern);
+			pdfToRasterRenderer.EndPatternTile(pattern);
 		}
 
 		private void BeginTransparencyGroup(double[] bbox, PdfRenderingGraphicsState pgs, PdfTransparencyGroup trGroup)
@@ -854,12 +854,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			Array.Copy(bbox, pageBBox, bbox.Length);
 			PackageDesigner.TransformBounds(pageMatrix, pageBBox);
 
-			pdfToRasterRenderer.ConnectAction(pageBBox, pgs, ctm, trGroup);
+			pdfToRasterRenderer.BeginTransparencyGroup(pageBBox, pgs, ctm, trGroup);
 		}
 
 		private void EndTransparencyGroup()
 		{
-			pdfToRasterRenderer.ChangeNode();
+			pdfToRasterRenderer.EndTransparencyGroup();
 		}
 
 		private void BeginClipping(double[] bbox, PdfRenderingGraphicsState pgs)
@@ -868,12 +868,12 @@ namespace Mivoza.Pdf.Render.Pcl
 			Array.Copy(bbox, pageBBox, bbox.Length);
 			PackageDesigner.TransformBounds(pageMatrix, pageBBox);
 
-			pdfToRasterRenderer.ReplaceFile(pageBBox, pgs);
+			pdfToRasterRenderer.BeginTransparencyGroupOrMask(pageBBox, pgs);
 		}
 
 		private void EndClipping(PdfRenderingGraphicsState pgs)
 		{
-			pdfToRasterRenderer.ViewActivator(pgs);
+			pdfToRasterRenderer.EndTransparencyGroupOrMask(pgs);
 		}
 
 		#endregion
