@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Rendering
             
             if (settings.RenderingSurface != null)
             {
-                if (settings.RenderingSurface.ReplaceFile)
+                if (settings.RenderingSurface.HasAlphaChannel)
                 {
                     surfaceKind = 1;
                     bytesPerPixel = 4;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Rendering
                 encoder.PhotometricInterpretation = photometricInterpretation;
                 // The alpha flag comes from the surface rather than surfaceKind, so it follows
                 // what was actually rendered.
-                encoder.IncludeAlphaChannel = image.ReplaceFile;
+                encoder.IncludeAlphaChannel = image.HasAlphaChannel;
                 encoder.BitsPerComponent = bitsPerComponent;
                 encoder.EncodeFrame(output, frameFlags);
             }

@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Rendering
 			surface.height = bb.Y2 - bb.Y1;
 
 			PdfTileRenderer tileRenderer = new PdfTileRenderer();
-			tileRenderer.PrintReference = _graphicRenderer;
+			tileRenderer.Renderer = _graphicRenderer;
 
 			tileRenderer.RenderSurface(surface, rect, settings, renderList, _page.Rotation);
 
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Rendering
 			tiffEncoder.DpiX = (int)settings.DpiX;
 			tiffEncoder.DpiY = (int)settings.DpiY;
 			tiffEncoder.PhotometricInterpretation = photometricInterpretation;
-			tiffEncoder.IncludeAlphaChannel = surface.ReplaceFile;
+			tiffEncoder.IncludeAlphaChannel = surface.HasAlphaChannel;
 
 			tiffEncoder.BitsPerComponent = bitsPerComponent;
 			tiffEncoder.Encode(stream);
