@@ -4,7 +4,7 @@ using Mivoza.Pdf.Rendering.Core.Fonts;
 namespace Mivoza.Pdf.Render.Pcl
 {
     /// <summary>
-    /// Table over the printer's built-in font; DetachNode must run before any other member, because
+    /// Table over the printer's built-in font; Load must run before any other member, because
     /// until then font is null.
     /// </summary>
     internal class DiskOptions : EditorTable
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
         
-        internal void DetachNode(string fontName)
+        internal void Load(string fontName)
         {
             font = new TreeNodeInfo();
             

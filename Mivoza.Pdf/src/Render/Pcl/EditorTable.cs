@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     // A null result means the WindowStack parsed the data itself. Otherwise the
                     // returned bytes are parsed again as a ClientQueue, and that object replaces
                     // the WindowStack.
-                    var huffFont = initFont.DetachNode(stream, fontIndex);
+                    var huffFont = initFont.Load(stream, fontIndex);
 
                     if (huffFont == null)
                     {
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                         var t1Font = new PackageScope();
 
-                        t1Font.DetachNode(stream);
+                        t1Font.Load(stream);
 
                         edt = t1Font;
                     }
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                         var t2Font = new PackageScope();
 
-                        t2Font.DetachNode(stream);
+                        t2Font.Load(stream);
 
                         edt = t2Font;
                     }
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     var babelFish = new DiskOptions();
 
-                    babelFish.DetachNode(fontName);
+                    babelFish.Load(fontName);
 
                     edt = babelFish;
                 }

@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return value;
         }
 
-        internal void DetachNode(Stream inputStream)
+        internal void Load(Stream inputStream)
         {
             // Read the font contents into a buffer and process the font.
             byte[] buffer = new byte[16384];

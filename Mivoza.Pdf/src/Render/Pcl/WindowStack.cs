@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return true;
 		}
 
-		internal byte[] DetachNode(Stream stream, int fontIndex)
+		internal byte[] Load(Stream stream, int fontIndex)
 		{
 			this.ReadFontFileHeader(stream);
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					this.cmapTable.EncodingRecords[i].PlatformID = PdfNumberReader.ReadUShort(stream, this.buffer);
 					this.cmapTable.EncodingRecords[i].EncodingID = PdfNumberReader.ReadUShort(stream, this.buffer);
 					this.cmapTable.EncodingRecords[i].Offset = PdfNumberReader.ReadInt(stream, this.buffer);
-					this.cmapTable.EncodingRecords[i].Encoding = WindowStack.PrintAssembly(this.cmapTable.EncodingRecords[i].PlatformID, this.cmapTable.EncodingRecords[i].EncodingID);
+					this.cmapTable.EncodingRecords[i].Encoding = WindowStack.GetEncoding(this.cmapTable.EncodingRecords[i].PlatformID, this.cmapTable.EncodingRecords[i].EncodingID);
 				}
 
 				for (int i = 0; i < this.cmapTable.NumTables; i++)
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			return cffTable;
 		}
 
-		internal static PdfFontEncoding PrintAssembly(int platformId, int encodingId)
+		internal static PdfFontEncoding GetEncoding(int platformId, int encodingId)
 		{
 			if (platformId == 2)
 			{
