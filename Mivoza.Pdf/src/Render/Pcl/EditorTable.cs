@@ -200,21 +200,21 @@ namespace Mivoza.Pdf.Render.Pcl
                     // A null result means the WindowStack parsed the data itself. Otherwise the
                     // returned bytes are parsed again as a ClientQueue, and that object replaces
                     // the WindowStack.
-                    var huffFont = initFont.Load(stream, fontIndex);
+                    var cffData = initFont.Load(stream, fontIndex);
 
-                    if (huffFont == null)
+                    if (cffData == null)
                     {
                         edt = initFont;
                     }
                     else
                     {
-                        var memStream = new MemoryStream(huffFont);
+                        var memStream = new MemoryStream(cffData);
 
-                        var glfFont = new ClientQueue();
+                        var cffFont = new ClientQueue();
 
-                        glfFont.DetachNode(memStream, true);
+                        cffFont.DetachNode(memStream, true);
 
-                        edt = glfFont;
+                        edt = cffFont;
                     }
                 }
                 else
@@ -271,11 +271,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
                 else
                 {
-                    var babelFish = new DiskOptions();
+                    var builtInFont = new DiskOptions();
 
-                    babelFish.Load(fontName);
+                    builtInFont.Load(fontName);
 
-                    edt = babelFish;
+                    edt = builtInFont;
                 }
             }
 
