@@ -12,32 +12,32 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Holds id.
         /// </summary>
-        private string timerList;
+        private string name;
 
         /// <summary>
         /// Holds parent stream.
         /// </summary>
-        private ComponentStream lineID;
+        private ComponentStream parent;
 
         /// <summary>
         /// Holds the stream flag.
         /// </summary>
-        private bool lockID;
+        private bool flag;
 
         /// <summary>
         /// Holds code ranges.
         /// </summary>
-        private List<TreeNodeResolver> filterLength;
+        private List<TreeNodeResolver> codeRanges;
 
         /// <summary>
         /// Holds mapping records.
         /// </summary>
-        private List<SymbolContext> logAvailable;
+        private List<SymbolContext> mappingRecords;
 
         /// <summary>
         /// Holds indexed codepoints used by mapping records.
         /// </summary>
-        private List<ushort> logMap;
+        private List<ushort> indexedCodepoints;
 
         /// <summary>
         /// Initializes a new instance of the ComponentStream class.
@@ -45,27 +45,27 @@ namespace Mivoza.Pdf.Render.Pcl
         internal ComponentStream()
         {
             // init lists
-            this.filterLength = new List<TreeNodeResolver>();
-            this.logAvailable = new List<SymbolContext>();
-            this.logMap = new List<ushort>();
+            this.codeRanges = new List<TreeNodeResolver>();
+            this.mappingRecords = new List<SymbolContext>();
+            this.indexedCodepoints = new List<ushort>();
         }
 
         /// <summary>
         /// Gets or sets id.
         /// </summary>
-        internal string ShowStream
+        internal string Name
         {
-            get { return this.timerList; }
-            set { this.timerList = value; }
+            get { return this.name; }
+            set { this.name = value; }
         }
 
         /// <summary>
         /// Gets or sets parent stream.
         /// </summary>
-        internal ComponentStream ReduceStub
+        internal ComponentStream Parent
         {
-            get { return this.lineID; }
-            set { this.lineID = value; }
+            get { return this.parent; }
+            set { this.parent = value; }
         }
 
         /// <summary>
@@ -73,32 +73,32 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         internal bool ConnectSelection
         {
-            get { return this.lockID; }
-            set { this.lockID = value; }
+            get { return this.flag; }
+            set { this.flag = value; }
         }
 
         /// <summary>
         /// Gets code ranges.
         /// </summary>
-        internal List<TreeNodeResolver> TestNetwork
+        internal List<TreeNodeResolver> CodeRanges
         {
-            get { return this.filterLength; }
+            get { return this.codeRanges; }
         }
 
         /// <summary>
         /// Gets mapping records.
         /// </summary>
-        internal List<SymbolContext> ClearFile
+        internal List<SymbolContext> MappingRecords
         {
-            get { return this.logAvailable; }
+            get { return this.mappingRecords; }
         }
 
         /// <summary>
         /// Gets indexed codepoints used by mapping records.
         /// </summary>
-        internal List<ushort> AttachView
+        internal List<ushort> IndexedCodepoints
         {
-            get { return this.logMap; }
+            get { return this.indexedCodepoints; }
         }
 
         /// <summary>
@@ -106,15 +106,15 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         /// <param name="value">Codepoint.</param>
         /// <returns>Value indicating whether the codepoint was added.</returns>
-        private bool CopyAddin(ushort value)
+        private bool AddIndexedCodepoint(ushort value)
         {
             // 65536 codepoints is the max
-            if (this.logMap.Count >= 65536)
+            if (this.indexedCodepoints.Count >= 65536)
             {
                 return false;
             }
 
-            this.logMap.Add(value);
+            this.indexedCodepoints.Add(value);
 
             return true;
         }
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="end">End code.</param>
         /// <param name="kind">Record kind.</param>
         /// <param name="offset">Record offset.</param>
-        internal void PrintActivator(ushort start, ushort end, PackageSettings kind, ushort offset)
+        internal void AddRecord(ushort start, ushort end, PackageSettings kind, ushort offset)
         {
             // An empty or inverted range adds no record.
             if (start > end)
@@ -141,8 +141,8 @@ namespace Mivoza.Pdf.Render.Pcl
             if (end - start > 16383)
             {
                 // using max record length
-                this.PrintActivator(start, (ushort)(start + 16383), kind, offset);
-                this.PrintActivator((ushort)(start + 16383), end, kind, (ushort)(offset + 16383));
+                this.AddRecord(start, (ushort)(start + 16383), kind, offset);
+                this.AddRecord((ushort)(start + 16383), end, kind, (ushort)(offset + 16383));
 
                 return;
             }
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Render.Pcl
             symbolContext.Kind = kind;
             symbolContext.Offset = offset;
 
-            this.logAvailable.Add(symbolContext);
+            this.mappingRecords.Add(symbolContext);
         }
 
         /// <summary>
@@ -162,83 +162,83 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="start">Start code.</param>
         /// <param name="end">End code.</param>
         /// <param name="offset">Record offset.</param>
-        internal void CloneNode(ushort start, ushort end, ushort offset)
+        internal void AddMapping(ushort start, ushort end, ushort offset)
         {
             // A single code is stored with the single-code kind and a longer span with the range
-            // kind. AttachDevice relies on this distinction when it merges neighbours.
-            this.PrintActivator(start, end, end - start == 0 ? PackageSettings.timerList : PackageSettings.lineID, offset);
+            // kind. Optimize relies on this distinction when it merges neighbours.
+            this.AddRecord(start, end, end - start == 0 ? PackageSettings.timerList : PackageSettings.lineID, offset);
         }
 
         /// <summary>
         /// Optimizes mapping records.
         /// </summary>
-        internal void AttachDevice()
+        internal void Optimize()
         {
             // leave if nothing to optimize
-            if (this.logAvailable.Count <= 1)
+            if (this.mappingRecords.Count <= 1)
             {
                 return;
             }
 
             // Sorting by start code must come first because merging only looks at the neighbouring
-            // record, and the binary searches in ConnectProject and SplitToolbar require sorted
+            // record, and the binary searches in MapCode and MapCodeToValues require sorted
             // records.
-            this.logAvailable.Sort(SymbolContext.Compare);
+            this.mappingRecords.Sort(SymbolContext.Compare);
 
             // Records are compacted in place. last is the index of the record currently being
             // extended, and every record that cannot be merged is copied to ++last.
             int last = 0;
 
             int current = 1;
-            SymbolContext record = this.logAvailable[current];
+            SymbolContext record = this.mappingRecords[current];
 
-            for (; current < this.logAvailable.Count; current++)
+            for (; current < this.mappingRecords.Count; current++)
             {
-                record = this.logAvailable[current];
+                record = this.mappingRecords[current];
 
                 // can optimize with last record
                 if (record.Kind == PackageSettings.filterLength)
                 {
-                    this.logAvailable[++last] = this.logAvailable[current];
+                    this.mappingRecords[++last] = this.mappingRecords[current];
                 }
-                else if (this.logAvailable[last].End + 1 == this.logAvailable[current].Start)
+                else if (this.mappingRecords[last].End + 1 == this.mappingRecords[current].Start)
                 {
                     // optimize
-                    if (this.logAvailable[last].End - this.logAvailable[last].Start +
-                        this.logAvailable[last].Offset + 1 == this.logAvailable[current].Offset)
+                    if (this.mappingRecords[last].End - this.mappingRecords[last].Start +
+                        this.mappingRecords[last].Offset + 1 == this.mappingRecords[current].Offset)
                     {
                         // ranges
-                        if (this.logAvailable[last].Kind == PackageSettings.timerList ||
-                            this.logAvailable[last].Kind == PackageSettings.lineID)
+                        if (this.mappingRecords[last].Kind == PackageSettings.timerList ||
+                            this.mappingRecords[last].Kind == PackageSettings.lineID)
                         {
                             // The merged span must stay within the 16383 record length limit.
                             // Otherwise the records are kept apart.
-                            if (this.logAvailable[current].End - this.logAvailable[last].Start <= 16383)
+                            if (this.mappingRecords[current].End - this.mappingRecords[last].Start <= 16383)
                             {
-                                this.logAvailable[last].Kind = PackageSettings.lineID;
-                                this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
+                                this.mappingRecords[last].Kind = PackageSettings.lineID;
+                                this.mappingRecords[last].Length = (ushort)(this.mappingRecords[current].End - this.mappingRecords[last].Start);
 
                                 continue;
                             }
                         }
 
-                        if (this.logAvailable[last].Kind == PackageSettings.lockID)
+                        if (this.mappingRecords[last].Kind == PackageSettings.lockID)
                         {
-                            if (this.logAvailable[current].Kind == PackageSettings.timerList)
+                            if (this.mappingRecords[current].Kind == PackageSettings.timerList)
                             {
-                                if (this.logAvailable[current].End - this.logAvailable[last].Start <= 16383)
+                                if (this.mappingRecords[current].End - this.mappingRecords[last].Start <= 16383)
                                 {
                                     // The current value is appended to the indexed codepoints of
                                     // the last record only when there is room. If the list is
                                     // full, the record is copied over unchanged.
-                                    if (this.CopyAddin(this.logAvailable[current].Offset))
+                                    if (this.AddIndexedCodepoint(this.mappingRecords[current].Offset))
                                     {
-                                        this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
+                                        this.mappingRecords[last].Length = (ushort)(this.mappingRecords[current].End - this.mappingRecords[last].Start);
                                         continue;
                                     }
                                     else
                                     {
-                                        this.logAvailable[++last] = this.logAvailable[current];
+                                        this.mappingRecords[++last] = this.mappingRecords[current];
 
                                         continue;
                                     }
@@ -246,56 +246,56 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                         }
 
-                        if (this.logAvailable[last].Kind == PackageSettings.lockID)
+                        if (this.mappingRecords[last].Kind == PackageSettings.lockID)
                         {
-                            if (this.logAvailable[current].Kind == PackageSettings.lineID)
+                            if (this.mappingRecords[current].Kind == PackageSettings.lineID)
                             {
-                                this.logAvailable[++last] = this.logAvailable[current];
+                                this.mappingRecords[++last] = this.mappingRecords[current];
 
                                 continue;
                             }
                         }
 
-                        this.logAvailable[++last] = this.logAvailable[current];
+                        this.mappingRecords[++last] = this.mappingRecords[current];
                     }
-                    else if (this.logAvailable[last].Kind == PackageSettings.timerList &&
-                             this.logAvailable[current].Kind == PackageSettings.timerList)
+                    else if (this.mappingRecords[last].Kind == PackageSettings.timerList &&
+                             this.mappingRecords[current].Kind == PackageSettings.timerList)
                     {
                         // Two single-code records with values that do not continue each other can
                         // become one indexed record whose values are stored in the codepoint list.
-                        bool added = this.CopyAddin(this.logAvailable[last].Offset);
-                        added = added && this.CopyAddin(this.logAvailable[current].Offset);
+                        bool added = this.AddIndexedCodepoint(this.mappingRecords[last].Offset);
+                        added = added && this.AddIndexedCodepoint(this.mappingRecords[current].Offset);
 
                         if (added)
                         {
                             // replace record
-                            this.logAvailable[last].Kind = PackageSettings.lockID;
-                            this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
+                            this.mappingRecords[last].Kind = PackageSettings.lockID;
+                            this.mappingRecords[last].Length = (ushort)(this.mappingRecords[current].End - this.mappingRecords[last].Start);
                             // The offset points at the first of the two codepoints just appended,
                             // which is Count - 2.
-                            this.logAvailable[last].Offset = (ushort)(this.logMap.Count - 2);
+                            this.mappingRecords[last].Offset = (ushort)(this.indexedCodepoints.Count - 2);
                         }
                         else
                         {
-                            this.logAvailable[++last] = this.logAvailable[current];
+                            this.mappingRecords[++last] = this.mappingRecords[current];
                         }
                     }
                     else
                     {
-                        if (this.logAvailable[last].Kind == PackageSettings.lockID)
+                        if (this.mappingRecords[last].Kind == PackageSettings.lockID)
                         {
-                            if (this.logAvailable[current].Kind == PackageSettings.timerList)
+                            if (this.mappingRecords[current].Kind == PackageSettings.timerList)
                             {
-                                if (this.logAvailable[current].End - this.logAvailable[last].Start <= 16383)
+                                if (this.mappingRecords[current].End - this.mappingRecords[last].Start <= 16383)
                                 {
-                                    if (this.CopyAddin(this.logAvailable[current].Offset))
+                                    if (this.AddIndexedCodepoint(this.mappingRecords[current].Offset))
                                     {
-                                        this.logAvailable[last].Length = (ushort)(this.logAvailable[current].End - this.logAvailable[last].Start);
+                                        this.mappingRecords[last].Length = (ushort)(this.mappingRecords[current].End - this.mappingRecords[last].Start);
                                         continue;
                                     }
                                     else
                                     {
-                                        this.logAvailable[++last] = this.logAvailable[current];
+                                        this.mappingRecords[++last] = this.mappingRecords[current];
 
                                         continue;
                                     }
@@ -303,16 +303,16 @@ namespace Mivoza.Pdf.Render.Pcl
                             }
                         }
 
-                        this.logAvailable[++last] = this.logAvailable[current];
+                        this.mappingRecords[++last] = this.mappingRecords[current];
                     }
                 }
                 else
                 {
-                    this.logAvailable[++last] = this.logAvailable[current];
+                    this.mappingRecords[++last] = this.mappingRecords[current];
                 }
             }
 
-            this.logAvailable.RemoveRange(last + 1, this.logAvailable.Count - (last + 1));
+            this.mappingRecords.RemoveRange(last + 1, this.mappingRecords.Count - (last + 1));
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="index">Start index.</param>
         /// <param name="byteCount">Number of used bytes.</param>
         /// <returns>Char code.</returns>
-        internal int DisableCommand(byte[] data, int index, out int byteCount)
+        internal int ReadCode(byte[] data, int index, out int byteCount)
         {
             int code = 0;
             // loop through code ranges
@@ -338,12 +338,12 @@ namespace Mivoza.Pdf.Render.Pcl
                 // one byte and 33088 after two.
                 code = (code << 8) + data[i + index];
 
-                for (offset = 0; offset < this.filterLength.Count; offset++)
+                for (offset = 0; offset < this.codeRanges.Count; offset++)
                 {
                     // check number of bytes
-                    if (this.filterLength[offset].ByteCount == i + 1)
+                    if (this.codeRanges[offset].ByteCount == i + 1)
                     {
-                        if (code >= this.filterLength[offset].Low && code <= this.filterLength[offset].High)
+                        if (code >= this.codeRanges[offset].Low && code <= this.codeRanges[offset].High)
                         {
                             // get code bytes count (1..4)
                             byteCount = i + 1;
@@ -363,24 +363,24 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         /// <param name="code">Code.</param>
         /// <returns>Mapped value, or -1 when not found.</returns>
-        internal int ConnectProject(int code)
+        internal int MapCode(int code)
         {
             int low = 0;
-            int high = this.logAvailable.Count - 1;
+            int high = this.mappingRecords.Count - 1;
 
             while (low <= high)
             {
                 // The binary search assumes the records are sorted by start code and do not
-                // overlap, as AttachDevice leaves them.
+                // overlap, as Optimize leaves them.
                 int middle = (low + high) >> 1;
 
-                if (code < this.logAvailable[middle].Start)
+                if (code < this.mappingRecords[middle].Start)
                 {
                     high = middle - 1;
                     continue;
                 }
 
-                if (code > this.logAvailable[middle].End)
+                if (code > this.mappingRecords[middle].End)
                 {
                     low = middle + 1;
                     continue;
@@ -389,15 +389,15 @@ namespace Mivoza.Pdf.Render.Pcl
                 // For range records, the value is the distance into the range plus the offset. For
                 // example, the record { 160, 253, 326 } maps code 165 to 165 - 160 + 326 = 331.
                 // For indexed records, the same number is an index into the codepoint list.
-                int valueIndex = code - this.logAvailable[middle].Start + this.logAvailable[middle].Offset;
+                int valueIndex = code - this.mappingRecords[middle].Start + this.mappingRecords[middle].Offset;
 
                 // get value from indexed codepoints
-                if (this.logAvailable[middle].Kind == PackageSettings.lockID)
+                if (this.mappingRecords[middle].Kind == PackageSettings.lockID)
                 {
-                    return (int)this.logMap[valueIndex];
+                    return (int)this.indexedCodepoints[valueIndex];
                 }
 
-                if (this.logAvailable[middle].Kind == PackageSettings.filterLength)
+                if (this.mappingRecords[middle].Kind == PackageSettings.filterLength)
                 {
                     // Records of this kind hold several values, which this single-value lookup
                     // cannot return.
@@ -409,9 +409,9 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             // try parent stream
-            if (this.lineID != null)
+            if (this.parent != null)
             {
-                return this.lineID.ConnectProject(code);
+                return this.parent.MapCode(code);
             }
 
             // default
@@ -424,49 +424,49 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="code">Code.</param>
         /// <param name="values">Mapped values.</param>
         /// <returns>Number of mapped values.</returns>
-        internal int SplitToolbar(int code, int[] values)
+        internal int MapCodeToValues(int code, int[] values)
         {
             int low = 0;
-            int high = this.logAvailable.Count - 1;
+            int high = this.mappingRecords.Count - 1;
 
             while (low <= high)
             {
                 int middle = (low + high) >> 1;
 
-                if (code < this.logAvailable[middle].Start)
+                if (code < this.mappingRecords[middle].Start)
                 {
                     high = middle - 1;
                     continue;
                 }
 
-                if (code > this.logAvailable[middle].End)
+                if (code > this.mappingRecords[middle].End)
                 {
                     low = middle + 1;
                     continue;
                 }
 
-                int offset = code - this.logAvailable[middle].Start + this.logAvailable[middle].Offset;
+                int offset = code - this.mappingRecords[middle].Start + this.mappingRecords[middle].Offset;
 
                 // get value from indexed codepoints
-                if (this.logAvailable[middle].Kind == PackageSettings.lockID)
+                if (this.mappingRecords[middle].Kind == PackageSettings.lockID)
                 {
-                    values[0] = this.logMap[offset];
+                    values[0] = this.indexedCodepoints[offset];
                     return 1;
                 }
 
-                if (this.logAvailable[middle].Kind == PackageSettings.filterLength)
+                if (this.mappingRecords[middle].Kind == PackageSettings.filterLength)
                 {
                     // For multi-value records, the offset points at a count stored in the
                     // codepoint list, followed by that many values. The caller's array must be
                     // long enough to hold them.
-                    int length = this.logAvailable[middle].Offset;
+                    int length = this.mappingRecords[middle].Offset;
 
-                    for (int i = 0; i < this.logMap[length]; i++)
+                    for (int i = 0; i < this.indexedCodepoints[length]; i++)
                     {
-                        values[i] = this.logMap[length + i + 1];
+                        values[i] = this.indexedCodepoints[length + i + 1];
                     }
 
-                    return this.logMap[length];
+                    return this.indexedCodepoints[length];
                 }
 
                 // get value from range
@@ -476,11 +476,11 @@ namespace Mivoza.Pdf.Render.Pcl
             }
 
             // try parent stream
-            if (this.lineID != null)
+            if (this.parent != null)
             {
-                // As in ConnectProject, uncovered codes go to the parent stream, and 0 means that
+                // As in MapCode, uncovered codes go to the parent stream, and 0 means that
                 // no values were mapped.
-                return this.lineID.SplitToolbar(code, values);
+                return this.parent.MapCodeToValues(code, values);
             }
 
             // default
@@ -493,22 +493,22 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <param name="flag">Stream flag.</param>
         /// <param name="codeLength">Number of bytes per code.</param>
         /// <returns>Identity stream.</returns>
-        internal static ComponentStream ReplaceFile(bool flag, int codeLength)
+        internal static ComponentStream CreateIdentity(bool flag, int codeLength)
         {
             ComponentStream stream = new ComponentStream();
 
             // set name and flag
-            stream.ShowStream = ProcessInvoker.SelectAssistant(1) + (flag ? ProcessInvoker.SelectAssistant(23) : ProcessInvoker.SelectAssistant(20));
+            stream.Name = ProcessInvoker.SelectAssistant(1) + (flag ? ProcessInvoker.SelectAssistant(23) : ProcessInvoker.SelectAssistant(20));
             stream.ConnectSelection = flag;
 
             // set code range
-            stream.TestNetwork.Add(new TreeNodeResolver((ushort)codeLength, 0, 65535));
+            stream.CodeRanges.Add(new TreeNodeResolver((ushort)codeLength, 0, 65535));
 
             // get codepoints
-            stream.CloneNode(0, 65535, 0);
+            stream.AddMapping(0, 65535, 0);
 
             // optimize codepoints
-            stream.AttachDevice();
+            stream.Optimize();
 
             return stream;
         }
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// </summary>
         /// <param name="name">Stream name.</param>
         /// <returns>Predefined stream.</returns>
-        internal static ComponentStream ViewActivator(string name)
+        internal static ComponentStream GetPredefined(string name)
         {
             ComponentStream componentStream = null;
 
@@ -565,17 +565,17 @@ namespace Mivoza.Pdf.Render.Pcl
             ComponentStream stream = new ComponentStream();
 
             // set name
-            stream.ShowStream = ProcessInvoker.SelectAssistant(213);
+            stream.Name = ProcessInvoker.SelectAssistant(213);
 
-            // The flag is set to true for this map, unlike in ReplaceFile, where it comes from the
+            // The flag is set to true for this map, unlike in CreateIdentity, where it comes from the
             // caller.
             stream.ConnectSelection = true;
 
             // add code ranges
-            stream.TestNetwork.Add(new TreeNodeResolver(1, 0, 128));
-            stream.TestNetwork.Add(new TreeNodeResolver(2, 33088, 40956));
-            stream.TestNetwork.Add(new TreeNodeResolver(1, 160, 223));
-            stream.TestNetwork.Add(new TreeNodeResolver(2, 57408, 64764));
+            stream.CodeRanges.Add(new TreeNodeResolver(1, 0, 128));
+            stream.CodeRanges.Add(new TreeNodeResolver(2, 33088, 40956));
+            stream.CodeRanges.Add(new TreeNodeResolver(1, 160, 223));
+            stream.CodeRanges.Add(new TreeNodeResolver(2, 57408, 64764));
 
             // add records
             ushort[,] records =
@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 // Each packed entry holds the record length in its upper 14 bits and the record
                 // kind in its low 2 bits. For example, { 33152, 177, 696 } gives length 177 >> 2 =
                 // 44 and kind 177 & 3 = 1, and { 126, 0, 631 } gives length 0 and kind 0.
-                stream.ClearFile.Add(new SymbolContext(records[i, 0], (ushort)((records[i, 1] >> 2) & 0xFFFF),
+                stream.MappingRecords.Add(new SymbolContext(records[i, 0], (ushort)((records[i, 1] >> 2) & 0xFFFF),
                             (PackageSettings)(records[i, 1] & 0x03), records[i, 2]));
             }
 
@@ -635,7 +635,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // These codepoints are the values that indexed records refer to through their offsets.
             // They must keep this order, because the offsets are positions in this list.
-            stream.AttachView.AddRange(codepoints);
+            stream.IndexedCodepoints.AddRange(codepoints);
 
             return stream;
         }

@@ -622,8 +622,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             int read = 0;
             int glyphIndex = -1;
             while (i < bytes.Length) {
-                gcode = timerList.ExitMemory.FreeView.DisableCommand(bytes, i, out read);
-                glyphIndex = timerList.ExitMemory.FreeView.ConnectProject(gcode);
+                gcode = timerList.ExitMemory.FreeView.ReadCode(bytes, i, out read);
+                glyphIndex = timerList.ExitMemory.FreeView.MapCode(gcode);
                 if (glyphIndex >= 0) {
                     AllocateAction(timerList, glyphIndex);
                 }

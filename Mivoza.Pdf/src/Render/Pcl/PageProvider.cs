@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             fontInfo.EditXmlFile = glyphIndices;
             slot.DisconnectProject = charSet;
-            slot.FreeView = ComponentStream.ReplaceFile(true, 1);
+            slot.FreeView = ComponentStream.CreateIdentity(true, 1);
         }
 
         private static void BuildWidths(CommandType slot, PdfCosDictionary fontDictionary)
@@ -439,15 +439,15 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (encodingName.Value == "Identity-H")
                 {
-                    glyphSource.FreeView = ComponentStream.ReplaceFile(true, 2);
+                    glyphSource.FreeView = ComponentStream.CreateIdentity(true, 2);
                 }
                 else if (encodingName.Value == "Identity-V")
                 {
-                    glyphSource.FreeView = ComponentStream.ReplaceFile(false, 2);
+                    glyphSource.FreeView = ComponentStream.CreateIdentity(false, 2);
                 }
                 else
                 {
-                    glyphSource.FreeView = ComponentStream.ViewActivator(encodingName.Value);
+                    glyphSource.FreeView = ComponentStream.GetPredefined(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -457,11 +457,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (cmapName.Value == "Identity")
                     {
-                        glyphSource.FreeView = ComponentStream.ViewActivator("Identity");
+                        glyphSource.FreeView = ComponentStream.GetPredefined("Identity");
                     }
                     else
                     {
-                        glyphSource.FreeView = ComponentStream.ReplaceFile(true, 1);
+                        glyphSource.FreeView = ComponentStream.CreateIdentity(true, 1);
                     }
                 }
             }
