@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 // Rectangle-only clips and empty stencil layers just restore the clip box.
                 if (mask != null && parent != null) {
                     PdfRenderingSurface layerSurface = surface;
-                    FormFactory.CloneNode(parent, layerSurface, mask);
+                    FormFactory.CompositeThroughMask(parent, layerSurface, mask);
                     surface = parent;
                 }
             }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             }
             ReferenceStream.ConnectSelection(shading, matrix, target, bounds);
             if (state.FillAlpha < 1.0) {
-                FormFactory.SearchAction(surface, target, (int)(state.FillAlpha * 255.0), colorBuffer);
+                FormFactory.CompositeSurface(surface, target, (int)(state.FillAlpha * 255.0), colorBuffer);
             }
             if (applyEffects) {
                 ViewDrive(state as PdfRenderingGraphicsState);
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                     placement.Multiply(tileMatrix, true);
                     tile.X = (int)placement.TX;
                     tile.Y = (int)placement.TY;
-                    FormFactory.FreeEditor(surface, tile, 255, clipBox, colorBuffer);
+                    FormFactory.CompositeSurfaceClipped(surface, tile, 255, clipBox, colorBuffer);
                 }
             }
             // The tile's position is shared state, so it is put back after being moved for each
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                             surface = layer.SavedSurface;
                             // The blend layer is merged into its parent with the layer's own
                             // alpha, rounded. For example, 0.5 gives 128.
-                            FormFactory.ReplaceFile(surface, blendSurface, (int)(blendSurface.Alpha * 255.0 + 0.5), colorBuffer, state.BlendMode);
+                            FormFactory.BlendSurface(surface, blendSurface, (int)(blendSurface.Alpha * 255.0 + 0.5), colorBuffer, state.BlendMode);
                         }
                     }
                 }
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 if (layer.SavedSurface != null) {
                     clipBox = layer.SavedClipBox;
                     surface = layer.SavedSurface;
-                    FormFactory.SearchAction(surface, groupSurface, (int)(groupSurface.Alpha * 255.0 + 0.5), colorBuffer);
+                    FormFactory.CompositeSurface(surface, groupSurface, (int)(groupSurface.Alpha * 255.0 + 0.5), colorBuffer);
                 }
             }
         }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.Pcl
 	{
 	}
 
-        internal static void SearchAction(PdfRenderingSurface destination, PdfRenderingSurface source, int alpha, byte[] scratch)
+        internal static void CompositeSurface(PdfRenderingSurface destination, PdfRenderingSurface source, int alpha, byte[] scratch)
         {
             int x, y, w, h;
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 // The row is composited with the destination's component count, so both surfaces
                 // are expected to share a pixel layout.
-                ShowStream(destination, x, y, buff, 0, destination.ChannelCount, w, alpha, scratch);
+                CompositeSpan(destination, x, y, buff, 0, destination.ChannelCount, w, alpha, scratch);
 
                 y++;
             }
@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 if (destination.ColorSpace != null)
                 {
-                    PrintReference(destination, x, y, buff, 0, destination.ChannelCount, w, color);
+                    FillSpanThroughMask(destination, x, y, buff, 0, destination.ChannelCount, w, color);
                 }
                 else
                 {
                     // Here color is passed as the scratch buffer of the opaque path, so it must be
                     // at least as long as the row being composited.
-                    ShowStream(destination, x, y, buff, 0, destination.ChannelCount, w, 255, color);
+                    CompositeSpan(destination, x, y, buff, 0, destination.ChannelCount, w, 255, color);
                 }
 
                 y++;
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// <summary>
         /// Like the plain opacity copy, but additionally clipped to the caller's bounds.
         /// </summary>
-        internal static void FreeEditor(PdfRenderingSurface destination, PdfRenderingSurface source, int alpha, BoundingBox bounds, byte[] scratch)
+        internal static void CompositeSurfaceClipped(PdfRenderingSurface destination, PdfRenderingSurface source, int alpha, BoundingBox bounds, byte[] scratch)
         {
             bounds = BoundingBox.Intersect(bounds, destination.Bounds);
             bounds = BoundingBox.Intersect(bounds, source.Bounds);
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 source.GetSpan(x - source.X, y - source.Y, w, buff, 0);
 
-                ShowStream(destination, x, y, buff, 0, destination.ChannelCount, w, alpha, scratch);
+                CompositeSpan(destination, x, y, buff, 0, destination.ChannelCount, w, alpha, scratch);
 
                 y++;
             }
@@ -135,19 +135,19 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Only 4- and 2-byte destination pixels are handled; any other component count leaves the
         /// destination untouched.
         /// </summary>
-        internal static void PrintReference(PdfRenderingSurface destination, int x, int y, byte[] mask, int offset, int components, int count, byte[] color)
+        internal static void FillSpanThroughMask(PdfRenderingSurface destination, int x, int y, byte[] mask, int offset, int components, int count, byte[] color)
         {
             if (components == 4)
             {
-                SearchControl(destination, x, y, mask, offset, count, color);
+                FillSpanThroughMask4(destination, x, y, mask, offset, count, color);
             }
             else if (components == 2)
             {
-                ReduceConfig(destination, x, y, mask, offset, count, color);
+                FillSpanThroughMask2(destination, x, y, mask, offset, count, color);
             }
         }
 
-        internal static void ReduceConfig(PdfRenderingSurface destination, int x, int y, byte[] mask, int offset, int count, byte[] color)
+        internal static void FillSpanThroughMask2(PdfRenderingSurface destination, int x, int y, byte[] mask, int offset, int count, byte[] color)
         {      
             int v, r;
 
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.Pcl
             destination.SetSpan(x - destination.X, y - destination.Y, count, buff, 0);
         }
 
-        internal static void SearchControl(PdfRenderingSurface destination, int x, int y, byte[] mask, int offset, int count, byte[] color)
+        internal static void FillSpanThroughMask4(PdfRenderingSurface destination, int x, int y, byte[] mask, int offset, int count, byte[] color)
         {
             int v, r, g, b;
 
@@ -249,47 +249,47 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Opacity 255 uses the premultiplied "over" fast paths, values 1..254 scale the source
         /// first, and 0 or below draws nothing.
         /// </summary>
-        internal static void ShowStream(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int components, int count, int alpha, byte[] scratch)
+        internal static void CompositeSpan(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int components, int count, int alpha, byte[] scratch)
         {
 
             if (alpha == 255)
             {
                 if (components == 1)
                 {
-                    ReduceStub(destination, x, y, source, offset, count);
+                    CompositeOpaqueSpan1(destination, x, y, source, offset, count);
                 }
                 else if (components == 2)
                 {
-                    ConnectSelection(destination, x, y, source, offset, count, scratch);
+                    CompositeOpaqueSpan2(destination, x, y, source, offset, count, scratch);
                 }
                 else if (components == 4)
                 {
-                    TestNetwork(destination, x, y, source, offset, count, scratch);
+                    CompositeOpaqueSpan4(destination, x, y, source, offset, count, scratch);
                 }
                 else
                 {
-                    ClearFile(destination, x, y, source, offset, components, count, scratch);
+                    CompositeOpaqueSpanN(destination, x, y, source, offset, components, count, scratch);
                 }
             }
             else if (alpha > 0)
             {
                 if (components == 2)
                 {
-                    AttachView(destination, x, y, source, offset, count, alpha, scratch);
+                    CompositeSpan2(destination, x, y, source, offset, count, alpha, scratch);
                 }
                 else if (components == 4)
                 {
-                    CopyAddin(destination, x, y, source, offset, count, alpha, scratch); 
+                    CompositeSpan4(destination, x, y, source, offset, count, alpha, scratch); 
                 }
                 else
                 {
-                    PrintActivator(destination, x, y, source, offset, components, count, alpha, scratch);
+                    CompositeSpanN(destination, x, y, source, offset, components, count, alpha, scratch);
                 }
             } 
 
         }
 
-        internal static void ReduceStub(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count)
+        internal static void CompositeOpaqueSpan1(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count)
         {
             int v = 0;
 
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static void ConnectSelection(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, byte[] buffer)
+        internal static void CompositeOpaqueSpan2(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, byte[] buffer)
         {
             int v = 0;
             int i = 0;
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.Pcl
             destination.SetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
         }
 
-        internal static void TestNetwork(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, byte[] buffer)
+        internal static void CompositeOpaqueSpan4(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, byte[] buffer)
         {
             int v = 0;
             int i = 0;
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Generic layout; the last component is alpha, and the destination pixel is read into
         /// buffer at index 128, so the scratch buffer must hold at least 128 + components bytes.
         /// </summary>
-        internal static void ClearFile(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int components, int count, byte[] buffer)
+        internal static void CompositeOpaqueSpanN(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int components, int count, byte[] buffer)
         {
             int v = 0;
             int r;
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         }
 
-        internal static void AttachView(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, int alpha, byte[] buffer)
+        internal static void CompositeSpan2(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, int alpha, byte[] buffer)
         {
             // The opacity is rescaled once per row; each pixel's weight is the source alpha
             // multiplied by this opacity.
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static void CopyAddin(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, int alpha, byte[] buffer)
+        internal static void CompositeSpan4(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, int alpha, byte[] buffer)
         {
             alpha = DirectoryList.Multiply255(alpha);
 
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static void PrintActivator(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int components, int count, int alpha, byte[] buffer)
+        internal static void CompositeSpanN(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int components, int count, int alpha, byte[] buffer)
         {
             int r;
 
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// Composites source onto destination through a separate one-byte mask surface, clipped to
         /// all three bounds.
         /// </summary>
-        internal static void CloneNode(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask)
+        internal static void CompositeThroughMask(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask)
         {
             BoundingBox bbox = BoundingBox.Intersect(destination.Bounds, source.Bounds);
             bbox = BoundingBox.Intersect(bbox, mask.Bounds);
@@ -472,29 +472,29 @@ namespace Mivoza.Pdf.Render.Pcl
 
             while (h-- > 0)
             {
-                AttachDevice(destination, source, mask, x, y, cn, w);
+                CompositeSpanThroughMask(destination, source, mask, x, y, cn, w);
                 y++;
             }
         }
 
-        internal static void AttachDevice(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int count)
+        internal static void CompositeSpanThroughMask(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int count)
         {
             if (components == 2)
             {
-                DisableCommand(destination, source, mask, x, y, count);
+                CompositeSpanThroughMask2(destination, source, mask, x, y, count);
             }
             else if (components == 4)
             {
-                ConnectProject(destination, source, mask, x, y, count);
+                CompositeSpanThroughMask4(destination, source, mask, x, y, count);
             }
             else
             {
-                SplitToolbar(destination, source, mask, x, y, components, count);
+                CompositeSpanThroughMaskN(destination, source, mask, x, y, components, count);
             }
             
         }
 
-        internal static void DisableCommand(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int count)
+        internal static void CompositeSpanThroughMask2(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int count)
         {
 
             byte[] sp = new byte[2];
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static void ConnectProject(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int count)
+        internal static void CompositeSpanThroughMask4(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int count)
         {
 
             byte[] sp = new byte[4];
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static void SplitToolbar(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int count)
+        internal static void CompositeSpanThroughMaskN(PdfRenderingSurface destination, PdfRenderingSurface source, PdfRenderingSurface mask, int x, int y, int components, int count)
         {
             int m, k;
             // The source pixel length sets where alpha is read, while the loop runs over the
@@ -601,7 +601,7 @@ namespace Mivoza.Pdf.Render.Pcl
             }
         }
 
-        internal static void ReplaceFile(PdfRenderingSurface destination, PdfRenderingSurface source, int alpha, byte[] scratch, PdfBlendMode mode)
+        internal static void BlendSurface(PdfRenderingSurface destination, PdfRenderingSurface source, int alpha, byte[] scratch, PdfBlendMode mode)
         {
             int x, y, w, h;
 
@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     source.GetSpan(x - source.X, y - source.Y, w, buff, 0);
 
-                    ConnectAction(destination, x, y, buff, 0, w, mode, scratch);
+                    BlendSpanNonSeparable(destination, x, y, buff, 0, w, mode, scratch);
 
                     y++;
                 }
@@ -637,13 +637,13 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 source.GetSpan(x - source.X, y - source.Y, w, buff, 0);
 
-                ViewActivator(destination, x, y, buff, 0, w, mode, scratch);
+                BlendSpanSeparable(destination, x, y, buff, 0, w, mode, scratch);
 
                 y++;
             }
         }
 
-        internal static void ViewActivator(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, PdfBlendMode mode, byte[] buffer)
+        internal static void BlendSpanSeparable(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, PdfBlendMode mode, byte[] buffer)
         {
             var cn = destination.ChannelCount;
             destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         }
 
-        internal static void ConnectAction(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, PdfBlendMode mode, byte[] buffer)
+        internal static void BlendSpanNonSeparable(PdfRenderingSurface destination, int x, int y, byte[] source, int offset, int count, PdfBlendMode mode, byte[] buffer)
         {
             destination.GetSpan(x - destination.X, y - destination.Y, count, buffer, 0);
 

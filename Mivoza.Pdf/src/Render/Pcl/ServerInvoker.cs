@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     PdfRenderingSurface current = this.surface;
                     // Pixels drawn since the clip was pushed are merged onto the saved surface
                     // through the mask. After this the temporary surface is dropped.
-                    FormFactory.CloneNode(ca, current, ms);
+                    FormFactory.CompositeThroughMask(ca, current, ms);
 
                     this.surface = ca;
                 }
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 // Blends the temporary surface into the real one at node alpha. For example, 0.5
                 // gives 127.
-                FormFactory.SearchAction(this.surface, ts, (int)(node.Alpha * 255), this.colorBuffer);
+                FormFactory.CompositeSurface(this.surface, ts, (int)(node.Alpha * 255), this.colorBuffer);
             }
 
             if (isSoftMask)
@@ -1104,7 +1104,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     cts.X = (int)mctm.TX;
                     cts.Y = (int)mctm.TY;
 
-                    FormFactory.FreeEditor(this.surface, cts, 255, this.clipBounds, this.colorBuffer);
+                    FormFactory.CompositeSurfaceClipped(this.surface, cts, 255, this.clipBounds, this.colorBuffer);
                 }
             }
         }
@@ -1320,7 +1320,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                             // The layer is composited with the chosen blend mode at its own alpha,
                             // rounded. For example, 1.0 gives 255.
-                            FormFactory.ReplaceFile(this.surface, current, (int)(current.Alpha * 255 + 0.5), this.colorBuffer, blendMode);
+                            FormFactory.BlendSurface(this.surface, current, (int)(current.Alpha * 255 + 0.5), this.colorBuffer, blendMode);
                         }
                     }
                 }
@@ -1397,7 +1397,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                     // The group is blended onto its parent at the stored alpha, rounded. For
                     // example, 0.75 gives 191.
-                    FormFactory.SearchAction(this.surface, tg, (int)(tg.Alpha * 255 + 0.5), this.colorBuffer);
+                    FormFactory.CompositeSurface(this.surface, tg, (int)(tg.Alpha * 255 + 0.5), this.colorBuffer);
                 }
             }
         }
