@@ -42,17 +42,17 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public void ShowStream(PdfRenderingSurface target, int x, int y, int width, int height, bool optimizeFill) {
+        public void Init(PdfRenderingSurface target, int x, int y, int width, int height, bool optimizeFill) {
             // Only the fast-fill flag is kept; the target and rectangle arguments are not stored.
             this.optimizeFill = optimizeFill;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public void ReduceStub() {
+        public void Release() {
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public double[] ConnectSelection(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, bool stroke) {
+        public double[] ComputePathBounds(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, bool stroke) {
             BoundingBox bounds = null;
             double scale = PackageDesigner.GetScale(matrix);
             // The flattening tolerance is 0.3 device pixels expressed in user units. For example,
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void TestNetwork(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix) {
+        public void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix) {
             double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
             double lineWidth = state.LineWidth;
@@ -100,12 +100,12 @@ namespace Mivoza.Pdf.Render.Pcl {
             }
             rasterizer.ReduceStub();
             BoundingBox pathBounds = rasterizer.ReduceConfig;
-            // The soft-mask and blend layers are pushed before painting and popped by ViewDrive at
-            // the end, so the stroke lands on those layers.
-            ViewEditor(pathBounds.ToArray(), state);
+            // The soft-mask and blend layers are pushed before painting and popped by
+            // EndTransparencyGroupOrMask at the end, so the stroke lands on those layers.
+            BeginTransparencyGroupOrMask(pathBounds.ToArray(), state);
             BoundingBox bounds = BoundingBox.Intersect(pathBounds, clipBox);
-            // An empty intersection leaves X1 not below X2, and nothing is painted. ViewDrive
-            // still runs so the layers pushed above are popped.
+            // An empty intersection leaves X1 not below X2, and nothing is painted.
+            // EndTransparencyGroupOrMask still runs so the layers pushed above are popped.
             if (bounds.X1 < bounds.X2) {
                 state.StrokeColorSpace.ConvertToRgb(state.StrokeColor, 0, colorBuffer, 0);
                 // The cast truncates rather than rounds, so an alpha of 0.5 becomes 127.
@@ -118,13 +118,13 @@ namespace Mivoza.Pdf.Render.Pcl {
                 }
                 ComponentResolver.SearchAction(rasterizer, PdfFillMode.Winding, bounds, surface, colorBuffer, false);
             }
-            ViewDrive(state);
+            EndTransparencyGroupOrMask(state);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ClearFile(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix) {
+        public void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix) {
             // The stroke outline becomes a clip. It pushes a layer holding a one-channel coverage
-            // mask, and later drawing goes to a fresh surface until PrintActivator composites it
+            // mask, and later drawing goes to a fresh surface until EndClip composites it
             // back through that mask.
             state.ClipDepth++;
             double scale = PackageDesigner.GetScale(matrix);
@@ -157,14 +157,14 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void AttachView(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool exactFill) {
+        public void FillPath(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode, bool exactFill) {
             double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
             rasterizer.ShowStream(clipBox);
             rasterizer.AttachView(path.Start, matrix, tolerance);
             rasterizer.ReduceStub();
             BoundingBox pathBounds = rasterizer.ReduceConfig;
-            ViewEditor(pathBounds.ToArray(), state as PdfRenderingGraphicsState);
+            BeginTransparencyGroupOrMask(pathBounds.ToArray(), state as PdfRenderingGraphicsState);
             BoundingBox bounds = BoundingBox.Intersect(pathBounds, clipBox);
             if (bounds.X1 < bounds.X2) {
                 // The fast fill is used only when the rasteriser reports SearchControl, the caller
@@ -178,13 +178,13 @@ namespace Mivoza.Pdf.Render.Pcl {
                 }
                 ComponentResolver.SearchAction(rasterizer, fillMode, bounds, surface, colorBuffer, fastFill);
             }
-            ViewDrive(state as PdfRenderingGraphicsState);
+            EndTransparencyGroupOrMask(state as PdfRenderingGraphicsState);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void CopyAddin(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode) {
+        public void ClipPath(GraphicPath path, PdfGraphicsState state, PdfMatrix matrix, PdfFillMode fillMode) {
             // ClipDepth is raised here and the layer is pushed unconditionally, so every call
-            // needs exactly one PrintActivator.
+            // needs exactly one EndClip.
             state.ClipDepth++;
             double scale = PackageDesigner.GetScale(matrix);
             double tolerance = 0.3 / scale;
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             bounds = BoundingBox.Intersect(bounds, clipBox);
             // When the clip is empty, or the rasteriser reports SearchControl, only the clip box
             // is narrowed. No mask or surface is made, and the layer's null mask and parent make
-            // PrintActivator restore just the clip box.
+            // EndClip restore just the clip box.
             if (bounds.X1 == bounds.X2 || rasterizer.SearchControl) {
                 layer.SavedClipBox = clipBox;
                 clipBox = bounds;
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void PrintActivator() {
+        public void EndClip() {
             // Popping an empty stack does nothing.
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void CloneNode(GraphicShading shading, PdfGraphicsState state, PdfMatrix matrix, bool applyEffects) {
+        public void FillShading(GraphicShading shading, PdfGraphicsState state, PdfMatrix matrix, bool applyEffects) {
             BoundingBox shadingBounds = shading.GetBounds(matrix);
             BoundingBox bounds = BoundingBox.Intersect(shadingBounds, clipBox);
             // A shading entirely outside the clip box does nothing. Because the effect layers are
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 return;
             }
             if (applyEffects) {
-                ViewEditor(bounds.ToArray(), state as PdfRenderingGraphicsState);
+                BeginTransparencyGroupOrMask(bounds.ToArray(), state as PdfRenderingGraphicsState);
             }
             PdfRenderingSurface target = surface;
             // With partial fill alpha, the shading is drawn into a separate surface that is then
@@ -270,12 +270,12 @@ namespace Mivoza.Pdf.Render.Pcl {
                 FormFactory.CompositeSurface(surface, target, (int)(state.FillAlpha * 255.0), colorBuffer);
             }
             if (applyEffects) {
-                ViewDrive(state as PdfRenderingGraphicsState);
+                EndTransparencyGroupOrMask(state as PdfRenderingGraphicsState);
             }
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void AttachDevice(GraphicImage image, PdfGraphicsState state) {
+        public void FillImage(GraphicImage image, PdfGraphicsState state) {
             // A zero-width or zero-height image draws nothing. This check comes before any layer
             // is pushed, so nothing has to be popped.
             if (image.Image.width == 0 || image.Image.height == 0) {
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             // The image occupies the unit square in image space, so its device box is the CTM
             // applied to 0,0 to 1,1.
             double[] imageBounds = state.CTM.TransformRectangle(0.0, 0.0, 1.0, 1.0);
-            ViewEditor(imageBounds, state as PdfRenderingGraphicsState);
+            BeginTransparencyGroupOrMask(imageBounds, state as PdfRenderingGraphicsState);
             PdfColorSpace colorSpace = image.Image.ColorSpace;
             bool isIndexed = false;
             if (colorSpace.Type == PdfColorSpaceType.Indexed) {
@@ -319,11 +319,11 @@ namespace Mivoza.Pdf.Render.Pcl {
                 }
             }
             MenuType.ReplaceFile(image, surface, clipBox, state.CTM, null, 0, (int)(state.FillAlpha * 255.0));
-            ViewDrive(state as PdfRenderingGraphicsState);
+            EndTransparencyGroupOrMask(state as PdfRenderingGraphicsState);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void DisableCommand(GraphicImage mask, PdfGraphicsState state) {
+        public void ClipImageMask(GraphicImage mask, PdfGraphicsState state) {
             // A layer is always pushed, even for an empty mask, so the matching pop stays
             // balanced.
             DriveStack layer = new DriveStack();
@@ -367,25 +367,25 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ConnectProject(GraphicImage image, PdfGraphicsState state) {
+        public void FillImageWithMask(GraphicImage image, PdfGraphicsState state) {
             double[] imageBounds = state.CTM.TransformRectangle(0.0, 0.0, 1.0, 1.0);
-            ViewEditor(imageBounds, state as PdfRenderingGraphicsState);
+            BeginTransparencyGroupOrMask(imageBounds, state as PdfRenderingGraphicsState);
             ImageRenderingSurface imageSurface = image.Image as ImageRenderingSurface;
             // The order matters: the image's mask is pushed as a clip layer, the image is drawn
             // into it, and the pop composites it through the mask.
-            DisableCommand(new GraphicImage(new ImageRenderingSurface(imageSurface.PixelProvider.Image.Mask, true)), state);
-            AttachDevice(image, state);
-            PrintActivator();
-            ViewDrive(state as PdfRenderingGraphicsState);
+            ClipImageMask(new GraphicImage(new ImageRenderingSurface(imageSurface.PixelProvider.Image.Mask, true)), state);
+            FillImage(image, state);
+            EndClip();
+            EndTransparencyGroupOrMask(state as PdfRenderingGraphicsState);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void SplitToolbar(GraphicImage stencil, PdfGraphicsState state) {
+        public void FillImageMask(GraphicImage stencil, PdfGraphicsState state) {
             if (stencil.Image.width == 0 || stencil.Image.height == 0) {
                 return;
             }
             double[] stencilBounds = state.CTM.TransformRectangle(0.0, 0.0, 1.0, 1.0);
-            ViewEditor(stencilBounds, state as PdfRenderingGraphicsState);
+            BeginTransparencyGroupOrMask(stencilBounds, state as PdfRenderingGraphicsState);
             int width = (int)System.Math.Sqrt(state.CTM.M11 * state.CTM.M11 + state.CTM.M12 * state.CTM.M12);
             int height = (int)System.Math.Sqrt(state.CTM.M21 * state.CTM.M21 + state.CTM.M22 * state.CTM.M22);
             PdfMatrix imageMatrix = new PdfMatrix(state.CTM);
@@ -411,13 +411,13 @@ namespace Mivoza.Pdf.Render.Pcl {
             }
             // The stencil is drawn in the fill colour within the clip box.
             MenuType.ReplaceFile(stencil, surface, clipBox, imageMatrix, colorBuffer, 0, (int)(state.FillAlpha * 255.0));
-            ViewDrive(state as PdfRenderingGraphicsState);
+            EndTransparencyGroupOrMask(state as PdfRenderingGraphicsState);
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ReplaceFile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix) {
+        public void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix matrix) {
             // Pattern cell content is drawn onto a layer sized to the pattern box in device space.
-            // ViewActivator pops it and returns it as the tile.
+            // EndPatternTile pops it and returns it as the tile.
             double[] patternBox = pattern.Bbox;
             patternBox = matrix.TransformRectangle(patternBox[0], patternBox[1], patternBox[2], patternBox[3]);
             DriveStack layer = new DriveStack();
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public PdfRenderingSurface ViewActivator() {
+        public PdfRenderingSurface EndPatternTile() {
             PdfRenderingSurface result = null;
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ConnectAction(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool stroke) {
+        public void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix matrix, bool stroke) {
             GraphicPattern pattern = stroke ? state.StrokePattern : state.FillPattern;
             PdfRenderingSurface tile = pattern.Tile;
             // The painted area is mapped back into pattern space so that it can be divided into
@@ -489,8 +489,8 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ChangeNode(double[] boundingBox, PdfRenderingGraphicsState state) {
-            // Starts rendering a soft mask's group into a two-channel surface. ConnectPackage must
+        public void BeginSoftMask(double[] boundingBox, PdfRenderingGraphicsState state) {
+            // Starts rendering a soft mask's group into a two-channel surface. EndSoftMask must
             // follow to pop it.
             if (state.UpdateImage != null) {
                 BoundingBox bounds = new BoundingBox(boundingBox[0], boundingBox[1], boundingBox[2], boundingBox[3]);
@@ -519,7 +519,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ConnectPackage(PdfRenderingGraphicsState state) {
+        public void EndSoftMask(PdfRenderingGraphicsState state) {
             if (state.UpdateImage != null) {
                 NChannelRenderingSurface maskSurface = null;
                 if (layerStack.Count > 0) {
@@ -543,8 +543,8 @@ namespace Mivoza.Pdf.Render.Pcl {
                             softMask.Bitmap[i] = (byte)(output[0] * 255.0 + 0.5);
                         }
                     }
-                    // The finished mask is stored on the state, and ViewEditor applies it to later
-                    // painting.
+                    // The finished mask is stored on the state, and BeginTransparencyGroupOrMask
+                    // applies it to later painting.
                     state.UpdateImage.SoftMaskSurface = softMask;
                     clipBox = layer.SavedClipBox;
                     surface = layer.SavedSurface;
@@ -553,9 +553,9 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ViewEditor(double[] boundingBox, PdfRenderingGraphicsState state) {
-            // The soft-mask layer is pushed before the blend layer. ViewDrive pops the blend layer
-            // first, then the mask, so the two calls must use the same state.
+        public void BeginTransparencyGroupOrMask(double[] boundingBox, PdfRenderingGraphicsState state) {
+            // The soft-mask layer is pushed before the blend layer. EndTransparencyGroupOrMask
+            // pops the blend layer first, then the mask, so the two calls must use the same state.
             if (state.UpdateImage != null) {
                 DriveStack maskLayer = new DriveStack();
                 layerStack.Push(maskLayer);
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void ViewDrive(PdfRenderingGraphicsState state) {
+        public void EndTransparencyGroupOrMask(PdfRenderingGraphicsState state) {
             if (state.BlendMode != PdfBlendMode.Normal) {
                 if (state.BlendMode != PdfBlendMode.Compatible) {
                     PdfRenderingSurface blendSurface = null;
@@ -601,12 +601,12 @@ namespace Mivoza.Pdf.Render.Pcl {
                 }
             }
             if (state.UpdateImage != null) {
-                PrintActivator();
+                EndClip();
             }
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void CloseConnection(double[] boundingBox, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group) {
+        public void BeginTransparencyGroup(double[] boundingBox, PdfRenderingGraphicsState state, PdfMatrix matrix, PdfTransparencyGroup group) {
             DriveStack layer = new DriveStack();
             layerStack.Push(layer);
             BoundingBox bounds = new BoundingBox(boundingBox[0], boundingBox[1], boundingBox[2], boundingBox[3]);
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             groupSurface.IsKnockout = group.Knockout;
             // Group alpha moves to the group surface, and the state's alphas and blend mode are
             // reset. This keeps them from being applied twice, once inside the group and again
-            // when FreeView merges it.
+            // when EndTransparencyGroup merges it.
             groupSurface.Alpha = state.FillAlpha;
             state.FillAlpha = 1.0;
             state.StrokeAlpha = 1.0;
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void FreeView() {
+        public void EndTransparencyGroup() {
             PdfRenderingSurface groupSurface = null;
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
@@ -645,14 +645,14 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public void DeployStore(PdfRenderingGraphicsState state, PdfMatrix matrix) {
+        public void RenderType3Text(PdfRenderingGraphicsState state, PdfMatrix matrix) {
             // Only fonts matching this type are drawn as bitmap glyphs.
             if (state.ExitMemory.ViewEditor.ConnectSelection.SearchDialog == DeploymentConverter.logAvailable) {
-                ReduceEmulator(state, matrix);
+                DrawBitmapGlyphs(state, matrix);
             }
         }
 
-        internal void ReduceEmulator(PdfRenderingGraphicsState state, PdfMatrix matrix) {
+        internal void DrawBitmapGlyphs(PdfRenderingGraphicsState state, PdfMatrix matrix) {
             PdfMatrix glyphMatrix = null;
             EditorTable font = state.ExitMemory.ViewEditor.ConnectSelection;
             // Without a fill colour space, no glyph is drawn.
@@ -686,9 +686,9 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public int DisconnectProject(PdfStream glyphStream, PdfRenderingGraphicsState state, PdfMatrix vectorMatrix, PdfMatrix contentMatrix) {
+        public int BeginType3Glyph(PdfStream glyphStream, PdfRenderingGraphicsState state, PdfMatrix vectorMatrix, PdfMatrix contentMatrix) {
             PdfContentStreamContainer resources = new PdfContentStreamContainer(state.FontDictionary as PdfCosDictionaryContainer);
-            BoundingBox bounds = EditBitmap(resources, glyphStream, contentMatrix);
+            BoundingBox bounds = ProcessContent(resources, glyphStream, contentMatrix);
             // All-zero bounds mean the glyph stream reported no extent. A 40-unit square around
             // the origin, mapped through vectorMatrix, is used instead.
             if (bounds.X1 == 0) {
@@ -717,13 +717,13 @@ namespace Mivoza.Pdf.Render.Pcl {
             layer.SavedSurface = surface;
             clipBox = bounds;
             surface = glyphSurface;
-            // Returns the glyph surface height including the margin. RemoveProject pops the layer
+            // Returns the glyph surface height including the margin. EndType3Glyph pops the layer
             // and returns the surface.
             return bounds.Y2 - bounds.Y1;
         }
 
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
-        public PdfRenderingSurface RemoveProject() {
+        public PdfRenderingSurface EndType3Glyph() {
             PdfRenderingSurface result = null;
             if (layerStack.Count > 0) {
                 DriveStack layer = layerStack.Pop();
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             return result;
         }
 
-        private BoundingBox EditBitmap(PdfContentStreamContainer resources, PdfStream stream, PdfMatrix matrix) {
+        private BoundingBox ProcessContent(PdfContentStreamContainer resources, PdfStream stream, PdfMatrix matrix) {
             // The collector gathers the device bounds of the stream's content.
             DomainEventArgs collector = new DomainEventArgs(matrix);
             NodeType parser = new NodeType();
