@@ -244,34 +244,34 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// </summary>
 		private void SubscribeToEvents(NodeType contentStreamParser)
 		{
-			contentStreamParser.handlerToken += PdfToRasterRenderer_DrawPath;
-			contentStreamParser.lineCollection += PdfToRasterRenderer_FillPath;
-			contentStreamParser.messageAvailable += PdfToRasterRenderer_FillPathWithMask;
-			contentStreamParser.rootLock += PdfToRasterRenderer_OnPageDrawn;
-			contentStreamParser.windowHeader += PdfToRasterRenderer_PaintShading;
-			contentStreamParser.rootContainer += PdfToRasterRenderer_PaintSoftMask;
-			contentStreamParser.messageLength += PdfToRasterRenderer_PaintImage;
-			contentStreamParser.keywordsInstance += PdfToRasterRenderer_PaintImageMask;
-			contentStreamParser.propStoreDisposed += PdfToRasterRenderer_PaintInlineImage;
-			contentStreamParser.rootGenerator += PdfToRasterRenderer_PaintFormXObject;
-			contentStreamParser.lineCache += PdfToRasterRenderer_PaintPattern;
-			contentStreamParser.syncObjectToken += PdfToRasterRenderer_PaintText;
+			contentStreamParser.strokePath += PdfToRasterRenderer_DrawPath;
+			contentStreamParser.fillPath += PdfToRasterRenderer_FillPath;
+			contentStreamParser.clipPath += PdfToRasterRenderer_FillPathWithMask;
+			contentStreamParser.endClip += PdfToRasterRenderer_OnPageDrawn;
+			contentStreamParser.paintShading += PdfToRasterRenderer_PaintShading;
+			contentStreamParser.paintSoftMask += PdfToRasterRenderer_PaintSoftMask;
+			contentStreamParser.paintImage += PdfToRasterRenderer_PaintImage;
+			contentStreamParser.paintMaskedImage += PdfToRasterRenderer_PaintImageMask;
+			contentStreamParser.paintImageMask += PdfToRasterRenderer_PaintInlineImage;
+			contentStreamParser.paintFormXObject += PdfToRasterRenderer_PaintFormXObject;
+			contentStreamParser.paintPattern += PdfToRasterRenderer_PaintPattern;
+			contentStreamParser.paintText += PdfToRasterRenderer_PaintText;
 		}
 
 		private void UnsubscribeFromEvents(NodeType contentStreamParser)
 		{
-			contentStreamParser.handlerToken -= PdfToRasterRenderer_DrawPath;
-			contentStreamParser.lineCollection -= PdfToRasterRenderer_FillPath;
-			contentStreamParser.messageAvailable -= PdfToRasterRenderer_FillPathWithMask;
-			contentStreamParser.rootLock -= PdfToRasterRenderer_OnPageDrawn;
-			contentStreamParser.windowHeader -= PdfToRasterRenderer_PaintShading;
-			contentStreamParser.rootContainer -= PdfToRasterRenderer_PaintSoftMask;
-			contentStreamParser.messageLength -= PdfToRasterRenderer_PaintImage;
-			contentStreamParser.keywordsInstance -= PdfToRasterRenderer_PaintImageMask;
-			contentStreamParser.propStoreDisposed -= PdfToRasterRenderer_PaintInlineImage;
-			contentStreamParser.rootGenerator -= PdfToRasterRenderer_PaintFormXObject;
-			contentStreamParser.lineCache -= PdfToRasterRenderer_PaintPattern;
-			contentStreamParser.syncObjectToken -= PdfToRasterRenderer_PaintText;
+			contentStreamParser.strokePath -= PdfToRasterRenderer_DrawPath;
+			contentStreamParser.fillPath -= PdfToRasterRenderer_FillPath;
+			contentStreamParser.clipPath -= PdfToRasterRenderer_FillPathWithMask;
+			contentStreamParser.endClip -= PdfToRasterRenderer_OnPageDrawn;
+			contentStreamParser.paintShading -= PdfToRasterRenderer_PaintShading;
+			contentStreamParser.paintSoftMask -= PdfToRasterRenderer_PaintSoftMask;
+			contentStreamParser.paintImage -= PdfToRasterRenderer_PaintImage;
+			contentStreamParser.paintMaskedImage -= PdfToRasterRenderer_PaintImageMask;
+			contentStreamParser.paintImageMask -= PdfToRasterRenderer_PaintInlineImage;
+			contentStreamParser.paintFormXObject -= PdfToRasterRenderer_PaintFormXObject;
+			contentStreamParser.paintPattern -= PdfToRasterRenderer_PaintPattern;
+			contentStreamParser.paintText -= PdfToRasterRenderer_PaintText;
 		}
 
 		#region PdfToRasterRenderer event handlers

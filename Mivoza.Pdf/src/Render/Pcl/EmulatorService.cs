@@ -741,31 +741,31 @@ namespace Mivoza.Pdf.Render.Pcl {
             DomainEventArgs collector = new DomainEventArgs(matrix);
             NodeType parser = new NodeType();
             parser.Context = resources;
-            parser.handlerToken += collector.PrintReference;
-            parser.lineCollection += collector.ReduceConfig;
-            parser.messageAvailable += collector.SearchControl;
-            parser.rootLock += collector.ShowStream;
-            parser.windowHeader += collector.ReduceStub;
-            parser.messageLength += collector.ConnectSelection;
-            parser.keywordsInstance += collector.TestNetwork;
-            parser.propStoreDisposed += collector.ClearFile;
-            parser.rootGenerator += collector.AttachView;
-            parser.lineCache += collector.CopyAddin;
-            parser.syncObjectToken += collector.PrintActivator;
+            parser.strokePath += collector.PrintReference;
+            parser.fillPath += collector.ReduceConfig;
+            parser.clipPath += collector.SearchControl;
+            parser.endClip += collector.ShowStream;
+            parser.paintShading += collector.ReduceStub;
+            parser.paintImage += collector.ConnectSelection;
+            parser.paintMaskedImage += collector.TestNetwork;
+            parser.paintImageMask += collector.ClearFile;
+            parser.paintFormXObject += collector.AttachView;
+            parser.paintPattern += collector.CopyAddin;
+            parser.paintText += collector.PrintActivator;
             // Handlers are attached only for this parse and detached after it, so the parser does
             // not keep the collector.
             parser.ParseContent(stream, true, true);
-            parser.handlerToken -= collector.PrintReference;
-            parser.lineCollection -= collector.ReduceConfig;
-            parser.messageAvailable -= collector.SearchControl;
-            parser.rootLock -= collector.ShowStream;
-            parser.windowHeader -= collector.ReduceStub;
-            parser.messageLength -= collector.ConnectSelection;
-            parser.keywordsInstance -= collector.TestNetwork;
-            parser.propStoreDisposed -= collector.ClearFile;
-            parser.rootGenerator -= collector.AttachView;
-            parser.lineCache -= collector.CopyAddin;
-            parser.syncObjectToken -= collector.PrintActivator;
+            parser.strokePath -= collector.PrintReference;
+            parser.fillPath -= collector.ReduceConfig;
+            parser.clipPath -= collector.SearchControl;
+            parser.endClip -= collector.ShowStream;
+            parser.paintShading -= collector.ReduceStub;
+            parser.paintImage -= collector.ConnectSelection;
+            parser.paintMaskedImage -= collector.TestNetwork;
+            parser.paintImageMask -= collector.ClearFile;
+            parser.paintFormXObject -= collector.AttachView;
+            parser.paintPattern -= collector.CopyAddin;
+            parser.paintText -= collector.PrintActivator;
             return collector.FreeEditor;
         }
     }

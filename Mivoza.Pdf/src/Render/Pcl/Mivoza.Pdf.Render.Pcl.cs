@@ -509,29 +509,29 @@ internal class DialogStream
 		contentStreamParser.Context = contentContainer;
 		// Each handler is attached before parsing and detached after it, so the parser keeps no
 		// reference to this calculator once the method ends.
-		contentStreamParser.handlerToken += boundingBoxCalculator.PrintReference;
-		contentStreamParser.lineCollection += boundingBoxCalculator.ReduceConfig;
-		contentStreamParser.messageAvailable += boundingBoxCalculator.SearchControl;
-		contentStreamParser.rootLock += boundingBoxCalculator.ShowStream;
-		contentStreamParser.windowHeader += boundingBoxCalculator.ReduceStub;
-		contentStreamParser.messageLength += boundingBoxCalculator.ConnectSelection;
-		contentStreamParser.keywordsInstance += boundingBoxCalculator.TestNetwork;
-		contentStreamParser.propStoreDisposed += boundingBoxCalculator.ClearFile;
-		contentStreamParser.rootGenerator += boundingBoxCalculator.AttachView;
-		contentStreamParser.lineCache += boundingBoxCalculator.CopyAddin;
-		contentStreamParser.syncObjectToken += boundingBoxCalculator.PrintActivator;
+		contentStreamParser.strokePath += boundingBoxCalculator.PrintReference;
+		contentStreamParser.fillPath += boundingBoxCalculator.ReduceConfig;
+		contentStreamParser.clipPath += boundingBoxCalculator.SearchControl;
+		contentStreamParser.endClip += boundingBoxCalculator.ShowStream;
+		contentStreamParser.paintShading += boundingBoxCalculator.ReduceStub;
+		contentStreamParser.paintImage += boundingBoxCalculator.ConnectSelection;
+		contentStreamParser.paintMaskedImage += boundingBoxCalculator.TestNetwork;
+		contentStreamParser.paintImageMask += boundingBoxCalculator.ClearFile;
+		contentStreamParser.paintFormXObject += boundingBoxCalculator.AttachView;
+		contentStreamParser.paintPattern += boundingBoxCalculator.CopyAddin;
+		contentStreamParser.paintText += boundingBoxCalculator.PrintActivator;
 		contentStreamParser.ParseContent(contentStream, true, true);
-		contentStreamParser.handlerToken -= boundingBoxCalculator.PrintReference;
-		contentStreamParser.lineCollection -= boundingBoxCalculator.ReduceConfig;
-		contentStreamParser.messageAvailable -= boundingBoxCalculator.SearchControl;
-		contentStreamParser.rootLock -= boundingBoxCalculator.ShowStream;
-		contentStreamParser.windowHeader -= boundingBoxCalculator.ReduceStub;
-		contentStreamParser.messageLength -= boundingBoxCalculator.ConnectSelection;
-		contentStreamParser.keywordsInstance -= boundingBoxCalculator.TestNetwork;
-		contentStreamParser.propStoreDisposed -= boundingBoxCalculator.ClearFile;
-		contentStreamParser.rootGenerator -= boundingBoxCalculator.AttachView;
-		contentStreamParser.lineCache -= boundingBoxCalculator.CopyAddin;
-		contentStreamParser.syncObjectToken -= boundingBoxCalculator.PrintActivator;
+		contentStreamParser.strokePath -= boundingBoxCalculator.PrintReference;
+		contentStreamParser.fillPath -= boundingBoxCalculator.ReduceConfig;
+		contentStreamParser.clipPath -= boundingBoxCalculator.SearchControl;
+		contentStreamParser.endClip -= boundingBoxCalculator.ShowStream;
+		contentStreamParser.paintShading -= boundingBoxCalculator.ReduceStub;
+		contentStreamParser.paintImage -= boundingBoxCalculator.ConnectSelection;
+		contentStreamParser.paintMaskedImage -= boundingBoxCalculator.TestNetwork;
+		contentStreamParser.paintImageMask -= boundingBoxCalculator.ClearFile;
+		contentStreamParser.paintFormXObject -= boundingBoxCalculator.AttachView;
+		contentStreamParser.paintPattern -= boundingBoxCalculator.CopyAddin;
+		contentStreamParser.paintText -= boundingBoxCalculator.PrintActivator;
 		// The result is read after the handlers are removed, and no further events can change it.
 		return boundingBoxCalculator.FreeEditor;
 	}

@@ -22,18 +22,18 @@ namespace Mivoza.Pdf.Render.Pcl {
         private int firstTimer; // clip push depth
         
         // method pointers
-        internal ControlTable handlerToken;
-        internal PartitionDictionary lineCollection;
-        internal FileResolver messageAvailable;
-        internal DatabaseSerializer rootLock;
-        internal AddinSettings windowHeader;
-        internal ActionSet rootContainer;
-        internal StreamInvoker messageLength;
-        internal StreamInvoker keywordsInstance;
-        internal StreamInvoker propStoreDisposed;
-        internal ProjectInfo rootGenerator;
-        internal DeploymentOptions lineCache;
-        internal ViewTable syncObjectToken;
+        internal ControlTable strokePath;
+        internal PartitionDictionary fillPath;
+        internal FileResolver clipPath;
+        internal DatabaseSerializer endClip;
+        internal AddinSettings paintShading;
+        internal ActionSet paintSoftMask;
+        internal StreamInvoker paintImage;
+        internal StreamInvoker paintMaskedImage;
+        internal StreamInvoker paintImageMask;
+        internal ProjectInfo paintFormXObject;
+        internal DeploymentOptions paintPattern;
+        internal ViewTable paintText;
         
         private Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>> generatorHeader; // resource dictionarys
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                     graphicsState.Pop();
                     state = graphicsState.Peek();
                     while (clip > state.ClipDepth) {
-                        rootLock();
+                        endClip();
                         clip--;
                     }
                 }
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                         if (cosPattern != null) {
                             int patternType = (int)cosPattern.GetKeyValueAsNumber(PdfNames.PatternType, 0);
                             if (patternType == 1) {
-                                lineCache(cosPattern, state as PdfRenderingGraphicsState, true);
+                                paintPattern(cosPattern, state as PdfRenderingGraphicsState, true);
                             } else if (patternType == 2) {
                                 (state as PdfRenderingGraphicsState).StrokePattern = new GraphicPattern();
                                 (state as PdfRenderingGraphicsState).StrokePattern.Shading = NavigatePath(cosPattern);
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                         if (cosPattern != null) {
                             int patternType = (int)cosPattern.GetKeyValueAsNumber(PdfNames.PatternType, 0);
                             if (patternType == 1) {
-                                lineCache(cosPattern, state as PdfRenderingGraphicsState, false);
+                                paintPattern(cosPattern, state as PdfRenderingGraphicsState, false);
                             } else if (patternType == 2) {
                                 (state as PdfRenderingGraphicsState).FillPattern = new GraphicPattern();
                                 (state as PdfRenderingGraphicsState).FillPattern.Shading = NavigatePath(cosPattern);              
@@ -259,47 +259,47 @@ namespace Mivoza.Pdf.Render.Pcl {
                 state.DashPhase = doubleOperands[1];
                 state.DashPattern = Control.SelectAssistant(objectOperands[0] as PdfCosArray);
             } else if (op == PdfContentStreamOperatorType.CloseAndStrokePathOperator) {
-                handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
+                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.CloseFillStrokePathEvenOddOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
                 timerEnabled.AddItem(item);
-                handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
+                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.FillPathOperator || op == PdfContentStreamOperatorType.FillPath2Operator) {
-                lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
+                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillPathOperator) {
-                lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
+                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.FillCloseStrokePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
                 timerEnabled.AddItem(item);
-                lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
-                handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
+                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
+                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillCloseStrokePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
                 timerEnabled.AddItem(item);
-                lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
-                handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
+                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
+                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.FillStrokePathOperator) {
-                lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
-                handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
+                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
+                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillStrokePathOperator) {
-                lineCollection(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
-                handlerToken(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
+                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
+                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
                 ClearProject();
             } else if (op == PdfContentStreamOperatorType.ClipOperator) {
-                messageAvailable(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding);
+                clipPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding);
             } else if (op == PdfContentStreamOperatorType.EvenOddClipOperator) {
-                messageAvailable(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd);
+                clipPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd);
             } else if (op == PdfContentStreamOperatorType.InvokeShadingOperator) {
                 PdfCosName shadingResource = objectOperands[0] as PdfCosName;
                 GraphicShading shading = NavigatePath(shadingResource);
-                windowHeader(shading, graphicsState.Peek() as PdfRenderingGraphicsState);
+                paintShading(shading, graphicsState.Peek() as PdfRenderingGraphicsState);
             } else if (op == PdfContentStreamOperatorType.InvokeXObjectOperator) {
                 PdfCosName name = objectOperands[0] as PdfCosName;
                 PdfCosStream xstream = (context as PdfContentStreamContainer).GetXObjectResource(name);
@@ -322,13 +322,13 @@ namespace Mivoza.Pdf.Render.Pcl {
                             if (image != null) {
                                 if (image.ImageStream != null) {
                                     if (image.IsImageMask) {
-                                        propStoreDisposed(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                        paintImageMask(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);
                                     } else {
                                         if (image.Mask == null) {
-                                            messageLength(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                                            paintImage(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                                         } else {
                                             if (image.Mask.ImageStream != null) {
-                                                keywordsInstance(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState); ;
+                                                paintMaskedImage(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState); ;
                                             }
                                         }
                                     }
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                         } else if (xtype.Value == "Form") {
                             // nested invocation of form xobject
                             ((PdfCosDictionary)xstream)[PdfNames.Parent] = (context as PdfContentStreamContainer).ContentStreamContainer;
-                            rootGenerator(xstream, graphicsState.Peek() as PdfRenderingGraphicsState);
+                            paintFormXObject(xstream, graphicsState.Peek() as PdfRenderingGraphicsState);
                             ((PdfCosDictionary)xstream)[PdfNames.Parent] = null;
                         }
                     }
@@ -346,12 +346,12 @@ namespace Mivoza.Pdf.Render.Pcl {
                 PdfVisualImage image = base.HandleInlineImage(context as PdfContentStreamContainer, null, true);
                 if (image != null) {
                     if (image.IsImageMask) {
-                        propStoreDisposed(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);       
+                        paintImageMask(new GraphicImage(new ImageRenderingSurface(image, true)), graphicsState.Peek() as PdfRenderingGraphicsState);       
                     } else {
                         if (image.Mask == null) {
-                            messageLength(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                            paintImage(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                         } else {
-                            keywordsInstance(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
+                            paintMaskedImage(new GraphicImage(new ImageRenderingSurface(image, false)), graphicsState.Peek() as PdfRenderingGraphicsState);
                         }
                     }
                 }
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         public override void HandleEndParsing() {
             PdfGraphicsState state = graphicsState.Peek();
             for (int i = state.ClipDepth; i > firstTimer; i--) {
-                rootLock();
+                endClip();
             }
         }
 
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 PdfCosDictionary softMask = resource[PdfNames.SMask] as PdfCosDictionary;
                 if (softMask != null) {
                     (lineID as PdfRenderingGraphicsState).UpdateImage = GraphicSoftMask.SearchControl(softMask);
-                    rootContainer(lineID as PdfRenderingGraphicsState);
+                    paintSoftMask(lineID as PdfRenderingGraphicsState);
                 } else {
                     PdfCosName soft = resource[PdfNames.SMask] as PdfCosName;
                     if (soft != null) {
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 PdfCosString cosString = timerList as PdfCosString;
                 ViewActivity(graphicsState, cosString);
             }
-            syncObjectToken(graphicsState);
+            paintText(graphicsState);
         }
 
         private void ViewActivity(PdfRenderingGraphicsState timerList, PdfCosString lineID) {

@@ -1577,34 +1577,34 @@ namespace Mivoza.Pdf.Render.Pcl
             DomainEventArgs renderer = new DomainEventArgs(matrix);
             NodeType cs = new NodeType();
             cs.Context = container;
-            cs.handlerToken += new ControlTable(renderer.PrintReference);
-            cs.lineCollection += new PartitionDictionary(renderer.ReduceConfig);
-            cs.messageAvailable += new FileResolver(renderer.SearchControl);
-            cs.rootLock += new DatabaseSerializer(renderer.ShowStream);
-            cs.windowHeader += new AddinSettings(renderer.ReduceStub);
-            cs.messageLength += new StreamInvoker(renderer.ConnectSelection);
-            cs.keywordsInstance += new StreamInvoker(renderer.TestNetwork);
-            cs.propStoreDisposed += new StreamInvoker(renderer.ClearFile);
-            cs.rootGenerator += new ProjectInfo(renderer.AttachView);
-            cs.lineCache += new DeploymentOptions(renderer.CopyAddin);
-            cs.syncObjectToken += new ViewTable(renderer.PrintActivator);
+            cs.strokePath += new ControlTable(renderer.PrintReference);
+            cs.fillPath += new PartitionDictionary(renderer.ReduceConfig);
+            cs.clipPath += new FileResolver(renderer.SearchControl);
+            cs.endClip += new DatabaseSerializer(renderer.ShowStream);
+            cs.paintShading += new AddinSettings(renderer.ReduceStub);
+            cs.paintImage += new StreamInvoker(renderer.ConnectSelection);
+            cs.paintMaskedImage += new StreamInvoker(renderer.TestNetwork);
+            cs.paintImageMask += new StreamInvoker(renderer.ClearFile);
+            cs.paintFormXObject += new ProjectInfo(renderer.AttachView);
+            cs.paintPattern += new DeploymentOptions(renderer.CopyAddin);
+            cs.paintText += new ViewTable(renderer.PrintActivator);
 
             // Handlers are attached only for the duration of the parse.
             cs.ParseContent(stream, true, true);
 
             // Removing a new delegate with the same target and method detaches the one added
             // above, so the parser keeps no reference to this renderer.
-            cs.handlerToken -= new ControlTable(renderer.PrintReference);
-            cs.lineCollection -= new PartitionDictionary(renderer.ReduceConfig);
-            cs.messageAvailable -= new FileResolver(renderer.SearchControl);
-            cs.rootLock -= new DatabaseSerializer(renderer.ShowStream);
-            cs.windowHeader -= new AddinSettings(renderer.ReduceStub);
-            cs.messageLength -= new StreamInvoker(renderer.ConnectSelection);
-            cs.keywordsInstance -= new StreamInvoker(renderer.TestNetwork);
-            cs.propStoreDisposed -= new StreamInvoker(renderer.ClearFile);
-            cs.rootGenerator -= new ProjectInfo(renderer.AttachView);
-            cs.lineCache -= new DeploymentOptions(renderer.CopyAddin);
-            cs.syncObjectToken -= new ViewTable(renderer.PrintActivator);
+            cs.strokePath -= new ControlTable(renderer.PrintReference);
+            cs.fillPath -= new PartitionDictionary(renderer.ReduceConfig);
+            cs.clipPath -= new FileResolver(renderer.SearchControl);
+            cs.endClip -= new DatabaseSerializer(renderer.ShowStream);
+            cs.paintShading -= new AddinSettings(renderer.ReduceStub);
+            cs.paintImage -= new StreamInvoker(renderer.ConnectSelection);
+            cs.paintMaskedImage -= new StreamInvoker(renderer.TestNetwork);
+            cs.paintImageMask -= new StreamInvoker(renderer.ClearFile);
+            cs.paintFormXObject -= new ProjectInfo(renderer.AttachView);
+            cs.paintPattern -= new DeploymentOptions(renderer.CopyAddin);
+            cs.paintText -= new ViewTable(renderer.PrintActivator);
 
             return renderer.FreeEditor;
         }
