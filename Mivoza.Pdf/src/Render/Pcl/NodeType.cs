@@ -17,9 +17,9 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 namespace Mivoza.Pdf.Render.Pcl {
     internal class NodeType : PdfContentParser {
         private string valuesDisposed;
-        private double[] optionsEnabled; // glyph width
-        private GraphicPath timerEnabled; // graphic path
-        private int firstTimer; // clip push depth
+        private double[] glyphWidths; // glyph width
+        private GraphicPath path; // graphic path
+        private int initialClipDepth; // clip push depth
         
         // method pointers
         internal ControlTable strokePath;
@@ -35,44 +35,44 @@ namespace Mivoza.Pdf.Render.Pcl {
         internal DeploymentOptions paintPattern;
         internal ViewTable paintText;
         
-        private Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>> generatorHeader; // resource dictionarys
+        private Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>> imageCache; // resource dictionarys
 
 #region constructors
         internal NodeType() {
             valuesDisposed = Guid.NewGuid().ToString();
             PdfGraphicsState state = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState()); // set default state
-            ClearProject();
-            generatorHeader = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
-            optionsEnabled = new double[64];
-            firstTimer = 0;
+            ResetPath();
+            imageCache = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
+            glyphWidths = new double[64];
+            initialClipDepth = 0;
         }
 
         internal NodeType(PdfRenderingGraphicsState timerList) : base(timerList) {
             valuesDisposed = Guid.NewGuid().ToString();
             PdfGraphicsState state = graphicsState.Pop();
             graphicsState.Push(new PdfRenderingGraphicsState(timerList)); // set default state
-            ClearProject();
-            generatorHeader = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
-            optionsEnabled = new double[64];
-            firstTimer = timerList.ClipDepth;
+            ResetPath();
+            imageCache = new Dictionary<PdfContentStreamContainer, Dictionary<PdfCosName, object>>();
+            glyphWidths = new double[64];
+            initialClipDepth = timerList.ClipDepth;
         }
 #endregion
 
 #region public properties
-        internal int ClosePage {
+        internal int InitialClipDepth {
             get {
-                return firstTimer;
+                return initialClipDepth;
             }
             set {
-                firstTimer = value;
+                initialClipDepth = value;
             }
         }
 #endregion
 
 #region private methods  
-        private void ClearProject() {
-            timerEnabled = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.MoveToOperator, Points = new double[2] });
+        private void ResetPath() {
+            path = new GraphicPath(new GraphicPathItem() { ItemType = GraphicPathItemType.MoveToOperator, Points = new double[2] });
         }
 #endregion
 
@@ -194,57 +194,57 @@ namespace Mivoza.Pdf.Render.Pcl {
                 PdfGraphicsState state = graphicsState.Peek();
                 state.CTM.Multiply(matrix, false);
             } else if (op == PdfContentStreamOperatorType.MoveToOperator) {
-                if (timerEnabled.Last.ItemType == GraphicPathItemType.MoveToOperator) {
-                    timerEnabled.Last.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
+                if (path.Last.ItemType == GraphicPathItemType.MoveToOperator) {
+                    path.Last.Points = new double[2] { doubleOperands[1], doubleOperands[2] };
                 } else {
                     GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.MoveToOperator, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                    timerEnabled.AddItem(item);
+                    path.AddItem(item);
                 }
             } else if (op == PdfContentStreamOperatorType.LineToOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doubleOperands[1], doubleOperands[2] } };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.RectangleOperator) {
                 double doX = doubleOperands[1];
                 double doY = doubleOperands[2];
                 double dWidth = doubleOperands[3];
                 double dHeight = doubleOperands[4];
                 GraphicPathItem item = null;
-                if (timerEnabled.Last.ItemType == GraphicPathItemType.MoveToOperator) {
-                    timerEnabled.Last.Points = new double[2] { doX, doY };
+                if (path.Last.ItemType == GraphicPathItemType.MoveToOperator) {
+                    path.Last.Points = new double[2] { doX, doY };
                 } else {
                     item = new GraphicPathItem() { ItemType = GraphicPathItemType.MoveToOperator, Points = new double[2] { doX, doY } };
-                    timerEnabled.AddItem(item);
+                    path.AddItem(item);
                 }
 
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doX + dWidth, doY } };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doX + dWidth, doY + dHeight } };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.LineToOperator, Points = new double[2] { doX, doY + dHeight } };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
                 item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.CurveTo1Operator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.CurveTo1Operator, Points = new double[6] { 
                     doubleOperands[1], doubleOperands[2], doubleOperands[3], 
                     doubleOperands[4], doubleOperands[5], doubleOperands[6] } 
                 };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.CurveTo2Operator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.CurveTo2Operator, Points = new double[4] { 
                     doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]} 
                 };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.CurveTo3Operator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.CurveTo3Operator, Points = new double[4] { 
                     doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]} 
                 };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.ClosePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.AddItem(item);
+                path.AddItem(item);
             } else if (op == PdfContentStreamOperatorType.EndPathNoFillOperator) {
-                ClearProject();
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.SetLineWidthOperator) {
                 PdfGraphicsState state = graphicsState.Peek();
                 state.LineWidth = doubleOperands[1];
@@ -259,43 +259,43 @@ namespace Mivoza.Pdf.Render.Pcl {
                 state.DashPhase = doubleOperands[1];
                 state.DashPattern = Control.SelectAssistant(objectOperands[0] as PdfCosArray);
             } else if (op == PdfContentStreamOperatorType.CloseAndStrokePathOperator) {
-                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
-                ClearProject();
+                strokePath(path, graphicsState.Peek() as PdfRenderingGraphicsState);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.CloseFillStrokePathEvenOddOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.AddItem(item);
-                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
-                ClearProject();
+                path.AddItem(item);
+                strokePath(path, graphicsState.Peek() as PdfRenderingGraphicsState);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.FillPathOperator || op == PdfContentStreamOperatorType.FillPath2Operator) {
-                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
-                ClearProject();
+                fillPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillPathOperator) {
-                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
-                ClearProject();
+                fillPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.FillCloseStrokePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.AddItem(item);
-                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
-                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
-                ClearProject();
+                path.AddItem(item);
+                fillPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
+                strokePath(path, graphicsState.Peek() as PdfRenderingGraphicsState);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillCloseStrokePathOperator) {
                 GraphicPathItem item = new GraphicPathItem() { ItemType = GraphicPathItemType.ClosePathOperator, Points = new double[0] };
-                timerEnabled.AddItem(item);
-                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
-                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
-                ClearProject();
+                path.AddItem(item);
+                fillPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
+                strokePath(path, graphicsState.Peek() as PdfRenderingGraphicsState);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.FillStrokePathOperator) {
-                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
-                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
-                ClearProject();
+                fillPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding, false);
+                strokePath(path, graphicsState.Peek() as PdfRenderingGraphicsState);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.EvenOddFillStrokePathOperator) {
-                fillPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
-                strokePath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState);
-                ClearProject();
+                fillPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd, false);
+                strokePath(path, graphicsState.Peek() as PdfRenderingGraphicsState);
+                ResetPath();
             } else if (op == PdfContentStreamOperatorType.ClipOperator) {
-                clipPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding);
+                clipPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.NonZeroWinding);
             } else if (op == PdfContentStreamOperatorType.EvenOddClipOperator) {
-                clipPath(timerEnabled, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd);
+                clipPath(path, graphicsState.Peek() as PdfRenderingGraphicsState, PdfFillMode.EvenOdd);
             } else if (op == PdfContentStreamOperatorType.InvokeShadingOperator) {
                 PdfCosName shadingResource = objectOperands[0] as PdfCosName;
                 GraphicShading shading = NavigatePath(shadingResource);
@@ -309,10 +309,10 @@ namespace Mivoza.Pdf.Render.Pcl {
                         if (xtype.Value == "Image") {
                             PdfVisualImage image = null;
                             PdfContentStreamContainer el = context as PdfContentStreamContainer;
-                            if (!generatorHeader.ContainsKey(el)) {
-                                generatorHeader[el] = new Dictionary<PdfCosName, object>();
+                            if (!imageCache.ContainsKey(el)) {
+                                imageCache[el] = new Dictionary<PdfCosName, object>();
                             }
-                            Dictionary<PdfCosName, object> resources = generatorHeader[el];              
+                            Dictionary<PdfCosName, object> resources = imageCache[el];              
                             if (resources.ContainsKey(name)) {
                                 image = (PdfVisualImage)resources[name];
                             } else {
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         
         public override void HandleEndParsing() {
             PdfGraphicsState state = graphicsState.Peek();
-            for (int i = state.ClipDepth; i > firstTimer; i--) {
+            for (int i = state.ClipDepth; i > initialClipDepth; i--) {
                 endClip();
             }
         }
@@ -455,10 +455,10 @@ namespace Mivoza.Pdf.Render.Pcl {
         private void EditOutline(PdfCosName timerList) {
             PdfGraphicsState graphicsState = this.graphicsState.Peek();
             PdfContentStreamContainer el = context as PdfContentStreamContainer;
-            if (!generatorHeader.ContainsKey(el)) {
-                generatorHeader[el] = new Dictionary<PdfCosName, object>();
+            if (!imageCache.ContainsKey(el)) {
+                imageCache[el] = new Dictionary<PdfCosName, object>();
             }
-            Dictionary<PdfCosName, object> resources = generatorHeader[el];      
+            Dictionary<PdfCosName, object> resources = imageCache[el];      
             if (resources.ContainsKey(timerList)) {
                 graphicsState.StrokeColorSpace = (PdfColorSpace)resources[timerList];
             } else {
@@ -485,10 +485,10 @@ namespace Mivoza.Pdf.Render.Pcl {
         private void DeletePartition(PdfCosName timerList) {
             PdfGraphicsState graphicsState = this.graphicsState.Peek();
             PdfContentStreamContainer el = context as PdfContentStreamContainer;
-            if (!generatorHeader.ContainsKey(el)) {
-                generatorHeader[el] = new Dictionary<PdfCosName, object>();
+            if (!imageCache.ContainsKey(el)) {
+                imageCache[el] = new Dictionary<PdfCosName, object>();
             }
-            Dictionary<PdfCosName, object> resources = generatorHeader[el];
+            Dictionary<PdfCosName, object> resources = imageCache[el];
             if (resources.ContainsKey(timerList)) {
                 graphicsState.FillColorSpace = (PdfColorSpace)resources[timerList];
             } else {
@@ -544,10 +544,10 @@ namespace Mivoza.Pdf.Render.Pcl {
         private CommandType AttachOutline(PdfGraphicsState timerList, PdfCosName lineID) {
             CommandType font = null;
             PdfContentStreamContainer el = context as PdfContentStreamContainer;
-            if (!generatorHeader.ContainsKey(el)) {
-                generatorHeader[el] = new Dictionary<PdfCosName, object>();
+            if (!imageCache.ContainsKey(el)) {
+                imageCache[el] = new Dictionary<PdfCosName, object>();
             }
-            Dictionary<PdfCosName, object> resources = generatorHeader[el];
+            Dictionary<PdfCosName, object> resources = imageCache[el];
             PdfCosDictionary fontDictionary = (context as PdfContentStreamContainer).GetFontResource(lineID);
 
             if (fontDictionary == null) {
@@ -669,8 +669,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             }
 
             if (timerList.ExitMemory.CloseConnection) {
-                timerList.ExitMemory.ExitEditor(lineID, optionsEnabled);
-                double xdisplacement = optionsEnabled[2] * 0.001;
+                timerList.ExitMemory.ExitEditor(lineID, glyphWidths);
+                double xdisplacement = glyphWidths[2] * 0.001;
                 double nextx = (xdisplacement * timerList.FontSize + timerList.CharacterSpacing) * timerList.HorizontalScaling;
                 timerList.FreePackage.Translate(nextx, 0);
             }
