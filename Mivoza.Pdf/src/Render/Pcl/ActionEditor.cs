@@ -246,13 +246,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			contentStreamParser.strokePath += PdfToRasterRenderer_DrawPath;
 			contentStreamParser.fillPath += PdfToRasterRenderer_FillPath;
-			contentStreamParser.clipPath += PdfToRasterRenderer_FillPathWithMask;
-			contentStreamParser.endClip += PdfToRasterRenderer_OnPageDrawn;
+			contentStreamParser.clipPath += PdfToRasterRenderer_ClipPath;
+			contentStreamParser.endClip += PdfToRasterRenderer_EndClip;
 			contentStreamParser.paintShading += PdfToRasterRenderer_PaintShading;
 			contentStreamParser.paintSoftMask += PdfToRasterRenderer_PaintSoftMask;
 			contentStreamParser.paintImage += PdfToRasterRenderer_PaintImage;
-			contentStreamParser.paintMaskedImage += PdfToRasterRenderer_PaintImageMask;
-			contentStreamParser.paintImageMask += PdfToRasterRenderer_PaintInlineImage;
+			contentStreamParser.paintMaskedImage += PdfToRasterRenderer_PaintMaskedImage;
+			contentStreamParser.paintImageMask += PdfToRasterRenderer_PaintStencilMask;
 			contentStreamParser.paintFormXObject += PdfToRasterRenderer_PaintFormXObject;
 			contentStreamParser.paintPattern += PdfToRasterRenderer_PaintPattern;
 			contentStreamParser.paintText += PdfToRasterRenderer_PaintText;
@@ -262,13 +262,13 @@ namespace Mivoza.Pdf.Render.Pcl
 		{
 			contentStreamParser.strokePath -= PdfToRasterRenderer_DrawPath;
 			contentStreamParser.fillPath -= PdfToRasterRenderer_FillPath;
-			contentStreamParser.clipPath -= PdfToRasterRenderer_FillPathWithMask;
-			contentStreamParser.endClip -= PdfToRasterRenderer_OnPageDrawn;
+			contentStreamParser.clipPath -= PdfToRasterRenderer_ClipPath;
+			contentStreamParser.endClip -= PdfToRasterRenderer_EndClip;
 			contentStreamParser.paintShading -= PdfToRasterRenderer_PaintShading;
 			contentStreamParser.paintSoftMask -= PdfToRasterRenderer_PaintSoftMask;
 			contentStreamParser.paintImage -= PdfToRasterRenderer_PaintImage;
-			contentStreamParser.paintMaskedImage -= PdfToRasterRenderer_PaintImageMask;
-			contentStreamParser.paintImageMask -= PdfToRasterRenderer_PaintInlineImage;
+			contentStreamParser.paintMaskedImage -= PdfToRasterRenderer_PaintMaskedImage;
+			contentStreamParser.paintImageMask -= PdfToRasterRenderer_PaintStencilMask;
 			contentStreamParser.paintFormXObject -= PdfToRasterRenderer_PaintFormXObject;
 			contentStreamParser.paintPattern -= PdfToRasterRenderer_PaintPattern;
 			contentStreamParser.paintText -= PdfToRasterRenderer_PaintText;
@@ -385,14 +385,14 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 		
-		private void PdfToRasterRenderer_FillPathWithMask(GraphicPath path, PdfRenderingGraphicsState pgs, PdfFillMode fillMode)
+		private void PdfToRasterRenderer_ClipPath(GraphicPath path, PdfRenderingGraphicsState pgs, PdfFillMode fillMode)
 		{
 			PdfMatrix ctm = new PdfMatrix(pgs.CTM);
 			ctm.Multiply(pageMatrix, true);
 			pdfToRasterRenderer.ClipPath(path, pgs, ctm, fillMode);
 		}
 		
-		private void PdfToRasterRenderer_OnPageDrawn()
+		private void PdfToRasterRenderer_EndClip()
 		{
 			pdfToRasterRenderer.EndClip();
 		}
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			ctm.TY = ty;
 		}
 
-		private void PdfToRasterRenderer_PaintImageMask(GraphicImage dImage, PdfRenderingGraphicsState pgs)
+		private void PdfToRasterRenderer_PaintMaskedImage(GraphicImage dImage, PdfRenderingGraphicsState pgs)
 		{
 			var ctm = pgs.CTM;
 			double m11 = ctm.M11;
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			ctm.TY = ty;
 		}
 
-		private void PdfToRasterRenderer_PaintInlineImage(GraphicImage dImage, PdfRenderingGraphicsState pgs)
+		private void PdfToRasterRenderer_PaintStencilMask(GraphicImage dImage, PdfRenderingGraphicsState pgs)
 		{
 			var ctm = pgs.CTM;
 			double m11 = ctm.M11;
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Render.Pcl
 						BeginTransparencyGroup(bbox, state, trGroup);
 					}
 
-					PdfToRasterRenderer_FillPathWithMask(clipPath, state, PdfFillMode.NonZeroWinding);
+					PdfToRasterRenderer_ClipPath(clipPath, state, PdfFillMode.NonZeroWinding);
 
 					NodeType parser = new NodeType(state);
 					parser.Context = new PdfFormXObject(formCosStream);
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Render.Pcl
 					UnsubscribeFromEvents(parser);
 					pdfContentStreamParsers.Remove(parser);
 
-					PdfToRasterRenderer_OnPageDrawn();
+					PdfToRasterRenderer_EndClip();
 
 					if (trGroup != null)
 					{
