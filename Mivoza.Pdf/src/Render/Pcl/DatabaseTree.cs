@@ -27,10 +27,10 @@ namespace Mivoza.Pdf.Render.Pcl
 					{
 						return null;
 					}
-					matrix.M11 = (double)scaled.Width;
-					matrix.M22 = (double)scaled.Height;
-					matrix.TX = (double)scaled.X;
-					matrix.TY = (double)scaled.Y;
+					matrix.M11 = scaled.Width;
+					matrix.M22 = scaled.Height;
+					matrix.TX = scaled.X;
+					matrix.TY = scaled.Y;
 					return scaled;
 				}
 			}
@@ -47,10 +47,10 @@ namespace Mivoza.Pdf.Render.Pcl
 						{
 							return null;
 						}
-						matrix.M12 = (double)scaled.Width;
-						matrix.M21 = (double)scaled.Height;
-						matrix.TY = (double)scaled.X;
-						matrix.TX = (double)scaled.Y;
+						matrix.M12 = scaled.Width;
+						matrix.M21 = scaled.Height;
+						matrix.TY = scaled.X;
+						matrix.TX = scaled.Y;
 						return scaled;
 					}
 				}

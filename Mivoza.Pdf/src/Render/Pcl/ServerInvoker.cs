@@ -1201,7 +1201,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         // The transfer function runs on values scaled to 0..1, and results are
                         // rounded back. For example, 128 maps in as 0.502.
-                        input[0] = ((double)mask.Bitmap[i]) / 255.0;
+                        input[0] = mask.Bitmap[i] / 255.0;
                         output = function.Calculate(input);
                         mask.Bitmap[i] = (byte)(output[0] * 255 + 0.5);
                     }
