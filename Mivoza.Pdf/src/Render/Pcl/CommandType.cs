@@ -4,29 +4,29 @@ namespace Mivoza.Pdf.Render.Pcl
 {
 	internal class CommandType
 	{
-		private int lBorder;
-		private double scale;
-		private double scaleFactor;
-		private double fontDescent;
-		private double fontHeight;
-		private double asianScale;
-		private double thickness;
-		private EditorQueue ordered;
-		private bool allowUri;
-		private bool picture;
-		private ComponentStream fontValue;
+		private int flags;
+		private double italicAngle;
+		private double ascent;
+		private double descent;
+		private double capHeight;
+		private double xHeight;
+		private double missingWidth;
+		private EditorQueue fontProgram;
+		private bool isEmbedded;
+		private bool isHorizontal;
+		private ComponentStream cMap;
 		private ComponentStream unicode;
 		private ComponentStream fontType;
 		private ushort[] nProject;
 		private ushort[] profiles;
-		private ushort[] maxEnumerals;
-		private ushort[] ubound;
+		private ushort[] defaultWidthEntry;
+		private ushort[] widthRanges;
 
 		internal CommandType()
 		{
-			// Default triple used for codes not covered by CheckSelection. Its first two values
+			// Default triple used for codes not covered by WidthRanges. Its first two values
 			// span the entire ushort range.
-			this.EditBitmap = new ushort[3]
+			this.DefaultWidthEntry = new ushort[3]
 			{
 				0,
 				ushort.MaxValue,
@@ -34,138 +34,138 @@ namespace Mivoza.Pdf.Render.Pcl
 			};
 			// Starts as an empty array rather than null.
 			this.RemoveProject = new ushort[0];
-			this.CloseConnection = true;
+			this.IsHorizontal = true;
 		}
 
-		internal int ConnectProject
+		internal int Flags
 		{
 			get
 			{
-				return this.lBorder;
+				return this.flags;
 			}
 			set
 			{
-				this.lBorder = value;
+				this.flags = value;
 			}
 		}
 
-		internal double SplitToolbar
+		internal double ItalicAngle
 		{
 			get
 			{
-				return this.scale;
+				return this.italicAngle;
 			}
 			set
 			{
-				this.scale = value;
+				this.italicAngle = value;
 			}
 		}
 
-		internal double ReplaceFile
+		internal double Ascent
 		{
 			get
 			{
-				return this.scaleFactor;
+				return this.ascent;
 			}
 			set
 			{
-				this.scaleFactor = value;
+				this.ascent = value;
 			}
 		}
 
-		internal double ViewActivator
+		internal double Descent
 		{
 			get
 			{
-				return this.fontDescent;
+				return this.descent;
 			}
 			set
 			{
-				this.fontDescent = value;
+				this.descent = value;
 			}
 		}
 
-		internal double ConnectAction
+		internal double CapHeight
 		{
 			get
 			{
-				return this.fontHeight;
+				return this.capHeight;
 			}
 			set
 			{
-				this.fontHeight = value;
+				this.capHeight = value;
 			}
 		}
 
-		internal double ChangeNode
+		internal double XHeight
 		{
 			get
 			{
-				return this.asianScale;
+				return this.xHeight;
 			}
 			set
 			{
-				this.asianScale = value;
+				this.xHeight = value;
 			}
 		}
 
-		internal double ConnectPackage
+		internal double MissingWidth
 		{
 			get
 			{
-				return this.thickness;
+				return this.missingWidth;
 			}
 			set
 			{
-				this.thickness = value;
+				this.missingWidth = value;
 			}
 		}
 
-		internal EditorQueue ViewEditor
+		internal EditorQueue FontProgram
 		{
 			get
 			{
-				return this.ordered;
+				return this.fontProgram;
 			}
 			set
 			{
-				this.ordered = value;
+				this.fontProgram = value;
 			}
 		}
 
-		internal bool ViewDrive
+		internal bool IsEmbedded
 		{
 			get
 			{
-				return this.allowUri;
+				return this.isEmbedded;
 			}
 			set
 			{
-				this.allowUri = value;
+				this.isEmbedded = value;
 			}
 		}
 
-		internal bool CloseConnection
+		internal bool IsHorizontal
 		{
 			get
 			{
-				return this.picture;
+				return this.isHorizontal;
 			}
 			set
 			{
-				this.picture = value;
+				this.isHorizontal = value;
 			}
 		}
 
-		internal ComponentStream FreeView
+		internal ComponentStream CMap
 		{
 			get
 			{
-				return this.fontValue;
+				return this.cMap;
 			}
 			set
 			{
-				this.fontValue = value;
+				this.cMap = value;
 			}
 		}
 
@@ -217,66 +217,66 @@ namespace Mivoza.Pdf.Render.Pcl
 			}
 		}
 
-		internal ushort[] EditBitmap
+		internal ushort[] DefaultWidthEntry
 		{
 			get
 			{
-				return this.maxEnumerals;
+				return this.defaultWidthEntry;
 			}
 			set
 			{
-				this.maxEnumerals = value;
+				this.defaultWidthEntry = value;
 			}
 		}
 
-		internal ushort[] CheckSelection
+		internal ushort[] WidthRanges
 		{
 			get
 			{
-				return this.ubound;
+				return this.widthRanges;
 			}
 			set
 			{
-				this.ubound = value;
+				this.widthRanges = value;
 			}
 		}
 
 		/// <summary>
 		/// Looks up the three-value entry for a character code and writes it into the first three
-		/// slots of destBounds. CheckSelection is read as packed triples whose first two values
+		/// slots of destBounds. WidthRanges is read as packed triples whose first two values
 		/// bound a code range. The binary search expects the ranges to be sorted and not to
 		/// overlap.
 		/// </summary>
-		internal void ExitEditor(int code, double[] destBounds)
+		internal void GetWidthEntry(int code, double[] destBounds)
 		{
-			// With no range table, every code gets the EditBitmap defaults.
-			if (this.ubound == null)
+			// With no range table, every code gets the DefaultWidthEntry defaults.
+			if (this.widthRanges == null)
 			{
-				Array.Copy(this.maxEnumerals, destBounds, 3);
+				Array.Copy(this.defaultWidthEntry, destBounds, 3);
 				return;
 			}
 			bool flag = false;
 			int index1 = 0;
 			// Index of the last whole triple. Trailing values that do not fill a triple are never
 			// searched.
-			int index2 = this.ubound.Length / 3 - 1;
+			int index2 = this.widthRanges.Length / 3 - 1;
 			while (index1 <= index2)
 			{
 				// Midpoint of the triple indices. For low 0 and high 4 it gives 2, so the values
 				// read start at offset 6.
 				int index3 = index1 + index2 >> 1;
-				if (code < this.ubound[3 * index3])
+				if (code < this.widthRanges[3 * index3])
 				{
 					index2 = index3 - 1;
 				}
-				else if (code > this.ubound[3 * index3 + 1])
+				else if (code > this.widthRanges[3 * index3 + 1])
 				{
 					index1 = index3 + 1;
 				}
 				else
 				{
 					// The whole matched triple is copied, including its two range bounds.
-					Array.Copy(this.ubound, 3 * index3, destBounds, 0, 3);
+					Array.Copy(this.widthRanges, 3 * index3, destBounds, 0, 3);
 					flag = true;
 					break;
 				}
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			if (flag)
 				return;
 			// A code that falls between ranges or outside all of them also gets the defaults.
-			Array.Copy(this.maxEnumerals, destBounds, 3);
+			Array.Copy(this.defaultWidthEntry, destBounds, 3);
 		}
 	}
 }

@@ -622,8 +622,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             int read = 0;
             int glyphIndex = -1;
             while (i < bytes.Length) {
-                gcode = timerList.ExitMemory.FreeView.ReadCode(bytes, i, out read);
-                glyphIndex = timerList.ExitMemory.FreeView.MapCode(gcode);
+                gcode = timerList.ExitMemory.CMap.ReadCode(bytes, i, out read);
+                glyphIndex = timerList.ExitMemory.CMap.MapCode(gcode);
                 if (glyphIndex >= 0) {
                     AllocateAction(timerList, glyphIndex);
                 }
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Render.Pcl {
         }
 
         private void CloneAssembly(PdfRenderingGraphicsState timerList, double lineID) {
-            if (timerList.ExitMemory.CloseConnection) {
+            if (timerList.ExitMemory.IsHorizontal) {
                 timerList.FreePackage.Translate(lineID * timerList.HorizontalScaling, 0);
             } else {
                 timerList.FreePackage.Translate(0, lineID);
@@ -663,13 +663,13 @@ namespace Mivoza.Pdf.Render.Pcl {
             context.Y = glyphMatrix.TY;
             timerList.RegisterCommand.Add(context);
 
-            if (timerList.ExitMemory.ViewEditor.ConnectSelection.SearchDialog != DeploymentConverter.logAvailable) {
-                GlyphDefinition glyph = timerList.ExitMemory.ViewEditor.ConnectSelection.GetGlyph(glyphIndex, timerList.ExitMemory);
+            if (timerList.ExitMemory.FontProgram.ConnectSelection.SearchDialog != DeploymentConverter.logAvailable) {
+                GlyphDefinition glyph = timerList.ExitMemory.FontProgram.ConnectSelection.GetGlyph(glyphIndex, timerList.ExitMemory);
                 context.VectorGlyph = glyph;
             }
 
-            if (timerList.ExitMemory.CloseConnection) {
-                timerList.ExitMemory.ExitEditor(lineID, glyphWidths);
+            if (timerList.ExitMemory.IsHorizontal) {
+                timerList.ExitMemory.GetWidthEntry(lineID, glyphWidths);
                 double xdisplacement = glyphWidths[2] * 0.001;
                 double nextx = (xdisplacement * timerList.FontSize + timerList.CharacterSpacing) * timerList.HorizontalScaling;
                 timerList.FreePackage.Translate(nextx, 0);

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 LoadStandardFont(glyphSource, fontName, false);
             }
 
-            if (glyphSource.ViewEditor.ConnectSelection == null)
+            if (glyphSource.FontProgram.ConnectSelection == null)
             {
                 return null;
             }
@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             string baseFontName = fontName;
 
-            slot.ConnectProject = (int)fontDescriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
-            slot.SplitToolbar = fontDescriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
-            slot.ReplaceFile = fontDescriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
-            slot.ViewActivator = fontDescriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
-            slot.ConnectAction = fontDescriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
-            slot.ChangeNode = fontDescriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
-            slot.ConnectPackage = fontDescriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
+            slot.Flags = (int)fontDescriptor.GetKeyValueAsNumber(PdfNames.Flags, 0);
+            slot.ItalicAngle = fontDescriptor.GetKeyValueAsNumber(PdfNames.ItalicAngle, 0);
+            slot.Ascent = fontDescriptor.GetKeyValueAsNumber(PdfNames.Ascent, 0);
+            slot.Descent = fontDescriptor.GetKeyValueAsNumber(PdfNames.Descent, 0);
+            slot.CapHeight = fontDescriptor.GetKeyValueAsNumber(PdfNames.CapHeight, 0);
+            slot.XHeight = fontDescriptor.GetKeyValueAsNumber(PdfNames.XHeight, 0);
+            slot.MissingWidth = fontDescriptor.GetKeyValueAsNumber(PdfNames.MissingWidth, 0);
 
             PdfCosStream fontFile = fontDescriptor[PdfNames.FontFile] as PdfCosStream;
             PdfCosStream fontFile2 = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -103,18 +103,18 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private static void LoadStandardFont(CommandType slot, string fontName, bool hasDescriptor)
         {
-            slot.ViewDrive = false;
-            slot.ViewEditor = EditorQueue.ConnectProject(null, "", fontName, 0, true);
-            if (slot.ViewEditor.ConnectSelection != null)
+            slot.IsEmbedded = false;
+            slot.FontProgram = EditorQueue.ConnectProject(null, "", fontName, 0, true);
+            if (slot.FontProgram.ConnectSelection != null)
             {
-                slot.ConnectProject = slot.ViewEditor.ConnectSelection.InsertClient;
+                slot.Flags = slot.FontProgram.ConnectSelection.InsertClient;
             }
         }
 
         private static void LoadSystemFont(CommandType slot, string fontName, bool hasDescriptor)
         {
-            slot.ViewDrive = false;
-            slot.ViewEditor = EditorQueue.ConnectProject(null, "", fontName, 0, true);
+            slot.IsEmbedded = false;
+            slot.FontProgram = EditorQueue.ConnectProject(null, "", fontName, 0, true);
         }
 
         private static bool LoadEmbeddedFont(CommandType slot, string fontName, string fontSubType, PdfCosStream fontFile)
@@ -123,19 +123,19 @@ namespace Mivoza.Pdf.Render.Pcl
 
             Stream fontFileStream = fontFile.DecodedStream;
 
-            slot.ViewDrive = true;
-            slot.ViewEditor = EditorQueue.ConnectProject(fontFileStream, fontSubType, fontName, 0, true);
+            slot.IsEmbedded = true;
+            slot.FontProgram = EditorQueue.ConnectProject(fontFileStream, fontSubType, fontName, 0, true);
 
-            return slot.ViewEditor != null;
+            return slot.FontProgram != null;
         }
 
         private static void BuildEncoding(CommandType slot, PdfCosDictionary fontDictionary)
         {
-            EditorTable fontInfo = slot.ViewEditor.ConnectSelection;
+            EditorTable fontInfo = slot.FontProgram.ConnectSelection;
 
             int glyphIndex = 0, charCode = 0;
 
-            bool nonSymbolicCMap = (slot.ConnectProject & 0x04) == 0x04;
+            bool nonSymbolicCMap = (slot.Flags & 0x04) == 0x04;
 
             EncodingRecord cmap = null;
 
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     {
                         glyphIndices = ContextSettings.ShowStream(baseEncoding.Value);
                     }
-                    else if (!slot.ViewDrive && !nonSymbolicCMap)
+                    else if (!slot.IsEmbedded && !nonSymbolicCMap)
                     {
                         glyphIndices = ContextSettings.ShowStream("StandardEncoding");
                     }
@@ -229,15 +229,15 @@ namespace Mivoza.Pdf.Render.Pcl
                         }
                     }
                 }
-                else if (!slot.ViewDrive && !nonSymbolicCMap)
+                else if (!slot.IsEmbedded && !nonSymbolicCMap)
                 {
                     glyphIndices = ContextSettings.ShowStream("StandardEncoding");
                 }
-                else if (slot.ViewEditor.ConnectSelection.DeleteServer == "CFF ")
+                else if (slot.FontProgram.ConnectSelection.DeleteServer == "CFF ")
                 {
                     glyphIndices = ContextSettings.ShowStream(ProcessInvoker.SelectAssistant(7119));
                 }
-                else if (slot.ViewEditor.ConnectSelection.DeleteServer == "cmap")
+                else if (slot.FontProgram.ConnectSelection.DeleteServer == "cmap")
                 {
                     glyphIndices = ContextSettings.ShowStream(ProcessInvoker.SelectAssistant(7134));
                 }
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             fontInfo.EditXmlFile = glyphIndices;
             slot.DisconnectProject = charSet;
-            slot.FreeView = ComponentStream.CreateIdentity(true, 1);
+            slot.CMap = ComponentStream.CreateIdentity(true, 1);
         }
 
         private static void BuildWidths(CommandType slot, PdfCosDictionary fontDictionary)
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
         private static void BuildWidths(CommandType slot, PdfCosDictionary fontDictionary, double widthMultiplier)
         {
-            slot.EditBitmap[2] = (ushort)slot.ConnectPackage;
+            slot.DefaultWidthEntry[2] = (ushort)slot.MissingWidth;
 
             PdfCosArray widths = fontDictionary[PdfNames.Widths] as PdfCosArray;
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
                 ushort width = 0;
 
-                slot.CheckSelection = new ushort[(lastChar - firstChar + 1) * 3];
+                slot.WidthRanges = new ushort[(lastChar - firstChar + 1) * 3];
 
                 int count = lastChar - firstChar + 1;
 
@@ -402,17 +402,17 @@ namespace Mivoza.Pdf.Render.Pcl
                 for (int index = 0; index < count; index++)
                 {
                     width = (ushort)(widths.GetElementAsNumber(index) * widthMultiplier);
-                    slot.CheckSelection[3 * index] = (ushort)(index + firstChar);
-                    slot.CheckSelection[(3 * index) + 1] = (ushort)(index + firstChar);
-                    slot.CheckSelection[(3 * index) + 2] = width;
+                    slot.WidthRanges[3 * index] = (ushort)(index + firstChar);
+                    slot.WidthRanges[(3 * index) + 1] = (ushort)(index + firstChar);
+                    slot.WidthRanges[(3 * index) + 2] = width;
                 }
 
                 return;
             }
 
-            slot.EditBitmap = new ushort[3] { 0, 0xFFFF, 1000 };
+            slot.DefaultWidthEntry = new ushort[3] { 0, 0xFFFF, 1000 };
             var baseFontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
-            slot.CheckSelection = TreeNodeInfo.DeleteControl(baseFontName, slot.ViewEditor.ConnectSelection.EditXmlFile);
+            slot.WidthRanges = TreeNodeInfo.DeleteControl(baseFontName, slot.FontProgram.ConnectSelection.EditXmlFile);
         }
 
         private static CommandType LoadCidFont(PdfCosDictionary cidFontDictionary, PdfCosObject encoding, PdfCosStream toUnicode)
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.Pcl
             string cidBaseFontName = cidFontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
             LoadFontDescriptor(glyphSource, fontDescriptor, "", cidBaseFontName, cidFontSubType, true);
 
-            EditorTable fontInfo = glyphSource.ViewEditor.ConnectSelection;
+            EditorTable fontInfo = glyphSource.FontProgram.ConnectSelection;
 
             DeploymentConverter charcodeOption = fontInfo.SearchDialog;
 
@@ -439,15 +439,15 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 if (encodingName.Value == "Identity-H")
                 {
-                    glyphSource.FreeView = ComponentStream.CreateIdentity(true, 2);
+                    glyphSource.CMap = ComponentStream.CreateIdentity(true, 2);
                 }
                 else if (encodingName.Value == "Identity-V")
                 {
-                    glyphSource.FreeView = ComponentStream.CreateIdentity(false, 2);
+                    glyphSource.CMap = ComponentStream.CreateIdentity(false, 2);
                 }
                 else
                 {
-                    glyphSource.FreeView = ComponentStream.GetPredefined(encodingName.Value);
+                    glyphSource.CMap = ComponentStream.GetPredefined(encodingName.Value);
                 }
             }
             else if (encoding is PdfCosStream)
@@ -457,11 +457,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     if (cmapName.Value == "Identity")
                     {
-                        glyphSource.FreeView = ComponentStream.GetPredefined("Identity");
+                        glyphSource.CMap = ComponentStream.GetPredefined("Identity");
                     }
                     else
                     {
-                        glyphSource.FreeView = ComponentStream.CreateIdentity(true, 1);
+                        glyphSource.CMap = ComponentStream.CreateIdentity(true, 1);
                     }
                 }
             }
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return null;
             }
 
-            glyphSource.CloseConnection = glyphSource.FreeView.ConnectSelection;
+            glyphSource.IsHorizontal = glyphSource.CMap.ConnectSelection;
 
             if (charcodeOption == DeploymentConverter.timerList || charcodeOption == DeploymentConverter.lockID)
             {
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             ushort width = (ushort)cidFontDictionary.GetKeyValueAsNumber(PdfNames.DW, 1000);
 
-            glyphSource.EditBitmap = new ushort[3] { 0, 0xFFFF, width };
+            glyphSource.DefaultWidthEntry = new ushort[3] { 0, 0xFFFF, width };
 
             PdfCosArray widths = cidFontDictionary[PdfNames.W] as PdfCosArray;
 
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Render.Pcl
                     index += 3;
                 }
 
-                glyphSource.CheckSelection = widthRanges.ToArray();
+                glyphSource.WidthRanges = widthRanges.ToArray();
             }
 
             return glyphSource;
@@ -575,9 +575,9 @@ namespace Mivoza.Pdf.Render.Pcl
             string baseFontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             CommandType glyphSource = new CommandType();
-            glyphSource.ViewEditor = EditorQueue.ConnectProject(null, "CFF ", "", 0, false);
+            glyphSource.FontProgram = EditorQueue.ConnectProject(null, "CFF ", "", 0, false);
 
-            TemplateResolver fontprogram = glyphSource.ViewEditor.ConnectSelection as TemplateResolver;
+            TemplateResolver fontprogram = glyphSource.FontProgram.ConnectSelection as TemplateResolver;
 
             PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
 
