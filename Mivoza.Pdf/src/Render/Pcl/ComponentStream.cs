@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.Render.Pcl
         private ComponentStream parent;
 
         /// <summary>
-        /// Holds the stream flag.
+        /// Holds whether the map is for horizontal writing.
         /// </summary>
-        private bool flag;
+        private bool isHorizontal;
 
         /// <summary>
         /// Holds code ranges.
@@ -69,12 +69,12 @@ namespace Mivoza.Pdf.Render.Pcl
         }
 
         /// <summary>
-        /// Gets or sets the stream flag.
+        /// Gets or sets whether the map is for horizontal writing.
         /// </summary>
-        internal bool ConnectSelection
+        internal bool IsHorizontal
         {
-            get { return this.flag; }
-            set { this.flag = value; }
+            get { return this.isHorizontal; }
+            set { this.isHorizontal = value; }
         }
 
         /// <summary>
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // set name and flag
             stream.Name = ProcessInvoker.SelectAssistant(1) + (flag ? ProcessInvoker.SelectAssistant(23) : ProcessInvoker.SelectAssistant(20));
-            stream.ConnectSelection = flag;
+            stream.IsHorizontal = flag;
 
             // set code range
             stream.CodeRanges.Add(new TreeNodeResolver((ushort)codeLength, 0, 65535));
@@ -569,7 +569,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // The flag is set to true for this map, unlike in CreateIdentity, where it comes from the
             // caller.
-            stream.ConnectSelection = true;
+            stream.IsHorizontal = true;
 
             // add code ranges
             stream.CodeRanges.Add(new TreeNodeResolver(1, 0, 128));

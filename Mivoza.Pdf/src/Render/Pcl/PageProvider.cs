@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 return null;
             }
 
-            glyphSource.IsHorizontal = glyphSource.CMap.ConnectSelection;
+            glyphSource.IsHorizontal = glyphSource.CMap.IsHorizontal;
 
             if (charcodeOption == DeploymentConverter.timerList || charcodeOption == DeploymentConverter.lockID)
             {
