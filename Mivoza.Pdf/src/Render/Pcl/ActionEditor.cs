@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 			// This branch draws glyphs from content procedures. All other glyphs are drawn from
 			// their outlines through the ordinary fill and stroke handlers.
-			if (pgs.ExitMemory.FontProgram.ConnectSelection.SearchDialog == DeploymentConverter.logAvailable)
+			if (pgs.ExitMemory.FontProgram.Font.SearchDialog == DeploymentConverter.logAvailable)
 			{
 				PaintGlyphProcedures(pgs);
 				pdfToRasterRenderer.RenderType3Glyph(pgs, ctm);
@@ -764,7 +764,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			PdfMatrix glyphMatrix = null;
 			PdfMatrix savedPageMatrix = null;
 
-			TemplateResolver font = pgs.ExitMemory.FontProgram.ConnectSelection as TemplateResolver;
+			TemplateResolver font = pgs.ExitMemory.FontProgram.Font as TemplateResolver;
 			PdfContentStreamContainer container = new PdfContentStreamContainer(pgs.FontDictionary as PdfCosDictionaryContainer);
 			// A font without Resources borrows the page's Resources. This writes into the font
 			// dictionary, so the change persists.

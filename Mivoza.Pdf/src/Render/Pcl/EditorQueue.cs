@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.Pcl
 {
 	internal class EditorQueue
 	{
-		internal EditorTable ConnectSelection { get; set; }
+		internal EditorTable Font { get; set; }
 
 		internal bool TestNetwork { get; set; }
 
@@ -33,13 +33,13 @@ namespace Mivoza.Pdf.Render.Pcl
 			return destPoints;
 		}
 
-		internal static EditorQueue ConnectProject(Stream stream, string type, string title, int titleIndex, bool authorized)
+		internal static EditorQueue Load(Stream stream, string type, string title, int titleIndex, bool authorized)
 		{
 			EditorQueue img = new EditorQueue();
-			// If EditorTable.LoadFont fails, the error is swallowed and ConnectSelection stays
+			// If EditorTable.LoadFont fails, the error is swallowed and Font stays
 			// null. Callers must handle that null.
 			try {
-				img.ConnectSelection = EditorTable.LoadFont(stream, type, title, titleIndex);
+				img.Font = EditorTable.LoadFont(stream, type, title, titleIndex);
 			}
 			catch { }
 			img.PrintActivator = authorized;

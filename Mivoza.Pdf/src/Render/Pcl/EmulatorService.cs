@@ -647,14 +647,14 @@ namespace Mivoza.Pdf.Render.Pcl {
         [EditorBrowsableAttribute(EditorBrowsableState.Never)]
         public void RenderType3Text(PdfRenderingGraphicsState state, PdfMatrix matrix) {
             // Only fonts matching this type are drawn as bitmap glyphs.
-            if (state.ExitMemory.FontProgram.ConnectSelection.SearchDialog == DeploymentConverter.logAvailable) {
+            if (state.ExitMemory.FontProgram.Font.SearchDialog == DeploymentConverter.logAvailable) {
                 DrawBitmapGlyphs(state, matrix);
             }
         }
 
         internal void DrawBitmapGlyphs(PdfRenderingGraphicsState state, PdfMatrix matrix) {
             PdfMatrix glyphMatrix = null;
-            EditorTable font = state.ExitMemory.FontProgram.ConnectSelection;
+            EditorTable font = state.ExitMemory.FontProgram.Font;
             // Without a fill colour space, no glyph is drawn.
             if (state.FillColorSpace != null) {
                 state.FillColorSpace.ConvertToRgb(state.FillColor, 0, colorBuffer, 0);

@@ -461,7 +461,7 @@ internal class DialogStream
 		node.RenderingMatrix = inverseLineMatrix;
 		node.CTM = new PdfMatrix(graphicsState.CTM);
 		// DisplayItem holds three items in this order, and a reader must index them the same way.
-		node.DisplayItem = new object[] { graphicsState.ExitMemory.FontProgram.ConnectSelection, graphicsState.RegisterCommand, graphicsState.UpdateReference };
+		node.DisplayItem = new object[] { graphicsState.ExitMemory.FontProgram.Font, graphicsState.RegisterCommand, graphicsState.UpdateReference };
 		node.ColorSpace = graphicsState.FillColorSpace;
 		node.Color = graphicsState.FillColor;
 		node.Alpha = graphicsState.FillAlpha;

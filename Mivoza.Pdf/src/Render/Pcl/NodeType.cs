@@ -663,8 +663,8 @@ namespace Mivoza.Pdf.Render.Pcl {
             context.Y = glyphMatrix.TY;
             timerList.RegisterCommand.Add(context);
 
-            if (timerList.ExitMemory.FontProgram.ConnectSelection.SearchDialog != DeploymentConverter.logAvailable) {
-                GlyphDefinition glyph = timerList.ExitMemory.FontProgram.ConnectSelection.GetGlyph(glyphIndex, timerList.ExitMemory);
+            if (timerList.ExitMemory.FontProgram.Font.SearchDialog != DeploymentConverter.logAvailable) {
+                GlyphDefinition glyph = timerList.ExitMemory.FontProgram.Font.GetGlyph(glyphIndex, timerList.ExitMemory);
                 context.VectorGlyph = glyph;
             }
 

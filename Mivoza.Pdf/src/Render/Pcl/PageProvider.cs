@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 LoadStandardFont(glyphSource, fontName, false);
             }
 
-            if (glyphSource.FontProgram.ConnectSelection == null)
+            if (glyphSource.FontProgram.Font == null)
             {
                 return null;
             }
@@ -104,17 +104,17 @@ namespace Mivoza.Pdf.Render.Pcl
         private static void LoadStandardFont(CommandType slot, string fontName, bool hasDescriptor)
         {
             slot.IsEmbedded = false;
-            slot.FontProgram = EditorQueue.ConnectProject(null, "", fontName, 0, true);
-            if (slot.FontProgram.ConnectSelection != null)
+            slot.FontProgram = EditorQueue.Load(null, "", fontName, 0, true);
+            if (slot.FontProgram.Font != null)
             {
-                slot.Flags = slot.FontProgram.ConnectSelection.InsertClient;
+                slot.Flags = slot.FontProgram.Font.InsertClient;
             }
         }
 
         private static void LoadSystemFont(CommandType slot, string fontName, bool hasDescriptor)
         {
             slot.IsEmbedded = false;
-            slot.FontProgram = EditorQueue.ConnectProject(null, "", fontName, 0, true);
+            slot.FontProgram = EditorQueue.Load(null, "", fontName, 0, true);
         }
 
         private static bool LoadEmbeddedFont(CommandType slot, string fontName, string fontSubType, PdfCosStream fontFile)
@@ -124,14 +124,14 @@ namespace Mivoza.Pdf.Render.Pcl
             Stream fontFileStream = fontFile.DecodedStream;
 
             slot.IsEmbedded = true;
-            slot.FontProgram = EditorQueue.ConnectProject(fontFileStream, fontSubType, fontName, 0, true);
+            slot.FontProgram = EditorQueue.Load(fontFileStream, fontSubType, fontName, 0, true);
 
             return slot.FontProgram != null;
         }
 
         private static void BuildEncoding(CommandType slot, PdfCosDictionary fontDictionary)
         {
-            EditorTable fontInfo = slot.FontProgram.ConnectSelection;
+            EditorTable fontInfo = slot.FontProgram.Font;
 
             int glyphIndex = 0, charCode = 0;
 
@@ -233,11 +233,11 @@ namespace Mivoza.Pdf.Render.Pcl
                 {
                     glyphIndices = ContextSettings.ShowStream("StandardEncoding");
                 }
-                else if (slot.FontProgram.ConnectSelection.DeleteServer == "CFF ")
+                else if (slot.FontProgram.Font.DeleteServer == "CFF ")
                 {
                     glyphIndices = ContextSettings.ShowStream(ProcessInvoker.SelectAssistant(7119));
                 }
-                else if (slot.FontProgram.ConnectSelection.DeleteServer == "cmap")
+                else if (slot.FontProgram.Font.DeleteServer == "cmap")
                 {
                     glyphIndices = ContextSettings.ShowStream(ProcessInvoker.SelectAssistant(7134));
                 }
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             slot.DefaultWidthEntry = new ushort[3] { 0, 0xFFFF, 1000 };
             var baseFontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
-            slot.WidthRanges = TreeNodeInfo.DeleteControl(baseFontName, slot.FontProgram.ConnectSelection.EditXmlFile);
+            slot.WidthRanges = TreeNodeInfo.DeleteControl(baseFontName, slot.FontProgram.Font.EditXmlFile);
         }
 
         private static CommandType LoadCidFont(PdfCosDictionary cidFontDictionary, PdfCosObject encoding, PdfCosStream toUnicode)
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Render.Pcl
             string cidBaseFontName = cidFontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
             LoadFontDescriptor(glyphSource, fontDescriptor, "", cidBaseFontName, cidFontSubType, true);
 
-            EditorTable fontInfo = glyphSource.FontProgram.ConnectSelection;
+            EditorTable fontInfo = glyphSource.FontProgram.Font;
 
             DeploymentConverter charcodeOption = fontInfo.SearchDialog;
 
@@ -575,9 +575,9 @@ namespace Mivoza.Pdf.Render.Pcl
             string baseFontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
             CommandType glyphSource = new CommandType();
-            glyphSource.FontProgram = EditorQueue.ConnectProject(null, "CFF ", "", 0, false);
+            glyphSource.FontProgram = EditorQueue.Load(null, "CFF ", "", 0, false);
 
-            TemplateResolver fontprogram = glyphSource.FontProgram.ConnectSelection as TemplateResolver;
+            TemplateResolver fontprogram = glyphSource.FontProgram.Font as TemplateResolver;
 
             PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
 
