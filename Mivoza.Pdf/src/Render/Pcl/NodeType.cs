@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Render.Pcl {
                 PdfCosName fontResource = (objectOperands[0] as PdfCosName);
                 double fsize = doubleOperands[1];
                 PdfRenderingGraphicsState state = graphicsState.Peek() as PdfRenderingGraphicsState;
-                state.ExitMemory = AttachOutline(state, fontResource);
+                state.ExitMemory = GetFont(state, fontResource);
                 state.FontSize = fsize;
             } else if (op == PdfContentStreamOperatorType.ShowTextOperator || op == PdfContentStreamOperatorType.ShowTextOperator2) {
                 ShowPackage(objectOperands[0]);
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Render.Pcl {
             return shading;
         }
 
-        private CommandType AttachOutline(PdfGraphicsState timerList, PdfCosName lineID) {
+        private CommandType GetFont(PdfGraphicsState timerList, PdfCosName lineID) {
             CommandType font = null;
             PdfContentStreamContainer el = context as PdfContentStreamContainer;
             if (!imageCache.ContainsKey(el)) {
@@ -569,22 +569,22 @@ namespace Mivoza.Pdf.Render.Pcl {
                     if (subtype.Value == "Type0") {
                         font = PageProvider.SelectAssistant(fontDictionary);
                     } else if (subtype.Value == "Type1" || subtype.Value == "TrueType") {
-                        font = PageProvider.SearchAction(fontDictionary);
+                        font = PageProvider.LoadSimpleFont(fontDictionary);
                     } else if (subtype.Value == "Type1C") {
-                        font = PageProvider.SearchAction(fontDictionary);
+                        font = PageProvider.LoadSimpleFont(fontDictionary);
                     } else if (subtype.Value == "CIDFontType0C") {
-                        font = PageProvider.SearchAction(fontDictionary);
+                        font = PageProvider.LoadSimpleFont(fontDictionary);
                     } else if (subtype.Value == "CIDFontType2") {
-                        font = PageProvider.TestNetwork(fontDictionary);
+                        font = PageProvider.LoadType3Font(fontDictionary);
                     } else if (subtype.Value == "Type3") {
-                        font = PageProvider.TestNetwork(fontDictionary);
+                        font = PageProvider.LoadType3Font(fontDictionary);
                     }
                 } else if (charProc != null) {
-                    font = PageProvider.TestNetwork(fontDictionary);
+                    font = PageProvider.LoadType3Font(fontDictionary);
                 } else if (descendant != null) {
                     font = PageProvider.SelectAssistant(fontDictionary);
                 } else {
-                    font = PageProvider.SearchAction(fontDictionary);
+                    font = PageProvider.LoadSimpleFont(fontDictionary);
                 }
                 if (font != null) {
                     resources[lineID] = font;

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.Pcl
 {
     internal class PageProvider
     {
-        internal static CommandType SearchAction(PdfCosDictionary type1FontDictionary)
+        internal static CommandType LoadSimpleFont(PdfCosDictionary type1FontDictionary)
         {
             string fontName = type1FontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
@@ -570,7 +570,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return glyphSource;
         }
 
-        internal static CommandType TestNetwork(PdfCosDictionary fontDictionary)
+        internal static CommandType LoadType3Font(PdfCosDictionary fontDictionary)
         {
             string baseFontName = fontDictionary.GetKeyValueAsString(PdfNames.BaseFont, "");
 
