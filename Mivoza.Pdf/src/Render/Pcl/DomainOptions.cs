@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 return a;
             }
-            byte[] b = lineID.SortDrive(timerList);
+            byte[] b = lineID.GetCharString(timerList);
             if (b != null)
             {
                 // Clears state a previous glyph may have left, so a half-finished point collection
@@ -695,8 +695,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 logAvailable = timerList.ConnectSelection();
                 b = (int)timerList.ConnectSelection();
                 a = (int)timerList.ConnectSelection();
-                lineID = this.lineID.SortDrive(a);
-                lockID = this.lineID.SortDrive(b);
+                lineID = this.lineID.GetCharString(a);
+                lockID = this.lineID.GetCharString(b);
             }
         }
         void Return()
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf.Render.Pcl
         void CallSubr(int timerList, XmlFileInvoker lineID, XmlFileInvoker lockID, GraphicPath filterLength)
         {
             int a = (int)lineID.ReduceStub();
-            byte[] b = this.lineID.PublishCommand(a);
+            byte[] b = this.lineID.GetSubroutine(a);
             // An unresolved index or the depth limit makes the call do nothing. The popped index
             // stays consumed either way.
             if (b != null && subrNesting < MaxSubrNesting)

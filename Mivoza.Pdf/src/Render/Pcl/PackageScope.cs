@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return result;
         }
 
-        internal byte[] SortDrive(int glyphid)
+        internal byte[] GetCharString(int glyphid)
         {
             byte[] bytes = null;
 
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Render.Pcl
             return bytes;
         }
 
-        internal byte[] PublishCommand(int glyphid)
+        internal byte[] GetSubroutine(int glyphid)
         {
             byte[] value = null;
             subroutines.TryGetValue(glyphid, out value);
