@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.Pcl
         /// offset table, a record of 10 bytes or less, or any exception during parsing all leave
         /// the glyph with no paths.
         /// </summary>
-        internal GlyphDefinition FreeEditor(int glyphIndex)
+        internal GlyphDefinition BuildGlyph(int glyphIndex)
         {
             GlyphDefinition glyph = new GlyphDefinition();
             try
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Render.Pcl
             CompositeGlyph component = null;
             ushort flags = 0;
             List<CompositeGlyph> components = new List<CompositeGlyph>();
-            // Skips the bounding box. The contour count was already consumed by FreeEditor.
+            // Skips the bounding box. The contour count was already consumed by BuildGlyph.
             PdfNumberReader.ReadShort(font.SearchWindow, buffer);
             PdfNumberReader.ReadShort(font.SearchWindow, buffer);
             PdfNumberReader.ReadShort(font.SearchWindow, buffer);

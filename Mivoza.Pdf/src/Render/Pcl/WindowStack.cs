@@ -737,7 +737,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		protected override GlyphDefinition BuildGlyph(int glyphIndex)
 		{
 			var drv = new ComponentSite(this);
-			return drv.FreeEditor(glyphIndex);
+			return drv.BuildGlyph(glyphIndex);
 		}
 	}
 }
