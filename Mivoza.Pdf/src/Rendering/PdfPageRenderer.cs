@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Rendering
 
 		public PdfRenderList ConvertPageToRenderList()
 		{
-			ActionEditor activityLifecycleCallbacks = new ActionEditor(_page);
-			PdfRenderNode rootNode = activityLifecycleCallbacks.ReduceConfig();
+			ActionEditor renderListBuilder = new ActionEditor(_page);
+			PdfRenderNode rootNode = renderListBuilder.BuildRenderList();
 
 			return new PdfRenderList(rootNode);
 		}

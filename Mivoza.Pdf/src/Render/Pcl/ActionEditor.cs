@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.Pcl
 			pdfContentStreamParsers = new List<NodeType>();
 		}
 		
-		internal PdfRenderNode ReduceConfig()
+		internal PdfRenderNode BuildRenderList()
 		{
 			// A missing crop box falls back to the media box; the same fallback is repeated in
 			// RenderPage.
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Render.Pcl
 		/// This stops only the parsers currently in the list. Tiling-pattern parsers are never
 		/// added to it, so they run to completion.
 		/// </summary>
-		internal void SearchControl()
+		internal void Stop()
 		{
 			for (int i = 0; i < pdfContentStreamParsers.Count; i++)
 			{
