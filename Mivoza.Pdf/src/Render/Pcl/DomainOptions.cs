@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.Render.Pcl
     class DomainOptions
     {
         byte[] timerList;
-        PackageScope lineID;
-        double[] lockID;
-        bool filterLength;
-        PdfPoint[] logAvailable;
-        int logMap;
+        PackageScope font;
+        double[] transientArray;
+        bool collectingFlexPoints;
+        PdfPoint[] flexPoints;
+        int flexPointIndex;
         int subrNesting;
         /// <summary>
         /// Caps recursion through subroutine calls and the composite operation, so a program that
@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.Render.Pcl
 
         internal DomainOptions(PackageScope timerList)
         {
-            lineID = timerList;
+            font = timerList;
             // The 64-slot array backs the indexed store and load operations; indices outside 0..63
             // are ignored on store and push nothing on load.
             this.timerList = new byte[32];
-            lockID = new double[64];
-            logAvailable = new PdfPoint[7];
+            transientArray = new double[64];
+            flexPoints = new PdfPoint[7];
         }
         internal GlyphDefinition BuildGlyph(int timerList)
         {
@@ -43,13 +43,13 @@ namespace Mivoza.Pdf.Render.Pcl
             {
                 return a;
             }
-            byte[] b = lineID.GetCharString(timerList);
+            byte[] b = font.GetCharString(timerList);
             if (b != null)
             {
                 // Clears state a previous glyph may have left, so a half-finished point collection
                 // or leftover nesting depth cannot leak into this glyph.
-                filterLength = false;
-                logMap = 0;
+                collectingFlexPoints = false;
+                flexPointIndex = 0;
                 subrNesting = 0;
                 // The path opens with a Start item at the origin, so the first relative move is
                 // measured from (0,0).
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 Execute(b, 0, new XmlFileInvoker(), new XmlFileInvoker(), c);
                 // Scales from the font's outline units by the reciprocal of UnitsPerEm; with a
                 // value of 1000, a coordinate of 500 becomes 0.5.
-                PdfMatrix d = new PdfMatrix(1 / lineID.UnitsPerEm, 0, 0, 1 / lineID.UnitsPerEm, 0, 0);
+                PdfMatrix d = new PdfMatrix(1 / font.UnitsPerEm, 0, 0, 1 / font.UnitsPerEm, 0, 0);
                 c.Transform(d);
                 a.SelectAssistant.Add(c);
             }
@@ -386,11 +386,11 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             double a = timerList.ReduceStub();
             double b = timerList.ReduceStub();
-            if (filterLength && logMap >= 0)
+            if (collectingFlexPoints && flexPointIndex >= 0)
             {
-                if (logMap < 7)
+                if (flexPointIndex < 7)
                 {
-                    logAvailable[logMap] = new PdfPoint() { X = b, Y = a };                    
+                    flexPoints[flexPointIndex] = new PdfPoint() { X = b, Y = a };                    
                 }
                 else
                 {
@@ -407,13 +407,13 @@ namespace Mivoza.Pdf.Render.Pcl
         void HMoveTo(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
         {
             double a = timerList.ReduceStub();
-            if (filterLength)
+            if (collectingFlexPoints)
             {
-                if (logMap >= 0 && logMap < 7)
+                if (flexPointIndex >= 0 && flexPointIndex < 7)
                 {
                     // Narrowed to float here, while the other buffered moves keep full double
                     // precision.
-                    logAvailable[logMap] = new PdfPoint() { X = (float)a, Y = 0 };                    
+                    flexPoints[flexPointIndex] = new PdfPoint() { X = (float)a, Y = 0 };                    
                 }
                 else
                 {
@@ -429,9 +429,9 @@ namespace Mivoza.Pdf.Render.Pcl
         void VMoveTo(XmlFileInvoker timerList, GraphicPath lineID, ref bool lockID)
         {
             double a = timerList.ReduceStub();
-            if (filterLength && logMap >= 0 && logMap < 7)
+            if (collectingFlexPoints && flexPointIndex >= 0 && flexPointIndex < 7)
             {
-                logAvailable[logMap] = new PdfPoint() { X = 0, Y = a };                
+                flexPoints[flexPointIndex] = new PdfPoint() { X = 0, Y = a };                
             }
             else
             {
@@ -695,8 +695,8 @@ namespace Mivoza.Pdf.Render.Pcl
                 logAvailable = timerList.ConnectSelection();
                 b = (int)timerList.ConnectSelection();
                 a = (int)timerList.ConnectSelection();
-                lineID = this.lineID.GetCharString(a);
-                lockID = this.lineID.GetCharString(b);
+                lineID = this.font.GetCharString(a);
+                lockID = this.font.GetCharString(b);
             }
         }
         void Return()
@@ -706,7 +706,7 @@ namespace Mivoza.Pdf.Render.Pcl
         void CallSubr(int timerList, XmlFileInvoker lineID, XmlFileInvoker lockID, GraphicPath filterLength)
         {
             int a = (int)lineID.ReduceStub();
-            byte[] b = this.lineID.GetSubroutine(a);
+            byte[] b = this.font.GetSubroutine(a);
             // An unresolved index or the depth limit makes the call do nothing. The popped index
             // stays consumed either way.
             if (b != null && subrNesting < MaxSubrNesting)
@@ -735,42 +735,42 @@ namespace Mivoza.Pdf.Render.Pcl
                     int b = (int)timerList.ReduceStub();
                     int c = (int)timerList.ReduceStub();
                     double d = timerList.ReduceStub();
-                    if (logMap == 7)
+                    if (flexPointIndex == 7)
                     {
-                        double r0 = logAvailable[0].X;
-                        double s0 = logAvailable[0].Y;
+                        double r0 = flexPoints[0].X;
+                        double s0 = flexPoints[0].Y;
                         // The first two stored points add up to the start of the first curve; the
                         // remaining points go to the path as stored.
-                        double r1 = r0 + logAvailable[1].X;
-                        double s1 = s0 + logAvailable[1].Y;
-                        double r2 = logAvailable[2].X;
-                        double s2 = logAvailable[2].Y;
-                        double r3 = logAvailable[3].X;
-                        double s3 = logAvailable[3].Y;
+                        double r1 = r0 + flexPoints[1].X;
+                        double s1 = s0 + flexPoints[1].Y;
+                        double r2 = flexPoints[2].X;
+                        double s2 = flexPoints[2].Y;
+                        double r3 = flexPoints[3].X;
+                        double s3 = flexPoints[3].Y;
                         lockID.RelativeCurveTo(r1, s1, r2, s2, r3, s3);
-                        double v3 = logAvailable[4].X;
-                        double w3 = logAvailable[4].Y;
-                        double v4 = logAvailable[5].X;
-                        double w4 = logAvailable[5].Y;
-                        double v5 = logAvailable[6].X;
-                        double w5 = logAvailable[6].Y;
+                        double v3 = flexPoints[4].X;
+                        double w3 = flexPoints[4].Y;
+                        double v4 = flexPoints[5].X;
+                        double w4 = flexPoints[5].Y;
+                        double v5 = flexPoints[6].X;
+                        double w5 = flexPoints[6].Y;
                         lockID.RelativeCurveTo(v3, w3, v4, w4, v5, w5);
                     }
                     // Collection ends whether or not the curves were drawn, and two of the popped
                     // values go back on the stack for the calls that follow.
-                    filterLength = false;
-                    logMap = 0;
+                    collectingFlexPoints = false;
+                    flexPointIndex = 0;
                     lineID.SearchControl(b);
                     lineID.SearchControl(c);
                     break;
 
                 case 1:
-                    filterLength = true;
-                    logMap = 0;
+                    collectingFlexPoints = true;
+                    flexPointIndex = 0;
                     break;
                 
                 case 2:
-                    logMap++;
+                    flexPointIndex++;
                     break;
 
                 case 3:
@@ -864,17 +864,17 @@ namespace Mivoza.Pdf.Render.Pcl
         {
             int a = (int)timerList.ReduceStub();
             double b = timerList.ReduceStub();
-            if (a >= 0 && a < lockID.Length)
+            if (a >= 0 && a < transientArray.Length)
             {
-                lockID[a] = b;
+                transientArray[a] = b;
             }
         }
         void Get(XmlFileInvoker timerList)
         {
             int a = (int)timerList.ReduceStub();
-            if (a >= 0 && a < lockID.Length)
+            if (a >= 0 && a < transientArray.Length)
             {
-                timerList.SearchControl(lockID[a]);
+                timerList.SearchControl(transientArray[a]);
             }
         }
         void Abs(XmlFileInvoker timerList)
