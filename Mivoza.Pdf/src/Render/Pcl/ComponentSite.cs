@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Render.Pcl
                                 // component offsets are in font units.
                                 for (int n = 0; n < glyph.SelectAssistant.Count; n++)
                                 {
-                                    glyph.SelectAssistant[n].ConnectAction(matrix);
+                                    glyph.SelectAssistant[n].Transform(matrix);
                                 }
                             }
                         }
