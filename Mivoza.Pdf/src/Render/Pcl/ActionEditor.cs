@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
 					SubscribeToEvents(parser);
 
-					// Each nested parser is added to the list while it runs, so SearchControl can
+					// Each nested parser is added to the list while it runs, so Stop can
 					// stop form content as well.
 					parser.ParseContent(formCosStream.DecodedStream, true, false);
 					parser.HandleEndParsing();
