@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Render.Pcl
 
             // For an empty box, or when the rasterizer reports SearchControl, the clip only
             // narrows the box and no mask surface is built. ApplyClipPath then restores just the
-            // bounds, since CopyAddin and AttachView stay null.
+            // bounds, since MaskSurface and SavedSurface stay null.
             if (pathBox.X1 == pathBox.X2 || this.rasterizer.SearchControl)
             {
                 ci.SavedClipBox = this.clipBounds;
@@ -1208,7 +1208,7 @@ namespace Mivoza.Pdf.Render.Pcl
                 }
 
                 // The finished mask is stored on the mask object for BeginGroup to use as the
-                // CopyAddin of later groups.
+                // MaskSurface of later groups.
                 maskInfo.SoftMaskSurface = mask;
 
                 this.clipBounds = ci.SavedClipBox;
@@ -1350,7 +1350,7 @@ namespace Mivoza.Pdf.Render.Pcl
             bbox = new double[] { bbox[0] * sx, bbox[1] * sy, bbox[2] * sx, bbox[3] * sy };
 
             DriveStack ci = new DriveStack();
-            // Pushed before the empty check. An empty group leaves AttachView null, so
+            // Pushed before the empty check. An empty group leaves SavedSurface null, so
             // EndTransparencyGroup pops it without restoring or compositing, and the surface and
             // clip never changed.
             this.clipStack.Push(ci);
