@@ -7,7 +7,6 @@ using VelbeVik.Services.Label;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Portfolio;
-using SQLite;
 
 namespace VelbeVik.Services.StartupAndConfig
 {
