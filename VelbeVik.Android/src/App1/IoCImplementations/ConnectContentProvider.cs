@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Database;
 using Android.OS;
 using Android.Runtime;
+using VelbeVik.IoCImplementations;
 using VelbeVik.Services.FileSystem;
 
 namespace App1.IoCImplementations
@@ -36,7 +37,9 @@ namespace App1.IoCImplementations
 		public override ParcelFileDescriptor OpenFile(global::Android.Net.Uri uri, string mode)
 		{
 			var path = uri.ToString().Substring(ContentUri.ToString().Length);  
-			if (!File.Exists(path))
+			// Only files in the app's own folder, which holds what the app opens in other apps, are served.
+			var folder = new PathManager().GetApplicationPath();
+			if (!File.Exists(path) || !Path.GetFullPath(path).StartsWith(Path.GetFullPath(folder) + Path.DirectorySeparatorChar, System.StringComparison.Ordinal))
 			{
 				return null;
 			}
