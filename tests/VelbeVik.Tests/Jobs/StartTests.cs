@@ -300,7 +300,8 @@ namespace VelbeVik.Tests.Jobs
         }
 
         /// <summary>
-        /// After an update to a new major version the start shows what's new and keeps it; OK goes to Home.
+        /// After an update to a new major version the start shows what's new and keeps it; OK goes to Home, whose news
+        /// tile shows its news also after a longer list.
         /// </summary>
         [Fact]
         public void AfterAnUpdateWhatsNewIsShownUntilTheUserConfirmsIt()
@@ -318,6 +319,14 @@ namespace VelbeVik.Tests.Jobs
 
                 ((WhatsNewViewModel)AppSession.BoundModel).OkCommand.Execute(null);
                 Assert.True(host.RunUntil(() => AppSession.BoundModel is StandardDashboardViewModel, Minute), "no Home after OK");
+
+                // Home's news tile, given a list of six and then its own shorter one, shows the shorter one.
+                var news = UserSteps.Find<DashboardNewsGridControl>(host.MainPage);
+                Assert.True(host.RunUntil(() => news.ItemsSource?.Any() == true, Minute), "no news on Home");
+                var own = news.ItemsSource.ToList();
+                news.ItemsSource = Enumerable.Range(0, 6).Select(i => own[i % own.Count]).ToList();
+                news.ItemsSource = own;
+                Assert.Equal(own, (List<NewsContentPO>)UserSteps.Find<NewsGridItemView>(news).BindingContext);
             }
             finally
             {

@@ -108,8 +108,8 @@ namespace VelbeVik.Controls.Dashboard
             var maxVisible = AppConstants.IsSmallScreen ? 1 : 6;
             var newsVisible = _newsVisible;
             // Compares against the cap, not the clamped value, so a count clamped below 6 is
-            // clamped again on every call.
-            if (maxVisible == _newsVisible)
+            // clamped again on every call; at the cap, a source with fewer items is clamped too.
+            if (maxVisible == _newsVisible && !(_itemsSource?.Count() < maxVisible))
             {
                 return false;
             }
