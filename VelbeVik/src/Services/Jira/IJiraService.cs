@@ -7,6 +7,6 @@ namespace VelbeVik.Services.Jira
     /// </summary>
     public interface IJiraService
     {
-        Task<bool> SendReportContentToJira(string productName, string productId, string problemDescription, string language, string country);
+        Task<bool> SendReportContentToJira(string productName, string productId, string problemDescription, string country, string language);
     }
 }
