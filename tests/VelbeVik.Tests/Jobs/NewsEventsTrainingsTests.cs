@@ -196,7 +196,7 @@ namespace VelbeVik.Tests.Jobs
 
         /// <summary>
         /// The dashboard's training banner lists the upcoming trainings; "more" opens the learning center with the
-        /// trainings in the user's language. A training's details (a modal) show its prerequisites; Register reaches the
+        /// trainings in the user's language. A training's details (a modal) show its session's start and end and its prerequisites; Register reaches the
         /// backend, which keeps the registration, the user's profile holds it and, once the user has read the alert, the
         /// button offers Unregister, also when the learning center is opened again; Unregister takes it back at the backend.
         /// A double tap on Register gives one success alert: the second tap, while the first is on its way, is told it failed.
@@ -230,6 +230,7 @@ namespace VelbeVik.Tests.Jobs
             void Press(TrainingViewItem training, string outcome) => Answer(training.TrainingButtonRegistrationAction(), outcome);
 
             var t2 = Open();
+            Assert.Equal((new DateTime(2027, 3, 8, 13, 0, 0), new DateTime(2027, 3, 8, 16, 0, 0)), (t2.StartDate, t2.EndDate));
             Assert.False(t2.IsUserRegistered);
             // a double tap: the second tap comes while the first one's registration is on its way
             var first = t2.TrainingButtonRegistrationAction();

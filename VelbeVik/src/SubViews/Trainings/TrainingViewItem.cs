@@ -74,7 +74,7 @@ namespace VelbeVik.SubViews.Trainings
         /// <summary>
         ///     Gets the end date.
         /// </summary>
-        public DateTime EndDate => Item?.SessionStartUtc ?? DateTime.MinValue;
+        public DateTime EndDate => Item?.SessionEndUtc ?? DateTime.MinValue;
 
         /// <summary>
         /// Sets whether the user is already registered to the Training, or not.
