@@ -113,10 +113,16 @@ namespace VelbeVik.Services.Training
                 profile.RegisteredTrainings = JsonConvert.SerializeObject(new List<string>() { trainingId });
             }
 
-            // The profile is saved before the flag is cleared and the event is tracked; a throw
-            // from saving skips both.
-            await SaveProfile(profile);
-            _executingAction = false;
+            // The profile is saved before the event is tracked; a throw from saving skips the
+            // tracking, and the flag is cleared either way.
+            try
+            {
+                await SaveProfile(profile);
+            }
+            finally
+            {
+                _executingAction = false;
+            }
 
             _trackingService.TrackEvent(EventsToTrack.RegisterToTraining.GetDescription());
 
@@ -172,8 +178,15 @@ namespace VelbeVik.Services.Training
                 profile.RegisteredTrainings = JsonConvert.SerializeObject(trainings);
 
                 // Saves only when a list exists; with no stored trainings the profile stays
-                // unchanged.
-                await SaveProfile(profile);
+                // unchanged. A throw from saving still clears the flag.
+                try
+                {
+                    await SaveProfile(profile);
+                }
+                finally
+                {
+                    _executingAction = false;
+                }
             }
 
             _executingAction = false;

@@ -3,12 +3,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using DRAVEVIO.DRASALIN.CommunicationModel.Model;
+using DRAVEVIO.DRASALIN.CommunicationModel.Model.User;
 using VelbeVik.Navigator;
+using VelbeVik.Services.Download;
+using VelbeVik.Services.Notification;
 using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Tracking;
 using VelbeVik.Services.Training;
 using VelbeVik.Services.UserProfile;
 using VelbeVik.Services.Utilities.Messaging;
+using VelbeVik.Services.Utilities.Url;
 using VelbeVik.SubViews.Trainings;
 using VelbeVik.Tests.Services;
 using Xunit;
@@ -49,6 +54,28 @@ namespace VelbeVik.Tests.SubViews
             viewModel.TargetLanguage = "en";
             viewModel.ShowDistributorTrainingsOnly = true;
             Assert.Equal(new[] { "T_1" }, viewModel.Trainings.Select(t => t.ElementId));
+        }
+
+        /// <summary>
+        /// A registration and a deregistration whose profile save fails (a full disk) leave the service free: the next
+        /// registration reaches the backend.
+        /// </summary>
+        [Fact]
+        public async Task AFailedProfileSaveLeavesTheTrainingServiceFree()
+        {
+            var profile = new UserProfile();
+            var failedSaves = 0;
+            var service = new TrainingService(
+                Fake<IDownloadService>.Of((m, a) => Task.FromResult(new TrainingRegistration { StatusCode = 1 })),
+                Fake<IUrlGenerator>.Of((m, a) => "trainings/" + a[0]),
+                Fake<IUserProfileService>.Of((m, a) => m == nameof(IUserProfileService.GetCurrentProfile) ? profile
+                    : failedSaves++ < 2 ? Task.FromException(new System.IO.IOException("disk full")) : Task.CompletedTask),
+                Fake<INotificationServiceProxy>.Of((m, a) => Task.CompletedTask),
+                Fake<ITrackingService>.Of((m, a) => null));
+
+            await Assert.ThrowsAsync<System.IO.IOException>(() => service.RegisterToTraining("T_1"));
+            await Assert.ThrowsAsync<System.IO.IOException>(() => service.UnregisterFromTraining("T_1"));
+            Assert.NotNull(await service.RegisterToTraining("T_1"));
         }
     }
 }
