@@ -40,10 +40,9 @@ namespace VelbeVik.Services.AhEvents
             // never took.
             await _semaphore.WaitAsync(ctx);
 
-            PrepareDownloadList(imageIds);
-
             try
             {
+                PrepareDownloadList(imageIds);
                 await ChunkAndDownload(ctx);
             }
             finally
