@@ -47,8 +47,7 @@ namespace VelbeVik.Services.Notification
 
         public Task GetFromTheServerAndSaveLocallyUserProfile(bool updateInProgress = false)
         {
-            // The updateInProgress argument is ignored; false is always passed on.
-            return _innerService.GetFromTheServerAndSaveLocallyUserProfile(false);
+            return _innerService.GetFromTheServerAndSaveLocallyUserProfile(updateInProgress);
         }
 
         /// <summary>
