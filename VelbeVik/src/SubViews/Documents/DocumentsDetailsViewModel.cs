@@ -227,7 +227,7 @@ namespace VelbeVik.SubViews.Documents
             return groups.Select(x =>
             {
                 // A group row wraps a placeholder DocumentItem that carries only the kind.
-                // GoToGroupedDocumentsView uses that kind to find the real group again.
+                // GoToGroupedDocumentsView uses that kind's category to find the real group again.
                 var viewItem = new ContextMenuViewItem<DocumentItem>(new DocumentItem { DocumentKind = x.DocumentKind })
                 {
                     ShowItemCommand = ShowGroupedDocumentsCommand,
@@ -257,11 +257,6 @@ namespace VelbeVik.SubViews.Documents
             // The icon is enabled only when an offline copy exists.
             viewItem.IsAvailableOffline = viewItem.IsIconEnabled = additionalIconElements.IsAvailableOffline;
             viewItem.IsUpdated = additionalIconElements.IsUpdated;
-        }
-
-        private static string GetGroupKind(IEnumerable<DocumentItem> group)
-        {
-            return group.First().DocumentKind;
         }
 
         private void SelectLanguageAction(DocumentLanguage selectedLanguage)
@@ -410,10 +405,9 @@ namespace VelbeVik.SubViews.Documents
             var groupKind = selectedItem.Item.DocumentKind;
             var title = DocumentCategoryNameFixer.FixCategoryName(groupKind).Localize();
 
-            // Single throws if no source group, or more than one, has this kind. Kinds come from
-            // the first document of each category group, so two categories whose first documents
-            // share a kind would throw here. GetGroupKind also throws on an empty group.
-            var filteredDocumentItems = _sourceGroups.Single(group => GetGroupKind(group.Documents) == groupKind).Documents;
+            // The row's kind is that of the first document left after the language filter; the
+            // category it gives names the source group whatever the filter took away.
+            var filteredDocumentItems = _sourceGroups.Single(group => group.Category == selectedItem.Item.Category).Documents;
 
             // The child view gets the unfiltered documents of the category plus the current
             // SelectedLanguage. It then applies that same filter itself, because OnNavigatedTo
