@@ -16,6 +16,7 @@ using VelbeVik.Pages.Browser;
 using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Base.UnitOfWork;
 using VelbeVik.Services.Document;
+using VelbeVik.Services.Interfaces;
 using VelbeVik.Services.Download.AsyncManager;
 using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
@@ -69,6 +70,15 @@ namespace VelbeVik.Tests.Documents
             Search(host, section, new ExecuteSearchArgs(SearchFilterType.Kind, -1));
             int format = section.ExtensionFilterList.ToList().IndexOf("pdf");
             Assert.Equal(new[] { Manual, Brochure }, Search(host, section, new ExecuteSearchArgs(SearchFilterType.Format, format)));
+
+            // A user in China gets the Chinese section; opened from the documentation tab before anything is typed, a
+            // category lists its documents.
+            Resolver.Resolve<IUserCurrentSettings>().Country = "CN";
+            var chinese = Show<ChineseDocumentationSectionViewModel>(host, NavigationTypeKey.DocumentationSectionSearchResult, null);
+            Assert.True(host.RunUntil(() => chinese.ExtensionFilterList.Any(), TimeSpan.FromSeconds(30)), "no categories");
+            chinese.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2").Elements.Single(e => e.ContentKey.ContentKey == "APP-1").IsSelected = true;
+            chinese.ExecuteSearch.Execute(null);
+            Assert.True(host.RunUntil(() => Titles(chinese).SequenceEqual(new[] { Manual }), TimeSpan.FromSeconds(30)), "the category lists nothing");
         }
 
         [Fact]

@@ -452,9 +452,9 @@ namespace VelbeVik.SubViews.DocumentationSection
 
                             if (ctx.IsCancellationRequested) return;
 
-                            // Text of two or more characters uses full-text queries; shorter text
-                            // lists every document under the key.
-                            if (text.Length > 1)
+                            // Text of two or more characters uses full-text queries; shorter or no
+                            // text lists every document under the key.
+                            if (text?.Length > 1)
                             {
                                 if (contentKey.SearchRecursive)
                                 {
