@@ -232,9 +232,9 @@ namespace VelbeVik.Services.Document
                 }
             }
 
-            // _cache is not loaded here, so this throws if nothing has read the cache yet. A
-            // duplicate key means no insert and no event.
-            if(_cache.TryAdd(dto.DravevioDocumentId + dto.DravevioDocumentPartId, dto ))
+            // The cache is loaded first if nothing has read it yet. A duplicate key means no
+            // insert and no event.
+            if(GetCache().TryAdd(dto.DravevioDocumentId + dto.DravevioDocumentPartId, dto ))
             {
                 using (var uow = _unitOfWorkFactory.Create())
                 {
@@ -253,7 +253,7 @@ namespace VelbeVik.Services.Document
         public async Task UpdateDocument(LocalDocumentBO dto)
         {
             // Only cached documents are updated; unknown keys return silently.
-            if(!_cache.TryGetValue(dto.DravevioDocumentId + dto.DravevioDocumentPartId, out LocalDocumentBO docFromCache))
+            if(!GetCache().TryGetValue(dto.DravevioDocumentId + dto.DravevioDocumentPartId, out LocalDocumentBO docFromCache))
             {
                 return;
             }
@@ -295,7 +295,7 @@ namespace VelbeVik.Services.Document
                 {
                     var localDocumentRepository = new LocalDocumentIsolatedRepository(uow);
                     var existingDocument = localDocumentRepository.GetByGuid(documentGid);
-                    if (existingDocument != null && _cache.TryGetValue(existingDocument.DravevioDocumentId + existingDocument.DravevioDocumentPartId, out LocalDocumentBO docFromCache))
+                    if (existingDocument != null && GetCache().TryGetValue(existingDocument.DravevioDocumentId + existingDocument.DravevioDocumentPartId, out LocalDocumentBO docFromCache))
                     {
                         existingDocument.Name = name;
                         // All other fields are taken from the cached copy, so only the name
@@ -419,7 +419,7 @@ namespace VelbeVik.Services.Document
             {
                 var localDocumentRepository = new LocalDocumentIsolatedRepository(uow);
                 document = localDocumentRepository.GetByDravevioDocumentId(dravevioDocumentId, dravevioDocumentPartId);
-                if (document != null && _cache.TryGetValue(dravevioDocumentId + dravevioDocumentPartId, out LocalDocumentBO docFromCache))
+                if (document != null && GetCache().TryGetValue(dravevioDocumentId + dravevioDocumentPartId, out LocalDocumentBO docFromCache))
                 {
                     DocumentFile documentFile = _documentStorageService.GetAll().FirstOrDefault(docFile => docFile.DravevioDocumentId == document.DravevioDocumentId
                                                             && docFile.DravevioDocumentPartId == document.DravevioDocumentPartId);

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using VelbeVik.Services.Authentication;
 using VelbeVik.Services.Document;
 using VelbeVik.Services.Download.AsyncManager;
@@ -32,6 +34,23 @@ namespace VelbeVik.Tests.Services
                 Assert.Equal(new[] { "Public" }, service.GetDocuments("P1", "en").Select(d => d.Title));
                 internalUser = true;
                 Assert.Equal(new[] { "Internal", "Public" }, service.GetDocuments("P1", "en").Select(d => d.Title).OrderBy(t => t));
+            }
+        }
+
+        // A document stored before anything has read the local documents (on a start, or right
+        // after a cleanup) is stored.
+        [Fact]
+        public async Task CreateDocument_StoresTheDocument_BeforeTheLocalDocumentsAreRead()
+        {
+            using (var db = TestDatabase.Create(typeof(LocalDocument), typeof(DocumentItem)))
+            {
+                VelbeVik.Services.Utilities.MappingBootstrapper.InitializeMappings();
+                var storage = Fake<IDocumentStorageService>.Of((name, args) => new List<DocumentFile>());
+                var service = new LocalDocumentService(storage, null, null, TestDatabase.Factory(db), null, null, null, null);
+
+                await service.CreateDocument(new LocalDocumentBO { DravevioDocumentId = "D1", DravevioDocumentPartId = "1", Name = "Brochure" });
+
+                Assert.Equal("Brochure", db.Table<LocalDocument>().Single().Name);
             }
         }
     }
