@@ -299,47 +299,47 @@ namespace VelbeVik.SubViews.Products.SubProduct
 
                     topPadding += priceSize.Height + standardSpace;
                 }
+            }
 
-                // _noEFinderLabel is only created when the locator was unavailable at binding, so
-                // it is measured and laid out only when it exists.
-                var noEfinderInfoSize = _noEFinderLabel?.MeasureText(width, height) ?? Size.Zero;
-                if (_isMirakleStoreAvailable == false)
-                {
-                    if (shouldLayout)
-                    {
-                        // Until the locator status arrives, a loading placeholder takes the
-                        // notice's space.
-                        if (_isEFinderInitialized)
-                        {
-                            _noEFinderLabel?.Layout(GetBounds(
-                                AppConstants.ContentMargin + SafeArea.Left,
-                                topPadding,
-                            noEfinderInfoSize.Width,
-                            noEfinderInfoSize.Height));
-                        }
-                        else
-                        {
-                            _loadingContentLayout?.Layout(new Rectangle(
-                                AppConstants.ContentMargin + SafeArea.Left,
-                                topPadding,
-                                noEfinderInfoSize.Width,
-                                noEfinderInfoSize.Height));
-                        }
-                    }
-
-                    topPadding += noEfinderInfoSize.Height + AppConstants.StandardSpace;
-                }
-
-
-                var sellerInfoSize = _sellersText.MeasureText(width - margin * 2, height);
+            // _noEFinderLabel is only created when the locator was unavailable at binding, so
+            // it is measured and laid out only when it exists.
+            var noEfinderInfoSize = _noEFinderLabel?.MeasureText(width, height) ?? Size.Zero;
+            if (_isMirakleStoreAvailable == false)
+            {
                 if (shouldLayout)
                 {
-                    _sellersText.Layout(GetBounds(margin, topPadding, sellerInfoSize.Width, sellerInfoSize.Height));
+                    // Until the locator status arrives, a loading placeholder takes the
+                    // notice's space.
+                    if (_isEFinderInitialized)
+                    {
+                        _noEFinderLabel?.Layout(GetBounds(
+                            AppConstants.ContentMargin + SafeArea.Left,
+                            topPadding,
+                        noEfinderInfoSize.Width,
+                        noEfinderInfoSize.Height));
+                    }
+                    else
+                    {
+                        _loadingContentLayout?.Layout(new Rectangle(
+                            AppConstants.ContentMargin + SafeArea.Left,
+                            topPadding,
+                            noEfinderInfoSize.Width,
+                            noEfinderInfoSize.Height));
+                    }
                 }
-                // Uses the label's previous height rather than sellerInfoSize, so a text change
-                // shows its true height only from the next layout pass.
-                topPadding += _sellersText.Height + standardSpace;
+
+                topPadding += noEfinderInfoSize.Height + AppConstants.StandardSpace;
             }
+
+
+            var sellerInfoSize = _sellersText.MeasureText(width - margin * 2, height);
+            if (shouldLayout)
+            {
+                _sellersText.Layout(GetBounds(margin, topPadding, sellerInfoSize.Width, sellerInfoSize.Height));
+            }
+            // Uses the label's previous height rather than sellerInfoSize, so a text change
+            // shows its true height only from the next layout pass.
+            topPadding += _sellersText.Height + standardSpace;
 
             topPadding += TopSpacing();
             return new Size(width, topPadding);
