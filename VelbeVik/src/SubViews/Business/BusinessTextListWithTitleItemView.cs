@@ -80,9 +80,8 @@ namespace VelbeVik.SubViews.Business
                 {
                     var titleSize = businessTitleWithLabelsModel.Title.MeasureText(width, height);
                     businessTitleWithLabelsModel.Title.Layout(GetBounds(0, totalHeight, titleSize.Width, titleSize.Height));
-                    // The label starts a fixed three spaces below the title's top, whatever height
-                    // the title has.
-                    totalHeight += AppConstants.StandardSpace * 3;
+                    // The label starts two spaces below the title's bottom, as in the columns.
+                    totalHeight += titleSize.Height + AppConstants.StandardSpace * 2;
 
                     var labelSize = businessTitleWithLabelsModel.Labels.MeasureText(width, height);
                     businessTitleWithLabelsModel.Labels.Layout(GetBounds(0, totalHeight, labelSize.Width, labelSize.Height));
