@@ -224,6 +224,12 @@ namespace VelbeVik.Tests.Jobs
             var desk = (PortfolioViewModel)AppSession.BoundModel;
             desk.Items.Single().CheckCommand.Execute(null);
             Assert.Contains(MenuAction.Share, desk.SelectMenuActions());
+            // actions tapped while Edit still opens the editor are ignored: the rows stay closed until Edit ends
+            desk.EditCommand.Execute(null);
+            desk.SendEmailCommand.Execute(null);
+            desk.ShareCommand.Execute(null);
+            Assert.False(desk.ShowItemCommand.CanExecute(null), "the rows open while Edit still runs");
+            WaitFor<PdfPageSelectorViewModel>(host);
         }
 
         /// <summary>

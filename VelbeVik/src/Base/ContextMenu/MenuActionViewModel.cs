@@ -171,16 +171,16 @@ namespace VelbeVik.Base.ContextMenu
             // With no selected item, nothing is locked and no events are raised.
             if (SelectedViewItem?.Item == null) return;
 
+            // The check and the set happen under one lock, so two quick taps cannot both start
+            // an action; the later one returns here.
+            lock (ContextMenuLock)
+            {
+                if (IsPerformingAction) return;
+                IsPerformingAction = true;
+            }
+
             try
             {
-                // The check and the set happen under one lock, so two quick taps cannot both start
-                // an action; the later one returns here.
-                lock (ContextMenuLock)
-                {
-                    if (IsPerformingAction) return;
-                    IsPerformingAction = true;
-                }
-
                 // Listeners get the action delegate's method name, for example "Rename" when
                 // Rename is passed.
                 ActionStarted?.Invoke(this, action.Method.Name);
@@ -211,16 +211,16 @@ namespace VelbeVik.Base.ContextMenu
             if (!IsAnySelected) return;
             List<TItem> selectedItems;
 
+            // Same guard as in SingleItemAction: only one menu action runs at a time across
+            // all commands.
+            lock (ContextMenuLock)
+            {
+                if (IsPerformingAction) return;
+                IsPerformingAction = true;
+            }
+
             try
             {                
-                // Same guard as in SingleItemAction: only one menu action runs at a time across
-                // all commands.
-                lock (ContextMenuLock)
-                {
-                    if (IsPerformingAction) return;
-                    IsPerformingAction = true;
-                }
-
                 ActionStarted?.Invoke(this, action.Method.Name);
                 
                 // Copy the items into a list before UnselectAllItems runs, so clearing the
