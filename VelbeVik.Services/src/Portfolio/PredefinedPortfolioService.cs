@@ -93,8 +93,8 @@ namespace VelbeVik.Services.Portfolio
 
                         foreach (var content in favoritesContents)
                         {
-                            content.ParentGid = portfolio.Gid.ToString();
-                            content.PortfolioGid = portfolio.Gid.ToString();
+                            content.ParentGid = portfolio.Gid.ToString("N");
+                            content.PortfolioGid = portfolio.Gid.ToString("N");
                         }
                     }
                 }
