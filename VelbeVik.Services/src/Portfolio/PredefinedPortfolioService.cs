@@ -116,10 +116,10 @@ namespace VelbeVik.Services.Portfolio
                 // Contents are matched to skipped portfolios by either ParentGid or PortfolioGid
                 // before those portfolios are removed, since the match needs their Gids.
                 var favoriteContentToSkip =
-                    portfolioContents.Where(c => favoritesToSkip.Any(f => f.Gid.ToString() == c.ParentGid || f.Gid.ToString() == c.PortfolioGid)).ToList();
+                    portfolioContents.Where(c => favoritesToSkip.Any(f => f.Gid.ToString("N") == c.ParentGid || f.Gid.ToString("N") == c.PortfolioGid)).ToList();
 
                 var favoriteDocumentationSectionContentToSkip =
-                    portfolioContents.Where(c => favoritesDocumentationSectionItemsToSkip.Any(f => f.Gid.ToString() == c.ParentGid || f.Gid.ToString() == c.PortfolioGid)).ToList();
+                    portfolioContents.Where(c => favoritesDocumentationSectionItemsToSkip.Any(f => f.Gid.ToString("N") == c.ParentGid || f.Gid.ToString("N") == c.PortfolioGid)).ToList();
 
                 foreach (var favorite in favoritesToSkip)
                 {
