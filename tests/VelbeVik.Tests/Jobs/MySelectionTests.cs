@@ -276,6 +276,12 @@ namespace VelbeVik.Tests.Jobs
 
             var selector = WaitFor<PdfPageSelectorViewModel>(host);
             Assert.Equal(3, selector.Pages.Count);
+            // a page tile bound to another page follows that page alone
+            var earlier = new VelbeVik.Services.Pdf.PdfPage();
+            var tile = new VelbeVik.Controls.PdfEditor.PdfPageTile { BindingContext = earlier };
+            tile.BindingContext = selector.Pages[1];
+            earlier.Selected = true;
+            Assert.False(tile.Selected, "the tile follows the page it was bound to before");
             selector.Pages[0].Selected = selector.Pages[2].Selected = true;
             selector.SaveCommand.Execute(null);
             WaitFor<PdfListViewModel>(host).AddNewPdfCommand.Execute(null);

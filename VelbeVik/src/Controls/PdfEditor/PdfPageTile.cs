@@ -30,6 +30,14 @@ namespace VelbeVik.Controls.PdfEditor
 
 		private bool _isDragged;
 
+		private EventHandler<bool> _pageAttachedChanged;
+
+		private EventHandler<string> _pageImagePathChanged;
+
+		private EventHandler<bool> _pageSelectedChanged;
+
+		private EventHandler<int> _pageNumberForDisplayChanged;
+
 		public PdfPageTile()
 		{
 			_defaultFrameColor = Colors.GrayWhisper;
@@ -214,6 +222,14 @@ namespace VelbeVik.Controls.PdfEditor
 		{
 			base.OnBindingContextChanged();
 
+			if (PdfPage != null)
+			{
+				PdfPage.AttachedChanged -= _pageAttachedChanged;
+				PdfPage.ImagePathChanged -= _pageImagePathChanged;
+				PdfPage.SelectedChanged -= _pageSelectedChanged;
+				PdfPage.PageNumberForDisplayChanged -= _pageNumberForDisplayChanged;
+			}
+
 			PdfPage = BindingContext as PdfPage;
 
 			if (PdfPage != null)
@@ -226,9 +242,9 @@ namespace VelbeVik.Controls.PdfEditor
 					UpdateTileAfterSelection();
 				}
 
-				// These handlers are added on every binding change and never removed, so rebinding
-				// to the same page adds duplicate handlers.
-				PdfPage.AttachedChanged += (sender, attached) =>
+				// These handlers are kept so that the next binding change removes them from this
+				// page, and only the bound page updates the tile.
+				PdfPage.AttachedChanged += _pageAttachedChanged = (sender, attached) =>
 				{
 					// Attach and detach events may arrive on any thread, so the work is posted to
 					// the main thread.
@@ -239,7 +255,7 @@ namespace VelbeVik.Controls.PdfEditor
 				};
 
 
-				PdfPage.ImagePathChanged += (sender, imagePath) =>
+				PdfPage.ImagePathChanged += _pageImagePathChanged = (sender, imagePath) =>
 				{
 					// Path changes are ignored until the tile is attached; Init picks up the
 					// current path later.
@@ -255,7 +271,7 @@ namespace VelbeVik.Controls.PdfEditor
 					}
 				};
 
-				PdfPage.SelectedChanged += (sender, selected) =>
+				PdfPage.SelectedChanged += _pageSelectedChanged = (sender, selected) =>
 				{
 					Selected = selected;
 					// The flag always tracks the page, but colours only change while the tile is
@@ -266,7 +282,7 @@ namespace VelbeVik.Controls.PdfEditor
 					}
 				};
 
-				PdfPage.PageNumberForDisplayChanged += (sender, pageNumberForDisplay) =>
+				PdfPage.PageNumberForDisplayChanged += _pageNumberForDisplayChanged = (sender, pageNumberForDisplay) =>
 				{
 					Device.BeginInvokeOnMainThread(() =>
 					{
