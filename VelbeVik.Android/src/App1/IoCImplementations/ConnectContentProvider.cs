@@ -3,7 +3,7 @@ using Android.Content;
 using Android.Database;
 using Android.OS;
 using Android.Runtime;
-using VelbeVik.IoCImplementations;
+using DRAVEVIO.DRASALIN.Common.Utilities.Resolver;
 using VelbeVik.Services.FileSystem;
 
 namespace App1.IoCImplementations
@@ -38,7 +38,7 @@ namespace App1.IoCImplementations
 		{
 			var path = uri.ToString().Substring(ContentUri.ToString().Length);  
 			// Only files in the app's own folder, which holds what the app opens in other apps, are served.
-			var folder = new PathManager().GetApplicationPath();
+			var folder = Resolver.Resolve<IPathManager>().GetApplicationPath();
 			if (!File.Exists(path) || !Path.GetFullPath(path).StartsWith(Path.GetFullPath(folder) + Path.DirectorySeparatorChar, System.StringComparison.Ordinal))
 			{
 				return null;
