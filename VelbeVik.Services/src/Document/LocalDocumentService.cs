@@ -147,10 +147,10 @@ namespace VelbeVik.Services.Document
                     var contentsRepository = new PortfolioContentIsolatedRepository(uow);
                     try
                     {
-                        // A portfolio entry matches by ContentKey only when the local document has
-                        // no part id. Otherwise it matches by part id alone.
-                        List<PortfolioContent> contents = downloaded.Where(portfolioContentDto => (portfolioContentDto.ContentKey.Equals(item.DravevioDocumentId, StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(item.DravevioDocumentPartId))
-                         || portfolioContentDto.DravevioDocumentPartId.Equals(item.DravevioDocumentPartId, StringComparison.OrdinalIgnoreCase)).ToList();
+                        // A portfolio entry matches by ContentKey, and also by part id when the
+                        // local document has one.
+                        List<PortfolioContent> contents = downloaded.Where(portfolioContentDto => portfolioContentDto.ContentKey.Equals(item.DravevioDocumentId, StringComparison.OrdinalIgnoreCase)
+                         && (string.IsNullOrEmpty(item.DravevioDocumentPartId) || item.DravevioDocumentPartId.Equals(portfolioContentDto.DravevioDocumentPartId, StringComparison.OrdinalIgnoreCase))).ToList();
 
                         if (contents.Any())
                         {
