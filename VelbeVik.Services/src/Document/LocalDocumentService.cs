@@ -447,10 +447,10 @@ namespace VelbeVik.Services.Document
         }
 
         /// <summary>
-        /// async void started with Task.Run, so exceptions after the try block are not observed by
-        /// any caller.
+        /// Started with Task.Run and not awaited, so an exception outside the try block ends the
+        /// returned task and is not observed by any caller.
         /// </summary>
-        private async void SynchronizePortfolio(LocalDocumentBO document)
+        private async Task SynchronizePortfolio(LocalDocumentBO document)
         {
             string documentId;
             Guid downloadedGuid;
