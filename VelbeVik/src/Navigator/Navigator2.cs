@@ -2168,8 +2168,7 @@ namespace VelbeVik.Navigator
                     await StickyHeaderContainer.NavigateWithoutAnimations(new NavigationElement(), NavigationLevel.Second);
                 }
 
-                // This entry records NewsOverview as its key, not an event-specific key.
-                CurrentNavigationHistoryElement = new NavigationHistoryElement(elemetIndex, content, NavigationTypeKey.NewsOverview)
+                CurrentNavigationHistoryElement = new NavigationHistoryElement(elemetIndex, content, NavigationTypeKey.AdHocEventList)
                 {
                     ModelElement = navigationParameter
                 };

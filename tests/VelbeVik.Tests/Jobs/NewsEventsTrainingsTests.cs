@@ -183,6 +183,11 @@ namespace VelbeVik.Tests.Jobs
             var ahEvent = (AdHocEventViewModel)AppSession.BoundModel;
             Assert.Equal(new[] { "Overview", "Highlights", "Products" }, ahEvent.Sections.Select(s => s.Title));
             Assert.Equal(new[] { "9AAC100109C", "PF-1" }, ahEvent.Sections[2].Element.SubItems.Select(e => e.ContentKey));
+            // a refresh of the views (as a sign-in does) rebuilds the event's pane, not the news overview
+            var pane = Pane;
+            Resolver.Resolve<INavigator>().RefreshAllViews();
+            Assert.True(host.RunUntil(() => Pane != pane, TimeSpan.FromSeconds(30)), "the pane is not rebuilt");
+            Assert.IsType<AdHocEventContentViewModel>(Pane);
 
             var highlights = Tap<AdHocHighlightsViewModel>(host, ahEvent, "ahHighlights");
             Assert.True(host.RunUntil(() => highlights.GetHighlightsItemsSource().Any(), TimeSpan.FromSeconds(30)), "no highlights");
