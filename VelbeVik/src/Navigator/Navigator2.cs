@@ -1025,17 +1025,21 @@ namespace VelbeVik.Navigator
                 if (!CanNavigate())
                     return;
 
-                // An exception from here on leaves IsBusy set, because Idle is not in a finally
-                // block.
                 Bussy();
-                var vm = await CreateMediaVm();
-                if (vm != null)
+                try
                 {
-                    RaiseBeforeEvent();
-                    await Trace("Show Document: " + item.DravevioDocumentId);
-                    await vm.ShowFile(item, false);
+                    var vm = await CreateMediaVm();
+                    if (vm != null)
+                    {
+                        RaiseBeforeEvent();
+                        await Trace("Show Document: " + item.DravevioDocumentId);
+                        await vm.ShowFile(item, false);
+                    }
                 }
-                Idle();
+                finally
+                {
+                    Idle();
+                }
             }
 
             public async Task ShowLocalFile(Guid guid)
@@ -1044,15 +1048,21 @@ namespace VelbeVik.Navigator
                     return;
 
                 Bussy();
-                var vm = await CreateMediaVm();
-                if (vm != null)
+                try
                 {
-                    RaiseBeforeEvent();
-                    await Trace($"Show Personal Document: {guid}");
-                    // This call is not awaited, so Idle runs before the file has finished showing.
-                    vm.ShowFile(guid);
+                    var vm = await CreateMediaVm();
+                    if (vm != null)
+                    {
+                        RaiseBeforeEvent();
+                        await Trace($"Show Personal Document: {guid}");
+                        // This call is not awaited, so Idle runs before the file has finished showing.
+                        vm.ShowFile(guid);
+                    }
                 }
-                Idle();
+                finally
+                {
+                    Idle();
+                }
             }
 
             private async Task<MediaViewModel> CreateMediaVm()
