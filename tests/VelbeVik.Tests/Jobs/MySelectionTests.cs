@@ -25,6 +25,8 @@ using VelbeVik.Services.Language;
 using VelbeVik.Services.Navigation;
 using VelbeVik.Services.Pis;
 using VelbeVik.Services.Portfolio;
+using VelbeVik.Services.Update;
+using VelbeVik.Services.Utilities.Messaging;
 using VelbeVik.Services.Update.JobsSpecific;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.FullTextSearch;
@@ -34,6 +36,8 @@ using VelbeVik.SubViews.PdfEditor;
 using VelbeVik.SubViews.Portfolios;
 using VelbeVik.SubViews.Products.SubProduct;
 using VelbeVik.Tests.FirstRun;
+using VelbeVik.Tests.Services;
+using VelbeVik.Utilities.Messaging;
 using VelbeVik.VmServices.Portfolio;
 using Xunit;
 
@@ -190,6 +194,25 @@ namespace VelbeVik.Tests.Jobs
             host.Wait(Resolver.Resolve<IPortfolioSynchronizationService>().SynchronizePortfoliosAsync());
             Assert.Contains("Trip", portfolios.GetPortfolioContainers(false).Select(c => c.Name));
             Assert.Equal(favorites, portfolios.GetFavorites()?.Gid);
+        }
+
+        /// <summary>
+        /// A portfolio change made while an update runs waits for that update to end; each update that finishes drops
+        /// the wait, and a change during a later update waits again.
+        /// </summary>
+        [Fact]
+        public void AChangeDuringAnUpdateWaitsForItsEnd()
+        {
+            var asked = 0;
+            var messenger = new MessagingCenterWrapper();
+            var sync = new PortfolioSynchronizationService(null, messenger, Fake<IUpdateService>.Of((name, args) => { asked++; return true; }),
+                null, null, Fake<IAuthenticationManager>.Of((name, args) => true));
+            int StateChanged() { asked = 0; messenger.Send(MessageKeys.UpdateStateChanged); return asked; }
+            sync.StartSynchronization();
+            messenger.Send(MessageKeys.UpdateFinished);
+            Assert.Equal(0, StateChanged());
+            sync.StartSynchronization();
+            Assert.Equal(1, StateChanged());
         }
 
         /// <summary>

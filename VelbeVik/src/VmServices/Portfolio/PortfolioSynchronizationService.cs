@@ -158,6 +158,7 @@ namespace VelbeVik.VmServices.Portfolio
             {
                 _updateQueued = false;
                 _messenger.Unsubscribe(this, MessageKeys.UpdateStateChanged);
+                _subscribed = false;
                 CancelToken();
             }
         }
