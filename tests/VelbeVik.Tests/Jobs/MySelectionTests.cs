@@ -213,6 +213,8 @@ namespace VelbeVik.Tests.Jobs
             Assert.Equal(0, StateChanged());
             sync.StartSynchronization();
             Assert.Equal(1, StateChanged());
+            messenger.Send(MessageKeys.UpdateFinished);
+            Assert.Equal(0, StateChanged());
         }
 
         /// <summary>

@@ -153,7 +153,6 @@ namespace VelbeVik.VmServices.Portfolio
 
         private void CancelSynchronization()
         {
-            _messenger.Unsubscribe(this, MessageKeys.UpdateFinished);
             lock (_syncObject)
             {
                 _updateQueued = false;
