@@ -79,6 +79,29 @@ namespace VelbeVik.Tests.Documents
             chinese.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myIndustry2").Elements.Single(e => e.ContentKey.ContentKey == "APP-1").IsSelected = true;
             chinese.ExecuteSearch.Execute(null);
             Assert.True(host.RunUntil(() => Titles(chinese).SequenceEqual(new[] { Manual }), TimeSpan.FromSeconds(30)), "the category lists nothing");
+
+            // With the key documents selected too, the user picks pdf while the search is at the application: the
+            // cancelled search leaves no half of its list for the new one.
+            chinese.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "keyDocuments").IsSelected = true;
+            using var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create();
+            var connection = uow.AsyncConnection.GetConnection();
+            using var atApplication = new System.Threading.ManualResetEventSlim();
+            using var overtaken = new System.Threading.ManualResetEventSlim();
+            connection.Tracer = query =>
+            {
+                if (query.Contains("APP-1") && !atApplication.IsSet)
+                {
+                    atApplication.Set();
+                    overtaken.Wait(TimeSpan.FromSeconds(60));
+                }
+            };
+            connection.Trace = true;
+            chinese.ExecuteSearch.Execute(null);
+            Assert.True(host.RunUntil(() => atApplication.IsSet, TimeSpan.FromSeconds(30)), "the search did not reach the application");
+            var overtaking = Search(host, chinese, new ExecuteSearchArgs(SearchFilterType.Format, chinese.ExtensionFilterList.ToList().IndexOf("pdf")));
+            connection.Trace = false;
+            overtaken.Set();
+            Assert.Equal(new[] { Manual, Brochure }, overtaking);
         }
 
         [Fact]

@@ -325,11 +325,12 @@ namespace VelbeVik.SubViews.DocumentationSection
 
                     logs.Append("Categories tree: " + string.Join(",", ContentKeys) + " ");
 
-                    // Cached category results are reused only when three things match the last
-                    // run: the same keys in the same order, the same text, and the same
-                    // availability type.
+                    // Cached category results are reused only when a completed run left them and
+                    // three things match it: the same keys in the same order, the same text, and
+                    // the same availability type.
                     if (ContentKeys.SequenceEqual(contentKeys)
                         && LastTextToSearch == text
+                        && LastDocumentsTextAndKeysList != null
                         && LastDocumentAvailabilityTypeSelected == isInternalByFilterAndUserStatus)
                     {
                         documents = LastDocumentsTextAndKeysList;
@@ -337,6 +338,9 @@ namespace VelbeVik.SubViews.DocumentationSection
                     else
                     {
                         LastDocumentsTextList = null;
+                        // Cleared until the loop below completes, so a cancelled run leaves no
+                        // partial list to reuse.
+                        LastDocumentsTextAndKeysList = null;
                         foreach (var contentKey in ContentKeys)
                         {
                             if (ctx.IsCancellationRequested) return;
@@ -467,10 +471,6 @@ namespace VelbeVik.SubViews.DocumentationSection
                                         .FindDocumentsFullTextForContentKey(text, contentKey.ContentKey, isInternalByFilterAndUserStatus));
                                 }
 
-                                // The cache is overwritten after each key with the same growing
-                                // list. After the loop it therefore holds the results for all
-                                // selected keys.
-                                LastDocumentsTextAndKeysList = documents;
                                 lock (SyncObject)
                                 {
                                     LastTextToSearch = text;
@@ -489,13 +489,14 @@ namespace VelbeVik.SubViews.DocumentationSection
                                         .GetAllForContentKey(contentKey.ContentKey, isInternalByFilterAndUserStatus, string.Empty));
                                 }
 
-                                LastDocumentsTextAndKeysList = documents;
                                 lock (SyncObject)
                                 {
                                     LastTextToSearch = text;
                                 }
                             }
                         }
+
+                        LastDocumentsTextAndKeysList = documents;
                     }
                 }
                 else
