@@ -13,6 +13,7 @@ using VelbeVik.Pages.Browser;
 using VelbeVik.Services.Navigation;
 using VelbeVik.SubViews.Application;
 using VelbeVik.SubViews.BirdsEye;
+using VelbeVik.SubViews.Business;
 using VelbeVik.SubViews.Dashboard.StandardDashboard;
 using VelbeVik.SubViews.Hamburger;
 using VelbeVik.SubViews.Industry;
@@ -98,6 +99,13 @@ namespace VelbeVik.Tests.Jobs
             var item = business.Element.SubItems[1];
             business.ShowBusinessCommand.Execute(new MyBusinessButtonStackItem { Title = item.Title, ContentLink = item.ContentLink, ContentKey = item.ContentKey, ContentItem = item.ContentItem });
             Assert.True(host.RunUntil(() => Modal<BrowserPageViewModel>()?.Address == "https://business.example/panel-builders", Timeout), "no business page");
+
+            // A business page given an additional description lays it out in the phone's column (the stand-in
+            // measures no text, so its height is not known).
+            var page = new BusinessSingleItemView { BindingContext = new BusinessModel { Title = item.Title, Subtitle = "Partners", AdditionalDescription = "Certified to build our panels" } };
+            page.GoodMeasure(360, 2000);
+            var description = page.Children.OfType<BusinessTextWithLineView>().Single();
+            Assert.True(description.Bounds.Width > 0, $"the description is at {description.Bounds}");
         }
 
         /// <summary>Services (menu): install base with its items and their service solutions, the service offerings.</summary>

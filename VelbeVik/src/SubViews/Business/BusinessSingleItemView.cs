@@ -282,8 +282,8 @@ namespace VelbeVik.SubViews.Business
         }
 
         /// <summary>
-        /// Stacks every visible section view in one column below the image and returns the total
-        /// height used.
+        /// Stacks the additional description and every visible section view in one column below the
+        /// image and returns the total height used.
         /// </summary>
         private double DrawSmallView(double height, double width)
         {
@@ -302,6 +302,14 @@ namespace VelbeVik.SubViews.Business
             if (Math.Abs(textSize.Height) > 0.01)
             {
                 childrenHeight += AppConstants.ContentMargin * 2 + textSize.Height;
+            }
+
+            // A non-blank additional description comes below the subtitle, as wide as the sections.
+            if (!string.IsNullOrWhiteSpace(_businessTextWithLineView.Title))
+            {
+                var descriptionSize = _businessTextWithLineView.GoodMeasure(width - AppConstants.StandardSpace * 4 - SafeArea.HorizontalMargins, height, MeasureConstraint.Width);
+                _businessTextWithLineView.Layout(GetBounds(viewsPosition + SafeArea.Left, childrenHeight, descriptionSize.Width, descriptionSize.Height));
+                childrenHeight += descriptionSize.Height + AppConstants.ContentMargin / 2;
             }
 
             // Sections are read column by column, and by row within each column, so a section at
@@ -360,6 +368,14 @@ namespace VelbeVik.SubViews.Business
                 var titleSize = _titleBar.GoodMeasure(width / 2 - AppConstants.ContentMargin, height, MeasureConstraint.Width);
                 _titleBar.Layout(new Rectangle(xView, yView, titleSize.Width, titleSize.Height));
                 yView += titleSize.Height + AppConstants.ContentMargin;
+            }
+
+            // A non-blank additional description comes above the rows, as wide as a full row.
+            if (!string.IsNullOrWhiteSpace(_businessTextWithLineView.Title))
+            {
+                var descriptionSize = _businessTextWithLineView.GoodMeasure((_imageOnTop ? width : width / 2) - AppConstants.ContentMargin * 2, height, MeasureConstraint.Width);
+                _businessTextWithLineView.Layout(new Rectangle(xView + AppConstants.ContentMargin, yView, descriptionSize.Width, descriptionSize.Height));
+                yView += descriptionSize.Height + AppConstants.ContentMargin;
             }
 
             foreach (var group in _sectionsViews.GroupBy(s => s.Key.Row))
