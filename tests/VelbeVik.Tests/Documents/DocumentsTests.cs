@@ -71,6 +71,13 @@ namespace VelbeVik.Tests.Documents
             int format = section.ExtensionFilterList.ToList().IndexOf("pdf");
             Assert.Equal(new[] { Manual, Brochure }, Search(host, section, new ExecuteSearchArgs(SearchFilterType.Format, format)));
 
+            // The user lists the application, then adds the products and turns pdf off while that search is at the
+            // products: the cancelled search leaves the new one no list of the application alone.
+            application.IsSelected = true;
+            Search(host, section, null);
+            section.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "myProducts").IsSelected = true;
+            Assert.Equal(new[] { Manual, Brochure }, Overtaken(host, section, "myProducts", new ExecuteSearchArgs(SearchFilterType.Format, -1)));
+
             // A user in China gets the Chinese section; opened from the documentation tab before anything is typed, a
             // category lists its documents.
             Resolver.Resolve<IUserCurrentSettings>().Country = "CN";
@@ -83,25 +90,7 @@ namespace VelbeVik.Tests.Documents
             // With the key documents selected too, the user picks pdf while the search is at the application: the
             // cancelled search leaves no half of its list for the new one.
             chinese.DocumentationTreeItems.Single(root => root.ContentKey.ContentKey == "keyDocuments").IsSelected = true;
-            using var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create();
-            var connection = uow.AsyncConnection.GetConnection();
-            using var atApplication = new System.Threading.ManualResetEventSlim();
-            using var overtaken = new System.Threading.ManualResetEventSlim();
-            connection.Tracer = query =>
-            {
-                if (query.Contains("APP-1") && !atApplication.IsSet)
-                {
-                    atApplication.Set();
-                    overtaken.Wait(TimeSpan.FromSeconds(60));
-                }
-            };
-            connection.Trace = true;
-            chinese.ExecuteSearch.Execute(null);
-            Assert.True(host.RunUntil(() => atApplication.IsSet, TimeSpan.FromSeconds(30)), "the search did not reach the application");
-            var overtaking = Search(host, chinese, new ExecuteSearchArgs(SearchFilterType.Format, chinese.ExtensionFilterList.ToList().IndexOf("pdf")));
-            connection.Trace = false;
-            overtaken.Set();
-            Assert.Equal(new[] { Manual, Brochure }, overtaking);
+            Assert.Equal(new[] { Manual, Brochure }, Overtaken(host, chinese, "APP-1", new ExecuteSearchArgs(SearchFilterType.Format, chinese.ExtensionFilterList.ToList().IndexOf("pdf"))));
         }
 
         [Fact]
@@ -387,6 +376,33 @@ namespace VelbeVik.Tests.Documents
             Assert.True(host.RunUntil(() => done, TimeSpan.FromSeconds(30)), "the search did not end");
             list.SourceChanged -= changed;
             return Titles(list).OrderBy(t => t).ToList();
+        }
+
+        /// <summary>
+        /// Runs the list's search, holds it at its first query that names <paramref name="at"/> and overtakes it with a
+        /// filter's search; the titles that one lists.
+        /// </summary>
+        private static List<string> Overtaken(AndroidHost host, BaseDocumentationSectionViewModel list, string at, object filter)
+        {
+            using var uow = Resolver.Resolve<IUnitOfWorkFactory>().Create();
+            var connection = uow.AsyncConnection.GetConnection();
+            using var reached = new System.Threading.ManualResetEventSlim();
+            using var overtaken = new System.Threading.ManualResetEventSlim();
+            connection.Tracer = query =>
+            {
+                if (query.Contains(at) && !reached.IsSet)
+                {
+                    reached.Set();
+                    overtaken.Wait(TimeSpan.FromSeconds(60));
+                }
+            };
+            connection.Trace = true;
+            list.ExecuteSearch.Execute(null);
+            Assert.True(host.RunUntil(() => reached.IsSet, TimeSpan.FromSeconds(30)), "the search did not reach " + at);
+            var overtaking = Search(host, list, filter);
+            connection.Trace = false;
+            overtaken.Set();
+            return overtaking;
         }
 
         private static DocumentItem Document(string id)

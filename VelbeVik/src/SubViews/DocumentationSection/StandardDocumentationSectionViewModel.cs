@@ -217,15 +217,18 @@ namespace VelbeVik.SubViews.DocumentationSection
 
                     logMessage.Append($"Categories tree: {string.Join(",", ContentKeys)} ");
 
-                    // A cache hit needs the same keys in the same order, the same text and the
-                    // same availability type.
-                    if (ContentKeys.SequenceEqual(lastContentKeys) && LastTextToSearch == textToSearch &&  LastDocumentAvailabilityTypeSelected == documentAvailabilityTypeSelected)
+                    // A cache hit needs a completed run's list, the same keys in the same order,
+                    // the same text and the same availability type.
+                    if (ContentKeys.SequenceEqual(lastContentKeys) && LastTextToSearch == textToSearch && LastDocumentsTextAndKeysList != null &&  LastDocumentAvailabilityTypeSelected == documentAvailabilityTypeSelected)
                     {
                         documents = LastDocumentsTextAndKeysList;
                     }
                     else
                     {
                         LastDocumentsTextList = null;
+                        // Cleared until the loop below completes, so a cancelled run leaves no
+                        // partial list to reuse.
+                        LastDocumentsTextAndKeysList = null;
                         foreach (var ci in ContentKeys)
                         {
                             if (ctx.IsCancellationRequested)
@@ -240,10 +243,6 @@ namespace VelbeVik.SubViews.DocumentationSection
                                 else
                                     documents.AddRange(repository.FindDocumentsFullTextForContentKey(textToSearch, ci.ContentKey, documentAvailabilityTypeSelected));
 
-                                // The cache and last text are updated inside the loop, so a search
-                                // cancelled partway leaves a partial list cached under the new
-                                // text.
-                                LastDocumentsTextAndKeysList = documents;
                                 lock (SyncObject)
                                 {
                                     LastTextToSearch = textToSearch;
@@ -256,14 +255,14 @@ namespace VelbeVik.SubViews.DocumentationSection
                                 else
                                     documents.AddRange(repository.GetAllForContentKey(ci.ContentKey, documentAvailabilityTypeSelected, String.Empty));
 
-                                LastDocumentsTextAndKeysList = documents;
-
                                 lock (SyncObject)
                                 {
                                     LastTextToSearch = textToSearch;
                                 }
                             }
                         }
+
+                        LastDocumentsTextAndKeysList = documents;
                     }
                 }
                 else
