@@ -165,14 +165,17 @@ namespace VelbeVik.SubViews.DocumentationSection
                         Messenger.Send(MessageKeys.SetFiltersPaneMargin, true);
                     }
                     documentSearchLogsBuilder.Append("Categories tree: " + string.Join(",", ContentKeys) + " ");
-                    // The cached result is reused only when the selection, the text and the
-                    // availability all match the previous run.
-                    if (contentKeysList.SequenceEqual(ContentKeys) && LastTextToSearch == text && LastDocumentAvailabilityTypeSelected == isInternal)
+                    // The cached result is reused only when a completed run left it and the
+                    // selection, the text and the availability all match the previous run.
+                    if (contentKeysList.SequenceEqual(ContentKeys) && LastTextToSearch == text && LastDocumentsTextAndKeysList != null && LastDocumentAvailabilityTypeSelected == isInternal)
                     {
                         documentList = LastDocumentsTextAndKeysList;
                     }
                     else
                     {
+                        // Cleared until the loop below completes, so a cancelled run leaves no
+                        // earlier list to reuse.
+                        LastDocumentsTextAndKeysList = null;
                         foreach (var contentKey in ContentKeys)
                         {
                             if (ctx.IsCancellationRequested)
