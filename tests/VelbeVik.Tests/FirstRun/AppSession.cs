@@ -98,9 +98,6 @@ namespace VelbeVik.Tests.FirstRun
                 WithStoreClosed(() => Copy(firstRun, store));
                 _store = store;
             }
-            // An update that the last test's app began (a sign-in sync) goes on after its host is gone, through the jobs'
-            // statics that the next app takes over: it ends first.
-            Looper.MainLooper.RunUntil(() => _lastApp?.Resolve<IUpdateService>().IsDuringUpdate != true, TimeSpan.FromSeconds(60));
             string data = NewDataDir("job");
             Copy(_store, data);
             var host = new AndroidHost(data, output ?? (_ => { }));
@@ -178,6 +175,10 @@ namespace VelbeVik.Tests.FirstRun
             };
             AndroidHost.ProcessEnding += () =>
             {
+                // An update that the app began (a sign-in sync) would go on after its host is gone, through the jobs'
+                // statics that the next app takes over, and resolve its services through that app while it starts (a
+                // new store's start then failed in UrlGenerator, as above): it ends first, whichever test starts next.
+                Looper.MainLooper.RunUntil(() => _lastApp?.Resolve<IUpdateService>().IsDuringUpdate != true, TimeSpan.FromSeconds(60));
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
                 if ((_lastApp?.Resolve<ICurrentNavigablePageHolder>().CurrentNavigablePage as ModePage)?.CurrentView?.BindingContext is BaseDashboardViewModel dashboard)
