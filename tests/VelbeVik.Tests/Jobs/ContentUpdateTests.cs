@@ -63,6 +63,8 @@ namespace VelbeVik.Tests.Jobs
                 Assert.True(host.RunUntil(() => Resolver.Resolve<IPortfolioService>().GetPortfolioItems(Resolver.Resolve<IPortfolioService>().GetFavoritesDocumentationSection().Result).Any(), TimeSpan.FromSeconds(30)), "not in the favourites");
                 var settings = host.OpenFromMenu<SettingsViewModel>(NavigationTypeKey.GoToSettings);
                 settings.AutomaticUpdateIsSelected = false;
+                // Settings prices a download when it opens, and the check skips a pass while that runs: it ends first.
+                Assert.True(host.RunUntil(() => !string.IsNullOrEmpty(settings.UpdateSize), TimeSpan.FromSeconds(30)), "no update size");
                 var checker = Resolver.Resolve<IUpdateCheckerService>();
                 host.Wait(checker.UpdateCheckerLoop());
                 Assert.Equal(ContentStatus.UpToDate, checker.UpdateStatus);
